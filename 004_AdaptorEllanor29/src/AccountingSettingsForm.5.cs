@@ -1,0 +1,11 @@
+using ConnectorLibrary;
+using System.Windows.Forms;
+namespace AdaptorEllanor29 {
+	// Form for the Accounting Settings of the adaptor
+	public partial class AccountingSettingsForm : Form, IAccountingSettingsForm{
+		/// <summary>
+		/// Static identifier of the connector kind, so the host can match this settings screen.
+		/// </summary>
+		public static readonly int CONNECTOR_TYPE_ID = (int)ConnectorLibrary.ConnectorTypes.AccountingAndEcommerceAndInventorySync;
+	}
+}

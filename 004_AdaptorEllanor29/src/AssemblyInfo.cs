@@ -1,0 +1,10 @@
+using System.Reflection;
+
+[assembly: AssemblyTitle ("AdaptorEllanor29")]
+[assembly: AssemblyDescription ("")]
+[assembly: AssemblyConfiguration ("")]
+[assembly: AssemblyCompany ("")]
+[assembly: AssemblyProduct ("")]
+[assembly: AssemblyCopyright ("")]
+[assembly: AssemblyVersion("1.0.0.0")]
+[assembly: AssemblyFileVersion("1.27.0.0")]
