@@ -1,0 +1,6 @@
+namespace ConnectorLibrary
+{
+    public class AdaptorRecordOrderPurchase
+    {
+    }
+}

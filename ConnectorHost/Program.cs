@@ -1,0 +1,109 @@
+using System;
+using System.Data;
+using System.IO;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+using System.ServiceModel.Web;
+using System.Threading;
+using System.Windows.Forms;
+using ConnectorLibrary;
+using ConnectorService;
+using ConnectorServiceContract;
+
+namespace ConnectorHost
+{
+    /// <summary>
+    /// The start of the connector: loads the local database's configuration, its adaptors and scheduled exports, then
+    /// serves the REST web service (Service1) and the internal service (InternalCommunicator) until it is stopped.
+    /// `ConnectorHost [databaseFile]` runs the host; `ConnectorHost settings connectorAdaptorID [databaseFile]` opens
+    /// that adaptor's settings window.
+    /// </summary>
+    public static class Program
+    {
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            bool settings = args.Length >= 2 && args[0] == "settings";
+            int fileArg = settings ? 2 : 0;
+            string databaseFile = args.Length > fileArg ? Path.GetFullPath(args[fileArg]) : LocalDatabaseConnector.LOCALDBFOLDERPATH + LocalDatabaseConnector.LOCALDBFILENAME;
+            LocalDatabaseConnector.createDatabaseIfMissing(databaseFile);
+            ConnectorHostConfig.localDataSourceLocation = databaseFile;
+
+            if (settings)
+            {
+                return openSettingsForm(Convert.ToInt32(args[1]), databaseFile);
+            }
+
+            if (!ConnectorHostConfig.loadConfig())
+            {
+                Console.Error.WriteLine("Unable to load the connector properties from " + databaseFile);
+                return 1;
+            }
+            ConnectorHostConfig.reloadAdaptors();
+            ConnectorHostConfig.reloadScheduleDataExports();
+
+            string networkHost = ConnectorHostConfig.connectorProperties["NetworkHost"];
+            int networkPort = Convert.ToInt32(ConnectorHostConfig.connectorProperties["NetworkPort"]);
+
+            WebServiceHost restHost = new WebServiceHost(typeof(Service1), new Uri("http://" + networkHost + ":" + networkPort + "/"));
+            restHost.Description.Behaviors.Add(new WebFaultErrorHandler());
+            restHost.Open();
+
+            ServiceHost internalHost = new ServiceHost(typeof(InternalCommunicator));
+            internalHost.AddServiceEndpoint(typeof(IConnectorService), new NetTcpBinding(SecurityMode.None), getInternalServiceAddress());
+            internalHost.Open();
+
+            MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Connector host started", "Web service: http://" + networkHost + ":" + networkPort + "/, internal service: " + getInternalServiceAddress(), MessageLogEvent.INFO);
+            Console.WriteLine("Connector host running. Web service: http://" + networkHost + ":" + networkPort + "/ Internal service: " + getInternalServiceAddress());
+
+            ManualResetEvent stopped = new ManualResetEvent(false);
+            Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stopped.Set(); };
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => stopped.Set();
+            stopped.WaitOne();
+
+            restHost.Close();
+            internalHost.Close();
+            if (ConnectorHostConfig.connectorScheduler != null)
+            {
+                ConnectorHostConfig.connectorScheduler.Shutdown().Wait();
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// The internal service listens on this machine only, on the port after the web service's.
+        /// </summary>
+        public static string getInternalServiceAddress()
+        {
+            return "net.tcp://localhost:" + (Convert.ToInt32(ConnectorHostConfig.connectorProperties["NetworkPort"]) + 1) + "/ConnectorService";
+        }
+
+        /// <summary>
+        /// Opens the settings window that the adaptor's DLL holds, for the adaptor's row in the local database.
+        /// </summary>
+        private static int openSettingsForm(int connectorAdaptorID, string databaseFile)
+        {
+            dbResult adaptorRow = LocalDatabaseConnector.executeQuery("SELECT ConnectorKey, AdaptorName, DLLName FROM connector_adaptor INNER JOIN connector_type ON (connector_type.connectorType_id = connector_adaptor.connectorType_id) WHERE ConnectorAdaptor_id = " + connectorAdaptorID, databaseFile);
+            if (!adaptorRow.result || adaptorRow.resultSet.Rows.Count != 1)
+            {
+                Console.Error.WriteLine("No adaptor with the ID " + connectorAdaptorID + " in " + databaseFile);
+                return 1;
+            }
+            DataRow row = adaptorRow.resultSet.Rows[0];
+            System.Reflection.Assembly adaptorDll = System.Reflection.Assembly.LoadFile(AppDomain.CurrentDomain.BaseDirectory + row["DLLName"]);
+            foreach (Type type in adaptorDll.GetTypes())
+            {
+                if (typeof(IAccountingSettingsForm).IsAssignableFrom(type) && !type.IsAbstract)
+                {
+                    Application.EnableVisualStyles();
+                    IAccountingSettingsForm form = (IAccountingSettingsForm)Activator.CreateInstance(type, new object[] { databaseFile, connectorAdaptorID, row["ConnectorKey"].ToString(), row["AdaptorName"].ToString() });
+                    form.initialiseForm();
+                    form.showForm();
+                    return 0;
+                }
+            }
+            Console.Error.WriteLine("The adaptor's DLL " + row["DLLName"] + " has no settings window.");
+            return 1;
+        }
+    }
+}

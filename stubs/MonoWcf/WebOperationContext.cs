@@ -1,0 +1,121 @@
+// Stand-in for the members of WCF's web programming model that Mono 6.8 lacks at run time
+// (WebOperationContext.CreateStreamResponse, WebFaultException<T>). It is compiled into ConnectorService, so
+// Service1 finds these before the System.ServiceModel.Web ones and stays as it is; every other member is handed on
+// to the real WebOperationContext.
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.IO.Compression;
+using System.Net;
+using System.Reflection;
+using System.Runtime.Serialization.Json;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
+using System.ServiceModel.Web;
+
+namespace ConnectorService
+{
+    /// <summary>
+    /// The current web operation context: the real one, plus CreateStreamResponse.
+    /// </summary>
+    public class WebOperationContext
+    {
+        private readonly System.ServiceModel.Web.WebOperationContext context;
+
+        private WebOperationContext(System.ServiceModel.Web.WebOperationContext context)
+        {
+            this.context = context;
+        }
+
+        public static WebOperationContext Current
+        {
+            get { return new WebOperationContext(System.ServiceModel.Web.WebOperationContext.Current); }
+        }
+
+        public IncomingWebRequestContext IncomingRequest { get { return context.IncomingRequest; } }
+
+        public OutgoingWebResponseContext OutgoingResponse { get { return context.OutgoingResponse; } }
+
+        /// <summary>
+        /// Returns the stream as the raw response body with the given content type. Where the response says
+        /// Content-Encoding gzip, the body is gzipped here, since no web server in front compresses it.
+        /// </summary>
+        public Message CreateStreamResponse(Stream stream, string contentType)
+        {
+            if (String.Equals(OutgoingResponse.Headers[HttpResponseHeader.ContentEncoding], "gzip", StringComparison.OrdinalIgnoreCase))
+            {
+                MemoryStream zipped = new MemoryStream();
+                using (GZipStream gzip = new GZipStream(zipped, CompressionMode.Compress, true))
+                {
+                    stream.CopyTo(gzip);
+                }
+                zipped.Position = 0;
+                stream = zipped;
+            }
+            OutgoingResponse.ContentType = contentType;
+            Type rawMessageType = typeof(WebHttpBehavior).Assembly.GetType("System.ServiceModel.Dispatcher.WebMessageFormatter+RawMessage");
+            Message message = (Message)Activator.CreateInstance(rawMessageType, stream);
+            message.Properties.Add(WebBodyFormatMessageProperty.Name, new WebBodyFormatMessageProperty(WebContentFormat.Raw));
+            return message;
+        }
+    }
+
+    /// <summary>
+    /// A fault that the web host answers with the given HTTP status and the detail as its body
+    /// (see WebFaultErrorHandler).
+    /// </summary>
+    public class WebFaultException<T> : FaultException<T>
+    {
+        public HttpStatusCode StatusCode { get; private set; }
+
+        public WebFaultException(T detail, HttpStatusCode statusCode) : base(detail)
+        {
+            StatusCode = statusCode;
+        }
+    }
+}
+
+namespace ConnectorService
+{
+    /// <summary>
+    /// Answers a WebFaultException with its HTTP status and its detail as a JSON string, as WCF's web host does on
+    /// Windows. The host adds it to the REST service's behaviours.
+    /// </summary>
+    public class WebFaultErrorHandler : IErrorHandler, IServiceBehavior
+    {
+        public bool HandleError(Exception error)
+        {
+            return error is FaultException;
+        }
+
+        public void ProvideFault(Exception error, MessageVersion version, ref Message fault)
+        {
+            PropertyInfo statusCode = error.GetType().GetProperty("StatusCode");
+            PropertyInfo detail = error.GetType().GetProperty("Detail");
+            if (statusCode == null || detail == null)
+            {
+                return;
+            }
+            fault = Message.CreateMessage(version, null, detail.GetValue(error, null), new DataContractJsonSerializer(detail.PropertyType));
+            fault.Properties.Add(WebBodyFormatMessageProperty.Name, new WebBodyFormatMessageProperty(WebContentFormat.Json));
+            HttpResponseMessageProperty response = new HttpResponseMessageProperty();
+            response.StatusCode = (HttpStatusCode)statusCode.GetValue(error, null);
+            response.Headers[HttpResponseHeader.ContentType] = "application/json";
+            fault.Properties.Add(HttpResponseMessageProperty.Name, response);
+        }
+
+        public void AddBindingParameters(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase, Collection<ServiceEndpoint> endpoints, BindingParameterCollection bindingParameters) { }
+
+        public void ApplyDispatchBehavior(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
+        {
+            foreach (ChannelDispatcher dispatcher in serviceHostBase.ChannelDispatchers)
+            {
+                dispatcher.ErrorHandlers.Insert(0, this);
+            }
+        }
+
+        public void Validate(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase) { }
+    }
+}
