@@ -33,7 +33,7 @@ namespace AdaptorGeneric1
 
             // the ESDocument that will be returned with the retrieved data
             ESDocumentCustomerAccount doc = new ESDocumentCustomerAccount(WebResultConstants.RESULT_ERROR_UNKNOWN, 
-                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Status", Adaptor.MESSAGE_ID_SYSTEM_ERROR, "",
+                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Status", 5, "",
                 DATA_SOURCE_INTERNAL_NAME), null, null);
 
             // the list of customer account data records to return to the caller
@@ -239,14 +239,14 @@ namespace AdaptorGeneric1
                                 look = true;
 
                                 // return success
-                                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Status", Adaptor.MESSAGE_ID_DATA_SOURCE_SENDING_QUERY,
+                                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Status", 1,
                                     dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                             }
                             catch (Exception e)
                             {
                                 // The exception text becomes the message, and the break stops any
                                 // remaining files from being read.
-                                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Status", Adaptor.MESSAGE_ID_ACQUIRING_GENERAL_ERROR, e.Message,
+                                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Status", 4, e.Message,
                                     DATA_SOURCE_INTERNAL_NAME);
                                 doc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 look = false;
@@ -258,7 +258,7 @@ namespace AdaptorGeneric1
                         {
                             // A file the parser rejects stops the scan; the message names that
                             // file's path.
-                            doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Status", Adaptor.MESSAGE_ID_ACQUIRING_GENERAL_ERROR, "Could not parse the CSV file that was located at: "
+                            doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Status", 4, "Could not parse the CSV file that was located at: "
                                 + file + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                             doc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                             look = false;
@@ -269,7 +269,7 @@ namespace AdaptorGeneric1
                 }
                 else
                 {
-                    doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Status", Adaptor.MESSAGE_ID_CONFIG_ERROR,
+                    doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Status", 2,
                         "The CSV folder directory could not be found, directory: " + dataSourceCSV.folderLocation, DATA_SOURCE_INTERNAL_NAME);
                     // A missing folder is reported as a configuration fault, not a data fault.
                     doc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
@@ -280,7 +280,7 @@ namespace AdaptorGeneric1
             {
                 // Errors caught here carry the exception text as the message and the
                 // incorrect-configuration status.
-                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Status", Adaptor.MESSAGE_ID_CONFIG_ERROR, e.Message,
+                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Status", 2, e.Message,
                     DATA_SOURCE_INTERNAL_NAME);
                 doc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                 look = false;
@@ -313,7 +313,7 @@ namespace AdaptorGeneric1
 
             // the ESDocument that will be returned with the retrieved data
             ESDocumentPrice doc = new ESDocumentPrice(WebResultConstants.RESULT_ERROR_UNKNOWN,
-                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", Adaptor.MESSAGE_ID_SYSTEM_ERROR, "",
+                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", 5, "",
                 DATA_SOURCE_INTERNAL_NAME), null, null);
 
             // the list of price data records to return to the caller
@@ -422,12 +422,12 @@ namespace AdaptorGeneric1
                                 look = true;
 
                                 // return success
-                                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", Adaptor.MESSAGE_ID_DATA_SOURCE_SENDING_QUERY,
+                                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", 1,
                                     dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                             }
                             catch (Exception e)
                             {
-                                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", Adaptor.MESSAGE_ID_ACQUIRING_GENERAL_ERROR, e.Message,
+                                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", 4, e.Message,
                                     DATA_SOURCE_INTERNAL_NAME);
                                 doc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 look = false;
@@ -437,7 +437,7 @@ namespace AdaptorGeneric1
                         }
                         else
                         {
-                            doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", Adaptor.MESSAGE_ID_ACQUIRING_GENERAL_ERROR, "Could not parse the CSV file that was located at: "
+                            doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", 4, "Could not parse the CSV file that was located at: "
                                 + file + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                             doc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                             look = false;
@@ -448,7 +448,7 @@ namespace AdaptorGeneric1
                 }
                 else
                 {
-                    doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", Adaptor.MESSAGE_ID_CONFIG_ERROR,
+                    doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", 2,
                         "The CSV folder directory could not be found, directory: " + dataSourceCSV.folderLocation, DATA_SOURCE_INTERNAL_NAME);
                     doc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                     look = false;
@@ -456,7 +456,7 @@ namespace AdaptorGeneric1
             }
             catch (Exception e)
             {
-                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", Adaptor.MESSAGE_ID_CONFIG_ERROR, e.Message,
+                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", 2, e.Message,
                     DATA_SOURCE_INTERNAL_NAME);
                 doc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                 look = false;
@@ -485,7 +485,7 @@ namespace AdaptorGeneric1
 
             // the ESDocument that will be returned with the retrieved data
             ESDocumentPrice doc = new ESDocumentPrice(WebResultConstants.RESULT_ERROR_UNKNOWN,
-                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", Adaptor.MESSAGE_ID_SYSTEM_ERROR, "",
+                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", 5, "",
                 DATA_SOURCE_INTERNAL_NAME), null, null);
 
             // the list of price data records to return to the caller
@@ -605,12 +605,12 @@ namespace AdaptorGeneric1
                                 look = true;
 
                                 // return success
-                                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", Adaptor.MESSAGE_ID_DATA_SOURCE_SENDING_QUERY,
+                                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", 1,
                                     dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                             }
                             catch (Exception e)
                             {
-                                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", Adaptor.MESSAGE_ID_ACQUIRING_GENERAL_ERROR, e.Message,
+                                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", 4, e.Message,
                                     DATA_SOURCE_INTERNAL_NAME);
                                 doc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 look = false;
@@ -620,7 +620,7 @@ namespace AdaptorGeneric1
                         }
                         else
                         {
-                            doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", Adaptor.MESSAGE_ID_ACQUIRING_GENERAL_ERROR, "Could not parse the CSV file that was located at: "
+                            doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", 4, "Could not parse the CSV file that was located at: "
                                 + file + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                             doc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                             look = false;
@@ -631,7 +631,7 @@ namespace AdaptorGeneric1
                 }
                 else
                 {
-                    doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", Adaptor.MESSAGE_ID_CONFIG_ERROR,
+                    doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", 2,
                         "The CSV folder directory could not be found, directory: " + dataSourceCSV.folderLocation, DATA_SOURCE_INTERNAL_NAME);
                     doc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                     look = false;
@@ -639,7 +639,7 @@ namespace AdaptorGeneric1
             }
             catch (Exception e)
             {
-                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", Adaptor.MESSAGE_ID_CONFIG_ERROR, e.Message,
+                doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", 2, e.Message,
                     DATA_SOURCE_INTERNAL_NAME);
                 doc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                 look = false;

@@ -1,17 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using System.Xml.Serialization;
-using System.Xml.XPath;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using System.Data;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-
-using global::AdaptorGeneric1;
 
 namespace AdaptorGeneric1 {
     public partial class AdaptorDataSourceTypeCSV {

@@ -1,7 +1,6 @@
 using ConnectorLibrary;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using EcommerceStandardsDocuments;
 using System.Data;
 

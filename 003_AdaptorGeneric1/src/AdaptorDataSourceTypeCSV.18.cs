@@ -2,16 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using System.Xml.XPath;
 using ConnectorLibrary;
 
 namespace AdaptorGeneric1
 {
     public partial class AdaptorDataSourceTypeCSV
     {
-        // internal name of the adaptors
-        public static String DATA_SOURCE_INTERNAL_NAME;
-
         #region Main Export
 
         /// <summary>

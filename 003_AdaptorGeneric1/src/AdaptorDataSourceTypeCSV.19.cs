@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using static ConnectorLibrary.Adaptor;
 using System.Web;
 
 namespace AdaptorGeneric1
@@ -25,7 +24,7 @@ namespace AdaptorGeneric1
             // unchanged in two cases: when recordType matches none of the handled kinds, and when
             // no file matches the pattern. In both cases nothing else in this method touches the
             // result.
-            ESDocumentCustomerAccountEnquiry results = new ESDocumentCustomerAccountEnquiry(WebResultConstants.RESULT_ERROR_UNKNOWN, ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_SYSTEM_CONFIG, ""));
+            ESDocumentCustomerAccountEnquiry results = new ESDocumentCustomerAccountEnquiry(WebResultConstants.RESULT_ERROR_UNKNOWN, ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 5, ""));
 
             bool successfulResult = false;
             Dictionary<string, string> dataConfigs = new Dictionary<string, string>();
@@ -352,7 +351,7 @@ namespace AdaptorGeneric1
                                     // file succeeded.
                                     successfulResult = true;
 
-                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_INFO_PROCESSED_SUCCESSFUL, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                                 }
                                 catch (Exception e)
                                 {
@@ -360,7 +359,7 @@ namespace AdaptorGeneric1
                                     // processing of the whole file. The break then abandons all
                                     // remaining files, and the exception text becomes the message
                                     // detail.
-                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, e.Message, DATA_SOURCE_INTERNAL_NAME);
                                     results.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                     successfulResult = false;
                                     break;
@@ -371,7 +370,7 @@ namespace AdaptorGeneric1
                                 // A file that fails to parse stops the whole enquiry. Files after
                                 // it are not read, and rows from earlier files are discarded
                                 // because successfulResult is now false.
-                                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, "Could not parse the CSV file that was located at: " + csvFile + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, "Could not parse the CSV file that was located at: " + csvFile + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                                 results.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 successfulResult = false;
                                 break;
@@ -382,7 +381,7 @@ namespace AdaptorGeneric1
                     {
                         // A missing folder is reported as a connector configuration error, not a
                         // processing error, and no files are read.
-                        results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_INTERFACE_CONFIG, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                        results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 2, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
                         results.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                         successfulResult = false;
                     }
@@ -599,11 +598,11 @@ namespace AdaptorGeneric1
                                     // discard these rows.
                                     successfulResult = true;
 
-                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_INFO_PROCESSED_SUCCESSFUL, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                                 }
                                 catch (Exception e)
                                 {
-                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, e.Message, DATA_SOURCE_INTERNAL_NAME);
                                     results.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                     successfulResult = false;
                                     // One throwing row fails the whole request, and the remaining
@@ -613,7 +612,7 @@ namespace AdaptorGeneric1
                             }
                             else
                             {
-                                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, "Could not parse the CSV file that was located at: " + csvFile + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, "Could not parse the CSV file that was located at: " + csvFile + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                                 results.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 successfulResult = false;
                                 // A parse failure stops all further files for this enquiry.
@@ -625,7 +624,7 @@ namespace AdaptorGeneric1
                     {
                         // A missing folder is reported as a configuration error, and no files are
                         // read.
-                        results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_INTERFACE_CONFIG, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                        results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 2, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
                         results.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                         successfulResult = false;
                     }
@@ -823,11 +822,11 @@ namespace AdaptorGeneric1
                                     // everything gathered so far.
                                     successfulResult = true;
 
-                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_INFO_PROCESSED_SUCCESSFUL, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                                 }
                                 catch (Exception e)
                                 {
-                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, e.Message, DATA_SOURCE_INTERNAL_NAME);
                                     results.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                     successfulResult = false;
                                     // The break leaves the file loop, not just the current file.
@@ -836,7 +835,7 @@ namespace AdaptorGeneric1
                             }
                             else
                             {
-                                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, "Could not parse the CSV file that was located at: " + csvFile + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, "Could not parse the CSV file that was located at: " + csvFile + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                                 results.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 successfulResult = false;
                                 // A parse failure aborts the remaining files.
@@ -847,7 +846,7 @@ namespace AdaptorGeneric1
                     else
                     {
                         // A missing folder is reported as a configuration error.
-                        results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_INTERFACE_CONFIG, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                        results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 2, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
                         results.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                         successfulResult = false;
                     }
@@ -1016,11 +1015,11 @@ namespace AdaptorGeneric1
                                     // these credits.
                                     successfulResult = true;
 
-                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_INFO_PROCESSED_SUCCESSFUL, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                                 }
                                 catch (Exception e)
                                 {
-                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, e.Message, DATA_SOURCE_INTERNAL_NAME);
                                     results.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                     successfulResult = false;
                                     // One throwing row fails the request, and the remaining files
@@ -1030,7 +1029,7 @@ namespace AdaptorGeneric1
                             }
                             else
                             {
-                                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, "Could not parse the CSV file that was located at: " + csvFile + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, "Could not parse the CSV file that was located at: " + csvFile + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                                 results.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 successfulResult = false;
                                 // A parse failure aborts the remaining files.
@@ -1041,7 +1040,7 @@ namespace AdaptorGeneric1
                     else
                     {
                         // A missing folder is reported as a configuration error.
-                        results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_INTERFACE_CONFIG, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                        results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 2, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
                         results.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                         successfulResult = false;
                     }
@@ -1165,11 +1164,11 @@ namespace AdaptorGeneric1
                                     // these payments.
                                     successfulResult = true;
 
-                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_INFO_PROCESSED_SUCCESSFUL, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                                 }
                                 catch (Exception e)
                                 {
-                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, e.Message, DATA_SOURCE_INTERNAL_NAME);
                                     results.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                     successfulResult = false;
                                     // One throwing row fails the request, and the remaining files
@@ -1179,7 +1178,7 @@ namespace AdaptorGeneric1
                             }
                             else
                             {
-                                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, "Could not parse the CSV file that was located at: " + csvFile + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, "Could not parse the CSV file that was located at: " + csvFile + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                                 results.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 successfulResult = false;
                                 // A parse failure aborts the remaining files.
@@ -1190,7 +1189,7 @@ namespace AdaptorGeneric1
                     else
                     {
                         // A missing folder is reported as a configuration error.
-                        results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_INTERFACE_CONFIG, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                        results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 2, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
                         results.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                         successfulResult = false;
                     }
@@ -1279,11 +1278,11 @@ namespace AdaptorGeneric1
                                     // these transactions.
                                     successfulResult = true;
 
-                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_INFO_PROCESSED_SUCCESSFUL, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                                 }
                                 catch (Exception e)
                                 {
-                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, e.Message, DATA_SOURCE_INTERNAL_NAME);
                                     results.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                     successfulResult = false;
                                     // One throwing row fails the request, and the remaining files
@@ -1293,7 +1292,7 @@ namespace AdaptorGeneric1
                             }
                             else
                             {
-                                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, "Could not parse the CSV file that was located at: " + csvFile + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, "Could not parse the CSV file that was located at: " + csvFile + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                                 results.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 successfulResult = false;
                                 // A parse failure aborts the remaining files.
@@ -1304,7 +1303,7 @@ namespace AdaptorGeneric1
                     else
                     {
                         // A missing folder is reported as a configuration error.
-                        results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_INTERFACE_CONFIG, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                        results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 2, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
                         results.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                         successfulResult = false;
                     }
@@ -1513,11 +1512,11 @@ namespace AdaptorGeneric1
                                     // these quotes.
                                     successfulResult = true;
 
-                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_INFO_PROCESSED_SUCCESSFUL, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                                 }
                                 catch (Exception e)
                                 {
-                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                                    results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, e.Message, DATA_SOURCE_INTERNAL_NAME);
                                     results.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                     successfulResult = false;
                                     // One throwing row fails the request, and the remaining files
@@ -1527,7 +1526,7 @@ namespace AdaptorGeneric1
                             }
                             else
                             {
-                                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, "Could not parse the CSV file that was located at: " + csvFile + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, "Could not parse the CSV file that was located at: " + csvFile + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                                 results.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 successfulResult = false;
                                 // A parse failure aborts the remaining files.
@@ -1538,7 +1537,7 @@ namespace AdaptorGeneric1
                     else
                     {
                         // A missing folder is reported as a configuration error.
-                        results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_INTERFACE_CONFIG, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                        results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 2, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
                         results.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                         successfulResult = false;
                     }
@@ -1548,7 +1547,7 @@ namespace AdaptorGeneric1
             {
                 // Failures outside the per-file try are all reported as configuration errors, with
                 // the exception text as the detail.
-                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_ERROR_INTERFACE_CONFIG, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 2, e.Message, DATA_SOURCE_INTERNAL_NAME);
                 results.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                 successfulResult = false;
             }
@@ -1603,7 +1602,7 @@ namespace AdaptorGeneric1
                 results.configs = dataConfigs;
                 // Success overrides the initial unknown-error status only at this point.
                 results.resultStatus = WebResultConstants.RESULT_SUCCESS;
-                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", Adaptor.MESSAGE_INFO_PROCESSED_SUCCESSFUL, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                results.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
             }
 
             return results;

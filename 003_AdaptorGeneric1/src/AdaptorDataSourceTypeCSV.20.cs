@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-using Newtonsoft.Json.Linq;
-using SquizzPlatformAPILibrary;
 using System.Web;
 using System.IO;
 using static ConnectorLibrary.Adaptor;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Data;
-using System.Web;
 using System.Collections.Generic;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using System.Linq;
 
 namespace AdaptorGeneric1
 {
@@ -21,7 +20,7 @@ namespace AdaptorGeneric1
         {
             // The document starts with the unknown-error status and start message. It keeps them
             // when the loop runs zero times.
-            ESDocumentMaker esDoc = new ESDocumentMaker(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Makers", GlobalMessages.DOC_RESULT_DESCRIPTION_START, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocumentMaker esDoc = new ESDocumentMaker(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Makers", 5, "", DATA_SOURCE_INTERNAL_NAME));
 
             List<ESDRecordMaker> dataRecords = new List<ESDRecordMaker>();
 
@@ -162,11 +161,11 @@ namespace AdaptorGeneric1
                                 success = true;
                                 // Overwritten for each file, so on success the message names only
                                 // the last file processed.
-                                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Makers", GlobalMessages.DOC_RESULT_DESCRIPTION_SUCCESS, filename, DATA_SOURCE_INTERNAL_NAME);
+                                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Makers", 1, filename, DATA_SOURCE_INTERNAL_NAME);
                             }
                             catch (Exception e)
                             {
-                                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Makers", GlobalMessages.DOC_RESULT_DESCRIPTION_FAILURE, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Makers", 4, e.Message, DATA_SOURCE_INTERNAL_NAME);
 
                                 esDoc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
@@ -176,7 +175,7 @@ namespace AdaptorGeneric1
                         }
                         else
                         {
-                            esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Makers", GlobalMessages.DOC_RESULT_DESCRIPTION_FAILURE, "Could not parse the CSV file that was located at: " + filename + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                            esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Makers", 4, "Could not parse the CSV file that was located at: " + filename + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
 
                             esDoc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
@@ -187,7 +186,7 @@ namespace AdaptorGeneric1
                 }
                 else
                 {
-                    esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Makers", GlobalMessages.DOC_RESULT_DESCRIPTION_SUCCESS_RETURN_SAFE, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                    esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Makers", 2, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
 
                     esDoc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 
@@ -196,7 +195,7 @@ namespace AdaptorGeneric1
             }
             catch (Exception e)
             {
-                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Makers", GlobalMessages.DOC_RESULT_DESCRIPTION_SUCCESS_RETURN_SAFE, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Makers", 2, e.Message, DATA_SOURCE_INTERNAL_NAME);
                 esDoc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION; success = false;
             }
 
@@ -219,7 +218,7 @@ namespace AdaptorGeneric1
         /// </summary>
         public static ESDocumentMakerModel getMakerModels(AdaptorGeneric1 adaptor, AdaptorDataMapping dataExport)
         {
-            ESDocumentMakerModel esDoc = new ESDocumentMakerModel(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Models", GlobalMessages.DOC_RESULT_DESCRIPTION_START, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocumentMakerModel esDoc = new ESDocumentMakerModel(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Models", 5, "", DATA_SOURCE_INTERNAL_NAME));
 
             List<ESDRecordMakerModel> dataRecords = new List<ESDRecordMakerModel>();
 
@@ -314,11 +313,11 @@ namespace AdaptorGeneric1
                                 success = true;
                                 // Overwritten per file, so a successful run reports the last file
                                 // read.
-                                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Models", GlobalMessages.DOC_RESULT_DESCRIPTION_SUCCESS, filename, DATA_SOURCE_INTERNAL_NAME);
+                                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Models", 1, filename, DATA_SOURCE_INTERNAL_NAME);
                             }
                             catch (Exception e)
                             {
-                                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Models", GlobalMessages.DOC_RESULT_DESCRIPTION_FAILURE, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Models", 4, e.Message, DATA_SOURCE_INTERNAL_NAME);
 
                                 esDoc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
@@ -328,7 +327,7 @@ namespace AdaptorGeneric1
                         }
                         else
                         {
-                            esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Models", GlobalMessages.DOC_RESULT_DESCRIPTION_FAILURE, "Could not parse the CSV file that was located at: " + filename + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                            esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Models", 4, "Could not parse the CSV file that was located at: " + filename + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
 
                             esDoc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
@@ -339,7 +338,7 @@ namespace AdaptorGeneric1
                 }
                 else
                 {
-                    esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Models", GlobalMessages.DOC_RESULT_DESCRIPTION_SUCCESS_RETURN_SAFE, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                    esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Models", 2, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
 
                     esDoc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 
@@ -348,7 +347,7 @@ namespace AdaptorGeneric1
             }
             catch (Exception e)
             {
-                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Models", GlobalMessages.DOC_RESULT_DESCRIPTION_SUCCESS_RETURN_SAFE, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Models", 2, e.Message, DATA_SOURCE_INTERNAL_NAME);
                 esDoc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION; success = false;
             }
 
@@ -372,7 +371,7 @@ namespace AdaptorGeneric1
         /// </summary>
         public static Dictionary<string, List<ESDRecordAttributeValue>> getMakerModelAttributeRecords(AdaptorGeneric1 adaptor, AdaptorDataMapping dataExport, out bool dataReturned)
         {
-            Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Attributes", GlobalMessages.DOC_RESULT_DESCRIPTION_START, "", DATA_SOURCE_INTERNAL_NAME);
+            Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Attributes", 5, "", DATA_SOURCE_INTERNAL_NAME);
 
             Dictionary<string, List<ESDRecordAttributeValue>> dataRecords = new Dictionary<string, List<ESDRecordAttributeValue>>();
 
@@ -474,11 +473,11 @@ namespace AdaptorGeneric1
                                 // got through its row loop. A later parse failure or row exception
                                 // turns it back to false.
                                 dataReturned = true;
-                                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Attributes", GlobalMessages.DOC_RESULT_DESCRIPTION_SUCCESS, filename, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Attributes", 1, filename, DATA_SOURCE_INTERNAL_NAME);
                             }
                             catch (Exception e)
                             {
-                                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Attributes", GlobalMessages.DOC_RESULT_DESCRIPTION_FAILURE, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Attributes", 4, e.Message, DATA_SOURCE_INTERNAL_NAME);
 
                                 // The break leaves every entry added so far in dataRecords. Only
                                 // dataReturned tells the caller that the run stopped partway.
@@ -488,7 +487,7 @@ namespace AdaptorGeneric1
                         }
                         else
                         {
-                            Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Attributes", GlobalMessages.DOC_RESULT_DESCRIPTION_FAILURE, "Could not parse the CSV file that was located at: " + filename + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                            Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Attributes", 4, "Could not parse the CSV file that was located at: " + filename + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
 
                             dataReturned = false;
                             break;
@@ -497,14 +496,14 @@ namespace AdaptorGeneric1
                 }
                 else
                 {
-                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Attributes", GlobalMessages.DOC_RESULT_DESCRIPTION_SUCCESS_RETURN_SAFE, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Attributes", 2, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
 
                     dataReturned = false;
                 }
             }
             catch (Exception e)
             {
-                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Attributes", GlobalMessages.DOC_RESULT_DESCRIPTION_SUCCESS_RETURN_SAFE, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Attributes", 2, e.Message, DATA_SOURCE_INTERNAL_NAME);
 
                 dataReturned = false;
             }
@@ -518,7 +517,7 @@ namespace AdaptorGeneric1
         /// </summary>
         public static ESDocumentMakerModelMapping getMakerModelMappings(AdaptorGeneric1 adaptor, AdaptorDataMapping dataExport)
         {
-            ESDocumentMakerModelMapping esDoc = new ESDocumentMakerModelMapping(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Mappings", GlobalMessages.DOC_RESULT_DESCRIPTION_START, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocumentMakerModelMapping esDoc = new ESDocumentMakerModelMapping(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Mappings", 5, "", DATA_SOURCE_INTERNAL_NAME));
 
             List<ESDRecordMakerModelMapping> dataRecords = new List<ESDRecordMakerModelMapping>();
 
@@ -601,11 +600,11 @@ namespace AdaptorGeneric1
                                 configs["dataFields"] = generateColumnList(dataExport.exportFieldMap);
 
                                 success = true;
-                                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Mappings", GlobalMessages.DOC_RESULT_DESCRIPTION_SUCCESS, filename, DATA_SOURCE_INTERNAL_NAME);
+                                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Mappings", 1, filename, DATA_SOURCE_INTERNAL_NAME);
                             }
                             catch (Exception e)
                             {
-                                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Mappings", GlobalMessages.DOC_RESULT_DESCRIPTION_FAILURE, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Mappings", 4, e.Message, DATA_SOURCE_INTERNAL_NAME);
 
                                 esDoc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
@@ -615,7 +614,7 @@ namespace AdaptorGeneric1
                         }
                         else
                         {
-                            esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Mappings", GlobalMessages.DOC_RESULT_DESCRIPTION_FAILURE, "Could not parse the CSV file that was located at: " + filename + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                            esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Mappings", 4, "Could not parse the CSV file that was located at: " + filename + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
 
                             esDoc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
@@ -626,7 +625,7 @@ namespace AdaptorGeneric1
                 }
                 else
                 {
-                    esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Mappings", GlobalMessages.DOC_RESULT_DESCRIPTION_SUCCESS_RETURN_SAFE, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                    esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Mappings", 2, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
 
                     esDoc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 
@@ -635,7 +634,7 @@ namespace AdaptorGeneric1
             }
             catch (Exception e)
             {
-                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Mappings", GlobalMessages.DOC_RESULT_DESCRIPTION_SUCCESS_RETURN_SAFE, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                esDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Maker Model Mappings", 2, e.Message, DATA_SOURCE_INTERNAL_NAME);
                 esDoc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION; success = false;
             }
 

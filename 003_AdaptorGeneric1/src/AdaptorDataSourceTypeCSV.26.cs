@@ -13,7 +13,7 @@ namespace AdaptorGeneric1
     /// Each reader follows the same flow: find files by pattern, parse each one, map columns by
     /// header name, and stop at the first file that fails.
     /// </summary>
-    public class AdaptorDataSourceTypeCSV
+    public partial class AdaptorDataSourceTypeCSV
     {
         /// <summary>
         /// Reported as the data source name in every status message built by this class.

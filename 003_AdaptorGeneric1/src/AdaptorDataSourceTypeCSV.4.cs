@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Web;
 using System.IO;
 using System.Data;
-using System.Data.SQLite;
-using Newtonsoft.Json;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
-using SquizzPlatformAPILibrary;
 namespace AdaptorGeneric1
 {
     public partial class AdaptorDataSourceTypeCSV

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Data;
 using System.IO;
 
-using System.Data.SQLite;
-
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 

@@ -1,21 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Xml.Serialization;
 using System.Data; //Added reference to System.Data.dll
 using System.IO; //Added reference to System.dll
 using EcommerceStandardsDocuments; //Added reference to EcommerceStandardsDocuments.Library.dll
-using System.Net; //Added reference to System.dll
-using System.Web; //Added reference to System.Web.dll
-using System.Security.Cryptography.X509Certificates;
-using System.Net.Security;
 using ConnectorLibrary;
-using System.Windows.Forms;
-using System.Web.UI.WebControls;
-using System.Web.UI.WebControls.WebParts;
-using Newtonsoft.Json; //Added reference to Newtonsoft.Json.dll
-using System.Data.SQLite;
-using System.Security.Cryptography;
 
 namespace AdaptorGeneric1
 {
@@ -32,7 +20,7 @@ namespace AdaptorGeneric1
             // This starting response is returned unchanged when the folder exists but no file
             // matches the filter. The loop never runs, hasError stays true, and the caller gets
             // RESULT_ERROR_UNKNOWN with the configuration message.
-            ESDocumentTaxcode response = new ESDocumentTaxcode(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", Adaptor.DATA_EXPORT_MESSAGE_CODE_CONNECTOR_CONFIGURATION, "", DATA_SOURCE_INTERNAL_NAME), null);
+            ESDocumentTaxcode response = new ESDocumentTaxcode(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", 5, "", DATA_SOURCE_INTERNAL_NAME), null);
             List<ESDRecordTaxcode> dataRecordsCollection = new List<ESDRecordTaxcode>();
             ESDRecordTaxcode dataRecord = null;
             // Starts as true so that success comes only from a file that was fully processed. Any
@@ -134,11 +122,11 @@ namespace AdaptorGeneric1
                                 hasError = false;
                                 // When several files are processed, this message is overwritten by
                                 // each one, so the last successful file's message is kept.
-                                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", Adaptor.DATA_EXPORT_MESSAGE_CODE_SUCCESS, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                             }
                             catch (Exception eRecord)
                             {
-                                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", Adaptor.DATA_EXPORT_MESSAGE_CODE_DATA_PROCESSING, eRecord.Message, DATA_SOURCE_INTERNAL_NAME);
+                                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", 4, eRecord.Message, DATA_SOURCE_INTERNAL_NAME);
                                 response.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 hasError = true;
                                 // Leaves the file loop, so later files are not read, and the
@@ -148,7 +136,7 @@ namespace AdaptorGeneric1
                         }
                         else
                         {
-                            response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", Adaptor.DATA_EXPORT_MESSAGE_CODE_DATA_PROCESSING, "Could not parse the CSV file that was located at: " + csvFileName + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                            response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", 4, "Could not parse the CSV file that was located at: " + csvFileName + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                             response.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                             hasError = true;
                             // One file that cannot be parsed aborts the whole export, even if
@@ -159,7 +147,7 @@ namespace AdaptorGeneric1
                 }
                 else
                 {
-                    response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", Adaptor.DATA_EXPORT_MESSAGE_CODE_CONNECTION, "The CSV folder directory could not be found, directory: " + adaptorDataSource.folderLocation, DATA_SOURCE_INTERNAL_NAME);
+                    response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", 2, "The CSV folder directory could not be found, directory: " + adaptorDataSource.folderLocation, DATA_SOURCE_INTERNAL_NAME);
                     response.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                     hasError = true;
                 }
@@ -169,7 +157,7 @@ namespace AdaptorGeneric1
                 // Every exception outside the row loop is reported as an incorrect configuration.
                 // This includes a data source that is not AdaptorDataSourceCSV, which makes the
                 // cast throw, and an invalid search pattern.
-                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", Adaptor.DATA_EXPORT_MESSAGE_CODE_CONNECTION, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", 2, e.Message, DATA_SOURCE_INTERNAL_NAME);
                 response.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                 hasError = true;
             }
@@ -194,7 +182,7 @@ namespace AdaptorGeneric1
         public static ESDocumentPriceLevel getPriceLevels(AdaptorGeneric1 adaptor, AdaptorDataMapping dataExport)
         {
             // If no file matches the filter, this error response is returned as it is.
-            ESDocumentPriceLevel response = new ESDocumentPriceLevel(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", Adaptor.DATA_EXPORT_MESSAGE_CODE_CONNECTOR_CONFIGURATION, "", DATA_SOURCE_INTERNAL_NAME), null, null);
+            ESDocumentPriceLevel response = new ESDocumentPriceLevel(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", 5, "", DATA_SOURCE_INTERNAL_NAME), null, null);
             List<ESDRecordPriceLevel> dataRecordsCollection = new List<ESDRecordPriceLevel>();
             ESDRecordPriceLevel dataRecord = null;
             bool hasError = true;
@@ -259,11 +247,11 @@ namespace AdaptorGeneric1
                                 // This is overwritten by any failure in a later file, and records
                                 // gathered so far are then discarded.
                                 hasError = false;
-                                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", Adaptor.DATA_EXPORT_MESSAGE_CODE_SUCCESS, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                             }
                             catch (Exception eRecord)
                             {
-                                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", Adaptor.DATA_EXPORT_MESSAGE_CODE_DATA_PROCESSING, eRecord.Message, DATA_SOURCE_INTERNAL_NAME);
+                                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", 4, eRecord.Message, DATA_SOURCE_INTERNAL_NAME);
                                 response.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 hasError = true;
                                 // Stops the file loop, and remaining files are not read.
@@ -272,7 +260,7 @@ namespace AdaptorGeneric1
                         }
                         else
                         {
-                            response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", Adaptor.DATA_EXPORT_MESSAGE_CODE_DATA_PROCESSING, "Could not parse the CSV file that was located at: " + csvFileName + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                            response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", 4, "Could not parse the CSV file that was located at: " + csvFileName + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                             response.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                             hasError = true;
                             // A parse failure in any one file fails the whole export.
@@ -282,7 +270,7 @@ namespace AdaptorGeneric1
                 }
                 else
                 {
-                    response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", Adaptor.DATA_EXPORT_MESSAGE_CODE_CONNECTION, "The CSV folder directory could not be found, directory: " + adaptorDataSource.folderLocation, DATA_SOURCE_INTERNAL_NAME);
+                    response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", 2, "The CSV folder directory could not be found, directory: " + adaptorDataSource.folderLocation, DATA_SOURCE_INTERNAL_NAME);
                     response.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                     hasError = true;
                 }
@@ -291,7 +279,7 @@ namespace AdaptorGeneric1
             {
                 // All exceptions outside the row loop, including a failed data source cast, are
                 // reported as incorrect configuration.
-                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", Adaptor.DATA_EXPORT_MESSAGE_CODE_CONNECTION, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", 2, e.Message, DATA_SOURCE_INTERNAL_NAME);
                 response.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                 hasError = true;
             }

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Data;
-using System.IO;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-using SquizzPlatformAPILibrary;
 
 namespace AdaptorGeneric1
 {
@@ -23,7 +20,7 @@ namespace AdaptorGeneric1
             // The document starts as an unknown-error result. The status and message are only
             // replaced by a success or a specific failure below, so any path that sets neither
             // returns this.
-            ESDocumentStockQuantity tESDocumentStockQuantity = new ESDocumentStockQuantity(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", ErrorLogger.ERROR_TRIGGER_DATA, "", AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME));
+            ESDocumentStockQuantity tESDocumentStockQuantity = new ESDocumentStockQuantity(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", 5, "", AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME));
             List<ESDRecordStockQuantity> postESDRecordStockQuantityList = new List<ESDRecordStockQuantity>();
             ESDRecordStockQuantity postESDRecordStockQuantity = null;
 
@@ -185,11 +182,11 @@ namespace AdaptorGeneric1
 
                                 // The success message is rewritten for every file and is kept only
                                 // if no later file fails.
-                                tESDocumentStockQuantity.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", ErrorLogger.ERROR_TRIGGER_SUCCESS, dataExport.builtDataQuery, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
+                                tESDocumentStockQuantity.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", 1, dataExport.builtDataQuery, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
                             }
                             catch (Exception e)
                             {
-                                tESDocumentStockQuantity.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", ErrorLogger.ERROR_TRIGGER_UNEXPECTED_ISSUE, e.Message, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
+                                tESDocumentStockQuantity.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", 4, e.Message, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
                                 tESDocumentStockQuantity.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
                                 processSuccess = false;
@@ -203,7 +200,7 @@ namespace AdaptorGeneric1
                         {
                             // One unreadable file aborts the whole export, including the files
                             // already read.
-                            tESDocumentStockQuantity.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", ErrorLogger.ERROR_TRIGGER_UNEXPECTED_ISSUE, "Could not parse the CSV file that was located at: " + tFile + " aborted processing any more files.", AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
+                            tESDocumentStockQuantity.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", 4, "Could not parse the CSV file that was located at: " + tFile + " aborted processing any more files.", AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
                             tESDocumentStockQuantity.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
                             processSuccess = false;
@@ -215,7 +212,7 @@ namespace AdaptorGeneric1
                 {
                     // A null or empty folder path also ends up here, since Directory.Exists
                     // returns false for those rather than throwing.
-                    tESDocumentStockQuantity.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", ErrorLogger.ERROR_TRIGGER_CONNECTION, "The CSV folder directory could not be found, directory: " + tAdaptorDataSourceCSV.folderLocation, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
+                    tESDocumentStockQuantity.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", 2, "The CSV folder directory could not be found, directory: " + tAdaptorDataSourceCSV.folderLocation, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
                     tESDocumentStockQuantity.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 
                     processSuccess = false;
@@ -226,7 +223,7 @@ namespace AdaptorGeneric1
                 // This catches failures such as a data source that is not an AdaptorDataSourceCSV,
                 // or a folder or pattern that Directory.GetFiles rejects. All of them are reported
                 // as incorrect configuration.
-                tESDocumentStockQuantity.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", ErrorLogger.ERROR_TRIGGER_CONNECTION, e.Message, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
+                tESDocumentStockQuantity.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", 2, e.Message, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
                 tESDocumentStockQuantity.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 
                 processSuccess = false;
@@ -255,7 +252,7 @@ namespace AdaptorGeneric1
         {
             // The document starts as an unknown-error result. Only a success or a specific failure
             // below replaces its status and message.
-            ESDocumentCustomerAccount tESDocumentCustomerAccount = new ESDocumentCustomerAccount(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", ErrorLogger.ERROR_TRIGGER_DATA, "", AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME));
+            ESDocumentCustomerAccount tESDocumentCustomerAccount = new ESDocumentCustomerAccount(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 5, "", AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME));
             List<ESDRecordCustomerAccount> postESDRecordCustomerAccountList = new List<ESDRecordCustomerAccount>();
             ESDRecordCustomerAccount postESDRecordCustomerAccount = null;
 
@@ -346,7 +343,7 @@ namespace AdaptorGeneric1
                                     }
                                     catch (Exception e)
                                     {
-                                        tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", ErrorLogger.ERROR_TRIGGER_UNEXPECTED_ISSUE, e.Message, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
+                                        tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 4, e.Message, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
                                         tESDocumentCustomerAccount.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
                                         lookupsSuccess = false;
@@ -358,7 +355,7 @@ namespace AdaptorGeneric1
                                 }
                                 else
                                 {
-                                    tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", ErrorLogger.ERROR_TRIGGER_UNEXPECTED_ISSUE, "Could not parse the CSV file that was located at: " + tFile + " aborted processing any more files.", AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
+                                    tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 4, "Could not parse the CSV file that was located at: " + tFile + " aborted processing any more files.", AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
                                     tESDocumentCustomerAccount.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
                                     lookupsSuccess = false;
@@ -370,7 +367,7 @@ namespace AdaptorGeneric1
                         }
                         else
                         {
-                            tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", ErrorLogger.ERROR_TRIGGER_CONNECTION, "The CSV folder directory could not be found, directory: " + tAdaptorDataSourceCSV.folderLocation, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
+                            tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 2, "The CSV folder directory could not be found, directory: " + tAdaptorDataSourceCSV.folderLocation, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
                             tESDocumentCustomerAccount.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 
                             // A missing lookup folder fails the whole export, even though a lookup
@@ -436,7 +433,7 @@ namespace AdaptorGeneric1
                                     }
                                     catch (Exception e)
                                     {
-                                        tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", ErrorLogger.ERROR_TRIGGER_UNEXPECTED_ISSUE, e.Message, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
+                                        tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 4, e.Message, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
                                         tESDocumentCustomerAccount.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
                                         lookupsSuccess = false;
@@ -447,7 +444,7 @@ namespace AdaptorGeneric1
                                 }
                                 else
                                 {
-                                    tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", ErrorLogger.ERROR_TRIGGER_UNEXPECTED_ISSUE, "Could not parse the CSV file that was located at: " + tFile + " aborted processing any more files.", AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
+                                    tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 4, "Could not parse the CSV file that was located at: " + tFile + " aborted processing any more files.", AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
                                     tESDocumentCustomerAccount.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
                                     lookupsSuccess = false;
@@ -459,7 +456,7 @@ namespace AdaptorGeneric1
                         }
                         else
                         {
-                            tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", ErrorLogger.ERROR_TRIGGER_CONNECTION, "The CSV folder directory could not be found, directory: " + tAdaptorDataSourceCSV.folderLocation, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
+                            tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 2, "The CSV folder directory could not be found, directory: " + tAdaptorDataSourceCSV.folderLocation, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
                             tESDocumentCustomerAccount.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 
                             lookupsSuccess = false;
@@ -722,11 +719,11 @@ namespace AdaptorGeneric1
 
                                     // The success message is rewritten for every file and is kept
                                     // only if no later file fails.
-                                    tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", ErrorLogger.ERROR_TRIGGER_SUCCESS, dataExport.builtDataQuery, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
+                                    tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 1, dataExport.builtDataQuery, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
                                 }
                                 catch (Exception e)
                                 {
-                                    tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", ErrorLogger.ERROR_TRIGGER_UNEXPECTED_ISSUE, e.Message, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
+                                    tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 4, e.Message, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
                                     tESDocumentCustomerAccount.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
                                     processSuccess = false;
@@ -738,7 +735,7 @@ namespace AdaptorGeneric1
                             else
                             {
                                 // One unreadable account file aborts the whole export.
-                                tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", ErrorLogger.ERROR_TRIGGER_UNEXPECTED_ISSUE, "Could not parse the CSV file that was located at: " + tFile + " aborted processing any more files.", AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
+                                tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 4, "Could not parse the CSV file that was located at: " + tFile + " aborted processing any more files.", AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
                                 tESDocumentCustomerAccount.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
                                 processSuccess = false;
@@ -750,7 +747,7 @@ namespace AdaptorGeneric1
                     {
                         // A null or empty folder path also ends up here, because Directory.Exists
                         // returns false for it.
-                        tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", ErrorLogger.ERROR_TRIGGER_CONNECTION, "The CSV folder directory could not be found, directory: " + tAdaptorDataSourceCSV.folderLocation, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
+                        tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 2, "The CSV folder directory could not be found, directory: " + tAdaptorDataSourceCSV.folderLocation, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
                         tESDocumentCustomerAccount.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 
                         processSuccess = false;
@@ -762,7 +759,7 @@ namespace AdaptorGeneric1
                 // Failures thrown anywhere in the three phases, including the cast of a data
                 // source that is not a CSV source, are reported here as incorrect configuration.
                 // This overwrites any earlier message.
-                tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", ErrorLogger.ERROR_TRIGGER_CONNECTION, e.Message, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
+                tESDocumentCustomerAccount.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 2, e.Message, AdaptorDataSourceTypeCSV.DATA_SOURCE_INTERNAL_NAME);
                 tESDocumentCustomerAccount.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 
                 processSuccess = false;

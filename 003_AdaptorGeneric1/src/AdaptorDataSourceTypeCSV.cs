@@ -1,9 +1,3 @@
-using System.CodeDom;
-using EcommerceStandardsDocuments.ECommerceStandardsDataSet;
-using SquizzPlatformApiLibrary.Classes;
-using WriteLog;
-
-
 namespace AdaptorGeneric1
 {
     public partial class AdaptorDataSourceTypeCSV

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 using System.Data.SqlClient;
-using System.Data.SQLite;
-using System.Data.OleDb;
 using System.IO;
 
 /**
@@ -22,7 +20,7 @@ namespace AdaptorGeneric1
             // Starts as an unknown error and stays that way unless a step below overwrites it.
             // Only a read that finishes without an exception sets success, so the status and
             // message always match the last stage reached.
-            ESDocumentImage dataDocument = new ESDocumentImage(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Category Tree Image", (int)ProcessMessage.MessageType.ERROR_UNKNOWN, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocumentImage dataDocument = new ESDocumentImage(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Category Tree Image", 5, "", DATA_SOURCE_INTERNAL_NAME));
             List<ESDRecordImage> dataRecords = new List<ESDRecordImage>();
             ESDRecordImage dataRecord = null;
             bool dataRecordsAvailable = false;
@@ -153,7 +151,7 @@ namespace AdaptorGeneric1
                             {
                                 // The warning's return value is not assigned to the document, so
                                 // the document's message is unaffected.
-                                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Category Tree Image", (int)ProcessMessage.MessageType.WARNING_DATAFEED_CONNECTOR,
+                                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Category Tree Image", 7,
                             "Key Image ID: " + dataRecord.keyImageID + " File Path: " + dataRecord.imageFullFilePath, DATA_SOURCE_INTERNAL_NAME);
                             }
                         }
@@ -167,11 +165,11 @@ namespace AdaptorGeneric1
                     //  Obtained records from the DB Server.
                     dataRecordsAvailable = true;
                     // On success the message carries the query text that was run.
-                    dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Category Tree Image", (int)ProcessMessage.MessageType.INFORMATION_DATAFEED_CONNECTOR, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                    dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Category Tree Image", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                 }
                 catch (Exception sqlex)
                 {
-                    dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Category Tree Image", (int)ProcessMessage.MessageType.ERROR_DATA_SOURCE_PROCESSING, sqlex.Message, DATA_SOURCE_INTERNAL_NAME);
+                    dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Category Tree Image", 4, sqlex.Message, DATA_SOURCE_INTERNAL_NAME);
                     dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
 
@@ -179,7 +177,7 @@ namespace AdaptorGeneric1
             }
             catch (Exception ex)
             {
-                dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Category Tree Image", (int)ProcessMessage.MessageType.ERROR_DATAFEED_CONNECTOR, ex.Message, DATA_SOURCE_INTERNAL_NAME);
+                dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Category Tree Image", 3, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                 // Reached when the cast, the connection string or Open fails, for example when the
                 // data source is not an AdaptorDataSourceMSSQLServer. Failures here are reported
                 // as configuration errors, not processing errors.
@@ -207,7 +205,7 @@ namespace AdaptorGeneric1
             // Runs up to two queries: an optional one for flag definitions, then the
             // flag-to-product mappings. The document holds the mappings as dataRecords and the
             // definitions as flagRecords.
-            ESDocumentFlag dataDocument = new ESDocumentFlag(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", (int)ProcessMessage.MessageType.ERROR_UNKNOWN, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocumentFlag dataDocument = new ESDocumentFlag(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", 5, "", DATA_SOURCE_INTERNAL_NAME));
             List<ESDRecordFlagMapping> dataRecords = new List<ESDRecordFlagMapping>();
             List<ESDRecordFlag> flagRecords = new List<ESDRecordFlag>();
 
@@ -279,7 +277,7 @@ namespace AdaptorGeneric1
                     }
                     catch (Exception sqlex)
                     {
-                        dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", (int)ProcessMessage.MessageType.ERROR_DATA_SOURCE_PROCESSING, sqlex.Message, DATA_SOURCE_INTERNAL_NAME);
+                        dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", 4, sqlex.Message, DATA_SOURCE_INTERNAL_NAME);
                         dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
                         //  Can't continue if the flag processing fails.
@@ -332,11 +330,11 @@ namespace AdaptorGeneric1
 
                         //  Obtained records from the DB Server.
                         dataRecordsAvailable = true;
-                        dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", (int)ProcessMessage.MessageType.INFORMATION_DATAFEED_CONNECTOR, flagProductExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                        dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", 1, flagProductExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                     }
                     catch (Exception sqlex)
                     {
-                        dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", (int)ProcessMessage.MessageType.ERROR_DATA_SOURCE_PROCESSING, sqlex.Message, DATA_SOURCE_INTERNAL_NAME);
+                        dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", 4, sqlex.Message, DATA_SOURCE_INTERNAL_NAME);
                         dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                     }
 
@@ -345,7 +343,7 @@ namespace AdaptorGeneric1
             }
             catch (Exception ex)
             {
-                dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", (int)ProcessMessage.MessageType.ERROR_DATAFEED_CONNECTOR, ex.Message, DATA_SOURCE_INTERNAL_NAME);
+                dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", 3, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                 dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
@@ -370,7 +368,7 @@ namespace AdaptorGeneric1
         {
             // Reads kit components, one row per kit and component pair. Status handling follows
             // the same pattern as the other exports.
-            ESDocumentKit dataDocument = new ESDocumentKit(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Kit", (int)ProcessMessage.MessageType.ERROR_UNKNOWN, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocumentKit dataDocument = new ESDocumentKit(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Kit", 5, "", DATA_SOURCE_INTERNAL_NAME));
             List<ESDRecordKitComponent> dataRecords = new List<ESDRecordKitComponent>();
             ESDRecordKitComponent dataRecord = null;
             bool dataRecordsAvailable = false;
@@ -443,11 +441,11 @@ namespace AdaptorGeneric1
 
                     //  Obtained records from the DB Server.
                     dataRecordsAvailable = true;
-                    dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Kit", (int)ProcessMessage.MessageType.INFORMATION_DATAFEED_CONNECTOR, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                    dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Kit", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                 }
                 catch (Exception sqlex)
                 {
-                    dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Kit", (int)ProcessMessage.MessageType.ERROR_DATA_SOURCE_PROCESSING, sqlex.Message, DATA_SOURCE_INTERNAL_NAME);
+                    dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Kit", 4, sqlex.Message, DATA_SOURCE_INTERNAL_NAME);
                     dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
 
@@ -455,7 +453,7 @@ namespace AdaptorGeneric1
             }
             catch (Exception ex)
             {
-                dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Kit", (int)ProcessMessage.MessageType.ERROR_DATAFEED_CONNECTOR, ex.Message, DATA_SOURCE_INTERNAL_NAME);
+                dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Kit", 3, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                 dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
@@ -478,7 +476,7 @@ namespace AdaptorGeneric1
             // keyProductID must not be null, even when obtainAll is "Y", because it is always
             // escaped when the query is built. A null ends up in the inner catch as a processing
             // error.
-            ESDocumentStockQuantity dataDocument = new ESDocumentStockQuantity(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", (int)ProcessMessage.MessageType.ERROR_UNKNOWN, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocumentStockQuantity dataDocument = new ESDocumentStockQuantity(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", 5, "", DATA_SOURCE_INTERNAL_NAME));
             List<ESDRecordStockQuantity> dataRecords = new List<ESDRecordStockQuantity>();
             ESDRecordStockQuantity dataRecord = null;
             bool dataRecordsAvailable = false;
@@ -634,11 +632,11 @@ namespace AdaptorGeneric1
                     dataRecordsAvailable = true;
                     // Logs the query after substitution, so the message shows the real WHERE
                     // condition and key.
-                    dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", (int)ProcessMessage.MessageType.INFORMATION_DATAFEED_CONNECTOR, queryString, DATA_SOURCE_INTERNAL_NAME);
+                    dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", 1, queryString, DATA_SOURCE_INTERNAL_NAME);
                 }
                 catch (Exception sqlex)
                 {
-                    dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", (int)ProcessMessage.MessageType.ERROR_DATA_SOURCE_PROCESSING, sqlex.Message, DATA_SOURCE_INTERNAL_NAME);
+                    dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", 4, sqlex.Message, DATA_SOURCE_INTERNAL_NAME);
                     dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
 
@@ -646,7 +644,7 @@ namespace AdaptorGeneric1
             }
             catch (Exception ex)
             {
-                dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", (int)ProcessMessage.MessageType.ERROR_DATAFEED_CONNECTOR, ex.Message, DATA_SOURCE_INTERNAL_NAME);
+                dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", 3, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                 dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 

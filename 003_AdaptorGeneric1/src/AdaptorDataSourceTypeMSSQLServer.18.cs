@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using System.Windows.Forms;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
-using SquizzPlatformAPILibrary;
-using Newtonsoft.Json;
-using System.Security.Policy;
 
 namespace AdaptorGeneric1
 {

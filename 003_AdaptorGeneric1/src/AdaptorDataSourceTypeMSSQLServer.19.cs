@@ -21,7 +21,7 @@ namespace AdaptorGeneric1
 		{
 			// This default error stays in place unless a later step replaces it. That covers an
 			// unhandled record type, a failed line query and a failed connection.
-			EcommerceStandardsDocuments.ESDocumentSupplierAccountEnquiry returnValue = new EcommerceStandardsDocuments.ESDocumentSupplierAccountEnquiry(ConnectorLibrary.WebResultConstants.RESULT_ERROR_UNKNOWN, ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry", (int)AdaptorGeneric1.AdaptorLogMessageType.failure, ""), null);
+			EcommerceStandardsDocuments.ESDocumentSupplierAccountEnquiry returnValue = new EcommerceStandardsDocuments.ESDocumentSupplierAccountEnquiry(ConnectorLibrary.WebResultConstants.RESULT_ERROR_UNKNOWN, ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry", 5, ""), null);
 			bool subResultOK = false;
 			Dictionary<string, string> retrievedConfigs = new Dictionary<string, string>();
 			Dictionary<string, int> columnIndex = new Dictionary<string, int>();
@@ -42,7 +42,7 @@ namespace AdaptorGeneric1
 					// If the header lookup failed, found nothing, or the lines source is not SQL
 					// Server, the header result is returned unchanged. No line query runs in that
 					// case.
-					if (orders.resultStatus == ConnectorLibrary.WebResultConstants.RESULT_SUCCESS && orders.orderPurchaseRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorGeneric1.DataSourceTypeEnum.MSSQL_SERVER)
+					if (orders.resultStatus == ConnectorLibrary.WebResultConstants.RESULT_SUCCESS && orders.orderPurchaseRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == 1)
 					{
 						orderPurchases = new List<EcommerceStandardsDocuments.ESDRecordSupplierAccountEnquiryOrderPurchase>();
 						orderLines = new List<EcommerceStandardsDocuments.ESDRecordSupplierAccountEnquiryOrderPurchaseLine>();
@@ -74,7 +74,7 @@ namespace AdaptorGeneric1
 						// entirely, because string.Replace treats a null replacement as empty.
 						string sql = dataLinesExport.builtDataQuery.Replace("{recordType}", recordType).Replace("{keyRecordID}", keyRecordID.Replace("'", "''")).Replace("{whereClause}", whereClause).Replace("{keySupplierAccountID}", keySupplierAccountID == null ? null : keySupplierAccountID.Replace("'", "''"));
 
-						ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry", (int)AdaptorGeneric1.AdaptorLogMessageType.sql, "SQL: " + sql);
+						ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry", 10, "SQL: " + sql);
 
 						try
 						{
@@ -142,11 +142,11 @@ namespace AdaptorGeneric1
 							subResultOK = true;
 							// This message is replaced by the success message at the end of the
 							// method.
-							returnValue.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry", (int)AdaptorGeneric1.AdaptorLogMessageType.information, sql, DATA_SOURCE_INTERNAL_NAME);
+							returnValue.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry", 1, sql, DATA_SOURCE_INTERNAL_NAME);
 						}
 						catch (Exception ex)
 						{
-							ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry", (int)AdaptorGeneric1.AdaptorLogMessageType.error, ex.Message, DATA_SOURCE_INTERNAL_NAME);
+							ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry", 4, ex.Message, DATA_SOURCE_INTERNAL_NAME);
 							// subResultOK stays false here, so the returned document carries no
 							// order records.
 							returnValue.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
@@ -165,7 +165,7 @@ namespace AdaptorGeneric1
 			{
 				// Failures outside the query, such as opening the connection or the cast, are
 				// reported as incorrect configuration and not as a processing error.
-				returnValue.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry", (int)AdaptorGeneric1.AdaptorLogMessageType.attention, ex.Message, DATA_SOURCE_INTERNAL_NAME);
+				returnValue.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry", 3, ex.Message, DATA_SOURCE_INTERNAL_NAME);
 				returnValue.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 			}
 
@@ -183,7 +183,7 @@ namespace AdaptorGeneric1
 				returnValue.configs = retrievedConfigs;
 				returnValue.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_SUCCESS;
 				// The final message reports the header query from dataExport, not the lines query.
-				returnValue.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry", (int)AdaptorGeneric1.AdaptorLogMessageType.information, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+				returnValue.message = ConnectorLibrary.Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
 			}
 
 			return returnValue;

@@ -2,7 +2,6 @@ using System;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 using System.Data.SqlClient;
-using System.Data.SQLite;
 
 namespace AdaptorGeneric1
 {

@@ -7,7 +7,7 @@ using System.Data.SqlClient;
 namespace AdaptorGeneric1
 {
 
-    public class AdaptorDataSourceTypeMSSQLServer
+    public partial class AdaptorDataSourceTypeMSSQLServer
     {
 
         //Data source    

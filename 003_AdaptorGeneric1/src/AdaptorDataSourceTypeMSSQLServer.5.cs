@@ -20,7 +20,7 @@ namespace AdaptorGeneric1 {
 		public static ESDocumentTaxcode getTaxcodes( AdaptorGeneric1 adaptor, AdaptorDataMapping dataExport ) {
 			// Starts as an unknown error with a NEW message, so every path that does not reach the
 			// success block below returns an error status and a null record array.
-			ESDocumentTaxcode retVal = new ESDocumentTaxcode( WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", DataExportMessageStatus.NEW, "", DATA_SOURCE_INTERNAL_NAME ), null );
+			ESDocumentTaxcode retVal = new ESDocumentTaxcode( WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", 5, "", DATA_SOURCE_INTERNAL_NAME ), null );
 			List<ESDRecordTaxcode> dataRecords = new List<ESDRecordTaxcode>();
 			ESDRecordTaxcode dataRecord = null;
 			bool success = false;
@@ -93,10 +93,10 @@ namespace AdaptorGeneric1 {
 						// which fields were actually supplied.
 						configs.Add( "dataFields", generateColumnList( dataExport.exportFieldMap ) );
 						success = true;
-						retVal.message = Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", DataExportMessageStatus.EXECUTED, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME );
+						retVal.message = Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME );
 					}
 					catch ( Exception ex ) {
-						Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", DataExportMessageStatus.ERROR_QUERY, ex.Message, DATA_SOURCE_INTERNAL_NAME );
+						Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", 4, ex.Message, DATA_SOURCE_INTERNAL_NAME );
 						retVal.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 					}
 
@@ -105,12 +105,12 @@ namespace AdaptorGeneric1 {
 					dbConnection.Close();
 				}
 				catch ( Exception ex ) {
-					Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", DataExportMessageStatus.ERROR_CONNECTION, ex.Message, DATA_SOURCE_INTERNAL_NAME );
+					Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", 3, ex.Message, DATA_SOURCE_INTERNAL_NAME );
 					retVal.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING;
 				}
 			}
 			else {
-				Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", DataExportMessageStatus.ERROR_DATA_QUERY, "", DATA_SOURCE_INTERNAL_NAME );
+				Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Taxcode", 2, "", DATA_SOURCE_INTERNAL_NAME );
 				retVal.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 			}
 
@@ -136,7 +136,7 @@ namespace AdaptorGeneric1 {
 		public static ESDocumentCustomerAccount getCustomerAccounts( AdaptorGeneric1 adaptor, AdaptorDataMapping dataExport, AdaptorDataMapping locationCustomerAccountExport, AdaptorDataMapping customerAccountPaymentTypesExport ) {
 			// Starts as an unknown error, so any path that skips the main query, or fails in it,
 			// returns no records.
-			ESDocumentCustomerAccount retVal = new ESDocumentCustomerAccount( WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", DataExportMessageStatus.NEW, "", DATA_SOURCE_INTERNAL_NAME ), null, null );
+			ESDocumentCustomerAccount retVal = new ESDocumentCustomerAccount( WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 5, "", DATA_SOURCE_INTERNAL_NAME ), null, null );
 			List<ESDRecordCustomerAccount> dataRecords = new List<ESDRecordCustomerAccount>();
 			ESDRecordCustomerAccount dataRecord = null;
 			bool success = false;
@@ -198,7 +198,7 @@ namespace AdaptorGeneric1 {
 						dbReader.Close();
 					}
 					catch ( Exception ex ) {
-						retVal.message = Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", DataExportMessageStatus.ERROR_QUERY, ex.Message, DATA_SOURCE_INTERNAL_NAME );
+						retVal.message = Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 4, ex.Message, DATA_SOURCE_INTERNAL_NAME );
 						retVal.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 						proceedWithExport = false;
 					}
@@ -247,7 +247,7 @@ namespace AdaptorGeneric1 {
 							dbReader.Close();
 						}
 						catch ( Exception ex ) {
-							retVal.message = Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", DataExportMessageStatus.ERROR_QUERY, ex.Message, DATA_SOURCE_INTERNAL_NAME );
+							retVal.message = Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 4, ex.Message, DATA_SOURCE_INTERNAL_NAME );
 							retVal.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 							proceedWithExport = false;
 						}
@@ -531,10 +531,10 @@ namespace AdaptorGeneric1 {
 						// partially read result.
 						configs.Add( "dataFields", generateColumnList( dataExport.exportFieldMap ) );
 						success = true;
-						retVal.message = Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", DataExportMessageStatus.EXECUTED, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME );
+						retVal.message = Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME );
 					}
 					catch ( Exception ex ) {
-						retVal.message = Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", DataExportMessageStatus.ERROR_QUERY, ex.Message, DATA_SOURCE_INTERNAL_NAME );
+						retVal.message = Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 4, ex.Message, DATA_SOURCE_INTERNAL_NAME );
 						retVal.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 					}
 
@@ -545,7 +545,7 @@ namespace AdaptorGeneric1 {
 				// Catches failures outside the inner query blocks, such as connection opens and
 				// casts, for all three queries. All of them report an incorrect configuration
 				// status.
-				retVal.message = Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", DataExportMessageStatus.ERROR_CONNECTION, ex.Message, DATA_SOURCE_INTERNAL_NAME );
+				retVal.message = Adaptor.setDataExportMessage( adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account", 3, ex.Message, DATA_SOURCE_INTERNAL_NAME );
 				retVal.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 			}
 

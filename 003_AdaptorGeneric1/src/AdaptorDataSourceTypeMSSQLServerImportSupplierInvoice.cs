@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Data.SqlClient;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;

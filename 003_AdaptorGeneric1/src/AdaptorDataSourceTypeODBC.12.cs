@@ -1,13 +1,9 @@
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-using SquizzPlatformAPILibrary;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Data.Odbc;
-using System.Linq;
-using Newtonsoft.Json;
-using System.Xml.Serialization;
 
 namespace AdaptorGeneric1
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Odbc;
-using System.Windows.Forms;
 
 namespace AdaptorGeneric1
 {

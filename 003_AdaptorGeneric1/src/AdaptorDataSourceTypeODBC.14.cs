@@ -36,7 +36,7 @@ namespace AdaptorGeneric1
             ESDocumentProductCombination esDocument = new ESDocumentProductCombination(
                 WebResultConstants.RESULT_ERROR_UNKNOWN,
                 Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, 
-                "Product Combination", Adaptor.DATA_MSG_TYPE_ERROR, "", DATA_SOURCE_INTERNAL_NAME),
+                "Product Combination", 5, "", DATA_SOURCE_INTERNAL_NAME),
                 null, null, null);
             // Holds parent products in the order the parent query returns them, and this order is
             // kept in the output.
@@ -67,7 +67,7 @@ namespace AdaptorGeneric1
                 // COMBO PROFILE EXPORT
                 // perform export only if the keyComboProfileID field is referred in this DM
                 if ((combinationProfileExport.adaptorDataSource != null) &&
-                    (combinationProfileExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSourceType.DATA_SOURCE_TYPE_ODBC) &&
+                    (combinationProfileExport.adaptorDataSource.dataSourceTypeID == 2) &&
                     (combinationProfileExport.exportFieldMap.ContainsKey("keyComboProfileID")))
                 {
                     // Each step opens its own connection from its own DM's data source, so the
@@ -127,7 +127,7 @@ namespace AdaptorGeneric1
                         // A query or read failure is reported as a data source processing error.
                         // The catch does not rethrow, so the connection below is still closed.
                         esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
-                            adaptor.CONNECTOR_EXTERNAL_NAME, "Product Combination", Adaptor.DATA_MSG_TYPE_PROCESSING, 
+                            adaptor.CONNECTOR_EXTERNAL_NAME, "Product Combination", 4, 
                             ex.Message, DATA_SOURCE_INTERNAL_NAME);
                         esDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                         exportStepsCompleted = false;
@@ -141,7 +141,7 @@ namespace AdaptorGeneric1
                 if (exportStepsCompleted)
                 {
                     if ((combinationProfileFieldExport.adaptorDataSource != null) &&
-                        (combinationProfileFieldExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSourceType.DATA_SOURCE_TYPE_ODBC) &&
+                        (combinationProfileFieldExport.adaptorDataSource.dataSourceTypeID == 2) &&
                         (combinationProfileFieldExport.exportFieldMap.ContainsKey("keyComboProfileID")) &&
                         (combinationProfileFieldExport.exportFieldMap.ContainsKey("keyComboProfileFieldID")))
                     {
@@ -237,7 +237,7 @@ namespace AdaptorGeneric1
                         catch (Exception ex)
                         {
                             esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
-                                adaptor.CONNECTOR_EXTERNAL_NAME, "Product Combination", Adaptor.DATA_MSG_TYPE_PROCESSING, 
+                                adaptor.CONNECTOR_EXTERNAL_NAME, "Product Combination", 4, 
                                 ex.Message, DATA_SOURCE_INTERNAL_NAME);
                             esDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                             exportStepsCompleted = false;
@@ -251,7 +251,7 @@ namespace AdaptorGeneric1
                 if (exportStepsCompleted)
                 {
                     if ((combinationProfileFieldValueExport.adaptorDataSource != null) &&
-                        (combinationProfileFieldValueExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSourceType.DATA_SOURCE_TYPE_ODBC) &&
+                        (combinationProfileFieldValueExport.adaptorDataSource.dataSourceTypeID == 2) &&
                         (combinationProfileFieldValueExport.exportFieldMap.ContainsKey("keyFieldValueID")) &&
                         (combinationProfileFieldValueExport.exportFieldMap.ContainsKey("keyComboProfileFieldID")))
                     {
@@ -322,7 +322,7 @@ namespace AdaptorGeneric1
                         catch (Exception ex)
                         {
                             esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
-                                adaptor.CONNECTOR_EXTERNAL_NAME, "Product Combination", Adaptor.DATA_MSG_TYPE_PROCESSING,
+                                adaptor.CONNECTOR_EXTERNAL_NAME, "Product Combination", 4,
                                 ex.Message, DATA_SOURCE_INTERNAL_NAME);
                             esDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                             exportStepsCompleted = false;
@@ -336,7 +336,7 @@ namespace AdaptorGeneric1
                 if (exportStepsCompleted)
                 {
                     if ((combinationProfileProductParentsExport.adaptorDataSource != null) &&
-                        (combinationProfileProductParentsExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSourceType.DATA_SOURCE_TYPE_ODBC) &&
+                        (combinationProfileProductParentsExport.adaptorDataSource.dataSourceTypeID == 2) &&
                         (combinationProfileProductParentsExport.exportFieldMap.ContainsKey("keyComboProfileID")) &&
                         (combinationProfileProductParentsExport.exportFieldMap.ContainsKey("keyProductID")))
                     {
@@ -395,13 +395,13 @@ namespace AdaptorGeneric1
                             // entry in place of the initial error message.
                             esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, 
                                 adaptor.CONNECTOR_EXTERNAL_NAME, "Product Combination", 
-                                Adaptor.DATA_MSG_TYPE_STATUS, combinationProfileProductParentsExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                                1, combinationProfileProductParentsExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                         }
                         catch (Exception ex)
                         {
                             esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, 
                                 adaptor.CONNECTOR_EXTERNAL_NAME, "Product Combination", 
-                                Adaptor.DATA_MSG_TYPE_PROCESSING, ex.Message, DATA_SOURCE_INTERNAL_NAME);
+                                4, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                             esDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                             exportStepsCompleted = false;
                         }
@@ -415,7 +415,7 @@ namespace AdaptorGeneric1
                 if (exportStepsCompleted)
                 {
                     if ((combinationProfileProductsExport.adaptorDataSource != null) &&
-                        (combinationProfileProductsExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSourceType.DATA_SOURCE_TYPE_ODBC) &&
+                        (combinationProfileProductsExport.adaptorDataSource.dataSourceTypeID == 2) &&
                         (combinationProfileProductsExport.exportFieldMap.ContainsKey("keyComboProfileFieldID")) &&
                         (combinationProfileProductsExport.exportFieldMap.ContainsKey("keyFieldValueID")) &&
                         (combinationProfileProductsExport.exportFieldMap.ContainsKey("keyParentProductID")) &&
@@ -538,7 +538,7 @@ namespace AdaptorGeneric1
                         {
                             esDocument.message = Adaptor.setDataExportMessage(
                                 adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, 
-                                "Product Combination", Adaptor.DATA_MSG_TYPE_PROCESSING, 
+                                "Product Combination", 4, 
                                 ex.Message, DATA_SOURCE_INTERNAL_NAME);
                             esDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                             // A failure here clears exportsCompleted rather than
@@ -558,7 +558,7 @@ namespace AdaptorGeneric1
                 // configuration errors rather than data source processing errors.
                 esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, 
                     adaptor.CONNECTOR_EXTERNAL_NAME, "Product Combination", 
-                    Adaptor.DATA_MSG_TYPE_CONNECTOR_CONFIGURATION, ex.Message, DATA_SOURCE_INTERNAL_NAME);
+                    3, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                 esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                 exportsCompleted = false;
             }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Odbc;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
-using OdbcType = System.Data.Odbc.OdbcType;
 
 namespace AdaptorGeneric1
 {

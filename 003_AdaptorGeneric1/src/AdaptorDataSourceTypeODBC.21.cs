@@ -1,17 +1,11 @@
 using System;
 using System.Data.Odbc;
-using EcommerceStandardsDocuments.Documents;
-using EcommerceStandardsDocuments.Infrastructure;
-using SquizzPlatformAPILibrary.IntegrationLogService;
-using SquizzPlatformAPILibrary.CredentialService;
-using SquizzPlatformAPILibrary.CredentialService.Model;
-using SquizzPlatformAPILibrary.IntegrationLogService.Model;
 using ConnectorLibrary;
 using System.Collections.Generic;
 
 namespace AdaptorGeneric1
 {
-    public class AdaptorDataSourceTypeODBC
+    public partial class AdaptorDataSourceTypeODBC
     {
         //------------------------------------------------------------------------
         // This Class handles a connection to an OBDC database

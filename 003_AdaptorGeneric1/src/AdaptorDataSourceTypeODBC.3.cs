@@ -1,6 +1,5 @@
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;

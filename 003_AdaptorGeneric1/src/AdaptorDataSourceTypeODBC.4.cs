@@ -5,7 +5,6 @@ using System.Data.Odbc;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-using SquizzPlatformAPILibrary;
 
 namespace AdaptorGeneric1
 {

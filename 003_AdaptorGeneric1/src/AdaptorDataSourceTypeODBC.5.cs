@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Odbc;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-using Newtonsoft.Json.Linq;
 
 namespace AdaptorGeneric1
 {

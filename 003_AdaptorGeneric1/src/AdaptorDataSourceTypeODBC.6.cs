@@ -1,5 +1,4 @@
 using EcommerceStandardsDocuments;
-using xcs = ConnectorLibrary;
 using ConnectorLibrary;
 using System;
 using System.Collections.Generic;

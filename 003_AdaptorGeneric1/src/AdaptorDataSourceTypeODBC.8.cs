@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
-using System.Linq;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
@@ -47,7 +46,7 @@ namespace AdaptorGeneric1
             // The document starts as an unknown error with null records and configs. Each stage
             // overwrites the message and status, and the document becomes a success only at the
             // end.
-            ESDocumentCustomerAccountContract returnDoc = new ESDocumentCustomerAccountContract(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Contract", MessageLogEntry.MESSAGE_STATUS_UNKNOWN, "", DATA_SOURCE_INTERNAL_NAME), null, null);
+            ESDocumentCustomerAccountContract returnDoc = new ESDocumentCustomerAccountContract(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Contract", 5, "", DATA_SOURCE_INTERNAL_NAME), null, null);
 
             List<ESDRecordCustomerAccountContract> contracts = new List<ESDRecordCustomerAccountContract>();
             ESDRecordCustomerAccountContract contract = null;
@@ -81,7 +80,7 @@ namespace AdaptorGeneric1
             {
                 // The product link query runs only when its source is ODBC and both key fields are
                 // mapped. Otherwise no contract gets product IDs, and the export still continues.
-                if (contractProductExport.adaptorDataSource != null && contractProductExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSourceType.DATA_SOURCE_TYPE_ODBC && contractProductExport.exportFieldMap.ContainsKey("keyContractID") && contractProductExport.exportFieldMap.ContainsKey("keyProductID"))
+                if (contractProductExport.adaptorDataSource != null && contractProductExport.adaptorDataSource.dataSourceTypeID == 2 && contractProductExport.exportFieldMap.ContainsKey("keyContractID") && contractProductExport.exportFieldMap.ContainsKey("keyProductID"))
                 {
                     AdaptorDataSourceODBC dataSource = (AdaptorDataSourceODBC)contractProductExport.adaptorDataSource;
 
@@ -133,7 +132,7 @@ namespace AdaptorGeneric1
                     {
                         // The exception text becomes the message. hasError stops the account and
                         // contract queries from running on a partial mapping.
-                        returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Contract", MessageLogEntry.MESSAGE_STATUS_NO, ex.Message, DATA_SOURCE_INTERNAL_NAME);
+                        returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Contract", 4, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                         returnDoc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                         hasError = true;
                     }
@@ -150,7 +149,7 @@ namespace AdaptorGeneric1
                 {
                     // Account links follow the same rule as product links. Without an ODBC source
                     // and both key fields mapped, contracts are exported with no account IDs.
-                    if (contractCustomerAccountExport.adaptorDataSource != null && contractCustomerAccountExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSourceType.DATA_SOURCE_TYPE_ODBC && contractCustomerAccountExport.exportFieldMap.ContainsKey("keyContractID") && contractCustomerAccountExport.exportFieldMap.ContainsKey("keyAccountID"))
+                    if (contractCustomerAccountExport.adaptorDataSource != null && contractCustomerAccountExport.adaptorDataSource.dataSourceTypeID == 2 && contractCustomerAccountExport.exportFieldMap.ContainsKey("keyContractID") && contractCustomerAccountExport.exportFieldMap.ContainsKey("keyAccountID"))
                     {
                         AdaptorDataSourceODBC dataSource = (AdaptorDataSourceODBC)contractCustomerAccountExport.adaptorDataSource;
 
@@ -190,7 +189,7 @@ namespace AdaptorGeneric1
                         }
                         catch (Exception ex)
                         {
-                            returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Contract", MessageLogEntry.MESSAGE_STATUS_NO, ex.Message, DATA_SOURCE_INTERNAL_NAME);
+                            returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Contract", 4, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                             returnDoc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                             hasError = true;
                         }
@@ -375,13 +374,13 @@ namespace AdaptorGeneric1
 
                         success = true;
                         // On success the message carries the built query text, not a row count.
-                        returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Contract", MessageLogEntry.MESSAGE_STATUS_YES, contractExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                        returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Contract", 1, contractExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                     }
                     catch (Exception ex)
                     {
                         // After a read error, success stays false. Records already collected are
                         // discarded, and dataRecords and configs stay null.
-                        returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Contract", MessageLogEntry.MESSAGE_STATUS_NO, ex.Message, DATA_SOURCE_INTERNAL_NAME);
+                        returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Contract", 4, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                         returnDoc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                     }
 
@@ -422,7 +421,7 @@ namespace AdaptorGeneric1
         /// </summary>
         public static ESDocumentPriceLevel getPriceLevels(AdaptorGeneric1 adaptor, AdaptorDataMapping dataExport)
         {
-            ESDocumentPriceLevel returnDoc = new ESDocumentPriceLevel(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", MessageLogEntry.MESSAGE_STATUS_UNKNOWN, "", DATA_SOURCE_INTERNAL_NAME), null, null);
+            ESDocumentPriceLevel returnDoc = new ESDocumentPriceLevel(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", 5, "", DATA_SOURCE_INTERNAL_NAME), null, null);
 
             List<ESDRecordPriceLevel> priceLevels = new List<ESDRecordPriceLevel>();
             ESDRecordPriceLevel priceLevel = null;
@@ -479,11 +478,11 @@ namespace AdaptorGeneric1
                     configs.Add("dataFields", generateColumnList(dataExport.exportFieldMap));
 
                     success = true;
-                    returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", MessageLogEntry.MESSAGE_STATUS_YES, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                    returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                 }
                 catch (Exception ex)
                 {
-                    returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", MessageLogEntry.MESSAGE_STATUS_NO, ex.Message, DATA_SOURCE_INTERNAL_NAME);
+                    returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Price Level", 4, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                     returnDoc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
 
@@ -527,7 +526,7 @@ namespace AdaptorGeneric1
         /// </summary>
         public static ESDocumentPrice getProductPriceLevelPricing(AdaptorGeneric1 adaptor, AdaptorDataMapping dataExport)
         {
-            ESDocumentPrice returnDoc = new ESDocumentPrice(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", MessageLogEntry.MESSAGE_STATUS_UNKNOWN, "", DATA_SOURCE_INTERNAL_NAME), null, null);
+            ESDocumentPrice returnDoc = new ESDocumentPrice(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", 5, "", DATA_SOURCE_INTERNAL_NAME), null, null);
 
             List<ESDRecordPrice> prices = new List<ESDRecordPrice>();
             ESDRecordPrice price = null;
@@ -634,11 +633,11 @@ namespace AdaptorGeneric1
                     configs.Add("dataFields", generateColumnList(dataExport.exportFieldMap));
 
                     success = true;
-                    returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", MessageLogEntry.MESSAGE_STATUS_YES, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                    returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                 }
                 catch (Exception ex)
                 {
-                    returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", MessageLogEntry.MESSAGE_STATUS_NO, ex.Message, DATA_SOURCE_INTERNAL_NAME);
+                    returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", 4, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                     returnDoc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
 
@@ -679,7 +678,7 @@ namespace AdaptorGeneric1
         /// </summary>
         public static ESDocumentPrice getProductPriceLevelQuantityPricing(AdaptorGeneric1 adaptor, AdaptorDataMapping dataExport)
         {
-            ESDocumentPrice returnDoc = new ESDocumentPrice(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", MessageLogEntry.MESSAGE_STATUS_UNKNOWN, "", DATA_SOURCE_INTERNAL_NAME), null, null);
+            ESDocumentPrice returnDoc = new ESDocumentPrice(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", 5, "", DATA_SOURCE_INTERNAL_NAME), null, null);
 
             List<ESDRecordPrice> prices = new List<ESDRecordPrice>();
             ESDRecordPrice price = null;
@@ -795,11 +794,11 @@ namespace AdaptorGeneric1
                     configs.Add("dataFields", generateColumnList(dataExport.exportFieldMap));
 
                     success = true;
-                    returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", MessageLogEntry.MESSAGE_STATUS_YES, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                    returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                 }
                 catch (Exception ex)
                 {
-                    returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", MessageLogEntry.MESSAGE_STATUS_NO, ex.Message, DATA_SOURCE_INTERNAL_NAME);
+                    returnDoc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", 4, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                     returnDoc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
 

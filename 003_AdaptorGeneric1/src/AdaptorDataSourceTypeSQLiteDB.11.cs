@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using EcommerceStandardsDocuments;
-using SquizzPlatformAPILibrary;
 using ConnectorLibrary;
 using System.Data.SQLite;
 using System.IO;

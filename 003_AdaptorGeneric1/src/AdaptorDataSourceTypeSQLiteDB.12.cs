@@ -1,13 +1,9 @@
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 using System.Collections.Generic;
-using System.Linq;
-using SquizzPlatformAPILibrary;
-using Newtonsoft.Json;
 using System.IO;
 using System.Data.SQLite;
 using System;
-using System.Xml.Serialization;
 
 namespace AdaptorGeneric1
 {
@@ -22,7 +18,7 @@ namespace AdaptorGeneric1
         {
             // This starts as an unknown error and is only overwritten once an outcome is known.
             // The records stay null unless every step succeeds.
-            ESDocumentAttachment result_ESDocument = new ESDocumentAttachment(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attachment", Adaptor.DATA_EXPORT_MESSAGE_TYPE_UNKNOWN, "", DATA_SOURCE_INTERNAL_NAME), null, null);
+            ESDocumentAttachment result_ESDocument = new ESDocumentAttachment(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attachment", 5, "", DATA_SOURCE_INTERNAL_NAME), null, null);
 
             //create a new list for each product attachment and a product attachment object
             List<ESDRecordAttachment> attachments_ESDocument = new List<ESDRecordAttachment>();
@@ -122,7 +118,7 @@ namespace AdaptorGeneric1
                             }
                             else
                             {
-                                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attachment", Adaptor.DATA_EXPORT_MESSAGE_TYPE_DATA_SOURCE_EXPORT_WARNING,
+                                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attachment", 7,
                                             "Key Attachment ID: " + attachment_ESDocument.keyAttachmentID + " File Path: " + attachment_ESDocument.fullFilePath, DATA_SOURCE_INTERNAL_NAME);
                             }
                         }
@@ -135,12 +131,12 @@ namespace AdaptorGeneric1
                     // missing files do not prevent success.
                     dataExportSuccess = true;
                     result_ESDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attachment",
-                                                                Adaptor.DATA_EXPORT_MESSAGE_TYPE_DATA_SOURCE_EXPORT_SUCCESS, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                                                                1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                 }
                 catch (Exception exception)
                 {
                     result_ESDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attachment",
-                                                                Adaptor.DATA_EXPORT_MESSAGE_TYPE_DATA_SOURCE_PROCESSING_ERROR, exception.Message, DATA_SOURCE_INTERNAL_NAME);
+                                                                4, exception.Message, DATA_SOURCE_INTERNAL_NAME);
                     result_ESDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
 
@@ -149,7 +145,7 @@ namespace AdaptorGeneric1
             catch (Exception exception)
             {
                 result_ESDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attachment",
-                                                            Adaptor.DATA_EXPORT_MESSAGE_TYPE_CONFIGURATION_ERROR, exception.Message, DATA_SOURCE_INTERNAL_NAME);
+                                                            3, exception.Message, DATA_SOURCE_INTERNAL_NAME);
                 result_ESDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
@@ -174,7 +170,7 @@ namespace AdaptorGeneric1
          */
         public static ESDocumentLocation getLocations(AdaptorGeneric1 adaptor, AdaptorDataMapping locationExport, AdaptorDataMapping locationProductExport, AdaptorDataMapping locationAttributeExport)
         {
-            ESDocumentLocation result_ESDocument = new ESDocumentLocation(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location", Adaptor.DATA_EXPORT_MESSAGE_TYPE_UNKNOWN, "", DATA_SOURCE_INTERNAL_NAME), null, null);
+            ESDocumentLocation result_ESDocument = new ESDocumentLocation(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location", 5, "", DATA_SOURCE_INTERNAL_NAME), null, null);
 
             //create a new list for each location and a location object
             List<ESDRecordLocation> locations_ESDocument = new List<ESDRecordLocation>();
@@ -198,7 +194,7 @@ namespace AdaptorGeneric1
             try
             {
                 //get the location stock data (store the stock data in a dictionary using the location id as the key
-                if (locationProductExport != null && locationProductExport.adaptorDataSource != null && locationProductExport.adaptorDataSource.dataSourceTypeID == Adaptor.DATA_SOURCE_TYPE_SQLITEDB &&
+                if (locationProductExport != null && locationProductExport.adaptorDataSource != null && locationProductExport.adaptorDataSource.dataSourceTypeID == 6 &&
                      locationProductExport.exportFieldMap.ContainsKey("keyLocationID") && locationProductExport.exportFieldMap.ContainsKey("keyProductID"))
                 {
                     // Stock data is optional. It is read only when the stock mapping uses a SQLite
@@ -268,7 +264,7 @@ namespace AdaptorGeneric1
                     }
                     catch (Exception exception)
                     {
-                        result_ESDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location", Adaptor.DATA_EXPORT_MESSAGE_TYPE_DATA_SOURCE_PROCESSING_ERROR, exception.Message, DATA_SOURCE_INTERNAL_NAME);
+                        result_ESDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location", 4, exception.Message, DATA_SOURCE_INTERNAL_NAME);
                         result_ESDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                         // Clearing the flag stops the attribute and location reads, and the
                         // processing error set here is what the caller sees.
@@ -281,7 +277,7 @@ namespace AdaptorGeneric1
                 //get the location attribute data and store it in a dictionary nested into another dictionary using the keyLocationID and two IDs associated with the data
                 //note: this code that is getting the location attribute data has been separated out so that it can be accessed if needed in different data source types        
                 if (operationSuccessful == true && locationAttributeExport != null && locationAttributeExport.adaptorDataSource != null &&
-                    locationAttributeExport.adaptorDataSource.dataSourceTypeID == Adaptor.DATA_SOURCE_TYPE_SQLITEDB &&
+                    locationAttributeExport.adaptorDataSource.dataSourceTypeID == 6 &&
                      locationAttributeExport.exportFieldMap.ContainsKey("keyLocationID") &&
                     locationAttributeExport.exportFieldMap.ContainsKey("keyAttributeProfileID") && locationAttributeExport.exportFieldMap.ContainsKey("keyAttributeID"))
                 {
@@ -294,7 +290,7 @@ namespace AdaptorGeneric1
                     // one on the location result and prevents the location read.
                     if (operationSuccessful == false)
                     {
-                        result_ESDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location", Adaptor.DATA_EXPORT_MESSAGE_TYPE_DATA_SOURCE_PROCESSING_ERROR, "An error occurred when trying to obtaining location attribute data.", DATA_SOURCE_INTERNAL_NAME);
+                        result_ESDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location", 4, "An error occurred when trying to obtaining location attribute data.", DATA_SOURCE_INTERNAL_NAME);
                         result_ESDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                         operationSuccessful = false;
                     }
@@ -466,12 +462,12 @@ namespace AdaptorGeneric1
 
                         dataExportSuccess = true;
                         result_ESDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location",
-                                                                    Adaptor.DATA_EXPORT_MESSAGE_TYPE_DATA_SOURCE_EXPORT_SUCCESS, locationExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                                                                    1, locationExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                     }
                     catch (Exception exception)
                     {
                         result_ESDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location",
-                                                                    Adaptor.DATA_EXPORT_MESSAGE_TYPE_DATA_SOURCE_PROCESSING_ERROR, exception.Message, DATA_SOURCE_INTERNAL_NAME);
+                                                                    4, exception.Message, DATA_SOURCE_INTERNAL_NAME);
                         // A failure part way through discards the locations read so far, because
                         // the records are only attached on success.
                         result_ESDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
@@ -483,7 +479,7 @@ namespace AdaptorGeneric1
             catch (Exception exception)
             {
                 result_ESDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location",
-                                                            Adaptor.DATA_EXPORT_MESSAGE_TYPE_CONFIGURATION_ERROR, exception.Message, DATA_SOURCE_INTERNAL_NAME);
+                                                            3, exception.Message, DATA_SOURCE_INTERNAL_NAME);
                 result_ESDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
@@ -509,7 +505,7 @@ namespace AdaptorGeneric1
          */
         public static Dictionary<string, List<ESDRecordAttributeValue>> getLocationAttributeRecords(AdaptorGeneric1 adaptor, AdaptorDataMapping dataExport, out bool dataReturned)
         {
-            Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Attributes", Adaptor.DATA_EXPORT_MESSAGE_TYPE_UNKNOWN, "", DATA_SOURCE_INTERNAL_NAME);
+            Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Attributes", 5, "", DATA_SOURCE_INTERNAL_NAME);
             // Keys are upper-cased location IDs, and each value lists that location's attribute
             // values in query order.
             Dictionary<string, List<ESDRecordAttributeValue>> attributeRecords = new Dictionary<string, List<ESDRecordAttributeValue>>();
@@ -598,14 +594,14 @@ namespace AdaptorGeneric1
                     dataReturned = true;
                     // This message only goes to the shared export message log. The caller learns
                     // the outcome from dataReturned, not from a result object.
-                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Attributes", Adaptor.DATA_EXPORT_MESSAGE_TYPE_DATA_SOURCE_EXPORT_SUCCESS,
+                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Attributes", 1,
                                                                 dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                 }
                 catch (Exception exception)
                 {
                     // On a read failure, dataReturned stays false, but the dictionary filled so
                     // far is still returned.
-                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Attributes", Adaptor.DATA_EXPORT_MESSAGE_TYPE_DATA_SOURCE_PROCESSING_ERROR,
+                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Attributes", 4,
                                                                 exception.Message, DATA_SOURCE_INTERNAL_NAME);
                 }
 
@@ -615,7 +611,7 @@ namespace AdaptorGeneric1
             {
                 // Configuration failures such as the cast or Open also leave dataReturned false
                 // and return an empty dictionary.
-                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Attributes", Adaptor.DATA_EXPORT_MESSAGE_TYPE_CONFIGURATION_ERROR, exception.Message,
+                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Attributes", 3, exception.Message,
                                                                 DATA_SOURCE_INTERNAL_NAME);
             }
 

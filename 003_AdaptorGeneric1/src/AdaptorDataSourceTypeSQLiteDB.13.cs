@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 using ConnectorLibrary;
 using System.IO;
 using System.Data.SQLite;
-using System.Data;
-using Newtonsoft.Json;
 
 using EcommerceStandardsDocuments;
-using System.Data.Common;
 
 namespace AdaptorGeneric1
 {
@@ -23,7 +19,7 @@ namespace AdaptorGeneric1
         public static ESDocumentLocationContact getLocationContacts(AdaptorGeneric1 adaptor, AdaptorDataMapping dataExport)
         {
             // Starts as an unknown error so that any path that never sets mapData reports failure.
-            ESDocumentLocationContact esDocLocationContact = new ESDocumentLocationContact(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Contacts", Adaptor.MessageTypes.DEFAULT_FAIL, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocumentLocationContact esDocLocationContact = new ESDocumentLocationContact(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Contacts", 5, "", DATA_SOURCE_INTERNAL_NAME));
 
             List<ESDRecordContact> esdRecordLocationContacts = new List<ESDRecordContact>();
             bool mapData = false;
@@ -52,11 +48,11 @@ namespace AdaptorGeneric1
                     // Set only after every row is read and the column list is stored. If the query
                     // or read fails, no records or configs are attached.
                     mapData = true;
-                    esDocLocationContact.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Contacts", Adaptor.MessageTypes.DEFAULT_SUCCESS, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                    esDocLocationContact.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Contacts", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                 }
                 catch (Exception e)
                 {
-                    esDocLocationContact.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Contacts", Adaptor.MessageTypes.DEFAULT_FAIL_LOCATION, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                    esDocLocationContact.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Contacts", 4, e.Message, DATA_SOURCE_INTERNAL_NAME);
                     esDocLocationContact.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
                 // Runs whether the read succeeded or failed inside the inner try.
@@ -64,7 +60,7 @@ namespace AdaptorGeneric1
             }
             catch (Exception e)
             {
-                esDocLocationContact.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Contacts", Adaptor.MessageTypes.DEFAULT_BAD_CONFIG, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                esDocLocationContact.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Contacts", 3, e.Message, DATA_SOURCE_INTERNAL_NAME);
                 esDocLocationContact.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 
                 // Returns before the result mapping below, so no partial records are attached.
@@ -120,7 +116,7 @@ namespace AdaptorGeneric1
         public static ESDocumentAttribute getProductAttributes(AdaptorGeneric1 adaptor, AdaptorDataMapping attributeProfileProductValueExport, AdaptorDataMapping attributeProfileExport, AdaptorDataMapping attributeProfileAttributetExport)
         {
             // Starts as an unknown error and becomes success only when the value stage completes.
-            ESDocumentAttribute esdAttributeCollection = new ESDocumentAttribute(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", Adaptor.MessageTypes.DEFAULT_FAIL, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocumentAttribute esdAttributeCollection = new ESDocumentAttribute(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", 5, "", DATA_SOURCE_INTERNAL_NAME));
 
             List<ESDRecordAttributeValue> esdRecordProductAttributeValues = new List<ESDRecordAttributeValue>();
             List<ESDRecordAttributeProfile> esdRecordAttributeProfiles = new List<ESDRecordAttributeProfile>();
@@ -142,7 +138,7 @@ namespace AdaptorGeneric1
 
                 // This stage is skipped when the source is not SQLite or has no profile key
                 // mapping. continueLoad stays true, so the later stages still run.
-                if (attributeProfileExport.adaptorDataSource != null && attributeProfileExport.adaptorDataSource.dataSourceTypeID == DataSourceTypes.SQLITEDB && attributeProfileExport.exportFieldMap.ContainsKey("keyAttributeProfileID"))
+                if (attributeProfileExport.adaptorDataSource != null && attributeProfileExport.adaptorDataSource.dataSourceTypeID == 6 && attributeProfileExport.exportFieldMap.ContainsKey("keyAttributeProfileID"))
                 {
                     adsSql = (AdaptorDataSourceSQLiteDB)attributeProfileExport.adaptorDataSource;
                     sqlLiteConnect = new SQLiteConnection(getDatabaseConnectionString(adsSql.dataSourceFilePath));
@@ -195,7 +191,7 @@ namespace AdaptorGeneric1
                     }
                     catch (Exception e)
                     {
-                        esdAttributeCollection.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", Adaptor.MessageTypes.DEFAULT_FAIL_LOCATION, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                        esdAttributeCollection.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", 4, e.Message, DATA_SOURCE_INTERNAL_NAME);
                         esdAttributeCollection.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
                         // Stops the attribute and value stages from running against a partial
@@ -207,7 +203,7 @@ namespace AdaptorGeneric1
 
                 if (continueLoad)
                 {
-                    if (attributeProfileAttributetExport.adaptorDataSource != null && attributeProfileAttributetExport.adaptorDataSource.dataSourceTypeID == DataSourceTypes.SQLITEDB && attributeProfileAttributetExport.exportFieldMap.ContainsKey("keyAttributeProfileID") && attributeProfileAttributetExport.exportFieldMap.ContainsKey("keyAttributeID"))
+                    if (attributeProfileAttributetExport.adaptorDataSource != null && attributeProfileAttributetExport.adaptorDataSource.dataSourceTypeID == 6 && attributeProfileAttributetExport.exportFieldMap.ContainsKey("keyAttributeProfileID") && attributeProfileAttributetExport.exportFieldMap.ContainsKey("keyAttributeID"))
                     {
                         adsSql = (AdaptorDataSourceSQLiteDB)attributeProfileAttributetExport.adaptorDataSource;
                         sqlLiteConnect = new SQLiteConnection(getDatabaseConnectionString(adsSql.dataSourceFilePath));
@@ -277,7 +273,7 @@ namespace AdaptorGeneric1
                         }
                         catch (Exception e)
                         {
-                            esdAttributeCollection.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", Adaptor.MessageTypes.DEFAULT_FAIL_LOCATION, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                            esdAttributeCollection.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", 4, e.Message, DATA_SOURCE_INTERNAL_NAME);
                             esdAttributeCollection.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
                             continueLoad = false;
@@ -342,11 +338,11 @@ namespace AdaptorGeneric1
 
                         mapData = true;
                         // The success message carries the executed query text.
-                        esdAttributeCollection.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", Adaptor.MessageTypes.DEFAULT_SUCCESS, attributeProfileProductValueExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                        esdAttributeCollection.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", 1, attributeProfileProductValueExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                     }
                     catch (Exception e)
                     {
-                        esdAttributeCollection.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", Adaptor.MessageTypes.DEFAULT_FAIL_LOCATION, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                        esdAttributeCollection.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", 4, e.Message, DATA_SOURCE_INTERNAL_NAME);
                         esdAttributeCollection.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                     }
                     sqlLiteConnect.Close();
@@ -357,7 +353,7 @@ namespace AdaptorGeneric1
             {
                 // Reached when a cast, connection setup or Open call fails, as opposed to a query
                 // or read failure inside a stage.
-                esdAttributeCollection.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", Adaptor.MessageTypes.DEFAULT_BAD_CONFIG, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                esdAttributeCollection.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", 3, e.Message, DATA_SOURCE_INTERNAL_NAME);
                 esdAttributeCollection.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 

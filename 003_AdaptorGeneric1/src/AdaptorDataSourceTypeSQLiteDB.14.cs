@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-using System.Windows.Forms;
 using System.Data.SQLite;
-using Squizz_Platform_API_Library;
 
 namespace AdaptorGeneric1
 {

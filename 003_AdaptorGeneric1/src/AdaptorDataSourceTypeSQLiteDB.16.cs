@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
-using Newtonsoft.Json;
 using System.Data.SQLite;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;

@@ -1,10 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Net.Security;
-using System.Windows.Forms;
-using System.Xml.Serialization;
-using System.Security.Cryptography.X509Certificates;
 using System.Data.SQLite;
 
 using ConnectorLibrary;
@@ -27,7 +22,7 @@ namespace AdaptorGeneric1
             // invoice, because no branch below changes the status for other types.
             ESDocumentCustomerAccountEnquiryLine customerCustomerAccountEnquiryLine = new ESDocumentCustomerAccountEnquiryLine(WebResultConstants.RESULT_ERROR_UNKNOWN,
                 Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry Line Report",
-                DataExportMessageConstants.IMPORT_UNKNOWN, "", DATA_SOURCE_INTERNAL_NAME));
+                5, "", DATA_SOURCE_INTERNAL_NAME));
 
             // Stays null unless the invoice record type is requested.
             List<ESDRecordCustomerAccountEnquiryInvoiceLine> customerCustomerAccountEnquiryInvoiceLines = null;
@@ -242,12 +237,12 @@ namespace AdaptorGeneric1
                             // placeholders have been replaced.
                             customerCustomerAccountEnquiryLine.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
                             "Customer Account Enquiry Line Report",
-                            DataExportMessageConstants.IMPORT_SUCCESS_COUNT, sqlQuery, DATA_SOURCE_INTERNAL_NAME);
+                            1, sqlQuery, DATA_SOURCE_INTERNAL_NAME);
                         }
                         catch (Exception exp)
                         {
                             Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry Line Report",
-                            DataExportMessageConstants.CONNECTOR_DATA_ERROR, exp.Message, DATA_SOURCE_INTERNAL_NAME);
+                            4, exp.Message, DATA_SOURCE_INTERNAL_NAME);
                             // A failure while reading rows is reported as a processing error, as
                             // distinct from the connection failure below.
                             customerCustomerAccountEnquiryLine.resultStatus
@@ -271,7 +266,7 @@ namespace AdaptorGeneric1
             }
             else
             {
-                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry Line Report", DataExportMessageConstants.CONNECTOR_INCORRECT_CONFIGURATION,
+                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry Line Report", 2,
                     "", DATA_SOURCE_INTERNAL_NAME);
                 customerCustomerAccountEnquiryLine.resultStatus
                     = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
@@ -299,7 +294,7 @@ namespace AdaptorGeneric1
             // have been read.
             ESDocumentItemRelation report = new ESDocumentItemRelation(WebResultConstants.RESULT_ERROR_UNKNOWN,
                 Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Item Relations",
-                DataExportMessageConstants.IMPORT_UNKNOWN, "", DATA_SOURCE_INTERNAL_NAME));
+                5, "", DATA_SOURCE_INTERNAL_NAME));
 
             List<ESDRecordItemRelation> reportItemRelations = new List<ESDRecordItemRelation>();
             ESDRecordItemRelation reportItemRelation = null;
@@ -363,12 +358,12 @@ namespace AdaptorGeneric1
                     errorSet = true;
 
                     report.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                    "Item Relations", DataExportMessageConstants.IMPORT_SUCCESS_COUNT, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                    "Item Relations", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                 }
                 catch (Exception exp)
                 {
                     report.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Item Relations",
-                    DataExportMessageConstants.CONNECTOR_DATA_ERROR, exp.Message, DATA_SOURCE_INTERNAL_NAME);
+                    4, exp.Message, DATA_SOURCE_INTERNAL_NAME);
                     report.resultStatus
                         = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
-using System.Web;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 using System.Data.SQLite;

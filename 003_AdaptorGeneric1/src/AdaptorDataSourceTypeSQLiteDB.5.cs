@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Web;
 using System.Data.SQLite;
 using EcommerceStandardsDocuments;
-using Newtonsoft.Json;
-using SquizzPlatformAPILibrary;
 using ConnectorLibrary;
 
 namespace AdaptorGeneric1

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Data.SQLite;
 using ConnectorLibrary;
-using SquizzPlatformAPILibrary;
 using EcommerceStandardsDocuments;
 
 namespace AdaptorGeneric1

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
-using System.Linq;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-using SquizzPlatformAPILibrary;
 
 namespace AdaptorGeneric1
 {

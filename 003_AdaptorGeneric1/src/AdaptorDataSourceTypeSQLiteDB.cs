@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Web;
-using Newtonsoft.Json.Linq;
-using System.Xml.Serialization;
 using System.Data.SQLite;
 
 using ConnectorLibrary;

@@ -6,7 +6,7 @@ using System.Data.SQLite;
 
 namespace AdaptorGeneric1
 {
-    class AdaptorDataSourceTypeSQLiteDB
+    partial class AdaptorDataSourceTypeSQLiteDB
     {
         public static string DATA_SOURCE_INTERNAL_NAME = "SQLiteDB";
         public static readonly Dictionary<string, DbType> DB_FIELD_TYPES = new Dictionary<string, DbType> {          

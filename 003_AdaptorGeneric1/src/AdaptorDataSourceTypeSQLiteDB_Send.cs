@@ -2,7 +2,6 @@ using EcommerceStandardsDocuments;
 using System;
 using System.Collections.Generic;
 using ConnectorLibrary;
-using System.Data.Common;
 
 namespace AdaptorGeneric1
 {

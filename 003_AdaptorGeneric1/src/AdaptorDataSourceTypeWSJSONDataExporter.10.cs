@@ -1,15 +1,12 @@
 namespace AdaptorGeneric1
 {
 	using System;
-	using System.Windows.Forms;
 	using System.Collections.Generic;
 	using System.Linq;
 	using ConnectorLibrary;
-	using Newtonsoft.Json;
 	using Newtonsoft.Json.Linq;
 
 	using EcommerceStandardsDocuments;
-	using SquizzPlatformAPILibrary;
 
 	public partial class AdaptorDataSourceTypeWSJSONDataExporter
 	{
@@ -24,7 +21,7 @@ namespace AdaptorGeneric1
 			AdaptorDataMapping attributeProfileAttributeExport,
 			String dataSourceSessionID)
 		{ 
-			ESDocumentAttribute esDocument = new ESDocumentAttribute(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", (int)DataMessageType.DataSourceNotDefined, "", AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME), null, null, null);
+			ESDocumentAttribute esDocument = new ESDocumentAttribute(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", 5, "", AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME), null, null, null);
 
 			List<ESDRecordAttributeValue> attributeValues = new List<ESDRecordAttributeValue>();
 			// This is keyed by the upper-cased keyAttributeProfileID.
@@ -49,7 +46,7 @@ namespace AdaptorGeneric1
 				//proceed with data export - product attribute profiles and attribute (these must exist)
 				if (attributeProfileExport != null
 				    && attributeProfileExport.adaptorDataSource != null
-				    && attributeProfileExport.adaptorDataSource.dataSourceTypeID == (int)DataSourceType.WebService_JSON
+				    && attributeProfileExport.adaptorDataSource.dataSourceTypeID == 5
 				    && attributeProfileExport.exportFieldMap.ContainsKey("keyAttributeProfileID"))
 				{
 					// This stage is optional. If the mapping is absent or not a JSON web service,
@@ -67,7 +64,7 @@ namespace AdaptorGeneric1
 				{
 					if (attributeProfileAttributeExport != null
 					    && attributeProfileAttributeExport.adaptorDataSource != null
-					    && attributeProfileAttributeExport.adaptorDataSource.dataSourceTypeID == (int)DataSourceType.WebService_JSON
+					    && attributeProfileAttributeExport.adaptorDataSource.dataSourceTypeID == 5
 					    && attributeProfileAttributeExport.exportFieldMap.ContainsKey("keyAttributeProfileID")
 					    && attributeProfileAttributeExport.exportFieldMap.ContainsKey("keyAttributeID"))
 					{
@@ -128,7 +125,7 @@ namespace AdaptorGeneric1
 			{
 				// Any exception is reported as a connector configuration error, carrying the
 				// exception message.
-				esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", (int)DataMessageType.DataProcessingError, ex.Message, AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME);
+				esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", 4, ex.Message, AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME);
 				esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 			}
 
@@ -141,7 +138,7 @@ namespace AdaptorGeneric1
 				esDocument.configs = configOptions;
 
 				esDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
-				esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", (int)DataMessageType.DataProcessingSuccessful, "");
+				esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Attribute", 1, "");
 
 				esDocument.attributeProfiles = attributeProfiles.Values.ToArray();
 			}
@@ -306,7 +303,7 @@ namespace AdaptorGeneric1
 		{
 			// This status and message remain only if the success block at the end is not reached,
 			// or a stage replaces them.
-			ESDocumentProductCombination esDocument = new ESDocumentProductCombination(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Combination", (int)DataMessageType.DataSourceNotDefined, "", AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME), null, null, null);
+			ESDocumentProductCombination esDocument = new ESDocumentProductCombination(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Combination", 5, "", AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME), null, null, null);
 
 			List<ESDRecordProductCombinationParent> dataRecords = new List<ESDRecordProductCombinationParent>();
 			List<ESDRecordCombinationProfile> combinationProfiles = new List<ESDRecordCombinationProfile>();
@@ -339,7 +336,7 @@ namespace AdaptorGeneric1
 			{
 				//proceed with data export - combination profiles and fields for those profiles (these must exist)
 				if (combinationProfileExport.adaptorDataSource != null
-				    && combinationProfileExport.adaptorDataSource.dataSourceTypeID == (int)DataSourceType.WebService_JSON
+				    && combinationProfileExport.adaptorDataSource.dataSourceTypeID == 5
 				    && combinationProfileExport.exportFieldMap.ContainsKey("keyComboProfileID"))
 				{
 					ESDocument documentResult = requestRecordData<ESDRecordCombinationProfile>(addCombinationProfileRecordToDictionary, combinationProfilesDict, null, adaptor, combinationProfileExport, "Product Combination", requestParams, dataSourceSessionID);
@@ -362,7 +359,7 @@ namespace AdaptorGeneric1
 				if (okToProceed)
 				{
 					if (combinationProfileFieldExport.adaptorDataSource != null
-					    && combinationProfileFieldExport.adaptorDataSource.dataSourceTypeID == (int)DataSourceType.WebService_JSON
+					    && combinationProfileFieldExport.adaptorDataSource.dataSourceTypeID == 5
 					    && combinationProfileFieldExport.exportFieldMap.ContainsKey("keyComboProfileID")
 						&& combinationProfileFieldExport.exportFieldMap.ContainsKey("keyComboProfileFieldID"))
 					{
@@ -399,7 +396,7 @@ namespace AdaptorGeneric1
 				if (okToProceed)
 				{
 					if (combinationProfileFieldValueExport.adaptorDataSource != null
-					    && combinationProfileFieldValueExport.adaptorDataSource.dataSourceTypeID == (int)DataSourceType.WebService_JSON
+					    && combinationProfileFieldValueExport.adaptorDataSource.dataSourceTypeID == 5
 					    && combinationProfileFieldValueExport.exportFieldMap.ContainsKey("keyFieldValueID")
 					    && combinationProfileFieldValueExport.exportFieldMap.ContainsKey("keyComboProfileFieldID"))
 					{
@@ -447,7 +444,7 @@ namespace AdaptorGeneric1
 					combinationProfileFieldValues.Clear();
 
 					if (combinationProfileProductParentsExport.adaptorDataSource != null
-					    && combinationProfileProductParentsExport.adaptorDataSource.dataSourceTypeID == (int)DataSourceType.WebService_JSON
+					    && combinationProfileProductParentsExport.adaptorDataSource.dataSourceTypeID == 5
 					    && combinationProfileProductParentsExport.exportFieldMap.ContainsKey("keyComboProfileID")
 					    && combinationProfileProductParentsExport.exportFieldMap.ContainsKey("keyProductID"))
 					{
@@ -472,7 +469,7 @@ namespace AdaptorGeneric1
 				if (okToProceed)
 				{
 					if (combinationProfileProductsExport.adaptorDataSource != null
-					    && combinationProfileProductsExport.adaptorDataSource.dataSourceTypeID == (int)DataSourceType.WebService_JSON
+					    && combinationProfileProductsExport.adaptorDataSource.dataSourceTypeID == 5
 					    && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyComboProfileFieldID") 
 					    && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyFieldValueID") 
 					    && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyParentProductID")
@@ -562,7 +559,7 @@ namespace AdaptorGeneric1
 			}
 			catch (Exception ex)
 			{
-				esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Combination", (int)DataMessageType.DataProcessingError, ex.Message, AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME);
+				esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Combination", 4, ex.Message, AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME);
 				esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 				// Clearing this ensures that no partial records are returned after an exception.
 				areDataExportsWritten = false;

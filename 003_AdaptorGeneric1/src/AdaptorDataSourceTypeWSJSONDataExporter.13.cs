@@ -1,12 +1,7 @@
 using ConnectorLibrary;
 using Newtonsoft.Json.Linq;
-using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Data.SQLite;
-using System.Windows.Forms;
 using EcommerceStandardsDocuments;
-using SquizzPlatformAPILibrary;
 
 namespace AdaptorGeneric1
 {

@@ -3,7 +3,6 @@ using EcommerceStandardsDocuments;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Web;
 
 namespace AdaptorGeneric1
@@ -12,7 +11,7 @@ namespace AdaptorGeneric1
 	{
 		public static ESDocumentCustomerAccountEnquiry getCustomerAccountEnquiryRecords ( AdaptorGeneric1 adaptor , AdaptorDataMapping dataExport , string keyCustomerAccountID , string recordType , long beginDate , long endDate , int pageNumber , int numberOfRecords , string outstandingRecords , string searchString , string keyRecordIDs , string searchType , string dataSourceSessionID )
 		{
-			ESDocumentCustomerAccountEnquiry exportResult = new ESDocumentCustomerAccountEnquiry ( WebResultConstants.RESULT_ERROR_UNKNOWN , Adaptor.setDataExportMessage ( adaptor.CONNECTOR_INTERNAL_NAME , adaptor.CONNECTOR_EXTERNAL_NAME , "Customer Account Enquiry" , (int)Adaptor.exportMessages.ERROR_DataExportChanelUnknown , "" ) , null );
+			ESDocumentCustomerAccountEnquiry exportResult = new ESDocumentCustomerAccountEnquiry ( WebResultConstants.RESULT_ERROR_UNKNOWN , Adaptor.setDataExportMessage ( adaptor.CONNECTOR_INTERNAL_NAME , adaptor.CONNECTOR_EXTERNAL_NAME , "Customer Account Enquiry" , 5 , "" ) , null );
 			AdaptorDataMapping dataMap = dataExport;
 
 			List<ESDRecordCustomerAccountEnquiryQuote> quoteRecords = null;
@@ -1082,13 +1081,13 @@ namespace AdaptorGeneric1
 				}
 				catch ( Exception e )
 				{
-					exportResult.message = Adaptor.setDataExportMessage ( adaptor.CONNECTOR_INTERNAL_NAME , adaptor.CONNECTOR_EXTERNAL_NAME , "Customer Account Enquiry" , (int)Adaptor.exportMessages.ERROR_DataExportCompile , e.Message );
+					exportResult.message = Adaptor.setDataExportMessage ( adaptor.CONNECTOR_INTERNAL_NAME , adaptor.CONNECTOR_EXTERNAL_NAME , "Customer Account Enquiry" , 4 , e.Message );
 					exportResult.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 				}
 			}
 			else
 			{
-				exportResult.message = Adaptor.setDataExportMessage ( adaptor.CONNECTOR_INTERNAL_NAME , adaptor.CONNECTOR_EXTERNAL_NAME , "Customer Account Enquiry" , (int)Adaptor.exportMessages.INVALID_DataExportSource , "" );
+				exportResult.message = Adaptor.setDataExportMessage ( adaptor.CONNECTOR_INTERNAL_NAME , adaptor.CONNECTOR_EXTERNAL_NAME , "Customer Account Enquiry" , 6 , "" );
 				exportResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 			}
 
@@ -1134,7 +1133,7 @@ namespace AdaptorGeneric1
 
 				exportResult.configs = configs;
 				exportResult.resultStatus = WebResultConstants.RESULT_SUCCESS;
-				exportResult.message = Adaptor.setDataExportMessage ( adaptor.CONNECTOR_INTERNAL_NAME , adaptor.CONNECTOR_EXTERNAL_NAME , "Customer Account Enquiry" , (int)Adaptor.exportMessages.SUCCESS_DataExporting , "" );
+				exportResult.message = Adaptor.setDataExportMessage ( adaptor.CONNECTOR_INTERNAL_NAME , adaptor.CONNECTOR_EXTERNAL_NAME , "Customer Account Enquiry" , 1 , "" );
 			}
 
 			return exportResult;

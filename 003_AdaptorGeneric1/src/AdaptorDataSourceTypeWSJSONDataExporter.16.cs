@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using EcommerceStandardsDocuments;
-using System.Windows.Forms;
 
 using ConnectorLibrary;
-using SquizzPlatformAPILibrary;
-using AdaptorGeneric1;
 
 namespace AdaptorGeneric1
 {

@@ -5,12 +5,7 @@ using Newtonsoft.Json.Linq;
 using EcommerceStandardsDocuments;
 
 using ConnectorLibrary;
-using SquizzPlatformAPILibrary;
 using static ConnectorLibrary.UtilsDataParserWebServiceJSON;
-using static ConnectorLibrary.UtilsDataConvertor;
-using static ConnectorLibrary.UtilsDataValidator;
-using static ConnectorLibrary.UtilsEnquiry;
-using static ConnectorLibrary.UtilsSerializer;
 
 namespace AdaptorGeneric1
 {

@@ -3,8 +3,6 @@ using ConnectorLibrary;
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using System.Data.SQLite;
-using System.Linq;
 
 namespace AdaptorGeneric1
 {
@@ -145,13 +143,13 @@ namespace AdaptorGeneric1
             JObject requestParams = new JObject();
             // Item groups also require the mapping's data source to be the JSON web service type.
             // The other exports check only the built query.
-            if (dataExport != null && dataExport.adaptorDataSource.dataSourceTypeID == WebResultConstants.DATA_SOURCE_TYPE_ID_WEBSERVICE_JSON
+            if (dataExport != null && dataExport.adaptorDataSource.dataSourceTypeID == 5
                 && dataExport.builtDataQuery.Length > 0)
             {
                 try
                 {
                     //read item group product list if required
-                    if (groupProductsExport.adaptorDataSource != null && groupProductsExport.adaptorDataSource.dataSourceTypeID == WebResultConstants.DATA_SOURCE_TYPE_ID_WEBSERVICE_JSON
+                    if (groupProductsExport.adaptorDataSource != null && groupProductsExport.adaptorDataSource.dataSourceTypeID == 5
                         && groupProductsExport.exportFieldMap.ContainsKey("keyItemGroupID") && groupProductsExport.exportFieldMap.ContainsKey("keyProductID"))
                     {
                         // Product lists are fetched first so they can be attached to groups

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Windows.Forms;
-using System.Net.Mail;
 
 using Newtonsoft.Json.Linq;
-using Newtonsoft.Json;
 
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
@@ -26,7 +22,7 @@ namespace AdaptorGeneric1
 			// overwritten only by the failure branches or by the success block below. Here
 			// dataRecords starts as null, while the other exports start with an empty array, so
 			// callers must handle both.
-			ESDocumentPurchaser esd = new ESDocumentPurchaser(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Purchasers", AdaptorGeneric1.RESULT_MESSAGE_WEB_UPDATE_IN_PROGRESS, "", AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME), null, null);
+			ESDocumentPurchaser esd = new ESDocumentPurchaser(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Purchasers", 5, "", AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME), null, null);
 			AdaptorDataMapping exportMapping = dataExport;
 			List<ESDRecordPurchaser> recordList = new List<ESDRecordPurchaser>();
 			Dictionary<string, string> configs = new Dictionary<string, string>();
@@ -148,7 +144,7 @@ namespace AdaptorGeneric1
 		public static ESDocumentSupplierAccount getSupplierAccounts(AdaptorGeneric1 adaptor,AdaptorDataMapping dataExport, string dataSourceSessionID) {
 			// Unlike purchasers, the initial document carries an empty record array, so a failed
 			// export returns zero records rather than null.
-			ESDocumentSupplierAccount esd = new ESDocumentSupplierAccount(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Accounts", AdaptorGeneric1.RESULT_MESSAGE_WEB_UPDATE_IN_PROGRESS), new ESDRecordSupplierAccount[] { });
+			ESDocumentSupplierAccount esd = new ESDocumentSupplierAccount(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Accounts", 5), new ESDRecordSupplierAccount[] { });
 			AdaptorDataMapping exportMapping = dataExport;
 			List<ESDRecordSupplierAccount> recordList = new List<ESDRecordSupplierAccount>();
 			Dictionary<string, string> configs = new Dictionary<string, string>();
@@ -336,7 +332,7 @@ namespace AdaptorGeneric1
 		/// </summary>
 		public static ESDocumentSupplierAccountAddress getSupplierAccountAddresses(AdaptorGeneric1 adaptor,AdaptorDataMapping dataExport, string dataSourceSessionID) {
 			// The initial record array is empty, so failure returns zero records rather than null.
-			ESDocumentSupplierAccountAddress esd = new ESDocumentSupplierAccountAddress(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Account Addresses", AdaptorGeneric1.RESULT_MESSAGE_WEB_UPDATE_IN_PROGRESS), new ESDRecordSupplierAccountAddress[] { });
+			ESDocumentSupplierAccountAddress esd = new ESDocumentSupplierAccountAddress(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Account Addresses", 5), new ESDRecordSupplierAccountAddress[] { });
 			AdaptorDataMapping exportMapping = dataExport;
 			List<ESDRecordSupplierAccountAddress> recordList = new List<ESDRecordSupplierAccountAddress>();
 			Dictionary<string, string> configs = new Dictionary<string, string>();
@@ -388,7 +384,7 @@ namespace AdaptorGeneric1
 		/// </summary>
 		public static ESDocumentSupplierAccountContact getSupplierAccountContacts(AdaptorGeneric1 adaptor,AdaptorDataMapping dataExport, string dataSourceSessionID) {
 			// The initial record array is empty, so failure returns zero records rather than null.
-			ESDocumentSupplierAccountContact esd = new ESDocumentSupplierAccountContact(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Account Contacts", AdaptorGeneric1.RESULT_MESSAGE_WEB_UPDATE_IN_PROGRESS), new ESDRecordContact[] { });
+			ESDocumentSupplierAccountContact esd = new ESDocumentSupplierAccountContact(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Account Contacts", 5), new ESDRecordContact[] { });
 			AdaptorDataMapping exportMapping = dataExport;
 			List<ESDRecordContact> recordList = new List<ESDRecordContact>();
 			Dictionary<string, string> configs = new Dictionary<string, string>();
@@ -444,7 +440,7 @@ namespace AdaptorGeneric1
 			// Duplicate and field handling live entirely in addContactRecordToList. This wrapper
 			// only fixes the object type to CONTACT_SUPPLIER_ACCOUNT and passes the ref key state
 			// through unchanged, so it carries across rows.
-			return addContactRecordToList(export, (int)Connector.CONNECTOR_DATA_OBJECT_TYPE.CONTACT_SUPPLIER_ACCOUNT, dataRecord, recordNumber, recordSetIndex, recordIndex, pageNumber,
+			return addContactRecordToList(export, CONTACT_DOCUMENT_TYPE_SUPPLIER_ACCOUNT, dataRecord, recordNumber, recordSetIndex, recordIndex, pageNumber,
 				ref lastKeyRecordID, ref lastKeyRecordID2, ref lastKeyRecordID3, recordList, uniqueKeyRecordIDList, requestParams);
 
 		}

@@ -1,6 +1,5 @@
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,5 @@
-using System.Collections.Generic;
-
 namespace AdaptorGeneric1
 {
-    using AdaptorGeneric1.additionaltypes;
-
     using ConnectorLibrary;
 
     using EcommerceStandardsDocuments;
@@ -11,8 +7,6 @@ namespace AdaptorGeneric1
     using Newtonsoft.Json.Linq;
 
     using System.Collections.Generic;
-
-    using System.Windows.Forms;
 
 
     public partial class AdaptorDataSourceTypeWSJSONDataExporter

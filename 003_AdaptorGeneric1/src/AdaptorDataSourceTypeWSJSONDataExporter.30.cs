@@ -4,7 +4,6 @@
 
 using System;
 using System.Collections.Generic;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 #endregion
@@ -28,7 +27,7 @@ namespace AdaptorGeneric1
     /// for the first order collected into recordList, and that order is recorded in
     /// uniqueKeyRecordIDList.
     /// </summary>
-    public class AdaptorDataSourceTypeWSJSONDataExporter
+    public partial class AdaptorDataSourceTypeWSJSONDataExporter
     { 
         // Static Methods: AdaptorDataSourceTypeWSJSONDataExporter
         public static ESDRecordOrderSale addSalesOrderRecordToList(AdaptorDataMapping export, JToken dataRecord, int recordNumber, int recordSetIndex, int recordIndex, int pageNumber, 

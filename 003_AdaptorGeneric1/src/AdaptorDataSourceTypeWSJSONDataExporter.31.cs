@@ -11,7 +11,7 @@ namespace AdaptorGeneric1
     /// map decides which fields are read at all. A field whose key is absent from exportFieldMap is
     /// never looked up in the JSON and keeps whatever value the new record object starts with.
     /// </summary>
-    public class AdaptorDataSourceTypeWSJSONDataExporter
+    public partial class AdaptorDataSourceTypeWSJSONDataExporter
     {
         #region Record type processing functions
 

@@ -172,7 +172,7 @@ namespace AdaptorGeneric1
             // This unknown-error status remains when no later branch sets one, for example when
             // the response holds no records.
             ESDocument result = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                dataExportTypeDesc, Adaptor.DATA_EXPORT_MESSAGE_TYPE_CONNECTOR,"",AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME));
+                dataExportTypeDesc, 5,"",AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME));
 
             AdaptorDataMapping export = dataExport;
             AdaptorDataSourceWSJSON dataSource = null;
@@ -194,7 +194,7 @@ namespace AdaptorGeneric1
                     string URIPath = dataSource.dataSourceHTTPProtocol + dataSource.dataSourceAddress + export.sourceURILocation;
                     string postData = export.sourceContent;
 
-                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, Adaptor.DATA_EXPORT_MESSAGE_TYPE_INFO, "API URI: " + URIPath);
+                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, 10, "API URI: " + URIPath);
 
                     WebResultHTTPResponse responseResult = getExportDataFromWebService(adaptor, dataSource, URIPath, dataSourceSessionID, dataExportTypeDesc, postData, export.sourceHeaders, 
                         export.sourceResult, export.sourceMethod, export.sourceResponseStorageLocation, pageNumber, out responseRecordSets, out requestParams);
@@ -215,7 +215,7 @@ namespace AdaptorGeneric1
                             foreach (string dataRecordsPath in dataRecordsPathList)
                             {
                                 recordSetIndex++;
-                                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, Adaptor.DATA_EXPORT_MESSAGE_TYPE_INFO, "Record Set Path: " + dataRecordsPath);
+                                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, 10, "Record Set Path: " + dataRecordsPath);
 
                                 //Iterate through the result data records
                                 var dataRecords = dataRecordsRoot.SelectTokens(dataRecordsPath.Trim());
@@ -236,7 +236,7 @@ namespace AdaptorGeneric1
                                         //Log error
                                         if (string.IsNullOrWhiteSpace(dataSourceSessionID) == true)
                                         {
-                                            result.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, Adaptor.DATA_EXPORT_MESSAGE_TYPE_ERROR, "Server response doesn't match expected value. Expected: " + resultSuccessFieldValue + " Received: " + resultFieldValue);
+                                            result.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, 4, "Server response doesn't match expected value. Expected: " + resultSuccessFieldValue + " Received: " + resultFieldValue);
                                             result.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                         }
                                     }
@@ -253,13 +253,13 @@ namespace AdaptorGeneric1
                 }
                 catch (Exception err)
                 {
-                    result.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, Adaptor.DATA_EXPORT_MESSAGE_TYPE_ERROR, err.Message);
+                    result.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, 4, err.Message);
                     result.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
             }
             else
             {
-                result.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, Adaptor.DATA_EXPORT_MESSAGE_TYPE_ERROR_CONFIG, "");
+                result.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, 6, "");
                 result.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
@@ -282,7 +282,7 @@ namespace AdaptorGeneric1
         {
             string dataExportTypeDesc = "Data Source Session Destroy";
             ESDocument result = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                dataExportTypeDesc, Adaptor.DATA_EXPORT_MESSAGE_TYPE_CONNECTOR, "", AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME));
+                dataExportTypeDesc, 5, "", AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME));
 
             AdaptorDataMapping export = dataExport;
             AdaptorDataSourceWSJSON dataSource = null;
@@ -301,7 +301,7 @@ namespace AdaptorGeneric1
                     string URIPath = dataSource.dataSourceHTTPProtocol + dataSource.dataSourceAddress + export.sourceURILocation;
                     string postData = export.sourceContent;
 
-                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, Adaptor.DATA_EXPORT_MESSAGE_TYPE_INFO, "API URI: " + URIPath);
+                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, 10, "API URI: " + URIPath);
 
                     WebResultHTTPResponse responseResult = getExportDataFromWebService(adaptor, dataSource, URIPath, dataSourceSessionID, dataExportTypeDesc, postData, export.sourceHeaders, 
                         export.sourceResult, export.sourceMethod, export.sourceResponseStorageLocation, pageNumber, out responseRecordSets, out requestParams);
@@ -318,7 +318,7 @@ namespace AdaptorGeneric1
                             foreach (string dataRecordsPath in dataRecordsPathList)
                             {
                                 recordSetIndex++;
-                                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, Adaptor.DATA_EXPORT_MESSAGE_TYPE_INFO, "Record Set Path: " + dataRecordsPath);
+                                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, 10, "Record Set Path: " + dataRecordsPath);
 
                                 //Iterate through the result data records
                                 var dataRecords = dataRecordsRoot.SelectTokens(dataRecordsPath.Trim());
@@ -341,7 +341,7 @@ namespace AdaptorGeneric1
                                     }
                                     else
                                     {
-                                        Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, Adaptor.DATA_EXPORT_MESSAGE_TYPE_INFO, "Error: Session failed to be destroyed. API URI: " + URIPath);
+                                        Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, 10, "Error: Session failed to be destroyed. API URI: " + URIPath);
                                     }
                                 }
                             } //sourceTable
@@ -356,13 +356,13 @@ namespace AdaptorGeneric1
                 }
                 catch (Exception err)
                 {
-                    result.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, Adaptor.DATA_EXPORT_MESSAGE_TYPE_ERROR, err.Message);
+                    result.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, 4, err.Message);
                     result.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
             }
             else
             {
-                result.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, Adaptor.DATA_EXPORT_MESSAGE_TYPE_ERROR_CONFIG, "");
+                result.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, 6, "");
                 result.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
@@ -460,7 +460,7 @@ namespace AdaptorGeneric1
         {
             string dataExportTypeDesc = "Adaptor Status";
             WebResult result = new WebResult(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                dataExportTypeDesc, Adaptor.DATA_EXPORT_MESSAGE_TYPE_CONNECTOR, "", AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME));
+                dataExportTypeDesc, 5, "", AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME));
 
             AdaptorDataMapping export = dataExport;
             AdaptorDataSourceWSJSON dataSource = null;
@@ -507,7 +507,7 @@ namespace AdaptorGeneric1
                         requestParams["pageNumber"] = pageNumber;
                         requestParams["pageIdentifier"] = pageIdentifier;
 
-                        Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Sell Units", Adaptor.DATA_EXPORT_MESSAGE_TYPE_INFO, "API URI: " + URIPath + " Page Number: " + pageNumber);
+                        Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Sell Units", 10, "API URI: " + URIPath + " Page Number: " + pageNumber);
 
                         // requestParams goes in holding the current page values and is replaced by
                         // the object the call returns. The pageIdentifier lookup below evaluates
@@ -532,7 +532,7 @@ namespace AdaptorGeneric1
                                 foreach (string dataRecordsPath in dataRecordsPathList)
                                 {
                                     recordSetIndex++;
-                                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, Adaptor.DATA_EXPORT_MESSAGE_TYPE_INFO, "Record Set Path: " + dataRecordsPath);
+                                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, 10, "Record Set Path: " + dataRecordsPath);
                                     
                                     //Iterate through the result data records
                                     var dataRecords = dataRecordsRoot.SelectTokens(dataRecordsPath.Trim());
@@ -600,7 +600,7 @@ namespace AdaptorGeneric1
                 }
                 catch (Exception err)
                 {
-                    result.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, Adaptor.DATA_EXPORT_MESSAGE_TYPE_ERROR, err.Message);
+                    result.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, 4, err.Message);
                     result.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
                     ok = false;
@@ -608,7 +608,7 @@ namespace AdaptorGeneric1
             }
             else
             {
-                result.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, Adaptor.DATA_EXPORT_MESSAGE_TYPE_ERROR_CONFIG, "");
+                result.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportTypeDesc, 6, "");
                 result.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                 ok = false;
             }

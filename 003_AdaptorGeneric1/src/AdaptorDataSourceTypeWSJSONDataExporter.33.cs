@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Web;
-using System.IO;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace AdaptorGeneric1
@@ -174,7 +170,7 @@ namespace AdaptorGeneric1
                             // The paths are resolved again for each document because they may
                             // depend on requestParams and the page number, which change between
                             // pages.
-                            List<string> recordSetPathList = getRecordSetPaths(sourceTable, requestParams, pageNumber);
+                            string[] recordSetPathList = getRecordSetPaths(sourceTable, requestParams, pageNumber);
                             foreach (string recordSetPath in recordSetPathList)
                             {
                                 recordSetIndex++;
@@ -399,7 +395,7 @@ namespace AdaptorGeneric1
                                 recordSetIndex = -1;
                                 recordDocumentIndex++;
                                 //when the data source is ther same as the server being read then we have multiple record sets in a document
-                                List<string> recordSetPathList = getRecordSetPaths(sourceTable, requestParams, pageNumber);
+                                string[] recordSetPathList = getRecordSetPaths(sourceTable, requestParams, pageNumber);
                                 foreach (string recordSetPath in recordSetPathList)
                                 {
                                     recordSetIndex++;

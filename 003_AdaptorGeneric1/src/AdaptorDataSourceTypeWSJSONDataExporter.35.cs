@@ -1,21 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 using System.IO;
 using System.Data;
-using System.Data.SQLite;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Newtonsoft.Json.Converters;
-using System.Windows.Forms;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Xml;
 using System.Web;
-using AdaptorGeneric1;
 
 namespace AdaptorGeneric1
 {
@@ -54,7 +48,7 @@ namespace AdaptorGeneric1
                     {
                         evaluatedFilePath = UtilsDataParserWebServiceJSON.evaluateJSONExpression("file:///" + filePath.Replace("\\", "/"), requestParams, 0, 0, 1);
 
-                        Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, (int)Adaptor.DeveloperLogInformationLevel.ElevatedDetails, "File Path:" + "\n\n" +  evaluatedFilePath);
+                        Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 10, "File Path:" + "\n\n" +  evaluatedFilePath);
 
                         // The lock check looks in the directory of the raw configured path and
                         // runs only when checkDataLockFile is set. The throw lands in the per-file
@@ -96,14 +90,14 @@ namespace AdaptorGeneric1
                                 else
                                 {
                                     response.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
-                                    response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, (int)Adaptor.DeveloperLogInformationLevel.Error, "Invalid data returned from API that was not it the JSON format. File: " + filePath);
+                                    response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 4, "Invalid data returned from API that was not it the JSON format. File: " + filePath);
                                     break;
                                 }
                             }
                             catch (Exception e)
                             {
                                 response.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
-                                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, (int)Adaptor.DeveloperLogInformationLevel.Error, "Unable to convert XML data into JSON. Error: " + e.Message + " File: " + filePath);
+                                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 4, "Unable to convert XML data into JSON. Error: " + e.Message + " File: " + filePath);
                                 break;
                             }
                         }
@@ -125,14 +119,14 @@ namespace AdaptorGeneric1
                                 else
                                 {
                                     response.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
-                                    response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, (int)Adaptor.DeveloperLogInformationLevel.Error, "Invalid data returned from API that was not it the JSON format. Error: " + errorMessage + " File: " + filePath);
+                                    response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 4, "Invalid data returned from API that was not it the JSON format. Error: " + errorMessage + " File: " + filePath);
                                     break;
                                 }
                             }
                             catch (Exception e)
                             {
                                 response.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
-                                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, (int)Adaptor.DeveloperLogInformationLevel.Error, "Unable to convert CSV text data into JSON. Error: " + e.Message + " File: " + filePath);
+                                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 4, "Unable to convert CSV text data into JSON. Error: " + e.Message + " File: " + filePath);
                                 break;
                             }
                         }
@@ -148,7 +142,7 @@ namespace AdaptorGeneric1
                             else
                             {
                                 response.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
-                                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, (int)Adaptor.DeveloperLogInformationLevel.Error, "Invalid data returned from API that was not it the JSON format. File: " + filePath);
+                                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 4, "Invalid data returned from API that was not it the JSON format. File: " + filePath);
                                 break;
                             }
                         }
@@ -156,7 +150,7 @@ namespace AdaptorGeneric1
                     catch (Exception ex)
                     {
                         response.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
-                        response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, (int)Adaptor.DeveloperLogInformationLevel.Error, ex.Message + " File: " + evaluatedFilePath);
+                        response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 4, ex.Message + " File: " + evaluatedFilePath);
                         break;
                     }
                     finally
@@ -186,7 +180,7 @@ namespace AdaptorGeneric1
             catch (Exception ex)
             {
                 // Reached only by failures outside the per-file try, such as a null path array.
-                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, (int)Adaptor.DeveloperLogInformationLevel.Error, "Error processing data from local file: " + ex.Message + " Request URL: " + string.Join(",", filePaths));
+                response.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 4, "Error processing data from local file: " + ex.Message + " Request URL: " + string.Join(",", filePaths));
                 response.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
             return response;
@@ -331,11 +325,11 @@ namespace AdaptorGeneric1
                     //Check the page record count by the Page record count JSON path (if provided) against each data document in all input response data from each paginated request.
                     foreach (JToken jsonData in jsonDataDocuments)
                     {
-                        Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportLabel, (int)Adaptor.DeveloperLogInformationLevel.ElevatedDetails, "Page Record Count JSON Path: " + pageRecordCountJsonPath + " Page Number: " + pageNumber);
+                        Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportLabel, 10, "Page Record Count JSON Path: " + pageRecordCountJsonPath + " Page Number: " + pageNumber);
                         // Key ID placeholders are filled with empty strings here; only the paging
                         // placeholders and the page identifier carry values.
                         string recordCountPath = UtilsDataParserWebServiceJSON.evaluateJSONExpression(AdaptorDataSourceTypeWSJSONDataExporter.replaceDataExportMappingHooks(pageRecordCountJsonPath.Trim(), recordsPerPageCount, pageNumber, "", "", "", pageIdentifier), requestParams, 0, 0, pageNumber);
-                        Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportLabel, (int)Adaptor.DeveloperLogInformationLevel.ElevatedDetails, "Evaluated Page Record Count JSON Path: " + recordCountPath + " Page Number: " + pageNumber);
+                        Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportLabel, 10, "Evaluated Page Record Count JSON Path: " + recordCountPath + " Page Number: " + pageNumber);
                         JToken pageRecords = null;
                         if(!string.IsNullOrWhiteSpace(recordCountPath))
                         {
@@ -351,9 +345,9 @@ namespace AdaptorGeneric1
                         }
                         else if(pageRecords == null && pageRecordCountJsonPath.Trim().StartsWith("==JSON-FUNC-EVAL=="))
                         {
-                            Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportLabel, (int)Adaptor.DeveloperLogInformationLevel.ElevatedDetails, "No JSON Array found to count page records, checking for direct numeric value from path instead, Page Record Count JSON Path: " + pageRecordCountJsonPath + " Page Number: " + pageNumber);
+                            Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportLabel, 10, "No JSON Array found to count page records, checking for direct numeric value from path instead, Page Record Count JSON Path: " + pageRecordCountJsonPath + " Page Number: " + pageNumber);
                             recordCountPath = UtilsDataParserWebServiceJSON.evaluateJSONExpression(AdaptorDataSourceTypeWSJSONDataExporter.replaceDataExportMappingHooks(pageRecordCountJsonPath.Trim(), recordsPerPageCount, pageNumber, "", "", "", pageIdentifier), jsonData, 0, 0, pageNumber);
-                            Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportLabel, (int)Adaptor.DeveloperLogInformationLevel.ElevatedDetails, "Evaluated JSON path value: " + recordCountPath + ", Page Record Count JSON Path: " + pageRecordCountJsonPath + " Page Number: " + pageNumber);
+                            Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataExportLabel, 10, "Evaluated JSON path value: " + recordCountPath + ", Page Record Count JSON Path: " + pageRecordCountJsonPath + " Page Number: " + pageNumber);
                             if (recordCountPath != null && int.TryParse(recordCountPath, out int number) && number >= recordsPerPageCount)
                             {
                                 morePages = true;
@@ -401,7 +395,7 @@ namespace AdaptorGeneric1
             {
                 try
                 {
-                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, (int)Adaptor.DeveloperLogInformationLevel.ElevatedDetails, "Attempt to place data save response data lock file at location: " + directoryPath + AdaptorDataSourceTypeWSJSONDataExporter.DATA_FILES_INCOMPLETE_FILE_NAME);
+                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 10, "Attempt to place data save response data lock file at location: " + directoryPath + AdaptorDataSourceTypeWSJSONDataExporter.DATA_FILES_INCOMPLETE_FILE_NAME);
                     // The lock is placed before old files are deleted, so the directory stays
                     // marked incomplete from the first delete until the lock is removed after a
                     // full run. An existing lock is kept as it is, so the marker from an earlier
@@ -415,14 +409,14 @@ namespace AdaptorGeneric1
                 {
                     esDocument.resultStatus = 2;
                     esDocument.message = "Unable to place Data Incomplete Locking file to the response data directory. Error: " + e.Message + " File Path: " + directoryPath + AdaptorDataSourceTypeWSJSONDataExporter.DATA_FILES_INCOMPLETE_FILE_NAME;
-                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, (int)Adaptor.DeveloperLogInformationLevel.ElevatedDetails, esDocument.message);
+                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 10, esDocument.message);
 
                 }
                 // If the lock could not be placed, nothing is deleted or saved. This keeps data
                 // from being replaced while it is unmarked.
                 if (esDocument.resultStatus == 1)
                 {
-                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, (int)Adaptor.DeveloperLogInformationLevel.ElevatedDetails, "Attempt to clear previously saved response data files at the location: " + directoryPath + fileName.Replace(pagedIndicator, "*"));
+                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 10, "Attempt to clear previously saved response data files at the location: " + directoryPath + fileName.Replace(pagedIndicator, "*"));
                     string filePathDelete = "";
                     try
                     {
@@ -444,26 +438,26 @@ namespace AdaptorGeneric1
                     {
                         esDocument.resultStatus = 2;
                         esDocument.message = "Unable to delete old data files from the response data directory. Error: " + e.Message + " File Path: " + directoryPath + DATA_FILES_INCOMPLETE_FILE_NAME;
-                        Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, (int)Adaptor.DeveloperLogInformationLevel.ElevatedDetails, esDocument.message);
+                        Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 10, esDocument.message);
                     }
                 }
             }
             if (esDocument.resultStatus == 1)
             {
-                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, (int)Adaptor.DeveloperLogInformationLevel.ElevatedDetails, "Attempt to save response data file, file name: " + fileName, " file path: " + filePath.Replace(pagedIndicator, pageNumber.ToString()));
+                Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 10, "Attempt to save response data file, file name: " + fileName, " file path: " + filePath.Replace(pagedIndicator, pageNumber.ToString()));
                 if (!string.IsNullOrWhiteSpace(fileName))
                 {
                     string filePathToSave = filePath.Replace(pagedIndicator, pageNumber.ToString());
                     try
                     {
                         System.IO.File.WriteAllText(filePathToSave, responseData);
-                        Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, (int)Adaptor.DeveloperLogInformationLevel.ElevatedDetails, "Response data file successfully saved at file path: " + filePathToSave);
+                        Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 10, "Response data file successfully saved at file path: " + filePathToSave);
                     }
                     catch (Exception e)
                     {
                         esDocument.resultStatus = 2;
                         esDocument.message = "Unable to save response data files from the response directory. Error: " + e.Message + " File Path: " + filePathToSave;
-                        Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, (int)Adaptor.DeveloperLogInformationLevel.ElevatedDetails, "Failed to save response data to file. Error: " + e.Message + " file path: " + filePathToSave);
+                        Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 10, "Failed to save response data to file. Error: " + e.Message + " file path: " + filePathToSave);
 
                     }
                 }
@@ -471,7 +465,7 @@ namespace AdaptorGeneric1
                 {
                     esDocument.resultStatus = 2;
                     esDocument.message = "Empty response data file name is not allowed.";
-                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, (int)Adaptor.DeveloperLogInformationLevel.ElevatedDetails, "Failed to save response data to file due to no file name set.");
+                    Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 10, "Failed to save response data to file due to no file name set.");
                 }
             }
             return esDocument;
@@ -522,11 +516,6 @@ namespace AdaptorGeneric1
             return esDocument;
         }
         #endregion
-
-        /// <summary>
-        /// The Unix epoch, 1970-01-01 00:00:00 UTC.
-        /// </summary>
-        public static System.DateTime epochDateTime = new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
     }
 }

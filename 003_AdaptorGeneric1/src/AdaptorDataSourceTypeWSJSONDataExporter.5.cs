@@ -2,7 +2,6 @@ using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 using Newtonsoft.Json.Linq;
 using System;
-using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 
 namespace AdaptorGeneric1 {

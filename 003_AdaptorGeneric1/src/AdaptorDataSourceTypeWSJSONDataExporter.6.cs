@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Web;
 using Newtonsoft.Json.Linq;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;

@@ -3,17 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 
-using AdaptorGeneric1;
-
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 
-using SquizzPlatformAPILibrary;
-
-using System.Xml.XPath;
 using Newtonsoft.Json.Linq;
-using System.Security.Authentication;
-using Newtonsoft.Json;
 using System.IO;
 
 namespace AdaptorGeneric1
@@ -28,8 +21,8 @@ namespace AdaptorGeneric1
             ESDocumentStockQuantity returnDocument = new ESDocumentStockQuantity(WebResultConstants.RESULT_ERROR_UNKNOWN,
                                 Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                                              adaptor.CONNECTOR_EXTERNAL_NAME,
-                                                             AdaptorConstants.EXPORT_STOCK_QUANTITY_TYPE_NAME,
-                                                             WebErrorConstants.EXPORT_NO_DATA,
+                                                             "Product Stock Quantity",
+                                                             5,
                                                              ""),
                                 new ESDRecordStockQuantity[0],
                                 null);
@@ -59,21 +52,21 @@ namespace AdaptorGeneric1
                     // 12/3" becomes "AB+12%2f3" and "AB 12/3" respectively. A null key product ID
                     // removes both placeholders. The location never receives the records-per-page
                     // value; the other three do.
-                    string URILocation = dataMapping.sourceURILocation.Replace(AdaptorConstants.QF_OBTAIN_ALL, obtainAll == "Y" ? "Y" : "N")
-                                                                 .Replace(AdaptorConstants.QF_KEY_PRODUCT_ID, HttpUtility.UrlEncode(keyProductID))
+                    string URILocation = dataMapping.sourceURILocation.Replace("{obtainAll}", obtainAll == "Y" ? "Y" : "N")
+                                                                 .Replace("{keyProductID}", HttpUtility.UrlEncode(keyProductID))
                                                                  .Replace("{keyProductIDRaw}", keyProductID);
-                    string contentContainer = dataMapping.sourceContent.Replace(AdaptorConstants.QF_OBTAIN_ALL, obtainAll == "Y" ? "Y" : "N")
-                                                                 .Replace(AdaptorConstants.QF_KEY_PRODUCT_ID, HttpUtility.UrlEncode(keyProductID))
+                    string contentContainer = dataMapping.sourceContent.Replace("{obtainAll}", obtainAll == "Y" ? "Y" : "N")
+                                                                 .Replace("{keyProductID}", HttpUtility.UrlEncode(keyProductID))
                                                                  .Replace("{keyProductIDRaw}", keyProductID)
-                                                                 .Replace(AdaptorConstants.QF_RECORDS_PER_PAGE, dataSource.recordsPerPageCount.ToString());
-                    string rootContainer = dataMapping.sourceTable.Replace(AdaptorConstants.QF_OBTAIN_ALL, obtainAll == "Y" ? "Y" : "N")
-                                                                 .Replace(AdaptorConstants.QF_KEY_PRODUCT_ID, HttpUtility.UrlEncode(keyProductID))
+                                                                 .Replace("{recordsPerPage}", dataSource.recordsPerPageCount.ToString());
+                    string rootContainer = dataMapping.sourceTable.Replace("{obtainAll}", obtainAll == "Y" ? "Y" : "N")
+                                                                 .Replace("{keyProductID}", HttpUtility.UrlEncode(keyProductID))
                                                                  .Replace("{keyProductIDRaw}", keyProductID)
-                                                                 .Replace(AdaptorConstants.QF_RECORDS_PER_PAGE, dataSource.recordsPerPageCount.ToString());
-                    string headerContainer = dataMapping.sourceHeaders.Replace(AdaptorConstants.QF_OBTAIN_ALL, obtainAll == "Y" ? "Y" : "N")
-                                                                 .Replace(AdaptorConstants.QF_KEY_PRODUCT_ID, HttpUtility.UrlEncode(keyProductID))
+                                                                 .Replace("{recordsPerPage}", dataSource.recordsPerPageCount.ToString());
+                    string headerContainer = dataMapping.sourceHeaders.Replace("{obtainAll}", obtainAll == "Y" ? "Y" : "N")
+                                                                 .Replace("{keyProductID}", HttpUtility.UrlEncode(keyProductID))
                                                                  .Replace("{keyProductIDRaw}", keyProductID)
-                                                                 .Replace(AdaptorConstants.QF_RECORDS_PER_PAGE, dataSource.recordsPerPageCount.ToString());
+                                                                 .Replace("{recordsPerPage}", dataSource.recordsPerPageCount.ToString());
 
                     // Stock quantities pass their substituted location, containers and headers
                     // explicitly because these vary with the requested product. The other exports
@@ -83,7 +76,7 @@ namespace AdaptorGeneric1
                                                                                          null,
                                                                                          adaptor,
                                                                                          dataExport,
-                                                                                         AdaptorConstants.EXPORT_STOCK_QUANTITY_TYPE_NAME,
+                                                                                         "Product Stock Quantity",
                                                                                          requestParams,
                                                                                          dataSourceSessionID,
                                                                                          URILocation,
@@ -97,7 +90,7 @@ namespace AdaptorGeneric1
                     // returned.
                     if (processStatus.resultStatus == 1)
                     {
-                        returnConfigs.Add(AdaptorConstants.CONFIG_DATA_FIELDS, generateColumnList(dataExport.exportFieldMap));
+                        returnConfigs.Add("dataFields", generateColumnList(dataExport.exportFieldMap));
 
                         processDocument = true;
                     }
@@ -115,7 +108,7 @@ namespace AdaptorGeneric1
                     // returned.
                     returnDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                             adaptor.CONNECTOR_EXTERNAL_NAME,
-                                            AdaptorConstants.EXPORT_STOCK_QUANTITY_TYPE_NAME,
+                                            "Product Stock Quantity",
                                             4,
                                             exception.Message);
                     returnDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
@@ -126,8 +119,8 @@ namespace AdaptorGeneric1
             {
                 returnDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                         adaptor.CONNECTOR_EXTERNAL_NAME,
-                                        AdaptorConstants.EXPORT_STOCK_QUANTITY_TYPE_NAME,
-                                        WebErrorConstants.EXPORT_INCORRECT_CONFIGURATION,
+                                        "Product Stock Quantity",
+                                        6,
                                         "");
                 returnDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
@@ -144,8 +137,8 @@ namespace AdaptorGeneric1
                 returnDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
                 returnDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                                                       adaptor.CONNECTOR_EXTERNAL_NAME,
-                                                                      AdaptorConstants.EXPORT_STOCK_QUANTITY_TYPE_NAME,
-                                                                      WebErrorConstants.EXPORT_SUCCESS,
+                                                                      "Product Stock Quantity",
+                                                                      1,
                                                                       "");
             }
 
@@ -164,38 +157,38 @@ namespace AdaptorGeneric1
         {
             ESDRecordStockQuantity newRecord = new ESDRecordStockQuantity();
 
-            newRecord.keyProductID = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField(AdaptorConstants.STOCK_QUANTITY_FIELD_KEY_PRODUCT_ID), dataRecord, recordIndex, recordSetIndex, pageNumber);
+            newRecord.keyProductID = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField("keyProductID"), dataRecord, recordIndex, recordSetIndex, pageNumber);
 
             // Quantity fields missing from exportFieldMap are left unset on the record.
             if (!string.IsNullOrWhiteSpace(newRecord.keyProductID) && lastKeyRecordID != newRecord.keyProductID)
             {
                 //Available Quantity
-                if (export.exportFieldMap.ContainsKey(AdaptorConstants.STOCK_QUANTITY_FIELD_QTY_AVAILABLE))
-                { newRecord.qtyAvailable = UtilsDataParserWebServiceJSON.getRecordFieldValueDecimal(export.getDataMappingSourceField(AdaptorConstants.STOCK_QUANTITY_FIELD_QTY_AVAILABLE), dataRecord, recordIndex, 0, recordSetIndex, pageNumber); }
+                if (export.exportFieldMap.ContainsKey("qtyAvailable"))
+                { newRecord.qtyAvailable = UtilsDataParserWebServiceJSON.getRecordFieldValueDecimal(export.getDataMappingSourceField("qtyAvailable"), dataRecord, recordIndex, 0, recordSetIndex, pageNumber); }
 
                 //On Hand Quantity
-                if (export.exportFieldMap.ContainsKey(AdaptorConstants.STOCK_QUANTITY_FIELD_QTY_ON_HAND))
-                { newRecord.qtyOnHand = UtilsDataParserWebServiceJSON.getRecordFieldValueDecimal(export.getDataMappingSourceField(AdaptorConstants.STOCK_QUANTITY_FIELD_QTY_ON_HAND), dataRecord, recordIndex, 0, recordSetIndex, pageNumber); }
+                if (export.exportFieldMap.ContainsKey("qtyOnHand"))
+                { newRecord.qtyOnHand = UtilsDataParserWebServiceJSON.getRecordFieldValueDecimal(export.getDataMappingSourceField("qtyOnHand"), dataRecord, recordIndex, 0, recordSetIndex, pageNumber); }
 
                 //Ordered Quantity
-                if (export.exportFieldMap.ContainsKey(AdaptorConstants.STOCK_QUANTITY_FIELD_QTY_ORDERED))
-                { newRecord.qtyOrdered = UtilsDataParserWebServiceJSON.getRecordFieldValueDecimal(export.getDataMappingSourceField(AdaptorConstants.STOCK_QUANTITY_FIELD_QTY_ORDERED), dataRecord, recordIndex, 0, recordSetIndex, pageNumber); }
+                if (export.exportFieldMap.ContainsKey("qtyOrdered"))
+                { newRecord.qtyOrdered = UtilsDataParserWebServiceJSON.getRecordFieldValueDecimal(export.getDataMappingSourceField("qtyOrdered"), dataRecord, recordIndex, 0, recordSetIndex, pageNumber); }
 
                 //Orderable Quantity
-                if (export.exportFieldMap.ContainsKey(AdaptorConstants.STOCK_QUANTITY_FIELD_QTY_ORDERABLE))
-                { newRecord.qtyOrderable = UtilsDataParserWebServiceJSON.getRecordFieldValueDecimal(export.getDataMappingSourceField(AdaptorConstants.STOCK_QUANTITY_FIELD_QTY_ORDERABLE), dataRecord, recordIndex, 0, recordSetIndex, pageNumber); }
+                if (export.exportFieldMap.ContainsKey("qtyOrderable"))
+                { newRecord.qtyOrderable = UtilsDataParserWebServiceJSON.getRecordFieldValueDecimal(export.getDataMappingSourceField("qtyOrderable"), dataRecord, recordIndex, 0, recordSetIndex, pageNumber); }
 
                 //Backordered Quantity
-                if (export.exportFieldMap.ContainsKey(AdaptorConstants.STOCK_QUANTITY_FIELD_QTY_BACKORDERED))
-                { newRecord.qtyBackordered = UtilsDataParserWebServiceJSON.getRecordFieldValueDecimal(export.getDataMappingSourceField(AdaptorConstants.STOCK_QUANTITY_FIELD_QTY_BACKORDERED), dataRecord, recordIndex, 0, recordSetIndex, pageNumber); }
+                if (export.exportFieldMap.ContainsKey("qtyBackordered"))
+                { newRecord.qtyBackordered = UtilsDataParserWebServiceJSON.getRecordFieldValueDecimal(export.getDataMappingSourceField("qtyBackordered"), dataRecord, recordIndex, 0, recordSetIndex, pageNumber); }
 
                 //Reserved Quantity
-                if (export.exportFieldMap.ContainsKey(AdaptorConstants.STOCK_QUANTITY_FIELD_QTY_RESERVED))
-                { newRecord.qtyReserved = UtilsDataParserWebServiceJSON.getRecordFieldValueDecimal(export.getDataMappingSourceField(AdaptorConstants.STOCK_QUANTITY_FIELD_QTY_RESERVED), dataRecord, recordIndex, 0, recordSetIndex, pageNumber); }
+                if (export.exportFieldMap.ContainsKey("qtyReserved"))
+                { newRecord.qtyReserved = UtilsDataParserWebServiceJSON.getRecordFieldValueDecimal(export.getDataMappingSourceField("qtyReserved"), dataRecord, recordIndex, 0, recordSetIndex, pageNumber); }
 
                 //Consigned Quantity
-                if (export.exportFieldMap.ContainsKey(AdaptorConstants.STOCK_QUANTITY_FIELD_QTY_CONSIGNED))
-                { newRecord.qtyConsigned = UtilsDataParserWebServiceJSON.getRecordFieldValueDecimal(export.getDataMappingSourceField(AdaptorConstants.STOCK_QUANTITY_FIELD_QTY_CONSIGNED), dataRecord, recordIndex, 0, recordSetIndex, pageNumber); }
+                if (export.exportFieldMap.ContainsKey("qtyConsigned"))
+                { newRecord.qtyConsigned = UtilsDataParserWebServiceJSON.getRecordFieldValueDecimal(export.getDataMappingSourceField("qtyConsigned"), dataRecord, recordIndex, 0, recordSetIndex, pageNumber); }
 
                 recordList.Add(newRecord);
                 lastKeyRecordID = newRecord.keyProductID;
@@ -214,8 +207,8 @@ namespace AdaptorGeneric1
             ESDocumentSalesRep returnDocument = new ESDocumentSalesRep(WebResultConstants.RESULT_ERROR_UNKNOWN,
                                 Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                                              adaptor.CONNECTOR_EXTERNAL_NAME,
-                                                             AdaptorConstants.EXPORT_SALES_REP_TYPE_NAME,
-                                                             WebErrorConstants.EXPORT_NO_DATA,
+                                                             "Sales Representative",
+                                                             5,
                                                              ""),
                                 new ESDRecordSalesRep[0],
                                 null);
@@ -235,7 +228,7 @@ namespace AdaptorGeneric1
                                                                                     null,
                                                                                     adaptor,
                                                                                     dataExport,
-                                                                                    AdaptorConstants.EXPORT_SALES_REP_TYPE_NAME,
+                                                                                    "Sales Representative",
                                                                                     requestParams,
                                                                                     dataSourceSessionID);
 
@@ -243,7 +236,7 @@ namespace AdaptorGeneric1
                     // collected records are discarded.
                     if (processStatus.resultStatus == 1)
                     {
-                        returnConfigs.Add(AdaptorConstants.CONFIG_DATA_FIELDS, generateColumnList(dataExport.exportFieldMap));
+                        returnConfigs.Add("dataFields", generateColumnList(dataExport.exportFieldMap));
 
                         processDocument = true;
                     }
@@ -258,7 +251,7 @@ namespace AdaptorGeneric1
                 {
                     returnDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                             adaptor.CONNECTOR_EXTERNAL_NAME,
-                                            AdaptorConstants.EXPORT_SALES_REP_TYPE_NAME,
+                                            "Sales Representative",
                                             4,
                                             exception.Message);
                     returnDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
@@ -269,8 +262,8 @@ namespace AdaptorGeneric1
             {
                 returnDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                         adaptor.CONNECTOR_EXTERNAL_NAME,
-                                        AdaptorConstants.EXPORT_SALES_REP_TYPE_NAME,
-                                        WebErrorConstants.EXPORT_INCORRECT_CONFIGURATION,
+                                        "Sales Representative",
+                                        6,
                                         "");
                 returnDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
@@ -286,8 +279,8 @@ namespace AdaptorGeneric1
                 returnDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
                 returnDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                                                       adaptor.CONNECTOR_EXTERNAL_NAME,
-                                                                      AdaptorConstants.EXPORT_SALES_REP_TYPE_NAME,
-                                                                      WebErrorConstants.EXPORT_SUCCESS,
+                                                                      "Sales Representative",
+                                                                      1,
                                                                       "");
             }
 
@@ -303,26 +296,26 @@ namespace AdaptorGeneric1
         {
             ESDRecordSalesRep newRecord = new ESDRecordSalesRep();
 
-            newRecord.keySalesRepID = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField(AdaptorConstants.SALES_REPRESENTATIVE_FIELD_KEY_SALES_REP_ID), dataRecord, recordIndex, recordSetIndex, pageNumber);
+            newRecord.keySalesRepID = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField("keySalesRepID"), dataRecord, recordIndex, recordSetIndex, pageNumber);
 
             if (!string.IsNullOrWhiteSpace(newRecord.keySalesRepID) && lastKeyRecordID != newRecord.keySalesRepID)
             {
                 //Sales Rep Code
-                if (export.exportFieldMap.ContainsKey(AdaptorConstants.SALES_REPRESENTATIVE_FIELD_SALES_REP_CODE))
-                { newRecord.salesRepCode = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField(AdaptorConstants.SALES_REPRESENTATIVE_FIELD_SALES_REP_CODE), dataRecord, recordIndex, recordSetIndex, pageNumber); }
+                if (export.exportFieldMap.ContainsKey("salesRepCode"))
+                { newRecord.salesRepCode = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField("salesRepCode"), dataRecord, recordIndex, recordSetIndex, pageNumber); }
 
                 //Contact
-                if (export.exportFieldMap.ContainsKey(AdaptorConstants.SALES_REPRESENTATIVE_FIELD_CONTACT))
-                { newRecord.contact = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField(AdaptorConstants.SALES_REPRESENTATIVE_FIELD_CONTACT), dataRecord, recordIndex, recordSetIndex, pageNumber); }
+                if (export.exportFieldMap.ContainsKey("contact"))
+                { newRecord.contact = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField("contact"), dataRecord, recordIndex, recordSetIndex, pageNumber); }
 
                 //Name
-                if (export.exportFieldMap.ContainsKey(AdaptorConstants.SALES_REPRESENTATIVE_FIELD_NAME))
-                { newRecord.name = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField(AdaptorConstants.SALES_REPRESENTATIVE_FIELD_NAME), dataRecord, recordIndex, recordSetIndex, pageNumber); }
+                if (export.exportFieldMap.ContainsKey("name"))
+                { newRecord.name = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField("name"), dataRecord, recordIndex, recordSetIndex, pageNumber); }
 
                 //Individual
-                if (export.exportFieldMap.ContainsKey(AdaptorConstants.SALES_REPRESENTATIVE_FIELD_IS_INDIVIDUAL))
+                if (export.exportFieldMap.ContainsKey("isIndividual"))
                 {
-                    string sourceIsIndividual = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField(AdaptorConstants.SALES_REPRESENTATIVE_FIELD_IS_INDIVIDUAL), dataRecord, recordIndex, recordSetIndex, pageNumber);
+                    string sourceIsIndividual = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField("isIndividual"), dataRecord, recordIndex, recordSetIndex, pageNumber);
 
                     // Only an exact, case-sensitive "Y" marks the rep as an individual. "y",
                     // "Yes", blank or null all give false.
@@ -348,8 +341,8 @@ namespace AdaptorGeneric1
             ESDocumentAlternateCode returnDocument = new ESDocumentAlternateCode(WebResultConstants.RESULT_ERROR_UNKNOWN,
                                 Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                                              adaptor.CONNECTOR_EXTERNAL_NAME,
-                                                             AdaptorConstants.EXPORT_ALT_CODE_TYPE_NAME,
-                                                             WebErrorConstants.EXPORT_NO_DATA,
+                                                             "Product Alternate Code",
+                                                             5,
                                                              "",
                                                              AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME),
                                 null,
@@ -371,13 +364,13 @@ namespace AdaptorGeneric1
                                                                                         null,
                                                                                         adaptor,
                                                                                         dataExport,
-                                                                                        AdaptorConstants.EXPORT_ALT_CODE_TYPE_NAME,
+                                                                                        "Product Alternate Code",
                                                                                         requestParams,
                                                                                         dataSourceSessionID);
 
                     if (processStatus.resultStatus == 1)
                     {
-                        returnConfigs.Add(AdaptorConstants.CONFIG_DATA_FIELDS, generateColumnList(dataExport.exportFieldMap));
+                        returnConfigs.Add("dataFields", generateColumnList(dataExport.exportFieldMap));
 
                         processDocument = true;
                     }
@@ -392,7 +385,7 @@ namespace AdaptorGeneric1
                 {
                     returnDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                             adaptor.CONNECTOR_EXTERNAL_NAME,
-                                            AdaptorConstants.EXPORT_ALT_CODE_TYPE_NAME,
+                                            "Product Alternate Code",
                                             4,
                                             exception.Message);
                     returnDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
@@ -403,8 +396,8 @@ namespace AdaptorGeneric1
             {
                 returnDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                         adaptor.CONNECTOR_EXTERNAL_NAME,
-                                        AdaptorConstants.EXPORT_ALT_CODE_TYPE_NAME,
-                                        WebErrorConstants.EXPORT_INCORRECT_CONFIGURATION,
+                                        "Product Alternate Code",
+                                        6,
                                         "");
                 returnDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
@@ -418,8 +411,8 @@ namespace AdaptorGeneric1
                 returnDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
                 returnDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                                                       adaptor.CONNECTOR_EXTERNAL_NAME,
-                                                                      AdaptorConstants.EXPORT_ALT_CODE_TYPE_NAME,
-                                                                      WebErrorConstants.EXPORT_SUCCESS,
+                                                                      "Product Alternate Code",
+                                                                      1,
                                                                       "");
             }
 
@@ -437,43 +430,43 @@ namespace AdaptorGeneric1
         {
             ESDRecordAlternateCode newRecord = new ESDRecordAlternateCode();
 
-            newRecord.keyProductID = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField(AdaptorConstants.ALT_CODE_FIELD_KEY_PRODUCT_ID), dataRecord, recordIndex, recordSetIndex, pageNumber);
-            newRecord.alternateCode = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField(AdaptorConstants.ALT_CODE_FIELD_ALT_CODE), dataRecord, recordIndex, recordSetIndex, pageNumber);
+            newRecord.keyProductID = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField("keyProductID"), dataRecord, recordIndex, recordSetIndex, pageNumber);
+            newRecord.alternateCode = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField("alternateCode"), dataRecord, recordIndex, recordSetIndex, pageNumber);
 
             // Either key blank drops the record and returns null.
             if (!string.IsNullOrWhiteSpace(newRecord.keyProductID) && !string.IsNullOrWhiteSpace(newRecord.alternateCode))
             {
                 //Is Use Code
-                if (export.exportFieldMap.ContainsKey(AdaptorConstants.ALT_CODE_FIELD_IS_USE_CODE))
+                if (export.exportFieldMap.ContainsKey("isUseCode"))
                 {
-                    newRecord.isUseCode = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField(AdaptorConstants.ALT_CODE_FIELD_IS_USE_CODE), dataRecord, recordIndex, recordSetIndex, pageNumber);
+                    newRecord.isUseCode = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField("isUseCode"), dataRecord, recordIndex, recordSetIndex, pageNumber);
 
-                    // Any value other than AdaptorConstants.YES becomes NO, including null, blank
+                    // Any value other than "Y" becomes "N", including null, blank
                     // or a different case. When the field is not mapped the flag is left unset.
-                    if (newRecord.isUseCode != AdaptorConstants.YES)
+                    if (newRecord.isUseCode != "Y")
                     {
-                        newRecord.isUseCode = AdaptorConstants.NO;
+                        newRecord.isUseCode = "N";
                     }
                 }
 
                 //Is Supplier Code
-                if (export.exportFieldMap.ContainsKey(AdaptorConstants.ALT_CODE_FIELD_IS_SUPPLIER_CODE))
+                if (export.exportFieldMap.ContainsKey("isSupplierCode"))
                 {
-                    newRecord.isSupplierCode = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField(AdaptorConstants.ALT_CODE_FIELD_IS_SUPPLIER_CODE), dataRecord, recordIndex, recordSetIndex, pageNumber);
+                    newRecord.isSupplierCode = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField("isSupplierCode"), dataRecord, recordIndex, recordSetIndex, pageNumber);
 
-                    if (newRecord.isSupplierCode != AdaptorConstants.YES)
+                    if (newRecord.isSupplierCode != "Y")
                     {
-                        newRecord.isSupplierCode = AdaptorConstants.NO;
+                        newRecord.isSupplierCode = "N";
                     }
                 }
 
                 //Key Supplier Account ID
-                if (export.exportFieldMap.ContainsKey(AdaptorConstants.ALT_CODE_FIELD_KEY_SUPPLIER_ACCOUNT_ID))
-                { newRecord.keySupplierAccountID = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField(AdaptorConstants.ALT_CODE_FIELD_KEY_SUPPLIER_ACCOUNT_ID), dataRecord, recordIndex, recordSetIndex, pageNumber); }
+                if (export.exportFieldMap.ContainsKey("keySupplierAccountID"))
+                { newRecord.keySupplierAccountID = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField("keySupplierAccountID"), dataRecord, recordIndex, recordSetIndex, pageNumber); }
 
                 //Key Customer Account ID
-                if (export.exportFieldMap.ContainsKey(AdaptorConstants.ALT_CODE_FIELD_KEY_CUSTOMER_ACCOUNT_ID))
-                { newRecord.keyCustomerAccountID = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField(AdaptorConstants.ALT_CODE_FIELD_KEY_CUSTOMER_ACCOUNT_ID), dataRecord, recordIndex, recordSetIndex, pageNumber); }
+                if (export.exportFieldMap.ContainsKey("keyCustomerAccountID"))
+                { newRecord.keyCustomerAccountID = UtilsDataParserWebServiceJSON.getRecordFieldValueString(export.getDataMappingSourceField("keyCustomerAccountID"), dataRecord, recordIndex, recordSetIndex, pageNumber); }
 
                 recordList.Add(newRecord);
                 lastKeyRecordID = newRecord.keyProductID;
@@ -500,8 +493,8 @@ namespace AdaptorGeneric1
             ESDocumentImage returnDocument = new ESDocumentImage(WebResultConstants.RESULT_ERROR_UNKNOWN,
                                 Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                                              adaptor.CONNECTOR_EXTERNAL_NAME,
-                                                             AdaptorConstants.EXPORT_IMAGE_TYPE_NAME,
-                                                             WebErrorConstants.EXPORT_NO_DATA,
+                                                             "Product Image",
+                                                             5,
                                                              "",
                                                              AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME),
                                 null,
@@ -523,7 +516,7 @@ namespace AdaptorGeneric1
                                                                                  null,
                                                                                  adaptor,
                                                                                  dataExport,
-                                                                                 AdaptorConstants.EXPORT_IMAGE_TYPE_NAME,
+                                                                                 "Product Image",
                                                                                  requestParams,
                                                                                  dataSourceSessionID);
 
@@ -571,8 +564,8 @@ namespace AdaptorGeneric1
                                     recordsList.Remove(imageRecord);
                                     Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                                                 adaptor.CONNECTOR_EXTERNAL_NAME,
-                                                                AdaptorConstants.EXPORT_IMAGE_TYPE_NAME,
-                                                                WebErrorConstants.EXPORT_CHECK_IMAGE_EXISTS,
+                                                                "Product Image",
+                                                                7,
                                                                 "Key Image ID: " + imageRecord.keyImageID + " File Path: " + imageRecord.imageFullFilePath,
                                                                 AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME);
                                 }
@@ -581,7 +574,7 @@ namespace AdaptorGeneric1
                         // Renames the mapped "filePath" column to the record property that now
                         // holds the resolved path. The replace is case-sensitive and applies to
                         // every occurrence of that substring in the column list.
-                        returnConfigs.Add(AdaptorConstants.CONFIG_DATA_FIELDS, generateColumnList(dataExport.exportFieldMap).Replace("filePath", "imageFullFilePath"));
+                        returnConfigs.Add("dataFields", generateColumnList(dataExport.exportFieldMap).Replace("filePath", "imageFullFilePath"));
 
                         processDocument = true;
                     }
@@ -596,7 +589,7 @@ namespace AdaptorGeneric1
                 {
                     returnDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                             adaptor.CONNECTOR_EXTERNAL_NAME,
-                                            AdaptorConstants.EXPORT_IMAGE_TYPE_NAME,
+                                            "Product Image",
                                             4,
                                             exception.Message);
                     returnDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
@@ -607,8 +600,8 @@ namespace AdaptorGeneric1
             {
                 returnDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                         adaptor.CONNECTOR_EXTERNAL_NAME,
-                                        AdaptorConstants.EXPORT_IMAGE_TYPE_NAME,
-                                        WebErrorConstants.EXPORT_INCORRECT_CONFIGURATION,
+                                        "Product Image",
+                                        6,
                                         "");
                 returnDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
@@ -622,8 +615,8 @@ namespace AdaptorGeneric1
                 returnDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
                 returnDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                                                       adaptor.CONNECTOR_EXTERNAL_NAME,
-                                                                      AdaptorConstants.EXPORT_IMAGE_TYPE_NAME,
-                                                                      WebErrorConstants.EXPORT_SUCCESS,
+                                                                      "Product Image",
+                                                                      1,
                                                                       "");
             }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Forms;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 using Newtonsoft.Json.Linq;
@@ -19,7 +18,7 @@ namespace AdaptorGeneric1
         {
             // This starts as an unknown-error, no-data result and is returned as it is only if no
             // later branch replaces it.
-            ESDocumentLocation esDocument = new ESDocumentLocation(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location", Adaptor.DATA_EXPORT_MESSAGE_CONSTANT_NO_DATA_FOUND), new ESDRecordLocation[0], null);
+            ESDocumentLocation esDocument = new ESDocumentLocation(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location", 5, ""), new ESDRecordLocation[0], null);
             List<ESDRecordLocation> esLists = new List<ESDRecordLocation>();
             Dictionary<string, List<ESDRecordStockQuantity>> locationProductsDictionary = new Dictionary<string, List<ESDRecordStockQuantity>>();
             Dictionary<string, List<ESDRecordAttributeValue>> locationAttributesDictionary = new Dictionary<string, List<ESDRecordAttributeValue>>();
@@ -31,12 +30,12 @@ namespace AdaptorGeneric1
             JObject requestParams = new JObject();
             // Only a JSON web service data source with a non-empty built query is processed.
             // Anything else falls through to the incorrect-configuration result.
-            if (locationExport != null && locationExport.adaptorDataSource != null && locationExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && locationExport.builtDataQuery.Length > 0)
+            if (locationExport != null && locationExport.adaptorDataSource != null && locationExport.adaptorDataSource.dataSourceTypeID == 5 && locationExport.builtDataQuery.Length > 0)
             {
                 try
                 {
                     //REQUEST location products FULL LIST
-                    if (locationProductExport != null && locationProductExport.adaptorDataSource != null && locationProductExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && locationProductExport.exportFieldMap.ContainsKey(AdaptorDataMapping.DATA_KEY_NAME_KEY_LOCATION_ID) && locationProductExport.exportFieldMap.ContainsKey(AdaptorDataMapping.DATA_KEY_NAME_KEY_PRODUCT_ID))
+                    if (locationProductExport != null && locationProductExport.adaptorDataSource != null && locationProductExport.adaptorDataSource.dataSourceTypeID == 5 && locationProductExport.exportFieldMap.ContainsKey(AdaptorDataMapping.DATA_KEY_NAME_KEY_LOCATION_ID) && locationProductExport.exportFieldMap.ContainsKey(AdaptorDataMapping.DATA_KEY_NAME_KEY_PRODUCT_ID))
                     {
                         // Stock and attributes are fetched in full before the locations so the
                         // joins below can look them up by location ID. A non-success result stops
@@ -53,7 +52,7 @@ namespace AdaptorGeneric1
                     }
 
                     //REQUEST location attributes FULL LIST
-                    if (locationAttributeExport != null && locationAttributeExport.adaptorDataSource != null && locationAttributeExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && locationAttributeExport.exportFieldMap.ContainsKey(AdaptorDataMapping.DATA_KEY_NAME_KEY_LOCATION_ID) && locationAttributeExport.exportFieldMap.ContainsKey(AdaptorDataMapping.DATA_KEY_NAME_KEY_ATTRIBUTE_PROFILE_ID))
+                    if (locationAttributeExport != null && locationAttributeExport.adaptorDataSource != null && locationAttributeExport.adaptorDataSource.dataSourceTypeID == 5 && locationAttributeExport.exportFieldMap.ContainsKey(AdaptorDataMapping.DATA_KEY_NAME_KEY_LOCATION_ID) && locationAttributeExport.exportFieldMap.ContainsKey(AdaptorDataMapping.DATA_KEY_NAME_KEY_ATTRIBUTE_PROFILE_ID))
                     {
                         // If both sub-requests fail, this status and message overwrite the ones
                         // set from the stock request.
@@ -113,13 +112,13 @@ namespace AdaptorGeneric1
                 {
                     // Any exception from the requests or joins, including field parsing, ends here
                     // and replaces the status with a data-source processing error.
-                    esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location", Adaptor.DATA_EXPORT_MESSAGE_CONSTANT_PROCESSING_ERROR, e.Message);
+                    esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location", 4, e.Message);
                     esDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
             }
             else
             {
-                esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location", Adaptor.DATA_EXPORT_MESSAGE_CONSTANT_EXPORT_NOT_FOUND);
+                esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location", 6, "");
                 esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
@@ -133,7 +132,7 @@ namespace AdaptorGeneric1
                 esDocument.dataRecords = esLists.ToArray();
                 esDocument.configs = configs;
                 esDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
-                esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location", Adaptor.DATA_EXPORT_MESSAGE_CONSTANT_SUCCESS);
+                esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location", 1, "");
             }
 
             return esDocument;
@@ -393,7 +392,7 @@ namespace AdaptorGeneric1
         /// </summary>
         public static ESDocumentLocationContact getLocationContacts(AdaptorGeneric1 adaptor, AdaptorDataMapping dataExport, string dataSourceSessionID)
         {
-            ESDocumentLocationContact esDocument = new ESDocumentLocationContact(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Contacts", Adaptor.DATA_EXPORT_MESSAGE_CONSTANT_NO_DATA_FOUND), new ESDRecordContact[0], null);
+            ESDocumentLocationContact esDocument = new ESDocumentLocationContact(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Contacts", 5, ""), new ESDRecordContact[0], null);
             AdaptorDataMapping locationContactExport = dataExport;
             List<ESDRecordContact> esLists = new List<ESDRecordContact>();
             Dictionary<string, string> configs = new Dictionary<string, string>();
@@ -421,13 +420,13 @@ namespace AdaptorGeneric1
                 }
                 catch (Exception e)
                 {
-                    esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Contacts", Adaptor.DATA_EXPORT_MESSAGE_CONSTANT_PROCESSING_ERROR, e.Message);
+                    esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Contacts", 4, e.Message);
                     esDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
             }
             else
             {
-                esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Contacts", Adaptor.DATA_EXPORT_MESSAGE_CONSTANT_EXPORT_NOT_FOUND);
+                esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Contacts", 6, "");
                 esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
@@ -439,7 +438,7 @@ namespace AdaptorGeneric1
                 esDocument.dataRecords = esLists.ToArray();
                 esDocument.configs = configs;
                 esDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
-                esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Contacts", Adaptor.DATA_EXPORT_MESSAGE_CONSTANT_SUCCESS);
+                esDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Location Contacts", 1, "");
             }
 
             return esDocument;

@@ -4,8 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Web;
-using System.Xml;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -149,7 +147,7 @@ namespace AdaptorGeneric1
 						if (esRecordPurchasesOrder.lines[lineIndexLine].lineType.ToUpper() != "TEXT" &&
 							orderPurchaseImportLine != null &&
 							orderPurchaseImportLine.adaptorDataSource != null &&
-							orderPurchaseImportLine.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
+							orderPurchaseImportLine.adaptorDataSource.dataSourceTypeID == 5 &&
 							orderPurchaseImportLine.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID
 						)
 						{
@@ -162,7 +160,7 @@ namespace AdaptorGeneric1
 							// placeholder is replaced by an empty string.
 							if (orderPurchaseImportLineTax != null &&
 								orderPurchaseImportLineTax.adaptorDataSource != null &&
-								orderPurchaseImportLineTax.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
+								orderPurchaseImportLineTax.adaptorDataSource.dataSourceTypeID == 5 &&
 								orderPurchaseImportLineTax.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID)
 							{
 								// Both tax counters restart for each line, so tax numbering counts
@@ -191,7 +189,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"keyPurchaseOrderID",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -201,7 +199,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"keyPurchaseOrderLineID",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -211,7 +209,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"keyTaxcodeID",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -221,7 +219,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"taxcode",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -231,7 +229,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"taxcodeLabel",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -241,7 +239,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"taxRate",
-										DATA_CONTENT_TYPE_DECIMAL,
+										DATA_FIELD_TYPE_DECIMAL,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -251,7 +249,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"language",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -261,7 +259,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"quantity",
-										DATA_CONTENT_TYPE_DECIMAL,
+										DATA_FIELD_TYPE_DECIMAL,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -271,7 +269,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"priceTax",
-										DATA_CONTENT_TYPE_DECIMAL,
+										DATA_FIELD_TYPE_DECIMAL,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -281,7 +279,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"priceTotalTax",
-										DATA_CONTENT_TYPE_DECIMAL,
+										DATA_FIELD_TYPE_DECIMAL,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -291,7 +289,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"internalID",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -339,7 +337,7 @@ namespace AdaptorGeneric1
 							// the line template takes them whole through {productDeliveries}.
 							if (orderPurchaseImportProductDelivery != null &&
 								orderPurchaseImportProductDelivery.adaptorDataSource != null &&
-								orderPurchaseImportProductDelivery.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
+								orderPurchaseImportProductDelivery.adaptorDataSource.dataSourceTypeID == 5 &&
 								orderPurchaseImportProductDelivery.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID)
 							{
 								// Delivery counters restart per line; lineNumber and lineIndex
@@ -367,7 +365,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"keyPurchaseOrderID",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -377,7 +375,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"keyPurchaseOrderLineID",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -387,7 +385,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"quantity",
-										DATA_CONTENT_TYPE_DECIMAL,
+										DATA_FIELD_TYPE_DECIMAL,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -397,7 +395,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"deliveryDate",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -407,7 +405,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"invoiceCode",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -417,7 +415,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"invoiceLineCode",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -427,7 +425,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"deliveryCode",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -437,7 +435,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"deliveryLineCode",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -447,7 +445,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"internalID",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -490,7 +488,7 @@ namespace AdaptorGeneric1
 							// its values.
 							if (orderPurchaseImportLineAttributeProfile != null &&
 								orderPurchaseImportLineAttributeProfile.adaptorDataSource != null &&
-								orderPurchaseImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
+								orderPurchaseImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == 5 &&
 								orderPurchaseImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID
 							)
 							{
@@ -506,7 +504,7 @@ namespace AdaptorGeneric1
 									String importSerializedPurchaseOrderLineAttributeValue = "";
 									if (orderPurchaseImportLineAttribute != null &&
 										orderPurchaseImportLineAttribute.adaptorDataSource != null &&
-										orderPurchaseImportLineAttribute.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
+										orderPurchaseImportLineAttribute.adaptorDataSource.dataSourceTypeID == 5 &&
 										orderPurchaseImportLineAttribute.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID
 									)
 									{
@@ -543,7 +541,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"keyPurchaseOrderID",
-												DATA_CONTENT_TYPE_STRING,
+												DATA_FIELD_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -553,7 +551,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"keyPurchaseOrderLineID",
-												DATA_CONTENT_TYPE_STRING,
+												DATA_FIELD_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -563,7 +561,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"keyAttributeProfileID",
-												DATA_CONTENT_TYPE_STRING,
+												DATA_FIELD_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -573,7 +571,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"keyPurchaseOrderLineAttributeProfileID",
-												DATA_CONTENT_TYPE_STRING,
+												DATA_FIELD_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -583,7 +581,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"keyAttributeID",
-												DATA_CONTENT_TYPE_STRING,
+												DATA_FIELD_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -593,7 +591,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"attributeCode",
-												DATA_CONTENT_TYPE_STRING,
+												DATA_FIELD_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -603,7 +601,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"attributeName",
-												DATA_CONTENT_TYPE_STRING,
+												DATA_FIELD_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -613,7 +611,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"attributeValue",
-												DATA_CONTENT_TYPE_STRING,
+												DATA_FIELD_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -623,7 +621,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"internalID",
-												DATA_CONTENT_TYPE_STRING,
+												DATA_FIELD_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -674,7 +672,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"keyPurchaseOrderID",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineAttributeProfile,
 										orderPurchaseImportLineAttributeProfile,
@@ -684,7 +682,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"keyPurchaseOrderLineID",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineAttributeProfile,
 										orderPurchaseImportLineAttributeProfile,
@@ -694,7 +692,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"keyAttributeProfileID",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineAttributeProfile,
 										orderPurchaseImportLineAttributeProfile,
@@ -704,7 +702,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"profileCode",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineAttributeProfile,
 										orderPurchaseImportLineAttributeProfile,
@@ -714,7 +712,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"profileName",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineAttributeProfile,
 										orderPurchaseImportLineAttributeProfile,
@@ -724,7 +722,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"internalID",
-										DATA_CONTENT_TYPE_STRING,
+										DATA_FIELD_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineAttributeProfile,
 										orderPurchaseImportLineAttributeProfile,
@@ -779,7 +777,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyPurchaseOrderID",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -789,7 +787,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"lineType",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -799,7 +797,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderLineCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -809,7 +807,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderLineNumber",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -819,7 +817,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"locationCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -829,7 +827,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"locationName",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -839,7 +837,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyLocationID",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -849,7 +847,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"UNSPSC",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -859,7 +857,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"language",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -869,7 +867,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"quantity",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -879,7 +877,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceExTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -889,7 +887,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceIncTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -899,7 +897,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -909,7 +907,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceUndiscountedExTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -919,7 +917,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceUndiscountedIncTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -929,7 +927,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceUndiscountedTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -939,7 +937,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalExTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -949,7 +947,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalIncTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -959,7 +957,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -969,7 +967,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalUndiscountedExTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -979,7 +977,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalUndiscountedIncTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -989,7 +987,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalUndiscountedTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -999,7 +997,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"isPriceFree",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1009,7 +1007,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"entitySetPrice",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1019,7 +1017,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keySellUnitID",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1029,7 +1027,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"sellUnitBaseQuantity",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1039,7 +1037,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"unitName",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1049,7 +1047,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceReferenceCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1059,7 +1057,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceReferenceType",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1069,7 +1067,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"isKitted",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1079,7 +1077,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"kittedProductSetPrice",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1089,7 +1087,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"isReserved",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1099,7 +1097,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyProductID",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1109,7 +1107,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"productCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1119,7 +1117,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"productName",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1129,7 +1127,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"productDescription",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1139,7 +1137,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderProductCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1149,7 +1147,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"width",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1159,7 +1157,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"height",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1169,7 +1167,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"depth",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1179,7 +1177,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"volume",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1189,7 +1187,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"weight",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1199,7 +1197,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"widthUnitMeasureCode",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"0",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1209,7 +1207,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"heightUnitMeasureCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1219,7 +1217,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"depthUnitMeasureCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1229,7 +1227,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"volumeUnitMeasureCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1239,7 +1237,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"weightUnitMeasureCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1249,7 +1247,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyDownloadID",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1259,7 +1257,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"downloadCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1269,7 +1267,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"downloadName",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1279,7 +1277,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"downloadDescription",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1289,7 +1287,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderDownloadCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1299,7 +1297,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyLabourID",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1309,7 +1307,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"labourCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1319,7 +1317,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"labourName",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1329,7 +1327,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"labourDescription",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1339,7 +1337,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderLabourCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1349,7 +1347,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"supplierItemCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon, orderPurchaseImportLine,
 								purchaseOrderLine,
@@ -1358,7 +1356,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"internalID",
-								DATA_CONTENT_TYPE_INT,
+								DATA_FIELD_TYPE_INT,
 								"0",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1417,7 +1415,7 @@ namespace AdaptorGeneric1
 						if (esRecordPurchasesOrder.lines[lineIndexLine].lineType.ToUpper() == "TEXT" &&
 							orderPurchaseImportLineText != null &&
 							orderPurchaseImportLineText.adaptorDataSource != null &&
-							orderPurchaseImportLineText.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
+							orderPurchaseImportLineText.adaptorDataSource.dataSourceTypeID == 5 &&
 							orderPurchaseImportLineText.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID
 						)
 						{
@@ -1432,7 +1430,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyPurchaseOrderID",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1442,7 +1440,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"lineType",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1452,7 +1450,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderLineCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1462,7 +1460,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderLineNumber",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1472,7 +1470,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"locationCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1482,7 +1480,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"locationName",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1492,7 +1490,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyLocationID",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1502,7 +1500,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"UNSPSC",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1512,7 +1510,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"language",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1522,7 +1520,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"quantity",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1532,7 +1530,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceExTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1542,7 +1540,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceIncTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1552,7 +1550,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1562,7 +1560,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceUndiscountedExTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1572,7 +1570,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceUndiscountedIncTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1582,7 +1580,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceUndiscountedTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1592,7 +1590,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalExTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1602,7 +1600,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalIncTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1612,7 +1610,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1622,7 +1620,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalUndiscountedExTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1632,7 +1630,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalUndiscountedIncTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1641,7 +1639,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalUndiscountedTax",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1651,7 +1649,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"isPriceFree",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1661,7 +1659,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"entitySetPrice",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1671,7 +1669,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keySellUnitID",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1681,7 +1679,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"sellUnitBaseQuantity",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1691,7 +1689,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"unitName",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1700,7 +1698,7 @@ namespace AdaptorGeneric1
 							);
 
 							addDataRecordFieldToImportFieldList("priceReferenceCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1710,7 +1708,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceReferenceType",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1720,7 +1718,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"isKitted",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1730,7 +1728,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"kittedProductSetPrice",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1740,7 +1738,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"isReserved",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1750,7 +1748,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyProductID",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1760,7 +1758,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"productCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1770,7 +1768,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"productName",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1780,7 +1778,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"productDescription",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1790,7 +1788,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderProductCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1800,7 +1798,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"width",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1810,7 +1808,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"height",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1820,7 +1818,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"depth",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1830,7 +1828,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"volume",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1840,7 +1838,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"weight",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1850,7 +1848,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"widthUnitMeasureCode",
-								DATA_CONTENT_TYPE_DECIMAL,
+								DATA_FIELD_TYPE_DECIMAL,
 								"0",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1860,7 +1858,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"heightUnitMeasureCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1870,7 +1868,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"depthUnitMeasureCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1880,7 +1878,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"volumeUnitMeasureCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1890,7 +1888,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"weightUnitMeasureCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1900,7 +1898,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyDownloadID",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1910,7 +1908,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"downloadCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1920,7 +1918,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"downloadName",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1930,7 +1928,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"downloadDescription",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1940,7 +1938,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderDownloadCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1950,7 +1948,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyLabourID",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1960,7 +1958,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"labourCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1970,7 +1968,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"labourName",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1980,7 +1978,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"labourDescription",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1990,7 +1988,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderLabourCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -2000,7 +1998,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"textDescription",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -2010,7 +2008,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"supplierItemCode",
-								DATA_CONTENT_TYPE_STRING,
+								DATA_FIELD_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -2020,7 +2018,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"internalID",
-								DATA_CONTENT_TYPE_INT,
+								DATA_FIELD_TYPE_INT,
 								"0",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -2067,7 +2065,7 @@ namespace AdaptorGeneric1
 
 				if (orderPurchaseImportSurcharge != null &&
 					orderPurchaseImportSurcharge.adaptorDataSource != null &&
-					orderPurchaseImportSurcharge.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
+					orderPurchaseImportSurcharge.adaptorDataSource.dataSourceTypeID == 5 &&
 					orderPurchaseImportSurcharge.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID
 				)
 				{
@@ -2094,7 +2092,7 @@ namespace AdaptorGeneric1
 						String importSerializedPurchaseOrderSurchargeTax = "";
 						if (orderPurchaseImportSurchargeTax != null &&
 							orderPurchaseImportSurchargeTax.adaptorDataSource != null &&
-							orderPurchaseImportSurchargeTax.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
+							orderPurchaseImportSurchargeTax.adaptorDataSource.dataSourceTypeID == 5 &&
 							orderPurchaseImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID
 						)
 						{
@@ -2126,7 +2124,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"keyPurchaseOrderID",
-									DATA_CONTENT_TYPE_STRING,
+									DATA_FIELD_TYPE_STRING,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2136,7 +2134,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"keySurchargeID",
-									DATA_CONTENT_TYPE_STRING,
+									DATA_FIELD_TYPE_STRING,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2146,7 +2144,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"keyTaxcodeID",
-									DATA_CONTENT_TYPE_STRING,
+									DATA_FIELD_TYPE_STRING,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2156,7 +2154,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"taxcode",
-									DATA_CONTENT_TYPE_STRING,
+									DATA_FIELD_TYPE_STRING,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2166,7 +2164,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"taxcodeLabel",
-									DATA_CONTENT_TYPE_STRING,
+									DATA_FIELD_TYPE_STRING,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2176,7 +2174,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"taxRate",
-									DATA_CONTENT_TYPE_DECIMAL,
+									DATA_FIELD_TYPE_DECIMAL,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2186,7 +2184,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"language",
-									DATA_CONTENT_TYPE_STRING,
+									DATA_FIELD_TYPE_STRING,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2196,7 +2194,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"quantity",
-									DATA_CONTENT_TYPE_DECIMAL,
+									DATA_FIELD_TYPE_DECIMAL,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2206,7 +2204,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"priceTax",
-									DATA_CONTENT_TYPE_DECIMAL,
+									DATA_FIELD_TYPE_DECIMAL,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2216,7 +2214,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"priceTotalTax",
-									DATA_CONTENT_TYPE_DECIMAL,
+									DATA_FIELD_TYPE_DECIMAL,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2226,7 +2224,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"internalID",
-									DATA_CONTENT_TYPE_STRING,
+									DATA_FIELD_TYPE_STRING,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2272,7 +2270,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"keyPurchaseOrderID",
-							DATA_CONTENT_TYPE_STRING,
+							DATA_FIELD_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2282,7 +2280,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"keySurchargeID",
-							DATA_CONTENT_TYPE_STRING,
+							DATA_FIELD_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2292,7 +2290,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"surchargeCode",
-							DATA_CONTENT_TYPE_STRING,
+							DATA_FIELD_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2302,7 +2300,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"surchargeLabel",
-							DATA_CONTENT_TYPE_STRING,
+							DATA_FIELD_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2312,7 +2310,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"surchargeDescription",
-							DATA_CONTENT_TYPE_STRING,
+							DATA_FIELD_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2322,7 +2320,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"language",
-							DATA_CONTENT_TYPE_STRING,
+							DATA_FIELD_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2332,7 +2330,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"priceExTax",
-							DATA_CONTENT_TYPE_DECIMAL,
+							DATA_FIELD_TYPE_DECIMAL,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2342,7 +2340,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"priceIncTax",
-							DATA_CONTENT_TYPE_DECIMAL,
+							DATA_FIELD_TYPE_DECIMAL,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2352,7 +2350,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"priceTax",
-							DATA_CONTENT_TYPE_DECIMAL,
+							DATA_FIELD_TYPE_DECIMAL,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2362,7 +2360,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"priceUndiscountedExTax",
-							DATA_CONTENT_TYPE_DECIMAL,
+							DATA_FIELD_TYPE_DECIMAL,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2372,7 +2370,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"priceUndiscountedIncTax",
-							DATA_CONTENT_TYPE_DECIMAL,
+							DATA_FIELD_TYPE_DECIMAL,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2382,7 +2380,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"priceUndiscountedTax",
-							DATA_CONTENT_TYPE_DECIMAL,
+							DATA_FIELD_TYPE_DECIMAL,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2392,7 +2390,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"surchargeLineNumber",
-							DATA_CONTENT_TYPE_STRING,
+							DATA_FIELD_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2402,7 +2400,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"internalID",
-							DATA_CONTENT_TYPE_INT,
+							DATA_FIELD_TYPE_INT,
 							"0",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2453,7 +2451,7 @@ namespace AdaptorGeneric1
 				 */
 				if (orderPurchaseImportPayment != null &&
 					orderPurchaseImportPayment.adaptorDataSource != null &&
-					orderPurchaseImportPayment.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
+					orderPurchaseImportPayment.adaptorDataSource.dataSourceTypeID == 5 &&
 					orderPurchaseImportPayment.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID
 				)
 				{
@@ -2486,7 +2484,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"keyPurchaseOrderID",
-							DATA_CONTENT_TYPE_STRING,
+							DATA_FIELD_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportPayment,
@@ -2496,7 +2494,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"paymentMethod",
-							DATA_CONTENT_TYPE_STRING,
+							DATA_FIELD_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportPayment,
@@ -2506,7 +2504,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"paymentAmount",
-							DATA_CONTENT_TYPE_DECIMAL,
+							DATA_FIELD_TYPE_DECIMAL,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportPayment,
@@ -2516,7 +2514,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"paymentReceipt",
-							DATA_CONTENT_TYPE_STRING,
+							DATA_FIELD_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportPayment,
@@ -2526,7 +2524,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"paymentProprietaryCode",
-							DATA_CONTENT_TYPE_STRING,
+							DATA_FIELD_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportPayment,
@@ -2536,7 +2534,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"internalID",
-							DATA_CONTENT_TYPE_INT,
+							DATA_FIELD_TYPE_INT,
 							"0",
 							ref importFieldsCommon,
 							orderPurchaseImportPayment,
@@ -2589,7 +2587,7 @@ namespace AdaptorGeneric1
 				// pass that left entries behind would have them fill the order template first.
 				addDataRecordFieldToImportFieldList(
 					"internalID",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2598,7 +2596,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"keyPurchaseOrderID",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2607,7 +2605,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"purchaseOrderCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2616,7 +2614,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"purchaseOrderNumber",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2625,7 +2623,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"keySupplierAccountID",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2634,7 +2632,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"supplierAccountCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2643,7 +2641,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"supplierAccountName",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2652,7 +2650,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"sentDate",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2661,7 +2659,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"processedDate",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2670,7 +2668,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"dispatchedDate",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2679,7 +2677,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"receivedDate",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2688,7 +2686,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"modifiedDate",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2697,7 +2695,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"createdDate",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2706,7 +2704,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"eCommerceUserID",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2715,7 +2713,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"eCommerceSystemID",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2724,7 +2722,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"eCommerceUserName",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2733,7 +2731,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"keyPurchaserID",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2742,7 +2740,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"purchaserCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2751,7 +2749,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"purchaserName",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2760,7 +2758,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"purchaserIndividual",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2769,7 +2767,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"supplierEntity",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2778,7 +2776,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"supplierPersonName",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2787,7 +2785,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"supplierOrgName",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2796,7 +2794,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"supplierAuthorityNumbers",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport, 
@@ -2805,7 +2803,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"supplierAuthorityNumberLabels",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2814,7 +2812,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"supplierAuthorityNumberTypes",
-					DATA_CONTENT_TYPE_INT,
+					DATA_FIELD_TYPE_INT,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2823,7 +2821,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"currencyISOCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2832,7 +2830,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"keyPaymentTypeID",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2841,7 +2839,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"paymentStatus",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2850,7 +2848,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"paymentMethod",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2859,7 +2857,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"paymentProprietaryCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2868,7 +2866,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"paymentReceipt",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2877,7 +2875,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"paymentAmount",
-					DATA_CONTENT_TYPE_DECIMAL,
+					DATA_FIELD_TYPE_DECIMAL,
 					"0",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2886,7 +2884,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"salesOrderNumber",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2895,7 +2893,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"purchaserSystemID",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2904,7 +2902,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"purchaserSystemName",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2913,7 +2911,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"purchaserSystemCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2922,7 +2920,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"sellerSystemID",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2931,7 +2929,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"sellerSystemName",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2940,7 +2938,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"sellerSystemCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2949,7 +2947,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"invoiceNumbers",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2958,7 +2956,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryDescription",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2967,7 +2965,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryContact",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2976,7 +2974,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryOrgName",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2985,7 +2983,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryEmail",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2994,7 +2992,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryPhone",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3003,7 +3001,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryFax",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3012,7 +3010,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryAddress1",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3021,7 +3019,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryAddress2",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3030,7 +3028,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryAddress3",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3039,7 +3037,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryPostcode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3048,7 +3046,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryRegionName",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3057,7 +3055,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryCountryName",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3066,7 +3064,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryCountryCodeISO2",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3075,7 +3073,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryCountryCodeISO3",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3084,7 +3082,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryPurchaseOrderCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3093,7 +3091,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingDescription",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3102,7 +3100,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingContact",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3111,7 +3109,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingOrgName",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3120,7 +3118,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingEmail",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3129,7 +3127,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingPhone",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3138,7 +3136,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingFax",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3147,7 +3145,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingAddress1",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3156,7 +3154,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingAddress2",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3165,7 +3163,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingAddress3",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3174,7 +3172,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingPostcode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3183,7 +3181,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingRegionName",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3192,7 +3190,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingCountryName",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3201,7 +3199,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingCountryCodeISO2",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3210,7 +3208,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingCountryCodeISO3",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3219,7 +3217,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"email",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3228,7 +3226,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalLines",
-					DATA_CONTENT_TYPE_INT,
+					DATA_FIELD_TYPE_INT,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3237,7 +3235,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalProducts",
-					DATA_CONTENT_TYPE_INT,
+					DATA_FIELD_TYPE_INT,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3246,7 +3244,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalLabour",
-					DATA_CONTENT_TYPE_INT,
+					DATA_FIELD_TYPE_INT,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3255,7 +3253,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalDownloads",
-					DATA_CONTENT_TYPE_INT,
+					DATA_FIELD_TYPE_INT,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3264,7 +3262,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalPriceExTax",
-					DATA_CONTENT_TYPE_DECIMAL,
+					DATA_FIELD_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3273,7 +3271,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalPriceIncTax",
-					DATA_CONTENT_TYPE_DECIMAL,
+					DATA_FIELD_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3282,7 +3280,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalTax",
-					DATA_CONTENT_TYPE_DECIMAL,
+					DATA_FIELD_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3291,7 +3289,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalWeight",
-					DATA_CONTENT_TYPE_DECIMAL,
+					DATA_FIELD_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3300,7 +3298,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalVolume",
-					DATA_CONTENT_TYPE_DECIMAL,
+					DATA_FIELD_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3309,7 +3307,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalSurchargeItems",
-					DATA_CONTENT_TYPE_DECIMAL,
+					DATA_FIELD_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3318,7 +3316,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalSurchargeExTax",
-					DATA_CONTENT_TYPE_DECIMAL,
+					DATA_FIELD_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3327,7 +3325,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalSurchargeIncTax",
-					DATA_CONTENT_TYPE_DECIMAL,
+					DATA_FIELD_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3336,7 +3334,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalSurchargeTax",
-					DATA_CONTENT_TYPE_DECIMAL,
+					DATA_FIELD_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3345,7 +3343,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalPriceUndiscountedExTax",
-					DATA_CONTENT_TYPE_DECIMAL,
+					DATA_FIELD_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3354,7 +3352,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalPriceUndiscountedIncTax",
-					DATA_CONTENT_TYPE_DECIMAL,
+					DATA_FIELD_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3363,7 +3361,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalPriceUndiscountedTax",
-					DATA_CONTENT_TYPE_DECIMAL,
+					DATA_FIELD_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3372,7 +3370,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"instructions",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3381,7 +3379,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"freightCarrierCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3390,7 +3388,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"freightCarrierName",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3399,7 +3397,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"freightSystemRefCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3408,7 +3406,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"freightCarrierConsignCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3417,7 +3415,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"freightCarrierTrackingCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3426,7 +3424,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"freightCarrierServiceCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3435,7 +3433,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"freightCarrierAccountCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3444,7 +3442,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"isDropship",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3453,7 +3451,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"keyLocationID",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3462,7 +3460,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"locationCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3471,7 +3469,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"locationName",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3480,7 +3478,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"isMultiLocation",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3489,7 +3487,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"externalKeyLocationID",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3498,7 +3496,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"externalLocationCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3507,7 +3505,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"externalLocationName",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3516,7 +3514,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"shippingMethod",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3525,7 +3523,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"accountDiscountRate",
-					DATA_CONTENT_TYPE_DECIMAL,
+					DATA_FIELD_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3534,7 +3532,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"accountTerritory",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3543,7 +3541,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"isProductsDelivered",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3552,7 +3550,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalVolumeMeasureCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3561,7 +3559,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalWeightMeasureCode",
-					DATA_CONTENT_TYPE_STRING,
+					DATA_FIELD_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,

@@ -1,14 +1,3 @@
-using System;
-using System.Text;
-using ConnectorLibrary;
-using System.Data.SQLite;
-using System.Windows.Forms;
-using Squizz.Platform.API;
-
-using Newtonsoft.Json;
-using EcommerceStandardsDocuments.Library.Common;
-using EcommerceStandardsDocuments.Library.RestAPIClients;
-
 namespace AdaptorGeneric1
 {
     #region Adaptor Custom WS JSON Data Importer

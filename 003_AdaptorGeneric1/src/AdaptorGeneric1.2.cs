@@ -2,7 +2,6 @@ using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 using System;
 using System.Collections.Generic;
-using SquizzPlatformAPILibrary;
 using Newtonsoft.Json.Linq;
 
 namespace AdaptorGeneric1
@@ -69,7 +68,7 @@ namespace AdaptorGeneric1
                         break;
                     case 5: // Web Service JSON
                         dataSourceMatched = true;
-                        ESDocumentBase esDocumentCustomerAccountAddressResultBase = createDataSourceSession(out dataSourceSessionID);
+                        ESDocument esDocumentCustomerAccountAddressResultBase = createDataSourceSession(out dataSourceSessionID);
                         if (esDocumentCustomerAccountAddressResultBase.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             // If the session cannot be opened, the export stops and returns the
@@ -150,7 +149,7 @@ namespace AdaptorGeneric1
                         break;
                     case 5: // Web Service JSON
                         dataSourceMatched = true;
-                        ESDocumentBase esDocumentCustomerAccountContactResultBase = createDataSourceSession(out dataSourceSessionID);
+                        ESDocument esDocumentCustomerAccountContactResultBase = createDataSourceSession(out dataSourceSessionID);
                         if (esDocumentCustomerAccountContactResultBase.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             // A failed session returns the initial unknown-error document.
@@ -245,7 +244,7 @@ namespace AdaptorGeneric1
                         break;
                     case 5: // Web Service JSON
                         dataSourceMatched = true;
-                        ESDocumentBase esDocumentCustomerAccountResultBase = createDataSourceSession(out dataSourceSessionID);
+                        ESDocument esDocumentCustomerAccountResultBase = createDataSourceSession(out dataSourceSessionID);
                         if (esDocumentCustomerAccountResultBase.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             // A failed session returns the initial unknown-error document.
@@ -340,7 +339,7 @@ namespace AdaptorGeneric1
                         break;
                     case 5: // Web Service JSON
                         dataSourceMatched = true;
-                        ESDocumentBase esDocumentCustomerAccountContractResultBase = createDataSourceSession(out dataSourceSessionID);
+                        ESDocument esDocumentCustomerAccountContractResultBase = createDataSourceSession(out dataSourceSessionID);
                         if (esDocumentCustomerAccountContractResultBase.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             // A failed session returns the initial unknown-error document.
@@ -421,7 +420,7 @@ namespace AdaptorGeneric1
                             break;
                         case 5: // Web Service JSON
                             dataSourceMatched = true;
-                            ESDocumentBase esDocumentPriceLevelResultBase = createDataSourceSession(out dataSourceSessionID);
+                            ESDocument esDocumentPriceLevelResultBase = createDataSourceSession(out dataSourceSessionID);
                             if (esDocumentPriceLevelResultBase.resultStatus != WebResultConstants.RESULT_SUCCESS)
                             {
                                 // A failed session returns the initial unknown-error document.
@@ -494,7 +493,7 @@ namespace AdaptorGeneric1
                         break;
                     case 5: // Web Service JSON
                         dataSourceMatched = true;
-                        ESDocumentBase esDocumentProductResultBase = createDataSourceSession(out dataSourceSessionID);
+                        ESDocument esDocumentProductResultBase = createDataSourceSession(out dataSourceSessionID);
                         if (esDocumentProductResultBase.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             // A failed session returns the initial unknown-error document.
@@ -567,7 +566,7 @@ namespace AdaptorGeneric1
                         break;
                     case 5: // Web Service JSON
                         dataSourceMatched = true;
-                        ESDocumentBase esDocumentProductResultBase = createDataSourceSession(out dataSourceSessionID);
+                        ESDocument esDocumentProductResultBase = createDataSourceSession(out dataSourceSessionID);
                         if (esDocumentProductResultBase.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             // A failed session returns the initial unknown-error document.

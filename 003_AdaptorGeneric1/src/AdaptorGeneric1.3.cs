@@ -1,11 +1,6 @@
-using System.Data.Odbc;
-
 using EcommerceStandardsDocuments;
-using WebSquizz;
 using ConnectorLibrary;
-using Microsoft.SqlServer.Server;
 using Newtonsoft.Json.Linq;
-using Newtonsoft.Json;
 
 
 namespace AdaptorGeneric1
@@ -111,7 +106,7 @@ namespace AdaptorGeneric1
                     case 5:
                         {
                             datasourceFound = true;
-                            WebResult webResult = this.createDataSourceSession(out dataSourceSessionID);
+                            ESDocument webResult = this.createDataSourceSession(out dataSourceSessionID);
 
                             if (webResult.resultStatus == WebResultConstants.RESULT_SUCCESS)
                             {
@@ -238,7 +233,7 @@ namespace AdaptorGeneric1
                     case 5:
                         {
                             datasourceFound = true;
-                            WebResult webResult = this.createDataSourceSession(out dataSourceSessionID);
+                            ESDocument webResult = this.createDataSourceSession(out dataSourceSessionID);
 
                             if (webResult.resultStatus == WebResultConstants.RESULT_SUCCESS)
                             {
@@ -350,7 +345,7 @@ namespace AdaptorGeneric1
                     case 5:
                         {
                             datasourceFound = true;
-                            WebResult webResult = this.createDataSourceSession(out dataSourceSessionID);
+                            ESDocument webResult = this.createDataSourceSession(out dataSourceSessionID);
 
                             if (webResult.resultStatus == WebResultConstants.RESULT_SUCCESS)
                             {
@@ -458,7 +453,7 @@ namespace AdaptorGeneric1
                     case 5:
                         {
                             datasourceFound = true;
-                            WebResult webResult = this.createDataSourceSession(out dataSourceSessionID);
+                            ESDocument webResult = this.createDataSourceSession(out dataSourceSessionID);
 
                             if (webResult.resultStatus == WebResultConstants.RESULT_SUCCESS)
                             {
@@ -573,7 +568,7 @@ namespace AdaptorGeneric1
                     case 5:
                         {
                         datasourceFound = true;
-                            WebResult webResult = this.createDataSourceSession(out dataSourceSessionID);
+                            ESDocument webResult = this.createDataSourceSession(out dataSourceSessionID);
 
                         if (webResult.resultStatus == WebResultConstants.RESULT_SUCCESS)
                         {
@@ -680,7 +675,7 @@ namespace AdaptorGeneric1
                     case 5:
                         {
                             datasourceFound = true;
-                            WebResult webResult = this.createDataSourceSession(out dataSourceSessionID);
+                            ESDocument webResult = this.createDataSourceSession(out dataSourceSessionID);
 
                             if (webResult.resultStatus == WebResultConstants.RESULT_SUCCESS)
                             {
@@ -809,7 +804,7 @@ namespace AdaptorGeneric1
                     case 5:
                         {
                             datasourceFound = true;
-                            WebResult webResult = this.createDataSourceSession(out dataSourceSessionID);
+                            ESDocument webResult = this.createDataSourceSession(out dataSourceSessionID);
 
                             if (webResult.resultStatus == WebResultConstants.RESULT_SUCCESS)
                             {
@@ -918,7 +913,7 @@ namespace AdaptorGeneric1
                     case 5:
                         {
                             datasourceFound = true;
-                            WebResult webResult = this.createDataSourceSession(out dataSourceSessionID);
+                            ESDocument webResult = this.createDataSourceSession(out dataSourceSessionID);
 
                             if (webResult.resultStatus == WebResultConstants.RESULT_SUCCESS)
                             {

@@ -1,15 +1,8 @@
 using System.IO;
 using System.Collections.Generic;
-using System.Data.SqlClient;
-using System.Data.Odbc;
-using System.Xml.Schema;
-using System.Data.SQLite;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-
-using Newtonsoft.Json;
-using SquizzPlatformAPILibrary;
 
 namespace AdaptorGeneric1 {
 	/// <summary>
@@ -115,7 +108,7 @@ namespace AdaptorGeneric1 {
 						mappingFound = true;
 						//Custom Web Service
 
-						WebResult  dataExportWSResult = createDataSourceSession(out rawResponseBody);
+						ESDocument  dataExportWSResult = createDataSourceSession(out rawResponseBody);
 
 						// On a failed session the default unknown-error result goes back directly,
 						// skipping the incorrect-configuration check below because mappingFound is
@@ -236,7 +229,7 @@ namespace AdaptorGeneric1 {
 						mappingFound = true;
 						//Custom Web Service
 
-						WebResult dataExportWSResult = createDataSourceSession(out rawResponseBody);
+						ESDocument dataExportWSResult = createDataSourceSession(out rawResponseBody);
 						if (dataExportWSResult.resultStatus != WebResultConstants.RESULT_SUCCESS) {
 							//not connected to the target system, so the data cannot be downloaded. 
 							//return the result directly to the calling application.
@@ -358,7 +351,7 @@ namespace AdaptorGeneric1 {
 						mappingFound = true;
 						//Custom Web Service
 
-						WebResult dataExportWSResult = createDataSourceSession(out rawResponseBody);
+						ESDocument dataExportWSResult = createDataSourceSession(out rawResponseBody);
 						if (dataExportWSResult.resultStatus != WebResultConstants.RESULT_SUCCESS) {
 							//not connected to the target system, so the data cannot be downloaded. 
 							//return the result directly to the calling application.
@@ -486,7 +479,7 @@ namespace AdaptorGeneric1 {
 						mappingFound = true;
 						//Custom Web Service
 
-						WebResult dataExportWSResult = createDataSourceSession(out rawResponseBody);
+						ESDocument dataExportWSResult = createDataSourceSession(out rawResponseBody);
 						if (dataExportWSResult.resultStatus != WebResultConstants.RESULT_SUCCESS) {
 							//not connected to the target system, so the data cannot be downloaded. 
 							//return the result directly to the calling application.
@@ -609,7 +602,7 @@ namespace AdaptorGeneric1 {
 					case 5:
 						mappingFound = true;
 						//Custom Web Service
-						WebResult dataExportWSResult = createDataSourceSession(out rawResponseBody);
+						ESDocument dataExportWSResult = createDataSourceSession(out rawResponseBody);
 						if (dataExportWSResult.resultStatus != WebResultConstants.RESULT_SUCCESS) {
 							//not connected to the target system, so the data cannot be downloaded. 
 							//return the result directly to the calling application.
@@ -790,7 +783,7 @@ namespace AdaptorGeneric1 {
 			// The source session is opened up front for every data source type, not only the
 			// custom web service, so a failed session aborts attribute export even for CSV, SQL
 			// Server, ODBC or SQLite mappings, returning the default unknown-error result.
-			WebResult createSessionWSResult = createDataSourceSession(out sessionKeyResult);
+			ESDocument createSessionWSResult = createDataSourceSession(out sessionKeyResult);
 
 			if (createSessionWSResult.resultStatus != WebResultConstants.RESULT_SUCCESS) {
 				//not connected to the target system, so the data cannot be downloaded. 
@@ -867,7 +860,7 @@ namespace AdaptorGeneric1 {
 						mappingFound = true;
 						//Custom Web Service
 
-						WebResult dataExportWSResult = createDataSourceSession(out sessionKeyResult);
+						ESDocument dataExportWSResult = createDataSourceSession(out sessionKeyResult);
 						if (dataExportWSResult.resultStatus != WebResultConstants.RESULT_SUCCESS) {
 							//not connected to the target system, so the data cannot be downloaded. 
 							//return the result directly to the calling application.
@@ -943,7 +936,7 @@ namespace AdaptorGeneric1 {
 			// As with attributes, the session is required up front whatever the data source type
 			// is; if it cannot be created, combination export returns the default unknown-error
 			// result without reading any mapping.
-			WebResult createSessionWSResult = createDataSourceSession(out sessionKeyResult);
+			ESDocument createSessionWSResult = createDataSourceSession(out sessionKeyResult);
 
 			if (createSessionWSResult.resultStatus != WebResultConstants.RESULT_SUCCESS) {
 				//not connected to the target system, so the data cannot be downloaded. 
@@ -1024,7 +1017,7 @@ namespace AdaptorGeneric1 {
 						mappingFound = true;
 						//Custom Web Service
 
-						WebResult dataExportWSResult = createDataSourceSession(out sessionKeyResult);
+						ESDocument dataExportWSResult = createDataSourceSession(out sessionKeyResult);
 						if (dataExportWSResult.resultStatus != WebResultConstants.RESULT_SUCCESS) {
 							//not connected to the target system, so the data cannot be downloaded. 
 							//return the result directly to the calling application.

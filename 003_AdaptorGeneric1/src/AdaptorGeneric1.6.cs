@@ -50,14 +50,14 @@ namespace AdaptorGeneric1
             {
                 switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
-                    case DataSourceConstants.CSV_DATASOURCE_TYPE_ID:
+                    case 4:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeCSV.getSupplierAccountEnquiryRecords(this, adaptorDataMapping, keySupplierAccountID, recordType, beginDate, endDate, pageNumber, numberOfRecords, outstandingRecords, searchString, keyRecordIDs, searchType, orderByField, orderByDirection);
                         }
                         break;
-                    case DataSourceConstants.ESDOCUMENT_DATASOURCE_TYPE_ID:
+                    case 3:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
@@ -102,28 +102,28 @@ namespace AdaptorGeneric1
                             }
                         }
                         break;
-                    case DataSourceConstants.MSSQLSERVER_DATASOURCE_TYPE_ID:
+                    case 1:
                         {
                             //This adaptor does NOT supports running on a .NET standard 2.0 framework. It will only run on a .NET framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeMSSQLServer.getSupplierAccountEnquiryRecords(this, adaptorDataMapping, keySupplierAccountID, recordType, beginDate, endDate, pageNumber, numberOfRecords, outstandingRecords, searchString, keyRecordIDs, searchType, orderByField, orderByDirection);
                         }
                         break;
-                    case DataSourceConstants.ODBC_DATASOURCE_TYPE_ID:
+                    case 2:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeODBC.getSupplierAccountEnquiryRecords(this, adaptorDataMapping, keySupplierAccountID, recordType, beginDate, endDate, pageNumber, numberOfRecords, outstandingRecords, searchString, keyRecordIDs, searchType, orderByField, orderByDirection);
                         }
                         break;
-                    case DataSourceConstants.WEBSERVICE_JSON_CSV_EXPORT_DATASOURCE_TYPE_ID:
+                    case 5:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
                             // The JSON exporter needs its own session for the length of this
                             // single call, so one is opened here and closed straight after the
                             // export.
-                            WebResultObject<string> webSessionResult = createDataSourceSession(out string sessionID);
+                            ESDocument webSessionResult = createDataSourceSession(out string sessionID);
 
                             // If the session cannot be created, the unchanged unknown-error
                             // document is returned. This skips the incorrect-configuration
@@ -139,7 +139,7 @@ namespace AdaptorGeneric1
                             destroyDataSourceSession(sessionID);
                         }
                         break;
-                    case DataSourceConstants.SQLITE_DB_DATASOURCE_TYPE_ID:
+                    case 6:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
@@ -186,14 +186,14 @@ namespace AdaptorGeneric1
             {
                 switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
-                    case DataSourceConstants.CSV_DATASOURCE_TYPE_ID:
+                    case 4:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeCSV.getSellUnits(this, adaptorDataMapping);
                         }
                         break;
-                    case DataSourceConstants.ESDOCUMENT_DATASOURCE_TYPE_ID:
+                    case 3:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
@@ -217,28 +217,28 @@ namespace AdaptorGeneric1
                             }
                         }
                         break;
-                    case DataSourceConstants.MSSQLSERVER_DATASOURCE_TYPE_ID:
+                    case 1:
                         {
                             //This adaptor does NOT supports running on a .NET standard 2.0 framework. It will only run on a .NET framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeMSSQLServer.getSellUnits(this, adaptorDataMapping);
                         }
                         break;
-                    case DataSourceConstants.ODBC_DATASOURCE_TYPE_ID:
+                    case 2:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeODBC.getSellUnits(this, adaptorDataMapping);
                         }
                         break;
-                    case DataSourceConstants.WEBSERVICE_JSON_CSV_EXPORT_DATASOURCE_TYPE_ID:
+                    case 5:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
                             // The JSON exporter session is scoped to this one call. A failure
                             // returns the unknown-error document without the configuration message
                             // below.
-                            WebResultObject<string> webSessionResult = createDataSourceSession(out string sessionID);
+                            ESDocument webSessionResult = createDataSourceSession(out string sessionID);
 
                             if (webSessionResult.resultStatus != 1)
                             {
@@ -249,7 +249,7 @@ namespace AdaptorGeneric1
                             destroyDataSourceSession(sessionID);
                         }
                         break;
-                    case DataSourceConstants.SQLITE_DB_DATASOURCE_TYPE_ID:
+                    case 6:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
@@ -295,14 +295,14 @@ namespace AdaptorGeneric1
             {
                 switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
-                    case DataSourceConstants.CSV_DATASOURCE_TYPE_ID:
+                    case 4:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeCSV.getMakers(this, adaptorDataMapping);
                         }
                         break;
-                    case DataSourceConstants.ESDOCUMENT_DATASOURCE_TYPE_ID:
+                    case 3:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
@@ -325,27 +325,27 @@ namespace AdaptorGeneric1
                             }
                         }
                         break;
-                    case DataSourceConstants.MSSQLSERVER_DATASOURCE_TYPE_ID:
+                    case 1:
                         {
                             //This adaptor does NOT supports running on a .NET standard 2.0 framework. It will only run on a .NET framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeMSSQLServer.getMakers(this, adaptorDataMapping);
                         }
                         break;
-                    case DataSourceConstants.ODBC_DATASOURCE_TYPE_ID:
+                    case 2:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeODBC.getMakers(this, adaptorDataMapping);
                         }
                         break;
-                    case DataSourceConstants.WEBSERVICE_JSON_CSV_EXPORT_DATASOURCE_TYPE_ID:
+                    case 5:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
                             // The session is opened per call and must be created before the
                             // exporter is called.
-                            WebResultObject<string> webSessionResult = createDataSourceSession(out string sessionID);
+                            ESDocument webSessionResult = createDataSourceSession(out string sessionID);
 
                             if (webSessionResult.resultStatus != 1)
                             {
@@ -356,7 +356,7 @@ namespace AdaptorGeneric1
                             destroyDataSourceSession(sessionID);
                         }
                         break;
-                    case DataSourceConstants.SQLITE_DB_DATASOURCE_TYPE_ID:
+                    case 6:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
@@ -396,7 +396,7 @@ namespace AdaptorGeneric1
             string dataSourceSessionID = "";
 
             //Create a data source session if needed.
-            WebResultObject<string> webSessionResult = createDataSourceSession(out dataSourceSessionID);
+            ESDocument webSessionResult = createDataSourceSession(out dataSourceSessionID);
 
             // Returning here leaves the unknown-error document and skips the session destroy,
             // since no session was created.
@@ -418,7 +418,7 @@ namespace AdaptorGeneric1
             if (adaptorDataMapping != null && adaptorDataMapping.adaptorDataSource != null)
             {
                 //This is a special handler for twin datasource when the url data source has been specified.
-                if (adaptorDataMapping.adaptorDataSource.dataSourceTypeID == DataSourceConstants.ESDOCUMENT_DATASOURCE_TYPE_ID)
+                if (adaptorDataMapping.adaptorDataSource.dataSourceTypeID == 3)
                 {
                     //This adaptor supports running on a .NET standard 2.0 framework.
                     adaptorDataSourceFound = true;
@@ -450,28 +450,28 @@ namespace AdaptorGeneric1
                     //Obtain all the main data.
                     switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                     {
-                        case DataSourceConstants.CSV_DATASOURCE_TYPE_ID:
+                        case 4:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeCSV.getMakerModels(this, adaptorDataMapping);
                             }
                             break;
-                        case DataSourceConstants.MSSQLSERVER_DATASOURCE_TYPE_ID:
+                        case 1:
                             {
                                 //This adaptor does NOT supports running on a .NET standard 2.0 framework. It will only run on a .NET framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeMSSQLServer.getMakerModels(this, adaptorDataMapping);
                             }
                             break;
-                        case DataSourceConstants.ODBC_DATASOURCE_TYPE_ID:
+                        case 2:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeODBC.getMakerModels(this, adaptorDataMapping);
                             }
                             break;
-                        case DataSourceConstants.WEBSERVICE_JSON_CSV_EXPORT_DATASOURCE_TYPE_ID:
+                        case 5:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
@@ -480,7 +480,7 @@ namespace AdaptorGeneric1
                                 document = AdaptorDataSourceTypeWSJSONDataExporter.getMakerModels(this, adaptorDataMapping, dataSourceSessionID);
                             }
                             break;
-                        case DataSourceConstants.SQLITE_DB_DATASOURCE_TYPE_ID:
+                        case 6:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
@@ -497,28 +497,28 @@ namespace AdaptorGeneric1
                         //Obtain all the Make Model Attribute data
                         switch (adaptorDataMappingAttributes.adaptorDataSource.dataSourceTypeID)
                         {
-                            case DataSourceConstants.CSV_DATASOURCE_TYPE_ID:
+                            case 4:
                                 {
                                     //This adaptor supports running on a .NET standard 2.0 framework.
                                     adaptorDataSourceFound = true;
                                     attributeRecords = AdaptorDataSourceTypeCSV.getMakerModelAttributeRecords(this, adaptorDataMappingAttributes, out prevQuerystatus);
                                 }
                                 break;
-                            case DataSourceConstants.MSSQLSERVER_DATASOURCE_TYPE_ID:
+                            case 1:
                                 {
                                     //This adaptor does NOT supports running on a .NET standard 2.0 framework. It will only run on a .NET framework.
                                     adaptorDataSourceFound = true;
                                     attributeRecords = AdaptorDataSourceTypeMSSQLServer.getMakerModelAttributeRecords(this, adaptorDataMappingAttributes, out prevQuerystatus);
                                 }
                                 break;
-                            case DataSourceConstants.ODBC_DATASOURCE_TYPE_ID:
+                            case 2:
                                 {
                                     //This adaptor supports running on a .NET standard 2.0 framework.
                                     adaptorDataSourceFound = true;
                                     attributeRecords = AdaptorDataSourceTypeODBC.getMakerModelAttributeRecords(this, adaptorDataMappingAttributes, out prevQuerystatus);
                                 }
                                 break;
-                            case DataSourceConstants.WEBSERVICE_JSON_CSV_EXPORT_DATASOURCE_TYPE_ID:
+                            case 5:
                                 {
                                     //This adaptor supports running on a .NET standard 2.0 framework.
                                     adaptorDataSourceFound = true;
@@ -527,7 +527,7 @@ namespace AdaptorGeneric1
                                     attributeRecords = AdaptorDataSourceTypeWSJSONDataExporter.getMakerModelAttributeRecords(this, adaptorDataMappingAttributes, dataSourceSessionID, out prevQuerystatus);
                                 }
                                 break;
-                            case DataSourceConstants.SQLITE_DB_DATASOURCE_TYPE_ID:
+                            case 6:
                                 {
                                     //This adaptor supports running on a .NET standard 2.0 framework.
                                     adaptorDataSourceFound = true;
@@ -589,7 +589,7 @@ namespace AdaptorGeneric1
             string dataSourceSessionID = "";
 
             //Create a data source session if needed.
-            WebResultObject<string> webSessionResult = createDataSourceSession(out dataSourceSessionID);
+            ESDocument webSessionResult = createDataSourceSession(out dataSourceSessionID);
 
             // No session exists to destroy here, so the early return skips the cleanup call below.
             if (webSessionResult.resultStatus != 1)
@@ -610,7 +610,7 @@ namespace AdaptorGeneric1
             if (adaptorDataMapping != null && adaptorDataMapping.adaptorDataSource != null)
             {
                 //This is a special handler for twin datasource when the url data source has been specified.
-                if (adaptorDataMapping.adaptorDataSource.dataSourceTypeID == DataSourceConstants.ESDOCUMENT_DATASOURCE_TYPE_ID)
+                if (adaptorDataMapping.adaptorDataSource.dataSourceTypeID == 3)
                 {
                     //This adaptor supports running on a .NET standard 2.0 framework.
                     adaptorDataSourceFound = true;
@@ -662,28 +662,28 @@ namespace AdaptorGeneric1
                     //Obtain all the main data.
                     switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                     {
-                        case DataSourceConstants.CSV_DATASOURCE_TYPE_ID:
+                        case 4:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeCSV.getMakerModelMappings(this, adaptorDataMapping);
                             }
                             break;
-                        case DataSourceConstants.MSSQLSERVER_DATASOURCE_TYPE_ID:
+                        case 1:
                             {
                                 //This adaptor does NOT supports running on a .NET standard 2.0 framework. It will only run on a .NET framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeMSSQLServer.getMakerModelMappings(this, adaptorDataMapping);
                             }
                             break;
-                        case DataSourceConstants.ODBC_DATASOURCE_TYPE_ID:
+                        case 2:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeODBC.getMakerModelMappings(this, adaptorDataMapping);
                             }
                             break;
-                        case DataSourceConstants.WEBSERVICE_JSON_CSV_EXPORT_DATASOURCE_TYPE_ID:
+                        case 5:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
@@ -692,7 +692,7 @@ namespace AdaptorGeneric1
                                 document = AdaptorDataSourceTypeWSJSONDataExporter.getMakerModelMappings(this, adaptorDataMapping, dataSourceSessionID);
                             }
                             break;
-                        case DataSourceConstants.SQLITE_DB_DATASOURCE_TYPE_ID:
+                        case 6:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
@@ -709,28 +709,28 @@ namespace AdaptorGeneric1
                         //Obtain all the Make Model Mapping Attribute data
                         switch (adaptorDataMappingAttributes.adaptorDataSource.dataSourceTypeID)
                         {
-                            case DataSourceConstants.CSV_DATASOURCE_TYPE_ID:
+                            case 4:
                                 {
                                     //This adaptor supports running on a .NET standard 2.0 framework.
                                     adaptorDataSourceFound = true;
                                     attributeRecords = AdaptorDataSourceTypeCSV.getMakerModelMappingAttributeRecords(this, adaptorDataMappingAttributes, out prevQuerystatus);
                                 }
                                 break;
-                            case DataSourceConstants.MSSQLSERVER_DATASOURCE_TYPE_ID:
+                            case 1:
                                 {
                                     //This adaptor does NOT supports running on a .NET standard 2.0 framework. It will only run on a .NET framework.
                                     adaptorDataSourceFound = true;
                                     attributeRecords = AdaptorDataSourceTypeMSSQLServer.getMakerModelMappingAttributeRecords(this, adaptorDataMappingAttributes, out prevQuerystatus);
                                 }
                                 break;
-                            case DataSourceConstants.ODBC_DATASOURCE_TYPE_ID:
+                            case 2:
                                 {
                                     //This adaptor supports running on a .NET standard 2.0 framework.
                                     adaptorDataSourceFound = true;
                                     attributeRecords = AdaptorDataSourceTypeODBC.getMakerModelMappingAttributeRecords(this, adaptorDataMappingAttributes, out prevQuerystatus);
                                 }
                                 break;
-                            case DataSourceConstants.WEBSERVICE_JSON_CSV_EXPORT_DATASOURCE_TYPE_ID:
+                            case 5:
                                 {
                                     //This adaptor supports running on a .NET standard 2.0 framework.
                                     adaptorDataSourceFound = true;
@@ -738,7 +738,7 @@ namespace AdaptorGeneric1
                                     attributeRecords = AdaptorDataSourceTypeWSJSONDataExporter.getMakerModelMappingAttributeRecords(this, adaptorDataMappingAttributes, dataSourceSessionID, out prevQuerystatus);
                                 }
                                 break;
-                            case DataSourceConstants.SQLITE_DB_DATASOURCE_TYPE_ID:
+                            case 6:
                                 {
                                     //This adaptor supports running on a .NET standard 2.0 framework.
                                     adaptorDataSourceFound = true;
@@ -808,7 +808,7 @@ namespace AdaptorGeneric1
             string dataSourceSessionID = "";
 
             //Create a data source session if needed.
-            WebResultObject<string> webSessionResult = createDataSourceSession(out dataSourceSessionID);
+            ESDocument webSessionResult = createDataSourceSession(out dataSourceSessionID);
 
             // No session was created, so returning here skips the destroy call.
             if (webSessionResult.resultStatus != 1)
@@ -825,7 +825,7 @@ namespace AdaptorGeneric1
             if (adaptorDataMapping != null && adaptorDataMapping.adaptorDataSource != null)
             {
                 //This is a special handler for twin datasource when the url data source has been specified.
-                if (adaptorDataMapping.adaptorDataSource.dataSourceTypeID == DataSourceConstants.ESDOCUMENT_DATASOURCE_TYPE_ID)
+                if (adaptorDataMapping.adaptorDataSource.dataSourceTypeID == 3)
                 {
                     //This adaptor supports running on a .NET standard 2.0 framework.
                     adaptorDataSourceFound = true;
@@ -851,28 +851,28 @@ namespace AdaptorGeneric1
                     //Obtain all the data.
                     switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                     {
-                        case DataSourceConstants.CSV_DATASOURCE_TYPE_ID:
+                        case 4:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeCSV.getGeneralLedgerAccounts(this, adaptorDataMapping);
                             }
                             break;
-                        case DataSourceConstants.MSSQLSERVER_DATASOURCE_TYPE_ID:
+                        case 1:
                             {
                                 //This adaptor does NOT supports running on a .NET standard 2.0 framework. It will only run on a .NET framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeMSSQLServer.getGeneralLedgerAccounts(this, adaptorDataMapping);
                             }
                             break;
-                        case DataSourceConstants.ODBC_DATASOURCE_TYPE_ID:
+                        case 2:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeODBC.getGeneralLedgerAccounts(this, adaptorDataMapping);
                             }
                             break;
-                        case DataSourceConstants.WEBSERVICE_JSON_CSV_EXPORT_DATASOURCE_TYPE_ID:
+                        case 5:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
@@ -881,7 +881,7 @@ namespace AdaptorGeneric1
                                 document = AdaptorDataSourceTypeWSJSONDataExporter.getGeneralLedgerAccounts(this, adaptorDataMapping, dataSourceSessionID);
                             }
                             break;
-                        case DataSourceConstants.SQLITE_DB_DATASOURCE_TYPE_ID:
+                        case 6:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;

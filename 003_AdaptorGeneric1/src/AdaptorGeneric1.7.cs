@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Newtonsoft.Json;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 
@@ -35,7 +34,7 @@ namespace AdaptorGeneric1
 
             if(adaptorDataExport_currencyExchangeRate!=null && adaptorDataExport_currencyExchangeRate.adaptorDataSource!=null)
             {
-                if(adaptorDataExport_currencyExchangeRate.adaptorDataSource.dataSourceTypeID == AdaptorDataSourceType.HTTPAPI)
+                if(adaptorDataExport_currencyExchangeRate.adaptorDataSource.dataSourceTypeID == 3)
                 {
                     adaptorDataSourceSuccess = true;
 
@@ -63,25 +62,25 @@ namespace AdaptorGeneric1
                     // false, which turns into the configuration error below.
                     switch(adaptorDataExport_currencyExchangeRate.adaptorDataSource.dataSourceTypeID)
                     {
-                        case AdaptorDataSourceType.CSVFile:
+                        case 4:
 
                             adaptorDataSourceSuccess = true;
                             currencyExchangeRateResult = AdaptorDataSourceTypeCSV.getCurrencyExchangeRates(this,adaptorDataExport_currencyExchangeRate);
 
                             break;
-                        case AdaptorDataSourceType.DataTableMSSQLServer:
+                        case 1:
 
                             adaptorDataSourceSuccess = true;
                             currencyExchangeRateResult = AdaptorDataSourceTypeMSSQLServer.getCurrencyExchangeRates(this,adaptorDataExport_currencyExchangeRate);
 
                             break;
-                        case AdaptorDataSourceType.DataTableODBC:
+                        case 2:
 
                             adaptorDataSourceSuccess = true;
                             currencyExchangeRateResult = AdaptorDataSourceTypeODBC.getCurrencyExchangeRates(this,adaptorDataExport_currencyExchangeRate);
 
                             break;
-                        case AdaptorDataSourceType.JSONDataExporterRestAPI:
+                        case 5:
 
                             adaptorDataSourceSuccess = true;
                             // Only the JSON web service takes the session ID. The other sources
@@ -89,7 +88,7 @@ namespace AdaptorGeneric1
                             currencyExchangeRateResult = AdaptorDataSourceTypeWSJSONDataExporter.getCurrencyExchangeRates(this,adaptorDataExport_currencyExchangeRate,dataSourceSessionID);
 
                             break;
-                        case AdaptorDataSourceType.SQLiteDB:
+                        case 6:
 
                             adaptorDataSourceSuccess = true;
                             currencyExchangeRateResult = AdaptorDataSourceTypeSQLiteDB.getCurrencyExchangeRates(this,adaptorDataExport_currencyExchangeRate);
@@ -182,7 +181,7 @@ namespace AdaptorGeneric1
 
             if(adaptorDataExport_orderSale!=null && adaptorDataExport_orderSale.adaptorDataSource!=null)
             {
-                if(adaptorDataExport_orderSale.adaptorDataSource.dataSourceTypeID == AdaptorDataSourceType.HTTPAPI)
+                if(adaptorDataExport_orderSale.adaptorDataSource.dataSourceTypeID == 3)
                 {
                     adaptorDataSourceSuccess = true;
 
@@ -205,25 +204,25 @@ namespace AdaptorGeneric1
                 }else{
                     switch(adaptorDataExport_orderSale.adaptorDataSource.dataSourceTypeID)
                     {
-                        case AdaptorDataSourceType.CSVFile:
+                        case 4:
 
                             adaptorDataSourceSuccess = true;
                             orderSaleResult = AdaptorDataSourceTypeCSV.getOrderSales(this,adaptorDataExport_orderSale);
 
                             break;
-                        case AdaptorDataSourceType.DataTableMSSQLServer:
+                        case 1:
 
                             adaptorDataSourceSuccess = true;
                             orderSaleResult = AdaptorDataSourceTypeMSSQLServer.getOrderSales(this,adaptorDataExport_orderSale);
 
                             break;
-                        case AdaptorDataSourceType.DataTableODBC:
+                        case 2:
 
                             adaptorDataSourceSuccess = true;
                             orderSaleResult = AdaptorDataSourceTypeODBC.getOrderSales(this,adaptorDataExport_orderSale);
 
                             break;
-                        case AdaptorDataSourceType.JSONDataExporterRestAPI:
+                        case 5:
 
                             adaptorDataSourceSuccess = true;
                             // The argument order must match the JSON exporter's parameter list
@@ -232,7 +231,7 @@ namespace AdaptorGeneric1
                             orderSaleResult = AdaptorDataSourceTypeWSJSONDataExporter.getOrderSales(this,ecommerceSystemID,adaptorDataExport_orderSale,adaptorDataImport_orderStatusPaid,adaptorDataImport_orderStatusAcknowledge,adaptorDataImport_orderStatusShipped,adaptorDataImport_orderStatusCancel,adaptorDataImport_orderStatusRefund,adaptorDataImport_orderStatusComplete,adaptorDataImport_orderStatusEdit,adaptorDataImport_invoiceCreation,dataSourceSessionID);
 
                             break;
-                        case AdaptorDataSourceType.SQLiteDB:
+                        case 6:
 
                             adaptorDataSourceSuccess = true;
                             orderSaleResult = AdaptorDataSourceTypeSQLiteDB.getOrderSales(this,adaptorDataExport_orderSale);
@@ -363,13 +362,13 @@ namespace AdaptorGeneric1
                 // therefore ends as a configuration error.
                 switch(adaptorDataImport_adaptorStatus.adaptorDataSource.dataSourceTypeID)
                 {
-                    case AdaptorDataSourceType.CSVFile:
+                    case 4:
 
                         adaptorDataSourceSuccess=true;
                         adaptorStatusResult=AdaptorDataSourceTypeCSV.getAdaptorStatus(this,adaptorDataImport_adaptorStatus);
 
                         break;
-                    case AdaptorDataSourceType.HTTPAPI:
+                    case 3:
 
                         adaptorDataSourceSuccess=true;
 
@@ -397,19 +396,19 @@ namespace AdaptorGeneric1
                         }
 
                         break;
-                    case AdaptorDataSourceType.DataTableMSSQLServer:
+                    case 1:
 
                         adaptorDataSourceSuccess=true;
                         adaptorStatusResult=AdaptorDataSourceTypeMSSQLServer.getAdaptorStatus(this,adaptorDataImport_adaptorStatus);
 
                         break;
-                    case AdaptorDataSourceType.DataTableODBC:
+                    case 2:
 
                         adaptorDataSourceSuccess=true;
                         adaptorStatusResult=AdaptorDataSourceTypeODBC.getAdaptorStatus(this,adaptorDataImport_adaptorStatus);
 
                         break;
-                    case AdaptorDataSourceType.JSONDataExporterRestAPI:
+                    case 5:
 
                         adaptorDataSourceSuccess=true;
                         adaptorStatusResult=AdaptorDataSourceTypeWSJSONDataExporter.getAdaptorStatus(this,adaptorDataImport_adaptorStatus,dataSourceSessionID);
@@ -454,7 +453,7 @@ namespace AdaptorGeneric1
             {
                 switch(adaptorDataExport_createDataSourceSession.adaptorDataSource.dataSourceTypeID)
                 {
-                    case AdaptorDataSourceType.JSONDataExporterRestAPI:
+                    case 5:
 
                         adaptorDataSourceSuccess=true;
                         sessionCreateResult=AdaptorDataSourceTypeWSJSONDataExporter.createDataSourceSession(this,adaptorDataExport_createDataSourceSession,out dataSourceSessionID);
@@ -496,7 +495,7 @@ namespace AdaptorGeneric1
             {
                 switch(adaptorDataExport_destroyDataSourceSession.adaptorDataSource.dataSourceTypeID)
                 {
-                    case AdaptorDataSourceType.JSONDataExporterRestAPI:
+                    case 5:
 
                         adaptorDataSourceSuccess=true;
                         sessionDestroyResult=AdaptorDataSourceTypeWSJSONDataExporter.destroyDataSourceSession(this,adaptorDataExport_destroyDataSourceSession,dataSourceSessionID);

@@ -1,12 +1,6 @@
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-using Newtonsoft.Json;
 using System.Collections.Generic;
-using System.Data.Odbc;
-using System.Data.SQLite;
-using System.Data.SqlClient;
-using System.Web;
-using System.Xml.Serialization;
 
 namespace AdaptorGeneric1
 {
@@ -177,7 +171,7 @@ namespace AdaptorGeneric1
                         // The JSON web service source (type 5) is the only one that needs a data
                         // source session. The session ID comes back through the out parameter and
                         // stays an empty string if creation does not fill it.
-                        ESDocumentResult esDocumentResultCreateSession = createDataSourceSession(out sessionID);
+                        ESDocument esDocumentResultCreateSession = createDataSourceSession(out sessionID);
                         if (esDocumentResultCreateSession.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             // Early return: isImportIntoConnectorKeySupported is already true
@@ -326,7 +320,7 @@ namespace AdaptorGeneric1
                         isImportIntoConnectorKeySupported = true;
                         // A JSON web service session is opened per import call and closed after
                         // the importer returns, and the importer uses the same ID.
-                        ESDocumentResult esDocumentResultCreateSession = createDataSourceSession(out sessionID);
+                        ESDocument esDocumentResultCreateSession = createDataSourceSession(out sessionID);
                         if (esDocumentResultCreateSession.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             // On session failure the preset unknown-error document is returned and
@@ -429,7 +423,7 @@ namespace AdaptorGeneric1
                         isImportIntoConnectorKeySupported = true;
                         // A session is needed only for the JSON web service source. It is created
                         // before the import and destroyed after it.
-                        ESDocumentResult esDocumentResultCreateSession = createDataSourceSession(out sessionID);
+                        ESDocument esDocumentResultCreateSession = createDataSourceSession(out sessionID);
                         if (esDocumentResultCreateSession.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             // A failed session returns the preset unknown error without the
@@ -571,7 +565,7 @@ namespace AdaptorGeneric1
                         isImportIntoConnectorKeySupported = true;
                         // The session ID obtained here must be passed to the importer and then
                         // destroyed once the importer returns.
-                        ESDocumentResult esDocumentResultCreateSession = createDataSourceSession(out sessionID);
+                        ESDocument esDocumentResultCreateSession = createDataSourceSession(out sessionID);
                         if (esDocumentResultCreateSession.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             // Returns the preset unknown-error document when the session cannot be
@@ -683,7 +677,7 @@ namespace AdaptorGeneric1
                         isExportFromConnectorKeySupported = true;
                         // For the JSON web service exporter a session is opened first. Its ID is
                         // passed to the exporter and the session is destroyed afterwards.
-                        ESDocumentResult esDocumentResultCreateSession = createDataSourceSession(out sessionID);
+                        ESDocument esDocumentResultCreateSession = createDataSourceSession(out sessionID);
                         if (esDocumentResultCreateSession.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             // On session failure the preset product document is returned with its
@@ -776,7 +770,7 @@ namespace AdaptorGeneric1
                         isExportFromConnectorKeySupported = true;
                         // A session is opened for the JSON web service export and closed after the
                         // export returns.
-                        ESDocumentResult esDocumentResultCreateSession = createDataSourceSession(out sessionID);
+                        ESDocument esDocumentResultCreateSession = createDataSourceSession(out sessionID);
                         if (esDocumentResultCreateSession.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             // Returns the preset taxcode document on session failure.
@@ -878,7 +872,7 @@ namespace AdaptorGeneric1
                         isExportFromConnectorKeySupported = true;
                         // The JSON web service exporter needs a session, which is opened here and
                         // destroyed after the export.
-                        ESDocumentResult esDocumentResultCreateSession = createDataSourceSession(out sessionID);
+                        ESDocument esDocumentResultCreateSession = createDataSourceSession(out sessionID);
                         if (esDocumentResultCreateSession.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             // Session failure returns the preset empty, unknown-error customer

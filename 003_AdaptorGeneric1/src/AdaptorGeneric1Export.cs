@@ -1,7 +1,5 @@
-using System.Web;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace AdaptorGeneric1
@@ -87,7 +85,7 @@ namespace AdaptorGeneric1
                         case 5:
                             bValidDataSource = true;
 
-                            WebResult dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
+                            ESDocument dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
 
                             // On session failure the default document is returned unchanged. The
                             // configuration check below is skipped, since this source counts as
@@ -191,7 +189,7 @@ namespace AdaptorGeneric1
                         case 5:
                             bValidDataSource = true;
 
-                            WebResult dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
+                            ESDocument dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
 
                             // On failure the default unknown-error document is returned and no
                             // session is destroyed.
@@ -291,7 +289,7 @@ namespace AdaptorGeneric1
                         case 5:
                             bValidDataSource = true;
 
-                            WebResult dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
+                            ESDocument dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
 
                             // Returns the default unknown-error document when no session can be
                             // opened.
@@ -391,7 +389,7 @@ namespace AdaptorGeneric1
                         case 5:
                             bValidDataSource = true;
 
-                            WebResult dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
+                            ESDocument dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
 
                             // Returns the default unknown-error document when no session can be
                             // opened.
@@ -492,7 +490,7 @@ namespace AdaptorGeneric1
                         case 5:
                             bValidDataSource = true;
 
-                            WebResult dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
+                            ESDocument dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
 
                             // Returns the default unknown-error document when no session can be
                             // opened.
@@ -590,7 +588,7 @@ namespace AdaptorGeneric1
                         case 5:
                             bValidDataSource = true;
 
-                            WebResult dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
+                            ESDocument dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
 
                             // Returns the default unknown-error document when no session can be
                             // opened.
@@ -723,7 +721,7 @@ namespace AdaptorGeneric1
                             // If the session cannot be opened, the method returns the default
                             // document straight away. Its status stays RESULT_ERROR_UNKNOWN with
                             // message code 5, and no session exists to destroy.
-                            WebResult dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
+                            ESDocument dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
 
                             if (dataSourceSessionStatus.resultStatus != WebResultConstants.RESULT_SUCCESS)
                             {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ConnectorLibrary;
-using Newtonsoft.Json;
 
 namespace AdaptorGeneric1
 {

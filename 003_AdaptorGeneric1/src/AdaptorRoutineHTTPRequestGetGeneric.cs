@@ -4,7 +4,6 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using ConnectorLibrary;
-using Newtonsoft.Json;
 
 namespace AdaptorGeneric1
 {

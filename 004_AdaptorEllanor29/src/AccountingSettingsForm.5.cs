@@ -6,6 +6,6 @@ namespace AdaptorEllanor29 {
 		/// <summary>
 		/// Static identifier of the connector kind, so the host can match this settings screen.
 		/// </summary>
-		public static readonly int CONNECTOR_TYPE_ID = (int)ConnectorLibrary.ConnectorTypes.AccountingAndEcommerceAndInventorySync;
+		public static readonly int CONNECTOR_TYPE_ID = ConnectorHostConfig.CONNECTOR_TYPE_ELLANOR29;
 	}
 }

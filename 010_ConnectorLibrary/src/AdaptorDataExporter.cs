@@ -37,7 +37,7 @@ namespace ConnectorLibrary
         /// Quartz entry point. All exceptions are caught and logged so a failed run never
         /// propagates back to the scheduler.
         /// </summary>
-        public void Execute(IJobExecutionContext context)
+        public System.Threading.Tasks.Task Execute(IJobExecutionContext context)
         {
             try
             {
@@ -88,6 +88,7 @@ namespace ConnectorLibrary
                 //cant find run the job at the moment.
                 MessageLogEvent.addMessage("Accounting Connector", "An error occurred whilst trying to run a scheduled data export.", ex.Message, MessageLogEvent.ERROR);
             }
+            return System.Threading.Tasks.Task.CompletedTask;
         }
 
         /// <summary>

@@ -9,7 +9,6 @@ using System.Web;
 using System.Linq.Expressions;
 using Newtonsoft.Json;
 using EcommerceStandardsDocuments;
-using SquizzPlatformAPILibrary;
 
 namespace ConnectorLibrary
 {

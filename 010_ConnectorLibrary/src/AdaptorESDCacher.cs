@@ -223,15 +223,15 @@ namespace ConnectorLibrary
 
 
                             // Delete existing product account pricing records into cached database (loops through delete list)
-                            foreach (Tuple<int, ESDRecordPrice> tupleTempCachedRecord in dictionaryProductAccountPriceCacheDBData.Values)
+                            foreach (Tuple<int, ESDRecordPrice> tupleDeleteCachedRecord in dictionaryProductAccountPriceCacheDBData.Values)
                             {
-                                adaptorCacheDBCommand.Parameters.AddWithValue("@param1", tupleTempCachedRecord.Item1);
+                                adaptorCacheDBCommand.Parameters.AddWithValue("@param1", tupleDeleteCachedRecord.Item1);
 
                                 adaptorCacheDBCommand.Prepare();
                                 if (adaptorCacheDBCommand.ExecuteNonQuery() == 1)
                                 {
-                                    tupleTempCachedRecord.Item2.drop = WebResultConstants.ESD_RECORD_OPERATION_DELETE;
-                                    listProductAccountPriceExportRecords.Add(tupleTempCachedRecord.Item2);
+                                    tupleDeleteCachedRecord.Item2.drop = WebResultConstants.ESD_RECORD_OPERATION_DELETE;
+                                    listProductAccountPriceExportRecords.Add(tupleDeleteCachedRecord.Item2);
                                 }
                                 else throw new Exception("Unable to delete existing records in the adaptor's cache database.");
                             }
@@ -852,15 +852,15 @@ namespace ConnectorLibrary
 
 
                             // Delete existing product records into cached database (loops through delete list)
-                            foreach (Tuple<int, ESDRecordPrice> tupleTempCachedRecord in dictionaryProductPriceLevelPriceCacheDBData.Values)
+                            foreach (Tuple<int, ESDRecordPrice> tupleDeleteCachedRecord in dictionaryProductPriceLevelPriceCacheDBData.Values)
                             {
-                                adaptorCacheDBCommand.Parameters.AddWithValue("@param1", tupleTempCachedRecord.Item1);
+                                adaptorCacheDBCommand.Parameters.AddWithValue("@param1", tupleDeleteCachedRecord.Item1);
 
                                 adaptorCacheDBCommand.Prepare();
                                 if (adaptorCacheDBCommand.ExecuteNonQuery() == 1)
                                 {
-                                    tupleTempCachedRecord.Item2.drop = WebResultConstants.ESD_RECORD_OPERATION_DELETE;
-                                    listProductPriceLevelPriceExportRecords.Add(tupleTempCachedRecord.Item2);
+                                    tupleDeleteCachedRecord.Item2.drop = WebResultConstants.ESD_RECORD_OPERATION_DELETE;
+                                    listProductPriceLevelPriceExportRecords.Add(tupleDeleteCachedRecord.Item2);
                                 }
                                 else throw new Exception("Unable to delete existing records in the adaptor's cache database.");
                             }

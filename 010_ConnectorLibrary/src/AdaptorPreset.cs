@@ -9,7 +9,6 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using EcommerceStandardsDocuments.Utilities;
 
 namespace ConnectorLibrary
 {

@@ -588,14 +588,14 @@ namespace ConnectorLibrary
                     if (connectorScheduler != null)
                     {
                         //Clear the scheduler to avoid scheduling a new job twice using the same schedule ID.
-                        connectorScheduler.Clear();
+                        connectorScheduler.Clear().Wait();
                     }
                     else
                     {
                         // The scheduler and its listener are built only on the first call. Later
                         // calls reuse the same instance, so the listener is registered once.
                         ISchedulerFactory schedulerFactory = new Quartz.Impl.StdSchedulerFactory();
-                        connectorScheduler = schedulerFactory.GetScheduler();
+                        connectorScheduler = schedulerFactory.GetScheduler().Result;
                         AdaptorDataSchedulerListener adaptorDataSchedulerListener = new AdaptorDataSchedulerListener();
 
                         connectorScheduler.ListenerManager.AddSchedulerListener(adaptorDataSchedulerListener);
@@ -755,7 +755,7 @@ namespace ConnectorLibrary
 
                             // ScheduleJob returns the first fire time. Taking .DateTime keeps its
                             // clock value and drops the offset for the log line.
-                            scheduleDate = connectorScheduler.ScheduleJob(job, trigger).DateTime;
+                            scheduleDate = connectorScheduler.ScheduleJob(job, trigger).Result.DateTime;
 
                             string date = scheduleDate.ToString("yyyy-MM-dd HH:mm:ss");
                             MessageLogEvent.addMessage("Config Host Config", "Accounting adaptor data export: " + scheduleID + " has been scheduled", "Adaptor: " + connectorKey + "Export Schedule ID:" + scheduleID + " Scheduled time: " + date + " Routine ID: " + adaptorRoutineID, MessageLogEvent.DEBUG);
@@ -767,7 +767,7 @@ namespace ConnectorLibrary
                     }
 
                     // and start it off
-                    connectorScheduler.Start();
+                    connectorScheduler.Start().Wait();
                     success = true;
                     MessageLogEvent.addMessage("Config Host Config", "Connector scheduler has been started.", "", MessageLogEvent.DEBUG);
                 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.SQLite;
 using EcommerceStandardsDocuments;
-using SquizzPlatformAPILibrary;
 using ConnectorLibrary;
 
 namespace ConnectorLibrary

@@ -12,7 +12,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.IO.Compression;
 using System.Web;
-using SquizzPlatformAPILibrary;
 
 namespace ConnectorLibrary
 {

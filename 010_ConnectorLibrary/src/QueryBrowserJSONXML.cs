@@ -15,7 +15,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Threading;
 using ConnectorLibrary.Properties;
-using Squizz.Platform.WebserviceUtils;
 using System.Diagnostics;
 
 namespace ConnectorLibrary

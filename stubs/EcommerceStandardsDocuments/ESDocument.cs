@@ -4,32 +4,70 @@ using System.Runtime.Serialization;
 
 namespace EcommerceStandardsDocuments
 {
-    /// <summary>The base of every ecommerce standards document: its result, message and configs.</summary>
+    /// <summary>The result every ecommerce standards document carries: its status and message.</summary>
     [DataContract]
-    public class ESDocument
+    public class ESDocumentBase
     {
-        public const int RESULT_SUCCESS = 1;
-        public const int RESULT_ERROR_UNKNOWN = 0;
-        public const int RESULT_ERROR_INVALID_DATA = 2;
-        public const int RESULT_ERROR_DATA_DESTINATION_CONFIGURATION = 3;
-        public const int RESULT_ERROR_DATA_DESTINATION_RECORD_INSERTION = 4;
-
         [DataMember] public int resultStatus;
         [DataMember] public string message = "";
-        [DataMember] public Dictionary<string, string> configs = new Dictionary<string, string>();
 
-        public ESDocument() { }
+        public ESDocumentBase() { }
 
-        public ESDocument(int resultStatus, string message)
+        public ESDocumentBase(int resultStatus, string message)
         {
             this.resultStatus = resultStatus;
             this.message = message;
         }
     }
 
+    /// <summary>A document that holds only the result of an operation.</summary>
+    [DataContract]
+    public class ESDocumentResult : ESDocumentBase
+    {
+        public ESDocumentResult() { }
+
+        public ESDocumentResult(int resultStatus, string message) : base(resultStatus, message) { }
+    }
+
+    /// <summary>The base of every ecommerce standards document: its result, message, configs and record count.</summary>
+    [DataContract]
+    public class ESDocument : ESDocumentResult
+    {
+        public const int RESULT_SUCCESS = 1;
+        public const int RESULT_ERROR_DATA_DESTINATION_RECORD_INSERTION = 7;
+        public const int RESULT_ERROR_INVALID_DATA = 8;
+        public const int RESULT_ERROR_DATA_DESTINATION_CONFIGURATION = 12;
+
+        [DataMember] public Dictionary<string, string> configs = new Dictionary<string, string>();
+
+        /// <summary>The number of data records the document holds.</summary>
+        [DataMember] public int totalDataRecords;
+
+        /// <summary>The version of the document's format.</summary>
+        [DataMember] public decimal version;
+
+        /// <summary>Whether the records are the complete data set ("COMPLETE") or only its changes ("INCREMENT").</summary>
+        [DataMember] public string dataTransferMode = "COMPLETE";
+
+        public ESDocument() { }
+
+        public ESDocument(int resultStatus, string message) : base(resultStatus, message) { }
+    }
+
     /// <summary>The base of every record that a document carries.</summary>
     [DataContract]
     public class ESDRecord
     {
+    }
+
+    /// <summary>A field of the data set checked by the missing data report: the column, its label,
+    /// an optional SQL condition used instead of the empty check, and the data type of the column.</summary>
+    [DataContract]
+    public class ESDocumentDataSetMissingReportField
+    {
+        [DataMember] public string dataFieldName = "";
+        [DataMember] public string dataFieldLabel = "";
+        [DataMember] public string customMatchingCondition = "";
+        [DataMember] public int dataType;
     }
 }

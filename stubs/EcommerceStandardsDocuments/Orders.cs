@@ -4,121 +4,1491 @@ using System.Runtime.Serialization;
 
 namespace EcommerceStandardsDocuments
 {
+    /// <summary>A surcharge charged on a customer account payment.</summary>
     [DataContract]
     public class ESDRecordAccountPaymentSurcharge : ESDRecord
     {
+        [DataMember] public string internalID;
+        [DataMember] public string keySurchargeID;
+        [DataMember] public string language;
+        [DataMember] public decimal priceExTax;
+        [DataMember] public decimal priceIncTax;
+        [DataMember] public decimal priceTax;
+        [DataMember] public decimal priceUndiscountedExTax;
+        [DataMember] public decimal priceUndiscountedIncTax;
+        [DataMember] public decimal priceUndiscountedTax;
+        [DataMember] public string surchargeCode;
+        [DataMember] public string surchargeDescription;
+        [DataMember] public string surchargeLabel;
+        [DataMember] public List<ESDRecordAccountPaymentSurchargeTax> taxes = new List<ESDRecordAccountPaymentSurchargeTax>();
     }
 
+    /// <summary>A tax charged on an account payment surcharge.</summary>
     [DataContract]
     public class ESDRecordAccountPaymentSurchargeTax : ESDRecord
     {
+        [DataMember] public string internalID;
+        [DataMember] public string keyTaxcodeID;
+        [DataMember] public string language;
+        [DataMember] public decimal priceTax;
+        [DataMember] public decimal priceTotalTax;
+        [DataMember] public decimal quantity;
+        [DataMember] public decimal taxRate;
+        [DataMember] public string taxcode;
+        [DataMember] public string taxcodeLabel;
     }
 
+    /// <summary>A payment that a customer account made, with the records (invoices, orders) it pays.</summary>
     [DataContract]
     public class ESDRecordCustomerAccountPayment : ESDRecord
     {
+        public const string RECORD_TYPE_INVOICE = "INVOICE";
+
+        [DataMember] public long creationDate;
+        [DataMember] public string currencyCode;
+        [DataMember] public string customerAccountCode;
+        [DataMember] public string eCommerceSystemID;
+        [DataMember] public string eCommerceUserID;
+        [DataMember] public string eCommerceUserName;
+        [DataMember] public string internalID;
+        [DataMember] public string keyCustomerAccountID;
+        [DataMember] public string keyCustomerAccountPaymentID;
+        [DataMember] public string keyPaymentTypeID;
+        [DataMember] public decimal paymentAmount;
+        [DataMember] public string paymentCode;
+        [DataMember] public long paymentDate;
+        [DataMember] public string paymentID;
+        [DataMember] public string paymentMethod;
+        [DataMember] public string paymentReceipt;
+        [DataMember] public List<ESDRecordCustomerAccountPaymentRecord> records = new List<ESDRecordCustomerAccountPaymentRecord>();
+        [DataMember] public string referenceNumber;
+        [DataMember] public List<ESDRecordAccountPaymentSurcharge> surcharges = new List<ESDRecordAccountPaymentSurcharge>();
+
+        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
+        public void setDefaultValuesForNullMembers()
+        {
+            if (currencyCode == null) currencyCode = "";
+            if (customerAccountCode == null) customerAccountCode = "";
+            if (eCommerceSystemID == null) eCommerceSystemID = "";
+            if (eCommerceUserID == null) eCommerceUserID = "";
+            if (eCommerceUserName == null) eCommerceUserName = "";
+            if (internalID == null) internalID = "";
+            if (keyCustomerAccountID == null) keyCustomerAccountID = "";
+            if (keyCustomerAccountPaymentID == null) keyCustomerAccountPaymentID = "";
+            if (keyPaymentTypeID == null) keyPaymentTypeID = "";
+            if (paymentCode == null) paymentCode = "";
+            if (paymentID == null) paymentID = "";
+            if (paymentMethod == null) paymentMethod = "";
+            if (paymentReceipt == null) paymentReceipt = "";
+            if (records == null) records = new List<ESDRecordCustomerAccountPaymentRecord>();
+            if (referenceNumber == null) referenceNumber = "";
+            if (surcharges == null) surcharges = new List<ESDRecordAccountPaymentSurcharge>();
+        }
     }
 
+    /// <summary>A record (invoice, sales order) that a customer account payment pays, with the amount paid on it.</summary>
     [DataContract]
     public class ESDRecordCustomerAccountPaymentRecord : ESDRecord
     {
+        [DataMember] public decimal amount;
+        [DataMember] public string internalID;
+        [DataMember] public string keyCustomerAccountPaymentRecordID;
+        [DataMember] public string keyRecordID;
+        [DataMember] public string recordID;
+        [DataMember] public string recordType;
     }
 
+    /// <summary>An invoice issued to a customer account.</summary>
     [DataContract]
     public class ESDRecordCustomerInvoice : ESDRecord
     {
+        [DataMember] public string billingAddress1;
+        [DataMember] public string billingAddress2;
+        [DataMember] public string billingAddress3;
+        [DataMember] public string billingContact;
+        [DataMember] public string billingCountryName;
+        [DataMember] public string billingPostcode;
+        [DataMember] public string billingRegionName;
+        [DataMember] public long createdDate;
+        [DataMember] public string currencyISOCode;
+        [DataMember] public string customerAccountCode;
+        [DataMember] public string customerAccountName;
+        [DataMember] public string[] customerAuthorityNumberLabels;
+        [DataMember] public int[] customerAuthorityNumberTypes;
+        [DataMember] public string[] customerAuthorityNumbers;
+        [DataMember] public string customerInvoiceCode;
+        [DataMember] public string customerInvoiceNumber;
+        [DataMember] public string customerOrgName;
+        [DataMember] public string customerPersonName;
+        [DataMember] public string deliveryAddress1;
+        [DataMember] public string deliveryAddress2;
+        [DataMember] public string deliveryAddress3;
+        [DataMember] public string deliveryCountryName;
+        [DataMember] public string deliveryPostcode;
+        [DataMember] public string deliveryRegionName;
+        [DataMember] public long dispatchedDate;
+        [DataMember] public string keyCustomerAccountID;
+        [DataMember] public string keyCustomerInvoiceID;
+        [DataMember] public string keySalesOrderID;
+        [DataMember] public List<ESDRecordCustomerInvoiceLine> lines = new List<ESDRecordCustomerInvoiceLine>();
+        [DataMember] public long modifiedDate;
+        [DataMember] public string purchaseOrderNumber;
+        [DataMember] public string purchaserSystemCode;
+        [DataMember] public string purchaserSystemID;
+        [DataMember] public string purchaserSystemName;
+        [DataMember] public string salesOrderCode;
+        [DataMember] public string salesOrderNumber;
+        [DataMember] public string sellerSystemCode;
+        [DataMember] public string sellerSystemID;
+        [DataMember] public string sellerSystemName;
+        [DataMember] public long sentDate;
+        [DataMember] public int totalLines;
+        [DataMember] public decimal totalPriceExTax;
+        [DataMember] public decimal totalPriceIncTax;
+        [DataMember] public int totalProducts;
+        [DataMember] public decimal totalTax;
+
+        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
+        public void setDefaultValuesForNullMembers()
+        {
+            if (billingAddress1 == null) billingAddress1 = "";
+            if (billingAddress2 == null) billingAddress2 = "";
+            if (billingAddress3 == null) billingAddress3 = "";
+            if (billingContact == null) billingContact = "";
+            if (billingCountryName == null) billingCountryName = "";
+            if (billingPostcode == null) billingPostcode = "";
+            if (billingRegionName == null) billingRegionName = "";
+            if (currencyISOCode == null) currencyISOCode = "";
+            if (customerAccountCode == null) customerAccountCode = "";
+            if (customerAccountName == null) customerAccountName = "";
+            if (customerAuthorityNumberLabels == null) customerAuthorityNumberLabels = new string[0];
+            if (customerAuthorityNumberTypes == null) customerAuthorityNumberTypes = new int[0];
+            if (customerAuthorityNumbers == null) customerAuthorityNumbers = new string[0];
+            if (customerInvoiceCode == null) customerInvoiceCode = "";
+            if (customerInvoiceNumber == null) customerInvoiceNumber = "";
+            if (customerOrgName == null) customerOrgName = "";
+            if (customerPersonName == null) customerPersonName = "";
+            if (deliveryAddress1 == null) deliveryAddress1 = "";
+            if (deliveryAddress2 == null) deliveryAddress2 = "";
+            if (deliveryAddress3 == null) deliveryAddress3 = "";
+            if (deliveryCountryName == null) deliveryCountryName = "";
+            if (deliveryPostcode == null) deliveryPostcode = "";
+            if (deliveryRegionName == null) deliveryRegionName = "";
+            if (keyCustomerAccountID == null) keyCustomerAccountID = "";
+            if (keyCustomerInvoiceID == null) keyCustomerInvoiceID = "";
+            if (keySalesOrderID == null) keySalesOrderID = "";
+            if (lines == null) lines = new List<ESDRecordCustomerInvoiceLine>();
+            if (purchaseOrderNumber == null) purchaseOrderNumber = "";
+            if (purchaserSystemCode == null) purchaserSystemCode = "";
+            if (purchaserSystemID == null) purchaserSystemID = "";
+            if (purchaserSystemName == null) purchaserSystemName = "";
+            if (salesOrderCode == null) salesOrderCode = "";
+            if (salesOrderNumber == null) salesOrderNumber = "";
+            if (sellerSystemCode == null) sellerSystemCode = "";
+            if (sellerSystemID == null) sellerSystemID = "";
+            if (sellerSystemName == null) sellerSystemName = "";
+        }
     }
 
+    /// <summary>A line of a customer invoice.</summary>
     [DataContract]
     public class ESDRecordCustomerInvoiceLine : ESDRecord
     {
+        [DataMember] public string UNSPSC;
+        [DataMember] public string lineType;
+        [DataMember] public decimal priceExTax;
+        [DataMember] public decimal priceIncTax;
+        [DataMember] public decimal priceTax;
+        [DataMember] public decimal priceTotalExTax;
+        [DataMember] public decimal priceTotalIncTax;
+        [DataMember] public decimal priceTotalTax;
+        [DataMember] public string productCode;
+        [DataMember] public string productDescription;
+        [DataMember] public string productName;
+        [DataMember] public string purchaseOrderLineCode;
+        [DataMember] public string purchaseOrderLineNumber;
+        [DataMember] public string purchaseOrderProductCode;
+        [DataMember] public decimal quantityBackordered;
+        [DataMember] public decimal quantityDelivered;
+        [DataMember] public decimal quantityInvoiced;
+        [DataMember] public decimal quantityOrdered;
+        [DataMember] public List<ESDRecordInvoiceLineTax> taxes = new List<ESDRecordInvoiceLineTax>();
+        [DataMember] public string textDescription;
+        [DataMember] public string unitName;
+
+        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
+        public void setDefaultValuesForNullMembers()
+        {
+            if (UNSPSC == null) UNSPSC = "";
+            if (lineType == null) lineType = "";
+            if (productCode == null) productCode = "";
+            if (productDescription == null) productDescription = "";
+            if (productName == null) productName = "";
+            if (purchaseOrderLineCode == null) purchaseOrderLineCode = "";
+            if (purchaseOrderLineNumber == null) purchaseOrderLineNumber = "";
+            if (purchaseOrderProductCode == null) purchaseOrderProductCode = "";
+            if (taxes == null) taxes = new List<ESDRecordInvoiceLineTax>();
+            if (textDescription == null) textDescription = "";
+            if (unitName == null) unitName = "";
+        }
     }
 
+    /// <summary>An attribute value of an invoice line.</summary>
     [DataContract]
     public class ESDRecordInvoiceLineAttribute : ESDRecord
     {
+        [DataMember] public string attributeCode;
+        [DataMember] public string attributeName;
+        [DataMember] public string attributeValue;
+        [DataMember] public string internalID;
+        [DataMember] public string keyAttributeID;
     }
 
+    /// <summary>An attribute profile of an invoice line with its attribute values.</summary>
     [DataContract]
     public class ESDRecordInvoiceLineAttributeProfile : ESDRecord
     {
+        [DataMember] public string internalID;
+        [DataMember] public string keyAttributeProfileID;
+        [DataMember] public string profileCode;
+        [DataMember] public string profileName;
+        [DataMember] public List<ESDRecordInvoiceLineAttribute> values = new List<ESDRecordInvoiceLineAttribute>();
     }
 
+    /// <summary>A tax charged on an invoice line or surcharge.</summary>
     [DataContract]
     public class ESDRecordInvoiceLineTax : ESDRecord
     {
+        [DataMember] public string internalID;
+        [DataMember] public string keyTaxcodeID;
+        [DataMember] public string language;
+        [DataMember] public decimal priceTax;
+        [DataMember] public decimal priceTotalTax;
+        [DataMember] public decimal quantity;
+        [DataMember] public decimal taxRate;
+        [DataMember] public string taxcode;
+        [DataMember] public string taxcodeLabel;
+
+        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
+        public void setDefaultValuesForNullMembers()
+        {
+            if (internalID == null) internalID = "";
+            if (keyTaxcodeID == null) keyTaxcodeID = "";
+            if (language == null) language = "";
+            if (taxcode == null) taxcode = "";
+            if (taxcodeLabel == null) taxcodeLabel = "";
+        }
     }
 
+    /// <summary>A payment made against an invoice.</summary>
     [DataContract]
     public class ESDRecordInvoicePayment : ESDRecord
     {
+        [DataMember] public string internalID;
+        [DataMember] public decimal paymentAmount;
+        [DataMember] public string paymentMethod;
+        [DataMember] public string paymentProprietaryCode;
+        [DataMember] public string paymentReceipt;
+
+        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
+        public void setDefaultValuesForNullMembers()
+        {
+            if (internalID == null) internalID = "";
+            if (paymentMethod == null) paymentMethod = "";
+            if (paymentProprietaryCode == null) paymentProprietaryCode = "";
+            if (paymentReceipt == null) paymentReceipt = "";
+        }
     }
 
+    /// <summary>A surcharge charged on an invoice.</summary>
     [DataContract]
     public class ESDRecordInvoiceSurcharge : ESDRecord
     {
+        [DataMember] public string internalID;
+        [DataMember] public string keySurchargeID;
+        [DataMember] public string language;
+        [DataMember] public decimal priceExTax;
+        [DataMember] public decimal priceIncTax;
+        [DataMember] public decimal priceTax;
+        [DataMember] public decimal priceUndiscountedExTax;
+        [DataMember] public decimal priceUndiscountedIncTax;
+        [DataMember] public decimal priceUndiscountedTax;
+        [DataMember] public string surchargeCode;
+        [DataMember] public string surchargeDescription;
+        [DataMember] public string surchargeLabel;
+        [DataMember] public List<ESDRecordInvoiceLineTax> taxes = new List<ESDRecordInvoiceLineTax>();
+
+        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
+        public void setDefaultValuesForNullMembers()
+        {
+            if (internalID == null) internalID = "";
+            if (keySurchargeID == null) keySurchargeID = "";
+            if (language == null) language = "";
+            if (surchargeCode == null) surchargeCode = "";
+            if (surchargeDescription == null) surchargeDescription = "";
+            if (surchargeLabel == null) surchargeLabel = "";
+            if (taxes == null) taxes = new List<ESDRecordInvoiceLineTax>();
+        }
     }
 
+    /// <summary>An attribute value chosen on an order line.</summary>
     [DataContract]
     public class ESDRecordOrderLineAttribute : ESDRecord
     {
+        [DataMember] public string attributeCode;
+        [DataMember] public string attributeName;
+        [DataMember] public string attributeValue;
+        [DataMember] public string internalID;
+        [DataMember] public string keyAttributeID;
     }
 
+    /// <summary>An attribute profile of an order line with its attribute values.</summary>
     [DataContract]
     public class ESDRecordOrderLineAttributeProfile : ESDRecord
     {
+        [DataMember] public string internalID;
+        [DataMember] public string keyAttributeProfileID;
+        [DataMember] public string profileCode;
+        [DataMember] public string profileName;
+        [DataMember] public List<ESDRecordOrderLineAttribute> values = new List<ESDRecordOrderLineAttribute>();
     }
 
+    /// <summary>A tax charged on an order line or surcharge.</summary>
     [DataContract]
     public class ESDRecordOrderLineTax : ESDRecord
     {
+        [DataMember] public string internalID;
+        [DataMember] public string keyTaxcodeID;
+        [DataMember] public string language;
+        [DataMember] public decimal priceTax;
+        [DataMember] public decimal priceTotalTax;
+        [DataMember] public decimal quantity;
+        [DataMember] public decimal taxRate;
+        [DataMember] public string taxcode;
+        [DataMember] public string taxcodeLabel;
     }
 
+    /// <summary>A payment made against an order.</summary>
     [DataContract]
     public class ESDRecordOrderPayment : ESDRecord
     {
+        [DataMember] public string internalID;
+        [DataMember] public string keyPaymentTypeID;
+        [DataMember] public decimal paymentAmount;
+        [DataMember] public string paymentMethod;
+        [DataMember] public string paymentProprietaryCode;
+        [DataMember] public string paymentReceipt;
+
+        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
+        public void setDefaultValuesForNullMembers()
+        {
+            if (internalID == null) internalID = "";
+            if (keyPaymentTypeID == null) keyPaymentTypeID = "";
+            if (paymentMethod == null) paymentMethod = "";
+            if (paymentProprietaryCode == null) paymentProprietaryCode = "";
+            if (paymentReceipt == null) paymentReceipt = "";
+        }
     }
 
+    /// <summary>A delivery (and its invoice) of an order line's product.</summary>
     [DataContract]
     public class ESDRecordOrderProductDelivery : ESDRecord
     {
+        [DataMember] public string deliveryCode;
+        [DataMember] public long deliveryDate;
+        [DataMember] public string deliveryLineCode;
+        [DataMember] public string internalID;
+        [DataMember] public string invoiceCode;
+        [DataMember] public string invoiceLineCode;
+        [DataMember] public decimal quantity;
     }
 
+    /// <summary>A purchase order: its supplier, billing and delivery details, totals, lines, surcharges and payments.</summary>
     [DataContract]
     public class ESDRecordOrderPurchase : ESDRecord
     {
+        public const string PAYMENT_METHOD_ACCOUNT = "ACCOUNT";
+        public const string PAYMENT_METHOD_CREDIT = "CREDIT";
+        public const string PAYMENT_METHOD_DIRECTDEPOSIT = "DIRECTDEPOSIT";
+        public const string PAYMENT_METHOD_PROPRIETARY = "PROPRIETARY";
+        public const string PAYMENT_METHOD_QUOTE = "QUOTE";
+
+        [DataMember] public decimal accountDiscountRate;
+        [DataMember] public string accountTerritory;
+        [DataMember] public string billingAddress1;
+        [DataMember] public string billingAddress2;
+        [DataMember] public string billingAddress3;
+        [DataMember] public string billingContact;
+        [DataMember] public string billingCountryCodeISO2;
+        [DataMember] public string billingCountryCodeISO3;
+        [DataMember] public string billingCountryName;
+        [DataMember] public string billingDescription;
+        [DataMember] public string billingEmail;
+        [DataMember] public string billingFax;
+        [DataMember] public string billingOrgName;
+        [DataMember] public string billingPhone;
+        [DataMember] public string billingPostcode;
+        [DataMember] public string billingRegionName;
+        [DataMember] public long createdDate;
+        [DataMember] public string currencyISOCode;
+        [DataMember] public string deliveryAddress1;
+        [DataMember] public string deliveryAddress2;
+        [DataMember] public string deliveryAddress3;
+        [DataMember] public string deliveryContact;
+        [DataMember] public string deliveryCountryCodeISO2;
+        [DataMember] public string deliveryCountryCodeISO3;
+        [DataMember] public string deliveryCountryName;
+        [DataMember] public string deliveryDescription;
+        [DataMember] public string deliveryEmail;
+        [DataMember] public string deliveryFax;
+        [DataMember] public string deliveryOrgName;
+        [DataMember] public string deliveryPhone;
+        [DataMember] public string deliveryPostcode;
+        [DataMember] public string deliveryPurchaseOrderCode;
+        [DataMember] public string deliveryRegionName;
+        [DataMember] public long dispatchedDate;
+        [DataMember] public string eCommerceSystemID;
+        [DataMember] public string eCommerceUserID;
+        [DataMember] public string eCommerceUserName;
+        [DataMember] public string email;
+        [DataMember] public string externalKeyLocationID;
+        [DataMember] public string externalLocationCode;
+        [DataMember] public string externalLocationName;
+        [DataMember] public string freightCarrierAccountCode;
+        [DataMember] public string freightCarrierCode;
+        [DataMember] public string freightCarrierConsignCode;
+        [DataMember] public string freightCarrierName;
+        [DataMember] public string freightCarrierServiceCode;
+        [DataMember] public string freightCarrierTrackingCode;
+        [DataMember] public string freightSystemRefCode;
+        [DataMember] public string instructions;
+        [DataMember] public string internalID;
+        [DataMember] public string[] invoiceNumbers;
+        [DataMember] public string isDropship;
+        [DataMember] public string isMultiLocation;
+        [DataMember] public string isProductsDelivered;
+        [DataMember] public string keyLocationID;
+        [DataMember] public string keyPurchaseOrderID;
+        [DataMember] public string keyPurchaserID;
+        [DataMember] public string keySupplierAccountID;
+        [DataMember] public List<ESDRecordOrderPurchaseLine> lines = new List<ESDRecordOrderPurchaseLine>();
+        [DataMember] public string locationCode;
+        [DataMember] public string locationName;
+        [DataMember] public long modifiedDate;
+        [DataMember] public decimal paymentAmount;
+        [DataMember] public string paymentMethod;
+        [DataMember] public string paymentProprietaryCode;
+        [DataMember] public string paymentReceipt;
+        [DataMember] public string paymentStatus;
+        [DataMember] public List<ESDRecordOrderPayment> payments = new List<ESDRecordOrderPayment>();
+        [DataMember] public long processedDate;
+        [DataMember] public string purchaseOrderCode;
+        [DataMember] public string purchaseOrderNumber;
+        [DataMember] public string purchaserCode;
+        [DataMember] public string purchaserIndividual;
+        [DataMember] public string purchaserName;
+        [DataMember] public string purchaserSystemCode;
+        [DataMember] public string purchaserSystemID;
+        [DataMember] public string purchaserSystemName;
+        [DataMember] public long receivedDate;
+        [DataMember] public string salesOrderNumber;
+        [DataMember] public string sellerSystemCode;
+        [DataMember] public string sellerSystemID;
+        [DataMember] public string sellerSystemName;
+        [DataMember] public long sentDate;
+        [DataMember] public string shippingMethod;
+        [DataMember] public string supplierAccountCode;
+        [DataMember] public string supplierAccountName;
+        [DataMember] public string[] supplierAuthorityNumberLabels;
+        [DataMember] public int[] supplierAuthorityNumberTypes;
+        [DataMember] public string[] supplierAuthorityNumbers;
+        [DataMember] public string supplierEntity;
+        [DataMember] public string supplierOrgName;
+        [DataMember] public string supplierPersonName;
+        [DataMember] public List<ESDRecordOrderSurcharge> surcharges = new List<ESDRecordOrderSurcharge>();
+        [DataMember] public int totalDownloads;
+        [DataMember] public int totalLabour;
+        [DataMember] public int totalLines;
+        [DataMember] public decimal totalPriceExTax;
+        [DataMember] public decimal totalPriceIncTax;
+        [DataMember] public decimal totalPriceUndiscountedExTax;
+        [DataMember] public decimal totalPriceUndiscountedIncTax;
+        [DataMember] public decimal totalPriceUndiscountedTax;
+        [DataMember] public int totalProducts;
+        [DataMember] public decimal totalSurchargeExTax;
+        [DataMember] public decimal totalSurchargeIncTax;
+        [DataMember] public int totalSurchargeItems;
+        [DataMember] public decimal totalSurchargeTax;
+        [DataMember] public decimal totalTax;
+        [DataMember] public decimal totalVolume;
+        [DataMember] public string totalVolumeMeasureCode;
+        [DataMember] public decimal totalWeight;
+        [DataMember] public string totalWeightMeasureCode;
+
+        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
+        public void setDefaultValuesForNullMembers()
+        {
+            if (accountTerritory == null) accountTerritory = "";
+            if (billingAddress1 == null) billingAddress1 = "";
+            if (billingAddress2 == null) billingAddress2 = "";
+            if (billingAddress3 == null) billingAddress3 = "";
+            if (billingContact == null) billingContact = "";
+            if (billingCountryCodeISO2 == null) billingCountryCodeISO2 = "";
+            if (billingCountryCodeISO3 == null) billingCountryCodeISO3 = "";
+            if (billingCountryName == null) billingCountryName = "";
+            if (billingDescription == null) billingDescription = "";
+            if (billingEmail == null) billingEmail = "";
+            if (billingFax == null) billingFax = "";
+            if (billingOrgName == null) billingOrgName = "";
+            if (billingPhone == null) billingPhone = "";
+            if (billingPostcode == null) billingPostcode = "";
+            if (billingRegionName == null) billingRegionName = "";
+            if (currencyISOCode == null) currencyISOCode = "";
+            if (deliveryAddress1 == null) deliveryAddress1 = "";
+            if (deliveryAddress2 == null) deliveryAddress2 = "";
+            if (deliveryAddress3 == null) deliveryAddress3 = "";
+            if (deliveryContact == null) deliveryContact = "";
+            if (deliveryCountryCodeISO2 == null) deliveryCountryCodeISO2 = "";
+            if (deliveryCountryCodeISO3 == null) deliveryCountryCodeISO3 = "";
+            if (deliveryCountryName == null) deliveryCountryName = "";
+            if (deliveryDescription == null) deliveryDescription = "";
+            if (deliveryEmail == null) deliveryEmail = "";
+            if (deliveryFax == null) deliveryFax = "";
+            if (deliveryOrgName == null) deliveryOrgName = "";
+            if (deliveryPhone == null) deliveryPhone = "";
+            if (deliveryPostcode == null) deliveryPostcode = "";
+            if (deliveryPurchaseOrderCode == null) deliveryPurchaseOrderCode = "";
+            if (deliveryRegionName == null) deliveryRegionName = "";
+            if (eCommerceSystemID == null) eCommerceSystemID = "";
+            if (eCommerceUserID == null) eCommerceUserID = "";
+            if (eCommerceUserName == null) eCommerceUserName = "";
+            if (email == null) email = "";
+            if (externalKeyLocationID == null) externalKeyLocationID = "";
+            if (externalLocationCode == null) externalLocationCode = "";
+            if (externalLocationName == null) externalLocationName = "";
+            if (freightCarrierAccountCode == null) freightCarrierAccountCode = "";
+            if (freightCarrierCode == null) freightCarrierCode = "";
+            if (freightCarrierConsignCode == null) freightCarrierConsignCode = "";
+            if (freightCarrierName == null) freightCarrierName = "";
+            if (freightCarrierServiceCode == null) freightCarrierServiceCode = "";
+            if (freightCarrierTrackingCode == null) freightCarrierTrackingCode = "";
+            if (freightSystemRefCode == null) freightSystemRefCode = "";
+            if (instructions == null) instructions = "";
+            if (internalID == null) internalID = "";
+            if (invoiceNumbers == null) invoiceNumbers = new string[0];
+            if (isDropship == null) isDropship = "";
+            if (isMultiLocation == null) isMultiLocation = "";
+            if (isProductsDelivered == null) isProductsDelivered = "";
+            if (keyLocationID == null) keyLocationID = "";
+            if (keyPurchaseOrderID == null) keyPurchaseOrderID = "";
+            if (keyPurchaserID == null) keyPurchaserID = "";
+            if (keySupplierAccountID == null) keySupplierAccountID = "";
+            if (lines == null) lines = new List<ESDRecordOrderPurchaseLine>();
+            if (locationCode == null) locationCode = "";
+            if (locationName == null) locationName = "";
+            if (paymentMethod == null) paymentMethod = "";
+            if (paymentProprietaryCode == null) paymentProprietaryCode = "";
+            if (paymentReceipt == null) paymentReceipt = "";
+            if (paymentStatus == null) paymentStatus = "";
+            if (payments == null) payments = new List<ESDRecordOrderPayment>();
+            if (purchaseOrderCode == null) purchaseOrderCode = "";
+            if (purchaseOrderNumber == null) purchaseOrderNumber = "";
+            if (purchaserCode == null) purchaserCode = "";
+            if (purchaserIndividual == null) purchaserIndividual = "";
+            if (purchaserName == null) purchaserName = "";
+            if (purchaserSystemCode == null) purchaserSystemCode = "";
+            if (purchaserSystemID == null) purchaserSystemID = "";
+            if (purchaserSystemName == null) purchaserSystemName = "";
+            if (salesOrderNumber == null) salesOrderNumber = "";
+            if (sellerSystemCode == null) sellerSystemCode = "";
+            if (sellerSystemID == null) sellerSystemID = "";
+            if (sellerSystemName == null) sellerSystemName = "";
+            if (shippingMethod == null) shippingMethod = "";
+            if (supplierAccountCode == null) supplierAccountCode = "";
+            if (supplierAccountName == null) supplierAccountName = "";
+            if (supplierAuthorityNumberLabels == null) supplierAuthorityNumberLabels = new string[0];
+            if (supplierAuthorityNumberTypes == null) supplierAuthorityNumberTypes = new int[0];
+            if (supplierAuthorityNumbers == null) supplierAuthorityNumbers = new string[0];
+            if (supplierEntity == null) supplierEntity = "";
+            if (supplierOrgName == null) supplierOrgName = "";
+            if (supplierPersonName == null) supplierPersonName = "";
+            if (surcharges == null) surcharges = new List<ESDRecordOrderSurcharge>();
+            if (totalVolumeMeasureCode == null) totalVolumeMeasureCode = "";
+            if (totalWeightMeasureCode == null) totalWeightMeasureCode = "";
+        }
     }
 
+    /// <summary>A line of a purchase order.</summary>
     [DataContract]
     public class ESDRecordOrderPurchaseLine : ESDRecord
     {
+        [DataMember] public string UNSPSC;
+        [DataMember] public List<ESDRecordOrderLineAttributeProfile> attributes = new List<ESDRecordOrderLineAttributeProfile>();
+        [DataMember] public decimal depth;
+        [DataMember] public string depthUnitMeasureCode;
+        [DataMember] public string downloadCode;
+        [DataMember] public string downloadDescription;
+        [DataMember] public string downloadName;
+        [DataMember] public string entitySetPrice;
+        [DataMember] public decimal height;
+        [DataMember] public string heightUnitMeasureCode;
+        [DataMember] public string internalID;
+        [DataMember] public string isKitted;
+        [DataMember] public string isPriceFree;
+        [DataMember] public string isReserved;
+        [DataMember] public string keyDownloadID;
+        [DataMember] public string keyLabourID;
+        [DataMember] public string keyLocationID;
+        [DataMember] public string keyProductID;
+        [DataMember] public string keySellUnitID;
+        [DataMember] public string kittedProductSetPrice;
+        [DataMember] public string labourCode;
+        [DataMember] public string labourDescription;
+        [DataMember] public string labourName;
+        [DataMember] public string language;
+        [DataMember] public string lineType;
+        [DataMember] public string locationCode;
+        [DataMember] public string locationName;
+        [DataMember] public decimal priceExTax;
+        [DataMember] public decimal priceIncTax;
+        [DataMember] public string priceReferenceCode;
+        [DataMember] public string priceReferenceType;
+        [DataMember] public decimal priceTax;
+        [DataMember] public decimal priceTotalExTax;
+        [DataMember] public decimal priceTotalIncTax;
+        [DataMember] public decimal priceTotalTax;
+        [DataMember] public decimal priceTotalUndiscountedExTax;
+        [DataMember] public decimal priceTotalUndiscountedIncTax;
+        [DataMember] public decimal priceTotalUndiscountedTax;
+        [DataMember] public decimal priceUndiscountedExTax;
+        [DataMember] public decimal priceUndiscountedIncTax;
+        [DataMember] public decimal priceUndiscountedTax;
+        [DataMember] public string productCode;
+        [DataMember] public List<ESDRecordOrderProductDelivery> productDeliveries = new List<ESDRecordOrderProductDelivery>();
+        [DataMember] public string productDescription;
+        [DataMember] public string productName;
+        [DataMember] public decimal quantity;
+        [DataMember] public string salesOrderDownloadCode;
+        [DataMember] public string salesOrderLabourCode;
+        [DataMember] public string salesOrderLineCode;
+        [DataMember] public string salesOrderLineNumber;
+        [DataMember] public string salesOrderProductCode;
+        [DataMember] public decimal sellUnitBaseQuantity;
+        [DataMember] public string supplierItemCode;
+        [DataMember] public List<ESDRecordOrderLineTax> taxes = new List<ESDRecordOrderLineTax>();
+        [DataMember] public string textDescription;
+        [DataMember] public string unitName;
+        [DataMember] public decimal volume;
+        [DataMember] public string volumeUnitMeasureCode;
+        [DataMember] public decimal weight;
+        [DataMember] public string weightUnitMeasureCode;
+        [DataMember] public decimal width;
+        [DataMember] public string widthUnitMeasureCode;
+
+        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
+        public void setDefaultValuesForNullMembers()
+        {
+            if (UNSPSC == null) UNSPSC = "";
+            if (attributes == null) attributes = new List<ESDRecordOrderLineAttributeProfile>();
+            if (depthUnitMeasureCode == null) depthUnitMeasureCode = "";
+            if (downloadCode == null) downloadCode = "";
+            if (downloadDescription == null) downloadDescription = "";
+            if (downloadName == null) downloadName = "";
+            if (entitySetPrice == null) entitySetPrice = "";
+            if (heightUnitMeasureCode == null) heightUnitMeasureCode = "";
+            if (internalID == null) internalID = "";
+            if (isKitted == null) isKitted = "";
+            if (isPriceFree == null) isPriceFree = "";
+            if (isReserved == null) isReserved = "";
+            if (keyDownloadID == null) keyDownloadID = "";
+            if (keyLabourID == null) keyLabourID = "";
+            if (keyLocationID == null) keyLocationID = "";
+            if (keyProductID == null) keyProductID = "";
+            if (keySellUnitID == null) keySellUnitID = "";
+            if (kittedProductSetPrice == null) kittedProductSetPrice = "";
+            if (labourCode == null) labourCode = "";
+            if (labourDescription == null) labourDescription = "";
+            if (labourName == null) labourName = "";
+            if (language == null) language = "";
+            if (lineType == null) lineType = "";
+            if (locationCode == null) locationCode = "";
+            if (locationName == null) locationName = "";
+            if (priceReferenceCode == null) priceReferenceCode = "";
+            if (priceReferenceType == null) priceReferenceType = "";
+            if (productCode == null) productCode = "";
+            if (productDeliveries == null) productDeliveries = new List<ESDRecordOrderProductDelivery>();
+            if (productDescription == null) productDescription = "";
+            if (productName == null) productName = "";
+            if (salesOrderDownloadCode == null) salesOrderDownloadCode = "";
+            if (salesOrderLabourCode == null) salesOrderLabourCode = "";
+            if (salesOrderLineCode == null) salesOrderLineCode = "";
+            if (salesOrderLineNumber == null) salesOrderLineNumber = "";
+            if (salesOrderProductCode == null) salesOrderProductCode = "";
+            if (supplierItemCode == null) supplierItemCode = "";
+            if (taxes == null) taxes = new List<ESDRecordOrderLineTax>();
+            if (textDescription == null) textDescription = "";
+            if (unitName == null) unitName = "";
+            if (volumeUnitMeasureCode == null) volumeUnitMeasureCode = "";
+            if (weightUnitMeasureCode == null) weightUnitMeasureCode = "";
+            if (widthUnitMeasureCode == null) widthUnitMeasureCode = "";
+        }
     }
 
+    /// <summary>A sales order: its customer, billing and delivery details, totals, lines, surcharges and payments.</summary>
     [DataContract]
     public class ESDRecordOrderSale : ESDRecord
     {
+        public const string PAYMENT_METHOD_ACCOUNT = "ACCOUNT";
+        public const string PAYMENT_METHOD_CASHONDELIVERY = "CASHONDELIVERY";
+        public const string PAYMENT_METHOD_CREDIT = "CREDIT";
+        public const string PAYMENT_METHOD_DIRECTDEPOSIT = "DIRECTDEPOSIT";
+        public const string PAYMENT_METHOD_PROPRIETARY = "PROPRIETARY";
+        public const string PAYMENT_METHOD_QUOTE = "QUOTE";
+        public const string PAYMENT_STATUS_NONREQUIRED = "NONREQUIRED";
+
+        [DataMember] public decimal accountDiscountRate;
+        [DataMember] public string accountTerritory;
+        [DataMember] public string billingAddress1;
+        [DataMember] public string billingAddress2;
+        [DataMember] public string billingAddress3;
+        [DataMember] public string billingContact;
+        [DataMember] public string billingCountryCodeISO2;
+        [DataMember] public string billingCountryCodeISO3;
+        [DataMember] public string billingCountryName;
+        [DataMember] public string billingDescription;
+        [DataMember] public string billingEmail;
+        [DataMember] public string billingFax;
+        [DataMember] public string billingOrgName;
+        [DataMember] public string billingPhone;
+        [DataMember] public string billingPostcode;
+        [DataMember] public string billingRegionName;
+        [DataMember] public long createdDate;
+        [DataMember] public string currencyISOCode;
+        [DataMember] public string customerAccountCode;
+        [DataMember] public string customerAccountName;
+        [DataMember] public string[] customerAuthorityNumberLabels;
+        [DataMember] public int[] customerAuthorityNumberTypes;
+        [DataMember] public string[] customerAuthorityNumbers;
+        [DataMember] public string customerEntity;
+        [DataMember] public string customerOrgName;
+        [DataMember] public string customerPersonName;
+        [DataMember] public string deliveryAddress1;
+        [DataMember] public string deliveryAddress2;
+        [DataMember] public string deliveryAddress3;
+        [DataMember] public string deliveryContact;
+        [DataMember] public string deliveryCountryCodeISO2;
+        [DataMember] public string deliveryCountryCodeISO3;
+        [DataMember] public string deliveryCountryName;
+        [DataMember] public string deliveryDescription;
+        [DataMember] public string deliveryEmail;
+        [DataMember] public string deliveryFax;
+        [DataMember] public string deliveryOrgName;
+        [DataMember] public string deliveryPhone;
+        [DataMember] public string deliveryPostcode;
+        [DataMember] public string deliveryPurchaseOrderCode;
+        [DataMember] public string deliveryRegionName;
+        [DataMember] public long dispatchedDate;
+        [DataMember] public string eCommerceSystemID;
+        [DataMember] public string eCommerceUserID;
+        [DataMember] public string eCommerceUserName;
+        [DataMember] public string email;
+        [DataMember] public string externalKeyLocationID;
+        [DataMember] public string externalLocationCode;
+        [DataMember] public string externalLocationName;
+        [DataMember] public string freightCarrierAccountCode;
+        [DataMember] public string freightCarrierCode;
+        [DataMember] public string freightCarrierConsignCode;
+        [DataMember] public string freightCarrierName;
+        [DataMember] public string freightCarrierServiceCode;
+        [DataMember] public string freightCarrierTrackingCode;
+        [DataMember] public string freightSystemRefCode;
+        [DataMember] public string instructions;
+        [DataMember] public string internalID;
+        [DataMember] public string[] invoiceNumbers;
+        [DataMember] public string isDropship;
+        [DataMember] public string isMultiLocation;
+        [DataMember] public string isProductsDelivered;
+        [DataMember] public string keyCustomerAccountID;
+        [DataMember] public string keyLocationID;
+        [DataMember] public string keyPaymentTypeID;
+        [DataMember] public string keySalesOrderID;
+        [DataMember] public string keySalesRepID;
+        [DataMember] public List<ESDRecordOrderSaleLine> lines = new List<ESDRecordOrderSaleLine>();
+        [DataMember] public string locationCode;
+        [DataMember] public string locationName;
+        [DataMember] public long modifiedDate;
+        [DataMember] public decimal paymentAmount;
+        [DataMember] public string paymentMethod;
+        [DataMember] public string paymentProprietaryCode;
+        [DataMember] public string paymentReceipt;
+        [DataMember] public string paymentStatus;
+        [DataMember] public List<ESDRecordOrderPayment> payments = new List<ESDRecordOrderPayment>();
+        [DataMember] public long processedDate;
+        [DataMember] public string purchaseOrderNumber;
+        [DataMember] public string purchaserSystemCode;
+        [DataMember] public string purchaserSystemID;
+        [DataMember] public string purchaserSystemName;
+        [DataMember] public long receivedDate;
+        [DataMember] public string salesOrderCode;
+        [DataMember] public string salesOrderNumber;
+        [DataMember] public string salesRepCode;
+        [DataMember] public string salesRepIndividual;
+        [DataMember] public string salesRepName;
+        [DataMember] public string sellerSystemCode;
+        [DataMember] public string sellerSystemID;
+        [DataMember] public string sellerSystemName;
+        [DataMember] public long sentDate;
+        [DataMember] public string shippingMethod;
+        [DataMember] public List<ESDRecordOrderSurcharge> surcharges = new List<ESDRecordOrderSurcharge>();
+        [DataMember] public int totalDownloads;
+        [DataMember] public int totalLabour;
+        [DataMember] public int totalLines;
+        [DataMember] public decimal totalPriceExTax;
+        [DataMember] public decimal totalPriceIncTax;
+        [DataMember] public decimal totalPriceUndiscountedExTax;
+        [DataMember] public decimal totalPriceUndiscountedIncTax;
+        [DataMember] public decimal totalPriceUndiscountedTax;
+        [DataMember] public int totalProducts;
+        [DataMember] public decimal totalSurchargeExTax;
+        [DataMember] public decimal totalSurchargeIncTax;
+        [DataMember] public int totalSurchargeItems;
+        [DataMember] public decimal totalSurchargeTax;
+        [DataMember] public decimal totalTax;
+        [DataMember] public decimal totalVolume;
+        [DataMember] public string totalVolumeMeasureCode;
+        [DataMember] public decimal totalWeight;
+        [DataMember] public string totalWeightMeasureCode;
+
+        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
+        public void setDefaultValuesForNullMembers()
+        {
+            if (accountTerritory == null) accountTerritory = "";
+            if (billingAddress1 == null) billingAddress1 = "";
+            if (billingAddress2 == null) billingAddress2 = "";
+            if (billingAddress3 == null) billingAddress3 = "";
+            if (billingContact == null) billingContact = "";
+            if (billingCountryCodeISO2 == null) billingCountryCodeISO2 = "";
+            if (billingCountryCodeISO3 == null) billingCountryCodeISO3 = "";
+            if (billingCountryName == null) billingCountryName = "";
+            if (billingDescription == null) billingDescription = "";
+            if (billingEmail == null) billingEmail = "";
+            if (billingFax == null) billingFax = "";
+            if (billingOrgName == null) billingOrgName = "";
+            if (billingPhone == null) billingPhone = "";
+            if (billingPostcode == null) billingPostcode = "";
+            if (billingRegionName == null) billingRegionName = "";
+            if (currencyISOCode == null) currencyISOCode = "";
+            if (customerAccountCode == null) customerAccountCode = "";
+            if (customerAccountName == null) customerAccountName = "";
+            if (customerAuthorityNumberLabels == null) customerAuthorityNumberLabels = new string[0];
+            if (customerAuthorityNumberTypes == null) customerAuthorityNumberTypes = new int[0];
+            if (customerAuthorityNumbers == null) customerAuthorityNumbers = new string[0];
+            if (customerEntity == null) customerEntity = "";
+            if (customerOrgName == null) customerOrgName = "";
+            if (customerPersonName == null) customerPersonName = "";
+            if (deliveryAddress1 == null) deliveryAddress1 = "";
+            if (deliveryAddress2 == null) deliveryAddress2 = "";
+            if (deliveryAddress3 == null) deliveryAddress3 = "";
+            if (deliveryContact == null) deliveryContact = "";
+            if (deliveryCountryCodeISO2 == null) deliveryCountryCodeISO2 = "";
+            if (deliveryCountryCodeISO3 == null) deliveryCountryCodeISO3 = "";
+            if (deliveryCountryName == null) deliveryCountryName = "";
+            if (deliveryDescription == null) deliveryDescription = "";
+            if (deliveryEmail == null) deliveryEmail = "";
+            if (deliveryFax == null) deliveryFax = "";
+            if (deliveryOrgName == null) deliveryOrgName = "";
+            if (deliveryPhone == null) deliveryPhone = "";
+            if (deliveryPostcode == null) deliveryPostcode = "";
+            if (deliveryPurchaseOrderCode == null) deliveryPurchaseOrderCode = "";
+            if (deliveryRegionName == null) deliveryRegionName = "";
+            if (eCommerceSystemID == null) eCommerceSystemID = "";
+            if (eCommerceUserID == null) eCommerceUserID = "";
+            if (eCommerceUserName == null) eCommerceUserName = "";
+            if (email == null) email = "";
+            if (externalKeyLocationID == null) externalKeyLocationID = "";
+            if (externalLocationCode == null) externalLocationCode = "";
+            if (externalLocationName == null) externalLocationName = "";
+            if (freightCarrierAccountCode == null) freightCarrierAccountCode = "";
+            if (freightCarrierCode == null) freightCarrierCode = "";
+            if (freightCarrierConsignCode == null) freightCarrierConsignCode = "";
+            if (freightCarrierName == null) freightCarrierName = "";
+            if (freightCarrierServiceCode == null) freightCarrierServiceCode = "";
+            if (freightCarrierTrackingCode == null) freightCarrierTrackingCode = "";
+            if (freightSystemRefCode == null) freightSystemRefCode = "";
+            if (instructions == null) instructions = "";
+            if (internalID == null) internalID = "";
+            if (invoiceNumbers == null) invoiceNumbers = new string[0];
+            if (isDropship == null) isDropship = "";
+            if (isMultiLocation == null) isMultiLocation = "";
+            if (isProductsDelivered == null) isProductsDelivered = "";
+            if (keyCustomerAccountID == null) keyCustomerAccountID = "";
+            if (keyLocationID == null) keyLocationID = "";
+            if (keyPaymentTypeID == null) keyPaymentTypeID = "";
+            if (keySalesOrderID == null) keySalesOrderID = "";
+            if (keySalesRepID == null) keySalesRepID = "";
+            if (lines == null) lines = new List<ESDRecordOrderSaleLine>();
+            if (locationCode == null) locationCode = "";
+            if (locationName == null) locationName = "";
+            if (paymentMethod == null) paymentMethod = "";
+            if (paymentProprietaryCode == null) paymentProprietaryCode = "";
+            if (paymentReceipt == null) paymentReceipt = "";
+            if (paymentStatus == null) paymentStatus = "";
+            if (payments == null) payments = new List<ESDRecordOrderPayment>();
+            if (purchaseOrderNumber == null) purchaseOrderNumber = "";
+            if (purchaserSystemCode == null) purchaserSystemCode = "";
+            if (purchaserSystemID == null) purchaserSystemID = "";
+            if (purchaserSystemName == null) purchaserSystemName = "";
+            if (salesOrderCode == null) salesOrderCode = "";
+            if (salesOrderNumber == null) salesOrderNumber = "";
+            if (salesRepCode == null) salesRepCode = "";
+            if (salesRepIndividual == null) salesRepIndividual = "";
+            if (salesRepName == null) salesRepName = "";
+            if (sellerSystemCode == null) sellerSystemCode = "";
+            if (sellerSystemID == null) sellerSystemID = "";
+            if (sellerSystemName == null) sellerSystemName = "";
+            if (shippingMethod == null) shippingMethod = "";
+            if (surcharges == null) surcharges = new List<ESDRecordOrderSurcharge>();
+            if (totalVolumeMeasureCode == null) totalVolumeMeasureCode = "";
+            if (totalWeightMeasureCode == null) totalWeightMeasureCode = "";
+        }
     }
 
+    /// <summary>A line of a sales order: a product, download, labour or text line.</summary>
     [DataContract]
     public class ESDRecordOrderSaleLine : ESDRecord
     {
+        [DataMember] public string UNSPSC;
+        [DataMember] public List<ESDRecordOrderLineAttributeProfile> attributes = new List<ESDRecordOrderLineAttributeProfile>();
+        [DataMember] public decimal depth;
+        [DataMember] public string depthUnitMeasureCode;
+        [DataMember] public string downloadCode;
+        [DataMember] public string downloadDescription;
+        [DataMember] public string downloadName;
+        [DataMember] public string entitySetPrice;
+        [DataMember] public decimal height;
+        [DataMember] public string heightUnitMeasureCode;
+        [DataMember] public string internalID;
+        [DataMember] public string isKitted;
+        [DataMember] public string isPriceFree;
+        [DataMember] public string isReserved;
+        [DataMember] public string keyDownloadID;
+        [DataMember] public string keyLabourID;
+        [DataMember] public string keyLocationID;
+        [DataMember] public string keyProductID;
+        [DataMember] public string keySellUnitID;
+        [DataMember] public string kittedProductSetPrice;
+        [DataMember] public string labourCode;
+        [DataMember] public string labourDescription;
+        [DataMember] public string labourName;
+        [DataMember] public string language;
+        [DataMember] public string lineType;
+        [DataMember] public string locationCode;
+        [DataMember] public string locationName;
+        [DataMember] public decimal priceExTax;
+        [DataMember] public decimal priceIncTax;
+        [DataMember] public string priceReferenceCode;
+        [DataMember] public string priceReferenceType;
+        [DataMember] public decimal priceTax;
+        [DataMember] public decimal priceTotalExTax;
+        [DataMember] public decimal priceTotalIncTax;
+        [DataMember] public decimal priceTotalTax;
+        [DataMember] public decimal priceTotalUndiscountedExTax;
+        [DataMember] public decimal priceTotalUndiscountedIncTax;
+        [DataMember] public decimal priceTotalUndiscountedTax;
+        [DataMember] public decimal priceUndiscountedExTax;
+        [DataMember] public decimal priceUndiscountedIncTax;
+        [DataMember] public decimal priceUndiscountedTax;
+        [DataMember] public string productCode;
+        [DataMember] public List<ESDRecordOrderProductDelivery> productDeliveries = new List<ESDRecordOrderProductDelivery>();
+        [DataMember] public string productDescription;
+        [DataMember] public string productName;
+        [DataMember] public string purchaseOrderDownloadCode;
+        [DataMember] public string purchaseOrderKeyPurchaseUnitID;
+        [DataMember] public string purchaseOrderLabourCode;
+        [DataMember] public string purchaseOrderLineCode;
+        [DataMember] public string purchaseOrderLineNumber;
+        [DataMember] public string purchaseOrderPriceExTax;
+        [DataMember] public string purchaseOrderPriceIncTax;
+        [DataMember] public string purchaseOrderPriceTax;
+        [DataMember] public string purchaseOrderPriceTotalExTax;
+        [DataMember] public string purchaseOrderPriceTotalIncTax;
+        [DataMember] public string purchaseOrderPriceTotalTax;
+        [DataMember] public string purchaseOrderProductCode;
+        [DataMember] public string purchaseOrderUnitName;
+        [DataMember] public decimal quantity;
+        [DataMember] public decimal sellUnitBaseQuantity;
+        [DataMember] public List<ESDRecordOrderLineTax> taxes = new List<ESDRecordOrderLineTax>();
+        [DataMember] public string textDescription;
+        [DataMember] public string unitName;
+        [DataMember] public decimal volume;
+        [DataMember] public string volumeUnitMeasureCode;
+        [DataMember] public decimal weight;
+        [DataMember] public string weightUnitMeasureCode;
+        [DataMember] public decimal width;
+        [DataMember] public string widthUnitMeasureCode;
+
+        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
+        public void setDefaultValuesForNullMembers()
+        {
+            if (UNSPSC == null) UNSPSC = "";
+            if (attributes == null) attributes = new List<ESDRecordOrderLineAttributeProfile>();
+            if (depthUnitMeasureCode == null) depthUnitMeasureCode = "";
+            if (downloadCode == null) downloadCode = "";
+            if (downloadDescription == null) downloadDescription = "";
+            if (downloadName == null) downloadName = "";
+            if (entitySetPrice == null) entitySetPrice = "";
+            if (heightUnitMeasureCode == null) heightUnitMeasureCode = "";
+            if (internalID == null) internalID = "";
+            if (isKitted == null) isKitted = "";
+            if (isPriceFree == null) isPriceFree = "";
+            if (isReserved == null) isReserved = "";
+            if (keyDownloadID == null) keyDownloadID = "";
+            if (keyLabourID == null) keyLabourID = "";
+            if (keyLocationID == null) keyLocationID = "";
+            if (keyProductID == null) keyProductID = "";
+            if (keySellUnitID == null) keySellUnitID = "";
+            if (kittedProductSetPrice == null) kittedProductSetPrice = "";
+            if (labourCode == null) labourCode = "";
+            if (labourDescription == null) labourDescription = "";
+            if (labourName == null) labourName = "";
+            if (language == null) language = "";
+            if (lineType == null) lineType = "";
+            if (locationCode == null) locationCode = "";
+            if (locationName == null) locationName = "";
+            if (priceReferenceCode == null) priceReferenceCode = "";
+            if (priceReferenceType == null) priceReferenceType = "";
+            if (productCode == null) productCode = "";
+            if (productDeliveries == null) productDeliveries = new List<ESDRecordOrderProductDelivery>();
+            if (productDescription == null) productDescription = "";
+            if (productName == null) productName = "";
+            if (purchaseOrderDownloadCode == null) purchaseOrderDownloadCode = "";
+            if (purchaseOrderKeyPurchaseUnitID == null) purchaseOrderKeyPurchaseUnitID = "";
+            if (purchaseOrderLabourCode == null) purchaseOrderLabourCode = "";
+            if (purchaseOrderLineCode == null) purchaseOrderLineCode = "";
+            if (purchaseOrderLineNumber == null) purchaseOrderLineNumber = "";
+            if (purchaseOrderPriceExTax == null) purchaseOrderPriceExTax = "";
+            if (purchaseOrderPriceIncTax == null) purchaseOrderPriceIncTax = "";
+            if (purchaseOrderPriceTax == null) purchaseOrderPriceTax = "";
+            if (purchaseOrderPriceTotalExTax == null) purchaseOrderPriceTotalExTax = "";
+            if (purchaseOrderPriceTotalIncTax == null) purchaseOrderPriceTotalIncTax = "";
+            if (purchaseOrderPriceTotalTax == null) purchaseOrderPriceTotalTax = "";
+            if (purchaseOrderProductCode == null) purchaseOrderProductCode = "";
+            if (purchaseOrderUnitName == null) purchaseOrderUnitName = "";
+            if (taxes == null) taxes = new List<ESDRecordOrderLineTax>();
+            if (textDescription == null) textDescription = "";
+            if (unitName == null) unitName = "";
+            if (volumeUnitMeasureCode == null) volumeUnitMeasureCode = "";
+            if (weightUnitMeasureCode == null) weightUnitMeasureCode = "";
+            if (widthUnitMeasureCode == null) widthUnitMeasureCode = "";
+        }
     }
 
+    /// <summary>A surcharge (such as freight) charged on an order.</summary>
     [DataContract]
     public class ESDRecordOrderSurcharge : ESDRecord
     {
+        [DataMember] public string internalID;
+        [DataMember] public string keySurchargeID;
+        [DataMember] public string language;
+        [DataMember] public decimal priceExTax;
+        [DataMember] public decimal priceIncTax;
+        [DataMember] public decimal priceTax;
+        [DataMember] public decimal priceUndiscountedExTax;
+        [DataMember] public decimal priceUndiscountedIncTax;
+        [DataMember] public decimal priceUndiscountedTax;
+        [DataMember] public string surchargeCode;
+        [DataMember] public string surchargeDescription;
+        [DataMember] public string surchargeLabel;
+        [DataMember] public List<ESDRecordOrderLineTax> taxes = new List<ESDRecordOrderLineTax>();
+
+        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
+        public void setDefaultValuesForNullMembers()
+        {
+            if (internalID == null) internalID = "";
+            if (keySurchargeID == null) keySurchargeID = "";
+            if (language == null) language = "";
+            if (surchargeCode == null) surchargeCode = "";
+            if (surchargeDescription == null) surchargeDescription = "";
+            if (surchargeLabel == null) surchargeLabel = "";
+            if (taxes == null) taxes = new List<ESDRecordOrderLineTax>();
+        }
     }
 
+    /// <summary>An invoice that a supplier issued: its supplier, billing and delivery details, totals, lines, surcharges and payments.</summary>
     [DataContract]
     public class ESDRecordSupplierInvoice : ESDRecord
     {
+        [DataMember] public decimal accountDiscountRate;
+        [DataMember] public string accountTerritory;
+        [DataMember] public string billingAddress1;
+        [DataMember] public string billingAddress2;
+        [DataMember] public string billingAddress3;
+        [DataMember] public string billingContact;
+        [DataMember] public string billingCountryCodeISO2;
+        [DataMember] public string billingCountryCodeISO3;
+        [DataMember] public string billingCountryName;
+        [DataMember] public string billingDescription;
+        [DataMember] public string billingEmail;
+        [DataMember] public string billingFax;
+        [DataMember] public string billingOrgName;
+        [DataMember] public string billingPhone;
+        [DataMember] public string billingPostcode;
+        [DataMember] public string billingRegionName;
+        [DataMember] public long createdDate;
+        [DataMember] public string currencyISOCode;
+        [DataMember] public string deliveryAddress1;
+        [DataMember] public string deliveryAddress2;
+        [DataMember] public string deliveryAddress3;
+        [DataMember] public string deliveryContact;
+        [DataMember] public string deliveryCountryCodeISO2;
+        [DataMember] public string deliveryCountryCodeISO3;
+        [DataMember] public string deliveryCountryName;
+        [DataMember] public string deliveryDescription;
+        [DataMember] public string deliveryEmail;
+        [DataMember] public string deliveryFax;
+        [DataMember] public string deliveryOrgName;
+        [DataMember] public string deliveryPhone;
+        [DataMember] public string deliveryPostcode;
+        [DataMember] public string deliveryPurchaseOrderCode;
+        [DataMember] public string deliveryRegionName;
+        [DataMember] public long dispatchedDate;
+        [DataMember] public string eCommerceSystemID;
+        [DataMember] public string eCommerceUserID;
+        [DataMember] public string eCommerceUserName;
+        [DataMember] public string email;
+        [DataMember] public string externalKeyLocationID;
+        [DataMember] public string externalLocationCode;
+        [DataMember] public string externalLocationName;
+        [DataMember] public string freightCarrierAccountCode;
+        [DataMember] public string freightCarrierCode;
+        [DataMember] public string freightCarrierConsignCode;
+        [DataMember] public string freightCarrierName;
+        [DataMember] public string freightCarrierServiceCode;
+        [DataMember] public string freightCarrierTrackingCode;
+        [DataMember] public string freightSystemRefCode;
+        [DataMember] public long fullyPaidDate;
+        [DataMember] public string instructions;
+        [DataMember] public string internalID;
+        [DataMember] public string isDropship;
+        [DataMember] public string isMultiLocation;
+        [DataMember] public string isProductsDelivered;
+        [DataMember] public string keyLocationID;
+        [DataMember] public string keyPaymentTypeID;
+        [DataMember] public string keyPurchaseOrderID;
+        [DataMember] public string keyPurchaserID;
+        [DataMember] public string keySupplierAccountID;
+        [DataMember] public string keySupplierInvoiceID;
+        [DataMember] public List<ESDRecordSupplierInvoiceLine> lines = new List<ESDRecordSupplierInvoiceLine>();
+        [DataMember] public string locationCode;
+        [DataMember] public string locationName;
+        [DataMember] public long modifiedDate;
+        [DataMember] public decimal paymentAmount;
+        [DataMember] public long paymentDueDate;
+        [DataMember] public string paymentMethod;
+        [DataMember] public string paymentProprietaryCode;
+        [DataMember] public string paymentReceipt;
+        [DataMember] public string paymentStatus;
+        [DataMember] public List<ESDRecordInvoicePayment> payments = new List<ESDRecordInvoicePayment>();
+        [DataMember] public long processedDate;
+        [DataMember] public string purchaseOrderCode;
+        [DataMember] public string purchaseOrderNumber;
+        [DataMember] public string purchaserCode;
+        [DataMember] public string purchaserIndividual;
+        [DataMember] public string purchaserName;
+        [DataMember] public string purchaserSystemCode;
+        [DataMember] public string purchaserSystemID;
+        [DataMember] public string purchaserSystemName;
+        [DataMember] public long receivedDate;
+        [DataMember] public string salesOrderCode;
+        [DataMember] public string salesOrderNumber;
+        [DataMember] public string sellerSystemCode;
+        [DataMember] public string sellerSystemID;
+        [DataMember] public string sellerSystemName;
+        [DataMember] public long sentDate;
+        [DataMember] public string shippingMethod;
+        [DataMember] public string supplierAccountCode;
+        [DataMember] public string supplierAccountName;
+        [DataMember] public string[] supplierAuthorityNumberLabels;
+        [DataMember] public int[] supplierAuthorityNumberTypes;
+        [DataMember] public string[] supplierAuthorityNumbers;
+        [DataMember] public string supplierCustomerInvoiceCode;
+        [DataMember] public string supplierCustomerInvoiceNumber;
+        [DataMember] public string supplierEntity;
+        [DataMember] public string supplierInvoiceCode;
+        [DataMember] public string supplierInvoiceNumber;
+        [DataMember] public string supplierOrgName;
+        [DataMember] public string supplierPersonName;
+        [DataMember] public List<ESDRecordInvoiceSurcharge> surcharges = new List<ESDRecordInvoiceSurcharge>();
+        [DataMember] public int totalDownloads;
+        [DataMember] public int totalLabour;
+        [DataMember] public int totalLines;
+        [DataMember] public decimal totalPriceExTax;
+        [DataMember] public decimal totalPriceIncTax;
+        [DataMember] public decimal totalPriceUndiscountedExTax;
+        [DataMember] public decimal totalPriceUndiscountedIncTax;
+        [DataMember] public decimal totalPriceUndiscountedTax;
+        [DataMember] public int totalProducts;
+        [DataMember] public decimal totalSurchargeExTax;
+        [DataMember] public decimal totalSurchargeIncTax;
+        [DataMember] public int totalSurchargeItems;
+        [DataMember] public decimal totalSurchargeTax;
+        [DataMember] public decimal totalTax;
+        [DataMember] public decimal totalVolume;
+        [DataMember] public string totalVolumeMeasureCode;
+        [DataMember] public decimal totalWeight;
+        [DataMember] public string totalWeightMeasureCode;
+
+        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
+        public void setDefaultValuesForNullMembers()
+        {
+            if (accountTerritory == null) accountTerritory = "";
+            if (billingAddress1 == null) billingAddress1 = "";
+            if (billingAddress2 == null) billingAddress2 = "";
+            if (billingAddress3 == null) billingAddress3 = "";
+            if (billingContact == null) billingContact = "";
+            if (billingCountryCodeISO2 == null) billingCountryCodeISO2 = "";
+            if (billingCountryCodeISO3 == null) billingCountryCodeISO3 = "";
+            if (billingCountryName == null) billingCountryName = "";
+            if (billingDescription == null) billingDescription = "";
+            if (billingEmail == null) billingEmail = "";
+            if (billingFax == null) billingFax = "";
+            if (billingOrgName == null) billingOrgName = "";
+            if (billingPhone == null) billingPhone = "";
+            if (billingPostcode == null) billingPostcode = "";
+            if (billingRegionName == null) billingRegionName = "";
+            if (currencyISOCode == null) currencyISOCode = "";
+            if (deliveryAddress1 == null) deliveryAddress1 = "";
+            if (deliveryAddress2 == null) deliveryAddress2 = "";
+            if (deliveryAddress3 == null) deliveryAddress3 = "";
+            if (deliveryContact == null) deliveryContact = "";
+            if (deliveryCountryCodeISO2 == null) deliveryCountryCodeISO2 = "";
+            if (deliveryCountryCodeISO3 == null) deliveryCountryCodeISO3 = "";
+            if (deliveryCountryName == null) deliveryCountryName = "";
+            if (deliveryDescription == null) deliveryDescription = "";
+            if (deliveryEmail == null) deliveryEmail = "";
+            if (deliveryFax == null) deliveryFax = "";
+            if (deliveryOrgName == null) deliveryOrgName = "";
+            if (deliveryPhone == null) deliveryPhone = "";
+            if (deliveryPostcode == null) deliveryPostcode = "";
+            if (deliveryPurchaseOrderCode == null) deliveryPurchaseOrderCode = "";
+            if (deliveryRegionName == null) deliveryRegionName = "";
+            if (eCommerceSystemID == null) eCommerceSystemID = "";
+            if (eCommerceUserID == null) eCommerceUserID = "";
+            if (eCommerceUserName == null) eCommerceUserName = "";
+            if (email == null) email = "";
+            if (externalKeyLocationID == null) externalKeyLocationID = "";
+            if (externalLocationCode == null) externalLocationCode = "";
+            if (externalLocationName == null) externalLocationName = "";
+            if (freightCarrierAccountCode == null) freightCarrierAccountCode = "";
+            if (freightCarrierCode == null) freightCarrierCode = "";
+            if (freightCarrierConsignCode == null) freightCarrierConsignCode = "";
+            if (freightCarrierName == null) freightCarrierName = "";
+            if (freightCarrierServiceCode == null) freightCarrierServiceCode = "";
+            if (freightCarrierTrackingCode == null) freightCarrierTrackingCode = "";
+            if (freightSystemRefCode == null) freightSystemRefCode = "";
+            if (instructions == null) instructions = "";
+            if (internalID == null) internalID = "";
+            if (isDropship == null) isDropship = "";
+            if (isMultiLocation == null) isMultiLocation = "";
+            if (isProductsDelivered == null) isProductsDelivered = "";
+            if (keyLocationID == null) keyLocationID = "";
+            if (keyPaymentTypeID == null) keyPaymentTypeID = "";
+            if (keyPurchaseOrderID == null) keyPurchaseOrderID = "";
+            if (keyPurchaserID == null) keyPurchaserID = "";
+            if (keySupplierAccountID == null) keySupplierAccountID = "";
+            if (keySupplierInvoiceID == null) keySupplierInvoiceID = "";
+            if (lines == null) lines = new List<ESDRecordSupplierInvoiceLine>();
+            if (locationCode == null) locationCode = "";
+            if (locationName == null) locationName = "";
+            if (paymentMethod == null) paymentMethod = "";
+            if (paymentProprietaryCode == null) paymentProprietaryCode = "";
+            if (paymentReceipt == null) paymentReceipt = "";
+            if (paymentStatus == null) paymentStatus = "";
+            if (payments == null) payments = new List<ESDRecordInvoicePayment>();
+            if (purchaseOrderCode == null) purchaseOrderCode = "";
+            if (purchaseOrderNumber == null) purchaseOrderNumber = "";
+            if (purchaserCode == null) purchaserCode = "";
+            if (purchaserIndividual == null) purchaserIndividual = "";
+            if (purchaserName == null) purchaserName = "";
+            if (purchaserSystemCode == null) purchaserSystemCode = "";
+            if (purchaserSystemID == null) purchaserSystemID = "";
+            if (purchaserSystemName == null) purchaserSystemName = "";
+            if (salesOrderCode == null) salesOrderCode = "";
+            if (salesOrderNumber == null) salesOrderNumber = "";
+            if (sellerSystemCode == null) sellerSystemCode = "";
+            if (sellerSystemID == null) sellerSystemID = "";
+            if (sellerSystemName == null) sellerSystemName = "";
+            if (shippingMethod == null) shippingMethod = "";
+            if (supplierAccountCode == null) supplierAccountCode = "";
+            if (supplierAccountName == null) supplierAccountName = "";
+            if (supplierAuthorityNumberLabels == null) supplierAuthorityNumberLabels = new string[0];
+            if (supplierAuthorityNumberTypes == null) supplierAuthorityNumberTypes = new int[0];
+            if (supplierAuthorityNumbers == null) supplierAuthorityNumbers = new string[0];
+            if (supplierCustomerInvoiceCode == null) supplierCustomerInvoiceCode = "";
+            if (supplierCustomerInvoiceNumber == null) supplierCustomerInvoiceNumber = "";
+            if (supplierEntity == null) supplierEntity = "";
+            if (supplierInvoiceCode == null) supplierInvoiceCode = "";
+            if (supplierInvoiceNumber == null) supplierInvoiceNumber = "";
+            if (supplierOrgName == null) supplierOrgName = "";
+            if (supplierPersonName == null) supplierPersonName = "";
+            if (surcharges == null) surcharges = new List<ESDRecordInvoiceSurcharge>();
+            if (totalVolumeMeasureCode == null) totalVolumeMeasureCode = "";
+            if (totalWeightMeasureCode == null) totalWeightMeasureCode = "";
+        }
     }
 
+    /// <summary>A line of a supplier invoice.</summary>
     [DataContract]
     public class ESDRecordSupplierInvoiceLine : ESDRecord
     {
+        [DataMember] public string UNSPSC;
+        [DataMember] public List<ESDRecordInvoiceLineAttributeProfile> attributes = new List<ESDRecordInvoiceLineAttributeProfile>();
+        [DataMember] public string customerInvoiceDownloadCode;
+        [DataMember] public string customerInvoiceLabourCode;
+        [DataMember] public string customerInvoiceLineCode;
+        [DataMember] public string customerInvoiceLineNumber;
+        [DataMember] public string customerInvoiceProductCode;
+        [DataMember] public decimal depth;
+        [DataMember] public string depthUnitMeasureCode;
+        [DataMember] public string downloadCode;
+        [DataMember] public string downloadDescription;
+        [DataMember] public string downloadName;
+        [DataMember] public string entitySetPrice;
+        [DataMember] public string externalKeyLocationID;
+        [DataMember] public string externalLocationCode;
+        [DataMember] public string externalLocationName;
+        [DataMember] public string glAccountCode;
+        [DataMember] public string glAccountName;
+        [DataMember] public decimal height;
+        [DataMember] public string heightUnitMeasureCode;
+        [DataMember] public string internalID;
+        [DataMember] public string isInventoried;
+        [DataMember] public string isKitted;
+        [DataMember] public string isPriceFree;
+        [DataMember] public string isReserved;
+        [DataMember] public string keyDownloadID;
+        [DataMember] public string keyGLAccountID;
+        [DataMember] public string keyLabourID;
+        [DataMember] public string keyLocationID;
+        [DataMember] public string keyProductID;
+        [DataMember] public string keySellUnitID;
+        [DataMember] public string kittedProductSetPrice;
+        [DataMember] public string labourCode;
+        [DataMember] public string labourDescription;
+        [DataMember] public string labourName;
+        [DataMember] public string language;
+        [DataMember] public string lineType;
+        [DataMember] public string locationCode;
+        [DataMember] public string locationName;
+        [DataMember] public decimal priceExTax;
+        [DataMember] public decimal priceIncTax;
+        [DataMember] public string priceReferenceCode;
+        [DataMember] public string priceReferenceType;
+        [DataMember] public decimal priceTax;
+        [DataMember] public decimal priceTotalExTax;
+        [DataMember] public decimal priceTotalIncTax;
+        [DataMember] public decimal priceTotalTax;
+        [DataMember] public decimal priceTotalUndiscountedExTax;
+        [DataMember] public decimal priceTotalUndiscountedIncTax;
+        [DataMember] public decimal priceTotalUndiscountedTax;
+        [DataMember] public decimal priceUndiscountedExTax;
+        [DataMember] public decimal priceUndiscountedIncTax;
+        [DataMember] public decimal priceUndiscountedTax;
+        [DataMember] public string productCode;
+        [DataMember] public string productDescription;
+        [DataMember] public string productName;
+        [DataMember] public string purchaseOrderDownloadCode;
+        [DataMember] public string purchaseOrderLabourCode;
+        [DataMember] public string purchaseOrderLineCode;
+        [DataMember] public string purchaseOrderLineNumber;
+        [DataMember] public string purchaseOrderProductCode;
+        [DataMember] public decimal quantityBackordered;
+        [DataMember] public decimal quantityDelivered;
+        [DataMember] public decimal quantityInvoiced;
+        [DataMember] public decimal quantityOrdered;
+        [DataMember] public string salesOrderDownloadCode;
+        [DataMember] public string salesOrderLabourCode;
+        [DataMember] public string salesOrderLineCode;
+        [DataMember] public string salesOrderLineNumber;
+        [DataMember] public string salesOrderProductCode;
+        [DataMember] public decimal sellUnitBaseQuantity;
+        [DataMember] public string supplierItemCode;
+        [DataMember] public List<ESDRecordInvoiceLineTax> taxes = new List<ESDRecordInvoiceLineTax>();
+        [DataMember] public string textDescription;
+        [DataMember] public string unitName;
+        [DataMember] public decimal volume;
+        [DataMember] public string volumeUnitMeasureCode;
+        [DataMember] public decimal weight;
+        [DataMember] public string weightUnitMeasureCode;
+        [DataMember] public decimal width;
+        [DataMember] public string widthUnitMeasureCode;
+
+        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
+        public void setDefaultValuesForNullMembers()
+        {
+            if (UNSPSC == null) UNSPSC = "";
+            if (attributes == null) attributes = new List<ESDRecordInvoiceLineAttributeProfile>();
+            if (customerInvoiceDownloadCode == null) customerInvoiceDownloadCode = "";
+            if (customerInvoiceLabourCode == null) customerInvoiceLabourCode = "";
+            if (customerInvoiceLineCode == null) customerInvoiceLineCode = "";
+            if (customerInvoiceLineNumber == null) customerInvoiceLineNumber = "";
+            if (customerInvoiceProductCode == null) customerInvoiceProductCode = "";
+            if (depthUnitMeasureCode == null) depthUnitMeasureCode = "";
+            if (downloadCode == null) downloadCode = "";
+            if (downloadDescription == null) downloadDescription = "";
+            if (downloadName == null) downloadName = "";
+            if (entitySetPrice == null) entitySetPrice = "";
+            if (externalKeyLocationID == null) externalKeyLocationID = "";
+            if (externalLocationCode == null) externalLocationCode = "";
+            if (externalLocationName == null) externalLocationName = "";
+            if (glAccountCode == null) glAccountCode = "";
+            if (glAccountName == null) glAccountName = "";
+            if (heightUnitMeasureCode == null) heightUnitMeasureCode = "";
+            if (internalID == null) internalID = "";
+            if (isInventoried == null) isInventoried = "";
+            if (isKitted == null) isKitted = "";
+            if (isPriceFree == null) isPriceFree = "";
+            if (isReserved == null) isReserved = "";
+            if (keyDownloadID == null) keyDownloadID = "";
+            if (keyGLAccountID == null) keyGLAccountID = "";
+            if (keyLabourID == null) keyLabourID = "";
+            if (keyLocationID == null) keyLocationID = "";
+            if (keyProductID == null) keyProductID = "";
+            if (keySellUnitID == null) keySellUnitID = "";
+            if (kittedProductSetPrice == null) kittedProductSetPrice = "";
+            if (labourCode == null) labourCode = "";
+            if (labourDescription == null) labourDescription = "";
+            if (labourName == null) labourName = "";
+            if (language == null) language = "";
+            if (lineType == null) lineType = "";
+            if (locationCode == null) locationCode = "";
+            if (locationName == null) locationName = "";
+            if (priceReferenceCode == null) priceReferenceCode = "";
+            if (priceReferenceType == null) priceReferenceType = "";
+            if (productCode == null) productCode = "";
+            if (productDescription == null) productDescription = "";
+            if (productName == null) productName = "";
+            if (purchaseOrderDownloadCode == null) purchaseOrderDownloadCode = "";
+            if (purchaseOrderLabourCode == null) purchaseOrderLabourCode = "";
+            if (purchaseOrderLineCode == null) purchaseOrderLineCode = "";
+            if (purchaseOrderLineNumber == null) purchaseOrderLineNumber = "";
+            if (purchaseOrderProductCode == null) purchaseOrderProductCode = "";
+            if (salesOrderDownloadCode == null) salesOrderDownloadCode = "";
+            if (salesOrderLabourCode == null) salesOrderLabourCode = "";
+            if (salesOrderLineCode == null) salesOrderLineCode = "";
+            if (salesOrderLineNumber == null) salesOrderLineNumber = "";
+            if (salesOrderProductCode == null) salesOrderProductCode = "";
+            if (supplierItemCode == null) supplierItemCode = "";
+            if (taxes == null) taxes = new List<ESDRecordInvoiceLineTax>();
+            if (textDescription == null) textDescription = "";
+            if (unitName == null) unitName = "";
+            if (volumeUnitMeasureCode == null) volumeUnitMeasureCode = "";
+            if (weightUnitMeasureCode == null) weightUnitMeasureCode = "";
+            if (widthUnitMeasureCode == null) widthUnitMeasureCode = "";
+        }
     }
 
+    /// <summary>A document of customer account payments.</summary>
     [DataContract]
     public class ESDocumentCustomerAccountPayment : ESDocument
     {
@@ -133,6 +1503,7 @@ namespace EcommerceStandardsDocuments
         }
     }
 
+    /// <summary>A document of customer invoices.</summary>
     [DataContract]
     public class ESDocumentCustomerInvoice : ESDocument
     {
@@ -147,6 +1518,7 @@ namespace EcommerceStandardsDocuments
         }
     }
 
+    /// <summary>A document of purchase orders.</summary>
     [DataContract]
     public class ESDocumentOrderPurchase : ESDocument
     {
@@ -161,6 +1533,7 @@ namespace EcommerceStandardsDocuments
         }
     }
 
+    /// <summary>A document of sales orders.</summary>
     [DataContract]
     public class ESDocumentOrderSale : ESDocument
     {
@@ -173,8 +1546,14 @@ namespace EcommerceStandardsDocuments
             this.dataRecords = dataRecords;
             this.configs = configs;
         }
+
+        public ESDocumentOrderSale(int resultStatus, string message, ESDRecordOrderSale[] dataRecords) : base(resultStatus, message)
+        {
+            this.dataRecords = dataRecords;
+        }
     }
 
+    /// <summary>A document of supplier invoices.</summary>
     [DataContract]
     public class ESDocumentSupplierInvoice : ESDocument
     {
