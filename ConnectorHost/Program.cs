@@ -52,6 +52,9 @@ namespace ConnectorHost
             ServiceHost internalHost = new ServiceHost(typeof(InternalCommunicator));
             internalHost.AddServiceEndpoint(typeof(IConnectorService), new NetTcpBinding(SecurityMode.None), getInternalServiceAddress());
             internalHost.Open();
+            // Mono's NetTcp host leaves an ambient transaction on this thread; SQLite connections opened here would
+            // enlist in it and hold the local database locked.
+            System.Transactions.Transaction.Current = null;
 
             MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Connector host started", "Web service: http://" + networkHost + ":" + networkPort + "/, internal service: " + getInternalServiceAddress(), MessageLogEvent.INFO);
             Console.WriteLine("Connector host running. Web service: http://" + networkHost + ":" + networkPort + "/ Internal service: " + getInternalServiceAddress());
@@ -83,7 +86,7 @@ namespace ConnectorHost
         /// </summary>
         private static int openSettingsForm(int connectorAdaptorID, string databaseFile)
         {
-            dbResult adaptorRow = LocalDatabaseConnector.executeQuery("SELECT ConnectorKey, AdaptorName, DLLName FROM connector_adaptor INNER JOIN connector_type ON (connector_type.connectorType_id = connector_adaptor.connectorType_id) WHERE ConnectorAdaptor_id = " + connectorAdaptorID, databaseFile);
+            dbResult adaptorRow = LocalDatabaseConnector.executeQuery("SELECT ConnectorKey, AdaptorName, DLLName FROM connector_adaptor INNER JOIN connector_type ON (connector_type.connectorType_id = connector_adaptor.connectorType_id) WHERE ConnectorAdaptor_id = @connectorAdaptorID", databaseFile, new System.Collections.Generic.Dictionary<string, object> { { "@connectorAdaptorID", connectorAdaptorID } });
             if (!adaptorRow.result || adaptorRow.resultSet.Rows.Count != 1)
             {
                 Console.Error.WriteLine("No adaptor with the ID " + connectorAdaptorID + " in " + databaseFile);

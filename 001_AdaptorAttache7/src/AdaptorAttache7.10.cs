@@ -153,7 +153,7 @@ namespace AdaptorAttache7
 					//execute the query
 					try
 					{
-						OdbcConnection connection = new OdbcConnection(Adaptor.getODBCConnectionString(this.properties.getAdaptorProperty("DataSourceName"), this.properties.getAdaptorProperty("DataSourceUserID"), this.properties.getAdaptorProperty("DataSourceUserPassword")));
+						OdbcConnection connection = new OdbcConnection(AdaptorAttache7.getODBCConnectionString(this.properties.getAdaptorProperty("DataSourceName"), this.properties.getAdaptorProperty("DataSourceUserID"), this.properties.getAdaptorProperty("DataSourceUserPassword")));
 						OdbcCommand comGetData = new OdbcCommand(queryToRun, connection);
 						connection.Open();
 

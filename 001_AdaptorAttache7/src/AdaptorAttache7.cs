@@ -13,8 +13,6 @@ namespace AdaptorAttache7
 {
     public partial class AdaptorAttache7 : Adaptor
     {
-        public int connectorAdaptorID = 0;
-        public string connectorKey = null;
         public AdaptorPropertiesAttache7 properties = null;
         
         private readonly string CONNECTOR_INTERNAL_NAME = "Attache7 Connector";

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ConnectorLibrary;
-using EcommerceStandardsDocuments;
 
 
 namespace AdaptorWelbedexWMS9
@@ -12,6 +11,78 @@ namespace AdaptorWelbedexWMS9
     /// </summary>
     public class AdaptorPropertiesWelbedexWMS9
     {
+        /// <summary>
+        /// Names of the adaptor properties read by the exports, as loaded by loadAdaptorProperties.
+        /// </summary>
+        public const string CLIENTPROPERTY_DATASOURCEURI = "DataSourceURI";
+        public const string CLIENTPROPERTY_DATASOURCESCHEMA = "DataSourceSchema";
+        public const string CLIENTPROPERTY_DATASOURCEUSERID = "DataSourceUserID";
+        public const string CLIENTPROPERTY_DATASOURCEPASSWORD = "DataSourcePassword";
+        public const string CLIENTPROPERTY_GETPRODUCTPOARRIVALDATES = "GetProductPOArrivalDates";
+        public const string CLIENTPROPERTY_PRODUCTPOARRIVALFROMDATETIME = "ProductPOArrivalFromDateTime";
+        public const string CLIENTPROPERTY_PRODUCTPOARRIVALESDFIELD = "ProductPOArrivalESDField";
+        public const string CLIENTPROPERTY_PRODUCTPOARRIVALDATEDELIMITER = "ProductPOArrivalDateDelimiter";
+        public const string CLIENTPROPERTY_PRODUCTPOARRIVALDATESLIMIT = "ProductPOArrivalDatesLimit";
+
+        /// <summary>
+        /// Yes and no values of the flag properties and flag columns.
+        /// </summary>
+        public const string WEBPROPERTYVALUE_YES = "Y";
+        public const string WEBPROPERTYVALUE_NO = "N";
+
+        /// <summary>
+        /// Field names of the data mappings' exportFieldMap, named as the ecommerce document record fields they fill.
+        /// </summary>
+        public const string SYSTEMFIELD_KEYPRODUCTID = "keyProductID";
+        public const string SYSTEMFIELD_PRODUCTCODE = "productCode";
+        public const string SYSTEMFIELD_PRODUCTSEARCHCODE = "productSearchCode";
+        public const string SYSTEMFIELD_NAME = "name";
+        public const string SYSTEMFIELD_BARCODE = "barcode";
+        public const string SYSTEMFIELD_BARCODEINNER = "barcodeInner";
+        public const string SYSTEMFIELD_DESCRIPTION = "description";
+        public const string SYSTEMFIELD_DESCRIPTION1 = "description1";
+        public const string SYSTEMFIELD_DESCRIPTION2 = "description2";
+        public const string SYSTEMFIELD_DESCRIPTION3 = "description3";
+        public const string SYSTEMFIELD_DESCRIPTION4 = "description4";
+        public const string SYSTEMFIELD_METATITLE = "metaTitle";
+        public const string SYSTEMFIELD_METADESCRIPTION = "metaDescription";
+        public const string SYSTEMFIELD_METAKEYWORDS = "metaKeywords";
+        public const string SYSTEMFIELD_PRODUCTCLASS = "productClass";
+        public const string SYSTEMFIELD_UNIT = "unit";
+        public const string SYSTEMFIELD_PACKQUANTITY = "packQuantity";
+        public const string SYSTEMFIELD_PACKUNIT = "packUnit";
+        public const string SYSTEMFIELD_WEIGHT = "weight";
+        public const string SYSTEMFIELD_WEIGHTUNITMEASURECODE = "weightUnitMeasureCode";
+        public const string SYSTEMFIELD_WIDTH = "width";
+        public const string SYSTEMFIELD_WIDTHUNITMEASURECODE = "widthUnitMeasureCode";
+        public const string SYSTEMFIELD_HEIGHT = "height";
+        public const string SYSTEMFIELD_HEIGHTUNITMEASURECODE = "heightUnitMeasureCode";
+        public const string SYSTEMFIELD_DEPTH = "depth";
+        public const string SYSTEMFIELD_DEPTHUNITMEASURECODE = "depthUnitMeasureCode";
+        public const string SYSTEMFIELD_AVERAGECOST = "averageCost";
+        public const string SYSTEMFIELD_WAREHOUSE = "warehouse";
+        public const string SYSTEMFIELD_SUPPLIER = "supplier";
+        public const string SYSTEMFIELD_BRAND = "brand";
+        public const string SYSTEMFIELD_DELIVERYTIMEINSTOCK = "deliveryTimeInStock";
+        public const string SYSTEMFIELD_DELIVERYTIMENOSTOCK = "deliveryTimeNoStock";
+        public const string SYSTEMFIELD_STOCKQUANTITY = "stockQuantity";
+        public const string SYSTEMFIELD_STOCKLOWQUANTITY = "stockLowQuantity";
+        public const string SYSTEMFIELD_STOCKNONEQUANTITY = "stockNoneQuantity";
+        public const string SYSTEMFIELD_STOCKAVAILABLESINCEDATE = "stockAvailableSinceDate";
+        public const string SYSTEMFIELD_ISPRICETAXINCLUSIVE = "isPriceTaxInclusive";
+        public const string SYSTEMFIELD_KEYTAXCODEID = "keyTaxcodeID";
+        public const string SYSTEMFIELD_ISKITTED = "isKitted";
+        public const string SYSTEMFIELD_KITPRODUCTSSETPRICE = "kitProductsSetPrice";
+        public const string SYSTEMFIELD_ORDERING = "ordering";
+        public const string SYSTEMFIELD_TAXCODE = "taxcode";
+        public const string SYSTEMFIELD_TAXCODELABEL = "taxcodeLabel";
+        public const string SYSTEMFIELD_TAXCODEPERCENTAGERATE = "taxcodePercentageRate";
+
+        /// <summary>
+        /// Field of the "productkit" data mapping holding the kit's product ID, matched against the inventory's keyProductID.
+        /// </summary>
+        public const string SYSTEMFIELD_KITACCOUNTINGPRODUCTID = "keyKitProductID";
+
         private Dictionary<string, string> properties = new Dictionary<string, string>();
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Security.Cryptography;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
@@ -13,19 +12,8 @@ namespace AdaptorWelbedexWMS9
 	/// returns the record as an enquiry document with a single invoice, order, credit or payment
 	/// record and its lines.
 	/// </summary>
-	public class AdaptorWelbedexWMS9 : ConnectorLibrary.Adaptor
+	public partial class AdaptorWelbedexWMS9 : ConnectorLibrary.Adaptor
 	{
-		/// <summary>
-		/// Used as the log source and inside log and result messages.
-		/// </summary>
-		public const string CONNECTOR_INTERNAL_NAME = "WelbedexWMS9 Adaptor";
-
-        /// <summary>
-        /// Must be set before getCustomerAccountRecord is called. The DSN and currency code are
-        /// read from it.
-        /// </summary>
-        public AdaptorPropertiesWelbedexWMS9 properties;
-
         /// <summary>
         /// Retrieves a specific customer account record from a customer's uploaded data source used by the client's accounting/ERP system.
         /// </summary>

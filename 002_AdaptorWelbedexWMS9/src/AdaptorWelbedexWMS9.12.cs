@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 using System.Data.SqlClient;
-using Newtonsoft.Json;
 
 
 namespace AdaptorWelbedexWMS9

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Collections.Generic;
 
 using System.Data.SqlClient;
@@ -7,8 +6,6 @@ using System.Data.SqlClient;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 
-using Newtonsoft.Json;
-using System.Linq;
 
 namespace AdaptorWelbedexWMS9
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Data.SqlClient;
-using System.Windows.Forms;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 

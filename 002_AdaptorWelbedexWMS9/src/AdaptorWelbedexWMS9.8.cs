@@ -1,7 +1,6 @@
 using System;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
-using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 

@@ -6,7 +6,6 @@ namespace AdaptorWelbedexWMS9
     using System.Collections.Generic;
     using System.Data.SqlClient;
     using System.Text.RegularExpressions;
-    using System.Xml.Serialization;
 
     public partial class AdaptorWelbedexWMS9 : Adaptor
     {
@@ -14,8 +13,6 @@ namespace AdaptorWelbedexWMS9
         public const string CONNECTOR_EXTERNAL_NAME = "Welbedex Warehouse Management System";
         public const string KEY_SELL_UNIT_ID_EACH = "1";
         public const string KEY_SELL_UNIT_ID_PACK = "2";
-        public int connectorAdaptorID = 0;
-        public string connectorKey = null;
         public AdaptorPropertiesWelbedexWMS9 properties = null;
         private Dictionary<string, AdaptorDataMapping> adaptorDataMappingList = null;
 

@@ -10,11 +10,6 @@ namespace AdaptorEllanor29
 {
     public partial class AccountingSettingsForm : Form, IAccountingSettingsForm
     {
-        /// <summary>
-        /// Limits the routine types shown to those with this connector type.
-        /// </summary>
-        public static readonly int CONNECTOR_TYPE_ID; //Connector type number
-
         #region Form Load Functions
         /// <summary>
         /// Function to load in the export data fields

@@ -5,7 +5,6 @@ using System.Data;
 using System.Data.SQLite;
 using System.Net.Mail;
 using System.Windows.Forms;
-using EcommerceStandardsDocuments.Library;
 using System.IO;
 using ConnectorLibrary;
 
@@ -16,12 +15,6 @@ namespace AdaptorEllanor29
 	/// </summary>
 	public partial class AccountingSettingsForm : Form, IAccountingSettingsForm
 	{
-		/// <summary>
-		/// Set after this handler rewrites the paired combo cell, so the SelectedIndexChanged
-		/// raised by that rewrite is skipped once; the skipped call clears it again.
-		/// </summary>
-		private bool routineFieldCellChanging;
-
 		/// <summary>
 		/// Picking a routine type field in the source combo (column 3) or the destination combo
 		/// (column 5) copies its type, length and labels into the row. It also narrows the opposite

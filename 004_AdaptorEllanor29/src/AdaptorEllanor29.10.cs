@@ -10,7 +10,7 @@ namespace AdaptorEllanor29
     /// <summary>
     /// This adaptor answers customer account enquiries by reading the ERP's debtor files over ODBC.
     /// </summary>
-    public class AdaptorEllanor29 : Adaptor
+    public partial class AdaptorEllanor29 : Adaptor
     {
         /**
          * First version of method for obtaining account records from a customer account; created specifically for getting invoice records.
@@ -186,8 +186,8 @@ namespace AdaptorEllanor29
                         }
                         else
                         {
-                            transLedgerAndLineClause = this.setAccountingRecordDateClause(beginDate, endDate, "DTRN_DATE");
-                            outstandingLedgerAndLineClause = this.setAccountingRecordDateClause(beginDate, endDate, "DHIST_DATE");
+                            transLedgerAndLineClause = setAccountingRecordDateClause(beginDate, endDate, "DTRN_DATE");
+                            outstandingLedgerAndLineClause = setAccountingRecordDateClause(beginDate, endDate, "DHIST_DATE");
                         }
 
                         //If an array of key record IDs is sent, used this to filter the search.
@@ -233,11 +233,11 @@ namespace AdaptorEllanor29
                         dbQuery = "SELECT DTRN_DATE, DTRN_DES, DTRN_AMT * -1, DTRN_INVNO, DTRN_PSTTO, DTRN_TYPE " +
                             "FROM DEBTORS_TRANSACTION_FILE " +
                             "WHERE DTRN_DBTNO ='" +
-                                keyCustomerAccountID.Replace("'", "''") + "' " + this.setAccountingRecordDateClause(beginDate, endDate, "DTRN_DATE") + " " +
+                                keyCustomerAccountID.Replace("'", "''") + "' " + setAccountingRecordDateClause(beginDate, endDate, "DTRN_DATE") + " " +
                             "UNION SELECT DHIST_DATE, DHIST_DES, DHIST_AMT * -1, DHIST_INVNO, DHIST_PSTTO, DHIST_TYPE " +
                             "FROM DEBTORS_HISTORY_FILE " +
                             "WHERE DHIST_DBTNO ='" +
-                                keyCustomerAccountID.Replace("'", "''") + "' " + this.setAccountingRecordDateClause(beginDate, endDate, "DHIST_DATE") + " " +
+                                keyCustomerAccountID.Replace("'", "''") + "' " + setAccountingRecordDateClause(beginDate, endDate, "DHIST_DATE") + " " +
                             "ORDER BY 1 DESC ";
 
                         //Get closing balance for cust account.
@@ -287,7 +287,7 @@ namespace AdaptorEllanor29
                         }
                         else
                         {
-                            transLedgerAndLineClause = this.setAccountingRecordDateClause(beginDate, endDate, "DOH_DATE");
+                            transLedgerAndLineClause = setAccountingRecordDateClause(beginDate, endDate, "DOH_DATE");
                         }
 
                         dbQuery = "SELECT DOH_LINK, DOH_BONO, DOH_DATE, DOH_ORDNO" +
@@ -312,8 +312,8 @@ namespace AdaptorEllanor29
                         }
                         else
                         {
-                            transLedgerAndLineClause = this.setAccountingRecordDateClause(beginDate, endDate, "DTRN_DATE");
-                            historyLedgerAndLineClause = this.setAccountingRecordDateClause(beginDate, endDate, "DHIST_DATE");
+                            transLedgerAndLineClause = setAccountingRecordDateClause(beginDate, endDate, "DTRN_DATE");
+                            historyLedgerAndLineClause = setAccountingRecordDateClause(beginDate, endDate, "DHIST_DATE");
                         }
 
                         // DTRN_CHEQUE becomes the payment's referenceNumber. The payment type is
@@ -344,8 +344,8 @@ namespace AdaptorEllanor29
                         }
                         else
                         {
-                            transLedgerAndLineClause = this.setAccountingRecordDateClause(beginDate, endDate, "DTRN_DATE");
-                            historyLedgerAndLineClause = this.setAccountingRecordDateClause(beginDate, endDate, "DHIST_DATE");
+                            transLedgerAndLineClause = setAccountingRecordDateClause(beginDate, endDate, "DTRN_DATE");
+                            historyLedgerAndLineClause = setAccountingRecordDateClause(beginDate, endDate, "DHIST_DATE");
                         }
 
                         dbQuery = "SELECT DTRN_DATE, DTRN_INVNO, DTRN_ONO, DTRN_DES, DTRN_AMT * -1, (DTRN_AMT - DTRN_AMTPST) * -1, DTRN_TYPE" +
@@ -444,7 +444,7 @@ namespace AdaptorEllanor29
                                         // its due date; the row is still added.
                                         try
                                         {
-                                            DateTime calcDate = this.getAccountRecordTermsDueDate(termsType, termsValue, Convert.ToDateTime(reader1[2]));
+                                            DateTime calcDate = getAccountRecordTermsDueDate(termsType, termsValue, Convert.ToDateTime(reader1[2]));
 
                                             // A MinValue result means no due date could be worked
                                             // out, and dueDate is left unset.

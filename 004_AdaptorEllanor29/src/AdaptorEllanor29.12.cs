@@ -536,7 +536,7 @@ namespace AdaptorEllanor29
 
             // properties is used without a null check, so loadAdaptorProperties must have run
             // before the status is checked.
-            WebResult result = Adaptor.testAccountingSystemConnection(properties.getAdaptorProperty("DataSourceName"), properties.getAdaptorProperty("DataSourceUser"), properties.getAdaptorProperty("DataSourcePass"));
+            WebResult result = AdaptorEllanor29.testAccountingSystemConnection(properties.getAdaptorProperty("DataSourceName"), properties.getAdaptorProperty("DataSourceUser"), properties.getAdaptorProperty("DataSourcePass"));
             if (result.resultStatus != WebResultConstants.RESULT_SUCCESS)
             {
                 // The detailed connection error goes only to the debug log, and the caller

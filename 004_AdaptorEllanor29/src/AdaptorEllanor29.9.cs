@@ -10,7 +10,7 @@ namespace AdaptorEllanor29
     /// Adaptor that reads customer account enquiry records over ODBC. The header SQL comes from
     /// configured data mappings, and the line queries are fixed in this class.
     /// </summary>
-    public class AdaptorEllanor29 : Adaptor
+    public partial class AdaptorEllanor29 : Adaptor
     {
         /// <summary>
         /// Fetches one record of the given type with its lines, wrapped in a customer account

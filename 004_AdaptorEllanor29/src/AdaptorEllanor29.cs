@@ -18,8 +18,6 @@ namespace AdaptorEllanor29
         //*Connector properties
         public readonly string CONNECTOR_INTERNAL_NAME = "Ellanor29 Connector";
         public readonly string CONNECTOR_EXTERNAL_NAME = "Ellanor";
-        public int connectorAdaptorID = 0;
-        public string connectorKey = null;
 
         //Custom Variables
         public AdaptorPropertiesEllanor29 properties = null;
@@ -476,7 +474,7 @@ namespace AdaptorEllanor29
                             "Internal payment ID: " + customerAccountPayment.internalID, MessageLogEvent.DEBUG);
 
                         //Generate an invoice query to insert the payment against each record
-                        string sqlClauseBase = "INSERT INTO Data_Connect_Process_File (dcp_type, dcp_dbtno, dcp_invno, dcp_invtype, dcp_invamt, dcp_webref, dcp_spare0) VALUES(";
+                        string sqlClauseBase = "INSERT INTO Data_Connect_Process_File (dcp_type, dcp_dbtno, dcp_invno, dcp_invtype, dcp_invamt, dcp_webref, dcp_spare0) VALUES ";
 
                         string OdbcConnectionString = getDatabaseConnectionString(properties);
                         OdbcConnection OdbcConnection = new OdbcConnection(OdbcConnectionString);
@@ -504,7 +502,6 @@ namespace AdaptorEllanor29
                                 OdbcCommand.Parameters.AddWithValue("@dcp_invno" + i, currentRecord.keyRecordID);
                             }
 
-                            sqlClauseBase += ")";
 
                             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Attempting to import the invoice payments " + CONNECTOR_INTERNAL_NAME + " customer account payment against the payment ID: " + customerAccountPayment.paymentID
                                 + " Internal payment ID: " + customerAccountPayment.internalID,

@@ -4,9 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
 using System.Linq;
-using static ConnectorLibrary.CloudService;
-using static ConnectorLibrary.Fields;
-using static ConnectorLibrary.LocalDB;
 using static ConnectorLibrary.MessageLogEvent;
 
 namespace AdaptorEllanor29

@@ -155,7 +155,7 @@ namespace AdaptorEllanor29
             {
                 // Only orders already imported and still flagged as not fully delivered for this
                 // adaptor are considered; connectorAdaptorID is joined straight into the SQL text.
-                dbResult dataImportOrders = LocalDatabaseConnector.executeQuery("SELECT WebOrder_id FROM web_order WHERE IsProductsDelivered='N' AND Imported='Y' AND ConnectorAdaptor_id=" + adaptor.connectorAdaptorID, ConnectorHostConfig.localDataSourceLocation);
+                dbResult dataImportOrders = LocalDatabaseConnector.executeQuery("SELECT AdaptorOrderSale_id FROM adaptor_order_sale WHERE IsProductsDelivered='N' AND Imported='Y' AND ConnectorAdaptor_id=" + adaptor.connectorAdaptorID, ConnectorHostConfig.localDataSourceLocation);
                 if (dataImportOrders.result)
                 {
                     sendEmailNotificationOrdersNotDelivered = new List<AdaptorRecordOrderSale>();

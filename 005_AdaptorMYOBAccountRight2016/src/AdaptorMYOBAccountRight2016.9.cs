@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 
 namespace AdaptorMYOBAccountRight2016
 {
-    public class AdaptorMYOBAccountRight2016 : Adaptor
+    public partial class AdaptorMYOBAccountRight2016 : Adaptor
     {
         /// <summary>
         /// This operation is used to get the invoice, sales order, payment or credit records of a customer account.  These are mapped to the

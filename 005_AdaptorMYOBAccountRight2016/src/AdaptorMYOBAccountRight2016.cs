@@ -32,8 +32,6 @@ namespace AdaptorMYOBAccountRight2016
         #region "SETUP FUNCTIONS"  // ##############################################################################################################
 
 
-        public int connectorAdaptorID = 0;
-        public string connectorKey = null;
         public AdaptorPropertiesMYOBAccountRight2016 properties = null;
 
         private Dictionary<string, AdaptorDataMapping> adaptorDataMappingList = null;

@@ -5,17 +5,11 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 
 namespace AdaptorMYOBEXO86
 {
     public partial class AdaptorMYOBEXO86 : ConnectorLibrary.Adaptor
     {
-        private readonly string CONNECTOR_INTERNAL_NAME;
-        private readonly string CONNECTOR_EXTERNAL_NAME;
-        public string connectorKey;
-        public AdaptorPropertiesMYOBEXO86 properties;
-        Dictionary<string, AdaptorDataMapping> adaptorDataMappingList;
 
         public override ESDocumentStockQuantity getProductStockQuantities(string keyProductID, string obtainAll)
         {

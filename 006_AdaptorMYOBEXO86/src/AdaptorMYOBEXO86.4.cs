@@ -3,14 +3,13 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-using System.Linq;
 
 namespace AdaptorMYOBEXO86
 {
     /// <summary>
     /// Connector for use with MYOB EXO 8.6 using a Microsoft Sql Server database.
     /// </summary>
-    public class AdaptorMYOBEXO86 : Adaptor
+    public partial class AdaptorMYOBEXO86 : Adaptor
     {
         /// <summary>
         /// Gets an accounting account record from the database using supplied keys.

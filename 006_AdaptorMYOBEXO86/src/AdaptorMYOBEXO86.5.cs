@@ -3,16 +3,11 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 
 namespace AdaptorMYOBEXO86
 {
     public partial class AdaptorMYOBEXO86 : Adaptor
     {
-        private readonly string CONNECTOR_INTERNAL_NAME;
-        private readonly string CONNECTOR_EXTERNAL_NAME;
-        public AdaptorPropertiesMYOBEXO86 properties;
 
         #region Customer Account Enquiry Records
         /// <summary>

@@ -1,24 +1,11 @@
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
-using System.Net.NetworkInformation;
-using System.Security.Cryptography;
 namespace AdaptorMYOBEXO86 {
     public partial class AdaptorMYOBEXO86 : Adaptor {
-        private readonly string CONNECTOR_INTERNAL_NAME;
-        private readonly string CONNECTOR_EXTERNAL_NAME;
-
-        public AdaptorPropertiesMYOBEXO86 properties;
-        /// <summary>
-        /// Keyed by mapping ID, such as "exportsupplieraccount". It starts null, and the
-        /// ContainsKey lookups run outside any try. It must therefore be filled before an export
-        /// method is called, or the NullReferenceException reaches the caller.
-        /// </summary>
-        private Dictionary<string, AdaptorDataMapping> adaptorDataMappingList = null;
 
         /// <summary>
         /// Returns the same seven payment types on every call without reading the database, so the

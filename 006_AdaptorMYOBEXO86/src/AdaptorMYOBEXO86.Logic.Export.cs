@@ -1,10 +1,7 @@
 using System;
-using System.Data.OleDb;
 using System.IO;
 using System.Data.SqlClient;
 using System.Collections.Generic;
-using System.Windows.Forms;
-using System.Net.Mail;
 
 namespace AdaptorMYOBEXO86
 {

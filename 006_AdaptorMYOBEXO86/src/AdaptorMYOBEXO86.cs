@@ -2,12 +2,6 @@ namespace AdaptorMYOBEXO86
 {
     using ConnectorLibrary;
     using System.Collections.Generic;
-    using System.Xml.Serialization;
-    using System.Xml.Schema;
-    using Newtonsoft.Json;
-    using EcommerceStandardsDocuments.Library;
-    using System.Windows.Forms;
-    using System.Data.SQLite;
 
     /// <summary> 
     /// The MYOB EXO Adaptor.
@@ -25,12 +19,6 @@ namespace AdaptorMYOBEXO86
         /// Marker placed between queries in one text so it can be split into separate queries.
         /// </summary>
         public const string QUERY_SEPARATOR = "==QUERY-SEPARATOR==";
-
-        /// <summary>
-        /// Both identifiers start unset and are filled only by the constructor.
-        /// </summary>
-        public int connectorAdaptorID = 0;
-        public string connectorKey = null;
 
         public AdaptorPropertiesMYOBEXO86 properties = null;
         /// <summary>

@@ -3,17 +3,11 @@ using EcommerceStandardsDocuments;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using System.Windows.Forms;
 
 namespace AdaptorMYOBEXO86
 {
     public partial class AdaptorMYOBEXO86 : Adaptor
     {
-        private readonly string CONNECTOR_INTERNAL_NAME;
-        private readonly string CONNECTOR_EXTERNAL_NAME;
-
-        public AdaptorPropertiesMYOBEXO86 properties = new AdaptorPropertiesMYOBEXO86();
-        private Dictionary<string, AdaptorDataMapping> adaptorDataMappingList = new Dictionary<string, AdaptorDataMapping>();
 
         /// <summary>
         /// Reads every row of the configured "inventory" export query and turns it into a product

@@ -17,9 +17,6 @@ namespace AdaptorMYOBPrem195
         public const String SALES_ORDER_CUSTOMER_ID_FIELD_KEY_CUSTOMER_ACCOUNT_ID = "keyCustomerAccountID";
         public const String SALES_ORDER_CUSTOMER_ID_FIELD_CUSTOMER_ORG_NAME = "customerOrgName";
 
-        public int connectorAdaptorID = 0;
-        public String connectorKey = null;
-
         public AdaptorPropertiesMYOBPrem195 properties = null;
 
         private Dictionary<String, AdaptorDataMapping> adaptorDataMappingList = null;

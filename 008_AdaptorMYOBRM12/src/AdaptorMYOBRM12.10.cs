@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
 using System.Web;
-using System.Xml.Serialization;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 
@@ -12,13 +11,9 @@ namespace AdaptorMYOBRM12
     /// This adaptor reads customer account invoice records over ODBC, using query templates and
     /// field maps taken from its data mappings.
     /// </summary>
-    public class AdaptorMYOBRM12 : Adaptor
+    public partial class AdaptorMYOBRM12 : Adaptor
     {
         #region Member Variables
-        private readonly string CONNECTOR_INTERNAL_NAME;
-        private readonly string CONNECTOR_EXTERNAL_NAME;
-        public AdaptorPropertiesMYOBRM12 properties;
-        private Dictionary<string, AdaptorDataMapping> adaptorDataMappingList;
         #endregion
 
         /// <summary>
@@ -29,7 +24,7 @@ namespace AdaptorMYOBRM12
             // The result starts as an unknown error and keeps that status on every path that does
             // not set another. These paths include a missing or empty mapping and a record type
             // other than invoice.
-            ESDocumentCustomerAccountEnquiry esdReturn = new ESDocumentCustomerAccountEnquiry(WebResultConstants.RESULT_ERROR_UNKNOWN, setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", dataMessageConstants.dataExport_Get_Extract_Construction, ""), null);
+            ESDocumentCustomerAccountEnquiry esdReturn = new ESDocumentCustomerAccountEnquiry(WebResultConstants.RESULT_ERROR_UNKNOWN, setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 5, ""), null);
 
             bool successfulRetrieval = false;
             Dictionary<string, string> configs = new Dictionary<string, string>();
@@ -177,7 +172,7 @@ namespace AdaptorMYOBRM12
                         string connectionString = "DSN=" + properties.getAdaptorProperty("DataSourceName") + ";UID=" + properties.getAdaptorProperty("DataSourceUser") + ";PWD=" + properties.getAdaptorProperty("DataSourcePass") + ";";
                         // The return value is not kept, so esdReturn.message is unchanged here.
                         // The substituted query text is passed along before it runs.
-                        setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", dataMessageConstants.dataExport_Get_Extract_Query, "SQL Query: " + mainQuery);
+                        setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 10, "SQL Query: " + mainQuery);
 
                         //------ Build the main datasource connection
                         AdaptorDataSourceODBC myDataSource = (AdaptorDataSourceODBC)adm.adaptorDataSource;
@@ -308,11 +303,11 @@ namespace AdaptorMYOBRM12
                             configs.Add("dataFields", generateColumnList(adm.exportFieldMap));
                             
                             successfulRetrieval = true;
-                            esdReturn.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", dataMessageConstants.dataExport_File_Success, mainQuery);
+                            esdReturn.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 1, mainQuery);
                         }
                         catch (Exception e)
                         {
-                            setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", dataMessageConstants.dataExport_Error_Data, e.Message);
+                            setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, e.Message);
                             esdReturn.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                         }
 
@@ -321,7 +316,7 @@ namespace AdaptorMYOBRM12
                 }
                 catch (Exception e)
                 {
-                    esdReturn.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", dataMessageConstants.dataExport_Error_Settings, e.Message);
+                    esdReturn.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 2, e.Message);
                     esdReturn.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                 }
             }
@@ -340,7 +335,7 @@ namespace AdaptorMYOBRM12
                 esdReturn.resultStatus = WebResultConstants.RESULT_SUCCESS;
                 // The final message carries the mapping's query template, not the substituted
                 // query. This replaces the message that was set after the read loop.
-                esdReturn.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", dataMessageConstants.dataExport_File_Success, adm.builtDataQuery);
+                esdReturn.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 1, adm.builtDataQuery);
             }
 
             return esdReturn;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
-using System.Xml.Serialization;
 using System.Data.Odbc;
 using System;
 
@@ -11,23 +10,8 @@ namespace AdaptorMYOBRM12
     /// Adaptor for the retail accounting database, reached over ODBC. Data exports not handled here
     /// return an error document instead of data.
     /// </summary>
-    public class AdaptorMYOBRM12 : Adaptor
+    public partial class AdaptorMYOBRM12 : Adaptor
     {
-        /// <summary>Initializes the Connector Internal Name, this is used by the system for log event recording.<see cref="getAdaptorStatus">getAdaptorStatus</see></summary>
-        private readonly string CONNECTOR_INTERNAL_NAME;
-
-        /// <summary>Initializes the Connector External Name, used in user facing pages for defining accounting system connecotr.</summary>
-        private readonly string CONNECTOR_EXTERNAL_NAME;
-
-        /// <summary>Stores the connector allocated unique id.</summary>
-        public int connectorAdaptorID;
-
-        /// <summary>Stores the connector properties retreived from the database.</summary>
-        public AdaptorPropertiesMYOBRM12 properties;
-
-        /// <summary>Stores the connector data mapping configurations retreived from the database.</summary>
-        private Dictionary<String, AdaptorDataMapping> adaptorDataMappingList;
-
 
         /// <summary>
         /// Account method used to recieve accounting system customer account enqury line (report) document. This adaptor does not

@@ -3,34 +3,11 @@ using EcommerceStandardsDocuments;
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
-using System.Windows.Forms;
 
 namespace AdaptorMYOBRM12
 {
     public partial class AdaptorMYOBRM12 : ConnectorLibrary.Adaptor
     {
-        /// <summary>
-        /// Used mainly in log entries.
-        /// </summary>
-        private readonly string CONNECTOR_INTERNAL_NAME;
-
-        /// <summary>
-        /// Used in messages returned in the documents.
-        /// </summary>
-        private readonly string CONNECTOR_EXTERNAL_NAME;
-    
-        /// <summary>
-        /// Supplies the ODBC data source name, user and password used to build the connection
-        /// string.
-        /// </summary>
-        public AdaptorPropertiesMYOBRM12 properties;
-
-        /// <summary>
-        /// Export mappings keyed by export name. This file reads the "inventory" and "taxcode"
-        /// entries.
-        /// </summary>
-        private Dictionary<string, AdaptorDataMapping> adaptorDataMappingList;
-
         /// <summary>
         /// This function will retrieve products from the MYOB account. This function generates a query, executes it
         /// and uses the EcommerceStandardsDocuments library to return the products in the correct standards format.

@@ -8,20 +8,6 @@ namespace AdaptorMYOBRM12
 {
     public partial class AdaptorMYOBRM12 : Adaptor
     {
-        //internal name of the adaptor for messaging and other uses where thre user doesnt not see it
-        private readonly string CONNECTOR_INTERNAL_NAME;
-        //external name of the connector for messaging during configuration so the user can easily read
-        private readonly string CONNECTOR_EXTERNAL_NAME;
-        /// <summary>
-        /// Supplies the DSN, user and password that make up the ODBC connection string in each
-        /// export.
-        /// </summary>
-        public AdaptorPropertiesMYOBRM12 properties;
-        /// <summary>
-        /// Keyed by export name, here "useraccount" and "accountaddress". An absent key is treated
-        /// as an unconfigured export.
-        /// </summary>
-        private Dictionary<string, AdaptorDataMapping> adaptorDataMappingList;
 
         /* Get Customer Accounts specific to this accounting system. The documentation on this method gives more on what
          * you can do with it.*/

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Data.Odbc;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
@@ -9,13 +8,6 @@ namespace AdaptorMYOBRM12
 {
     public partial class AdaptorMYOBRM12 : Adaptor
     {
-        //CONSTANTS
-        private readonly string CONNECTOR_INTERNAL_NAME;
-        private readonly string CONNECTOR_EXTERNAL_NAME;
-
-        //AdaptorPropertyMYOBRM
-        public AdaptorPropertiesMYOBRM12 properties;
-
 
         //Get methods
 

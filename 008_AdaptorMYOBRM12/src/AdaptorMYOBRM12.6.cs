@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Data.Odbc;
 
 using ConnectorLibrary;
@@ -13,18 +12,6 @@ namespace AdaptorMYOBRM12
     /// </summary>
     public partial class AdaptorMYOBRM12: Adaptor
     {
-        /// <summary>
-        /// The internal name labels log text. The external name is what user-facing messages show.
-        /// </summary>
-        private readonly string CONNECTOR_INTERNAL_NAME;
-        private readonly string CONNECTOR_EXTERNAL_NAME;
-        public AdaptorPropertiesMYOBRM12 properties;
-        /// <summary>
-        /// Keyed by export name. This class reads "categoryproduct", "productflag" and
-        /// "productkit".
-        /// </summary>
-        private Dictionary<string, AdaptorDataMapping> adaptorDataMappingList;
-
         /// <summary>
         /// Obtains the Flag - Product Mappings from the MYOB accounting system
         /// </summary>

@@ -6,15 +6,6 @@ using System.Data.Odbc;
 
 namespace AdaptorMYOBRM12 {
     public partial class AdaptorMYOBRM12 : Adaptor {
-        private readonly string CONNECTOR_INTERNAL_NAME;
-        private readonly string CONNECTOR_EXTERNAL_NAME;
-        public AdaptorPropertiesMYOBRM12 properties;//Reference to the properties of this adaptor.
-        /// <summary>
-        /// Mappings are keyed by export name; "productstock" and "salesrep" are looked up by these
-        /// methods.
-        /// </summary>
-        private Dictionary<string, AdaptorDataMapping> adaptorDataMappingList;
-
         /// <summary>
         /// Returns stock levels, either for one product or for all products through the configured
         /// mapping. The document starts as an unknown error with no records and only becomes a

@@ -11,20 +11,6 @@ namespace AdaptorMYOBRM12
     public partial class AdaptorMYOBRM12 : Adaptor
     {
         /// <summary>
-        /// Passed to every export message and to the routine log so that results can be attributed
-        /// to this adaptor.
-        /// </summary>
-        private readonly string CONNECTOR_INTERNAL_NAME;
-        private readonly string CONNECTOR_EXTERNAL_NAME;
-
-        public AdaptorPropertiesMYOBRM12 properties;
-        /// <summary>
-        /// Keyed by each record type's method name, the map supplies both the built query and the
-        /// field-to-column aliases for that export.
-        /// </summary>
-        private Dictionary<string, AdaptorDataMapping> adaptorDataMappingList;
-
-        /// <summary>
         /// Main method for exporting supplier accounts from data source. It contructs the query to be used
         /// (built from the selected maps provided in application), creates records from the query data,
         /// and returns a document of the supplier account records.

@@ -16,14 +16,6 @@ namespace AdaptorMYOBRM12
     /// </summary>
     public partial class AdaptorMYOBRM12 : Adaptor
     {
-        readonly string CONNECTOR_INTERNAL_NAME;
-        readonly string CONNECTOR_EXTERNAL_NAME;
-        public AdaptorPropertiesMYOBRM12 properties = null;
-
-        // List of tasks this adaptor can execute.
-        Dictionary<string, AdaptorDataMapping> adaptorDataMappingList = null;
-
-
 
         /// <summary>
         /// Export customer account details.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
 
 namespace AdaptorMYOBRM12
 {
@@ -13,9 +12,6 @@ namespace AdaptorMYOBRM12
         /// </summary>
         private readonly String CONNECTOR_INTERNAL_NAME = "MYOBRM12 Connector";
         private readonly String CONNECTOR_EXTERNAL_NAME = "MYOB Retail Manager";
-
-        public int connectorAdaptorID = 0;
-        public String connectorKey = null;
 
         public AdaptorPropertiesMYOBRM12 properties = null;
 

@@ -1,5 +1,3 @@
-using ConnectorLibrary;
-
 namespace AdaptorMYOBRM12
 {
     /// <summary>

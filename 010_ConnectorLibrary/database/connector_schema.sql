@@ -448,7 +448,7 @@ CREATE TABLE adaptor_customer_account_payment_surcharge_tax (
     PriceTax NUMERIC NOT NULL DEFAULT 0
 );
 
--- orders of the older order import that the Ellanor adaptor's delivery routine still reads
+-- orders that the Ellanor adaptor's product delivery routine reads
 CREATE TABLE web_order (
     WebOrder_id INTEGER PRIMARY KEY AUTOINCREMENT,
     ConnectorAdaptor_id INTEGER NOT NULL DEFAULT 0,
@@ -698,30 +698,66 @@ CREATE TABLE adaptor_properties_WelbedexWMS9 (
     OrderLineTextProductCode TEXT NOT NULL DEFAULT '',
     SalesOrderImportShowKitComponents TEXT NOT NULL DEFAULT ''
 );
--- orders, purchase orders and supplier invoices received from ecommerce systems, waiting for or
--- imported into an adaptor's accounting system
+
+-- sales orders, purchase orders and supplier invoices received from ecommerce systems, waiting for
+-- or imported into an adaptor's accounting system; the *Data columns hold each record as JSON and
+-- DataImportAttemptLastDateTime / DeliveryDate are epoch milliseconds
 CREATE TABLE adaptor_order_sale (
     AdaptorOrderSale_id INTEGER PRIMARY KEY AUTOINCREMENT,
     ConnectorAdaptor_id INTEGER NOT NULL DEFAULT 0,
+    EcommerceSystemID TEXT NOT NULL DEFAULT '',
+    KeySalesOrderID TEXT NOT NULL DEFAULT '',
+    SalesOrderCode TEXT NOT NULL DEFAULT '',
     KeyCustomerAccountID TEXT NOT NULL DEFAULT '',
+    CustomerAccountCode TEXT NOT NULL DEFAULT '',
     Instructions TEXT NOT NULL DEFAULT '',
+    -- comma separated invoice numbers
     InvoiceNumber TEXT NOT NULL DEFAULT '',
+    IsProductsDelivered TEXT NOT NULL DEFAULT 'N',
     Imported TEXT NOT NULL DEFAULT 'N',
     IsLocked TEXT NOT NULL DEFAULT 'N',
     DataImportAttemptCount INTEGER NOT NULL DEFAULT 0,
-    DataImportAttemptLastDateTime INTEGER NOT NULL DEFAULT 0
+    DataImportAttemptLastDateTime INTEGER NOT NULL DEFAULT 0,
+    OrderSaleData TEXT NOT NULL DEFAULT ''
+);
+
+CREATE TABLE adaptor_order_sale_line (
+    AdaptorOrderSaleLine_id INTEGER PRIMARY KEY AUTOINCREMENT,
+    AdaptorOrderSale_id INTEGER NOT NULL REFERENCES adaptor_order_sale (AdaptorOrderSale_id),
+    LineOrder INTEGER NOT NULL DEFAULT 0,
+    OrderSaleLineData TEXT NOT NULL DEFAULT ''
+);
+
+CREATE TABLE adaptor_order_sale_product_delivery (
+    AdaptorOrderSaleProductDelivery_id INTEGER PRIMARY KEY AUTOINCREMENT,
+    AdaptorOrderSaleLine_id INTEGER NOT NULL REFERENCES adaptor_order_sale_line (AdaptorOrderSaleLine_id),
+    DeliveryCode TEXT NOT NULL DEFAULT '',
+    DeliveryDate INTEGER NOT NULL DEFAULT 0,
+    DeliveryLineCode TEXT NOT NULL DEFAULT '',
+    InvoiceCode TEXT NOT NULL DEFAULT '',
+    InvoiceLineCode TEXT NOT NULL DEFAULT '',
+    Quantity NUMERIC NOT NULL DEFAULT 0
 );
 
 CREATE TABLE adaptor_order_purchase (
     AdaptorOrderPurchase_id INTEGER PRIMARY KEY AUTOINCREMENT,
     ConnectorAdaptor_id INTEGER NOT NULL DEFAULT 0,
+    KeyPurchaseOrderID TEXT NOT NULL DEFAULT '',
+    PurchaseOrderCode TEXT NOT NULL DEFAULT '',
+    PurchaseOrderNumber TEXT NOT NULL DEFAULT '',
+    SupplierAccountCode TEXT NOT NULL DEFAULT '',
     Imported TEXT NOT NULL DEFAULT 'N',
-    IsLocked TEXT NOT NULL DEFAULT 'N'
+    IsLocked TEXT NOT NULL DEFAULT 'N',
+    OrderPurchaseData TEXT NOT NULL DEFAULT ''
 );
 
 CREATE TABLE adaptor_supplier_invoice (
     AdaptorSupplierInvoice_id INTEGER PRIMARY KEY AUTOINCREMENT,
     ConnectorAdaptor_id INTEGER NOT NULL DEFAULT 0,
+    KeySupplierInvoiceID TEXT NOT NULL DEFAULT '',
+    SupplierInvoiceCode TEXT NOT NULL DEFAULT '',
+    SupplierAccountCode TEXT NOT NULL DEFAULT '',
     Imported TEXT NOT NULL DEFAULT 'N',
-    IsLocked TEXT NOT NULL DEFAULT 'N'
+    IsLocked TEXT NOT NULL DEFAULT 'N',
+    SupplierInvoiceData TEXT NOT NULL DEFAULT ''
 );

@@ -44,7 +44,16 @@ namespace ConnectorService
         /// </summary>
         public Message CreateStreamResponse(Stream stream, string contentType)
         {
-            if (String.Equals(OutgoingResponse.Headers[HttpResponseHeader.ContentEncoding], "gzip", StringComparison.OrdinalIgnoreCase))
+            return createRawMessage(stream, contentType, OutgoingResponse.Headers[HttpResponseHeader.ContentEncoding]);
+        }
+
+        /// <summary>
+        /// A message whose body Mono writes as it is, with the content type and encoding given; a gzip encoding
+        /// gzips the body here, since no web server in front compresses it.
+        /// </summary>
+        internal static Message createRawMessage(Stream stream, string contentType, string contentEncoding)
+        {
+            if (String.Equals(contentEncoding, "gzip", StringComparison.OrdinalIgnoreCase))
             {
                 MemoryStream zipped = new MemoryStream();
                 using (GZipStream gzip = new GZipStream(zipped, CompressionMode.Compress, true))
@@ -54,10 +63,16 @@ namespace ConnectorService
                 zipped.Position = 0;
                 stream = zipped;
             }
-            OutgoingResponse.ContentType = contentType;
             Type rawMessageType = typeof(WebHttpBehavior).Assembly.GetType("System.ServiceModel.Dispatcher.WebMessageFormatter+RawMessage");
             Message message = (Message)Activator.CreateInstance(rawMessageType, stream);
             message.Properties.Add(WebBodyFormatMessageProperty.Name, new WebBodyFormatMessageProperty(WebContentFormat.Raw));
+            HttpResponseMessageProperty response = new HttpResponseMessageProperty();
+            response.Headers[HttpResponseHeader.ContentType] = contentType;
+            if (!String.IsNullOrEmpty(contentEncoding))
+            {
+                response.Headers[HttpResponseHeader.ContentEncoding] = contentEncoding;
+            }
+            message.Properties.Add(HttpResponseMessageProperty.Name, response);
             return message;
         }
     }
@@ -83,7 +98,7 @@ namespace ConnectorService
     /// Answers a WebFaultException with its HTTP status and its detail as a JSON string, as WCF's web host does on
     /// Windows. The host adds it to the REST service's behaviours.
     /// </summary>
-    public class WebFaultErrorHandler : IErrorHandler, IServiceBehavior
+    public class WebFaultErrorHandler : IErrorHandler, IServiceBehavior, IDispatchMessageInspector
     {
         public bool HandleError(Exception error)
         {
@@ -113,9 +128,44 @@ namespace ConnectorService
             foreach (ChannelDispatcher dispatcher in serviceHostBase.ChannelDispatchers)
             {
                 dispatcher.ErrorHandlers.Insert(0, this);
+                foreach (EndpointDispatcher endpoint in dispatcher.Endpoints)
+                {
+                    endpoint.DispatchRuntime.MessageInspectors.Add(this);
+                }
             }
         }
 
         public void Validate(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase) { }
+
+        public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// A JSON reply of an operation that returns an object (not a stream) is written out here, so that the gzip
+        /// encoding its operation asked for applies to it too.
+        /// </summary>
+        public void BeforeSendReply(ref Message reply, object correlationState)
+        {
+            object property;
+            HttpResponseMessageProperty response = reply != null && reply.Properties.TryGetValue(HttpResponseMessageProperty.Name, out property) ? property as HttpResponseMessageProperty : null;
+            WebBodyFormatMessageProperty bodyFormat = reply != null && reply.Properties.TryGetValue(WebBodyFormatMessageProperty.Name, out property) ? property as WebBodyFormatMessageProperty : null;
+            string contentEncoding = response != null ? response.Headers[HttpResponseHeader.ContentEncoding] : null;
+            if (reply.IsEmpty || String.IsNullOrEmpty(contentEncoding) || bodyFormat == null || bodyFormat.Format != WebContentFormat.Json)
+            {
+                return;
+            }
+            MemoryStream json = new MemoryStream();
+            using (System.Xml.XmlDictionaryReader body = reply.GetReaderAtBodyContents())
+            using (System.Xml.XmlDictionaryWriter writer = JsonReaderWriterFactory.CreateJsonWriter(json, System.Text.Encoding.UTF8, false))
+            {
+                writer.WriteNode(body, false);
+            }
+            json.Position = 0;
+            HttpStatusCode statusCode = response.StatusCode;
+            reply = WebOperationContext.createRawMessage(json, "application/json; charset=utf-8", contentEncoding);
+            ((HttpResponseMessageProperty)reply.Properties[HttpResponseMessageProperty.Name]).StatusCode = statusCode;
+        }
     }
 }
