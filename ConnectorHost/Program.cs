@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Web;
 using System.Threading;
@@ -34,10 +35,33 @@ namespace ConnectorHost
                 return openSettingsForm(Convert.ToInt32(args[1]), databaseFile);
             }
 
-            if (!ConnectorHostConfig.loadConfig())
+            if (!start())
             {
                 Console.Error.WriteLine("Unable to load the connector properties from " + databaseFile);
                 return 1;
+            }
+            Console.WriteLine("Connector host running. Web service: " + restHost.BaseAddresses[0] + " Internal service: " + getInternalServiceAddress());
+
+            ManualResetEvent stopped = new ManualResetEvent(false);
+            Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stopped.Set(); };
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => stopped.Set();
+            stopped.WaitOne();
+            stop();
+            return 0;
+        }
+
+        private static WebServiceHost restHost;
+        private static ServiceHost internalHost;
+
+        /// <summary>
+        /// Loads the configuration, the adaptors and the scheduled exports from the local database that
+        /// ConnectorHostConfig.localDataSourceLocation names, then opens the REST and internal services.
+        /// </summary>
+        public static bool start()
+        {
+            if (!ConnectorHostConfig.loadConfig())
+            {
+                return false;
             }
             ConnectorHostConfig.reloadAdaptors();
             ConnectorHostConfig.reloadScheduleDataExports();
@@ -45,32 +69,30 @@ namespace ConnectorHost
             string networkHost = ConnectorHostConfig.connectorProperties["NetworkHost"];
             int networkPort = Convert.ToInt32(ConnectorHostConfig.connectorProperties["NetworkPort"]);
 
-            WebServiceHost restHost = new WebServiceHost(typeof(Service1), new Uri("http://" + networkHost + ":" + networkPort + "/"));
+            restHost = new WebServiceHost(typeof(Service1), new Uri("http://" + networkHost + ":" + networkPort + "/"));
             restHost.Description.Behaviors.Add(new WebFaultErrorHandler());
             restHost.Open();
 
-            ServiceHost internalHost = new ServiceHost(typeof(InternalCommunicator));
-            internalHost.AddServiceEndpoint(typeof(IConnectorService), new NetTcpBinding(SecurityMode.None), getInternalServiceAddress());
+            internalHost = new ServiceHost(typeof(InternalCommunicator));
+            internalHost.AddServiceEndpoint(typeof(IConnectorService), getInternalServiceBinding(), getInternalServiceAddress());
             internalHost.Open();
-            // Mono's NetTcp host leaves an ambient transaction on this thread; SQLite connections opened here would
-            // enlist in it and hold the local database locked.
-            System.Transactions.Transaction.Current = null;
 
-            MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Connector host started", "Web service: http://" + networkHost + ":" + networkPort + "/, internal service: " + getInternalServiceAddress(), MessageLogEvent.INFO);
-            Console.WriteLine("Connector host running. Web service: http://" + networkHost + ":" + networkPort + "/ Internal service: " + getInternalServiceAddress());
+            MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Connector host started", "Web service: " + restHost.BaseAddresses[0] + ", internal service: " + getInternalServiceAddress(), MessageLogEvent.INFO);
+            return true;
+        }
 
-            ManualResetEvent stopped = new ManualResetEvent(false);
-            Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stopped.Set(); };
-            AppDomain.CurrentDomain.ProcessExit += (sender, e) => stopped.Set();
-            stopped.WaitOne();
-
+        /// <summary>
+        /// Closes both services and shuts the scheduler down.
+        /// </summary>
+        public static void stop()
+        {
             restHost.Close();
             internalHost.Close();
             if (ConnectorHostConfig.connectorScheduler != null)
             {
                 ConnectorHostConfig.connectorScheduler.Shutdown().Wait();
+                ConnectorHostConfig.connectorScheduler = null;
             }
-            return 0;
         }
 
         /// <summary>
@@ -79,6 +101,18 @@ namespace ConnectorHost
         public static string getInternalServiceAddress()
         {
             return "net.tcp://localhost:" + (Convert.ToInt32(ConnectorHostConfig.connectorProperties["NetworkPort"]) + 1) + "/ConnectorService";
+        }
+
+        /// <summary>
+        /// NetTcpBinding without its transaction flow element: under Mono that element opens a transaction scope on the
+        /// thread that opens the service, and the SQLite connections opened there enlist in it and keep the local
+        /// database locked.
+        /// </summary>
+        public static System.ServiceModel.Channels.Binding getInternalServiceBinding()
+        {
+            CustomBinding binding = new CustomBinding(new NetTcpBinding(SecurityMode.None));
+            binding.Elements.Remove<TransactionFlowBindingElement>();
+            return binding;
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Data.Odbc;
 using System.Net;
 using System.Net.Mail;

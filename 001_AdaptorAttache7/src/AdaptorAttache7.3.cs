@@ -3,7 +3,6 @@ using EcommerceStandardsDocuments;
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
-using System.Windows.Forms;
 
 namespace AdaptorAttache7
 {

@@ -1,5 +1,3 @@
-using EcommerceStandardsDocuments;
-
 namespace AdaptorAttache7
 {
     /// <summary>

@@ -171,10 +171,14 @@ namespace AdaptorWelbedexWMS9
                 request.Method = "POST";
                 request.ContentType = contentType;
                 request.UserAgent = ConnectorHostConfig.CONNECTOR_HTTP_USER_AGENT;
-                request.CookieContainer = new CookieContainer();
+                // A cookie container would replace the Cookie header, so it is only used to read the session's cookies.
                 if (!String.IsNullOrEmpty(cookieHeader))
                 {
                     request.Headers[HttpRequestHeader.Cookie] = cookieHeader;
+                }
+                else
+                {
+                    request.CookieContainer = new CookieContainer();
                 }
                 if (apiUsername != null)
                 {

@@ -19,13 +19,6 @@ namespace AdaptorGeneric1
         public readonly string CONNECTOR_EXTERNAL_NAME = "Generic Adaptor";
 
         /// <summary>
-        /// The adaptor ID and connector key hold whatever the constructor received. No validation
-        /// is done here.
-        /// </summary>
-        public int connectorAdaptorID = 0;
-        public string connectorKey = null;
-
-        /// <summary>
         /// The properties field starts null and nothing in this file assigns it.
         /// </summary>
         public AdaptorPropertiesGeneric1 properties = null;

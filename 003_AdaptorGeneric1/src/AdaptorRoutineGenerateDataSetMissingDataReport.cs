@@ -201,6 +201,8 @@ namespace AdaptorGeneric1
                 }
 
                 WebResult emailResult = AdaptorRoutine.sendEmailNotification(adaptor.emailSMTP, adaptor.emailSMTPUser, adaptor.emailSMTPPass, adaptor.emailSMTPEnableSSL, adaptor.emailSMTPPort, adaptor.emailSMTPTimeoutSeconds, emailNotificationAddress, emailFromAddress, emailSubject, msgBody, attachments);
+                // The attachment keeps the report file open until it is disposed, which would stop the next run from writing it.
+                attachments.ForEach(attachment => attachment.Dispose());
 
                 if (emailResult.resultStatus == 1)
                 {

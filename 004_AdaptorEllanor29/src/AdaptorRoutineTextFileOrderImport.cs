@@ -188,6 +188,8 @@ namespace AdaptorEllanor29 {
 
                     //Get the files to import in the import directory
                     string[] dataFiles = Directory.GetFiles(importDirectory);
+                    // From here the result counts the orders saved, so reading files without importing them is not a failure.
+                    routineResult.resultStatus = 0;
                     
                     string resultMessage = "";
                     string itemsResultMessage = "";

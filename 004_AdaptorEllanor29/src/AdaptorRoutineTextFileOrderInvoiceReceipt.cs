@@ -625,7 +625,7 @@ namespace AdaptorEllanor29
                         case "invoiceDate":
                             // invoiceDate is seconds since the Unix epoch in UTC, converted here
                             // to local time. For example, 86400 is 2 January 1970 00:00 UTC.
-                            dataRow[i] = convertCellData(UNIX_DATE.AddSeconds(invoice.invoiceDate).ToLocalTime(), routineFields[i].destinationDataType, routineFields[i].destinationDataLength);
+                            dataRow[i] = convertCellData(UNIX_DATE.AddMilliseconds(invoice.invoiceDate).ToLocalTime(), routineFields[i].destinationDataType, routineFields[i].destinationDataLength);
                             break;
                         //Goes through each order line
                         case "orderProductPurchaseOrderProductNumber":

@@ -37,6 +37,7 @@ namespace AdaptorMYOBAccountRight2016
             this.lblRefreshToken = new System.Windows.Forms.Label();
             this.txtRefreshToken = new System.Windows.Forms.TextBox();
             this.btnClose = new System.Windows.Forms.Button();
+            this.lblStatus = new System.Windows.Forms.Label();
             this.SuspendLayout();
             // 
             // lblSignInURL
@@ -109,12 +110,19 @@ namespace AdaptorMYOBAccountRight2016
             this.txtRefreshToken.Size = new System.Drawing.Size(430, 20);
             this.txtRefreshToken.TabIndex = 7;
             // 
+            // lblStatus
+            // 
+            this.lblStatus.Location = new System.Drawing.Point(12, 175);
+            this.lblStatus.Name = "lblStatus";
+            this.lblStatus.Size = new System.Drawing.Size(433, 60);
+            this.lblStatus.TabIndex = 8;
+            // 
             // btnClose
             // 
-            this.btnClose.Location = new System.Drawing.Point(455, 180);
+            this.btnClose.Location = new System.Drawing.Point(455, 212);
             this.btnClose.Name = "btnClose";
             this.btnClose.Size = new System.Drawing.Size(130, 23);
-            this.btnClose.TabIndex = 8;
+            this.btnClose.TabIndex = 9;
             this.btnClose.Text = "Close";
             this.btnClose.UseVisualStyleBackColor = true;
             this.btnClose.Click += new System.EventHandler(this.btnClose_Click);
@@ -123,7 +131,7 @@ namespace AdaptorMYOBAccountRight2016
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 16F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(600, 215);
+            this.ClientSize = new System.Drawing.Size(600, 247);
             this.Controls.Add(this.lblSignInURL);
             this.Controls.Add(this.txtSignInURL);
             this.Controls.Add(this.btnOpenSignIn);
@@ -132,6 +140,7 @@ namespace AdaptorMYOBAccountRight2016
             this.Controls.Add(this.btnGetRefreshToken);
             this.Controls.Add(this.lblRefreshToken);
             this.Controls.Add(this.txtRefreshToken);
+            this.Controls.Add(this.lblStatus);
             this.Controls.Add(this.btnClose);
             this.Font = new System.Drawing.Font("Trebuchet MS", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
@@ -155,6 +164,7 @@ namespace AdaptorMYOBAccountRight2016
         private System.Windows.Forms.Button btnGetRefreshToken;
         private System.Windows.Forms.Label lblRefreshToken;
         private System.Windows.Forms.TextBox txtRefreshToken;
+        private System.Windows.Forms.Label lblStatus;
         private System.Windows.Forms.Button btnClose;
     }
 }

@@ -77,7 +77,7 @@ namespace AdaptorMYOBAccountRight2016
             }
             catch (Exception ex)
             {
-                MessageBox.Show(this, "Unable to open a web browser. Copy the sign-in address into a web browser instead." + Environment.NewLine + ex.Message, "MYOB Cloud Access", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                lblStatus.Text = "Unable to open a web browser, copy the sign-in address into one instead. " + ex.Message;
             }
         }
 
@@ -86,7 +86,7 @@ namespace AdaptorMYOBAccountRight2016
             string accessCode = getAccessCode(txtAccessCode.Text);
             if (accessCode == "")
             {
-                MessageBox.Show(this, "Enter the access code, or the address the browser was sent to after signing in.", "MYOB Cloud Access", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                lblStatus.Text = "Enter the access code, or the address the browser was sent to after signing in.";
                 return;
             }
 
@@ -99,11 +99,11 @@ namespace AdaptorMYOBAccountRight2016
             if (result.resultStatus == WebResultConstants.RESULT_SUCCESS)
             {
                 txtRefreshToken.Text = oauthRefreshToken;
-                MessageBox.Show(this, "The refresh token was obtained. Copy it into the MYOB Cloud Refresh Token setting and save the settings.", "MYOB Cloud Access", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                lblStatus.Text = "The refresh token was obtained. Copy it into the MYOB Cloud Refresh Token setting and save the settings.";
             }
             else
             {
-                MessageBox.Show(this, "Unable to obtain a refresh token." + Environment.NewLine + result.message, "MYOB Cloud Access", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                lblStatus.Text = "Unable to obtain a refresh token. " + result.message;
             }
         }
 

@@ -204,7 +204,7 @@ namespace AdaptorMYOBEXO86
 
 
 
-        public override EcommerceStandardsDocuments.ESDocumentLocation getProductWarehouses()
+        public override EcommerceStandardsDocuments.ESDocumentLocation getLocations()
         {
             ConnectorLibrary.MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Request called to get warehouses in " + CONNECTOR_INTERNAL_NAME + ".", "", ConnectorLibrary.MessageLogEvent.DEBUG);
             EcommerceStandardsDocuments.ESDocumentLocation returnDoc = new EcommerceStandardsDocuments.ESDocumentLocation(ConnectorLibrary.WebResultConstants.RESULT_ERROR_UNKNOWN, "An unknown error occurred whilst try to obtain warehouses from the accounting system. Please inform us of this issue.", new EcommerceStandardsDocuments.ESDRecordLocation[0], null);

@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
-using System.Net.NetworkInformation;
-using System.Net.Sockets;
-using System.Net.Mail;
 using System.Data.Odbc;
 
 namespace AdaptorMYOBPrem195

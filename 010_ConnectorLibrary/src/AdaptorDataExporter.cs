@@ -248,6 +248,7 @@ namespace ConnectorLibrary
 
             //now perform other handlers such as logs, emails
             DateTime dataExportFinishDate = DateTime.Now;
+            exportSuccess = recordCount > -1;
 
             logDataExport(adaptorScheduleExportID, connectorAdaptorID, adaptorKey, exportTypeID, dataExportStartDate, dataExportFinishDate, recordCount, body, dataTransferMode, recordsAdded, recordsModified, recordsDeleted, ecommerceSystemID, adaptorRoutineID);
 

@@ -8,7 +8,7 @@ namespace ConnectorLibrary
         /// <summary>
         /// The record type of an invoice.
         /// </summary>
-        public const string RECORD_TYPE_INVOICE = "invoice";
+        public const string RECORD_TYPE_INVOICE = EcommerceStandardsDocuments.ESDocumentCustomerAccountEnquiry.RECORD_TYPE_INVOICE;
 
         /// <summary>
         /// The ID of the record in the accounting system.

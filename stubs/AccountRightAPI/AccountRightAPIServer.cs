@@ -38,7 +38,8 @@ namespace AccountRightAPI
     /// OAuth service: GET /oauth2/account/authorize?client_id&amp;redirect_uri&amp;response_type=code&amp;scope (the sign-in,
     /// taken as given consent) redirects to redirect_uri?code=...; POST /oauth2/v1/authorize (form: client_id,
     /// client_secret and grant_type authorization_code with code and redirect_uri, or refresh_token with refresh_token)
-    /// answers {"access_token", "token_type", "expires_in", "refresh_token", "scope"}.
+    /// answers {"access_token", "token_type", "expires_in", "refresh_token", "scope"} (a refresh
+    /// token stays good; a refresh answers with the same one).
     /// </summary>
     public class AccountRightAPIServer
     {
@@ -62,9 +63,9 @@ namespace AccountRightAPI
         private readonly Dictionary<string, string> authorizationCodes = new Dictionary<string, string>();
 
         /// <summary>
-        /// Every request received, as "METHOD pathAndQuery" (unescaped), in order.
+        /// Every request received, as "METHOD /path?query" (unescaped), in order.
         /// </summary>
-        public readonly List<string> requestLog = new List<string>();
+        private readonly List<string> requestLog = new List<string>();
 
         public readonly int port;
 
@@ -150,6 +151,17 @@ namespace AccountRightAPI
                     return records.Select(record => (JObject)record.DeepClone()).ToList();
                 }
                 return new List<JObject>();
+            }
+        }
+
+        /// <summary>
+        /// The requests received so far, as "METHOD /path?query" (unescaped), in order.
+        /// </summary>
+        public List<string> getRequests()
+        {
+            lock (dataLock)
+            {
+                return new List<string>(requestLog);
             }
         }
 
@@ -504,15 +516,15 @@ namespace AccountRightAPI
                 {
                     return oauthError("invalid_grant", out body);
                 }
-                refreshTokens.Remove(refreshToken);
             }
             else
             {
                 return oauthError("unsupported_grant_type", out body);
             }
 
+            // A refresh token stays good for later refreshes; the code grant issues a new one.
             string accessToken = Convert.ToBase64String(Guid.NewGuid().ToByteArray());
-            string newRefreshToken = Guid.NewGuid().ToString("N");
+            string newRefreshToken = grantType == "refresh_token" ? form["refresh_token"] : Guid.NewGuid().ToString("N");
             accessTokens.Add(accessToken);
             refreshTokens.Add(newRefreshToken);
             JObject token = new JObject();

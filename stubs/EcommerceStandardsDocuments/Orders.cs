@@ -746,6 +746,13 @@ namespace EcommerceStandardsDocuments
         public const string PAYMENT_METHOD_QUOTE = "QUOTE";
         public const string PAYMENT_STATUS_NONREQUIRED = "NONREQUIRED";
 
+        /// <summary>A new sales order starts with "" text members, as the routines that build orders from files expect
+        /// (a deserialised order skips this constructor and gets the defaults from setDefaultValuesForNullMembers).</summary>
+        public ESDRecordOrderSale()
+        {
+            setDefaultValuesForNullMembers();
+        }
+
         [DataMember] public decimal accountDiscountRate;
         [DataMember] public string accountTerritory;
         [DataMember] public string billingAddress1;
@@ -957,6 +964,12 @@ namespace EcommerceStandardsDocuments
     [DataContract]
     public class ESDRecordOrderSaleLine : ESDRecord
     {
+        /// <summary>A new sales order line starts with "" text members, like a new sales order.</summary>
+        public ESDRecordOrderSaleLine()
+        {
+            setDefaultValuesForNullMembers();
+        }
+
         [DataMember] public string UNSPSC;
         [DataMember] public List<ESDRecordOrderLineAttributeProfile> attributes = new List<ESDRecordOrderLineAttributeProfile>();
         [DataMember] public decimal depth;
@@ -1506,6 +1519,70 @@ namespace EcommerceStandardsDocuments
         public ESDocumentCustomerInvoice() { }
 
         public ESDocumentCustomerInvoice(int resultStatus, string message, ESDRecordCustomerInvoice[] dataRecords, Dictionary<string, string> configs) : base(resultStatus, message)
+        {
+            this.dataRecords = dataRecords;
+            this.configs = configs;
+        }
+    }
+
+    /// <summary>A notice to a customer that goods of its sales order were handed to a freight carrier (a consignment);
+    /// dates in milliseconds since the Unix epoch.</summary>
+    [DataContract]
+    public class ESDRecordCustomerDeliveryNotice : ESDRecord
+    {
+        [DataMember] public string keyDeliveryNoticeID;
+        [DataMember] public string deliveryNoticeCode;
+        [DataMember] public string keyCustomerAccountID;
+        [DataMember] public string customerAccountCode;
+        [DataMember] public string keySalesOrderID;
+        [DataMember] public string salesOrderCode;
+        [DataMember] public string purchaseOrderNumber;
+        [DataMember] public string customerInvoiceCode;
+        [DataMember] public long createdDate;
+        [DataMember] public long dispatchedDate;
+        [DataMember] public long expectedDeliveryDate;
+        [DataMember] public string freightCarrierCode;
+        [DataMember] public string freightCarrierName;
+        [DataMember] public string freightCarrierAccountCode;
+        [DataMember] public string freightCarrierServiceCode;
+        [DataMember] public string freightCarrierConsignCode;
+        [DataMember] public string freightCarrierTrackingCode;
+        [DataMember] public string freightSystemRefCode;
+        [DataMember] public string deliveryOrgName;
+        [DataMember] public string deliveryContact;
+        [DataMember] public string deliveryAddress1;
+        [DataMember] public string deliveryAddress2;
+        [DataMember] public string deliveryAddress3;
+        [DataMember] public string deliveryRegionName;
+        [DataMember] public string deliveryPostcode;
+        [DataMember] public string deliveryCountryName;
+        [DataMember] public List<ESDRecordCustomerDeliveryNoticeLine> lines = new List<ESDRecordCustomerDeliveryNoticeLine>();
+    }
+
+    /// <summary>A product line of a delivery notice: what the consignment carries of a sales order line.</summary>
+    [DataContract]
+    public class ESDRecordCustomerDeliveryNoticeLine : ESDRecord
+    {
+        [DataMember] public string lineType;
+        [DataMember] public string productCode;
+        [DataMember] public string productName;
+        [DataMember] public string purchaseOrderLineCode;
+        [DataMember] public string purchaseOrderProductCode;
+        [DataMember] public decimal quantityOrdered;
+        [DataMember] public decimal quantityDelivered;
+        [DataMember] public decimal quantityBackordered;
+        [DataMember] public string unitName;
+    }
+
+    /// <summary>A document of customer delivery notices.</summary>
+    [DataContract]
+    public class ESDocumentCustomerDeliveryNotice : ESDocument
+    {
+        [DataMember] public ESDRecordCustomerDeliveryNotice[] dataRecords;
+
+        public ESDocumentCustomerDeliveryNotice() { }
+
+        public ESDocumentCustomerDeliveryNotice(int resultStatus, string message, ESDRecordCustomerDeliveryNotice[] dataRecords, Dictionary<string, string> configs) : base(resultStatus, message)
         {
             this.dataRecords = dataRecords;
             this.configs = configs;

@@ -96,27 +96,28 @@ namespace ConnectorService
 {
     /// <summary>
     /// Answers a WebFaultException with its HTTP status and its detail as a JSON string, as WCF's web host does on
-    /// Windows. The host adds it to the REST service's behaviours.
+    /// Windows, and any other exception with a 500 and its message; gzips the JSON replies that asked for it. The host
+    /// adds it to the REST service's behaviours.
     /// </summary>
     public class WebFaultErrorHandler : IErrorHandler, IServiceBehavior, IDispatchMessageInspector
     {
         public bool HandleError(Exception error)
         {
-            return error is FaultException;
+            return true;
         }
 
         public void ProvideFault(Exception error, MessageVersion version, ref Message fault)
         {
+            // Any other exception becomes a 500 with its message; Mono would otherwise fail to write the fault and end
+            // the process.
             PropertyInfo statusCode = error.GetType().GetProperty("StatusCode");
             PropertyInfo detail = error.GetType().GetProperty("Detail");
-            if (statusCode == null || detail == null)
-            {
-                return;
-            }
-            fault = Message.CreateMessage(version, null, detail.GetValue(error, null), new DataContractJsonSerializer(detail.PropertyType));
+            bool webFault = statusCode != null && detail != null;
+            object body = webFault ? detail.GetValue(error, null) : error.Message;
+            fault = Message.CreateMessage(version, null, body, new DataContractJsonSerializer(webFault ? detail.PropertyType : typeof(string)));
             fault.Properties.Add(WebBodyFormatMessageProperty.Name, new WebBodyFormatMessageProperty(WebContentFormat.Json));
             HttpResponseMessageProperty response = new HttpResponseMessageProperty();
-            response.StatusCode = (HttpStatusCode)statusCode.GetValue(error, null);
+            response.StatusCode = webFault ? (HttpStatusCode)statusCode.GetValue(error, null) : HttpStatusCode.InternalServerError;
             response.Headers[HttpResponseHeader.ContentType] = "application/json";
             fault.Properties.Add(HttpResponseMessageProperty.Name, response);
         }

@@ -79,3 +79,7 @@ FROM adaptor_data_mapping m INNER JOIN connector_adaptor a ON (a.ConnectorAdapto
     ('exportcustomeraccountrecordinvoiceline', 'totalPriceIncTax', 'DocketLine.sell_inc * DocketLine.quantity')
 ) f
 WHERE a.ConnectorKey = 'MYOBRM12' AND m.DataMappingName = f.column1;
+
+-- every data export and import of the adaptor is answered by the adaptor itself
+INSERT INTO adaptor_route_data_mapping (ConnectorAdaptor_id, DataMapping_id, RoutingMethod)
+SELECT a.ConnectorAdaptor_id, d.DataMapping_id, 'NO ROUTING' FROM connector_adaptor a, data_mapping d WHERE a.ConnectorKey = 'MYOBRM12';

@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Text;
+using ConnectorLibrary;
+using Xunit;
+
+namespace ConnectorTests
+{
+    /// <summary>
+    /// Shared by the tests: one local database in a temporary folder, created as the host creates it, and the host's
+    /// services started on it once (ConnectorHost.Program.start); helpers to add rows and to call the REST service.
+    /// </summary>
+    public static class TestHost
+    {
+        public static readonly int Port = freePort();
+        public static readonly string Folder = Path.Combine(Path.GetTempPath(), "connector-tests-" + Process.GetCurrentProcess().Id);
+        public static readonly string Database = Path.Combine(Folder, "connector.db");
+        private static bool started;
+
+        static TestHost()
+        {
+            Directory.CreateDirectory(Folder);
+            LocalDatabaseConnector.LOCALDBFOLDERPATH = Folder + Path.DirectorySeparatorChar;
+            Assert.True(LocalDatabaseConnector.createDatabaseIfMissing(Database));
+            ConnectorHostConfig.localDataSourceLocation = Database;
+            Execute("UPDATE connector_properties SET NetworkHost = 'localhost', NetworkPort = @port", ("@port", Port));
+        }
+
+        /// <summary>
+        /// Starts the host's services once; later calls reload the adaptors and schedules from the database.
+        /// </summary>
+        public static void Start()
+        {
+            if (!started)
+            {
+                Assert.True(ConnectorHost.Program.start());
+                started = true;
+            }
+            else
+            {
+                Assert.True(ConnectorHostConfig.reloadAdaptors());
+                ConnectorHostConfig.reloadScheduleDataExports();
+            }
+        }
+
+        /// <summary>
+        /// Adds an adaptor of the connector type with the given key (its authentication key is the key too) and
+        /// any other connector_adaptor columns; returns its ConnectorAdaptor_id.
+        /// </summary>
+        public static int AddAdaptor(int connectorTypeID, string key, params (string column, object value)[] columns)
+        {
+            string names = "ConnectorType_id, ConnectorKey, AdaptorName, AdaptorAuthenticationKey";
+            string values = "@type, @key, @key, @key";
+            List<(string, object)> parameters = new List<(string, object)> { ("@type", connectorTypeID), ("@key", key) };
+            for (int i = 0; i < columns.Length; i++)
+            {
+                names += ", " + columns[i].column;
+                values += ", @c" + i;
+                parameters.Add(("@c" + i, columns[i].value));
+            }
+            Execute("INSERT INTO connector_adaptor (" + names + ") VALUES (" + values + ")", parameters.ToArray());
+            return Convert.ToInt32(Query("SELECT ConnectorAdaptor_id FROM connector_adaptor WHERE ConnectorKey = @key", ("@key", key)).Rows[0][0]);
+        }
+
+        public static void Execute(string sql, params (string name, object value)[] values)
+        {
+            dbResult result = LocalDatabaseConnector.executeNonQuery(sql, Database, toDictionary(values));
+            Assert.True(result.result, result.message);
+        }
+
+        public static System.Data.DataTable Query(string sql, params (string name, object value)[] values)
+        {
+            dbResult result = LocalDatabaseConnector.executeQuery(sql, Database, toDictionary(values));
+            Assert.True(result.result, result.message);
+            return result.resultSet;
+        }
+
+        /// <summary>
+        /// GETs the path from the REST service with the adaptor's Authorization header; returns the body.
+        /// </summary>
+        public static string Get(string pathAndQuery, string authenticationKey)
+        {
+            return request("GET", pathAndQuery, authenticationKey, null, out HttpStatusCode status, null);
+        }
+
+        /// <summary>
+        /// POSTs the JSON body to the REST service with the adaptor's Authorization header; returns the body.
+        /// </summary>
+        public static string Post(string pathAndQuery, string authenticationKey, string json, out HttpStatusCode status, string contentType = "application/json")
+        {
+            return request("POST", pathAndQuery, authenticationKey, json ?? "", out status, contentType);
+        }
+
+        private static string request(string method, string pathAndQuery, string authenticationKey, string body, out HttpStatusCode status, string contentType)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://localhost:" + Port + "/" + pathAndQuery);
+            request.Method = method;
+            request.Timeout = 120000;
+            request.AutomaticDecompression = DecompressionMethods.GZip;
+            if (authenticationKey != null)
+            {
+                request.Headers["Authorization"] = "Basic " + authenticationKey;
+            }
+            if (body != null)
+            {
+                byte[] bytes = Encoding.UTF8.GetBytes(body);
+                request.ContentType = contentType;
+                request.ContentLength = bytes.Length;
+                using (Stream stream = request.GetRequestStream())
+                {
+                    stream.Write(bytes, 0, bytes.Length);
+                }
+            }
+            HttpWebResponse response;
+            try
+            {
+                response = (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException e) when (e.Response != null)
+            {
+                response = (HttpWebResponse)e.Response;
+            }
+            using (response)
+            using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+            {
+                status = response.StatusCode;
+                return reader.ReadToEnd();
+            }
+        }
+
+        /// <summary>
+        /// A port that is free now, with the next one (the internal service's) free too.
+        /// </summary>
+        private static int freePort()
+        {
+            while (true)
+            {
+                System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                try
+                {
+                    System.Net.Sockets.TcpListener next = new System.Net.Sockets.TcpListener(IPAddress.Loopback, port + 1);
+                    next.Start();
+                    next.Stop();
+                    return port;
+                }
+                catch (System.Net.Sockets.SocketException)
+                {
+                }
+            }
+        }
+
+        private static Dictionary<string, object> toDictionary((string name, object value)[] values)
+        {
+            Dictionary<string, object> parameters = new Dictionary<string, object>();
+            foreach ((string name, object value) in values)
+            {
+                parameters.Add(name, value);
+            }
+            return parameters;
+        }
+    }
+}
