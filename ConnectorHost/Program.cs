@@ -116,6 +116,42 @@ namespace ConnectorHost
         }
 
         /// <summary>
+        /// Hands a settings window's update request on to the running host's internal service; throws when the service
+        /// can't be reached or doesn't reload.
+        /// </summary>
+        private static void requestServiceUpdate(string updateType, string[] updateParameters)
+        {
+            DuplexChannelFactory<IConnectorService> factory = new DuplexChannelFactory<IConnectorService>(new InstanceContext(new LogMessageCallback()),
+                getInternalServiceBinding(), new EndpointAddress(getInternalServiceAddress()));
+            try
+            {
+                IConnectorService service = factory.CreateChannel();
+                bool reloaded = updateType == UpdateRequestEvent.ADAPTOR_DATA_MAPPING_UPDATE
+                    ? service.reloadAdaptorDataMapping(Convert.ToInt32(updateParameters[0]), Convert.ToInt32(updateParameters[1]))
+                    : service.reloadAdaptorProperties(updateParameters[0]);
+                if (!reloaded)
+                {
+                    throw new InvalidOperationException("The connector service did not reload " + updateType + ".");
+                }
+            }
+            finally
+            {
+                factory.Abort();
+            }
+        }
+
+        /// <summary>
+        /// The settings window's end of the internal service's log callback: writes the messages to the console.
+        /// </summary>
+        private class LogMessageCallback : IConnectorServiceCallbacks
+        {
+            public void LogMessage(string message, string technicalMessage, string messageType)
+            {
+                Console.WriteLine(messageType + ": " + message + " " + technicalMessage);
+            }
+        }
+
+        /// <summary>
         /// Opens the settings window that the adaptor's DLL holds, for the adaptor's row in the local database.
         /// </summary>
         private static int openSettingsForm(int connectorAdaptorID, string databaseFile)
@@ -132,10 +168,16 @@ namespace ConnectorHost
             {
                 if (typeof(IAccountingSettingsForm).IsAssignableFrom(type) && !type.IsAbstract)
                 {
+                    ConnectorHostConfig.loadConfig();
+                    UpdateRequestEvent.updateRequested += requestServiceUpdate;
                     Application.EnableVisualStyles();
                     IAccountingSettingsForm form = (IAccountingSettingsForm)Activator.CreateInstance(type, new object[] { databaseFile, connectorAdaptorID, row["ConnectorKey"].ToString(), row["AdaptorName"].ToString() });
-                    form.initialiseForm();
-                    form.showForm();
+                    // As the settings forms of 004 and 005 do, initialiseForm and showForm only say whether the window
+                    // may open; the host shows it.
+                    if (form.initialiseForm() && form.showForm())
+                    {
+                        Application.Run((Form)form);
+                    }
                     return 0;
                 }
             }

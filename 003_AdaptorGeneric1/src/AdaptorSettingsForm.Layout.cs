@@ -384,7 +384,6 @@ namespace AdaptorGeneric1
             // --- Tabs --- //
             this.tbcSettings.Location = new Point(8, 8);
             this.tbcSettings.Size = new Size(968, 648);
-            this.tbcSettings.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.tabGeneral.Text = "Settings";
             this.tabDataSources.Text = "Data Sources";
             this.tabDataExports.Text = "Data Exports";
@@ -428,7 +427,6 @@ namespace AdaptorGeneric1
             this.tabDataExports.Controls.Add(createLabel("Request Content:", new Point(8, 68)));
             this.rtbExportContent.Location = new Point(110, 66);
             this.rtbExportContent.Size = new Size(838, 80);
-            this.rtbExportContent.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             setupGrid(this.dgvExportDataFields, new Point(8, 156), new Size(940, 440), false);
             addDataFieldColumns(this.dgvExportDataFields);
             this.dgvExportDataFields.KeyDown += new KeyEventHandler(this.dgvExportDataFields_KeyDown);
@@ -460,7 +458,6 @@ namespace AdaptorGeneric1
             setupButton(this.btnAdaptorRoutineSave, "Save Routine", new Point(450, 66), 120, this.btnAdaptorRoutineSave_Click);
             this.tabDataRoutines.Controls.Add(createLabel("Settings:", new Point(8, 100)));
             setupGrid(this.dgvAdaptorRoutineProperties, new Point(8, 120), new Size(940, 230), false);
-            this.dgvAdaptorRoutineProperties.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             this.dgvAdaptorRoutineProperties.AllowUserToAddRows = false;
             this.dgvAdaptorRoutineProperties.AllowUserToDeleteRows = false;
             this.dgvAdaptorRoutineProperties.Columns.Add("colPropertyID", "ID");
@@ -477,14 +474,15 @@ namespace AdaptorGeneric1
             setupButton(this.btnRoutineDataFieldAdd, "Add Field", new Point(110, 355), 100, this.btnRoutineDataFieldAdd_Click);
             setupGrid(this.dgvAdaptorRoutineFields, new Point(8, 386), new Size(940, 210), false);
             this.dgvAdaptorRoutineFields.AllowUserToAddRows = false;
-            this.dgvAdaptorRoutineFields.Columns.Add("colRoutineFieldID", "ID");
-            this.dgvAdaptorRoutineFields.Columns.Add(new DataGridViewCheckBoxColumn() { Name = "colRoutineFieldActive", HeaderText = "Active" });
-            this.dgvAdaptorRoutineFields.Columns.Add("colRoutineSourceFieldLabel", "Source Label");
-            this.dgvAdaptorRoutineFields.Columns.Add(new DataGridViewComboBoxColumn() { Name = "colRoutineSourceField", HeaderText = "Source Field" });
-            this.dgvAdaptorRoutineFields.Columns.Add("colRoutineDestinationFieldLabel", "Destination Label");
-            this.dgvAdaptorRoutineFields.Columns.Add(new DataGridViewComboBoxColumn() { Name = "colRoutineDestinationField", HeaderText = "Destination Field" });
-            this.dgvAdaptorRoutineFields.Columns.Add("colRoutineDestinationDataType", "Data Type");
-            this.dgvAdaptorRoutineFields.Columns.Add("colRoutineDestinationDataLength", "Data Length");
+            this.dgvAdaptorRoutineFields.Columns.AddRange(new DataGridViewColumn[] {
+                new DataGridViewTextBoxColumn() { Name = "colRoutineFieldID", HeaderText = "ID" },
+                new DataGridViewCheckBoxColumn() { Name = "colRoutineFieldActive", HeaderText = "Active" },
+                new DataGridViewTextBoxColumn() { Name = "colRoutineSourceFieldLabel", HeaderText = "Source Label" },
+                new DataGridViewComboBoxColumn() { Name = "colRoutineSourceField", HeaderText = "Source Field" },
+                new DataGridViewTextBoxColumn() { Name = "colRoutineDestinationFieldLabel", HeaderText = "Destination Label" },
+                new DataGridViewComboBoxColumn() { Name = "colRoutineDestinationField", HeaderText = "Destination Field" },
+                new DataGridViewTextBoxColumn() { Name = "colRoutineDestinationDataType", HeaderText = "Data Type" },
+                new DataGridViewTextBoxColumn() { Name = "colRoutineDestinationDataLength", HeaderText = "Data Length" } });
             this.dgvAdaptorRoutineFields.Columns[0].Visible = false;
             this.dgvAdaptorRoutineFields.DataError += new DataGridViewDataErrorEventHandler(this.dgvAdaptorRoutineFields_DataError);
             this.dgvAdaptorRoutineFields.CellBeginEdit += new DataGridViewCellCancelEventHandler(this.dgvAdaptorRoutineFields_CellBeginEdit);
@@ -521,10 +519,6 @@ namespace AdaptorGeneric1
             button.Location = location;
             button.Size = new Size(width, 25);
             button.Click += clickHandler;
-            if (location.Y > 500)
-            {
-                button.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-            }
         }
 
         private static void setupList(ComboBox list, Point location, int width)
@@ -538,8 +532,7 @@ namespace AdaptorGeneric1
         {
             grid.Location = location;
             grid.Size = size;
-            grid.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
+            grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
             grid.ReadOnly = readOnly;
             grid.AllowUserToAddRows = !readOnly;
             grid.AllowUserToDeleteRows = !readOnly;
@@ -551,14 +544,15 @@ namespace AdaptorGeneric1
         private static void addDataFieldColumns(DataGridView grid)
         {
             grid.AllowUserToAddRows = false;
-            grid.Columns.Add("colFieldID", "ID");
-            grid.Columns.Add(new DataGridViewCheckBoxColumn() { Name = "colFieldActive", HeaderText = "Active" });
-            grid.Columns.Add("colFieldLabel", "Field");
-            grid.Columns.Add("colSourceFieldLabel", "Source Label");
-            grid.Columns.Add("colSourceField", "Source Field");
-            grid.Columns.Add("colDataType", "Data Type");
-            grid.Columns.Add(new DataGridViewCheckBoxColumn() { Name = "colSetCustomSourceField", HeaderText = "Custom" });
-            grid.Columns.Add("colCustomSourceField", "Custom Source Field");
+            grid.Columns.AddRange(new DataGridViewColumn[] {
+                new DataGridViewTextBoxColumn() { Name = "colFieldID", HeaderText = "ID" },
+                new DataGridViewCheckBoxColumn() { Name = "colFieldActive", HeaderText = "Active" },
+                new DataGridViewTextBoxColumn() { Name = "colFieldLabel", HeaderText = "Field" },
+                new DataGridViewTextBoxColumn() { Name = "colSourceFieldLabel", HeaderText = "Source Label" },
+                new DataGridViewTextBoxColumn() { Name = "colSourceField", HeaderText = "Source Field" },
+                new DataGridViewTextBoxColumn() { Name = "colDataType", HeaderText = "Data Type" },
+                new DataGridViewCheckBoxColumn() { Name = "colSetCustomSourceField", HeaderText = "Custom" },
+                new DataGridViewTextBoxColumn() { Name = "colCustomSourceField", HeaderText = "Custom Source Field" } });
             grid.Columns[0].Visible = false;
         }
     }

@@ -8,6 +8,7 @@
 -- Running this file again drops and recreates every table (the tests do so before each test).
 
 SET client_min_messages = warning;
+SET lock_timeout = '10s';
 
 DROP TABLE IF EXISTS Stock, Package, TaxCodes, Departments, Customer, Docket, DocketLine, Supplier, SalesOrder,
     SalesOrderLine, SalesOrderAddress, Audit, Payments, Promotions, Promotion_Items, Promotion_Activity,

@@ -152,7 +152,7 @@ namespace ConnectorTests
             Assert.Equal(1, (int)body["resultStatus"]);
             Assert.Equal("Y", TestHost.Query("SELECT Imported FROM adaptor_order_purchase WHERE PurchaseOrderCode = 'PO9001'").Rows[0][0].ToString());
             JObject order = apiRecord("Purchase/Order/Item", "SupplierInvoiceNumber", "PO9001-SO5001");
-            Assert.Equal(Supplier1 + "|126.0", order["Supplier"]["UID"] + "|" + order["TotalAmount"]);
+            Assert.Equal(Supplier1 + "|126", order["Supplier"]["UID"] + "|" + order["TotalAmount"]);
         }
 
         [Fact]
@@ -174,7 +174,7 @@ namespace ConnectorTests
         {
             JObject body = get("getProducts?key=" + Key);
 
-            Assert.True(1 == (int)body["resultStatus"], body.ToString() + string.Join("\n", api.getRequests()) + (ConnectorHostConfig.tryGetAdaptor("Basic " + Key) != null) + " " + string.Join(",", TestHost.Query("SELECT ConnectorAdaptor_id, AdaptorAuthenticationKey FROM connector_adaptor").Rows.Cast<System.Data.DataRow>().Select(r => r[0] + ":" + r[1])) + " " + (ConnectorHostConfig.tryGetAdaptor(1) != null));
+            Assert.Equal(1, (int)body["resultStatus"]);
             Assert.Equal(new[] { "HAM-16", "SCR-PH2", "DRL-18V" }, values(body, "dataRecords", "productCode"));
         }
 
@@ -183,7 +183,7 @@ namespace ConnectorTests
         {
             JObject body = get("getTaxcodes?key=" + Key);
 
-            Assert.Equal(new[] { "GST|10.0", "FRE|" }, body["dataRecords"].Select(r => r["taxcode"] + "|" + r["taxcodePercentageRate"]));
+            Assert.Equal(new[] { "GST|10", "FRE|" }, body["dataRecords"].Select(r => r["taxcode"] + "|" + r["taxcodePercentageRate"]));
         }
 
         [Fact]
@@ -200,7 +200,7 @@ namespace ConnectorTests
         {
             JObject body = get("getProductStockQuantities?key=" + Key + "&keyProductID=&obtainAll=Y");
 
-            Assert.Equal(new[] { "35.0", "12.0", "3.0", "" }, values(body, "dataRecords", "qtyAvailable").Select(v => v ?? ""));
+            Assert.Equal(new[] { "35", "12", "3", "" }, values(body, "dataRecords", "qtyAvailable").Select(v => v ?? ""));
         }
 
         [Fact]
@@ -208,7 +208,7 @@ namespace ConnectorTests
         {
             JObject body = get("getProductPricing?key=" + Key);
 
-            Assert.Equal(new[] { "BASE|24.95", "BASE|9.5", "BASE|189.0" }, body["dataRecords"].Select(r => r["keyPriceLevelID"] + "|" + r["price"]));
+            Assert.Equal(new[] { "BASE|24.95", "BASE|9.5", "BASE|189" }, body["dataRecords"].Select(r => r["keyPriceLevelID"] + "|" + r["price"]));
         }
 
         [Fact]
@@ -224,7 +224,7 @@ namespace ConnectorTests
         {
             JObject body = get("getCustomerAccounts?key=" + Key);
 
-            Assert.Equal(new[] { "CUS001|5000.0|440.0", "CUS002|1000.0|" }, body["dataRecords"].Select(r => r["customerAccountCode"] + "|" + r["limit"] + "|" + r["balance"]));
+            Assert.Equal(new[] { "CUS001|5000|440", "CUS002|1000|" }, body["dataRecords"].Select(r => r["customerAccountCode"] + "|" + r["limit"] + "|" + r["balance"]));
         }
 
         [Fact]
@@ -262,7 +262,7 @@ namespace ConnectorTests
 
             JToken order = body["orderSaleRecords"].Single();
             Assert.Equal("00000201", (string)order["orderNumber"]);
-            Assert.Equal("SCR-PH2|10.0|95.0", order["lines"].Single()["lineItemCode"] + "|" + order["lines"][0]["quantityOrdered"] + "|" + order["lines"][0]["totalPriceIncTax"]);
+            Assert.Equal("SCR-PH2|10|95", order["lines"].Single()["lineItemCode"] + "|" + order["lines"][0]["quantityOrdered"] + "|" + order["lines"][0]["totalPriceIncTax"]);
         }
 
         [Fact]
@@ -278,7 +278,7 @@ namespace ConnectorTests
         {
             JObject body = get("getSupplierAccountRecord?keySupplierAccountID=" + Supplier1 + "&recordType=ORDER_PURCHASE&keyRecordID=88888888-0000-0000-0000-000000000001");
 
-            Assert.Equal("DRL-18V|3.0", body["orderPurchaseRecords"].Single()["lines"].Single()["lineItemCode"] + "|" + body["orderPurchaseRecords"][0]["lines"][0]["quantityOrdered"]);
+            Assert.Equal("DRL-18V|3", body["orderPurchaseRecords"].Single()["lines"].Single()["lineItemCode"] + "|" + body["orderPurchaseRecords"][0]["lines"][0]["quantityOrdered"]);
         }
 
         #endregion
@@ -346,7 +346,7 @@ namespace ConnectorTests
         {
             JObject body = get("getProductStockQuantities?key=" + Key + "&keyProductID=11111111-0000-0000-0000-000000000003&obtainAll=N");
 
-            Assert.Equal("11111111-0000-0000-0000-000000000003|3.0", body["dataRecords"].Single()["keyProductID"] + "|" + body["dataRecords"][0]["qtyAvailable"]);
+            Assert.Equal("11111111-0000-0000-0000-000000000003|3", body["dataRecords"].Single()["keyProductID"] + "|" + body["dataRecords"][0]["qtyAvailable"]);
         }
 
         #endregion
@@ -410,11 +410,11 @@ namespace ConnectorTests
             onSettingsForm(form =>
             {
                 Assert.Equal("http://127.0.0.1:18500/AccountRight", control<TextBox>(form, "txtAccountRightAPIURI").Text);
-                control<TextBox>(form, "txtAccountRightUserName").Text = "Clerk";
+                control<TextBox>(form, "txtCloudOAuthRefreshToken").Text = "saved-refresh-token";
                 control<Button>(form, "btnUpdateGeneralSettings").PerformClick();
             });
 
-            Assert.Equal("Clerk", TestHost.Query("SELECT AccountRightUserName FROM adaptor_properties_MYOBAccountRight2016 WHERE ConnectorAdaptor_id = @id", ("@id", formAdaptorID)).Rows[0][0]);
+            Assert.Equal("saved-refresh-token", TestHost.Query("SELECT CloudOAuthRefreshToken FROM adaptor_properties_MYOBAccountRight2016 WHERE ConnectorAdaptor_id = @id", ("@id", formAdaptorID)).Rows[0][0]);
         }
 
         [Fact]

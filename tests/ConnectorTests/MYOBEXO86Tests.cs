@@ -49,13 +49,13 @@ namespace ConnectorTests
         }
 
         [Fact]
-        public void ImportSalesOrder_IsKeptUnimportedWhenSqlServerCannotBeReached()
+        public void ImportSalesOrder_IsSavedButNotImportedWhenSqlServerCannotBeReached()
         {
             string order = "{\"dataRecords\":[{\"salesOrderCode\":\"EXO-1001\",\"customerAccountCode\":\"10\",\"keyCustomerAccountID\":\"10\",\"paymentMethod\":\"ACCOUNT\",\"currencyISOCode\":\"AUD\",\"lines\":[{\"keyProductID\":\"ABC123\",\"quantity\":2}]}]}";
 
             JObject saved = JObject.Parse(TestHost.Post("importSalesOrders?key=" + Key, Key, order, out HttpStatusCode status));
             int id = Convert.ToInt32(TestHost.Query("SELECT AdaptorOrderSale_id FROM adaptor_order_sale WHERE SalesOrderCode = 'EXO-1001' AND Imported = 'N'").Rows[0][0]);
-            ESDocument import = new InternalCommunicator().importSaleOrder(id, false);
+            ESDocument import = AdaptorDataImport.importOrderSaleToAdaptorDataSource(AdaptorRecordOrderSale.getWebDataOrderFromDatabase(id, TestHost.Database), ConnectorHostConfig.getAccountingAdaptor(Key), TestHost.Database);
 
             Assert.Equal(1, (int)saved["resultStatus"]);
             Assert.Equal(WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, import.resultStatus);
@@ -63,7 +63,7 @@ namespace ConnectorTests
         }
 
         [Fact]
-        public void Export_OpensTdsConnectionToTheServerOfItsProperties()
+        public async Task Export_OpensTdsConnectionToTheServerOfItsProperties()
         {
             TcpListener server = new TcpListener(IPAddress.Loopback, 0);
             server.Start();
@@ -81,8 +81,7 @@ namespace ConnectorTests
 
                 JObject document = JObject.Parse(TestHost.Get("getTaxcodes?key=" + Key, Key));
 
-                Assert.True(firstByte.Wait(30000));
-                Assert.Equal(0x12, firstByte.Result); // a TDS pre-login packet
+                Assert.Equal(0x12, await firstByte); // a TDS pre-login packet
                 Assert.Equal(4, (int)document["resultStatus"]);
             }
             finally

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Data.OleDb;
 using System.Data.SqlClient;
-using System.Windows.Forms;
 
 namespace AdaptorSAPB185
 {

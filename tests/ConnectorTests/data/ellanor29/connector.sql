@@ -15,7 +15,7 @@ VALUES ((SELECT ConnectorAdaptor_id FROM connector_adaptor WHERE ConnectorKey = 
     'S', 'OFF', 'Y', 'Ex', 'S', 'GST', 10,
     'AUD', '1', 'Ellanor Test Company', '12345678901', 'UNIT', 'Y', 'Y',
     'N', 3, '', 'yyyy-MM-dd', 'Y',
-    'Y', 'N', 2, 'N', '',
+    'Y', 'N', 2, 'N', 'DIL_USER0',
     'N', 'Y');
 
 INSERT INTO adaptor_data_mapping (ConnectorAdaptor_id, DataMappingName, DataMappingLabel, SourceTable, SourceTableJoins, SourceCondition) VALUES ((SELECT ConnectorAdaptor_id FROM connector_adaptor WHERE ConnectorKey = 'ellanor29'), 'inventory', 'Products', 'INVENTORY_MASTER_FILE', '', 'ITM_NO <> ''''');
