@@ -30,7 +30,7 @@ namespace AdaptorAttache7
         /// <summary>
         /// Overriding the base method used to request product warehouse data from an eCommerce platform.
         /// </summary>
-        public override ESDocumentLocation getProductWarehouses()
+        public override ESDocumentLocation getLocations()
         {
             ESDocumentLocation esDocument = new ESDocumentLocation(WebResultConstants.RESULT_SUCCESS, "No product warehouse data is set to return from the adaptor.", new ESDRecordLocation[0], null);
             return esDocument;

@@ -385,10 +385,8 @@ namespace AdaptorGeneric1
 							purchaseOrderLineFile = adaptorDataSourceCSV.folderLocation + orderPurchaseImportLine.sourceFileLocation.Replace("{#}", esRecordPurchasesOrder.internalID);
 
 							Dictionary<string, int> purchaseOrderLineDataMappingFieldPositions = getDataMappingColumnNamePositions(orderPurchaseImportLine.exportFieldMap, startingLine);
-							// The text mapping's field map is read here, before the text mapping
-							// is checked for null in the text section below. A line mapping of
-							// type 4 therefore needs a non-null text mapping, or this throws.
-							Dictionary<string, int> purchaseOrderLineTextDataMappingFieldPositions = getDataMappingColumnNamePositions(orderPurchaseImportLineText.exportFieldMap, startingLine);
+							// Without a text mapping the text positions are empty, as for sales orders.
+							Dictionary<string, int> purchaseOrderLineTextDataMappingFieldPositions = (orderPurchaseImportLineText != null) ? getDataMappingColumnNamePositions(orderPurchaseImportLineText.exportFieldMap, startingLine) : new Dictionary<string, int>();
 
 							// A section shares the order file when its source file location is
 							// empty, or when it names the same path as the order file after the

@@ -319,7 +319,7 @@ namespace AdaptorGeneric1
                             // row are filled inside the same loop below. Text lines and other
                             // lines come from one list, esRecordSupplierInvoice.lines, and are
                             // split by lineType.
-                            Dictionary<string, int> supplierInvoiceImportLineTextPosition = getDataMappingColumnNamePositions(supplierInvoiceImportLineText.exportFieldMap, 2);
+                            Dictionary<string, int> supplierInvoiceImportLineTextPosition = (supplierInvoiceImportLineText != null) ? getDataMappingColumnNamePositions(supplierInvoiceImportLineText.exportFieldMap, 2) : new Dictionary<string, int>();
 
                             // If the line file location is the same as the supplier invoice filename, then we are 
                             // using one single supplier invoice file for all this data,

@@ -126,11 +126,10 @@ namespace AdaptorGeneric1
         }
 
         /// <summary>
-        /// Shows the window until the user closes it.
+        /// The window can be shown: the caller shows it.
         /// </summary>
         public bool showForm()
         {
-            ShowDialog();
             return true;
         }
 

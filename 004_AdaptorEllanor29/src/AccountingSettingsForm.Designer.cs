@@ -200,14 +200,18 @@ namespace AdaptorEllanor29
 			this.tabSettings.Controls.Add(this.tabExports);
 			this.tabSettings.Controls.Add(this.tabRoutines);
 			this.tabSettings.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.tabSettings.Location = new System.Drawing.Point(0, 0);
 			this.tabSettings.Name = "tabSettings";
+			this.tabSettings.Size = new System.Drawing.Size(800, 620);
 			//
 			// tabPage1
 			//
 			this.tabPage1.Controls.Add(this.groupBox5);
 			this.tabPage1.Controls.Add(this.tabControl1);
 			this.tabPage1.Controls.Add(this.btnUpdateGeneralSettings);
+			this.tabPage1.Location = new System.Drawing.Point(4, 22);
 			this.tabPage1.Name = "tabPage1";
+			this.tabPage1.Size = new System.Drawing.Size(792, 594);
 			this.tabPage1.Text = "General";
 			this.tabPage1.Padding = new System.Windows.Forms.Padding(3);
 			this.tabPage1.UseVisualStyleBackColor = true;
@@ -223,7 +227,9 @@ namespace AdaptorEllanor29
 			this.tabPage7.Controls.Add(this.label101);
 			this.tabPage7.Controls.Add(this.cmbGroupContractCategoryDiscountPricing);
 			this.tabPage7.Controls.Add(this.label75);
+			this.tabPage7.Location = new System.Drawing.Point(4, 22);
 			this.tabPage7.Name = "tabPage7";
+			this.tabPage7.Size = new System.Drawing.Size(792, 594);
 			this.tabPage7.Text = "Pricing";
 			this.tabPage7.Padding = new System.Windows.Forms.Padding(3);
 			this.tabPage7.UseVisualStyleBackColor = true;
@@ -241,7 +247,9 @@ namespace AdaptorEllanor29
 			this.tabPage5.Controls.Add(this.txtAccountEnquiryInvoiceLineReferenceLineCodeField);
 			this.tabPage5.Controls.Add(this.label96);
 			this.tabPage5.Controls.Add(this.cmbAccountEnquiryRecordLineIsUnitPriceIncTax);
+			this.tabPage5.Location = new System.Drawing.Point(4, 22);
 			this.tabPage5.Name = "tabPage5";
+			this.tabPage5.Size = new System.Drawing.Size(792, 594);
 			this.tabPage5.Text = "Products and Enquiries";
 			this.tabPage5.Padding = new System.Windows.Forms.Padding(3);
 			this.tabPage5.UseVisualStyleBackColor = true;
@@ -252,7 +260,9 @@ namespace AdaptorEllanor29
 			this.tabExports.Controls.Add(this.cmbExportType);
 			this.tabExports.Controls.Add(this.btnExportTestQuery);
 			this.tabExports.Controls.Add(this.tbcExports);
+			this.tabExports.Location = new System.Drawing.Point(4, 22);
 			this.tabExports.Name = "tabExports";
+			this.tabExports.Size = new System.Drawing.Size(792, 594);
 			this.tabExports.Text = "Data Exports";
 			this.tabExports.Padding = new System.Windows.Forms.Padding(3);
 			this.tabExports.UseVisualStyleBackColor = true;
@@ -270,7 +280,9 @@ namespace AdaptorEllanor29
 			this.tabRoutines.Controls.Add(this.txtAdaptorRoutineLabel);
 			this.tabRoutines.Controls.Add(this.btnAdaptorRoutineSave);
 			this.tabRoutines.Controls.Add(this.tabControl2);
+			this.tabRoutines.Location = new System.Drawing.Point(4, 22);
 			this.tabRoutines.Name = "tabRoutines";
+			this.tabRoutines.Size = new System.Drawing.Size(792, 594);
 			this.tabRoutines.Text = "Routines";
 			this.tabRoutines.Padding = new System.Windows.Forms.Padding(3);
 			this.tabRoutines.UseVisualStyleBackColor = true;
@@ -374,7 +386,9 @@ namespace AdaptorEllanor29
 			this.tabPage2.Controls.Add(this.cmbOrderSaleRoundingRecalculate);
 			this.tabPage2.Controls.Add(this.label91);
 			this.tabPage2.Controls.Add(this.cmbOrderSaleRoundingDecimalPlaces);
+			this.tabPage2.Location = new System.Drawing.Point(4, 22);
 			this.tabPage2.Name = "tabPage2";
+			this.tabPage2.Size = new System.Drawing.Size(752, 374);
 			this.tabPage2.Text = "DataConnect Orders";
 			this.tabPage2.Padding = new System.Windows.Forms.Padding(3);
 			this.tabPage2.UseVisualStyleBackColor = true;
@@ -407,7 +421,9 @@ namespace AdaptorEllanor29
 			this.tabPage3.Controls.Add(this.txtEllanorCompanyNumber);
 			this.tabPage3.Controls.Add(this.label23);
 			this.tabPage3.Controls.Add(this.txtEllanorCurrencyCode);
+			this.tabPage3.Location = new System.Drawing.Point(4, 22);
 			this.tabPage3.Name = "tabPage3";
+			this.tabPage3.Size = new System.Drawing.Size(752, 374);
 			this.tabPage3.Text = "xCBL3.0 Documents";
 			this.tabPage3.Padding = new System.Windows.Forms.Padding(3);
 			this.tabPage3.UseVisualStyleBackColor = true;
@@ -959,7 +975,9 @@ namespace AdaptorEllanor29
 			// tabPage13
 			//
 			this.tabPage13.Controls.Add(this.groupBox2);
+			this.tabPage13.Location = new System.Drawing.Point(4, 22);
 			this.tabPage13.Name = "tabPage13";
+			this.tabPage13.Size = new System.Drawing.Size(752, 464);
 			this.tabPage13.Text = "Query";
 			this.tabPage13.Padding = new System.Windows.Forms.Padding(3);
 			this.tabPage13.UseVisualStyleBackColor = true;
@@ -967,7 +985,9 @@ namespace AdaptorEllanor29
 			// tabPage14
 			//
 			this.tabPage14.Controls.Add(this.groupBox3);
+			this.tabPage14.Location = new System.Drawing.Point(4, 22);
 			this.tabPage14.Name = "tabPage14";
+			this.tabPage14.Size = new System.Drawing.Size(752, 464);
 			this.tabPage14.Text = "Fields";
 			this.tabPage14.Padding = new System.Windows.Forms.Padding(3);
 			this.tabPage14.UseVisualStyleBackColor = true;
@@ -975,7 +995,9 @@ namespace AdaptorEllanor29
 			// tabPage15
 			//
 			this.tabPage15.Controls.Add(this.groupBox1);
+			this.tabPage15.Location = new System.Drawing.Point(4, 22);
 			this.tabPage15.Name = "tabPage15";
+			this.tabPage15.Size = new System.Drawing.Size(752, 464);
 			this.tabPage15.Text = "Data Intervals";
 			this.tabPage15.Padding = new System.Windows.Forms.Padding(3);
 			this.tabPage15.UseVisualStyleBackColor = true;
@@ -1308,7 +1330,9 @@ namespace AdaptorEllanor29
 			//
 			this.tabPage4.Controls.Add(this.dgvAdaptorRoutineFields);
 			this.tabPage4.Controls.Add(this.btnRoutineDataFieldAdd);
+			this.tabPage4.Location = new System.Drawing.Point(4, 22);
 			this.tabPage4.Name = "tabPage4";
+			this.tabPage4.Size = new System.Drawing.Size(752, 404);
 			this.tabPage4.Text = "Data Fields";
 			this.tabPage4.Padding = new System.Windows.Forms.Padding(3);
 			this.tabPage4.UseVisualStyleBackColor = true;
@@ -1316,7 +1340,9 @@ namespace AdaptorEllanor29
 			// tabPage6
 			//
 			this.tabPage6.Controls.Add(this.dgvAdaptorRoutineProperties);
+			this.tabPage6.Location = new System.Drawing.Point(4, 22);
 			this.tabPage6.Name = "tabPage6";
+			this.tabPage6.Size = new System.Drawing.Size(752, 404);
 			this.tabPage6.Text = "Properties";
 			this.tabPage6.Padding = new System.Windows.Forms.Padding(3);
 			this.tabPage6.UseVisualStyleBackColor = true;

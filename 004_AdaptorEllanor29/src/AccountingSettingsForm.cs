@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using ConnectorLibrary;
-using System.Xml.XPath;
 
 namespace AdaptorEllanor29
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
-using System.Linq;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 

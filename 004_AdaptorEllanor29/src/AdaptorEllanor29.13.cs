@@ -4,11 +4,8 @@ using System.Text;
 using System.IO;
 
 using System.Net;
-using System.ServiceModel;
-using System.ServiceModel.Web;
 using System.Data.Odbc;
 using System.Xml;
-using System.Xml.Serialization;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;

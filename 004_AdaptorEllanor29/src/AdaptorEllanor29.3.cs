@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text.RegularExpressions;
-using System.Data.SQLite;
 using System.Data.Odbc;
 using ConnectorLibrary;
 

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
-using Microsoft.Win32;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
-using System.Linq;
-using System.Security.Cryptography;
-using System.Net.Sockets;
 
 namespace AdaptorEllanor29
 {

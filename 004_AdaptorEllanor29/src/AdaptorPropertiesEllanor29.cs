@@ -1,8 +1,6 @@
 using ConnectorLibrary;
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
-using System.Linq;
 
 namespace AdaptorEllanor29
 {

@@ -383,11 +383,6 @@ namespace ConnectorLibrary
             return new ESDocumentStockQuantity(WebResultConstants.RESULT_ERROR_UNKNOWN, notSupportedExportMessage("Product Stock Quantities"), new ESDRecordStockQuantity[] { }, null);
         }
 
-        public virtual ESDocumentLocation getProductWarehouses()
-        {
-            return new ESDocumentLocation(WebResultConstants.RESULT_ERROR_UNKNOWN, notSupportedExportMessage("Product Warehouses"), new ESDRecordLocation[] { }, null);
-        }
-
         public virtual ESDocumentPriceLevel getPriceLevels()
         {
             return new ESDocumentPriceLevel(WebResultConstants.RESULT_ERROR_UNKNOWN, notSupportedExportMessage("Price Levels"), new ESDRecordPriceLevel[] { }, null);
