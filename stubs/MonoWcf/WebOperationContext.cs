@@ -73,6 +73,7 @@ namespace ConnectorService
                 response.Headers[HttpResponseHeader.ContentEncoding] = contentEncoding;
             }
             message.Properties.Add(HttpResponseMessageProperty.Name, response);
+            message.Properties.Add("ConnectorBodyEncoded", true);
             return message;
         }
     }
@@ -144,28 +145,47 @@ namespace ConnectorService
         }
 
         /// <summary>
-        /// A JSON reply of an operation that returns an object (not a stream) is written out here, so that the gzip
-        /// encoding its operation asked for applies to it too.
+        /// A reply that Service1 did not build with CreateStreamResponse (a JSON object, or a stream an operation
+        /// returns) is encoded here, so that the gzip encoding its operation asked for applies to it too.
         /// </summary>
+        private const string ENCODED_PROPERTY = "ConnectorBodyEncoded";
+
         public void BeforeSendReply(ref Message reply, object correlationState)
         {
             object property;
             HttpResponseMessageProperty response = reply != null && reply.Properties.TryGetValue(HttpResponseMessageProperty.Name, out property) ? property as HttpResponseMessageProperty : null;
             WebBodyFormatMessageProperty bodyFormat = reply != null && reply.Properties.TryGetValue(WebBodyFormatMessageProperty.Name, out property) ? property as WebBodyFormatMessageProperty : null;
             string contentEncoding = response != null ? response.Headers[HttpResponseHeader.ContentEncoding] : null;
-            if (reply.IsEmpty || String.IsNullOrEmpty(contentEncoding) || bodyFormat == null || bodyFormat.Format != WebContentFormat.Json)
+            if (reply.IsEmpty || String.IsNullOrEmpty(contentEncoding) || bodyFormat == null || reply.Properties.ContainsKey(ENCODED_PROPERTY))
             {
                 return;
             }
-            MemoryStream json = new MemoryStream();
-            using (System.Xml.XmlDictionaryReader body = reply.GetReaderAtBodyContents())
-            using (System.Xml.XmlDictionaryWriter writer = JsonReaderWriterFactory.CreateJsonWriter(json, System.Text.Encoding.UTF8, false))
+            Stream body;
+            string contentType = response.Headers[HttpResponseHeader.ContentType];
+            PropertyInfo rawStream = reply.GetType().GetProperty("Stream");
+            if (bodyFormat.Format == WebContentFormat.Raw && rawStream != null)
             {
-                writer.WriteNode(body, false);
+                // A stream an operation returned: Mono writes it as it is.
+                body = (Stream)rawStream.GetValue(reply, null);
+                contentType = String.IsNullOrEmpty(contentType) ? "application/octet-stream" : contentType;
             }
-            json.Position = 0;
+            else if (bodyFormat.Format == WebContentFormat.Json)
+            {
+                body = new MemoryStream();
+                using (System.Xml.XmlDictionaryReader reader = reply.GetReaderAtBodyContents())
+                using (System.Xml.XmlDictionaryWriter writer = JsonReaderWriterFactory.CreateJsonWriter(body, System.Text.Encoding.UTF8, false))
+                {
+                    writer.WriteNode(reader, false);
+                }
+                body.Position = 0;
+                contentType = "application/json; charset=utf-8";
+            }
+            else
+            {
+                return;
+            }
             HttpStatusCode statusCode = response.StatusCode;
-            reply = WebOperationContext.createRawMessage(json, "application/json; charset=utf-8", contentEncoding);
+            reply = WebOperationContext.createRawMessage(body, contentType, contentEncoding);
             ((HttpResponseMessageProperty)reply.Properties[HttpResponseMessageProperty.Name]).StatusCode = statusCode;
         }
     }

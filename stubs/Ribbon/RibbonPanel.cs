@@ -29,5 +29,14 @@ namespace System.Windows.Forms
         {
             get { return itemsLayout.Controls; }
         }
+
+        /// <summary>
+        /// Fits the panel around its buttons: the group box's own sizing does not measure a docked child under Mono.
+        /// </summary>
+        public override Size GetPreferredSize(Size proposedSize)
+        {
+            Size items = itemsLayout.GetPreferredSize(Size.Empty);
+            return new Size(items.Width + Width - DisplayRectangle.Width, items.Height + Height - DisplayRectangle.Height);
+        }
     }
 }

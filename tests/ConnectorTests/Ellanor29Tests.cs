@@ -277,10 +277,10 @@ namespace ConnectorTests
         [Fact]
         public void ConvertDocument_XcblPurchaseOrderBecomesImportedWebOrder()
         {
-            // the body is read as sent: the service marks it gzip while the adaptor's stream is plain text
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://localhost:" + TestHost.Port + "/convertDocument?content_type_from=xCBL3.0&content_type_to=WebOrder&documentType=purchase_order&userAccountID=C100");
             request.Method = "POST";
             request.ContentType = "application/octet-stream";
+            request.AutomaticDecompression = DecompressionMethods.GZip;
             request.Headers["Authorization"] = "Basic " + Key;
             byte[] purchaseOrder = File.ReadAllBytes(Path.Combine(Repository, "tests/ConnectorTests/data/ellanor29/PO-C100-GEN.xml"));
             using (Stream stream = request.GetRequestStream())

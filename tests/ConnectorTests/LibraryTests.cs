@@ -178,24 +178,26 @@ namespace ConnectorTests
             Assert.False(File.Exists(file));
         }
 
+        private const int MAPPING_ADAPTOR_ID = 1;
+        private const int ROUTED_ADAPTOR_ID = 2;
+
         /// <summary>
-        /// A local database made as the host makes it, with two adaptors; returns its file and the adaptors' IDs.
+        /// A local database made as the host makes it, with two adaptors (MAPPING_ADAPTOR_ID and ROUTED_ADAPTOR_ID).
         /// </summary>
-        private static string newMappingDatabase(string name, out int adaptorID, out int routedAdaptorID)
+        private static string newMappingDatabase(string name)
         {
             string file = Path.Combine(TestHost.Folder, name + ".db");
             File.Delete(file);
             Assert.True(LocalDatabaseConnector.createDatabaseIfMissing(file));
-            Assert.True(LocalDatabaseConnector.executeNonQuery("INSERT INTO connector_adaptor (ConnectorAdaptor_id, ConnectorType_id, ConnectorKey) VALUES (1, 1, 'a'), (2, 1, 'b')", file).result);
-            adaptorID = 1;
-            routedAdaptorID = 2;
+            Assert.True(LocalDatabaseConnector.executeNonQuery("INSERT INTO connector_adaptor (ConnectorAdaptor_id, ConnectorType_id, ConnectorKey) VALUES (@adaptor, 1, 'a'), (@routed, 1, 'b')", file,
+                new Dictionary<string, object> { { "@adaptor", MAPPING_ADAPTOR_ID }, { "@routed", ROUTED_ADAPTOR_ID } }).result);
             return file;
         }
 
         [Fact]
         public void DataMappingAndRouteLoadFromALocalDatabaseAndTheMappingsQueryReadsItsSource()
         {
-            string file = newMappingDatabase("mapping", out int adaptorID, out int routedAdaptorID);
+            string file = newMappingDatabase("mapping");
             dbResult inserted = LocalDatabaseConnector.executeNonQuery(
                 "INSERT INTO data_mapping_field (DataMappingField_id, DataMapping_id, FieldName, FieldLabel) VALUES (900, 1, 'productCode', 'Product Code');" +
                 "INSERT INTO adaptor_data_mapping (AdaptorDataMapping_id, ConnectorAdaptor_id, DataMappingName, DataMappingType, SourceTable, SourceTableJoins, SourceCondition)" +
@@ -207,8 +209,8 @@ namespace ConnectorTests
                 "INSERT INTO adaptor_route_data_mapping (ConnectorAdaptor_id, DataMapping_id, RoutingConnectorAdaptor_id, RoutingMethod) VALUES (1, 1, 2, 'PROCESS AND ROUTE'), (1, 2, NULL, 'NO ROUTING');", file);
             Assert.True(inserted.result, inserted.message);
 
-            AdaptorDataMapping mapping = AdaptorDataMapping.getAdaptorsDataMappings(file, adaptorID, 0, false)[adaptorID]["inventory"];
-            Dictionary<string, AdaptorDataMappingRoute> routes = AdaptorDataMappingRoute.getAdaptorDataMappingRoutes(adaptorID, file);
+            AdaptorDataMapping mapping = AdaptorDataMapping.getAdaptorsDataMappings(file, MAPPING_ADAPTOR_ID, 0, false)[MAPPING_ADAPTOR_ID]["inventory"];
+            Dictionary<string, AdaptorDataMappingRoute> routes = AdaptorDataMappingRoute.getAdaptorDataMappingRoutes(MAPPING_ADAPTOR_ID, file);
 
             Assert.Equal("SELECT item.code AS productCode, item.description || ' (' || item_group.name || ')' AS name FROM item INNER JOIN item_group ON (item_group.id = item.group_id) WHERE item.active = 1", mapping.builtDataQuery);
             Assert.Equal(2, mapping.dataMappingFields.Count);
@@ -223,7 +225,7 @@ namespace ConnectorTests
             Assert.Equal("WID-1", records.Rows[0]["productCode"]);
             Assert.Equal("Widget (Widgets)", records.Rows[0]["name"]);
 
-            Assert.Equal(routedAdaptorID, routes["inventory"].routingConnectorAdaptorID);
+            Assert.Equal(ROUTED_ADAPTOR_ID, routes["inventory"].routingConnectorAdaptorID);
             Assert.Equal(AdaptorDataMappingRoute.ROUTING_METHOD_PROCESS_AND_ROUTE, routes["inventory"].routingMethod);
             Assert.Equal(0, routes["taxcode"].routingConnectorAdaptorID);
         }
@@ -231,7 +233,7 @@ namespace ConnectorTests
         [Fact]
         public void ImportMappingBuildsANumberedInsert()
         {
-            string file = newMappingDatabase("mapping-import", out int adaptorID, out int routedAdaptorID);
+            string file = newMappingDatabase("mapping-import");
             dbResult inserted = LocalDatabaseConnector.executeNonQuery(
                 "INSERT INTO adaptor_data_mapping (AdaptorDataMapping_id, ConnectorAdaptor_id, DataMappingName, DataMappingType, SourceTable, SourceCondition)" +
                 " VALUES (1, 1, 'importordersale', 'import', 'sales_order', 'SELECT last_insert_rowid()');" +
@@ -239,7 +241,7 @@ namespace ConnectorTests
                 " (1, 'order_code', 'salesOrderCode', 'Y'), (1, '', 'instructions', 'Y'), (1, 'account', 'customerAccountCode', 'Y');", file);
             Assert.True(inserted.result, inserted.message);
 
-            AdaptorDataMapping mapping = AdaptorDataMapping.getAdaptorDataMapping(file, adaptorID, 1);
+            AdaptorDataMapping mapping = AdaptorDataMapping.getAdaptorDataMapping(file, MAPPING_ADAPTOR_ID, 1);
 
             Assert.Equal(AdaptorDataMapping.DATA_MAPPING_TYPE_IMPORT, mapping.dataMappingType);
             Assert.Equal("INSERT INTO sales_order (order_code, account) VALUES (@1 , @2 )", mapping.builtDataQuery);

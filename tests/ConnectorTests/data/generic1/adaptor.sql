@@ -1,17 +1,18 @@
 -- The Generic1 adaptor's data source and data mappings for the stand-in accounting database (accounting.sql), for the
 -- adaptor with ConnectorAdaptor_id {{ADAPTOR_ID}}; {{ACCOUNTING_DB}} is the accounting database file. Data mapping
--- fields: SourceField is the accounting column (or expression), DestinationField the document field.
+-- fields: SourceField is the accounting column (or expression), DestinationField the document field. Each mapping has
+-- its own AdaptorDataMappingTemplate_id, the kind of mapping by which a preset finds it in another adaptor.
 INSERT INTO adaptor_data_source (ConnectorAdaptor_id, DataSourceType_id, DataSourceName) VALUES ({{ADAPTOR_ID}}, 6, 'Accounting (SQLite)');
 INSERT INTO adaptor_data_source_sqlite_db (AdaptorDataSource_id, DataSourceFilePath, ConnectionTestingSQLQuery, WriteDataWithTransactions) VALUES (last_insert_rowid(), '{{ACCOUNTING_DB}}', 'SELECT 1', 1);
 
 CREATE TEMP TABLE mapping_field (DataMappingName TEXT, SourceField TEXT, DestinationField TEXT);
-INSERT INTO adaptor_data_mapping (ConnectorAdaptor_id, AdaptorDataSource_id, DataMappingName, DataMappingLabel, DataMappingType, SourceTable, SourceCondition)
+INSERT INTO adaptor_data_mapping (ConnectorAdaptor_id, AdaptorDataSource_id, AdaptorDataMappingTemplate_id, DataMappingName, DataMappingLabel, DataMappingType, SourceTable, SourceCondition)
 SELECT {{ADAPTOR_ID}}, (SELECT MAX(AdaptorDataSource_id) FROM adaptor_data_source WHERE ConnectorAdaptor_id = {{ADAPTOR_ID}}), m.* FROM (
-    SELECT 'importordersale' AS DataMappingName, 'Sales Orders' AS DataMappingLabel, 'IMPORT' AS DataMappingType, 'sales_order' AS SourceTable, 'SELECT last_insert_rowid()' AS SourceCondition
-    UNION ALL SELECT 'importordersaleline', 'Sales Order Lines', 'IMPORT', 'sales_order_line', ''
-    UNION ALL SELECT 'customeraccountstatus', 'Customer Account Status', 'EXPORT', 'customer', '{whereClause}'
-    UNION ALL SELECT 'customeraccountrecordinvoice', 'Customer Invoices', 'EXPORT', 'invoice', 'customer_id = {keyCustomerAccountID} {whereClause}'
-    UNION ALL SELECT 'customeraccountrecordinvoiceline', 'Customer Invoice Lines', 'EXPORT', 'invoice_line', '1=1 {whereClause}'
+    SELECT 801 AS AdaptorDataMappingTemplate_id, 'importordersale' AS DataMappingName, 'Sales Orders' AS DataMappingLabel, 'IMPORT' AS DataMappingType, 'sales_order' AS SourceTable, 'SELECT last_insert_rowid()' AS SourceCondition
+    UNION ALL SELECT 802, 'importordersaleline', 'Sales Order Lines', 'IMPORT', 'sales_order_line', ''
+    UNION ALL SELECT 803, 'customeraccountstatus', 'Customer Account Status', 'EXPORT', 'customer', '{whereClause}'
+    UNION ALL SELECT 804, 'customeraccountrecordinvoice', 'Customer Invoices', 'EXPORT', 'invoice', 'customer_id = {keyCustomerAccountID} {whereClause}'
+    UNION ALL SELECT 805, 'customeraccountrecordinvoiceline', 'Customer Invoice Lines', 'EXPORT', 'invoice_line', '1=1 {whereClause}'
 ) m;
 INSERT INTO mapping_field VALUES
     ('importordersale', 'order_code', 'salesOrderCode'), ('importordersale', 'customer_id', 'keyCustomerAccountID'),

@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using ConnectorLibrary;
+using Xunit;
+
+namespace ConnectorTests
+{
+    /// <summary>
+    /// The JSON/XML/CSV query browser (QueryBrowserJSONXML), opened as the settings windows' Test Query buttons open it,
+    /// reading data/querybrowser/products.json through its File data location and Run Query button.
+    /// </summary>
+    public class QueryBrowserTests
+    {
+        private static readonly string DataFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../tests/ConnectorTests/data/querybrowser"));
+
+        [Fact]
+        public void RunQuery_JSONFile_ShowsTheRecordsInTheResultSet()
+        {
+            List<string> rows = null;
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    List<Tuple<string, string, string>> dataFields = new List<Tuple<string, string, string>>
+                    {
+                        Tuple.Create("productCode", "Code", QueryBrowserJSONXML.DATA_FIELD_TYPE_STRING),
+                        Tuple.Create("name", "Name", QueryBrowserJSONXML.DATA_FIELD_TYPE_STRING),
+                        Tuple.Create("price", "Price", QueryBrowserJSONXML.DATA_FIELD_TYPE_DECIMAL)
+                    };
+                    using (QueryBrowserJSONXML form = new QueryBrowserJSONXML(QueryBrowserJSONXML.DATA_SOURCE_TYPE_JSON_FILE, Path.Combine(DataFolder, "products.json"), "", "", "GET", "", 15, "dataRecords[*]", dataFields))
+                    {
+                        form.Show();
+                        ((Button)form.Controls.Find("btnRunQuery", true).Single()).PerformClick();
+                        rows = ((DataGridView)form.Controls.Find("dgvResultSet", true).Single()).Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow)
+                            .Select(r => r.Cells[0].Value + "|" + r.Cells[1].Value + "|" + Convert.ToDecimal(r.Cells[2].Value)).ToList();
+                        form.Close();
+                    }
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Assert.True(thread.Join(60000));
+            Assert.Null(failure);
+            Assert.Equal(new[] { "WIDGET-01|Blue Widget|" + 12.5m, "WIDGET-02|Red Widget|" + 14.75m, "GADGET-01|Small Gadget|" + 3m }, rows);
+        }
+    }
+}
