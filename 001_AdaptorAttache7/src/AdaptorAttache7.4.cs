@@ -1,6 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Text;
+using System.Windows.Forms;
+using System.Data;
 using System.Data.Odbc;
+using System.Data.SQLite;
+using System.Web;
+using System.Web.Hosting;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.Web;
+using System.Web.UI;
+using System.Windows.Forms;
 using ConnectorLibrary;
 using System.IO;
 using EcommerceStandardsDocuments;

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
+using System.Data.SQLite;
+using System.Windows.Forms;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Data.Odbc;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
+using System.Web;
+using System.Windows.Forms;
 
 namespace AdaptorAttache7
 {

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.Odbc;
+using System.Data.OleDb;
 using System.Web;
+using System.Data.SQLite;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 

@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
+using System.Data.SQLite;
+using System.Linq;
+using System.Windows.Forms;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using System.Web;
 using System.IO;
 
 namespace AdaptorAttache7

@@ -1,3 +1,4 @@
+using EcommerceStandardsDocuments;
 namespace AdaptorAttache7
 {
     /// <summary>

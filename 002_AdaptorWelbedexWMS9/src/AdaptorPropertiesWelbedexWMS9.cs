@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ConnectorLibrary;
+using EcommerceStandardsDocuments;
 
 
 namespace AdaptorWelbedexWMS9

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 using System.Data.SqlClient;
+using Newtonsoft.Json;
 
 
 namespace AdaptorWelbedexWMS9

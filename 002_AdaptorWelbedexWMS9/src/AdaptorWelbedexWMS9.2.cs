@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Windows.Forms;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
+using System.Linq;
 
 namespace AdaptorWelbedexWMS9
 {

@@ -1,10 +1,13 @@
 using System;
+using System.IO;
 using System.Collections.Generic;
 
 using System.Data.SqlClient;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using Newtonsoft.Json;
+using System.Linq;
 
 
 namespace AdaptorWelbedexWMS9

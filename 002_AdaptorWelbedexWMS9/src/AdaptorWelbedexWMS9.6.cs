@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Data.SqlClient;
+using System.Windows.Forms;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 

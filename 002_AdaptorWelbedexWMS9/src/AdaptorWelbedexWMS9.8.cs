@@ -1,6 +1,7 @@
 using System;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
+using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 

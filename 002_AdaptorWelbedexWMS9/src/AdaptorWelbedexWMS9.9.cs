@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Windows.Forms;
 using System.Data.SqlClient;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;

@@ -6,6 +6,7 @@ namespace AdaptorWelbedexWMS9
     using System.Collections.Generic;
     using System.Data.SqlClient;
     using System.Text.RegularExpressions;
+    using System.Xml.Serialization;
 
     public partial class AdaptorWelbedexWMS9 : Adaptor
     {

@@ -1,3 +1,4 @@
+using System.Xml.Serialization;
 namespace AdaptorWelbedexWMS9
 {
     /// <summary>

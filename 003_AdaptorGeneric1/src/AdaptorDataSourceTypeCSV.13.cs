@@ -2,6 +2,7 @@ using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 
 namespace AdaptorGeneric1

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
+using System.Windows.Forms;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 

@@ -1,6 +1,7 @@
 using ConnectorLibrary;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using EcommerceStandardsDocuments;
 using System.Data;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Xml.XPath;
 using ConnectorLibrary;
 
 namespace AdaptorGeneric1

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using Newtonsoft.Json.Linq;
 using System.Web;
 using System.IO;
 using static ConnectorLibrary.Adaptor;

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Web;
+using Newtonsoft.Json;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using System.Windows.Forms;
 using System.IO;
 
 namespace AdaptorGeneric1

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Data;
+using System.Web;
 using System.Collections.Generic;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;

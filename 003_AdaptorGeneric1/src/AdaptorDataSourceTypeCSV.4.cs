@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Web;
 using System.IO;
 using System.Data;
+using System.Data.SQLite;
+using Newtonsoft.Json;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 namespace AdaptorGeneric1

@@ -1,9 +1,21 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Serialization;
 using System.Data; //Added reference to System.Data.dll
 using System.IO; //Added reference to System.dll
 using EcommerceStandardsDocuments; //Added reference to EcommerceStandardsDocuments.Library.dll
+using System.Net; //Added reference to System.dll
+using System.Web; //Added reference to System.Web.dll
+using System.Security.Cryptography.X509Certificates;
+using System.Net.Security;
 using ConnectorLibrary;
+using System.Windows.Forms;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using Newtonsoft.Json; //Added reference to Newtonsoft.Json.dll
+using System.Data.SQLite;
+using System.Security.Cryptography;
 
 namespace AdaptorGeneric1
 {

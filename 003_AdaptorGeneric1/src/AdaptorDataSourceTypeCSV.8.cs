@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Data;
+using System.IO;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;

@@ -1,3 +1,4 @@
+using System.CodeDom;
 namespace AdaptorGeneric1
 {
     public partial class AdaptorDataSourceTypeCSV

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 using System.Data.SqlClient;
+using System.Data.SQLite;
+using System.Data.OleDb;
 using System.IO;
 
 /**

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Forms;
 
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
 
 using System.Data.SqlClient;
+using System.Data.SQLite;
 using System.Web;
 
 

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Windows.Forms;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
+using Newtonsoft.Json;
+using System.Security.Policy;
 
 namespace AdaptorGeneric1
 {

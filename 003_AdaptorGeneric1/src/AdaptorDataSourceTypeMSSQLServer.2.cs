@@ -2,6 +2,7 @@ using System;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 using System.Data.SqlClient;
+using System.Data.SQLite;
 
 namespace AdaptorGeneric1
 {

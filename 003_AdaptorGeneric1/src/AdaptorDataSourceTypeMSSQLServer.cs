@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Forms;
 using System.Data.SqlClient;
 
 using EcommerceStandardsDocuments;

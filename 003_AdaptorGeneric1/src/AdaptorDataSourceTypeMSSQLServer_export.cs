@@ -1,6 +1,9 @@
 using System;
 using System.Data.SqlClient;
 using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using EcommerceStandardsDocuments;
 
 using ConnectorLibrary;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
 using System.IO;
+using System.Windows.Forms;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 

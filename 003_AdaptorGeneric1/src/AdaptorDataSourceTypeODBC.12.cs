@@ -4,6 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Data.Odbc;
+using System.Linq;
+using Newtonsoft.Json;
+using System.Xml.Serialization;
 
 namespace AdaptorGeneric1
 {

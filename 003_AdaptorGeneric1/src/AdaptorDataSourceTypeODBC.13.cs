@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Odbc;
+using System.Windows.Forms;
 
 namespace AdaptorGeneric1
 {

@@ -1,8 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Web;
+using System.Windows.Forms;
+using System.Xml.Serialization;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
+using System.Data.SQLite;
+using System.Security;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System.IO.IsolatedStorage;
 using System.Data.Odbc;
 
 namespace AdaptorGeneric1

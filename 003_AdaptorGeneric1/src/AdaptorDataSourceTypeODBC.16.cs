@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
+using System.Dynamic;
 using System.Data.Odbc;
 using System.Web;
+using System.Data.Common;
+using System.Data.SQLite;
 
 namespace AdaptorGeneric1
 {

@@ -1,9 +1,11 @@
 using EcommerceStandardsDocuments;
 using System;
 using System.Collections.Generic;
+using System.Xml.Serialization;
 using ConnectorLibrary;
 using System.Data.Odbc;
 using System.Web;
+using System.Data.SQLite;
 
 namespace AdaptorGeneric1
 {

@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using System.Web;
+using System.Security.Cryptography;
+using System.Net.Mail;
+using System.Net.Mime;
 using System.Data.Odbc;
 
 namespace AdaptorGeneric1

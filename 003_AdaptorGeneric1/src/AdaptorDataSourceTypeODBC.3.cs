@@ -1,5 +1,6 @@
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Odbc;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using Newtonsoft.Json.Linq;
 
 namespace AdaptorGeneric1
 {

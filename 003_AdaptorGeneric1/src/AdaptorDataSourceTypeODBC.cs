@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using EcommerceStandardsDocuments;
+using System.Windows.Forms;
 using ConnectorLibrary;
 using System.Data.Odbc;
 

@@ -1,9 +1,12 @@
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
 using System.IO;
 using System.Data.SQLite;
 using System;
+using System.Xml.Serialization;
 
 namespace AdaptorGeneric1
 {

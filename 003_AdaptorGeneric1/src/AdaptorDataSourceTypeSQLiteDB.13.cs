@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using ConnectorLibrary;
 using System.IO;
 using System.Data.SQLite;
+using System.Data;
+using Newtonsoft.Json;
 
 using EcommerceStandardsDocuments;
+using System.Data.Common;
 
 namespace AdaptorGeneric1
 {

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using System.Windows.Forms;
 using System.Data.SQLite;
 
 namespace AdaptorGeneric1

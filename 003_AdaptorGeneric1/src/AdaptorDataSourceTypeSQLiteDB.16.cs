@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Forms;
+using Newtonsoft.Json;
 using System.Data.SQLite;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;

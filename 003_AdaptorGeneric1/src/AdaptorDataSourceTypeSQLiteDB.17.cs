@@ -1,5 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net.Security;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using System.Security.Cryptography.X509Certificates;
 using System.Data.SQLite;
 
 using ConnectorLibrary;

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using System.Windows.Forms;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 

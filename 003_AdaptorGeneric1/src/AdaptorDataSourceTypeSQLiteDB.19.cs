@@ -3,7 +3,9 @@ using EcommerceStandardsDocuments;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using System.Linq;
 using System.Web;
+using System.Windows.Forms;
 
 namespace AdaptorGeneric1 {
     // SQLite Database - allows for the extraction of data within a SQLite database file. 

@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Data.Odbc;
 
 using System.Data.SQLite;
+using System.Data.SqlClient;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using Newtonsoft.Json;
 
 namespace AdaptorGeneric1
 {

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Web;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 using System.Data.SQLite;

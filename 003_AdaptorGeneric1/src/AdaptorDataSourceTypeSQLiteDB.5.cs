@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Web;
 using System.Data.SQLite;
 using EcommerceStandardsDocuments;
+using Newtonsoft.Json;
 using ConnectorLibrary;
 
 namespace AdaptorGeneric1

@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Data.Odbc;
+using System.Data.SqlClient;
 using System.Data.SQLite;
 namespace AdaptorGeneric1
 {

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Web;
+using Newtonsoft.Json.Linq;
+using System.Xml.Serialization;
 using System.Data.SQLite;
 
 using ConnectorLibrary;

@@ -2,6 +2,7 @@ using EcommerceStandardsDocuments;
 using System;
 using System.Collections.Generic;
 using ConnectorLibrary;
+using System.Data.Common;
 
 namespace AdaptorGeneric1
 {

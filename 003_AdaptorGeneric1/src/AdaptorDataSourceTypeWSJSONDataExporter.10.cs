@@ -1,9 +1,11 @@
 namespace AdaptorGeneric1
 {
 	using System;
+	using System.Windows.Forms;
 	using System.Collections.Generic;
 	using System.Linq;
 	using ConnectorLibrary;
+	using Newtonsoft.Json;
 	using Newtonsoft.Json.Linq;
 
 	using EcommerceStandardsDocuments;

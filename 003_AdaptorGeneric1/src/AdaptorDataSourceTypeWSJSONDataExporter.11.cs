@@ -1,5 +1,6 @@
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

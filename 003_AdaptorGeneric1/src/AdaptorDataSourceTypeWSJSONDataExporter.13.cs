@@ -1,6 +1,10 @@
 using ConnectorLibrary;
 using Newtonsoft.Json.Linq;
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Data.SQLite;
+using System.Windows.Forms;
 using EcommerceStandardsDocuments;
 
 namespace AdaptorGeneric1

@@ -1,4 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Windows.Forms;
+using Newtonsoft.Json;
 
 using Newtonsoft.Json.Linq;
 

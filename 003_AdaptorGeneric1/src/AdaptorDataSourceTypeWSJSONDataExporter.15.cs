@@ -3,6 +3,7 @@ using EcommerceStandardsDocuments;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web;
 
 namespace AdaptorGeneric1

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using EcommerceStandardsDocuments;
+using System.Windows.Forms;
 
 using ConnectorLibrary;
+using AdaptorGeneric1;
 
 namespace AdaptorGeneric1
 {

@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Runtime.InteropServices.ComTypes;
 using System.Web;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Bson;
 using Newtonsoft.Json.Linq;
 
 namespace AdaptorGeneric1

@@ -3,6 +3,8 @@ using ConnectorLibrary;
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
+using System.Data.SQLite;
+using System.Linq;
 
 namespace AdaptorGeneric1
 {

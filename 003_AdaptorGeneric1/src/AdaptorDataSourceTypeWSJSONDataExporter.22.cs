@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using System.Net.Mail;
 
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
 
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;

@@ -1,9 +1,13 @@
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web;
+using System.Windows.Forms;
+using System.Xml.Serialization;
 
 namespace AdaptorGeneric1
 {

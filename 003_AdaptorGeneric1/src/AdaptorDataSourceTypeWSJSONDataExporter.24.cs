@@ -1,6 +1,11 @@
 using System;
 using System.Web;
+using System.Data.SQLite;
 using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Serialization;
+using System.Xml.XPath;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 using EcommerceStandardsDocuments;

@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.IO;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace AdaptorGeneric1

@@ -1,15 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 using System.IO;
 using System.Data;
+using System.Data.SQLite;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Converters;
+using System.Windows.Forms;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Xml;
 using System.Web;
+using AdaptorGeneric1;
 
 namespace AdaptorGeneric1
 {

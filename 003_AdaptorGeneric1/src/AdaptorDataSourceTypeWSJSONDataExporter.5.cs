@@ -2,6 +2,7 @@ using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 
 namespace AdaptorGeneric1 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Web;
 using Newtonsoft.Json.Linq;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;

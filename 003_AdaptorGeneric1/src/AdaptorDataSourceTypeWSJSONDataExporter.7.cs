@@ -2,11 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
+using AdaptorGeneric1;
 
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
+using System.Xml.XPath;
 
 using Newtonsoft.Json.Linq;
+using System.Security.Authentication;
+using Newtonsoft.Json;
 using System.IO;
 
 namespace AdaptorGeneric1

@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Forms;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 using Newtonsoft.Json.Linq;

@@ -1,3 +1,4 @@
+using AdaptorGeneric1;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 using Newtonsoft.Json;

@@ -1,3 +1,10 @@
+using System;
+using System.Text;
+using ConnectorLibrary;
+using System.Data.SQLite;
+using System.Windows.Forms;
+using Squizz.Platform.API;
+using Newtonsoft.Json;
 namespace AdaptorGeneric1
 {
     #region Adaptor Custom WS JSON Data Importer

@@ -1,6 +1,9 @@
+using System.Data.Odbc;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
+using Microsoft.SqlServer.Server;
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
 
 
 namespace AdaptorGeneric1

@@ -1,8 +1,13 @@
 using System.IO;
 using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Data.Odbc;
+using System.Xml.Schema;
+using System.Data.SQLite;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using Newtonsoft.Json;
 
 namespace AdaptorGeneric1 {
 	/// <summary>

@@ -1,6 +1,12 @@
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using Newtonsoft.Json;
 using System.Collections.Generic;
+using System.Data.Odbc;
+using System.Data.SQLite;
+using System.Data.SqlClient;
+using System.Web;
+using System.Xml.Serialization;
 
 namespace AdaptorGeneric1
 {

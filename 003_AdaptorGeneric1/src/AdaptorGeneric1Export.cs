@@ -1,5 +1,7 @@
+using System.Web;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace AdaptorGeneric1

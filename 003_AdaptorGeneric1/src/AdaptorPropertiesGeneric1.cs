@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ConnectorLibrary;
+using Newtonsoft.Json;
 
 namespace AdaptorGeneric1
 {

@@ -1,9 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Net.Mail;
+using System.Reflection;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using Newtonsoft.Json;
 
 namespace AdaptorGeneric1
 {

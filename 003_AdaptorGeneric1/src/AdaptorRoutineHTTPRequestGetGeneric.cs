@@ -4,6 +4,7 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using ConnectorLibrary;
+using Newtonsoft.Json;
 
 namespace AdaptorGeneric1
 {

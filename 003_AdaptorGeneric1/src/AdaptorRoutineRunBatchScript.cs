@@ -1,6 +1,10 @@
 using System;
 using System.Diagnostics;
+using System.IO;
+using System.Net.Mail;
 using ConnectorLibrary;
+using EcommerceStandardsDocuments;
+using Newtonsoft.Json;
 
 namespace AdaptorGeneric1
 {

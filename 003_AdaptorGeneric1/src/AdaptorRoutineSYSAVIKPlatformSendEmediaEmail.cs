@@ -1,4 +1,7 @@
 using System;
+using System.Web;
+using System.Xml.Schema;
+using System.Xml.Serialization;
 using ConnectorLibrary;
 
 namespace AdaptorGeneric1

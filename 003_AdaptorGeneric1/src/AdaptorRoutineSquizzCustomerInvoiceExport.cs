@@ -4,6 +4,7 @@ using System.Data;
 using Squizz.Platform.API.v1;
 using Squizz.Platform.API.v1.endpoint;
 using EcommerceStandardsDocuments;
+using Newtonsoft.Json.Linq;
 using ConnectorLibrary;
 
 namespace AdaptorGeneric1

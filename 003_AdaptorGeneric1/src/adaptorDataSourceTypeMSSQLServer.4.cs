@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Linq;
+using System.Security.Policy;
 
 namespace AdaptorGeneric1 {
     public partial class AdaptorDataSourceTypeMSSQLServer {

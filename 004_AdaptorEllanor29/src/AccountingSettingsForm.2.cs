@@ -1,7 +1,9 @@
 using ConnectorLibrary;
 using System;
+using System.ComponentModel;
 using System.Data;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace AdaptorEllanor29

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using ConnectorLibrary;
+using System.Xml.XPath;
 
 namespace AdaptorEllanor29
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
+using System.Linq;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 

@@ -4,8 +4,11 @@ using System.Text;
 using System.IO;
 
 using System.Net;
+using System.ServiceModel;
+using System.ServiceModel.Web;
 using System.Data.Odbc;
 using System.Xml;
+using System.Xml.Serialization;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;

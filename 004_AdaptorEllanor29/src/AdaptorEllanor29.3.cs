@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
+using System.Data.SQLite;
 using System.Data.Odbc;
 using ConnectorLibrary;
 

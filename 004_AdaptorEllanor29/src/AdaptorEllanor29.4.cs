@@ -1,7 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.Data.Odbc;
 using System.Globalization;
+using System.Linq;
+using System.ServiceModel.Web;
+using System.Windows.Forms;
+using System.Web;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 

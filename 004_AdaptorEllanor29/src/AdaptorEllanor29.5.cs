@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
+using Microsoft.Win32;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Net.Sockets;
 
 namespace AdaptorEllanor29
 {

@@ -3,7 +3,9 @@ using ConnectorLibrary;
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
+using System.Windows.Forms;
 using System.IO;
+using System.Data.SQLite;
 using System.Linq;
 
 namespace AdaptorEllanor29

@@ -1,6 +1,8 @@
 using ConnectorLibrary;
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Linq;
 
 namespace AdaptorEllanor29
 {

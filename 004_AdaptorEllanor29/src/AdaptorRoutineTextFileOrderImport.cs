@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Forms;
 using System.IO;
 using ConnectorLibrary;
 using System.Net.Mail;
 using System.Net;
+using System.Web;
 using System.Data.Odbc;
 using System.Linq;
 using System.Data;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data.Odbc;
+using System.Data.SqlClient;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using System.Linq;
 
 namespace AdaptorMYOBEXO86
 {

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace AdaptorMYOBEXO86
 {

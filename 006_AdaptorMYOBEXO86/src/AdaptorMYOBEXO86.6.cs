@@ -1,9 +1,12 @@
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
+using System.Net.NetworkInformation;
+using System.Security.Cryptography;
 namespace AdaptorMYOBEXO86 {
     public partial class AdaptorMYOBEXO86 : Adaptor {
 

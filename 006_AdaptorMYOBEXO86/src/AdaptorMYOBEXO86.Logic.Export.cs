@@ -1,7 +1,10 @@
 using System;
+using System.Data.OleDb;
 using System.IO;
 using System.Data.SqlClient;
 using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Net.Mail;
 
 namespace AdaptorMYOBEXO86
 {

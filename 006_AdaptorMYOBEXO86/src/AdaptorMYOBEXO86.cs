@@ -2,6 +2,11 @@ namespace AdaptorMYOBEXO86
 {
     using ConnectorLibrary;
     using System.Collections.Generic;
+    using System.Xml.Serialization;
+    using System.Xml.Schema;
+    using Newtonsoft.Json;
+    using System.Windows.Forms;
+    using System.Data.SQLite;
 
     /// <summary> 
     /// The MYOB EXO Adaptor.

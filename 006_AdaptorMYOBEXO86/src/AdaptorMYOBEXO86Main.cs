@@ -3,6 +3,7 @@ using EcommerceStandardsDocuments;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Windows.Forms;
 
 namespace AdaptorMYOBEXO86
 {

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
+using System.Data.SQLite;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 using System.Web;
+using System.Windows.Forms;
 
 namespace AdaptorMYOBPrem195
 {

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 using System.Data.Odbc;
+using System.Web;
+using System.Data.SQLite;
 
 
 namespace AdaptorMYOBPrem195{

@@ -1,5 +1,6 @@
 using System;
 using System.Data.Odbc;
+using System.Linq;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 

@@ -1,9 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
+using System.Data.Common;
+using System.Net.Mail;
+using System.Linq;
+using System.Web;
+using System.Security.Cryptography;
+using System.Xml.Serialization;
+using System.Xml.Schema;
+using System.Windows.Forms;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using AdaptorMYOBPrem195;
 
 namespace AdaptorMYOBPrem195
 {

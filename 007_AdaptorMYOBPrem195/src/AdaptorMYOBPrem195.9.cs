@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using System.Net.Mail;
 using System.Data.Odbc;
 
 namespace AdaptorMYOBPrem195

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
 using System.Web;
+using System.Xml.Serialization;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+using System.Xml.Serialization;
 using System.Data.Odbc;
 using System;
 

@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using System.Data.Odbc;
+using System.Data.SqlClient;
 using EcommerceStandardsDocuments;
+using System.Windows.Forms;
 using ConnectorLibrary;
 
 namespace AdaptorMYOBRM12 {

@@ -3,6 +3,7 @@ using EcommerceStandardsDocuments;
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
+using System.Windows.Forms;
 
 namespace AdaptorMYOBRM12
 {

@@ -1,3 +1,4 @@
+using System.Linq;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 

@@ -1,3 +1,4 @@
+using ConnectorLibrary;
 namespace AdaptorMYOBRM12
 {
     /// <summary>

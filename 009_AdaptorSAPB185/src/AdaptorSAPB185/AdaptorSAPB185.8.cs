@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Data.OleDb;
 using System.Data.SqlClient;
+using System.Windows.Forms;
 
 namespace AdaptorSAPB185
 {

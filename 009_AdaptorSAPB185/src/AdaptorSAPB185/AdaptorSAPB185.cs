@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 using SAPbobsCOM;
