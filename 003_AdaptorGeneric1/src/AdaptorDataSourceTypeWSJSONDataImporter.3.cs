@@ -13,6 +13,9 @@ namespace AdaptorGeneric1
 {
 	public partial class AdaptorDataSourceTypeWSJSONDataImporter
 	{
+		// This piece's names for the field types that AdaptorDataSourceTypeWSJSONDataImporter.cs declares.
+		private const int DATA_CONTENT_TYPE_STRING = DATA_FIELD_TYPE_STRING, DATA_CONTENT_TYPE_INT = DATA_FIELD_TYPE_INT, DATA_CONTENT_TYPE_DECIMAL = DATA_FIELD_TYPE_DECIMAL;
+
 		/// <summary>
 		/// Builds the purchase order payload from the mapping templates, innermost first. For each
 		/// line it builds the taxes, deliveries, and attribute profiles with their values, then the
@@ -191,7 +194,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"keyPurchaseOrderID",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -201,7 +204,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"keyPurchaseOrderLineID",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -211,7 +214,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"keyTaxcodeID",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -221,7 +224,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"taxcode",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -231,7 +234,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"taxcodeLabel",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -241,7 +244,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"taxRate",
-										DATA_FIELD_TYPE_DECIMAL,
+										DATA_CONTENT_TYPE_DECIMAL,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -251,7 +254,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"language",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -261,7 +264,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"quantity",
-										DATA_FIELD_TYPE_DECIMAL,
+										DATA_CONTENT_TYPE_DECIMAL,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -271,7 +274,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"priceTax",
-										DATA_FIELD_TYPE_DECIMAL,
+										DATA_CONTENT_TYPE_DECIMAL,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -281,7 +284,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"priceTotalTax",
-										DATA_FIELD_TYPE_DECIMAL,
+										DATA_CONTENT_TYPE_DECIMAL,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -291,7 +294,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"internalID",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineTax,
 										orderPurchaseImportLineTax,
@@ -367,7 +370,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"keyPurchaseOrderID",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -377,7 +380,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"keyPurchaseOrderLineID",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -387,7 +390,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"quantity",
-										DATA_FIELD_TYPE_DECIMAL,
+										DATA_CONTENT_TYPE_DECIMAL,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -397,7 +400,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"deliveryDate",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -407,7 +410,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"invoiceCode",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -417,7 +420,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"invoiceLineCode",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -427,7 +430,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"deliveryCode",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -437,7 +440,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"deliveryLineCode",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -447,7 +450,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"internalID",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseProductDelivery,
 										orderPurchaseImportProductDelivery,
@@ -543,7 +546,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"keyPurchaseOrderID",
-												DATA_FIELD_TYPE_STRING,
+												DATA_CONTENT_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -553,7 +556,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"keyPurchaseOrderLineID",
-												DATA_FIELD_TYPE_STRING,
+												DATA_CONTENT_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -563,7 +566,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"keyAttributeProfileID",
-												DATA_FIELD_TYPE_STRING,
+												DATA_CONTENT_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -573,7 +576,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"keyPurchaseOrderLineAttributeProfileID",
-												DATA_FIELD_TYPE_STRING,
+												DATA_CONTENT_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -583,7 +586,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"keyAttributeID",
-												DATA_FIELD_TYPE_STRING,
+												DATA_CONTENT_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -593,7 +596,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"attributeCode",
-												DATA_FIELD_TYPE_STRING,
+												DATA_CONTENT_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -603,7 +606,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"attributeName",
-												DATA_FIELD_TYPE_STRING,
+												DATA_CONTENT_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -613,7 +616,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"attributeValue",
-												DATA_FIELD_TYPE_STRING,
+												DATA_CONTENT_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -623,7 +626,7 @@ namespace AdaptorGeneric1
 
 											addDataRecordFieldToImportFieldList(
 												"internalID",
-												DATA_FIELD_TYPE_STRING,
+												DATA_CONTENT_TYPE_STRING,
 												"",
 												ref importFieldsOrderPurchaseLineAttribute,
 												orderPurchaseImportLineAttribute,
@@ -674,7 +677,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"keyPurchaseOrderID",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineAttributeProfile,
 										orderPurchaseImportLineAttributeProfile,
@@ -684,7 +687,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"keyPurchaseOrderLineID",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineAttributeProfile,
 										orderPurchaseImportLineAttributeProfile,
@@ -694,7 +697,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"keyAttributeProfileID",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineAttributeProfile,
 										orderPurchaseImportLineAttributeProfile,
@@ -704,7 +707,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"profileCode",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineAttributeProfile,
 										orderPurchaseImportLineAttributeProfile,
@@ -714,7 +717,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"profileName",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineAttributeProfile,
 										orderPurchaseImportLineAttributeProfile,
@@ -724,7 +727,7 @@ namespace AdaptorGeneric1
 
 									addDataRecordFieldToImportFieldList(
 										"internalID",
-										DATA_FIELD_TYPE_STRING,
+										DATA_CONTENT_TYPE_STRING,
 										"",
 										ref importFieldsOrderPurchaseLineAttributeProfile,
 										orderPurchaseImportLineAttributeProfile,
@@ -779,7 +782,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyPurchaseOrderID",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -789,7 +792,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"lineType",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -799,7 +802,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderLineCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -809,7 +812,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderLineNumber",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -819,7 +822,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"locationCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -829,7 +832,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"locationName",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -839,7 +842,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyLocationID",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -849,7 +852,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"UNSPSC",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -859,7 +862,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"language",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -869,7 +872,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"quantity",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -879,7 +882,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceExTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -889,7 +892,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceIncTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -899,7 +902,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -909,7 +912,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceUndiscountedExTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -919,7 +922,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceUndiscountedIncTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -929,7 +932,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceUndiscountedTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -939,7 +942,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalExTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -949,7 +952,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalIncTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -959,7 +962,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -969,7 +972,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalUndiscountedExTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -979,7 +982,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalUndiscountedIncTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -989,7 +992,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalUndiscountedTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -999,7 +1002,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"isPriceFree",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1009,7 +1012,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"entitySetPrice",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1019,7 +1022,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keySellUnitID",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1029,7 +1032,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"sellUnitBaseQuantity",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1039,7 +1042,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"unitName",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1049,7 +1052,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceReferenceCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1059,7 +1062,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceReferenceType",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1069,7 +1072,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"isKitted",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1079,7 +1082,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"kittedProductSetPrice",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1089,7 +1092,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"isReserved",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1099,7 +1102,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyProductID",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1109,7 +1112,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"productCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1119,7 +1122,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"productName",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1129,7 +1132,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"productDescription",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1139,7 +1142,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderProductCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1149,7 +1152,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"width",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1159,7 +1162,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"height",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1169,7 +1172,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"depth",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1179,7 +1182,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"volume",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1189,7 +1192,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"weight",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1199,7 +1202,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"widthUnitMeasureCode",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"0",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1209,7 +1212,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"heightUnitMeasureCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1219,7 +1222,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"depthUnitMeasureCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1229,7 +1232,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"volumeUnitMeasureCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1239,7 +1242,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"weightUnitMeasureCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1249,7 +1252,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyDownloadID",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1259,7 +1262,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"downloadCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1269,7 +1272,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"downloadName",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1279,7 +1282,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"downloadDescription",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1289,7 +1292,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderDownloadCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1299,7 +1302,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyLabourID",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1309,7 +1312,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"labourCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1319,7 +1322,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"labourName",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1329,7 +1332,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"labourDescription",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1339,7 +1342,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderLabourCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1349,7 +1352,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"supplierItemCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon, orderPurchaseImportLine,
 								purchaseOrderLine,
@@ -1358,7 +1361,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"internalID",
-								DATA_FIELD_TYPE_INT,
+								DATA_CONTENT_TYPE_INT,
 								"0",
 								ref importFieldsCommon,
 								orderPurchaseImportLine,
@@ -1432,7 +1435,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyPurchaseOrderID",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1442,7 +1445,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"lineType",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1452,7 +1455,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderLineCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1462,7 +1465,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderLineNumber",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1472,7 +1475,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"locationCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1482,7 +1485,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"locationName",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1492,7 +1495,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyLocationID",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1502,7 +1505,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"UNSPSC",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1512,7 +1515,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"language",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1522,7 +1525,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"quantity",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1532,7 +1535,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceExTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1542,7 +1545,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceIncTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1552,7 +1555,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1562,7 +1565,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceUndiscountedExTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1572,7 +1575,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceUndiscountedIncTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1582,7 +1585,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceUndiscountedTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1592,7 +1595,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalExTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1602,7 +1605,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalIncTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1612,7 +1615,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1622,7 +1625,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalUndiscountedExTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1632,7 +1635,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalUndiscountedIncTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1641,7 +1644,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceTotalUndiscountedTax",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1651,7 +1654,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"isPriceFree",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1661,7 +1664,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"entitySetPrice",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1671,7 +1674,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keySellUnitID",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1681,7 +1684,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"sellUnitBaseQuantity",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1691,7 +1694,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"unitName",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1700,7 +1703,7 @@ namespace AdaptorGeneric1
 							);
 
 							addDataRecordFieldToImportFieldList("priceReferenceCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1710,7 +1713,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"priceReferenceType",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1720,7 +1723,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"isKitted",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1730,7 +1733,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"kittedProductSetPrice",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1740,7 +1743,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"isReserved",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1750,7 +1753,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyProductID",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1760,7 +1763,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"productCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1770,7 +1773,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"productName",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1780,7 +1783,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"productDescription",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1790,7 +1793,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderProductCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1800,7 +1803,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"width",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1810,7 +1813,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"height",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1820,7 +1823,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"depth",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1830,7 +1833,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"volume",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1840,7 +1843,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"weight",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1850,7 +1853,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"widthUnitMeasureCode",
-								DATA_FIELD_TYPE_DECIMAL,
+								DATA_CONTENT_TYPE_DECIMAL,
 								"0",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1860,7 +1863,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"heightUnitMeasureCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1870,7 +1873,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"depthUnitMeasureCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1880,7 +1883,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"volumeUnitMeasureCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1890,7 +1893,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"weightUnitMeasureCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1900,7 +1903,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyDownloadID",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1910,7 +1913,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"downloadCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1920,7 +1923,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"downloadName",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1930,7 +1933,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"downloadDescription",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1940,7 +1943,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderDownloadCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1950,7 +1953,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"keyLabourID",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1960,7 +1963,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"labourCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1970,7 +1973,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"labourName",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1980,7 +1983,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"labourDescription",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -1990,7 +1993,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"salesOrderLabourCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -2000,7 +2003,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"textDescription",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -2010,7 +2013,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"supplierItemCode",
-								DATA_FIELD_TYPE_STRING,
+								DATA_CONTENT_TYPE_STRING,
 								"",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -2020,7 +2023,7 @@ namespace AdaptorGeneric1
 
 							addDataRecordFieldToImportFieldList(
 								"internalID",
-								DATA_FIELD_TYPE_INT,
+								DATA_CONTENT_TYPE_INT,
 								"0",
 								ref importFieldsCommon,
 								orderPurchaseImportLineText,
@@ -2126,7 +2129,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"keyPurchaseOrderID",
-									DATA_FIELD_TYPE_STRING,
+									DATA_CONTENT_TYPE_STRING,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2136,7 +2139,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"keySurchargeID",
-									DATA_FIELD_TYPE_STRING,
+									DATA_CONTENT_TYPE_STRING,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2146,7 +2149,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"keyTaxcodeID",
-									DATA_FIELD_TYPE_STRING,
+									DATA_CONTENT_TYPE_STRING,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2156,7 +2159,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"taxcode",
-									DATA_FIELD_TYPE_STRING,
+									DATA_CONTENT_TYPE_STRING,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2166,7 +2169,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"taxcodeLabel",
-									DATA_FIELD_TYPE_STRING,
+									DATA_CONTENT_TYPE_STRING,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2176,7 +2179,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"taxRate",
-									DATA_FIELD_TYPE_DECIMAL,
+									DATA_CONTENT_TYPE_DECIMAL,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2186,7 +2189,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"language",
-									DATA_FIELD_TYPE_STRING,
+									DATA_CONTENT_TYPE_STRING,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2196,7 +2199,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"quantity",
-									DATA_FIELD_TYPE_DECIMAL,
+									DATA_CONTENT_TYPE_DECIMAL,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2206,7 +2209,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"priceTax",
-									DATA_FIELD_TYPE_DECIMAL,
+									DATA_CONTENT_TYPE_DECIMAL,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2216,7 +2219,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"priceTotalTax",
-									DATA_FIELD_TYPE_DECIMAL,
+									DATA_CONTENT_TYPE_DECIMAL,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2226,7 +2229,7 @@ namespace AdaptorGeneric1
 
 								addDataRecordFieldToImportFieldList(
 									"internalID",
-									DATA_FIELD_TYPE_STRING,
+									DATA_CONTENT_TYPE_STRING,
 									"",
 									ref importFieldsOrderPurchaseSurchargeTax,
 									orderPurchaseImportSurchargeTax,
@@ -2272,7 +2275,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"keyPurchaseOrderID",
-							DATA_FIELD_TYPE_STRING,
+							DATA_CONTENT_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2282,7 +2285,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"keySurchargeID",
-							DATA_FIELD_TYPE_STRING,
+							DATA_CONTENT_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2292,7 +2295,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"surchargeCode",
-							DATA_FIELD_TYPE_STRING,
+							DATA_CONTENT_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2302,7 +2305,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"surchargeLabel",
-							DATA_FIELD_TYPE_STRING,
+							DATA_CONTENT_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2312,7 +2315,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"surchargeDescription",
-							DATA_FIELD_TYPE_STRING,
+							DATA_CONTENT_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2322,7 +2325,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"language",
-							DATA_FIELD_TYPE_STRING,
+							DATA_CONTENT_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2332,7 +2335,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"priceExTax",
-							DATA_FIELD_TYPE_DECIMAL,
+							DATA_CONTENT_TYPE_DECIMAL,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2342,7 +2345,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"priceIncTax",
-							DATA_FIELD_TYPE_DECIMAL,
+							DATA_CONTENT_TYPE_DECIMAL,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2352,7 +2355,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"priceTax",
-							DATA_FIELD_TYPE_DECIMAL,
+							DATA_CONTENT_TYPE_DECIMAL,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2362,7 +2365,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"priceUndiscountedExTax",
-							DATA_FIELD_TYPE_DECIMAL,
+							DATA_CONTENT_TYPE_DECIMAL,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2372,7 +2375,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"priceUndiscountedIncTax",
-							DATA_FIELD_TYPE_DECIMAL,
+							DATA_CONTENT_TYPE_DECIMAL,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2382,7 +2385,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"priceUndiscountedTax",
-							DATA_FIELD_TYPE_DECIMAL,
+							DATA_CONTENT_TYPE_DECIMAL,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2392,7 +2395,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"surchargeLineNumber",
-							DATA_FIELD_TYPE_STRING,
+							DATA_CONTENT_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2402,7 +2405,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"internalID",
-							DATA_FIELD_TYPE_INT,
+							DATA_CONTENT_TYPE_INT,
 							"0",
 							ref importFieldsCommon,
 							orderPurchaseImportSurcharge,
@@ -2486,7 +2489,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"keyPurchaseOrderID",
-							DATA_FIELD_TYPE_STRING,
+							DATA_CONTENT_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportPayment,
@@ -2496,7 +2499,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"paymentMethod",
-							DATA_FIELD_TYPE_STRING,
+							DATA_CONTENT_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportPayment,
@@ -2506,7 +2509,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"paymentAmount",
-							DATA_FIELD_TYPE_DECIMAL,
+							DATA_CONTENT_TYPE_DECIMAL,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportPayment,
@@ -2516,7 +2519,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"paymentReceipt",
-							DATA_FIELD_TYPE_STRING,
+							DATA_CONTENT_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportPayment,
@@ -2526,7 +2529,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"paymentProprietaryCode",
-							DATA_FIELD_TYPE_STRING,
+							DATA_CONTENT_TYPE_STRING,
 							"",
 							ref importFieldsCommon,
 							orderPurchaseImportPayment,
@@ -2536,7 +2539,7 @@ namespace AdaptorGeneric1
 
 						addDataRecordFieldToImportFieldList(
 							"internalID",
-							DATA_FIELD_TYPE_INT,
+							DATA_CONTENT_TYPE_INT,
 							"0",
 							ref importFieldsCommon,
 							orderPurchaseImportPayment,
@@ -2589,7 +2592,7 @@ namespace AdaptorGeneric1
 				// pass that left entries behind would have them fill the order template first.
 				addDataRecordFieldToImportFieldList(
 					"internalID",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2598,7 +2601,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"keyPurchaseOrderID",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2607,7 +2610,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"purchaseOrderCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2616,7 +2619,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"purchaseOrderNumber",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2625,7 +2628,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"keySupplierAccountID",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2634,7 +2637,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"supplierAccountCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2643,7 +2646,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"supplierAccountName",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2652,7 +2655,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"sentDate",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2661,7 +2664,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"processedDate",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2670,7 +2673,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"dispatchedDate",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2679,7 +2682,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"receivedDate",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2688,7 +2691,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"modifiedDate",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2697,7 +2700,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"createdDate",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2706,7 +2709,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"eCommerceUserID",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2715,7 +2718,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"eCommerceSystemID",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2724,7 +2727,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"eCommerceUserName",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2733,7 +2736,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"keyPurchaserID",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2742,7 +2745,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"purchaserCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2751,7 +2754,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"purchaserName",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2760,7 +2763,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"purchaserIndividual",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2769,7 +2772,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"supplierEntity",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2778,7 +2781,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"supplierPersonName",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2787,7 +2790,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"supplierOrgName",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2796,7 +2799,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"supplierAuthorityNumbers",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport, 
@@ -2805,7 +2808,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"supplierAuthorityNumberLabels",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2814,7 +2817,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"supplierAuthorityNumberTypes",
-					DATA_FIELD_TYPE_INT,
+					DATA_CONTENT_TYPE_INT,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2823,7 +2826,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"currencyISOCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2832,7 +2835,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"keyPaymentTypeID",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2841,7 +2844,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"paymentStatus",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2850,7 +2853,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"paymentMethod",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2859,7 +2862,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"paymentProprietaryCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2868,7 +2871,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"paymentReceipt",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2877,7 +2880,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"paymentAmount",
-					DATA_FIELD_TYPE_DECIMAL,
+					DATA_CONTENT_TYPE_DECIMAL,
 					"0",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2886,7 +2889,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"salesOrderNumber",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2895,7 +2898,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"purchaserSystemID",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2904,7 +2907,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"purchaserSystemName",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2913,7 +2916,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"purchaserSystemCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2922,7 +2925,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"sellerSystemID",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2931,7 +2934,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"sellerSystemName",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2940,7 +2943,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"sellerSystemCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2949,7 +2952,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"invoiceNumbers",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2958,7 +2961,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryDescription",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2967,7 +2970,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryContact",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2976,7 +2979,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryOrgName",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2985,7 +2988,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryEmail",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -2994,7 +2997,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryPhone",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3003,7 +3006,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryFax",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3012,7 +3015,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryAddress1",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3021,7 +3024,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryAddress2",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3030,7 +3033,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryAddress3",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3039,7 +3042,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryPostcode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3048,7 +3051,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryRegionName",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3057,7 +3060,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryCountryName",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3066,7 +3069,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryCountryCodeISO2",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3075,7 +3078,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryCountryCodeISO3",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3084,7 +3087,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"deliveryPurchaseOrderCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3093,7 +3096,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingDescription",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3102,7 +3105,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingContact",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3111,7 +3114,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingOrgName",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3120,7 +3123,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingEmail",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3129,7 +3132,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingPhone",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3138,7 +3141,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingFax",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3147,7 +3150,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingAddress1",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3156,7 +3159,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingAddress2",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3165,7 +3168,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingAddress3",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3174,7 +3177,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingPostcode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3183,7 +3186,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingRegionName",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3192,7 +3195,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingCountryName",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3201,7 +3204,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingCountryCodeISO2",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3210,7 +3213,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"billingCountryCodeISO3",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3219,7 +3222,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"email",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3228,7 +3231,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalLines",
-					DATA_FIELD_TYPE_INT,
+					DATA_CONTENT_TYPE_INT,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3237,7 +3240,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalProducts",
-					DATA_FIELD_TYPE_INT,
+					DATA_CONTENT_TYPE_INT,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3246,7 +3249,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalLabour",
-					DATA_FIELD_TYPE_INT,
+					DATA_CONTENT_TYPE_INT,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3255,7 +3258,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalDownloads",
-					DATA_FIELD_TYPE_INT,
+					DATA_CONTENT_TYPE_INT,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3264,7 +3267,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalPriceExTax",
-					DATA_FIELD_TYPE_DECIMAL,
+					DATA_CONTENT_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3273,7 +3276,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalPriceIncTax",
-					DATA_FIELD_TYPE_DECIMAL,
+					DATA_CONTENT_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3282,7 +3285,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalTax",
-					DATA_FIELD_TYPE_DECIMAL,
+					DATA_CONTENT_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3291,7 +3294,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalWeight",
-					DATA_FIELD_TYPE_DECIMAL,
+					DATA_CONTENT_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3300,7 +3303,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalVolume",
-					DATA_FIELD_TYPE_DECIMAL,
+					DATA_CONTENT_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3309,7 +3312,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalSurchargeItems",
-					DATA_FIELD_TYPE_DECIMAL,
+					DATA_CONTENT_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3318,7 +3321,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalSurchargeExTax",
-					DATA_FIELD_TYPE_DECIMAL,
+					DATA_CONTENT_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3327,7 +3330,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalSurchargeIncTax",
-					DATA_FIELD_TYPE_DECIMAL,
+					DATA_CONTENT_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3336,7 +3339,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalSurchargeTax",
-					DATA_FIELD_TYPE_DECIMAL,
+					DATA_CONTENT_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3345,7 +3348,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalPriceUndiscountedExTax",
-					DATA_FIELD_TYPE_DECIMAL,
+					DATA_CONTENT_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3354,7 +3357,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalPriceUndiscountedIncTax",
-					DATA_FIELD_TYPE_DECIMAL,
+					DATA_CONTENT_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3363,7 +3366,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalPriceUndiscountedTax",
-					DATA_FIELD_TYPE_DECIMAL,
+					DATA_CONTENT_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3372,7 +3375,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"instructions",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3381,7 +3384,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"freightCarrierCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3390,7 +3393,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"freightCarrierName",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3399,7 +3402,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"freightSystemRefCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3408,7 +3411,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"freightCarrierConsignCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3417,7 +3420,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"freightCarrierTrackingCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3426,7 +3429,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"freightCarrierServiceCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3435,7 +3438,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"freightCarrierAccountCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3444,7 +3447,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"isDropship",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3453,7 +3456,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"keyLocationID",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3462,7 +3465,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"locationCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3471,7 +3474,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"locationName",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3480,7 +3483,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"isMultiLocation",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3489,7 +3492,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"externalKeyLocationID",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3498,7 +3501,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"externalLocationCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3507,7 +3510,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"externalLocationName",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3516,7 +3519,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"shippingMethod",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3525,7 +3528,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"accountDiscountRate",
-					DATA_FIELD_TYPE_DECIMAL,
+					DATA_CONTENT_TYPE_DECIMAL,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3534,7 +3537,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"accountTerritory",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3543,7 +3546,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"isProductsDelivered",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3552,7 +3555,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalVolumeMeasureCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
@@ -3561,7 +3564,7 @@ namespace AdaptorGeneric1
 
 				addDataRecordFieldToImportFieldList(
 					"totalWeightMeasureCode",
-					DATA_FIELD_TYPE_STRING,
+					DATA_CONTENT_TYPE_STRING,
 					"",
 					ref importFieldsCommon,
 					orderPurchaseImport,
