@@ -143,136 +143,90 @@ namespace ConnectorLibrary
             switch (baseRecord.dataSourceTypeID)
             {
                 case (int)DataSourceTypes.MSSQLSERVER:
-                    sqlCommand.CommandText = "SELECT DataSourceLocation, DataSourceName, DataSourceUserName, DataSourceUserPassword, ConnectionTestingSQLQuery, WriteDataWithTransactions, WriteDataWithPreparedStatements FROM adaptor_data_source_mssql_server WHERE AdaptorDataSource_id = ?";
-                    using (SQLiteDataReader reader = sqlCommand.ExecuteReader())
+                    adaptorDataSource = readTypeSettings(sqlCommand, "SELECT DataSourceLocation, DataSourceName, DataSourceUserName, DataSourceUserPassword, ConnectionTestingSQLQuery, WriteDataWithTransactions, WriteDataWithPreparedStatements FROM adaptor_data_source_mssql_server WHERE AdaptorDataSource_id = ?", reader =>
                     {
-                        if (reader.Read())
-                        {
-                            AdaptorDataSourceMSSQLServer mssqlDataSource = new AdaptorDataSourceMSSQLServer();
-                            mssqlDataSource.dataSourceLocation = readText(reader, 0);
-                            mssqlDataSource.dataSourceName = readText(reader, 1);
-                            mssqlDataSource.dataSourceUserName = readText(reader, 2);
-                            mssqlDataSource.dataSourceUserPassword = readText(reader, 3);
-                            mssqlDataSource.connectionTestingSQLQuery = readText(reader, 4);
-                            mssqlDataSource.writeDataWithTransactions = readBoolean(reader, 5);
-                            mssqlDataSource.writeDataWithPreparedStatements = readBoolean(reader, 6);
-                            adaptorDataSource = mssqlDataSource;
-                        }
-                    }
+                        AdaptorDataSourceMSSQLServer mssqlDataSource = new AdaptorDataSourceMSSQLServer();
+                        mssqlDataSource.dataSourceLocation = readText(reader, 0);
+                        mssqlDataSource.dataSourceName = readText(reader, 1);
+                        mssqlDataSource.dataSourceUserName = readText(reader, 2);
+                        mssqlDataSource.dataSourceUserPassword = readText(reader, 3);
+                        return readSQLSettings(reader, 4, mssqlDataSource);
+                    });
                     break;
 
                 case (int)DataSourceTypes.ODBC:
-                    sqlCommand.CommandText = "SELECT DataSourceName, DataSourceUserName, DataSourceUserPassword, ConnectionTestingSQLQuery, WriteDataWithTransactions, WriteDataWithPreparedStatements FROM adaptor_data_source_odbc WHERE AdaptorDataSource_id = ?";
-                    using (SQLiteDataReader reader = sqlCommand.ExecuteReader())
+                    adaptorDataSource = readTypeSettings(sqlCommand, "SELECT DataSourceName, DataSourceUserName, DataSourceUserPassword, ConnectionTestingSQLQuery, WriteDataWithTransactions, WriteDataWithPreparedStatements FROM adaptor_data_source_odbc WHERE AdaptorDataSource_id = ?", reader =>
                     {
-                        if (reader.Read())
-                        {
-                            AdaptorDataSourceODBC odbcDataSource = new AdaptorDataSourceODBC();
-                            odbcDataSource.dataSourceName = readText(reader, 0);
-                            odbcDataSource.dataSourceUserName = readText(reader, 1);
-                            odbcDataSource.dataSourceUserPassword = readText(reader, 2);
-                            odbcDataSource.connectionTestingSQLQuery = readText(reader, 3);
-                            odbcDataSource.writeDataWithTransactions = readBoolean(reader, 4);
-                            odbcDataSource.writeDataWithPreparedStatements = readBoolean(reader, 5);
-                            adaptorDataSource = odbcDataSource;
-                        }
-                    }
+                        AdaptorDataSourceODBC odbcDataSource = new AdaptorDataSourceODBC();
+                        odbcDataSource.dataSourceName = readText(reader, 0);
+                        odbcDataSource.dataSourceUserName = readText(reader, 1);
+                        odbcDataSource.dataSourceUserPassword = readText(reader, 2);
+                        return readSQLSettings(reader, 3, odbcDataSource);
+                    });
                     break;
 
                 case (int)DataSourceTypes.HTTP_ESD:
-                    sqlCommand.CommandText = "SELECT DataSourceHTTPProtocol, DataSourceAddress, DataSourceRequestHeaders, ConnectionTestingURL, ConnectionTimeoutSeconds FROM adaptor_data_source_http_esd WHERE AdaptorDataSource_id = ?";
-                    using (SQLiteDataReader reader = sqlCommand.ExecuteReader())
-                    {
-                        if (reader.Read())
-                        {
-                            AdaptorDataSourceESD esdDataSource = new AdaptorDataSourceESD();
-                            esdDataSource.dataSourceHTTPProtocol = readText(reader, 0);
-                            esdDataSource.dataSourceAddress = readText(reader, 1);
-                            esdDataSource.dataSourceRequestHeaders = readText(reader, 2);
-                            esdDataSource.connectionTestingURL = readText(reader, 3);
-                            esdDataSource.connectionTimeoutSeconds = readInteger(reader, 4, esdDataSource.connectionTimeoutSeconds);
-                            adaptorDataSource = esdDataSource;
-                        }
-                    }
+                    adaptorDataSource = readTypeSettings(sqlCommand, "SELECT DataSourceHTTPProtocol, DataSourceAddress, DataSourceRequestHeaders, ConnectionTestingURL, ConnectionTimeoutSeconds FROM adaptor_data_source_http_esd WHERE AdaptorDataSource_id = ?",
+                        reader => readHTTPSettings(reader, new AdaptorDataSourceESD()));
                     break;
 
                 case (int)DataSourceTypes.CSV:
-                    sqlCommand.CommandText = "SELECT FolderLocation, DataFieldDelimiter, DataRowDelimiter, DataFieldEnclosingCharacter, DataFieldEscapingCharacter FROM adaptor_data_source_csv WHERE AdaptorDataSource_id = ?";
-                    using (SQLiteDataReader reader = sqlCommand.ExecuteReader())
+                    adaptorDataSource = readTypeSettings(sqlCommand, "SELECT FolderLocation, DataFieldDelimiter, DataRowDelimiter, DataFieldEnclosingCharacter, DataFieldEscapingCharacter FROM adaptor_data_source_csv WHERE AdaptorDataSource_id = ?", reader =>
                     {
-                        if (reader.Read())
-                        {
-                            AdaptorDataSourceCSV csvDataSource = new AdaptorDataSourceCSV();
-                            csvDataSource.folderLocation = readText(reader, 0);
-                            csvDataSource.dataFieldDelimiter = readText(reader, 1);
-                            csvDataSource.dataRowDelimiter = readText(reader, 2);
-                            csvDataSource.dataFieldEnclosingCharacter = readText(reader, 3);
-                            csvDataSource.dataFieldEscapingCharacter = readText(reader, 4);
-                            adaptorDataSource = csvDataSource;
-                        }
-                    }
+                        AdaptorDataSourceCSV csvDataSource = new AdaptorDataSourceCSV();
+                        csvDataSource.folderLocation = readText(reader, 0);
+                        csvDataSource.dataFieldDelimiter = readText(reader, 1);
+                        csvDataSource.dataRowDelimiter = readText(reader, 2);
+                        csvDataSource.dataFieldEnclosingCharacter = readText(reader, 3);
+                        csvDataSource.dataFieldEscapingCharacter = readText(reader, 4);
+                        return csvDataSource;
+                    });
                     break;
 
                 case (int)DataSourceTypes.HTTP_WS_JSON:
-                    sqlCommand.CommandText = "SELECT DataSourceHTTPProtocol, DataSourceAddress, DataSourceRequestHeaders, ConnectionTestingURL, ConnectionTimeoutSeconds, RecordsPerPageCount, DataSourceDataType, " +
+                    adaptorDataSource = readTypeSettings(sqlCommand, "SELECT DataSourceHTTPProtocol, DataSourceAddress, DataSourceRequestHeaders, ConnectionTestingURL, ConnectionTimeoutSeconds, RecordsPerPageCount, DataSourceDataType, " +
                         "DataSourceURLLikeOperator, DataSourceURLWildcardOperator, DataSourceURLInListOperator, DataSourceURLClosingListOperator, DataSourceURLSeparatorListOperator, " +
                         "DataSourceURLOrderAscendingValue, DataSourceURLOrderDescendingValue, DataSourceURLDateFormat, DataSourceURLGreaterThanOperator, DataSourceURLGreaterThanEqualOperator, " +
                         "DataSourceURLLessThanOperator, DataSourceURLLessThanEqualOperator, DataSourceURLEqualOperator, DataSourceURLAndOperator, DataSourceURLValueEncloser, DataSourceURLValueEscaper, " +
                         "DataSourceFilterRecordsAfterRetrieval, DataFieldDelimiter, DataRowDelimiter, DataFieldEnclosingCharacter, DataFieldEscapingCharacter, DataRowFirstIsHeader " +
-                        "FROM adaptor_data_source_http_json WHERE AdaptorDataSource_id = ?";
-                    using (SQLiteDataReader reader = sqlCommand.ExecuteReader())
+                        "FROM adaptor_data_source_http_json WHERE AdaptorDataSource_id = ?", reader =>
                     {
-                        if (reader.Read())
-                        {
-                            AdaptorDataSourceWSJSON jsonDataSource = new AdaptorDataSourceWSJSON();
-                            jsonDataSource.dataSourceHTTPProtocol = readText(reader, 0);
-                            jsonDataSource.dataSourceAddress = readText(reader, 1);
-                            jsonDataSource.dataSourceRequestHeaders = readText(reader, 2);
-                            jsonDataSource.connectionTestingURL = readText(reader, 3);
-                            jsonDataSource.connectionTimeoutSeconds = readInteger(reader, 4, jsonDataSource.connectionTimeoutSeconds);
-                            jsonDataSource.recordsPerPageCount = readInteger(reader, 5, jsonDataSource.recordsPerPageCount);
-                            jsonDataSource.dataSourceDataType = readText(reader, 6);
-                            jsonDataSource.dataSourceURLLikeOperator = readText(reader, 7);
-                            jsonDataSource.dataSourceURLWildcardOperator = readText(reader, 8);
-                            jsonDataSource.dataSourceURLInListOperator = readText(reader, 9);
-                            jsonDataSource.dataSourceURLClosingListOperator = readText(reader, 10);
-                            jsonDataSource.dataSourceURLSeparatorListOperator = readText(reader, 11);
-                            jsonDataSource.dataSourceURLOrderAscendingValue = readText(reader, 12);
-                            jsonDataSource.dataSourceURLOrderDescendingValue = readText(reader, 13);
-                            jsonDataSource.dataSourceURLDateFormat = readText(reader, 14);
-                            jsonDataSource.dataSourceURLGreaterThanOperator = readText(reader, 15);
-                            jsonDataSource.dataSourceURLGreaterThanEqualOperator = readText(reader, 16);
-                            jsonDataSource.dataSourceURLLessThanOperator = readText(reader, 17);
-                            jsonDataSource.dataSourceURLLessThanEqualOperator = readText(reader, 18);
-                            jsonDataSource.dataSourceURLEqualOperator = readText(reader, 19);
-                            jsonDataSource.dataSourceURLAndOperator = readText(reader, 20);
-                            jsonDataSource.dataSourceURLValueEncloser = readText(reader, 21);
-                            jsonDataSource.dataSourceURLValueEscaper = readText(reader, 22);
-                            jsonDataSource.dataSourceFilterRecordsAfterRetrieval = readText(reader, 23);
-                            jsonDataSource.dataFieldDelimiter = readText(reader, 24);
-                            jsonDataSource.dataRowDelimiter = readText(reader, 25);
-                            jsonDataSource.dataFieldEnclosingCharacter = readText(reader, 26);
-                            jsonDataSource.dataFieldEscapingCharacter = readText(reader, 27);
-                            jsonDataSource.dataRowFirstIsHeader = readText(reader, 28);
-                            adaptorDataSource = jsonDataSource;
-                        }
-                    }
+                        AdaptorDataSourceWSJSON jsonDataSource = readHTTPSettings(reader, new AdaptorDataSourceWSJSON());
+                        jsonDataSource.recordsPerPageCount = readInteger(reader, 5, jsonDataSource.recordsPerPageCount);
+                        jsonDataSource.dataSourceDataType = readText(reader, 6);
+                        jsonDataSource.dataSourceURLLikeOperator = readText(reader, 7);
+                        jsonDataSource.dataSourceURLWildcardOperator = readText(reader, 8);
+                        jsonDataSource.dataSourceURLInListOperator = readText(reader, 9);
+                        jsonDataSource.dataSourceURLClosingListOperator = readText(reader, 10);
+                        jsonDataSource.dataSourceURLSeparatorListOperator = readText(reader, 11);
+                        jsonDataSource.dataSourceURLOrderAscendingValue = readText(reader, 12);
+                        jsonDataSource.dataSourceURLOrderDescendingValue = readText(reader, 13);
+                        jsonDataSource.dataSourceURLDateFormat = readText(reader, 14);
+                        jsonDataSource.dataSourceURLGreaterThanOperator = readText(reader, 15);
+                        jsonDataSource.dataSourceURLGreaterThanEqualOperator = readText(reader, 16);
+                        jsonDataSource.dataSourceURLLessThanOperator = readText(reader, 17);
+                        jsonDataSource.dataSourceURLLessThanEqualOperator = readText(reader, 18);
+                        jsonDataSource.dataSourceURLEqualOperator = readText(reader, 19);
+                        jsonDataSource.dataSourceURLAndOperator = readText(reader, 20);
+                        jsonDataSource.dataSourceURLValueEncloser = readText(reader, 21);
+                        jsonDataSource.dataSourceURLValueEscaper = readText(reader, 22);
+                        jsonDataSource.dataSourceFilterRecordsAfterRetrieval = readText(reader, 23);
+                        jsonDataSource.dataFieldDelimiter = readText(reader, 24);
+                        jsonDataSource.dataRowDelimiter = readText(reader, 25);
+                        jsonDataSource.dataFieldEnclosingCharacter = readText(reader, 26);
+                        jsonDataSource.dataFieldEscapingCharacter = readText(reader, 27);
+                        jsonDataSource.dataRowFirstIsHeader = readText(reader, 28);
+                        return jsonDataSource;
+                    });
                     break;
 
                 case (int)DataSourceTypes.SQLITE3:
-                    sqlCommand.CommandText = "SELECT DataSourceFilePath, ConnectionTestingSQLQuery, WriteDataWithTransactions, WriteDataWithPreparedStatements FROM adaptor_data_source_sqlite_db WHERE AdaptorDataSource_id = ?";
-                    using (SQLiteDataReader reader = sqlCommand.ExecuteReader())
+                    adaptorDataSource = readTypeSettings(sqlCommand, "SELECT DataSourceFilePath, ConnectionTestingSQLQuery, WriteDataWithTransactions, WriteDataWithPreparedStatements FROM adaptor_data_source_sqlite_db WHERE AdaptorDataSource_id = ?", reader =>
                     {
-                        if (reader.Read())
-                        {
-                            AdaptorDataSourceSQLiteDB sqliteDataSource = new AdaptorDataSourceSQLiteDB();
-                            sqliteDataSource.dataSourceFilePath = readText(reader, 0);
-                            sqliteDataSource.connectionTestingSQLQuery = readText(reader, 1);
-                            sqliteDataSource.writeDataWithTransactions = readBoolean(reader, 2);
-                            sqliteDataSource.writeDataWithPreparedStatements = readBoolean(reader, 3);
-                            adaptorDataSource = sqliteDataSource;
-                        }
-                    }
+                        AdaptorDataSourceSQLiteDB sqliteDataSource = new AdaptorDataSourceSQLiteDB();
+                        sqliteDataSource.dataSourceFilePath = readText(reader, 0);
+                        return readSQLSettings(reader, 1, sqliteDataSource);
+                    });
                     break;
             }
 
@@ -284,6 +238,44 @@ namespace ConnectorLibrary
             }
 
             return adaptorDataSource;
+        }
+
+        /// <summary>
+        /// Runs the query for the settings row of a data source's kind and reads the row, or gives null if there is none.
+        /// </summary>
+        private static AdaptorDataSource readTypeSettings(SQLiteCommand sqlCommand, string sqlSelect, Func<SQLiteDataReader, AdaptorDataSource> readSettings)
+        {
+            sqlCommand.CommandText = sqlSelect;
+            using (SQLiteDataReader reader = sqlCommand.ExecuteReader())
+            {
+                return reader.Read() ? readSettings(reader) : null;
+            }
+        }
+
+        /// <summary>
+        /// Reads the settings every SQL database data source has from the columns ConnectionTestingSQLQuery, WriteDataWithTransactions
+        /// and WriteDataWithPreparedStatements, from firstColumn on.
+        /// </summary>
+        private static T readSQLSettings<T>(SQLiteDataReader reader, int firstColumn, T sqlDataSource) where T : AdaptorDataSourceSQL
+        {
+            sqlDataSource.connectionTestingSQLQuery = readText(reader, firstColumn);
+            sqlDataSource.writeDataWithTransactions = readBoolean(reader, firstColumn + 1);
+            sqlDataSource.writeDataWithPreparedStatements = readBoolean(reader, firstColumn + 2);
+            return sqlDataSource;
+        }
+
+        /// <summary>
+        /// Reads the settings every web service data source has from its first columns: DataSourceHTTPProtocol, DataSourceAddress,
+        /// DataSourceRequestHeaders, ConnectionTestingURL and ConnectionTimeoutSeconds.
+        /// </summary>
+        private static T readHTTPSettings<T>(SQLiteDataReader reader, T httpDataSource) where T : AdaptorDataSourceHTTP
+        {
+            httpDataSource.dataSourceHTTPProtocol = readText(reader, 0);
+            httpDataSource.dataSourceAddress = readText(reader, 1);
+            httpDataSource.dataSourceRequestHeaders = readText(reader, 2);
+            httpDataSource.connectionTestingURL = readText(reader, 3);
+            httpDataSource.connectionTimeoutSeconds = readInteger(reader, 4, httpDataSource.connectionTimeoutSeconds);
+            return httpDataSource;
         }
 
         /// <summary>

@@ -5,33 +5,8 @@ namespace ConnectorLibrary
     /// from a file or from given content (table adaptor_data_source_http_json). The URL operator
     /// settings are the text used to build record filters into request URLs.
     /// </summary>
-    public class AdaptorDataSourceWSJSON : AdaptorDataSource
+    public class AdaptorDataSourceWSJSON : AdaptorDataSourceHTTP
     {
-        /// <summary>
-        /// The protocol part of the web service address, such as "https://" or "file:///".
-        /// </summary>
-        public string dataSourceHTTPProtocol = "";
-
-        /// <summary>
-        /// The host (and path) of the web service, placed after the protocol.
-        /// </summary>
-        public string dataSourceAddress = "";
-
-        /// <summary>
-        /// The HTTP headers sent with each request.
-        /// </summary>
-        public string dataSourceRequestHeaders = "";
-
-        /// <summary>
-        /// The URL requested to test the connection.
-        /// </summary>
-        public string connectionTestingURL = "";
-
-        /// <summary>
-        /// The number of seconds to wait for a response before a request times out.
-        /// </summary>
-        public int connectionTimeoutSeconds = 30;
-
         /// <summary>
         /// The number of records requested per page.
         /// </summary>

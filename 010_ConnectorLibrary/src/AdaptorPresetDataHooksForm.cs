@@ -27,16 +27,32 @@ namespace ConnectorLibrary
         {
             this.dataHooks = dataHooks != null ? dataHooks : new Dictionary<string, AdaptorPresetDataHook>();
             InitializeComponent();
-            foreach (AdaptorPresetDataHook dataHook in this.dataHooks.Values)
-            {
-                dgvDataHooks.Rows.Add(dataHook.hookName, dataHook.hookValue);
-            }
+            showDataHooks(dgvDataHooks, this.dataHooks);
         }
 
         /// <summary>
         /// Returns the data hooks, by name, with the values typed into the grid.
         /// </summary>
         public Dictionary<string, AdaptorPresetDataHook> getDataHooks()
+        {
+            return readDataHooks(dgvDataHooks);
+        }
+
+        /// <summary>
+        /// Adds a row (name, value) to a data hooks grid for each data hook.
+        /// </summary>
+        internal static void showDataHooks(DataGridView dgvDataHooks, Dictionary<string, AdaptorPresetDataHook> dataHooks)
+        {
+            foreach (AdaptorPresetDataHook dataHook in dataHooks.Values)
+            {
+                dgvDataHooks.Rows.Add(dataHook.hookName, dataHook.hookValue);
+            }
+        }
+
+        /// <summary>
+        /// Reads the data hooks, by name, with the values typed into a data hooks grid. Rows without a name are left out.
+        /// </summary>
+        internal static Dictionary<string, AdaptorPresetDataHook> readDataHooks(DataGridView dgvDataHooks)
         {
             Dictionary<string, AdaptorPresetDataHook> enteredDataHooks = new Dictionary<string, AdaptorPresetDataHook>();
             foreach (DataGridViewRow row in dgvDataHooks.Rows)

@@ -30,10 +30,7 @@ namespace ConnectorLibrary
         {
             this.dataHooks = dataHooks != null ? dataHooks : new Dictionary<string, AdaptorPresetDataHook>();
             InitializeComponent();
-            foreach (AdaptorPresetDataHook dataHook in this.dataHooks.Values)
-            {
-                dgvDataHooks.Rows.Add(dataHook.hookName, dataHook.hookValue);
-            }
+            AdaptorPresetDataHooksForm.showDataHooks(dgvDataHooks, this.dataHooks);
         }
 
         public string getPresetName()
@@ -56,16 +53,7 @@ namespace ConnectorLibrary
         /// </summary>
         public Dictionary<string, AdaptorPresetDataHook> getPresetDataHooks()
         {
-            Dictionary<string, AdaptorPresetDataHook> presetDataHooks = new Dictionary<string, AdaptorPresetDataHook>();
-            foreach (DataGridViewRow row in dgvDataHooks.Rows)
-            {
-                string hookName = Convert.ToString(row.Cells[0].Value);
-                if (hookName.Length > 0)
-                {
-                    presetDataHooks[hookName] = new AdaptorPresetDataHook { hookName = hookName, hookValue = Convert.ToString(row.Cells[1].Value) };
-                }
-            }
-            return presetDataHooks;
+            return AdaptorPresetDataHooksForm.readDataHooks(dgvDataHooks);
         }
 
         private void btnPresetFilePathLocate_Click(object sender, EventArgs e)

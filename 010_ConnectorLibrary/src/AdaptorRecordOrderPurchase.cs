@@ -1,8 +1,3 @@
-using System;
-using System.Data.SQLite;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-
 namespace ConnectorLibrary
 {
     /// <summary>
@@ -40,6 +35,16 @@ namespace ConnectorLibrary
         /// </summary>
         public string isLocked { set; get; }
 
+        /// <summary>
+        /// The table adaptor_order_purchase that holds the purchase orders.
+        /// </summary>
+        private static readonly AdaptorRecordTable recordTable = new AdaptorRecordTable("adaptor_order_purchase", "AdaptorOrderPurchase_id", "OrderPurchaseData", "purchase order", "Purchase Order");
+
+        /// <summary>
+        /// The columns of adaptor_order_purchase that a purchase order is saved to.
+        /// </summary>
+        private static readonly string[] recordColumns = { "ConnectorAdaptor_id", "KeyPurchaseOrderID", "PurchaseOrderCode", "PurchaseOrderNumber", "SupplierAccountCode", "Imported", "IsLocked", "OrderPurchaseData" };
+
         #endregion
 
         #region Constructor
@@ -65,43 +70,22 @@ namespace ConnectorLibrary
         /// <returns>The purchase order, or null if it could not be found or read.</returns>
         public static AdaptorRecordOrderPurchase getPurchaseOrderFromDatabase(int adaptorOrderPurchaseID, string dataSourceFilePath)
         {
-            AdaptorRecordOrderPurchase adaptorRecord = null;
-            try
+            return AdaptorRecordTable.loadRecord(dataSourceFilePath, databaseConnection =>
             {
-                SQLiteConnection databaseConnection = new SQLiteConnection("Data Source=" + dataSourceFilePath);
-                databaseConnection.Open();
-                try
+                AdaptorRecordRow row = recordTable.readRow(databaseConnection, "AdaptorOrderPurchase_id = ?", adaptorOrderPurchaseID);
+                if (row == null)
                 {
-                    SQLiteCommand sqlCommand = new SQLiteCommand(databaseConnection);
-                    sqlCommand.CommandText = "SELECT AdaptorOrderPurchase_id, ConnectorAdaptor_id, Imported, IsLocked, OrderPurchaseData FROM adaptor_order_purchase WHERE AdaptorOrderPurchase_id = ?";
-                    sqlCommand.Parameters.AddWithValue("@param1", adaptorOrderPurchaseID);
-                    using (SQLiteDataReader reader = sqlCommand.ExecuteReader())
-                    {
-                        if (reader.Read())
-                        {
-                            adaptorRecord = new AdaptorRecordOrderPurchase();
-                            adaptorRecord.adaptorOrderPurchaseID = Convert.ToInt32(reader[0]);
-                            adaptorRecord.connectorAdaptorID = reader.IsDBNull(1) ? 0 : Convert.ToInt32(reader[1]);
-                            adaptorRecord.imported = reader[2].ToString() == "Y" ? "Y" : "N";
-                            adaptorRecord.isLocked = reader[3].ToString() == "Y" ? "Y" : "N";
-                            string recordData = reader.IsDBNull(4) ? "" : reader[4].ToString();
-                            EcommerceStandardsDocuments.ESDRecordOrderPurchase esdRecord = string.IsNullOrWhiteSpace(recordData) ?
-                                new EcommerceStandardsDocuments.ESDRecordOrderPurchase() : JObject.Parse(recordData).ToObject<EcommerceStandardsDocuments.ESDRecordOrderPurchase>();
-                            esdRecord.internalID = adaptorRecord.adaptorOrderPurchaseID.ToString();
-                            adaptorRecord.esdOrderPurchaseRecord = esdRecord;
-                        }
-                    }
+                    return null;
                 }
-                finally
-                {
-                    databaseConnection.Close();
-                }
-            }
-            catch (Exception)
-            {
-                adaptorRecord = null;
-            }
-            return adaptorRecord;
+                AdaptorRecordOrderPurchase adaptorRecord = new AdaptorRecordOrderPurchase();
+                adaptorRecord.adaptorOrderPurchaseID = row.id;
+                adaptorRecord.connectorAdaptorID = row.connectorAdaptorID;
+                adaptorRecord.imported = row.imported;
+                adaptorRecord.isLocked = row.isLocked;
+                adaptorRecord.esdOrderPurchaseRecord = AdaptorRecordTable.fromJSON<EcommerceStandardsDocuments.ESDRecordOrderPurchase>(row.data);
+                adaptorRecord.esdOrderPurchaseRecord.internalID = row.id.ToString();
+                return adaptorRecord;
+            });
         }
 
         /// <summary>
@@ -113,71 +97,15 @@ namespace ConnectorLibrary
         /// <returns>Returns true if the purchase order was successfully saved.</returns>
         public static dbResult savePurchaseOrderToDatabase(AdaptorRecordOrderPurchase adaptorRecord, string dataSourceFilePath)
         {
-            bool saveResult = false;
-            string message = "";
-            int rowsChanged = 0;
-
             if (adaptorRecord == null || adaptorRecord.esdOrderPurchaseRecord == null)
             {
-                return new dbResult(false, null, 0, "The purchase order could not be saved to the local connector database since it holds no purchase order record.");
+                return recordTable.noRecordResult(true);
             }
-            EcommerceStandardsDocuments.ESDRecordOrderPurchase esdRecord = adaptorRecord.esdOrderPurchaseRecord;
-
-            try
+            return recordTable.insertRow(dataSourceFilePath, recordColumns, () => recordValues(adaptorRecord), null, newID =>
             {
-                SQLiteConnection databaseConnection = new SQLiteConnection("Data Source=" + dataSourceFilePath);
-                databaseConnection.Open();
-
-                SQLiteTransaction databaseTransaction = databaseConnection.BeginTransaction();
-                try
-                {
-                    SQLiteCommand sqlCommand = new SQLiteCommand(databaseConnection);
-                    sqlCommand.Transaction = databaseTransaction;
-                    sqlCommand.CommandText = "INSERT INTO adaptor_order_purchase (ConnectorAdaptor_id, KeyPurchaseOrderID, PurchaseOrderCode, PurchaseOrderNumber, SupplierAccountCode, Imported, IsLocked, OrderPurchaseData) VALUES(?, ?, ?, ?, ?, ?, ?, ?)";
-                    sqlCommand.Parameters.AddWithValue("@param1", adaptorRecord.connectorAdaptorID);
-                    sqlCommand.Parameters.AddWithValue("@param2", textOrEmpty(esdRecord.keyPurchaseOrderID));
-                    sqlCommand.Parameters.AddWithValue("@param3", textOrEmpty(esdRecord.purchaseOrderCode));
-                    sqlCommand.Parameters.AddWithValue("@param4", textOrEmpty(esdRecord.purchaseOrderNumber));
-                    sqlCommand.Parameters.AddWithValue("@param5", textOrEmpty(esdRecord.supplierAccountCode));
-                    sqlCommand.Parameters.AddWithValue("@param6", adaptorRecord.imported == "Y" ? "Y" : "N");
-                    sqlCommand.Parameters.AddWithValue("@param7", adaptorRecord.isLocked == "Y" ? "Y" : "N");
-                    sqlCommand.Parameters.AddWithValue("@param8", JObject.FromObject(esdRecord).ToString(Formatting.None));
-
-                    rowsChanged = sqlCommand.ExecuteNonQuery();
-                    if (rowsChanged == 1)
-                    {
-                        sqlCommand.Parameters.Clear();
-                        sqlCommand.CommandText = "SELECT last_insert_rowid()";
-                        int newID = Convert.ToInt32(sqlCommand.ExecuteScalar());
-                        databaseTransaction.Commit();
-
-                        adaptorRecord.adaptorOrderPurchaseID = newID;
-                        esdRecord.internalID = newID.ToString();
-                        message = "New purchase order has been successfully inserted. Purchase Order ID: " + newID.ToString();
-                        saveResult = true;
-                    }
-                    else
-                    {
-                        message = "The SQL query could not be successfully executed due to the purchase order unable to be correctly inserted.";
-                        databaseTransaction.Rollback();
-                    }
-                }
-                catch (Exception ex)
-                {
-                    message = "The SQL query to insert a purchase order could not be successfully executed. " + ex.Message;
-                    databaseTransaction.Rollback();
-                }
-                finally
-                {
-                    databaseConnection.Close();
-                }
-            }
-            catch (Exception ex)
-            {
-                message = "Connection could not be opened to the local connector database when a purchase order was being inserted. " + ex.Message;
-            }
-
-            return new dbResult(saveResult, null, rowsChanged, message);
+                adaptorRecord.adaptorOrderPurchaseID = newID;
+                adaptorRecord.esdOrderPurchaseRecord.internalID = newID.ToString();
+            });
         }
 
         /// <summary>
@@ -188,72 +116,30 @@ namespace ConnectorLibrary
         /// <returns>Returns true if the purchase order was successfully updated.</returns>
         public static dbResult updateOrderPurchaseToDatabase(AdaptorRecordOrderPurchase adaptorRecord, string dataSourceFilePath)
         {
-            bool updateResult = false;
-            string message = "";
-            int rowsChanged = 0;
-
             if (adaptorRecord == null || adaptorRecord.esdOrderPurchaseRecord == null)
             {
-                return new dbResult(false, null, 0, "The purchase order could not be updated in the local connector database since it holds no purchase order record.");
+                return recordTable.noRecordResult(false);
             }
-            EcommerceStandardsDocuments.ESDRecordOrderPurchase esdRecord = adaptorRecord.esdOrderPurchaseRecord;
-
-            try
-            {
-                SQLiteConnection databaseConnection = new SQLiteConnection("Data Source=" + dataSourceFilePath);
-                databaseConnection.Open();
-
-                SQLiteTransaction databaseTransaction = databaseConnection.BeginTransaction();
-                try
-                {
-                    SQLiteCommand sqlCommand = new SQLiteCommand(databaseConnection);
-                    sqlCommand.Transaction = databaseTransaction;
-                    sqlCommand.CommandText = "UPDATE adaptor_order_purchase SET ConnectorAdaptor_id = ?, KeyPurchaseOrderID = ?, PurchaseOrderCode = ?, PurchaseOrderNumber = ?, SupplierAccountCode = ?, Imported = ?, IsLocked = ?, OrderPurchaseData = ? WHERE AdaptorOrderPurchase_id = ?";
-                    sqlCommand.Parameters.AddWithValue("@param1", adaptorRecord.connectorAdaptorID);
-                    sqlCommand.Parameters.AddWithValue("@param2", textOrEmpty(esdRecord.keyPurchaseOrderID));
-                    sqlCommand.Parameters.AddWithValue("@param3", textOrEmpty(esdRecord.purchaseOrderCode));
-                    sqlCommand.Parameters.AddWithValue("@param4", textOrEmpty(esdRecord.purchaseOrderNumber));
-                    sqlCommand.Parameters.AddWithValue("@param5", textOrEmpty(esdRecord.supplierAccountCode));
-                    sqlCommand.Parameters.AddWithValue("@param6", adaptorRecord.imported == "Y" ? "Y" : "N");
-                    sqlCommand.Parameters.AddWithValue("@param7", adaptorRecord.isLocked == "Y" ? "Y" : "N");
-                    sqlCommand.Parameters.AddWithValue("@param8", JObject.FromObject(esdRecord).ToString(Formatting.None));
-                    sqlCommand.Parameters.AddWithValue("@param9", adaptorRecord.adaptorOrderPurchaseID);
-
-                    rowsChanged = sqlCommand.ExecuteNonQuery();
-                    if (rowsChanged == 1)
-                    {
-                        databaseTransaction.Commit();
-                        esdRecord.internalID = adaptorRecord.adaptorOrderPurchaseID.ToString();
-                        message = "Purchase Order ID: " + adaptorRecord.adaptorOrderPurchaseID.ToString() + " has been successfully updated.";
-                        updateResult = true;
-                    }
-                    else
-                    {
-                        message = "The SQL query to update Purchase Order ID: " + adaptorRecord.adaptorOrderPurchaseID.ToString() + " could not be executed due to the purchase order unable to be correctly updated.";
-                        databaseTransaction.Rollback();
-                    }
-                }
-                catch (Exception ex)
-                {
-                    message = "The SQL query to update Purchase Order ID: " + adaptorRecord.adaptorOrderPurchaseID.ToString() + " could not be executed. " + ex.Message;
-                    databaseTransaction.Rollback();
-                }
-                finally
-                {
-                    databaseConnection.Close();
-                }
-            }
-            catch (Exception ex)
-            {
-                message = "Connection could not be opened to the local connector database when updating Purchase Order ID: " + adaptorRecord.adaptorOrderPurchaseID.ToString() + ". " + ex.Message;
-            }
-
-            return new dbResult(updateResult, null, rowsChanged, message);
+            return recordTable.updateRow(dataSourceFilePath, recordColumns, () => recordValues(adaptorRecord), adaptorRecord.adaptorOrderPurchaseID, null,
+                rowID => adaptorRecord.esdOrderPurchaseRecord.internalID = rowID.ToString());
         }
 
-        private static string textOrEmpty(string text)
+        /// <summary>
+        /// The values of the recordColumns of a purchase order.
+        /// </summary>
+        private static object[] recordValues(AdaptorRecordOrderPurchase adaptorRecord)
         {
-            return text != null ? text : "";
+            EcommerceStandardsDocuments.ESDRecordOrderPurchase esdRecord = adaptorRecord.esdOrderPurchaseRecord;
+            return new object[] {
+                adaptorRecord.connectorAdaptorID,
+                AdaptorRecordTable.textOrEmpty(esdRecord.keyPurchaseOrderID),
+                AdaptorRecordTable.textOrEmpty(esdRecord.purchaseOrderCode),
+                AdaptorRecordTable.textOrEmpty(esdRecord.purchaseOrderNumber),
+                AdaptorRecordTable.textOrEmpty(esdRecord.supplierAccountCode),
+                AdaptorRecordTable.yesOrNo(adaptorRecord.imported),
+                AdaptorRecordTable.yesOrNo(adaptorRecord.isLocked),
+                AdaptorRecordTable.toJSON(esdRecord)
+            };
         }
 
         #endregion

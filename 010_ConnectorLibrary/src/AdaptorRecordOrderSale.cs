@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -44,6 +45,23 @@ namespace ConnectorLibrary
         /// </summary>
         public string isLocked { set; get; }
 
+        /// <summary>
+        /// The table adaptor_order_sale that holds the sales orders, without their lines.
+        /// </summary>
+        private static readonly AdaptorRecordTable recordTable = new AdaptorRecordTable("adaptor_order_sale", "AdaptorOrderSale_id", "OrderSaleData", "sales order", "Sales Order");
+
+        /// <summary>
+        /// The columns of adaptor_order_sale that a sales order is saved to.
+        /// </summary>
+        private static readonly string[] recordColumns = { "ConnectorAdaptor_id", "EcommerceSystemID", "KeySalesOrderID", "SalesOrderCode",
+            "KeyCustomerAccountID", "CustomerAccountCode", "Instructions", "IsProductsDelivered", "Imported", "IsLocked", "OrderSaleData" };
+
+        /// <summary>
+        /// The columns of adaptor_order_sale that only a new sales order is saved to: an update keeps the invoice numbers and data
+        /// import attempts stored for the order.
+        /// </summary>
+        private static readonly string[] insertOnlyColumns = { "InvoiceNumber", "DataImportAttemptCount", "DataImportAttemptLastDateTime" };
+
         #endregion
 
         #region Constructor
@@ -69,25 +87,7 @@ namespace ConnectorLibrary
         /// <returns>The sales order, or null if it could not be found or read.</returns>
         public static AdaptorRecordOrderSale getWebDataOrderFromDatabase(int adaptorOrderSaleID, string dataSourceFilePath)
         {
-            AdaptorRecordOrderSale adaptorOrderSale = null;
-            try
-            {
-                SQLiteConnection databaseConnection = new SQLiteConnection("Data Source=" + dataSourceFilePath);
-                databaseConnection.Open();
-                try
-                {
-                    adaptorOrderSale = readOrderSale(databaseConnection, "AdaptorOrderSale_id = ?", new object[] { adaptorOrderSaleID });
-                }
-                finally
-                {
-                    databaseConnection.Close();
-                }
-            }
-            catch (Exception)
-            {
-                adaptorOrderSale = null;
-            }
-            return adaptorOrderSale;
+            return AdaptorRecordTable.loadRecord(dataSourceFilePath, databaseConnection => readOrderSale(databaseConnection, "AdaptorOrderSale_id = ?", adaptorOrderSaleID));
         }
 
         /// <summary>
@@ -105,17 +105,8 @@ namespace ConnectorLibrary
             adaptorOrderSale = null;
             try
             {
-                SQLiteConnection databaseConnection = new SQLiteConnection("Data Source=" + dataSourceFilePath);
-                databaseConnection.Open();
-                try
-                {
-                    adaptorOrderSale = readOrderSale(databaseConnection, "ConnectorAdaptor_id = ? AND KeySalesOrderID = ? AND EcommerceSystemID = ?",
-                        new object[] { connectorAdaptorID, keySalesOrderID, ecommerceSystemID.ToString() });
-                }
-                finally
-                {
-                    databaseConnection.Close();
-                }
+                adaptorOrderSale = AdaptorRecordTable.readDatabase(dataSourceFilePath, databaseConnection =>
+                    readOrderSale(databaseConnection, "ConnectorAdaptor_id = ? AND KeySalesOrderID = ? AND EcommerceSystemID = ?", connectorAdaptorID, keySalesOrderID, ecommerceSystemID.ToString()));
             }
             catch (Exception ex)
             {
@@ -134,89 +125,22 @@ namespace ConnectorLibrary
         /// <returns>Returns true if the sales order was successfully saved.</returns>
         public static dbResult saveWebDataOrderToDatabase(AdaptorRecordOrderSale adaptorOrderSale, string dataSourceFilePath)
         {
-            bool saveResult = false;
-            string message = "";
-            int rowsChanged = 0;
-
             if (adaptorOrderSale == null || adaptorOrderSale.esdOrderSaleRecord == null)
             {
-                return new dbResult(false, null, 0, "The sales order could not be saved to the local connector database since it holds no sales order record.");
+                return recordTable.noRecordResult(true);
             }
             EcommerceStandardsDocuments.ESDRecordOrderSale esdOrderSaleRecord = adaptorOrderSale.esdOrderSaleRecord;
 
-            string sqlInsertOrderSale = "INSERT INTO adaptor_order_sale (ConnectorAdaptor_id, EcommerceSystemID, KeySalesOrderID, SalesOrderCode, KeyCustomerAccountID, " +
-                "CustomerAccountCode, Instructions, InvoiceNumber, IsProductsDelivered, Imported, IsLocked, DataImportAttemptCount, DataImportAttemptLastDateTime, OrderSaleData) " +
-                "VALUES(?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, 0, 0, ?)";
-
-            try
+            // The invoice numbers are kept comma separated, as the invoice routines add to them.
+            return recordTable.insertRow(dataSourceFilePath, recordColumns.Concat(insertOnlyColumns).ToArray(), () => recordValues(adaptorOrderSale).Concat(new object[] {
+                esdOrderSaleRecord.invoiceNumbers != null ? string.Join(",", esdOrderSaleRecord.invoiceNumbers) : "",
+                0,
+                0
+            }).ToArray(), (sqlCommand, newOrderSaleID) => saveOrderSaleLines(sqlCommand, newOrderSaleID, esdOrderSaleRecord), newOrderSaleID =>
             {
-                SQLiteConnection databaseConnection = new SQLiteConnection("Data Source=" + dataSourceFilePath);
-                databaseConnection.Open();
-
-                SQLiteTransaction databaseTransaction = databaseConnection.BeginTransaction();
-                try
-                {
-                    SQLiteCommand sqlCommand = new SQLiteCommand(databaseConnection);
-                    sqlCommand.Transaction = databaseTransaction;
-                    sqlCommand.CommandText = sqlInsertOrderSale;
-                    sqlCommand.Parameters.AddWithValue("@param1", adaptorOrderSale.connectorAdaptorID);
-                    sqlCommand.Parameters.AddWithValue("@param2", textOrEmpty(esdOrderSaleRecord.eCommerceSystemID));
-                    sqlCommand.Parameters.AddWithValue("@param3", textOrEmpty(esdOrderSaleRecord.keySalesOrderID));
-                    sqlCommand.Parameters.AddWithValue("@param4", textOrEmpty(esdOrderSaleRecord.salesOrderCode));
-                    sqlCommand.Parameters.AddWithValue("@param5", textOrEmpty(esdOrderSaleRecord.keyCustomerAccountID));
-                    sqlCommand.Parameters.AddWithValue("@param6", textOrEmpty(esdOrderSaleRecord.customerAccountCode));
-                    sqlCommand.Parameters.AddWithValue("@param7", textOrEmpty(esdOrderSaleRecord.instructions));
-                    // The invoice numbers are kept comma separated, as the invoice routines add to them.
-                    sqlCommand.Parameters.AddWithValue("@param8", esdOrderSaleRecord.invoiceNumbers != null ? string.Join(",", esdOrderSaleRecord.invoiceNumbers) : "");
-                    sqlCommand.Parameters.AddWithValue("@param9", esdOrderSaleRecord.isProductsDelivered == "Y" ? "Y" : "N");
-                    sqlCommand.Parameters.AddWithValue("@param10", adaptorOrderSale.imported == "Y" ? "Y" : "N");
-                    sqlCommand.Parameters.AddWithValue("@param11", adaptorOrderSale.isLocked == "Y" ? "Y" : "N");
-                    sqlCommand.Parameters.AddWithValue("@param12", serializeOrderSale(esdOrderSaleRecord));
-
-                    rowsChanged = sqlCommand.ExecuteNonQuery();
-                    if (rowsChanged == 1)
-                    {
-                        sqlCommand.Parameters.Clear();
-                        sqlCommand.CommandText = "SELECT last_insert_rowid()";
-                        int newOrderSaleID = Convert.ToInt32(sqlCommand.ExecuteScalar());
-
-                        dbResult linesResult = saveOrderSaleLines(sqlCommand, newOrderSaleID, esdOrderSaleRecord);
-                        if (linesResult.result)
-                        {
-                            databaseTransaction.Commit();
-                            adaptorOrderSale.adaptorOrderSaleID = newOrderSaleID;
-                            esdOrderSaleRecord.internalID = newOrderSaleID.ToString();
-                            message = "New sales order has been successfully inserted. Sales Order ID: " + newOrderSaleID.ToString();
-                            saveResult = true;
-                        }
-                        else
-                        {
-                            message = linesResult.message;
-                            databaseTransaction.Rollback();
-                        }
-                    }
-                    else
-                    {
-                        message = "The SQL query could not be successfully executed due to the sales order unable to be correctly inserted.";
-                        databaseTransaction.Rollback();
-                    }
-                }
-                catch (Exception ex)
-                {
-                    message = "The SQL query to insert a sales order could not be successfully executed. " + ex.Message;
-                    databaseTransaction.Rollback();
-                }
-                finally
-                {
-                    databaseConnection.Close();
-                }
-            }
-            catch (Exception ex)
-            {
-                message = "Connection could not be opened to the local connector database when a sales order was being inserted. " + ex.Message;
-            }
-
-            return new dbResult(saveResult, null, rowsChanged, message);
+                adaptorOrderSale.adaptorOrderSaleID = newOrderSaleID;
+                esdOrderSaleRecord.internalID = newOrderSaleID.ToString();
+            });
         }
 
         /// <summary>
@@ -229,83 +153,15 @@ namespace ConnectorLibrary
         /// <returns>Returns true if the sales order was successfully updated.</returns>
         public static dbResult updateWebOrderToDatabase(AdaptorRecordOrderSale adaptorOrderSale, string dataSourceFilePath)
         {
-            bool updateResult = false;
-            string message = "";
-            int rowsChanged = 0;
-
             if (adaptorOrderSale == null || adaptorOrderSale.esdOrderSaleRecord == null)
             {
-                return new dbResult(false, null, 0, "The sales order could not be updated in the local connector database since it holds no sales order record.");
+                return recordTable.noRecordResult(false);
             }
             EcommerceStandardsDocuments.ESDRecordOrderSale esdOrderSaleRecord = adaptorOrderSale.esdOrderSaleRecord;
 
-            string sqlUpdateOrderSale = "UPDATE adaptor_order_sale SET ConnectorAdaptor_id = ?, EcommerceSystemID = ?, KeySalesOrderID = ?, SalesOrderCode = ?, " +
-                "KeyCustomerAccountID = ?, CustomerAccountCode = ?, Instructions = ?, IsProductsDelivered = ?, Imported = ?, IsLocked = ?, OrderSaleData = ? " +
-                "WHERE AdaptorOrderSale_id = ?";
-
-            try
-            {
-                SQLiteConnection databaseConnection = new SQLiteConnection("Data Source=" + dataSourceFilePath);
-                databaseConnection.Open();
-
-                SQLiteTransaction databaseTransaction = databaseConnection.BeginTransaction();
-                try
-                {
-                    SQLiteCommand sqlCommand = new SQLiteCommand(databaseConnection);
-                    sqlCommand.Transaction = databaseTransaction;
-                    sqlCommand.CommandText = sqlUpdateOrderSale;
-                    sqlCommand.Parameters.AddWithValue("@param1", adaptorOrderSale.connectorAdaptorID);
-                    sqlCommand.Parameters.AddWithValue("@param2", textOrEmpty(esdOrderSaleRecord.eCommerceSystemID));
-                    sqlCommand.Parameters.AddWithValue("@param3", textOrEmpty(esdOrderSaleRecord.keySalesOrderID));
-                    sqlCommand.Parameters.AddWithValue("@param4", textOrEmpty(esdOrderSaleRecord.salesOrderCode));
-                    sqlCommand.Parameters.AddWithValue("@param5", textOrEmpty(esdOrderSaleRecord.keyCustomerAccountID));
-                    sqlCommand.Parameters.AddWithValue("@param6", textOrEmpty(esdOrderSaleRecord.customerAccountCode));
-                    sqlCommand.Parameters.AddWithValue("@param7", textOrEmpty(esdOrderSaleRecord.instructions));
-                    sqlCommand.Parameters.AddWithValue("@param8", esdOrderSaleRecord.isProductsDelivered == "Y" ? "Y" : "N");
-                    sqlCommand.Parameters.AddWithValue("@param9", adaptorOrderSale.imported == "Y" ? "Y" : "N");
-                    sqlCommand.Parameters.AddWithValue("@param10", adaptorOrderSale.isLocked == "Y" ? "Y" : "N");
-                    sqlCommand.Parameters.AddWithValue("@param11", serializeOrderSale(esdOrderSaleRecord));
-                    sqlCommand.Parameters.AddWithValue("@param12", adaptorOrderSale.adaptorOrderSaleID);
-
-                    rowsChanged = sqlCommand.ExecuteNonQuery();
-                    if (rowsChanged == 1)
-                    {
-                        dbResult linesResult = saveOrderSaleLines(sqlCommand, adaptorOrderSale.adaptorOrderSaleID, esdOrderSaleRecord);
-                        if (linesResult.result)
-                        {
-                            databaseTransaction.Commit();
-                            esdOrderSaleRecord.internalID = adaptorOrderSale.adaptorOrderSaleID.ToString();
-                            message = "Sales Order ID: " + adaptorOrderSale.adaptorOrderSaleID.ToString() + " has been successfully updated.";
-                            updateResult = true;
-                        }
-                        else
-                        {
-                            message = linesResult.message;
-                            databaseTransaction.Rollback();
-                        }
-                    }
-                    else
-                    {
-                        message = "The SQL query to update Sales Order ID: " + adaptorOrderSale.adaptorOrderSaleID.ToString() + " could not be executed due to the sales order unable to be correctly updated.";
-                        databaseTransaction.Rollback();
-                    }
-                }
-                catch (Exception ex)
-                {
-                    message = "The SQL query to update Sales Order ID: " + adaptorOrderSale.adaptorOrderSaleID.ToString() + " could not be executed. " + ex.Message;
-                    databaseTransaction.Rollback();
-                }
-                finally
-                {
-                    databaseConnection.Close();
-                }
-            }
-            catch (Exception ex)
-            {
-                message = "Connection could not be opened to the local connector database when updating Sales Order ID: " + adaptorOrderSale.adaptorOrderSaleID.ToString() + ". " + ex.Message;
-            }
-
-            return new dbResult(updateResult, null, rowsChanged, message);
+            return recordTable.updateRow(dataSourceFilePath, recordColumns, () => recordValues(adaptorOrderSale), adaptorOrderSale.adaptorOrderSaleID,
+                (sqlCommand, orderSaleID) => saveOrderSaleLines(sqlCommand, orderSaleID, esdOrderSaleRecord),
+                orderSaleID => esdOrderSaleRecord.internalID = orderSaleID.ToString());
         }
 
         /// <summary>
@@ -397,44 +253,49 @@ namespace ConnectorLibrary
         }
 
         /// <summary>
+        /// The values of the recordColumns of a sales order.
+        /// </summary>
+        private static object[] recordValues(AdaptorRecordOrderSale adaptorOrderSale)
+        {
+            EcommerceStandardsDocuments.ESDRecordOrderSale esdOrderSaleRecord = adaptorOrderSale.esdOrderSaleRecord;
+            return new object[] {
+                adaptorOrderSale.connectorAdaptorID,
+                AdaptorRecordTable.textOrEmpty(esdOrderSaleRecord.eCommerceSystemID),
+                AdaptorRecordTable.textOrEmpty(esdOrderSaleRecord.keySalesOrderID),
+                AdaptorRecordTable.textOrEmpty(esdOrderSaleRecord.salesOrderCode),
+                AdaptorRecordTable.textOrEmpty(esdOrderSaleRecord.keyCustomerAccountID),
+                AdaptorRecordTable.textOrEmpty(esdOrderSaleRecord.customerAccountCode),
+                AdaptorRecordTable.textOrEmpty(esdOrderSaleRecord.instructions),
+                AdaptorRecordTable.yesOrNo(esdOrderSaleRecord.isProductsDelivered),
+                AdaptorRecordTable.yesOrNo(adaptorOrderSale.imported),
+                AdaptorRecordTable.yesOrNo(adaptorOrderSale.isLocked),
+                serializeOrderSale(esdOrderSaleRecord)
+            };
+        }
+
+        /// <summary>
         /// Reads the sales order matching the WHERE condition (its values given as parameters), with its lines and their
         /// product deliveries, or null if none matches.
         /// </summary>
-        private static AdaptorRecordOrderSale readOrderSale(SQLiteConnection databaseConnection, string whereCondition, object[] whereValues)
+        private static AdaptorRecordOrderSale readOrderSale(SQLiteConnection databaseConnection, string whereCondition, params object[] whereValues)
         {
-            AdaptorRecordOrderSale adaptorOrderSale = null;
-            string orderSaleData = null;
-
-            SQLiteCommand sqlCommand = new SQLiteCommand(databaseConnection);
-            sqlCommand.CommandText = "SELECT AdaptorOrderSale_id, ConnectorAdaptor_id, Imported, IsLocked, OrderSaleData FROM adaptor_order_sale WHERE " + whereCondition + " ORDER BY AdaptorOrderSale_id LIMIT 1";
-            for (int i = 0; i < whereValues.Length; i++)
-            {
-                sqlCommand.Parameters.AddWithValue("@param" + (i + 1).ToString(), whereValues[i]);
-            }
-            using (SQLiteDataReader reader = sqlCommand.ExecuteReader())
-            {
-                if (reader.Read())
-                {
-                    adaptorOrderSale = new AdaptorRecordOrderSale();
-                    adaptorOrderSale.adaptorOrderSaleID = Convert.ToInt32(reader[0]);
-                    adaptorOrderSale.connectorAdaptorID = reader.IsDBNull(1) ? 0 : Convert.ToInt32(reader[1]);
-                    adaptorOrderSale.imported = reader[2].ToString() == "Y" ? "Y" : "N";
-                    adaptorOrderSale.isLocked = reader[3].ToString() == "Y" ? "Y" : "N";
-                    orderSaleData = reader.IsDBNull(4) ? "" : reader[4].ToString();
-                }
-            }
-            if (adaptorOrderSale == null)
+            AdaptorRecordRow row = recordTable.readRow(databaseConnection, whereCondition, whereValues);
+            if (row == null)
             {
                 return null;
             }
+            AdaptorRecordOrderSale adaptorOrderSale = new AdaptorRecordOrderSale();
+            adaptorOrderSale.adaptorOrderSaleID = row.id;
+            adaptorOrderSale.connectorAdaptorID = row.connectorAdaptorID;
+            adaptorOrderSale.imported = row.imported;
+            adaptorOrderSale.isLocked = row.isLocked;
 
-            EcommerceStandardsDocuments.ESDRecordOrderSale esdOrderSaleRecord = string.IsNullOrWhiteSpace(orderSaleData) ?
-                new EcommerceStandardsDocuments.ESDRecordOrderSale() : JObject.Parse(orderSaleData).ToObject<EcommerceStandardsDocuments.ESDRecordOrderSale>();
+            EcommerceStandardsDocuments.ESDRecordOrderSale esdOrderSaleRecord = AdaptorRecordTable.fromJSON<EcommerceStandardsDocuments.ESDRecordOrderSale>(row.data);
             esdOrderSaleRecord.internalID = adaptorOrderSale.adaptorOrderSaleID.ToString();
             esdOrderSaleRecord.lines = new List<EcommerceStandardsDocuments.ESDRecordOrderSaleLine>();
 
             Dictionary<string, EcommerceStandardsDocuments.ESDRecordOrderSaleLine> linesByID = new Dictionary<string, EcommerceStandardsDocuments.ESDRecordOrderSaleLine>();
-            sqlCommand.Parameters.Clear();
+            SQLiteCommand sqlCommand = new SQLiteCommand(databaseConnection);
             sqlCommand.CommandText = "SELECT AdaptorOrderSaleLine_id, OrderSaleLineData FROM adaptor_order_sale_line WHERE AdaptorOrderSale_id = ? ORDER BY LineOrder, AdaptorOrderSaleLine_id";
             sqlCommand.Parameters.AddWithValue("@param1", adaptorOrderSale.adaptorOrderSaleID);
             using (SQLiteDataReader reader = sqlCommand.ExecuteReader())
@@ -442,8 +303,7 @@ namespace ConnectorLibrary
                 while (reader.Read())
                 {
                     string lineData = reader.IsDBNull(1) ? "" : reader[1].ToString();
-                    EcommerceStandardsDocuments.ESDRecordOrderSaleLine line = string.IsNullOrWhiteSpace(lineData) ?
-                        new EcommerceStandardsDocuments.ESDRecordOrderSaleLine() : JObject.Parse(lineData).ToObject<EcommerceStandardsDocuments.ESDRecordOrderSaleLine>();
+                    EcommerceStandardsDocuments.ESDRecordOrderSaleLine line = AdaptorRecordTable.fromJSON<EcommerceStandardsDocuments.ESDRecordOrderSaleLine>(lineData);
                     line.internalID = reader[0].ToString();
                     line.productDeliveries = new List<EcommerceStandardsDocuments.ESDRecordOrderProductDelivery>();
                     esdOrderSaleRecord.lines.Add(line);
@@ -567,12 +427,7 @@ namespace ConnectorLibrary
                         sqlCommand.Parameters.Clear();
                         sqlCommand.CommandText = "UPDATE adaptor_order_sale_product_delivery SET DeliveryCode = ?, DeliveryDate = ?, DeliveryLineCode = ?, InvoiceCode = ?, InvoiceLineCode = ?, Quantity = ? " +
                             "WHERE AdaptorOrderSaleProductDelivery_id = ?";
-                        sqlCommand.Parameters.AddWithValue("@param1", textOrEmpty(productDelivery.deliveryCode));
-                        sqlCommand.Parameters.AddWithValue("@param2", productDelivery.deliveryDate);
-                        sqlCommand.Parameters.AddWithValue("@param3", textOrEmpty(productDelivery.deliveryLineCode));
-                        sqlCommand.Parameters.AddWithValue("@param4", textOrEmpty(productDelivery.invoiceCode));
-                        sqlCommand.Parameters.AddWithValue("@param5", textOrEmpty(productDelivery.invoiceLineCode));
-                        sqlCommand.Parameters.AddWithValue("@param6", productDelivery.quantity);
+                        addProductDeliveryParameters(sqlCommand, productDelivery);
                         sqlCommand.Parameters.AddWithValue("@param7", productDelivery.internalID);
                         if (sqlCommand.ExecuteNonQuery() != 1)
                         {
@@ -605,12 +460,7 @@ namespace ConnectorLibrary
             sqlCommand.CommandText = "INSERT INTO adaptor_order_sale_product_delivery (AdaptorOrderSaleLine_id, DeliveryCode, DeliveryDate, DeliveryLineCode, InvoiceCode, InvoiceLineCode, Quantity) " +
                 "SELECT ?, ?, ?, ?, ?, ?, ? WHERE EXISTS (SELECT 1 FROM adaptor_order_sale_line WHERE AdaptorOrderSaleLine_id = ?)";
             sqlCommand.Parameters.AddWithValue("@param1", adaptorOrderSaleLineID);
-            sqlCommand.Parameters.AddWithValue("@param2", textOrEmpty(productDelivery.deliveryCode));
-            sqlCommand.Parameters.AddWithValue("@param3", productDelivery.deliveryDate);
-            sqlCommand.Parameters.AddWithValue("@param4", textOrEmpty(productDelivery.deliveryLineCode));
-            sqlCommand.Parameters.AddWithValue("@param5", textOrEmpty(productDelivery.invoiceCode));
-            sqlCommand.Parameters.AddWithValue("@param6", textOrEmpty(productDelivery.invoiceLineCode));
-            sqlCommand.Parameters.AddWithValue("@param7", productDelivery.quantity);
+            addProductDeliveryParameters(sqlCommand, productDelivery);
             sqlCommand.Parameters.AddWithValue("@param8", adaptorOrderSaleLineID);
             if (sqlCommand.ExecuteNonQuery() != 1)
             {
@@ -620,6 +470,20 @@ namespace ConnectorLibrary
             sqlCommand.CommandText = "SELECT last_insert_rowid()";
             newID = sqlCommand.ExecuteScalar().ToString();
             return true;
+        }
+
+        /// <summary>
+        /// Adds the values of a product delivery's columns DeliveryCode, DeliveryDate, DeliveryLineCode, InvoiceCode, InvoiceLineCode
+        /// and Quantity to the command's parameters, in that order.
+        /// </summary>
+        private static void addProductDeliveryParameters(SQLiteCommand sqlCommand, EcommerceStandardsDocuments.ESDRecordOrderProductDelivery productDelivery)
+        {
+            object[] values = { AdaptorRecordTable.textOrEmpty(productDelivery.deliveryCode), productDelivery.deliveryDate, AdaptorRecordTable.textOrEmpty(productDelivery.deliveryLineCode),
+                AdaptorRecordTable.textOrEmpty(productDelivery.invoiceCode), AdaptorRecordTable.textOrEmpty(productDelivery.invoiceLineCode), productDelivery.quantity };
+            foreach (object value in values)
+            {
+                sqlCommand.Parameters.AddWithValue("@param" + (sqlCommand.Parameters.Count + 1).ToString(), value);
+            }
         }
 
         /// <summary>
@@ -640,11 +504,6 @@ namespace ConnectorLibrary
             JObject lineData = JObject.FromObject(line);
             lineData.Remove("productDeliveries");
             return lineData.ToString(Formatting.None);
-        }
-
-        private static string textOrEmpty(string text)
-        {
-            return text != null ? text : "";
         }
 
         #endregion

@@ -1,8 +1,3 @@
-using System;
-using System.Data.SQLite;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-
 namespace ConnectorLibrary
 {
     /// <summary>
@@ -40,6 +35,16 @@ namespace ConnectorLibrary
         /// </summary>
         public string isLocked { set; get; }
 
+        /// <summary>
+        /// The table adaptor_supplier_invoice that holds the supplier invoices.
+        /// </summary>
+        private static readonly AdaptorRecordTable recordTable = new AdaptorRecordTable("adaptor_supplier_invoice", "AdaptorSupplierInvoice_id", "SupplierInvoiceData", "supplier invoice", "Supplier Invoice");
+
+        /// <summary>
+        /// The columns of adaptor_supplier_invoice that a supplier invoice is saved to.
+        /// </summary>
+        private static readonly string[] recordColumns = { "ConnectorAdaptor_id", "KeySupplierInvoiceID", "SupplierInvoiceCode", "SupplierAccountCode", "Imported", "IsLocked", "SupplierInvoiceData" };
+
         #endregion
 
         #region Constructor
@@ -65,43 +70,22 @@ namespace ConnectorLibrary
         /// <returns>The supplier invoice, or null if it could not be found or read.</returns>
         public static AdaptorRecordSupplierInvoice getSupplierInvoiceFromDatabase(int adaptorSupplierInvoiceID, string dataSourceFilePath)
         {
-            AdaptorRecordSupplierInvoice adaptorRecord = null;
-            try
+            return AdaptorRecordTable.loadRecord(dataSourceFilePath, databaseConnection =>
             {
-                SQLiteConnection databaseConnection = new SQLiteConnection("Data Source=" + dataSourceFilePath);
-                databaseConnection.Open();
-                try
+                AdaptorRecordRow row = recordTable.readRow(databaseConnection, "AdaptorSupplierInvoice_id = ?", adaptorSupplierInvoiceID);
+                if (row == null)
                 {
-                    SQLiteCommand sqlCommand = new SQLiteCommand(databaseConnection);
-                    sqlCommand.CommandText = "SELECT AdaptorSupplierInvoice_id, ConnectorAdaptor_id, Imported, IsLocked, SupplierInvoiceData FROM adaptor_supplier_invoice WHERE AdaptorSupplierInvoice_id = ?";
-                    sqlCommand.Parameters.AddWithValue("@param1", adaptorSupplierInvoiceID);
-                    using (SQLiteDataReader reader = sqlCommand.ExecuteReader())
-                    {
-                        if (reader.Read())
-                        {
-                            adaptorRecord = new AdaptorRecordSupplierInvoice();
-                            adaptorRecord.adaptorSupplierInvoiceID = Convert.ToInt32(reader[0]);
-                            adaptorRecord.connectorAdaptorID = reader.IsDBNull(1) ? 0 : Convert.ToInt32(reader[1]);
-                            adaptorRecord.imported = reader[2].ToString() == "Y" ? "Y" : "N";
-                            adaptorRecord.isLocked = reader[3].ToString() == "Y" ? "Y" : "N";
-                            string recordData = reader.IsDBNull(4) ? "" : reader[4].ToString();
-                            EcommerceStandardsDocuments.ESDRecordSupplierInvoice esdRecord = string.IsNullOrWhiteSpace(recordData) ?
-                                new EcommerceStandardsDocuments.ESDRecordSupplierInvoice() : JObject.Parse(recordData).ToObject<EcommerceStandardsDocuments.ESDRecordSupplierInvoice>();
-                            esdRecord.internalID = adaptorRecord.adaptorSupplierInvoiceID.ToString();
-                            adaptorRecord.esdSupplierInvoiceRecord = esdRecord;
-                        }
-                    }
+                    return null;
                 }
-                finally
-                {
-                    databaseConnection.Close();
-                }
-            }
-            catch (Exception)
-            {
-                adaptorRecord = null;
-            }
-            return adaptorRecord;
+                AdaptorRecordSupplierInvoice adaptorRecord = new AdaptorRecordSupplierInvoice();
+                adaptorRecord.adaptorSupplierInvoiceID = row.id;
+                adaptorRecord.connectorAdaptorID = row.connectorAdaptorID;
+                adaptorRecord.imported = row.imported;
+                adaptorRecord.isLocked = row.isLocked;
+                adaptorRecord.esdSupplierInvoiceRecord = AdaptorRecordTable.fromJSON<EcommerceStandardsDocuments.ESDRecordSupplierInvoice>(row.data);
+                adaptorRecord.esdSupplierInvoiceRecord.internalID = row.id.ToString();
+                return adaptorRecord;
+            });
         }
 
         /// <summary>
@@ -113,70 +97,15 @@ namespace ConnectorLibrary
         /// <returns>Returns true if the supplier invoice was successfully saved.</returns>
         public static dbResult saveSupplierInvoiceToDatabase(AdaptorRecordSupplierInvoice adaptorRecord, string dataSourceFilePath)
         {
-            bool saveResult = false;
-            string message = "";
-            int rowsChanged = 0;
-
             if (adaptorRecord == null || adaptorRecord.esdSupplierInvoiceRecord == null)
             {
-                return new dbResult(false, null, 0, "The supplier invoice could not be saved to the local connector database since it holds no supplier invoice record.");
+                return recordTable.noRecordResult(true);
             }
-            EcommerceStandardsDocuments.ESDRecordSupplierInvoice esdRecord = adaptorRecord.esdSupplierInvoiceRecord;
-
-            try
+            return recordTable.insertRow(dataSourceFilePath, recordColumns, () => recordValues(adaptorRecord), null, newID =>
             {
-                SQLiteConnection databaseConnection = new SQLiteConnection("Data Source=" + dataSourceFilePath);
-                databaseConnection.Open();
-
-                SQLiteTransaction databaseTransaction = databaseConnection.BeginTransaction();
-                try
-                {
-                    SQLiteCommand sqlCommand = new SQLiteCommand(databaseConnection);
-                    sqlCommand.Transaction = databaseTransaction;
-                    sqlCommand.CommandText = "INSERT INTO adaptor_supplier_invoice (ConnectorAdaptor_id, KeySupplierInvoiceID, SupplierInvoiceCode, SupplierAccountCode, Imported, IsLocked, SupplierInvoiceData) VALUES(?, ?, ?, ?, ?, ?, ?)";
-                    sqlCommand.Parameters.AddWithValue("@param1", adaptorRecord.connectorAdaptorID);
-                    sqlCommand.Parameters.AddWithValue("@param2", textOrEmpty(esdRecord.keySupplierInvoiceID));
-                    sqlCommand.Parameters.AddWithValue("@param3", textOrEmpty(esdRecord.supplierInvoiceCode));
-                    sqlCommand.Parameters.AddWithValue("@param4", textOrEmpty(esdRecord.supplierAccountCode));
-                    sqlCommand.Parameters.AddWithValue("@param5", adaptorRecord.imported == "Y" ? "Y" : "N");
-                    sqlCommand.Parameters.AddWithValue("@param6", adaptorRecord.isLocked == "Y" ? "Y" : "N");
-                    sqlCommand.Parameters.AddWithValue("@param7", JObject.FromObject(esdRecord).ToString(Formatting.None));
-
-                    rowsChanged = sqlCommand.ExecuteNonQuery();
-                    if (rowsChanged == 1)
-                    {
-                        sqlCommand.Parameters.Clear();
-                        sqlCommand.CommandText = "SELECT last_insert_rowid()";
-                        int newID = Convert.ToInt32(sqlCommand.ExecuteScalar());
-                        databaseTransaction.Commit();
-
-                        adaptorRecord.adaptorSupplierInvoiceID = newID;
-                        esdRecord.internalID = newID.ToString();
-                        message = "New supplier invoice has been successfully inserted. Supplier Invoice ID: " + newID.ToString();
-                        saveResult = true;
-                    }
-                    else
-                    {
-                        message = "The SQL query could not be successfully executed due to the supplier invoice unable to be correctly inserted.";
-                        databaseTransaction.Rollback();
-                    }
-                }
-                catch (Exception ex)
-                {
-                    message = "The SQL query to insert a supplier invoice could not be successfully executed. " + ex.Message;
-                    databaseTransaction.Rollback();
-                }
-                finally
-                {
-                    databaseConnection.Close();
-                }
-            }
-            catch (Exception ex)
-            {
-                message = "Connection could not be opened to the local connector database when a supplier invoice was being inserted. " + ex.Message;
-            }
-
-            return new dbResult(saveResult, null, rowsChanged, message);
+                adaptorRecord.adaptorSupplierInvoiceID = newID;
+                adaptorRecord.esdSupplierInvoiceRecord.internalID = newID.ToString();
+            });
         }
 
         /// <summary>
@@ -187,71 +116,29 @@ namespace ConnectorLibrary
         /// <returns>Returns true if the supplier invoice was successfully updated.</returns>
         public static dbResult updateSupplierInvoiceToDatabase(AdaptorRecordSupplierInvoice adaptorRecord, string dataSourceFilePath)
         {
-            bool updateResult = false;
-            string message = "";
-            int rowsChanged = 0;
-
             if (adaptorRecord == null || adaptorRecord.esdSupplierInvoiceRecord == null)
             {
-                return new dbResult(false, null, 0, "The supplier invoice could not be updated in the local connector database since it holds no supplier invoice record.");
+                return recordTable.noRecordResult(false);
             }
-            EcommerceStandardsDocuments.ESDRecordSupplierInvoice esdRecord = adaptorRecord.esdSupplierInvoiceRecord;
-
-            try
-            {
-                SQLiteConnection databaseConnection = new SQLiteConnection("Data Source=" + dataSourceFilePath);
-                databaseConnection.Open();
-
-                SQLiteTransaction databaseTransaction = databaseConnection.BeginTransaction();
-                try
-                {
-                    SQLiteCommand sqlCommand = new SQLiteCommand(databaseConnection);
-                    sqlCommand.Transaction = databaseTransaction;
-                    sqlCommand.CommandText = "UPDATE adaptor_supplier_invoice SET ConnectorAdaptor_id = ?, KeySupplierInvoiceID = ?, SupplierInvoiceCode = ?, SupplierAccountCode = ?, Imported = ?, IsLocked = ?, SupplierInvoiceData = ? WHERE AdaptorSupplierInvoice_id = ?";
-                    sqlCommand.Parameters.AddWithValue("@param1", adaptorRecord.connectorAdaptorID);
-                    sqlCommand.Parameters.AddWithValue("@param2", textOrEmpty(esdRecord.keySupplierInvoiceID));
-                    sqlCommand.Parameters.AddWithValue("@param3", textOrEmpty(esdRecord.supplierInvoiceCode));
-                    sqlCommand.Parameters.AddWithValue("@param4", textOrEmpty(esdRecord.supplierAccountCode));
-                    sqlCommand.Parameters.AddWithValue("@param5", adaptorRecord.imported == "Y" ? "Y" : "N");
-                    sqlCommand.Parameters.AddWithValue("@param6", adaptorRecord.isLocked == "Y" ? "Y" : "N");
-                    sqlCommand.Parameters.AddWithValue("@param7", JObject.FromObject(esdRecord).ToString(Formatting.None));
-                    sqlCommand.Parameters.AddWithValue("@param8", adaptorRecord.adaptorSupplierInvoiceID);
-
-                    rowsChanged = sqlCommand.ExecuteNonQuery();
-                    if (rowsChanged == 1)
-                    {
-                        databaseTransaction.Commit();
-                        esdRecord.internalID = adaptorRecord.adaptorSupplierInvoiceID.ToString();
-                        message = "Supplier Invoice ID: " + adaptorRecord.adaptorSupplierInvoiceID.ToString() + " has been successfully updated.";
-                        updateResult = true;
-                    }
-                    else
-                    {
-                        message = "The SQL query to update Supplier Invoice ID: " + adaptorRecord.adaptorSupplierInvoiceID.ToString() + " could not be executed due to the supplier invoice unable to be correctly updated.";
-                        databaseTransaction.Rollback();
-                    }
-                }
-                catch (Exception ex)
-                {
-                    message = "The SQL query to update Supplier Invoice ID: " + adaptorRecord.adaptorSupplierInvoiceID.ToString() + " could not be executed. " + ex.Message;
-                    databaseTransaction.Rollback();
-                }
-                finally
-                {
-                    databaseConnection.Close();
-                }
-            }
-            catch (Exception ex)
-            {
-                message = "Connection could not be opened to the local connector database when updating Supplier Invoice ID: " + adaptorRecord.adaptorSupplierInvoiceID.ToString() + ". " + ex.Message;
-            }
-
-            return new dbResult(updateResult, null, rowsChanged, message);
+            return recordTable.updateRow(dataSourceFilePath, recordColumns, () => recordValues(adaptorRecord), adaptorRecord.adaptorSupplierInvoiceID, null,
+                rowID => adaptorRecord.esdSupplierInvoiceRecord.internalID = rowID.ToString());
         }
 
-        private static string textOrEmpty(string text)
+        /// <summary>
+        /// The values of the recordColumns of a supplier invoice.
+        /// </summary>
+        private static object[] recordValues(AdaptorRecordSupplierInvoice adaptorRecord)
         {
-            return text != null ? text : "";
+            EcommerceStandardsDocuments.ESDRecordSupplierInvoice esdRecord = adaptorRecord.esdSupplierInvoiceRecord;
+            return new object[] {
+                adaptorRecord.connectorAdaptorID,
+                AdaptorRecordTable.textOrEmpty(esdRecord.keySupplierInvoiceID),
+                AdaptorRecordTable.textOrEmpty(esdRecord.supplierInvoiceCode),
+                AdaptorRecordTable.textOrEmpty(esdRecord.supplierAccountCode),
+                AdaptorRecordTable.yesOrNo(adaptorRecord.imported),
+                AdaptorRecordTable.yesOrNo(adaptorRecord.isLocked),
+                AdaptorRecordTable.toJSON(esdRecord)
+            };
         }
 
         #endregion

@@ -298,67 +298,8 @@ namespace ConnectorLibrary
                     continue;
                 }
 
-                string key = record.keyCategoryTreeID.ToUpper();
-                // A key sent twice (possibly in a different letter case) is written once only.
-                if (categoryTreeUpdatedKeys.ContainsKey(key))
-                {
-                    continue;
-                }
-
-                int dataSetCategoryTreeID = 0;
-                categoryTreeKeys.TryGetValue(key, out dataSetCategoryTreeID);
-                if (dataSetCategoryTreeID == 0)
-                {
-                    sqlCreateCategoryTreeCommand.Parameters.AddWithValue("@param1", record.keyCategoryTreeID);
-                    if (sqlCreateCategoryTreeCommand.ExecuteNonQuery() == 1)
-                    {
-                        sqlCreateCategoryTreeCommand.Parameters.Clear();
-                        dataSetCategoryTreeID = Convert.ToInt32(sqlSelectNewRecordCommand.ExecuteScalar());
-                        categoryTreeKeys.Add(key, dataSetCategoryTreeID);
-                    }
-                    else
-                    {
-                        throw new Exception(string.Format(CONNECTOR_LOG_MESSAGE_ERROR_IMPORT, IMPORT_RECORD_CATEGORY_TREE_LABEL, recordCounter));
-                    }
-                }
-
-                int parameterNumber = 1;
-                foreach (ESDocumentDataSetRecordField recordField in updateCategoryTreeRecordFields)
-                {
-                    object value;
-                    switch (recordField.fieldName)
-                    {
-                        case "keyCategoryTreeID":
-                            value = record.keyCategoryTreeID;
-                            break;
-                        case "categoryTreeCode":
-                            value = record.categoryTreeCode != null ? record.categoryTreeCode : recordField.defaultValue;
-                            break;
-                        case "name":
-                            value = record.name != null ? record.name : recordField.defaultValue;
-                            break;
-                        case "description":
-                            value = record.description != null ? record.description : recordField.defaultValue;
-                            break;
-                        default:
-                            value = record.ordering;
-                            break;
-                    }
-                    sqlUpdateCategoryTreeCommand.Parameters.AddWithValue("@param" + parameterNumber.ToString(), value);
-                    parameterNumber++;
-                }
-                sqlUpdateCategoryTreeCommand.Parameters.AddWithValue("@param" + parameterNumber.ToString(), dataSetCategoryTreeID);
-
-                if (sqlUpdateCategoryTreeCommand.ExecuteNonQuery() > 0)
-                {
-                    sqlUpdateCategoryTreeCommand.Parameters.Clear();
-                    categoryTreeKeys.Remove(key);
-                    categoryTreeUpdatedKeys.Add(key, dataSetCategoryTreeID);
-                }
-                else
-                {
-                    throw new Exception(string.Format(CONNECTOR_LOG_MESSAGE_ERROR_UPDATE_UNKNOWN_RECORD_FIELD, IMPORT_RECORD_CATEGORY_TREE_LABEL, recordCounter, dataSetCategoryTreeID));
-                }
+                saveRecordRow(record.keyCategoryTreeID, categoryTreeKeys, categoryTreeUpdatedKeys, sqlCreateCategoryTreeCommand, sqlUpdateCategoryTreeCommand,
+                    updateCategoryTreeRecordFields, recordField => getCategoryTreeFieldValue(record, recordField), IMPORT_RECORD_CATEGORY_TREE_LABEL, recordCounter);
             }
         }
 
@@ -381,49 +322,93 @@ namespace ConnectorLibrary
                     continue;
                 }
 
-                string key = record.keyCategoryID.ToUpper();
-                if (categoryUpdatedKeys.ContainsKey(key))
+                if (saveRecordRow(record.keyCategoryID, categoryKeys, categoryUpdatedKeys, sqlCreateCategoryCommand, sqlUpdateCategoryCommand,
+                    updateCategoryRecordFields, recordField => getCategoryFieldValue(record, recordField), IMPORT_LABEL, recordCounter))
                 {
-                    continue;
+                    processProductCategoryRecords(record, recordCounter);
                 }
+            }
+        }
 
-                int dataSetCategoryID = 0;
-                categoryKeys.TryGetValue(key, out dataSetCategoryID);
-                if (dataSetCategoryID == 0)
-                {
-                    sqlCreateCategoryCommand.Parameters.AddWithValue("@param1", record.keyCategoryID);
-                    if (sqlCreateCategoryCommand.ExecuteNonQuery() == 1)
-                    {
-                        sqlCreateCategoryCommand.Parameters.Clear();
-                        dataSetCategoryID = Convert.ToInt32(sqlSelectNewRecordCommand.ExecuteScalar());
-                        categoryKeys.Add(key, dataSetCategoryID);
-                    }
-                    else
-                    {
-                        throw new Exception(string.Format(CONNECTOR_LOG_MESSAGE_ERROR_IMPORT, IMPORT_LABEL, recordCounter));
-                    }
-                }
+        /// <summary>
+        /// Writes a record of the document to the row of its key: the row is created when the key (regardless of letter
+        /// case) has none, then updated with the record's field values, and the key is moved to the updated keys.
+        /// </summary>
+        /// <param name="keyID">The record's key.</param>
+        /// <param name="keys">Upper-cased keys to row IDs of the rows not yet written in this document.</param>
+        /// <param name="updatedKeys">Upper-cased keys to row IDs of the rows written in this document.</param>
+        /// <param name="createCommand">Inserts a row for the key.</param>
+        /// <param name="updateCommand">Updates a row with the field values, then its row ID.</param>
+        /// <param name="updateRecordFields">The fields the update sets, in the order of its placeholders.</param>
+        /// <param name="getFieldValue">Gives the record's value of a field.</param>
+        /// <param name="recordsLabel">The label of the records, for errors.</param>
+        /// <param name="recordCounter">The number of the record in the document, for errors.</param>
+        /// <returns>True if the row was written; false if a record with the same key was already written, which is written once only.</returns>
+        private bool saveRecordRow(string keyID, Dictionary<string, int> keys, Dictionary<string, int> updatedKeys, SQLiteCommand createCommand, SQLiteCommand updateCommand,
+            List<ESDocumentDataSetRecordField> updateRecordFields, Func<ESDocumentDataSetRecordField, object> getFieldValue, string recordsLabel, int recordCounter)
+        {
+            string key = keyID.ToUpper();
+            // A key sent twice (possibly in a different letter case) is written once only.
+            if (updatedKeys.ContainsKey(key))
+            {
+                return false;
+            }
 
-                int parameterNumber = 1;
-                foreach (ESDocumentDataSetRecordField recordField in updateCategoryRecordFields)
+            int dataSetRecordID = 0;
+            keys.TryGetValue(key, out dataSetRecordID);
+            if (dataSetRecordID == 0)
+            {
+                createCommand.Parameters.AddWithValue("@param1", keyID);
+                if (createCommand.ExecuteNonQuery() == 1)
                 {
-                    sqlUpdateCategoryCommand.Parameters.AddWithValue("@param" + parameterNumber.ToString(), getCategoryFieldValue(record, recordField));
-                    parameterNumber++;
-                }
-                sqlUpdateCategoryCommand.Parameters.AddWithValue("@param" + parameterNumber.ToString(), dataSetCategoryID);
-
-                if (sqlUpdateCategoryCommand.ExecuteNonQuery() > 0)
-                {
-                    sqlUpdateCategoryCommand.Parameters.Clear();
-                    categoryKeys.Remove(key);
-                    categoryUpdatedKeys.Add(key, dataSetCategoryID);
+                    createCommand.Parameters.Clear();
+                    dataSetRecordID = Convert.ToInt32(sqlSelectNewRecordCommand.ExecuteScalar());
+                    keys.Add(key, dataSetRecordID);
                 }
                 else
                 {
-                    throw new Exception(string.Format(CONNECTOR_LOG_MESSAGE_ERROR_UPDATE_UNKNOWN_RECORD_FIELD, IMPORT_LABEL, recordCounter, dataSetCategoryID));
+                    throw new Exception(string.Format(CONNECTOR_LOG_MESSAGE_ERROR_IMPORT, recordsLabel, recordCounter));
                 }
+            }
 
-                processProductCategoryRecords(record, recordCounter);
+            int parameterNumber = 1;
+            foreach (ESDocumentDataSetRecordField recordField in updateRecordFields)
+            {
+                updateCommand.Parameters.AddWithValue("@param" + parameterNumber.ToString(), getFieldValue(recordField));
+                parameterNumber++;
+            }
+            updateCommand.Parameters.AddWithValue("@param" + parameterNumber.ToString(), dataSetRecordID);
+
+            if (updateCommand.ExecuteNonQuery() > 0)
+            {
+                updateCommand.Parameters.Clear();
+                keys.Remove(key);
+                updatedKeys.Add(key, dataSetRecordID);
+            }
+            else
+            {
+                throw new Exception(string.Format(CONNECTOR_LOG_MESSAGE_ERROR_UPDATE_UNKNOWN_RECORD_FIELD, recordsLabel, recordCounter, dataSetRecordID));
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Gives the value of a category tree record's field, or the field's default value when the record holds none.
+        /// </summary>
+        private static object getCategoryTreeFieldValue(ESDRecordCategoryTree record, ESDocumentDataSetRecordField recordField)
+        {
+            switch (recordField.fieldName)
+            {
+                case "keyCategoryTreeID":
+                    return record.keyCategoryTreeID;
+                case "categoryTreeCode":
+                    return record.categoryTreeCode != null ? record.categoryTreeCode : recordField.defaultValue;
+                case "name":
+                    return record.name != null ? record.name : recordField.defaultValue;
+                case "description":
+                    return record.description != null ? record.description : recordField.defaultValue;
+                default:
+                    return record.ordering;
             }
         }
 

@@ -64,30 +64,18 @@ namespace ConnectorLibrary
         /// </summary>
         public static dbResult executeQuery(string sqlQuery, string databaseFile, Dictionary<string, object> parameters = null)
         {
-            dbResult queryResult = new dbResult();
-            try
+            dbResult queryResult = executeCommand(sqlQuery, databaseFile, parameters, (command, result) =>
             {
-                using (SQLiteConnection connection = new SQLiteConnection(getConnectionString(databaseFile)))
+                using (SQLiteDataAdapter dataAdapter = new SQLiteDataAdapter(command))
                 {
-                    connection.Open();
-                    using (SQLiteCommand command = new SQLiteCommand(sqlQuery, connection))
-                    {
-                        setParameters(command, parameters);
-                        using (SQLiteDataAdapter dataAdapter = new SQLiteDataAdapter(command))
-                        {
-                            DataTable resultSet = new DataTable();
-                            dataAdapter.Fill(resultSet);
-                            queryResult.resultSet = resultSet;
-                            queryResult.result = true;
-                        }
-                    }
+                    DataTable resultSet = new DataTable();
+                    dataAdapter.Fill(resultSet);
+                    result.resultSet = resultSet;
                 }
-            }
-            catch (Exception e)
+            });
+            if (!queryResult.result)
             {
-                queryResult.result = false;
                 queryResult.resultSet = new DataTable();
-                queryResult.message = e.Message;
             }
             return queryResult;
         }
@@ -98,6 +86,15 @@ namespace ConnectorLibrary
         /// </summary>
         public static dbResult executeNonQuery(string sqlQuery, string databaseFile, Dictionary<string, object> parameters = null)
         {
+            return executeCommand(sqlQuery, databaseFile, parameters, (command, result) => result.rowsAffected = command.ExecuteNonQuery());
+        }
+
+        /// <summary>
+        /// Opens the given database file, binds the parameters to the statement and runs it, putting what it gives into the
+        /// result. On an error the result is false with the error's message.
+        /// </summary>
+        private static dbResult executeCommand(string sqlQuery, string databaseFile, Dictionary<string, object> parameters, Action<SQLiteCommand, dbResult> runCommand)
+        {
             dbResult queryResult = new dbResult();
             try
             {
@@ -107,7 +104,7 @@ namespace ConnectorLibrary
                     using (SQLiteCommand command = new SQLiteCommand(sqlQuery, connection))
                     {
                         setParameters(command, parameters);
-                        queryResult.rowsAffected = command.ExecuteNonQuery();
+                        runCommand(command, queryResult);
                         queryResult.result = true;
                     }
                 }
