@@ -639,7 +639,7 @@ namespace AdaptorGeneric1
                     OdbcDataReader reader = cmd.ExecuteReader();
                     while (reader.Read())
                     {
-                    	getESDContactRecord(dataExport, reader, 47, ref dataRecords);
+                    	getESDContactRecord(dataExport, reader, 49, ref dataRecords);
                     }
 
                     // Added only after all rows were read, together with dataReturned, so a failed

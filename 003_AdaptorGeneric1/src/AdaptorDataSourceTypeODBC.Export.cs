@@ -151,7 +151,7 @@ namespace AdaptorGeneric1
                     OdbcDataReader rs = cmd.ExecuteReader();
                     while (rs.Read())
                     {
-                        getESDContactRecord(dataExport, rs, 47, ref recordList);
+                        getESDContactRecord(dataExport, rs, 48, ref recordList);
                     }
                     configs.Add("dataFields", generateColumnList(dataExport.exportFieldMap));
                     success = true;

@@ -44,7 +44,7 @@ namespace AdaptorGeneric1
 
                     while (sqlDataReader.Read())
                     {
-                        getESDContactRecord(dataExport, sqlDataReader, 47, ref esdRecordLocationContacts);
+                        getESDContactRecord(dataExport, sqlDataReader, 49, ref esdRecordLocationContacts);
                     }
                     //store the column order as configs
                     configValues.Add("dataFields", generateColumnList(dataExport.exportFieldMap));

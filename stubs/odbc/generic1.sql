@@ -14,4 +14,5 @@ CREATE TABLE purchase_order (purchase_order_id INTEGER PRIMARY KEY AUTOINCREMENT
 CREATE TABLE purchase_order_line (purchase_order_line_id INTEGER PRIMARY KEY AUTOINCREMENT, purchase_order_id INTEGER NOT NULL, product_code TEXT NOT NULL DEFAULT '', quantity NUMERIC NOT NULL DEFAULT 0);
 CREATE TABLE customer_payment (customer_payment_id INTEGER PRIMARY KEY AUTOINCREMENT, payment_code TEXT NOT NULL DEFAULT '', customer_code TEXT NOT NULL DEFAULT '', amount NUMERIC NOT NULL DEFAULT 0, receipt TEXT NOT NULL DEFAULT '');
 CREATE TABLE supplier_invoice (supplier_invoice_id INTEGER PRIMARY KEY AUTOINCREMENT, invoice_code TEXT NOT NULL DEFAULT '', supplier_code TEXT NOT NULL DEFAULT '', total_inc_tax NUMERIC NOT NULL DEFAULT 0);
+CREATE TABLE contact (contact_id TEXT PRIMARY KEY, owner_id TEXT NOT NULL DEFAULT '', name TEXT NOT NULL DEFAULT '');
 CREATE TABLE supplier_invoice_line (supplier_invoice_line_id INTEGER PRIMARY KEY AUTOINCREMENT, supplier_invoice_id INTEGER NOT NULL, product_code TEXT NOT NULL DEFAULT '', quantity NUMERIC NOT NULL DEFAULT 0);

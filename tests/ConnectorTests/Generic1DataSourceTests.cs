@@ -79,6 +79,16 @@ namespace ConnectorTests
         }
 
         [Fact]
+        public void LocationAndSupplierContacts_AreContactsOfTheirOwner()
+        {
+            foreach (string key in new[] { "g1ds-sqlite", "g1ds-odbc" })
+            {
+                Assert.Equal(new[] { "K1:MAIN:Sam Store" }, dataRecords(key, "getLocationContacts?key=x").Select(r => r["keyContactID"] + ":" + r["keyLocationID"] + ":" + r["name1"]));
+            }
+            Assert.Equal(new[] { "K2:S100" }, dataRecords("g1ds-odbc", "getSupplierAccountContacts?key=x").Select(r => r["keyContactID"] + ":" + r["keySupplierAccountID"]));
+        }
+
+        [Fact]
         public void ODBC_ImportPurchaseOrder_InsertsOrderAndItsLines()
         {
             post("g1ds-odbc", "importPurchaseOrders?adaptorKey=&adaptorPassword=", "order_purchase.json");

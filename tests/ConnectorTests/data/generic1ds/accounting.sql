@@ -9,3 +9,4 @@ INSERT INTO product_price (product_id, price_level_id, price) VALUES ('P1', '1',
 INSERT INTO customer (customer_id, customer_code, org_name, email, price_level_id, balance) VALUES
     ('C100', 'C100', 'Acme Pty Ltd', 'accounts@acme.example', '2', 500), ('C200', 'C200', 'Overdue Co', '', '1', 1300);
 INSERT INTO category (category_id, category_code, name, parent_id) VALUES ('TOOLS', 'TOOLS', 'Tools', ''), ('PARTS', 'PARTS', 'Parts', 'TOOLS');
+INSERT INTO contact (contact_id, owner_id, name) VALUES ('K1', 'MAIN', 'Sam Store'), ('K2', 'S100', 'Kim Supplier');

@@ -6,4 +6,5 @@ SELECT ConnectorAdaptor_id, 'Y' FROM connector_adaptor WHERE ConnectorKey = '{ke
 INSERT INTO adaptor_route_data_mapping (ConnectorAdaptor_id, DataMapping_id, RoutingMethod)
 SELECT a.ConnectorAdaptor_id, d.DataMapping_id, 'NO ROUTING' FROM connector_adaptor a, data_mapping d
 WHERE a.ConnectorKey = '{key}' AND d.DataMappingName IN ('inventory', 'taxcode', 'pricelevel', 'productpricing', 'useraccount',
-    'productstock', 'category', 'importordersale', 'importorderpurchase', 'importcustomeraccountpayment', 'importsupplierinvoice');
+    'productstock', 'category', 'importordersale', 'importorderpurchase', 'importcustomeraccountpayment', 'importsupplierinvoice',
+    'exportlocationcontact', 'exportsupplieraccountcontact');

@@ -5,6 +5,8 @@
 CREATE TEMP TABLE g1_mapping (DataMappingName TEXT, DataMappingType TEXT, SourceTable TEXT, SourceCondition TEXT);
 CREATE TEMP TABLE g1_field (DataMappingName TEXT, DestinationField TEXT, SourceField TEXT);
 INSERT INTO g1_mapping VALUES
+    ('exportlocationcontact', 'EXPORT', 'contact', 'contact_id = ''K1'''),
+    ('exportsupplieraccountcontact', 'EXPORT', 'contact', 'contact_id = ''K2'''),
     ('products', 'EXPORT', 'product', 'active = ''Y'' ORDER BY product_id'),
     ('taxcode', 'EXPORT', 'taxcode', ''),
     ('pricelevel', 'EXPORT', 'price_level', ''),
@@ -21,6 +23,8 @@ INSERT INTO g1_mapping VALUES
     ('importsupplierinvoice', 'IMPORT', 'supplier_invoice', 'SELECT last_insert_rowid()'),
     ('importsupplierinvoiceline', 'IMPORT', 'supplier_invoice_line', '');
 INSERT INTO g1_field VALUES
+    ('exportlocationcontact', 'keyContactID', 'contact_id'), ('exportlocationcontact', 'keyLocationID', 'owner_id'), ('exportlocationcontact', 'name1', 'name'),
+    ('exportsupplieraccountcontact', 'keyContactID', 'contact_id'), ('exportsupplieraccountcontact', 'keySupplierAccountID', 'owner_id'), ('exportsupplieraccountcontact', 'name1', 'name'),
     ('products', 'keyProductID', 'product_id'), ('products', 'productCode', 'product_code'), ('products', 'name', 'name'),
     ('products', 'barcode', 'barcode'), ('products', 'keyTaxcodeID', 'tax_code'),
     ('taxcode', 'keyTaxcodeID', 'taxcode'), ('taxcode', 'taxcode', 'taxcode'), ('taxcode', 'description', 'description'),
