@@ -63,8 +63,8 @@ namespace ConnectorHost
             {
                 return false;
             }
-            ConnectorHostConfig.reloadAdaptors();
-            ConnectorHostConfig.reloadScheduleDataExports();
+            bool adaptorsLoaded = ConnectorHostConfig.reloadAdaptors();
+            bool schedulerLoaded = ConnectorHostConfig.reloadScheduleDataExports();
 
             string networkHost = ConnectorHostConfig.connectorProperties["NetworkHost"];
             int networkPort = Convert.ToInt32(ConnectorHostConfig.connectorProperties["NetworkPort"]);
@@ -77,7 +77,8 @@ namespace ConnectorHost
             internalHost.AddServiceEndpoint(typeof(IConnectorService), getInternalServiceBinding(), getInternalServiceAddress());
             internalHost.Open();
 
-            MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Connector host started", "Web service: " + restHost.BaseAddresses[0] + ", internal service: " + getInternalServiceAddress(), MessageLogEvent.INFO);
+            MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Connector host started", "Adaptors loaded: " + (adaptorsLoaded ? "yes" : "no") + ", scheduled exports loaded: " + (schedulerLoaded ? "yes" : "no")
+                + ". Web service: " + restHost.BaseAddresses[0] + ", internal service: " + getInternalServiceAddress(), MessageLogEvent.INFO);
             return true;
         }
 

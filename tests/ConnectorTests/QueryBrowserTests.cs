@@ -10,8 +10,9 @@ using Xunit;
 namespace ConnectorTests
 {
     /// <summary>
-    /// The JSON/XML/CSV query browser (QueryBrowserJSONXML), opened as the settings windows' Test Query buttons open it,
-    /// reading data/querybrowser/products.json through its File data location and Run Query button.
+    /// The query browsers as the settings windows' Test Query buttons open them: QueryBrowserJSONXML reading
+    /// data/querybrowser/products.json through its File data location and Run Query button, and QueryBrowserSQLiteDB
+    /// running a data mapping's query on an SQLite file.
     /// </summary>
     public class QueryBrowserTests
     {
@@ -51,6 +52,48 @@ namespace ConnectorTests
             Assert.True(thread.Join(60000));
             Assert.Null(failure);
             Assert.Equal(new[] { "WIDGET-01|Blue Widget|" + 12.5m, "WIDGET-02|Red Widget|" + 14.75m, "GADGET-01|Small Gadget|" + 3m }, rows);
+        }
+
+        [Fact]
+        public void SQLiteQueryBrowser_ShowsTheRowsOfTheQueryOrItsError()
+        {
+            string database = Path.Combine(TestHost.Folder, "querybrowser.db");
+            using (System.Data.SQLite.SQLiteConnection connection = new System.Data.SQLite.SQLiteConnection("Data Source=" + database))
+            {
+                connection.Open();
+                new System.Data.SQLite.SQLiteCommand("CREATE TABLE product (code TEXT, name TEXT); INSERT INTO product VALUES ('P1', 'Widget'), ('P2', 'Gadget');", connection).ExecuteNonQuery();
+            }
+            List<string> rows = null;
+            string error = null;
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    using (QueryBrowserSQLiteDB form = new QueryBrowserSQLiteDB(database, "SELECT code, name FROM product ORDER BY code"))
+                    {
+                        form.Show();
+                        rows = form.Controls.OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells[0].Value + "|" + r.Cells[1].Value).ToList();
+                        form.Close();
+                    }
+                    using (QueryBrowserSQLiteDB form = new QueryBrowserSQLiteDB(database, "SELECT missing FROM product"))
+                    {
+                        form.Show();
+                        error = string.Join(" ", form.Controls.OfType<Label>().Select(l => l.Text));
+                        form.Close();
+                    }
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Assert.True(thread.Join(60000));
+            Assert.Null(failure);
+            Assert.Equal(new[] { "P1|Widget", "P2|Gadget" }, rows);
+            Assert.Contains("no such column: missing", error);
         }
     }
 }
