@@ -5,11 +5,11 @@
 
 INSERT OR IGNORE INTO adaptor_routine_type (AdaptorRoutineType_id, ConnectorType_id, RoutineTypeLabel, RoutineTypeDescription) VALUES
 (5, 8, 'HTTP GET Request', 'Sends an HTTP GET request and checks the response code and body. Data fields: request headers (source field: header name, destination field: value).'),
-(6, 8, 'SQUIZZ.com Customer Invoice Export', 'Matches imported sales orders of a customer account to invoices and sends them to the customer organisation on SQUIZZ.com.'),
+(6, 8, 'Platform Customer Invoice Export', 'Matches imported sales orders of a customer account to invoices and sends them to the customer organisation on the platform.'),
 (7, 8, 'Sales Order Import', 'Imports the sales orders waiting in the Connector into the accounting system.'),
 (8, 8, 'Data Set Missing Data Report', 'Writes a CSV report of the products of a data set that miss data in the chosen fields (data fields: source field, destination label) and e-mails it.'),
 (9, 8, 'Run Batch Script', 'Runs a script file. Data fields: arguments (source field).'),
-(10, 8, 'SQUIZZ.com SmartFreight Customer Delivery Notice Export', 'Sends the freight consignments of the invoices of imported sales orders as delivery notices to the customer organisation on SQUIZZ.com.'),
+(10, 8, 'Platform SmartFreight Customer Delivery Notice Export', 'Sends the freight consignments of the invoices of imported sales orders as delivery notices to the customer organisation on the platform.'),
 (11, 8, 'SYSAVIK Platform Emedia Email Send Out', 'Triggers the send out of a marketing Emedia e-mail in the SYSAVIK platform.');
 
 INSERT INTO adaptor_routine_type_property (AdaptorRoutineType_id, PropertyName, PropertyLabel, PropertyValue, PropertyDescription, ValueValidationRegex, IsEditable)
@@ -23,7 +23,7 @@ SELECT t.* FROM (
     UNION ALL SELECT 6, 'invoiceSendingTimeoutSeconds', 'Invoice Sending Timeout Seconds', '60', '', '', 'Y'
     UNION ALL SELECT 6, 'instructionsPrefixMatcher', 'Order Instructions Prefix', '', 'Only orders whose instructions start with this text (empty: all)', '', 'Y'
     UNION ALL SELECT 6, 'keyCustomerAccountID', 'Key Customer Account ID', '', 'The customer account whose orders are invoiced', '', 'Y'
-    UNION ALL SELECT 6, 'squizzCustomerOrgID', 'SQUIZZ.com Customer Organisation ID', '', '', '', 'Y'
+    UNION ALL SELECT 6, 'squizzCustomerOrgID', 'Platform Customer Organisation ID', '', '', '', 'Y'
     UNION ALL SELECT 6, 'supplierAccountCode', 'Supplier Account Code', '', 'Our account code in the customer organisation', '', 'Y'
     UNION ALL SELECT 6, 'sendEmailNotifcation', 'Send Email Notification', 'false', 'true or false', '', 'Y'
     UNION ALL SELECT 6, 'notificationEmailAddress', 'Notification Email Address', '', '', '', 'Y'
@@ -53,7 +53,7 @@ SELECT t.* FROM (
     UNION ALL SELECT 10, 'deliveryNoticeSendingTimeoutSeconds', 'Delivery Notice Sending Timeout Seconds', '60', '', '', 'Y'
     UNION ALL SELECT 10, 'instructionsPrefixMatcher', 'Order Instructions Prefix', '', 'Only orders whose instructions start with this text (empty: all)', '', 'Y'
     UNION ALL SELECT 10, 'keyCustomerAccountID', 'Key Customer Account ID', '', 'The customer account whose orders are checked for deliveries', '', 'Y'
-    UNION ALL SELECT 10, 'squizzCustomerOrgID', 'SQUIZZ.com Customer Organisation ID', '', '', '', 'Y'
+    UNION ALL SELECT 10, 'squizzCustomerOrgID', 'Platform Customer Organisation ID', '', '', '', 'Y'
     UNION ALL SELECT 10, 'supplierAccountCode', 'Supplier Account Code', '', 'Our account code in the customer organisation', '', 'Y'
     UNION ALL SELECT 10, 'sendEmailNotifcation', 'Send Email Notification', 'false', 'true or false', '', 'Y'
     UNION ALL SELECT 10, 'notificationEmailAddress', 'Notification Email Address', '', '', '', 'Y'

@@ -11,7 +11,7 @@ namespace AdaptorGeneric1
     /// <summary>
     /// Routine that finds the freight consignments (SmartFreight consignment, carrier and tracking codes) of the
     /// accounting invoices of stored sales orders, and sends each new consignment as a delivery notice to the customer
-    /// organisation on SQUIZZ.com. Each consignment sent is recorded against the order lines it carries as product
+    /// organisation on the platform. Each consignment sent is recorded against the order lines it carries as product
     /// deliveries (adaptor_order_sale_product_delivery, DeliveryCode = consignment code), so it is sent once; an order
     /// whose product lines are fully delivered is marked IsProductsDelivered = 'Y' and not looked at again.
     /// </summary>
@@ -20,7 +20,7 @@ namespace AdaptorGeneric1
         public const int ROUTINE_TYPE_ID_SQUIZZ_SMART_FREIGHT_CUSTOMER_DELIVERY_NOTICE_EXPORT = 10;
 
         /// <summary>
-        /// Attempts to export out the freight consignments of sales orders as delivery notices to a connected SQUIZZ.com
+        /// Attempts to export out the freight consignments of sales orders as delivery notices to a connected the platform
         /// customer organisation.
         /// </summary>
         /// <param name="routine">Routine to be run.</param>
@@ -30,7 +30,7 @@ namespace AdaptorGeneric1
         {
             // The result becomes success only when every order found could be checked and its new consignments sent.
             WebResult result = new WebResult(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to export any delivery notices");
-            const string ERROR_MESSAGE_BASE = "Error occurred when exporting a delivery notice to a customer using SQUIZZ.com.";
+            const string ERROR_MESSAGE_BASE = "Error occurred when exporting a delivery notice to a customer using the platform.";
 
             bool bFoundOrders = false;
             bool bRoutineComplete = true;
@@ -43,7 +43,7 @@ namespace AdaptorGeneric1
 
             APIv1OrgSession api = null;
 
-            MessageLogEvent.addMessage(adaptor.CONNECTOR_INTERNAL_NAME, "Attempting to export out customer delivery notices to SQUIZZ.com", "Adaptor: " + adaptor.adaptorName, MessageLogEvent.DEBUG);
+            MessageLogEvent.addMessage(adaptor.CONNECTOR_INTERNAL_NAME, "Attempting to export out customer delivery notices to the platform", "Adaptor: " + adaptor.adaptorName, MessageLogEvent.DEBUG);
 
             // Properties are in seconds; the session and send timeouts are passed in milliseconds.
             int squizzAPISessionCreationTimeout = Convert.ToInt32(routine.routineProperties["squizzAPISessionCreationTimeoutSeconds"].propertyValue) * 1000;
@@ -161,8 +161,8 @@ namespace AdaptorGeneric1
                                 {
                                     if (!adaptor.ecommerceSystems.ContainsKey(EcommerceSystem.ECOMMERCE_SYSTEM_ID_SQUIZZ))
                                     {
-                                        result.message = ERROR_MESSAGE_BASE + " The adaptor has no SQUIZZ.com settings.";
-                                        routineMessage += " Unable to send delivery notices since the adaptor has no SQUIZZ.com settings.";
+                                        result.message = ERROR_MESSAGE_BASE + " The adaptor has no platform settings.";
+                                        routineMessage += " Unable to send delivery notices since the adaptor has no platform settings.";
                                         bOrderProcessed = false;
                                         break;
                                     }
@@ -172,21 +172,21 @@ namespace AdaptorGeneric1
                                     if (sessionResult.result.ToUpper() != APIv1OrgSession.RESULT_SUCCESS)
                                     {
                                         api = null;
-                                        result.message = ERROR_MESSAGE_BASE + " Failed to login and create a session in the SQUIZZ.com organisation API. Error: " + sessionResult.result_message + " Error Code: " + sessionResult.result_code;
-                                        routineMessage += " Unable to send delivery notices to SQUIZZ.com API since a session could not be created. Error: " + sessionResult.result_message + " Error Code: " + sessionResult.result_code;
-                                        MessageLogEvent.addMessage(adaptor.CONNECTOR_INTERNAL_NAME, ERROR_MESSAGE_BASE, "Unable to create a SQUIZZ.com API session. Error: " + sessionResult.result_message + " Error Code: " + sessionResult.result_code, MessageLogEvent.ERROR);
+                                        result.message = ERROR_MESSAGE_BASE + " Failed to login and create a session in the platform organisation API. Error: " + sessionResult.result_message + " Error Code: " + sessionResult.result_code;
+                                        routineMessage += " Unable to send delivery notices to platform API since a session could not be created. Error: " + sessionResult.result_message + " Error Code: " + sessionResult.result_code;
+                                        MessageLogEvent.addMessage(adaptor.CONNECTOR_INTERNAL_NAME, ERROR_MESSAGE_BASE, "Unable to create a platform API session. Error: " + sessionResult.result_message + " Error Code: " + sessionResult.result_code, MessageLogEvent.ERROR);
                                         bOrderProcessed = false;
                                         break;
                                     }
                                 }
 
-                                // --- Send the delivery notice record to SQUIZZ.com --- //
+                                // --- Send the delivery notice record to the platform --- //
                                 ESDocumentCustomerDeliveryNotice esdDocDeliveryNotice = new ESDocumentCustomerDeliveryNotice(1, "", new ESDRecordCustomerDeliveryNotice[] { deliveryNotice }, new Dictionary<string, string>());
                                 APIv1EndpointResponse response = APIv1EndpointOrgSendCustomerDeliveryNoticeToCustomer.call(api, deliveryNoticeSendingTimeout, squizzCustomerOrgID, supplierAccountCode, esdDocDeliveryNotice);
                                 if (response.result.ToUpper() != APIv1OrgSession.RESULT_SUCCESS)
                                 {
-                                    result.message = ERROR_MESSAGE_BASE + " Delivery notice failed to send to SQUIZZ.com. Reason: " + response.result_message + " Error Code: " + response.result_code + " Consignment: " + invoice.freightCarrierConsignCode + " Sales Order: " + salesOrderCode;
-                                    routineMessage += " The delivery notice failed to send to SQUIZZ.com. Reason: " + response.result_message + " Error Code: " + response.result_code + " Consignment: " + invoice.freightCarrierConsignCode;
+                                    result.message = ERROR_MESSAGE_BASE + " Delivery notice failed to send to the platform. Reason: " + response.result_message + " Error Code: " + response.result_code + " Consignment: " + invoice.freightCarrierConsignCode + " Sales Order: " + salesOrderCode;
+                                    routineMessage += " The delivery notice failed to send to the platform. Reason: " + response.result_message + " Error Code: " + response.result_code + " Consignment: " + invoice.freightCarrierConsignCode;
                                     MessageLogEvent.addMessage(adaptor.CONNECTOR_INTERNAL_NAME, ERROR_MESSAGE_BASE, "Delivery notice failed to send. Reason: " + response.result_message + " Error Code: " + response.result_code + " Consignment: " + invoice.freightCarrierConsignCode, MessageLogEvent.ERROR);
                                     bOrderProcessed = false;
                                     break;
@@ -195,7 +195,7 @@ namespace AdaptorGeneric1
                                 totalNoticesSent++;
                                 sentConsignments.Add(invoice.freightCarrierConsignCode.ToUpper());
                                 consignmentCodes += (consignmentCodes.Length > 0 ? ", " : "") + invoice.freightCarrierConsignCode;
-                                MessageLogEvent.addMessage(adaptor.CONNECTOR_INTERNAL_NAME, "Delivery notice has been successfully sent to the customer organisation through SQUIZZ.com. Consignment: " + invoice.freightCarrierConsignCode + " Sales Order: " + salesOrderCode, "Adaptor: " + adaptor.adaptorName, MessageLogEvent.INFO);
+                                MessageLogEvent.addMessage(adaptor.CONNECTOR_INTERNAL_NAME, "Delivery notice has been successfully sent to the customer organisation through the platform. Consignment: " + invoice.freightCarrierConsignCode + " Sales Order: " + salesOrderCode, "Adaptor: " + adaptor.adaptorName, MessageLogEvent.INFO);
 
                                 // --- Record the consignment against the order lines so that it is not sent again --- //
                                 dbResult deliveriesResult = AdaptorRecordOrderSale.insertWebOrderProductDeliveriesToDatabase(lineProductDeliveries, ConnectorHostConfig.localDataSourceLocation);
@@ -212,7 +212,7 @@ namespace AdaptorGeneric1
                                 }
                                 else
                                 {
-                                    result.message = "A delivery notice has been sent to the customer organisation in SQUIZZ.com, however the consignment could not be recorded against its sales order in the Connector. Consignment: " + invoice.freightCarrierConsignCode + " Adaptor Sales Order ID: " + intAdaptorOrderSaleID;
+                                    result.message = "A delivery notice has been sent to the customer organisation in the platform, however the consignment could not be recorded against its sales order in the Connector. Consignment: " + invoice.freightCarrierConsignCode + " Adaptor Sales Order ID: " + intAdaptorOrderSaleID;
                                     routineMessage += " The delivery notice was sent, however the consignment could not be recorded against the sales order, so it may be sent again. Error: " + deliveriesResult.message;
                                     MessageLogEvent.addMessage(adaptor.CONNECTOR_INTERNAL_NAME, "A delivery notice was sent but could not be recorded against its sales order.", "Consignment: " + invoice.freightCarrierConsignCode + " Adaptor Sales Order ID: " + intAdaptorOrderSaleID + " Error: " + deliveriesResult.message, MessageLogEvent.ERROR);
                                     bRoutineComplete = false;

@@ -6,7 +6,7 @@ using Squizz.Platform.API.v1.endpoint;
 namespace ConnectorLibrary
 {
     /// <summary>
-    /// The SQUIZZ.com platform as an ecommerce system: exported documents are sent to the platform's API over HTTP, at the
+    /// The platform as an ecommerce system: exported documents are sent to the platform's API over HTTP, at the
     /// address set against the adaptor, within a session of the adaptor's organisation.
     /// </summary>
     public class EcommerceSystemSquizz : EcommerceSystem
@@ -82,7 +82,7 @@ namespace ConnectorLibrary
             }
 
             apiOrgSession = null;
-            return new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to create a session with the SQUIZZ.com API. Please check the adaptor's SQUIZZ.com settings. Error: " + sessionResult.result_message + " Error Code: " + sessionResult.result_code);
+            return new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to create a session with the platform API. Please check the adaptor's platform settings. Error: " + sessionResult.result_message + " Error Code: " + sessionResult.result_code);
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace ConnectorLibrary
             else
             {
                 apiOrgSession = null;
-                responseResult = new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR, "An error occurred whilst trying to upload the data to SQUIZZ.com. Error: " + importResult.result_message + " Error Code: " + importResult.result_code);
+                responseResult = new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR, "An error occurred whilst trying to upload the data to the platform. Error: " + importResult.result_message + " Error Code: " + importResult.result_code);
             }
 
             return responseResult;
@@ -122,22 +122,22 @@ namespace ConnectorLibrary
 
         public override WebResultHTTPResponse uploadProductImagesToServer(Adaptor adaptor, ESDocumentImage productImages, String adaptorKey, String dataTransferMode)
         {
-            return new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to upload the Product Images to SQUIZZ.com since the connector does not support sending it image files.");
+            return new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to upload the Product Images to the platform since the connector does not support sending it image files.");
         }
 
         public override WebResultHTTPResponse uploadProductAttachmentsToServer(Adaptor adaptor, ESDocumentAttachment productAttachments, String adaptorKey, String dataTransferMode)
         {
-            return new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to upload the Product Attachments to SQUIZZ.com since the connector does not support sending it attachment files.");
+            return new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to upload the Product Attachments to the platform since the connector does not support sending it attachment files.");
         }
 
         public override WebResultHTTPResponse uploadCategoryImagesToServer(Adaptor adaptor, ESDocumentImage imageESD, String adaptorKey, String dataTransferMode)
         {
-            return new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to upload the Category Images to SQUIZZ.com since the connector does not support sending it image files.");
+            return new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to upload the Category Images to the platform since the connector does not support sending it image files.");
         }
 
         public override WebResultHTTPResponse uploadCategoryTreeImagesToServer(Adaptor adaptor, ESDocumentImage imageESD, String adaptorKey, String dataTransferMode)
         {
-            return new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to upload the Category Tree Images to SQUIZZ.com since the connector does not support sending it image files.");
+            return new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to upload the Category Tree Images to the platform since the connector does not support sending it image files.");
         }
     }
 }

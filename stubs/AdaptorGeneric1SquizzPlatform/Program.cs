@@ -1,4 +1,4 @@
-// Stand-in for the SQUIZZ.com platform API: starts SquizzPlatformServer. Usage: AdaptorGeneric1SquizzPlatform.exe PORT DATAFOLDER
+// Stand-in for the platform API: starts SquizzPlatformServer. Usage: AdaptorGeneric1SquizzPlatform.exe PORT DATAFOLDER
 namespace AdaptorGeneric1SquizzPlatform
 {
     public static class Program

@@ -1,4 +1,4 @@
-// Stand-in for the SQUIZZ.com platform API (the platform of the connector's maker, which can't be had here), as the
+// Stand-in for the platform API (the platform of the connector's maker, which can't be had here), as the
 // Generic1 adaptor's routines call it through the platform API client stand-in (stubs/SquizzPlatformAPI): an
 // HttpListener on 127.0.0.1 that answers from a data file and keeps what is posted.
 using System;

@@ -19,7 +19,7 @@ namespace ConnectorTests
     /// AdaptorGeneric1 (connector type 8) routines run through the REST service's runRoutine. The routine types come
     /// from 003_AdaptorGeneric1/database/generic1_routine_types.sql; routines that reach the accounting system use an
     /// SQLite accounting database made from data/generic1/accounting.sql with the data source and mappings of
-    /// data/generic1/adaptor.sql; the SQUIZZ.com platform is the stand-in of stubs/AdaptorGeneric1SquizzPlatform.
+    /// data/generic1/adaptor.sql; the platform is the stand-in of stubs/AdaptorGeneric1SquizzPlatform.
     /// </summary>
     public class Generic1Tests
     {
@@ -236,7 +236,7 @@ namespace ConnectorTests
         }
 
         /// <summary>
-        /// Adds a Generic1 adaptor whose SQUIZZ.com settings point at the platform stand-in; with the accounting data
+        /// Adds a Generic1 adaptor whose platform settings point at the platform stand-in; with the accounting data
         /// source, a new accounting database with customer CUST1 and the mappings of data/generic1/adaptor.sql.
         /// </summary>
         private static int addAdaptor(string key, bool withAccounting, params (string column, object value)[] columns)
