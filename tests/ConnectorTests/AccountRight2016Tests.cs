@@ -294,8 +294,9 @@ namespace ConnectorTests
         [Fact]
         public void ConnectorStatus_CloudCompanyFileThroughTheRefreshToken()
         {
+            int requests = api.getRequests().Count;
             Assert.Equal(1, (int)get("getConnectorStatus?key=" + KeyCloud, KeyCloud)["adaptorStatus"]);
-            Assert.Contains(api.getRequests(), r => r.StartsWith("POST /oauth2/v1/authorize"));
+            Assert.Contains(api.getRequests().Skip(requests), r => r.StartsWith("POST /oauth2/v1/authorize"));
         }
 
         [Fact]

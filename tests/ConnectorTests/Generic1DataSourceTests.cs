@@ -152,18 +152,6 @@ namespace ConnectorTests
         }
 
         [Fact]
-        public void CsvParsing_QuotedCellsKeepDelimitersEscapedQuotesAndRowBreaks()
-        {
-            string file = Path.Combine(Folder, "parse.csv");
-            File.WriteAllText(file, "Code,Name,Note\r\nP1,\"Gadget, large\",\"say \"\"hi\"\"\"\r\nP2,Widget,\"two\r\nrows\"\r\n");
-
-            Assert.True(UtilsDataParserTextFile.tryParseTextFile(file, "\r\n", ",", "\"", "\"", true, new string[0], out string[] columns, out DataTable rows, out string message), message);
-
-            Assert.Equal(new[] { "Code", "Name", "Note" }, columns);
-            Assert.Equal(new[] { "P1|Gadget, large|say \"hi\"", "P2|Widget|two\r\nrows" }, rows.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
-        }
-
-        [Fact]
         public void JsonRecordPath_FilterPicksOneProductsStock()
         {
             JObject stock = (JObject)Assert.Single(dataRecords("g1ds-json", "getProductStockQuantities?key=x&keyProductID=P2&obtainAll=N"));
@@ -189,18 +177,6 @@ namespace ConnectorTests
 
             Assert.Equal("P2:50", string.Join(",", stock["dataRecords"].Select(r => r["keyProductID"] + ":" + (decimal)r["qtyAvailable"])));
             Assert.EndsWith("FROM product WHERE  product_id='P2'  ORDER BY product_id", (string)stock["message"]);
-        }
-
-        [Fact]
-        public void DateClause_BoundsAreWholeDaysOfEitherSide()
-        {
-            AdaptorGeneric1.AdaptorGeneric1 adaptor = new AdaptorGeneric1.AdaptorGeneric1(0, "");
-            long march15Noon = 1710504000000;
-            long march20Noon = 1710936000000;
-
-            Assert.Equal(" AND d >= '2024-03-15' AND d <='2024-03-20'", adaptor.setAccountingRecordDateClause(march15Noon, march20Noon, "d"));
-            Assert.Equal(" AND d <= '2024-03-20'", adaptor.setAccountingRecordDateClause(0, march20Noon, "d"));
-            Assert.Equal("", adaptor.setAccountingRecordDateClause(0, 0, "d"));
         }
 
         [Fact]

@@ -88,7 +88,10 @@ namespace ConnectorTests
         [Fact]
         public void InternalServiceReloadsConnectorsAndReportsItsStatus()
         {
-            addTestAdaptor("host-internal");
+            addTestAdaptor("host-internal-running");
+            // added after the host loaded its adaptors: only a reload brings it in
+            TestHost.AddAdaptor(TEST_ADAPTOR_TYPE_ID, "host-internal");
+            Assert.Null(ConnectorHostConfig.getAccountingAdaptor("host-internal"));
             DuplexChannelFactory<IConnectorService> factory = new DuplexChannelFactory<IConnectorService>(new InstanceContext(new LogCallback()),
                 ConnectorHost.Program.getInternalServiceBinding(), new EndpointAddress(ConnectorHost.Program.getInternalServiceAddress()));
             IConnectorService service = factory.CreateChannel();

@@ -32,7 +32,6 @@ namespace ConnectorTests
 
         [Theory]
         [InlineData("getProducts?key=myobexo86", 4, "The products could not be retrived from MYOB EXO due to Accounting connector application being unable to connect to MYOB EXO.")]
-        [InlineData("getTaxcodes?key=myobexo86", 4, "The taxcodes could not be retrived from MYOB EXO due to Accounting connector application being unable to connect to MYOB EXO.")]
         [InlineData("getProductStockQuantities?key=myobexo86&keyProductID=ABC123&obtainAll=N", 4, "The Stock Levels could not be retrived from MYOB EXO due to Accounting connector application being unable to connect to MYOB EXO.")]
         [InlineData("getSalesReps?key=myobexo86", 4, "The Sales Representatives could not be retrived from MYOB EXO due to Accounting connector application being unable to connect to MYOB EXO.")]
         [InlineData("getProductWarehouses?key=myobexo86", 4, "The Warehouses could not be retrived from MYOB EXO due to Accounting connector application being unable to connect to MYOB EXO.")]

@@ -55,7 +55,7 @@ namespace ConnectorTests
         {
             int dataSetID = LibraryTests.NewDataSet("scheduled", out string dataSetFile);
             int adaptorID = addTestAdaptor("schedule-data-set");
-            DateTime start = DateTime.Now.AddSeconds(4);
+            DateTime start = DateTime.Now.AddSeconds(8);
             int scheduleID = addSchedule(adaptorID, start.ToString(DATE_FORMAT), start.ToString(TIME_FORMAT), "DAY", "Y", EcommerceSystem.ECOMMERCE_SYSTEM_ID_ESD_DATA_SET, dataSetID);
 
             TestHost.Start();
