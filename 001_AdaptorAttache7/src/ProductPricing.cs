@@ -1,4 +1,5 @@
 using EcommerceStandardsDocuments;
+
 namespace AdaptorAttache7
 {
     /// <summary>

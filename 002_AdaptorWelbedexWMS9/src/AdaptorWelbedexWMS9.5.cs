@@ -6,9 +6,9 @@ using System.Data.SqlClient;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+
 using Newtonsoft.Json;
 using System.Linq;
-
 
 namespace AdaptorWelbedexWMS9
 {

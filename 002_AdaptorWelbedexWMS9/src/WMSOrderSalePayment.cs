@@ -1,4 +1,5 @@
 using System.Xml.Serialization;
+
 namespace AdaptorWelbedexWMS9
 {
     /// <summary>

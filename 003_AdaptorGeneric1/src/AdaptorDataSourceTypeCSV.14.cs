@@ -19,7 +19,7 @@ namespace AdaptorGeneric1
             // Starts as an unknown error. This result is returned unchanged when the folder exists
             // but no file matches the pattern.
             ESDocumentSalesRep salesRepDocument = new ESDocumentSalesRep(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                "Sales Representative", 5, "", DATA_SOURCE_INTERNAL_NAME), null);
+                ESDocumentTypeName.SALES_REP, 5, "", DATA_SOURCE_INTERNAL_NAME), null);
 
             List<ESDRecordSalesRep> salesRepRecords = new List<ESDRecordSalesRep>();
             ESDRecordSalesRep salesRep = null;
@@ -99,12 +99,12 @@ namespace AdaptorGeneric1
                                 // Replaced for each file, so on success the message names the last
                                 // file processed.
                                 salesRepDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                "Sales Representative", 1, fileLocation, DATA_SOURCE_INTERNAL_NAME);
+                ESDocumentTypeName.SALES_REP, 1, fileLocation, DATA_SOURCE_INTERNAL_NAME);
                             }
                             catch (Exception eLocProcessing)
                             {
                                 salesRepDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                "Sales Representative", 4, eLocProcessing.Message, DATA_SOURCE_INTERNAL_NAME);
+                ESDocumentTypeName.SALES_REP, 4, eLocProcessing.Message, DATA_SOURCE_INTERNAL_NAME);
                                 salesRepDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 success = false;
                                 // Stops at the first file whose rows fail. Records from earlier
@@ -116,7 +116,7 @@ namespace AdaptorGeneric1
                         else
                         {
                             salesRepDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                "Sales Representative", 4, "Could not parse the CSV file that was located at: " + fileLocation + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                ESDocumentTypeName.SALES_REP, 4, "Could not parse the CSV file that was located at: " + fileLocation + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                             salesRepDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                             success = false;
                             break;
@@ -126,7 +126,7 @@ namespace AdaptorGeneric1
                 else
                 {
                     salesRepDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                "Sales Representative", 2, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                ESDocumentTypeName.SALES_REP, 2, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
                     salesRepDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 
                     success = false;
@@ -138,7 +138,7 @@ namespace AdaptorGeneric1
                 // includes an invalid cast when the data source is not a CSV source, or an I/O
                 // error while listing the folder.
                 salesRepDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                "Sales Representative", 2, eLocProcessing.Message, DATA_SOURCE_INTERNAL_NAME);
+                ESDocumentTypeName.SALES_REP, 2, eLocProcessing.Message, DATA_SOURCE_INTERNAL_NAME);
                 salesRepDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                 success = false;
             }
@@ -162,7 +162,7 @@ namespace AdaptorGeneric1
         public static ESDocumentLocation getLocations(AdaptorGeneric1 adaptor, AdaptorDataMapping locationExport, AdaptorDataMapping locationProductExport, AdaptorDataMapping locationAttributeExport)
         {
             ESDocumentLocation locDocument = new ESDocumentLocation(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                "Location", 5, "", DATA_SOURCE_INTERNAL_NAME), null);
+                ESDocumentTypeName.LOCATION, 5, "", DATA_SOURCE_INTERNAL_NAME), null);
 
             List<ESDRecordLocation> locRecords = new List<ESDRecordLocation>();
             ESDRecordLocation loc = null;
@@ -252,7 +252,7 @@ namespace AdaptorGeneric1
                                 catch (Exception eLocProcessing)
                                 {
                                     locDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                    "Location", 4, eLocProcessing.Message, DATA_SOURCE_INTERNAL_NAME);
+                    ESDocumentTypeName.LOCATION, 4, eLocProcessing.Message, DATA_SOURCE_INTERNAL_NAME);
                                     locDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                     bLocationProduct = false;
                                     break;
@@ -261,7 +261,7 @@ namespace AdaptorGeneric1
                             else
                             {
                                 locDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                    "Location", 4, "Could not parse the CSV file that was located at: " + fileLocation + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                    ESDocumentTypeName.LOCATION, 4, "Could not parse the CSV file that was located at: " + fileLocation + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                                 locDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 bLocationProduct = false;
                                 break;
@@ -271,7 +271,7 @@ namespace AdaptorGeneric1
                     else
                     {
                         locDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                    "Location", 2, "The CSV folder directory could not be found, directory: " + locationProductExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                    ESDocumentTypeName.LOCATION, 2, "The CSV folder directory could not be found, directory: " + locationProductExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
                         locDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 
                         bLocationProduct = false;
@@ -287,7 +287,7 @@ namespace AdaptorGeneric1
                     if (!success)
                     {
                         locDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                    "Location", 4, "Could not parse the CSV file that was located at: " + locationAttributeExport.sourceFileLocation + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                    ESDocumentTypeName.LOCATION, 4, "Could not parse the CSV file that was located at: " + locationAttributeExport.sourceFileLocation + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                         locDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                         bLocationProduct = false;
                     }
@@ -455,12 +455,12 @@ namespace AdaptorGeneric1
                                     // returned.
                                     success = true;
                                     locDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                    "Location", 1, fileLocation, DATA_SOURCE_INTERNAL_NAME);
+                    ESDocumentTypeName.LOCATION, 1, fileLocation, DATA_SOURCE_INTERNAL_NAME);
                                 }
                                 catch (Exception eLocProcessing)
                                 {
                                     locDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                    "Location", 4, eLocProcessing.Message, DATA_SOURCE_INTERNAL_NAME);
+                    ESDocumentTypeName.LOCATION, 4, eLocProcessing.Message, DATA_SOURCE_INTERNAL_NAME);
                                     locDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                     success = false;
                                     break;
@@ -469,7 +469,7 @@ namespace AdaptorGeneric1
                             else
                             {
                                 locDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                    "Location", 4, "Could not parse the CSV file that was located at: " + fileLocation + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                    ESDocumentTypeName.LOCATION, 4, "Could not parse the CSV file that was located at: " + fileLocation + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                                 locDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 success = false;
                                 break;
@@ -479,7 +479,7 @@ namespace AdaptorGeneric1
                     else
                     {
                         locDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                    "Location", 2, "The CSV folder directory could not be found, directory: " + locationExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                    ESDocumentTypeName.LOCATION, 2, "The CSV folder directory could not be found, directory: " + locationExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
                         locDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 
                         success = false;
@@ -489,7 +489,7 @@ namespace AdaptorGeneric1
             catch (Exception eLocProcessing)
             {
                 locDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                    "Location", 2, eLocProcessing.Message, DATA_SOURCE_INTERNAL_NAME);
+                    ESDocumentTypeName.LOCATION, 2, eLocProcessing.Message, DATA_SOURCE_INTERNAL_NAME);
                 locDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                 success = false;
             }
@@ -515,7 +515,7 @@ namespace AdaptorGeneric1
         public static ESDocumentLocationContact getLocationContacts(AdaptorGeneric1 adaptor, AdaptorDataMapping dataExport)
         {
             ESDocumentLocationContact locContactDocument = new ESDocumentLocationContact(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                "Location Contacts", 5, "", DATA_SOURCE_INTERNAL_NAME), null);
+                ESDocumentTypeName.LOCATION_CONTACT, 5, "", DATA_SOURCE_INTERNAL_NAME), null);
 
             List<ESDRecordContact> locContactRecords = new List<ESDRecordContact>();
             bool success = false;
@@ -553,12 +553,12 @@ namespace AdaptorGeneric1
                                 // Unlike the other exports, the success message carries the
                                 // mapping's builtDataQuery rather than the file path.
                                 locContactDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                "Location Contacts", 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                ESDocumentTypeName.LOCATION_CONTACT, 1, dataExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                             }
                             catch (Exception eLocProcessing)
                             {
                                 locContactDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                "Location Contacts", 4, eLocProcessing.Message, DATA_SOURCE_INTERNAL_NAME);
+                ESDocumentTypeName.LOCATION_CONTACT, 4, eLocProcessing.Message, DATA_SOURCE_INTERNAL_NAME);
                                 locContactDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 success = false;
                                 break;
@@ -567,7 +567,7 @@ namespace AdaptorGeneric1
                         else
                         {
                             locContactDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                "Location Contacts", 4, "Could not parse the CSV file that was located at: " + fileLocation + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
+                ESDocumentTypeName.LOCATION_CONTACT, 4, "Could not parse the CSV file that was located at: " + fileLocation + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                             locContactDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                             success = false;
                             break;
@@ -577,7 +577,7 @@ namespace AdaptorGeneric1
                 else
                 {
                     locContactDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                "Location Contacts", 2, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                ESDocumentTypeName.LOCATION_CONTACT, 2, "The CSV folder directory could not be found, directory: " + dataExport.sourceFileLocation, DATA_SOURCE_INTERNAL_NAME);
                     locContactDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 
                     success = false;
@@ -586,7 +586,7 @@ namespace AdaptorGeneric1
             catch (Exception eProcessing)
             {
                 locContactDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                "Location Contacts", 2, eProcessing.Message, DATA_SOURCE_INTERNAL_NAME);
+                ESDocumentTypeName.LOCATION_CONTACT, 2, eProcessing.Message, DATA_SOURCE_INTERNAL_NAME);
                 locContactDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                 success = false;
             }

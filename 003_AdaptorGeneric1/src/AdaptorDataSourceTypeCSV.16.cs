@@ -11,6 +11,8 @@ using System.Data;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 
+using global::AdaptorGeneric1;
+
 namespace AdaptorGeneric1 {
     public partial class AdaptorDataSourceTypeCSV {
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using static ConnectorLibrary.Adaptor;
 using System.Web;
 
 namespace AdaptorGeneric1

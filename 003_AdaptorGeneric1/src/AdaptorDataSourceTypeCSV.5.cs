@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using System.IO;
+
 using System.Data.SQLite;
 
 using EcommerceStandardsDocuments;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Odbc;
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
+using OdbcType = System.Data.Odbc.OdbcType;
 
 namespace AdaptorGeneric1
 {

@@ -1,4 +1,5 @@
 using EcommerceStandardsDocuments;
+using xcs = ConnectorLibrary;
 using ConnectorLibrary;
 using System;
 using System.Collections.Generic;

@@ -1051,6 +1051,7 @@ namespace AdaptorGeneric1
                     queryParameters.Add(new SQLiteParameter(keySupplierAccountIDFinal, longAccountID));
                 }
                 queryParameters.Add(new SQLiteParameter("@searchString", !string.IsNullOrWhiteSpace(searchString) ? searchString : ""));
+                queryParameters.Add(new SQLiteParameter("@referenceType", ESDocumentCustomerAccountEnquiry.RECORD_LINE_TYPE_INVOICE));
 
                 // Only purchase orders are handled, and the record type must match this exact
                 // upper-case text.
@@ -1113,7 +1114,7 @@ namespace AdaptorGeneric1
                         }
                         else if (searchType.ToLower() == "invoiceid" && dataExport.exportFieldMap.ContainsKey("referenceNumber") && dataExport.exportFieldMap.ContainsKey("referenceType"))
                         {
-                            extraWhere += " AND " + dataExport.getDataMappingSourceField("referenceNumber") + " LIKE '%' || @searchString || '%' AND " + dataExport.getDataMappingSourceField("referenceType") + " = '" + ESDocumentCustomerAccountEnquiry.RECORD_LINE_TYPE_INVOICE + "'";
+                            extraWhere += " AND " + dataExport.getDataMappingSourceField("referenceNumber") + " LIKE '%' || @searchString || '%' AND " + dataExport.getDataMappingSourceField("referenceType") + " = @referenceType";
                         }
                     }
                     else if (!string.IsNullOrWhiteSpace(searchString) && dataExport.exportFieldMap.ContainsKey("orderNumber"))

@@ -7,6 +7,7 @@ namespace AdaptorGeneric1
     using Newtonsoft.Json.Linq;
 
     using System.Collections.Generic;
+
     using System.Windows.Forms;
 
 

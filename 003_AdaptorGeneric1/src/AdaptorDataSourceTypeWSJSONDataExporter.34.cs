@@ -10,6 +10,7 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
+using static ConnectorLibrary.WebResult;
 
 namespace AdaptorGeneric1
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
+
 using AdaptorGeneric1;
 
 using EcommerceStandardsDocuments;

@@ -5,15 +5,19 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+
 using System.Data.SQLite;
+
 using System.Xml.Linq;
 
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
+
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
 using Newtonsoft.Json.Linq;
+
 using System.Web;
 
 namespace AdaptorGeneric1

@@ -31,12 +31,12 @@ namespace AdaptorGeneric1
             JObject requestParams = new JObject();
             // Only a JSON web service data source with a non-empty built query is processed.
             // Anything else falls through to the incorrect-configuration result.
-            if (locationExport != null && locationExport.adaptorDataSource != null && locationExport.adaptorDataSource.dataSourceTypeID == 5 && locationExport.builtDataQuery.Length > 0)
+            if (locationExport != null && locationExport.adaptorDataSource != null && locationExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && locationExport.builtDataQuery.Length > 0)
             {
                 try
                 {
                     //REQUEST location products FULL LIST
-                    if (locationProductExport != null && locationProductExport.adaptorDataSource != null && locationProductExport.adaptorDataSource.dataSourceTypeID == 5 && locationProductExport.exportFieldMap.ContainsKey(AdaptorDataMapping.DATA_KEY_NAME_KEY_LOCATION_ID) && locationProductExport.exportFieldMap.ContainsKey(AdaptorDataMapping.DATA_KEY_NAME_KEY_PRODUCT_ID))
+                    if (locationProductExport != null && locationProductExport.adaptorDataSource != null && locationProductExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && locationProductExport.exportFieldMap.ContainsKey(AdaptorDataMapping.DATA_KEY_NAME_KEY_LOCATION_ID) && locationProductExport.exportFieldMap.ContainsKey(AdaptorDataMapping.DATA_KEY_NAME_KEY_PRODUCT_ID))
                     {
                         // Stock and attributes are fetched in full before the locations so the
                         // joins below can look them up by location ID. A non-success result stops
@@ -53,7 +53,7 @@ namespace AdaptorGeneric1
                     }
 
                     //REQUEST location attributes FULL LIST
-                    if (locationAttributeExport != null && locationAttributeExport.adaptorDataSource != null && locationAttributeExport.adaptorDataSource.dataSourceTypeID == 5 && locationAttributeExport.exportFieldMap.ContainsKey(AdaptorDataMapping.DATA_KEY_NAME_KEY_LOCATION_ID) && locationAttributeExport.exportFieldMap.ContainsKey(AdaptorDataMapping.DATA_KEY_NAME_KEY_ATTRIBUTE_PROFILE_ID))
+                    if (locationAttributeExport != null && locationAttributeExport.adaptorDataSource != null && locationAttributeExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && locationAttributeExport.exportFieldMap.ContainsKey(AdaptorDataMapping.DATA_KEY_NAME_KEY_LOCATION_ID) && locationAttributeExport.exportFieldMap.ContainsKey(AdaptorDataMapping.DATA_KEY_NAME_KEY_ATTRIBUTE_PROFILE_ID))
                     {
                         // If both sub-requests fail, this status and message overwrite the ones
                         // set from the stock request.

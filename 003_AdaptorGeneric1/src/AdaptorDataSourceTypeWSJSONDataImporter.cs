@@ -4,6 +4,7 @@ using ConnectorLibrary;
 using System.Data.SQLite;
 using System.Windows.Forms;
 using Squizz.Platform.API;
+
 using Newtonsoft.Json;
 namespace AdaptorGeneric1
 {

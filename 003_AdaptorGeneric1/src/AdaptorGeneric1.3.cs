@@ -1,4 +1,5 @@
 using System.Data.Odbc;
+
 using EcommerceStandardsDocuments;
 using ConnectorLibrary;
 using Microsoft.SqlServer.Server;

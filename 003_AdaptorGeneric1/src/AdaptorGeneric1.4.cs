@@ -7,6 +7,7 @@ using System.Data.SQLite;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+
 using Newtonsoft.Json;
 
 namespace AdaptorGeneric1 {

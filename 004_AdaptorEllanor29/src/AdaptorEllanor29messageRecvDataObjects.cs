@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
 using System.Linq;
+using static ConnectorLibrary.MessageLogEvent;
 
 namespace AdaptorEllanor29
 {

@@ -623,8 +623,8 @@ namespace AdaptorEllanor29
                             break;
                         //There will be a need to convert the invoice Unix Time Stamp into a specific format.
                         case "invoiceDate":
-                            // invoiceDate is seconds since the Unix epoch in UTC, converted here
-                            // to local time. For example, 86400 is 2 January 1970 00:00 UTC.
+                            // invoiceDate is milliseconds since the Unix epoch in UTC, converted here
+                            // to local time. For example, 86400000 is 2 January 1970 00:00 UTC.
                             dataRow[i] = convertCellData(UNIX_DATE.AddMilliseconds(invoice.invoiceDate).ToLocalTime(), routineFields[i].destinationDataType, routineFields[i].destinationDataLength);
                             break;
                         //Goes through each order line

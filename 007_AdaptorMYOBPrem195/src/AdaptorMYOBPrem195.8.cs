@@ -12,6 +12,7 @@ using System.Windows.Forms;
 
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
+
 using AdaptorMYOBPrem195;
 
 namespace AdaptorMYOBPrem195

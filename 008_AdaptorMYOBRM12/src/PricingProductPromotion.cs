@@ -1,4 +1,5 @@
 using ConnectorLibrary;
+
 namespace AdaptorMYOBRM12
 {
     /// <summary>

@@ -448,14 +448,6 @@ CREATE TABLE adaptor_customer_account_payment_surcharge_tax (
     PriceTax NUMERIC NOT NULL DEFAULT 0
 );
 
--- orders that the Ellanor adaptor's product delivery routine reads
-CREATE TABLE web_order (
-    WebOrder_id INTEGER PRIMARY KEY AUTOINCREMENT,
-    ConnectorAdaptor_id INTEGER NOT NULL DEFAULT 0,
-    Imported TEXT NOT NULL DEFAULT 'N',
-    IsProductsDelivered TEXT NOT NULL DEFAULT 'N'
-);
-
 -- each adaptor's own settings, one row per adaptor of that type
 CREATE TABLE adaptor_properties_Attache7 (
     AdaptorPropertiesAttache7_id INTEGER PRIMARY KEY AUTOINCREMENT,

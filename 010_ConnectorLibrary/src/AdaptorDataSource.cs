@@ -45,22 +45,6 @@ namespace ConnectorLibrary
         public int dataSourceTypeID = 0;
 
         /// <summary>
-        /// Loads one data source, with the settings of its kind, from the local database.
-        /// </summary>
-        /// <param name="databaseFile">The file path to the local connector database.</param>
-        /// <param name="adaptorDataSourceID">The ID of the data source.</param>
-        /// <returns>The data source as the subclass of its kind, or null if it is not found, its kind is unknown or it could not be read.</returns>
-        public static AdaptorDataSource getAdaptorDataSource(string databaseFile, int adaptorDataSourceID)
-        {
-            List<AdaptorDataSource> adaptorDataSources;
-            if (loadAdaptorDataSources(databaseFile, "AdaptorDataSource_id", adaptorDataSourceID, out adaptorDataSources).result && adaptorDataSources.Count == 1)
-            {
-                return adaptorDataSources[0];
-            }
-            return null;
-        }
-
-        /// <summary>
         /// Loads all data sources of a connector adaptor, each with the settings of its kind, from the local database.
         /// Data sources of an unknown kind, or without a settings row for their kind, are left out.
         /// </summary>
