@@ -134,13 +134,13 @@ namespace AdaptorGeneric1
                         // lineType is upper-cased before the compare, so "text" and "Text" also
                         // count as text lines. A non-text line takes this branch, and a text line
                         // can only take the text-line branch below.
-                        if (esRecordSalesOrder.lines[i].lineType.ToUpper() != "TEXT" && orderSaleImportLine != null && orderSaleImportLine.adaptorDataSource != null && orderSaleImportLine.adaptorDataSource.dataSourceTypeID == 5 && orderSaleImportLine.adaptorDataSource.adaptorDataSourceID == activeDataSource)
+                        if (esRecordSalesOrder.lines[i].lineType.ToUpper() != "TEXT" && orderSaleImportLine != null && orderSaleImportLine.adaptorDataSource != null && orderSaleImportLine.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WS_JSON && orderSaleImportLine.adaptorDataSource.adaptorDataSourceID == activeDataSource)
                         {
                             //generate tax data
                             String jsonImportedLineTaxValues = "";
                             // Taxes are rendered before the line itself so the result can fill the
                             // line's {taxes} placeholder.
-                            if (orderSaleImportLineTax != null && orderSaleImportLineTax.adaptorDataSource != null && orderSaleImportLineTax.adaptorDataSource.dataSourceTypeID == 5 && orderSaleImportLineTax.adaptorDataSource.adaptorDataSourceID == activeDataSource)
+                            if (orderSaleImportLineTax != null && orderSaleImportLineTax.adaptorDataSource != null && orderSaleImportLineTax.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WS_JSON && orderSaleImportLineTax.adaptorDataSource.adaptorDataSourceID == activeDataSource)
                             {
                                 // The tax counters restart for each line, so taxLineNumber is the
                                 // tax's position within its line.
@@ -163,20 +163,20 @@ namespace AdaptorGeneric1
 
                                     // Tax fields are read from the tax token, not the line token,
                                     // and are passed the tax's own index.
-                                    addDataRecordFieldToImportFieldList("keySalesOrderID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
-                                    addDataRecordFieldToImportFieldList("keySalesOrderLineID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
-                                    addDataRecordFieldToImportFieldList("keyTaxcodeID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesOrderID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesOrderLineID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.keyTaxcodeID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
 
-                                    addDataRecordFieldToImportFieldList("taxcode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
-                                    addDataRecordFieldToImportFieldList("taxcodeLabel", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
-                                    addDataRecordFieldToImportFieldList("taxRate", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
-                                    addDataRecordFieldToImportFieldList("language", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
-                                    addDataRecordFieldToImportFieldList("quantity", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.taxcode, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.taxcodeLabel, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.taxRate, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.language, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.quantity, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
 
-                                    addDataRecordFieldToImportFieldList("priceTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
-                                    addDataRecordFieldToImportFieldList("priceTotalTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.priceTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.priceTotalTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
 
-                                    addDataRecordFieldToImportFieldList("internalID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.internalID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineTax, orderSaleImportLineTax, lineTaxToken, iTax);
 
                                     // Substitution is plain text replacement of "{name}" with the
                                     // value's string form. A placeholder with no matching entry is
@@ -203,7 +203,7 @@ namespace AdaptorGeneric1
                             // Deliveries follow the tax pattern, read from the line's
                             // productDeliveries and rendered ahead of the line to fill
                             // {productDeliveries}.
-                            if (orderSaleImportProductDelivery != null && orderSaleImportProductDelivery.adaptorDataSource != null && orderSaleImportProductDelivery.adaptorDataSource.dataSourceTypeID == 5 && orderSaleImportProductDelivery.adaptorDataSource.adaptorDataSourceID == activeDataSource)
+                            if (orderSaleImportProductDelivery != null && orderSaleImportProductDelivery.adaptorDataSource != null && orderSaleImportProductDelivery.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WS_JSON && orderSaleImportProductDelivery.adaptorDataSource.adaptorDataSourceID == activeDataSource)
                             {
                                 int lineDeliveryNumber = 0;
                                 int iDelivery = -1;
@@ -218,19 +218,19 @@ namespace AdaptorGeneric1
                                     dataMappingImportFieldsDelivery.Add(new DataMappingImportField("lineNumber", lineNumber));
                                     dataMappingImportFieldsDelivery.Add(new DataMappingImportField("lineIndex", i));
 
-                                    addDataRecordFieldToImportFieldList("keySalesOrderID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
-                                    addDataRecordFieldToImportFieldList("keySalesOrderLineID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesOrderID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesOrderLineID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
 
-                                    addDataRecordFieldToImportFieldList("quantity", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
-                                    addDataRecordFieldToImportFieldList("deliveryDate", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.quantity, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryDate, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
 
-                                    addDataRecordFieldToImportFieldList("invoiceCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
-                                    addDataRecordFieldToImportFieldList("invoiceLineCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.invoiceCode, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.invoiceLineCode, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
 
-                                    addDataRecordFieldToImportFieldList("deliveryCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
-                                    addDataRecordFieldToImportFieldList("deliveryLineCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryCode, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryLineCode, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
 
-                                    addDataRecordFieldToImportFieldList("internalID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.internalID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsDelivery, orderSaleImportProductDelivery, lineProductDeliveryToken, iDelivery);
 
                                     String lineDelivery = orderSaleImportProductDelivery.sourceContent;
                                     foreach (DataMappingImportField dataMappingImportField in dataMappingImportFieldsDelivery)
@@ -249,7 +249,7 @@ namespace AdaptorGeneric1
                             // Attribute profiles are rendered per line. Each profile first renders
                             // its values, then the profiles are joined to fill the line's
                             // {attributes} placeholder.
-                            if (orderSaleImportLineAttributeProfile != null && orderSaleImportLineAttributeProfile.adaptorDataSource != null && orderSaleImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == 5 && orderSaleImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == activeDataSource)
+                            if (orderSaleImportLineAttributeProfile != null && orderSaleImportLineAttributeProfile.adaptorDataSource != null && orderSaleImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WS_JSON && orderSaleImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == activeDataSource)
                             {
                                 int attributeProfileLineNumber = 0;
                                 int iAttributeProfile = -1;
@@ -262,7 +262,7 @@ namespace AdaptorGeneric1
                                     String jsonLineAttributeValues = "";
                                     // When the value mapping is inactive, each profile is still
                                     // rendered, with an empty value list.
-                                    if (orderSaleImportLineAttribute != null && orderSaleImportLineAttribute.adaptorDataSource != null && orderSaleImportLineAttribute.adaptorDataSource.dataSourceTypeID == 5 && orderSaleImportLineAttribute.adaptorDataSource.adaptorDataSourceID == activeDataSource)
+                                    if (orderSaleImportLineAttribute != null && orderSaleImportLineAttribute.adaptorDataSource != null && orderSaleImportLineAttribute.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WS_JSON && orderSaleImportLineAttribute.adaptorDataSource.adaptorDataSourceID == activeDataSource)
                                     {
                                         int lineAttributeNumber = 0;
                                         int iAttribute = -1;
@@ -285,24 +285,24 @@ namespace AdaptorGeneric1
                                             dataMappingImportFieldsLineAttribute.Add(new DataMappingImportField("lineNumber", lineNumber));
                                             dataMappingImportFieldsLineAttribute.Add(new DataMappingImportField("lineIndex", i));
 
-                                            addDataRecordFieldToImportFieldList("keySalesOrderID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
-                                            addDataRecordFieldToImportFieldList("keySalesOrderLineID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
+                                            addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesOrderID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
+                                            addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesOrderLineID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
 
-                                            addDataRecordFieldToImportFieldList("keyAttributeProfileID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
-                                            addDataRecordFieldToImportFieldList("keySalesOrderLineAttributeProfileID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
-                                            addDataRecordFieldToImportFieldList("keyAttributeID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
+                                            addDataRecordFieldToImportFieldList(FIELD_NAME.keyAttributeProfileID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
+                                            addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesOrderLineAttributeProfileID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
+                                            addDataRecordFieldToImportFieldList(FIELD_NAME.keyAttributeID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
 
-                                            addDataRecordFieldToImportFieldList("attributeCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
-                                            addDataRecordFieldToImportFieldList("attributeName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
-                                            addDataRecordFieldToImportFieldList("attributeValue", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
+                                            addDataRecordFieldToImportFieldList(FIELD_NAME.attributeCode, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
+                                            addDataRecordFieldToImportFieldList(FIELD_NAME.attributeName, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
+                                            addDataRecordFieldToImportFieldList(FIELD_NAME.attributeValue, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
 
-                                            addDataRecordFieldToImportFieldList("internalID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
+                                            addDataRecordFieldToImportFieldList(FIELD_NAME.internalID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttribute, lineAttributeToken, iAttribute);
                                             // The profile code and name are read from the profile
                                             // token with the profile mapping and profile index,
                                             // not from the value token. This lets a value template
                                             // show which profile the value belongs to.
-                                            addDataRecordFieldToImportFieldList("profileCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttributeProfile, lineAttributeProfileToken, iAttributeProfile);
-                                            addDataRecordFieldToImportFieldList("profileName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttributeProfile, lineAttributeProfileToken, iAttributeProfile);
+                                            addDataRecordFieldToImportFieldList(FIELD_NAME.profileCode, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttributeProfile, lineAttributeProfileToken, iAttributeProfile);
+                                            addDataRecordFieldToImportFieldList(FIELD_NAME.profileName, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttribute, orderSaleImportLineAttributeProfile, lineAttributeProfileToken, iAttributeProfile);
 
                                             String lineAttribute = orderSaleImportLineAttribute.sourceContent;
                                             foreach (DataMappingImportField dataMappingImportField in dataMappingImportFieldsLineAttribute)
@@ -321,15 +321,15 @@ namespace AdaptorGeneric1
                                     dataMappingImportFieldsLineAttributeProfile.Add(new DataMappingImportField("lineNumber", lineNumber));
                                     dataMappingImportFieldsLineAttributeProfile.Add(new DataMappingImportField("lineIndex", i));
 
-                                    addDataRecordFieldToImportFieldList("keySalesOrderID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttributeProfile, orderSaleImportLineAttributeProfile, lineAttributeProfileToken, iAttributeProfile);
-                                    addDataRecordFieldToImportFieldList("keySalesOrderLineID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttributeProfile, orderSaleImportLineAttributeProfile, lineAttributeProfileToken, iAttributeProfile);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesOrderID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttributeProfile, orderSaleImportLineAttributeProfile, lineAttributeProfileToken, iAttributeProfile);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesOrderLineID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttributeProfile, orderSaleImportLineAttributeProfile, lineAttributeProfileToken, iAttributeProfile);
 
-                                    addDataRecordFieldToImportFieldList("keyAttributeProfileID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttributeProfile, orderSaleImportLineAttributeProfile, lineAttributeProfileToken, iAttributeProfile);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.keyAttributeProfileID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttributeProfile, orderSaleImportLineAttributeProfile, lineAttributeProfileToken, iAttributeProfile);
 
-                                    addDataRecordFieldToImportFieldList("profileCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttributeProfile, orderSaleImportLineAttributeProfile, lineAttributeProfileToken, iAttributeProfile);
-                                    addDataRecordFieldToImportFieldList("profileName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttributeProfile, orderSaleImportLineAttributeProfile, lineAttributeProfileToken, iAttributeProfile);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.profileCode, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttributeProfile, orderSaleImportLineAttributeProfile, lineAttributeProfileToken, iAttributeProfile);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.profileName, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttributeProfile, orderSaleImportLineAttributeProfile, lineAttributeProfileToken, iAttributeProfile);
 
-                                    addDataRecordFieldToImportFieldList("internalID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsLineAttributeProfile, orderSaleImportLineAttributeProfile, lineAttributeProfileToken, iAttributeProfile);
+                                    addDataRecordFieldToImportFieldList(FIELD_NAME.internalID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsLineAttributeProfile, orderSaleImportLineAttributeProfile, lineAttributeProfileToken, iAttributeProfile);
 
                                     String lineAttributeProfile = orderSaleImportLineAttributeProfile.sourceContent;
                                     foreach (DataMappingImportField dataMappingImportField in dataMappingImportFieldsLineAttributeProfile)
@@ -354,90 +354,90 @@ namespace AdaptorGeneric1
                             dataMappingImportFields.Add(new DataMappingImportField("lineNumber", lineNumber));
                             dataMappingImportFields.Add(new DataMappingImportField("lineIndex", i));
 
-                            addDataRecordFieldToImportFieldList("keySalesOrderID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesOrderID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("lineType", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.lineType, FIELD_TYPE.ENUMERATION, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("purchaseOrderLineCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderLineNumber", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderUnitName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderKeyPurchaseUnitID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderLineCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderLineNumber, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderUnitName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderKeyPurchaseUnitID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("purchaseOrderPriceExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderPriceIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderPriceTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderPriceTotalExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderPriceTotalIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderPriceTotalTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderPriceExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderPriceIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderPriceTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderPriceTotalExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderPriceTotalIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderPriceTotalTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("locationCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("locationName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("keyLocationID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.locationCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.locationName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.keyLocationID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("UNSPSC", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("language", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("quantity", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.UNSPSC, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.language, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.quantity, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("priceExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("priceUndiscountedExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceUndiscountedIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceUndiscountedTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceUndiscountedExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceUndiscountedIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceUndiscountedTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("priceTotalExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceTotalIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceTotalTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceTotalExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceTotalIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceTotalTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("priceTotalUndiscountedExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceTotalUndiscountedIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceTotalUndiscountedTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceTotalUndiscountedExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceTotalUndiscountedIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceTotalUndiscountedTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("isPriceFree", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("entitySetPrice", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("keySellUnitID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("sellUnitBaseQuantity", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("unitName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceReferenceCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceReferenceType", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.isPriceFree, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.entitySetPrice, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.keySellUnitID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.sellUnitBaseQuantity, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.unitName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceReferenceCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceReferenceType, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("isKitted", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("kittedProductSetPrice", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("isReserved", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.isKitted, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.kittedProductSetPrice, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.isReserved, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("keyProductID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("productCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("productName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("productDescription", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderProductCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.keyProductID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.productCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.productName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.productDescription, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderProductCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("width", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("height", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("depth", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("volume", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("weight", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.width, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.height, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.depth, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.volume, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.weight, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("widthUnitMeasureCode", DATA_FIELD_TYPE_DECIMAL, "0", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("heightUnitMeasureCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("depthUnitMeasureCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("volumeUnitMeasureCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("weightUnitMeasureCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.widthUnitMeasureCode, FIELD_TYPE.DECIMAL, "0", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.heightUnitMeasureCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.depthUnitMeasureCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.volumeUnitMeasureCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.weightUnitMeasureCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("keyDownloadID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("downloadCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("downloadName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("downloadDescription", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderDownloadCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.keyDownloadID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.downloadCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.downloadName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.downloadDescription, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderDownloadCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("keyLabourID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("labourCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("labourName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("labourDescription", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderLabourCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.keyLabourID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.labourCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.labourName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.labourDescription, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderLabourCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("supplierItemCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
-                            addDataRecordFieldToImportFieldList("internalID", DATA_FIELD_TYPE_INT, "0", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.supplierItemCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.internalID, FIELD_TYPE.INT, "0", ref dataMappingImportFields, orderSaleImportLine, lineToken, i);
 
                             String line = orderSaleImportLine.sourceContent;
                             foreach (DataMappingImportField dataMappingImportField in dataMappingImportFields)
@@ -465,96 +465,96 @@ namespace AdaptorGeneric1
                         // textDescription. A text line is left out of lineOut when the text-line
                         // mapping is missing or inactive, but it still advances the line number
                         // and index.
-                        if (esRecordSalesOrder.lines[i].lineType.ToUpper() == "TEXT" && orderSaleImportLineText != null && orderSaleImportLineText.adaptorDataSource != null && orderSaleImportLineText.adaptorDataSource.dataSourceTypeID == 5 && orderSaleImportLineText.adaptorDataSource.adaptorDataSourceID == activeDataSource)
+                        if (esRecordSalesOrder.lines[i].lineType.ToUpper() == "TEXT" && orderSaleImportLineText != null && orderSaleImportLineText.adaptorDataSource != null && orderSaleImportLineText.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WS_JSON && orderSaleImportLineText.adaptorDataSource.adaptorDataSourceID == activeDataSource)
                         {
                             dataMappingImportFields.Add(new DataMappingImportField("lineNumber", lineNumber));
                             dataMappingImportFields.Add(new DataMappingImportField("lineIndex", i));
 
-                            addDataRecordFieldToImportFieldList("keySalesOrderID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesOrderID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("lineType", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.lineType, FIELD_TYPE.ENUMERATION, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("purchaseOrderLineCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderLineNumber", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderUnitName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderKeyPurchaseUnitID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderLineCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderLineNumber, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderUnitName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderKeyPurchaseUnitID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("purchaseOrderPriceExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderPriceIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderPriceTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderPriceTotalExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderPriceTotalIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderPriceTotalTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderPriceExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderPriceIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderPriceTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderPriceTotalExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderPriceTotalIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderPriceTotalTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("locationCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("locationName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("keyLocationID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.locationCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.locationName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.keyLocationID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("UNSPSC", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("language", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("quantity", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.UNSPSC, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.language, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.quantity, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("priceExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("priceUndiscountedExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceUndiscountedIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceUndiscountedTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceUndiscountedExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceUndiscountedIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceUndiscountedTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("priceTotalExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceTotalIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceTotalTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceTotalExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceTotalIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceTotalTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("priceTotalUndiscountedExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceTotalUndiscountedIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceTotalUndiscountedTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceTotalUndiscountedExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceTotalUndiscountedIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceTotalUndiscountedTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("isPriceFree", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("entitySetPrice", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("keySellUnitID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("sellUnitBaseQuantity", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("unitName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceReferenceCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("priceReferenceType", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.isPriceFree, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.entitySetPrice, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.keySellUnitID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.sellUnitBaseQuantity, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.unitName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceReferenceCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.priceReferenceType, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("isKitted", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("kittedProductSetPrice", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("isReserved", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.isKitted, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.kittedProductSetPrice, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.isReserved, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("keyProductID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("productCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("productName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("productDescription", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderProductCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.keyProductID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.productCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.productName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.productDescription, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderProductCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("width", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("height", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("depth", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("volume", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("weight", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.width, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.height, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.depth, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.volume, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.weight, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("widthUnitMeasureCode", DATA_FIELD_TYPE_DECIMAL, "0", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("heightUnitMeasureCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("depthUnitMeasureCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("volumeUnitMeasureCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("weightUnitMeasureCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.widthUnitMeasureCode, FIELD_TYPE.DECIMAL, "0", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.heightUnitMeasureCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.depthUnitMeasureCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.volumeUnitMeasureCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.weightUnitMeasureCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("keyDownloadID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("downloadCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("downloadName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("downloadDescription", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderDownloadCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.keyDownloadID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.downloadCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.downloadName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.downloadDescription, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderDownloadCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("keyLabourID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("labourCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("labourName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("labourDescription", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("purchaseOrderLabourCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.keyLabourID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.labourCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.labourName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.labourDescription, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderLabourCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
-                            addDataRecordFieldToImportFieldList("textDescription", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("supplierItemCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
-                            addDataRecordFieldToImportFieldList("internalID", DATA_FIELD_TYPE_INT, "0", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.textDescription, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.supplierItemCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
+                            addDataRecordFieldToImportFieldList(FIELD_NAME.internalID, FIELD_TYPE.INT, "0", ref dataMappingImportFields, orderSaleImportLineText, lineToken, i);
 
                             String line = orderSaleImportLineText.sourceContent;
                             foreach (DataMappingImportField dataMappingImportField in dataMappingImportFields)
@@ -571,7 +571,7 @@ namespace AdaptorGeneric1
                 }
 
                 //import surcharge data
-                if (orderSaleImportSurcharge != null && orderSaleImportSurcharge.adaptorDataSource != null && orderSaleImportSurcharge.adaptorDataSource.dataSourceTypeID == 5 && orderSaleImportSurcharge.adaptorDataSource.adaptorDataSourceID == activeDataSource)
+                if (orderSaleImportSurcharge != null && orderSaleImportSurcharge.adaptorDataSource != null && orderSaleImportSurcharge.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WS_JSON && orderSaleImportSurcharge.adaptorDataSource.adaptorDataSourceID == activeDataSource)
                 {
                     Adaptor.setDataImportMessage(
                         adaptor.CONNECTOR_INTERNAL_NAME,
@@ -595,7 +595,7 @@ namespace AdaptorGeneric1
                         String jsonImportedSurchargeTaxValues = "";
                         // Surcharge taxes are rendered before the surcharge so they can fill its
                         // {taxes} placeholder.
-                        if (orderSaleImportSurchargeTax != null && orderSaleImportSurchargeTax.adaptorDataSource != null && orderSaleImportSurchargeTax.adaptorDataSource.dataSourceTypeID == 5 && orderSaleImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == activeDataSource)
+                        if (orderSaleImportSurchargeTax != null && orderSaleImportSurchargeTax.adaptorDataSource != null && orderSaleImportSurchargeTax.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WS_JSON && orderSaleImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == activeDataSource)
                         {
                             int taxSurchargeLineNumber = 0;
                             int iTax = -1;
@@ -614,21 +614,21 @@ namespace AdaptorGeneric1
                                 dataMappingImportFieldsSurchargeTax.Add(new DataMappingImportField("surchargeLineNumber", surchargeLineNumber));
                                 dataMappingImportFieldsSurchargeTax.Add(new DataMappingImportField("surchargeLineIndex", i));
 
-                                addDataRecordFieldToImportFieldList("keySalesOrderID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
-                                addDataRecordFieldToImportFieldList("keySalesOrderSurchargeID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
-                                addDataRecordFieldToImportFieldList("keyTaxcodeID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
+                                addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesOrderID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
+                                addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesOrderSurchargeID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
+                                addDataRecordFieldToImportFieldList(FIELD_NAME.keyTaxcodeID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
 
-                                addDataRecordFieldToImportFieldList("taxcode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
-                                addDataRecordFieldToImportFieldList("taxcodeLabel", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
-                                addDataRecordFieldToImportFieldList("taxRate", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
-                                addDataRecordFieldToImportFieldList("language", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
+                                addDataRecordFieldToImportFieldList(FIELD_NAME.taxcode, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
+                                addDataRecordFieldToImportFieldList(FIELD_NAME.taxcodeLabel, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
+                                addDataRecordFieldToImportFieldList(FIELD_NAME.taxRate, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
+                                addDataRecordFieldToImportFieldList(FIELD_NAME.language, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
 
-                                addDataRecordFieldToImportFieldList("quantity", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
+                                addDataRecordFieldToImportFieldList(FIELD_NAME.quantity, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
 
-                                addDataRecordFieldToImportFieldList("priceTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
-                                addDataRecordFieldToImportFieldList("priceTotalTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
+                                addDataRecordFieldToImportFieldList(FIELD_NAME.priceTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
+                                addDataRecordFieldToImportFieldList(FIELD_NAME.priceTotalTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
 
-                                addDataRecordFieldToImportFieldList("internalID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
+                                addDataRecordFieldToImportFieldList(FIELD_NAME.internalID, FIELD_TYPE.STRING, "", ref dataMappingImportFieldsSurchargeTax, orderSaleImportSurchargeTax, lineTaxToken, iTax);
 
                                 String surchargeTax = orderSaleImportSurchargeTax.sourceContent;
                                 foreach (DataMappingImportField dataMappingImportField in dataMappingImportFieldsSurchargeTax)
@@ -648,26 +648,26 @@ namespace AdaptorGeneric1
                         dataMappingImportFields.Add(new DataMappingImportField("lineNumber", surchargeLineNumber));
                         dataMappingImportFields.Add(new DataMappingImportField("lineIndex", i));
 
-                        addDataRecordFieldToImportFieldList("keySalesOrderID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesOrderID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
 
-                        addDataRecordFieldToImportFieldList("keySurchargeID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.keySurchargeID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
 
-                        addDataRecordFieldToImportFieldList("surchargeCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
-                        addDataRecordFieldToImportFieldList("surchargeLabel", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
-                        addDataRecordFieldToImportFieldList("surchargeDescription", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.surchargeCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.surchargeLabel, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.surchargeDescription, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
 
-                        addDataRecordFieldToImportFieldList("language", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.language, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
 
-                        addDataRecordFieldToImportFieldList("priceExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
-                        addDataRecordFieldToImportFieldList("priceIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
-                        addDataRecordFieldToImportFieldList("priceTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.priceExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.priceIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.priceTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
 
-                        addDataRecordFieldToImportFieldList("priceUndiscountedExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
-                        addDataRecordFieldToImportFieldList("priceUndiscountedIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
-                        addDataRecordFieldToImportFieldList("priceUndiscountedTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.priceUndiscountedExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.priceUndiscountedIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.priceUndiscountedTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
 
-                        addDataRecordFieldToImportFieldList("surchargeLineNumber", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
-                        addDataRecordFieldToImportFieldList("internalID", DATA_FIELD_TYPE_INT, "0", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.surchargeLineNumber, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.internalID, FIELD_TYPE.INT, "0", ref dataMappingImportFields, orderSaleImportSurcharge, surchargeToken, i);
 
                         String surcharge = orderSaleImportSurcharge.sourceContent;
                         foreach (DataMappingImportField dataMappingImportField in dataMappingImportFields)
@@ -686,7 +686,7 @@ namespace AdaptorGeneric1
                 }
 
                 //import payment data
-                if (orderSaleImportPayment != null && orderSaleImportPayment.adaptorDataSource != null && orderSaleImportPayment.adaptorDataSource.dataSourceTypeID == 5 && orderSaleImportPayment.adaptorDataSource.adaptorDataSourceID == activeDataSource)
+                if (orderSaleImportPayment != null && orderSaleImportPayment.adaptorDataSource != null && orderSaleImportPayment.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WS_JSON && orderSaleImportPayment.adaptorDataSource.adaptorDataSourceID == activeDataSource)
                 {
                     Adaptor.setDataImportMessage(
                         adaptor.CONNECTOR_INTERNAL_NAME,
@@ -709,17 +709,17 @@ namespace AdaptorGeneric1
                         dataMappingImportFields.Add(new DataMappingImportField("lineNumber", lineNumber));
                         dataMappingImportFields.Add(new DataMappingImportField("lineIndex", i));
 
-                        addDataRecordFieldToImportFieldList("keySalesOrderID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportPayment, paymentToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesOrderID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportPayment, paymentToken, i);
 
-                        addDataRecordFieldToImportFieldList("paymentMethod", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportPayment, paymentToken, i);
-                        addDataRecordFieldToImportFieldList("paymentAmount", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImportPayment, paymentToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.paymentMethod, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportPayment, paymentToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.paymentAmount, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImportPayment, paymentToken, i);
 
-                        addDataRecordFieldToImportFieldList("paymentReceipt", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportPayment, paymentToken, i);
-                        addDataRecordFieldToImportFieldList("paymentProprietaryCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportPayment, paymentToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.paymentReceipt, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportPayment, paymentToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.paymentProprietaryCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportPayment, paymentToken, i);
 
-                        addDataRecordFieldToImportFieldList("keyPaymentTypeID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImportPayment, paymentToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.keyPaymentTypeID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImportPayment, paymentToken, i);
 
-                        addDataRecordFieldToImportFieldList("internalID", DATA_FIELD_TYPE_INT, "0", ref dataMappingImportFields, orderSaleImportPayment, paymentToken, i);
+                        addDataRecordFieldToImportFieldList(FIELD_NAME.internalID, FIELD_TYPE.INT, "0", ref dataMappingImportFields, orderSaleImportPayment, paymentToken, i);
 
                         String payment = orderSaleImportPayment.sourceContent;
                         foreach (DataMappingImportField dataMappingImportField in dataMappingImportFields)
@@ -744,147 +744,147 @@ namespace AdaptorGeneric1
 
                 // Header fields come from the whole order token with index 0. The shared list is
                 // empty here because every earlier loop cleared it at the end of each iteration.
-                addDataRecordFieldToImportFieldList("internalID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.internalID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("keySalesOrderID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesOrderID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("salesOrderNumber", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("salesOrderCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.salesOrderNumber, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.salesOrderCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("keyCustomerAccountID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("customerAccountCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("customerAccountName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.keyCustomerAccountID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.customerAccountCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.customerAccountName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("sentDate", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("processedDate", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("dispatchedDate", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("receivedDate", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("modifiedDate", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("createdDate", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.sentDate, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.processedDate, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.dispatchedDate, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.receivedDate, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.modifiedDate, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.createdDate, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("eCommerceUserID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("eCommerceSystemID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("eCommerceUserName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.eCommerceUserID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.eCommerceSystemID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.eCommerceUserName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("keySalesRepID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("salesRepCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("salesRepName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("salesRepIndividual", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.keySalesRepID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.salesRepCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.salesRepName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.salesRepIndividual, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("customerEntity", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("customerPersonName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("customerOrgName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("customerAuthorityNumbers", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("customerAuthorityNumberLabels", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("customerAuthorityNumberTypes", DATA_FIELD_TYPE_INT, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.customerEntity, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.customerPersonName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.customerOrgName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.customerAuthorityNumbers, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.customerAuthorityNumberLabels, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.customerAuthorityNumberTypes, FIELD_TYPE.INT, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("currencyISOCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("keyPaymentTypeID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.currencyISOCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.keyPaymentTypeID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("paymentStatus", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("paymentMethod", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("paymentProprietaryCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("paymentReceipt", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("paymentAmount", DATA_FIELD_TYPE_DECIMAL, "0", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.paymentStatus, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.paymentMethod, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.paymentProprietaryCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.paymentReceipt, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.paymentAmount, FIELD_TYPE.DECIMAL, "0", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("purchaseOrderNumber", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.purchaseOrderNumber, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("purchaserSystemCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("purchaserSystemID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("purchaserSystemName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.purchaserSystemCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.purchaserSystemID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.purchaserSystemName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("sellerSystemID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("sellerSystemName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("sellerSystemCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.sellerSystemID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.sellerSystemName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.sellerSystemCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("invoiceNumbers", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.invoiceNumbers, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("deliveryDescription", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryDescription, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("deliveryContact", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("deliveryOrgName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("deliveryEmail", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("deliveryPhone", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("deliveryFax", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("deliveryAddress1", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("deliveryAddress2", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("deliveryAddress3", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("deliveryPostcode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("deliveryRegionName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("deliveryCountryName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("deliveryCountryCodeISO2", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("deliveryCountryCodeISO3", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryContact, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryOrgName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryEmail, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryPhone, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryFax, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryAddress1, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryAddress2, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryAddress3, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryPostcode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryRegionName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryCountryName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryCountryCodeISO2, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryCountryCodeISO3, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("deliveryPurchaseOrderCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.deliveryPurchaseOrderCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("billingDescription", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.billingDescription, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("billingContact", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("billingOrgName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("billingEmail", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("billingPhone", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("billingFax", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("billingAddress1", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("billingAddress2", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("billingAddress3", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("billingPostcode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("billingRegionName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("billingCountryName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("billingCountryCodeISO2", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("billingCountryCodeISO3", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.billingContact, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.billingOrgName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.billingEmail, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.billingPhone, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.billingFax, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.billingAddress1, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.billingAddress2, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.billingAddress3, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.billingPostcode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.billingRegionName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.billingCountryName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.billingCountryCodeISO2, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.billingCountryCodeISO3, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("email", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.email, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("totalLines", DATA_FIELD_TYPE_INT, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("totalProducts", DATA_FIELD_TYPE_INT, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("totalLabour", DATA_FIELD_TYPE_INT, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("totalDownloads", DATA_FIELD_TYPE_INT, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalLines, FIELD_TYPE.INT, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalProducts, FIELD_TYPE.INT, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalLabour, FIELD_TYPE.INT, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalDownloads, FIELD_TYPE.INT, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("totalPriceExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("totalPriceIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("totalTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("totalWeight", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("totalVolume", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalPriceExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalPriceIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalWeight, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalVolume, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("totalSurchargeItems", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("totalSurchargeExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("totalSurchargeIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("totalSurchargeTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalSurchargeItems, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalSurchargeExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalSurchargeIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalSurchargeTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("totalPriceUndiscountedExTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("totalPriceUndiscountedIncTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("totalPriceUndiscountedTax", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalPriceUndiscountedExTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalPriceUndiscountedIncTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalPriceUndiscountedTax, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("instructions", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.instructions, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("freightCarrierCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("freightCarrierName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("freightSystemRefCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("freightCarrierConsignCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("freightCarrierTrackingCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("freightCarrierServiceCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("freightCarrierAccountCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.freightCarrierCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.freightCarrierName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.freightSystemRefCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.freightCarrierConsignCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.freightCarrierTrackingCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.freightCarrierServiceCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.freightCarrierAccountCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("isDropship", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.isDropship, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("keyLocationID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("locationCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("locationName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("isMultiLocation", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.keyLocationID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.locationCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.locationName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.isMultiLocation, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("externalKeyLocationID", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("externalLocationCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("externalLocationName", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.externalKeyLocationID, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.externalLocationCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.externalLocationName, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("shippingMethod", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.shippingMethod, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("accountDiscountRate", DATA_FIELD_TYPE_DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("accountTerritory", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.accountDiscountRate, FIELD_TYPE.DECIMAL, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.accountTerritory, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("isProductsDelivered", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.isProductsDelivered, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
-                addDataRecordFieldToImportFieldList("totalVolumeMeasureCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
-                addDataRecordFieldToImportFieldList("totalWeightMeasureCode", DATA_FIELD_TYPE_STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalVolumeMeasureCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
+                addDataRecordFieldToImportFieldList(FIELD_NAME.totalWeightMeasureCode, FIELD_TYPE.STRING, "", ref dataMappingImportFields, orderSaleImport, jTokenSalesOrder, 0);
 
                 // Header fields are substituted before the section outputs are inserted, so header
                 // values do not touch the rendered lines, surcharges or payments.

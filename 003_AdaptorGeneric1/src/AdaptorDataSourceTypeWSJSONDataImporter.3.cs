@@ -13,9 +13,6 @@ namespace AdaptorGeneric1
 {
 	public partial class AdaptorDataSourceTypeWSJSONDataImporter
 	{
-		// This piece's names for the field types that AdaptorDataSourceTypeWSJSONDataImporter.cs declares.
-		private const int DATA_CONTENT_TYPE_STRING = DATA_FIELD_TYPE_STRING, DATA_CONTENT_TYPE_INT = DATA_FIELD_TYPE_INT, DATA_CONTENT_TYPE_DECIMAL = DATA_FIELD_TYPE_DECIMAL;
-
 		/// <summary>
 		/// Builds the purchase order payload from the mapping templates, innermost first. For each
 		/// line it builds the taxes, deliveries, and attribute profiles with their values, then the
@@ -152,7 +149,7 @@ namespace AdaptorGeneric1
 						if (esRecordPurchasesOrder.lines[lineIndexLine].lineType.ToUpper() != "TEXT" &&
 							orderPurchaseImportLine != null &&
 							orderPurchaseImportLine.adaptorDataSource != null &&
-							orderPurchaseImportLine.adaptorDataSource.dataSourceTypeID == 5 &&
+							orderPurchaseImportLine.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
 							orderPurchaseImportLine.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID
 						)
 						{
@@ -165,7 +162,7 @@ namespace AdaptorGeneric1
 							// placeholder is replaced by an empty string.
 							if (orderPurchaseImportLineTax != null &&
 								orderPurchaseImportLineTax.adaptorDataSource != null &&
-								orderPurchaseImportLineTax.adaptorDataSource.dataSourceTypeID == 5 &&
+								orderPurchaseImportLineTax.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
 								orderPurchaseImportLineTax.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID)
 							{
 								// Both tax counters restart for each line, so tax numbering counts
@@ -342,7 +339,7 @@ namespace AdaptorGeneric1
 							// the line template takes them whole through {productDeliveries}.
 							if (orderPurchaseImportProductDelivery != null &&
 								orderPurchaseImportProductDelivery.adaptorDataSource != null &&
-								orderPurchaseImportProductDelivery.adaptorDataSource.dataSourceTypeID == 5 &&
+								orderPurchaseImportProductDelivery.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
 								orderPurchaseImportProductDelivery.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID)
 							{
 								// Delivery counters restart per line; lineNumber and lineIndex
@@ -493,7 +490,7 @@ namespace AdaptorGeneric1
 							// its values.
 							if (orderPurchaseImportLineAttributeProfile != null &&
 								orderPurchaseImportLineAttributeProfile.adaptorDataSource != null &&
-								orderPurchaseImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == 5 &&
+								orderPurchaseImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
 								orderPurchaseImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID
 							)
 							{
@@ -509,7 +506,7 @@ namespace AdaptorGeneric1
 									String importSerializedPurchaseOrderLineAttributeValue = "";
 									if (orderPurchaseImportLineAttribute != null &&
 										orderPurchaseImportLineAttribute.adaptorDataSource != null &&
-										orderPurchaseImportLineAttribute.adaptorDataSource.dataSourceTypeID == 5 &&
+										orderPurchaseImportLineAttribute.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
 										orderPurchaseImportLineAttribute.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID
 									)
 									{
@@ -1420,7 +1417,7 @@ namespace AdaptorGeneric1
 						if (esRecordPurchasesOrder.lines[lineIndexLine].lineType.ToUpper() == "TEXT" &&
 							orderPurchaseImportLineText != null &&
 							orderPurchaseImportLineText.adaptorDataSource != null &&
-							orderPurchaseImportLineText.adaptorDataSource.dataSourceTypeID == 5 &&
+							orderPurchaseImportLineText.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
 							orderPurchaseImportLineText.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID
 						)
 						{
@@ -2070,7 +2067,7 @@ namespace AdaptorGeneric1
 
 				if (orderPurchaseImportSurcharge != null &&
 					orderPurchaseImportSurcharge.adaptorDataSource != null &&
-					orderPurchaseImportSurcharge.adaptorDataSource.dataSourceTypeID == 5 &&
+					orderPurchaseImportSurcharge.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
 					orderPurchaseImportSurcharge.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID
 				)
 				{
@@ -2097,7 +2094,7 @@ namespace AdaptorGeneric1
 						String importSerializedPurchaseOrderSurchargeTax = "";
 						if (orderPurchaseImportSurchargeTax != null &&
 							orderPurchaseImportSurchargeTax.adaptorDataSource != null &&
-							orderPurchaseImportSurchargeTax.adaptorDataSource.dataSourceTypeID == 5 &&
+							orderPurchaseImportSurchargeTax.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
 							orderPurchaseImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID
 						)
 						{
@@ -2456,7 +2453,7 @@ namespace AdaptorGeneric1
 				 */
 				if (orderPurchaseImportPayment != null &&
 					orderPurchaseImportPayment.adaptorDataSource != null &&
-					orderPurchaseImportPayment.adaptorDataSource.dataSourceTypeID == 5 &&
+					orderPurchaseImportPayment.adaptorDataSource.dataSourceTypeID == DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
 					orderPurchaseImportPayment.adaptorDataSource.adaptorDataSourceID == dataSourceConnectorID
 				)
 				{
