@@ -8,7 +8,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using AdaptorGeneric1;
-using AdaptorGeneric1SquizzPlatform;
+using PlatformStandIn;
 using ConnectorLibrary;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -19,7 +19,7 @@ namespace ConnectorTests
     /// AdaptorGeneric1 (connector type 8) routines run through the REST service's runRoutine. The routine types come
     /// from 003_AdaptorGeneric1/database/generic1_routine_types.sql; routines that reach the accounting system use an
     /// SQLite accounting database made from data/generic1/accounting.sql with the data source and mappings of
-    /// data/generic1/adaptor.sql; the platform is the stand-in of stubs/AdaptorGeneric1SquizzPlatform.
+    /// data/generic1/adaptor.sql; the platform is the stand-in of stubs/PlatformServer.
     /// </summary>
     public class Generic1Tests
     {
@@ -34,7 +34,7 @@ namespace ConnectorTests
             TestHost.Execute(File.ReadAllText(Path.Combine(Repository, "003_AdaptorGeneric1/database/generic1_routine_types.sql")));
             File.WriteAllText(Path.Combine(PlatformFolder, "organisations.json"), "{\"SUPPLIERORG\": {\"api_org_key\": \"apikey1\", \"api_org_password\": \"apipass1\", \"customers\": {\"CUSTORG\": [\"SUPP-ACC-1\"]}}}");
             PlatformPort = freePort();
-            SquizzPlatformServer platform = new SquizzPlatformServer(PlatformPort, PlatformFolder);
+            PlatformServer platform = new PlatformServer(PlatformPort, PlatformFolder);
             new Thread(platform.run) { IsBackground = true }.Start();
         }
 

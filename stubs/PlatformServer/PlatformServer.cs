@@ -9,7 +9,7 @@ using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace AdaptorGeneric1SquizzPlatform
+namespace PlatformStandIn
 {
     /// <summary>
     /// The platform API on http://127.0.0.1:port/. Data folder: organisations.json, by organisation ID:
@@ -23,14 +23,14 @@ namespace AdaptorGeneric1SquizzPlatform
     ///   customer organisation knows the supplier account code; send_customer_invoice answers an esDocument too.
     /// - import_esd?session_id= {document_type, esDocument}: kept as received/import_esd-N.json.
     /// </summary>
-    public class SquizzPlatformServer
+    public class PlatformServer
     {
         private readonly HttpListener listener = new HttpListener();
         private readonly string dataFolder;
         private readonly Dictionary<string, string> sessions = new Dictionary<string, string>();
         private int receivedCount = 0;
 
-        public SquizzPlatformServer(int port, string dataFolder)
+        public PlatformServer(int port, string dataFolder)
         {
             this.dataFolder = dataFolder;
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
