@@ -1,5 +1,7 @@
 // Stand-in for the ecommerce document library: written from the callers in this repository only.
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Runtime.Serialization;
 
 namespace EcommerceStandardsDocuments
@@ -58,6 +60,30 @@ namespace EcommerceStandardsDocuments
     [DataContract]
     public class ESDRecord
     {
+        /// <summary>Sets every null text member to "" and every null list or array to an empty one. A record read by
+        /// DataContractJsonSerializer gets no field initialisers, so members missing from the JSON arrive as null.</summary>
+        public void setDefaultValuesForNullMembers()
+        {
+            foreach (FieldInfo field in GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (field.GetValue(this) != null)
+                {
+                    continue;
+                }
+                if (field.FieldType == typeof(string))
+                {
+                    field.SetValue(this, "");
+                }
+                else if (field.FieldType.IsArray)
+                {
+                    field.SetValue(this, Array.CreateInstance(field.FieldType.GetElementType(), 0));
+                }
+                else if (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    field.SetValue(this, Activator.CreateInstance(field.FieldType));
+                }
+            }
+        }
     }
 
     /// <summary>A field of the data set checked by the missing data report: the column, its label,

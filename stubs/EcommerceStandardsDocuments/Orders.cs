@@ -64,26 +64,6 @@ namespace EcommerceStandardsDocuments
         [DataMember] public string referenceNumber;
         [DataMember] public List<ESDRecordAccountPaymentSurcharge> surcharges = new List<ESDRecordAccountPaymentSurcharge>();
 
-        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
-        public void setDefaultValuesForNullMembers()
-        {
-            if (currencyCode == null) currencyCode = "";
-            if (customerAccountCode == null) customerAccountCode = "";
-            if (eCommerceSystemID == null) eCommerceSystemID = "";
-            if (eCommerceUserID == null) eCommerceUserID = "";
-            if (eCommerceUserName == null) eCommerceUserName = "";
-            if (internalID == null) internalID = "";
-            if (keyCustomerAccountID == null) keyCustomerAccountID = "";
-            if (keyCustomerAccountPaymentID == null) keyCustomerAccountPaymentID = "";
-            if (keyPaymentTypeID == null) keyPaymentTypeID = "";
-            if (paymentCode == null) paymentCode = "";
-            if (paymentID == null) paymentID = "";
-            if (paymentMethod == null) paymentMethod = "";
-            if (paymentReceipt == null) paymentReceipt = "";
-            if (records == null) records = new List<ESDRecordCustomerAccountPaymentRecord>();
-            if (referenceNumber == null) referenceNumber = "";
-            if (surcharges == null) surcharges = new List<ESDRecordAccountPaymentSurcharge>();
-        }
     }
 
     /// <summary>A record (invoice, sales order) that a customer account payment pays, with the amount paid on it.</summary>
@@ -148,46 +128,6 @@ namespace EcommerceStandardsDocuments
         [DataMember] public int totalProducts;
         [DataMember] public decimal totalTax;
 
-        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
-        public void setDefaultValuesForNullMembers()
-        {
-            if (billingAddress1 == null) billingAddress1 = "";
-            if (billingAddress2 == null) billingAddress2 = "";
-            if (billingAddress3 == null) billingAddress3 = "";
-            if (billingContact == null) billingContact = "";
-            if (billingCountryName == null) billingCountryName = "";
-            if (billingPostcode == null) billingPostcode = "";
-            if (billingRegionName == null) billingRegionName = "";
-            if (currencyISOCode == null) currencyISOCode = "";
-            if (customerAccountCode == null) customerAccountCode = "";
-            if (customerAccountName == null) customerAccountName = "";
-            if (customerAuthorityNumberLabels == null) customerAuthorityNumberLabels = new string[0];
-            if (customerAuthorityNumberTypes == null) customerAuthorityNumberTypes = new int[0];
-            if (customerAuthorityNumbers == null) customerAuthorityNumbers = new string[0];
-            if (customerInvoiceCode == null) customerInvoiceCode = "";
-            if (customerInvoiceNumber == null) customerInvoiceNumber = "";
-            if (customerOrgName == null) customerOrgName = "";
-            if (customerPersonName == null) customerPersonName = "";
-            if (deliveryAddress1 == null) deliveryAddress1 = "";
-            if (deliveryAddress2 == null) deliveryAddress2 = "";
-            if (deliveryAddress3 == null) deliveryAddress3 = "";
-            if (deliveryCountryName == null) deliveryCountryName = "";
-            if (deliveryPostcode == null) deliveryPostcode = "";
-            if (deliveryRegionName == null) deliveryRegionName = "";
-            if (keyCustomerAccountID == null) keyCustomerAccountID = "";
-            if (keyCustomerInvoiceID == null) keyCustomerInvoiceID = "";
-            if (keySalesOrderID == null) keySalesOrderID = "";
-            if (lines == null) lines = new List<ESDRecordCustomerInvoiceLine>();
-            if (purchaseOrderNumber == null) purchaseOrderNumber = "";
-            if (purchaserSystemCode == null) purchaserSystemCode = "";
-            if (purchaserSystemID == null) purchaserSystemID = "";
-            if (purchaserSystemName == null) purchaserSystemName = "";
-            if (salesOrderCode == null) salesOrderCode = "";
-            if (salesOrderNumber == null) salesOrderNumber = "";
-            if (sellerSystemCode == null) sellerSystemCode = "";
-            if (sellerSystemID == null) sellerSystemID = "";
-            if (sellerSystemName == null) sellerSystemName = "";
-        }
     }
 
     /// <summary>A line of a customer invoice.</summary>
@@ -216,21 +156,6 @@ namespace EcommerceStandardsDocuments
         [DataMember] public string textDescription;
         [DataMember] public string unitName;
 
-        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
-        public void setDefaultValuesForNullMembers()
-        {
-            if (UNSPSC == null) UNSPSC = "";
-            if (lineType == null) lineType = "";
-            if (productCode == null) productCode = "";
-            if (productDescription == null) productDescription = "";
-            if (productName == null) productName = "";
-            if (purchaseOrderLineCode == null) purchaseOrderLineCode = "";
-            if (purchaseOrderLineNumber == null) purchaseOrderLineNumber = "";
-            if (purchaseOrderProductCode == null) purchaseOrderProductCode = "";
-            if (taxes == null) taxes = new List<ESDRecordInvoiceLineTax>();
-            if (textDescription == null) textDescription = "";
-            if (unitName == null) unitName = "";
-        }
     }
 
     /// <summary>An attribute value of an invoice line.</summary>
@@ -269,15 +194,6 @@ namespace EcommerceStandardsDocuments
         [DataMember] public string taxcode;
         [DataMember] public string taxcodeLabel;
 
-        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
-        public void setDefaultValuesForNullMembers()
-        {
-            if (internalID == null) internalID = "";
-            if (keyTaxcodeID == null) keyTaxcodeID = "";
-            if (language == null) language = "";
-            if (taxcode == null) taxcode = "";
-            if (taxcodeLabel == null) taxcodeLabel = "";
-        }
     }
 
     /// <summary>A payment made against an invoice.</summary>
@@ -290,14 +206,6 @@ namespace EcommerceStandardsDocuments
         [DataMember] public string paymentProprietaryCode;
         [DataMember] public string paymentReceipt;
 
-        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
-        public void setDefaultValuesForNullMembers()
-        {
-            if (internalID == null) internalID = "";
-            if (paymentMethod == null) paymentMethod = "";
-            if (paymentProprietaryCode == null) paymentProprietaryCode = "";
-            if (paymentReceipt == null) paymentReceipt = "";
-        }
     }
 
     /// <summary>A surcharge charged on an invoice.</summary>
@@ -318,17 +226,6 @@ namespace EcommerceStandardsDocuments
         [DataMember] public string surchargeLabel;
         [DataMember] public List<ESDRecordInvoiceLineTax> taxes = new List<ESDRecordInvoiceLineTax>();
 
-        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
-        public void setDefaultValuesForNullMembers()
-        {
-            if (internalID == null) internalID = "";
-            if (keySurchargeID == null) keySurchargeID = "";
-            if (language == null) language = "";
-            if (surchargeCode == null) surchargeCode = "";
-            if (surchargeDescription == null) surchargeDescription = "";
-            if (surchargeLabel == null) surchargeLabel = "";
-            if (taxes == null) taxes = new List<ESDRecordInvoiceLineTax>();
-        }
     }
 
     /// <summary>An attribute value chosen on an order line.</summary>
@@ -379,15 +276,6 @@ namespace EcommerceStandardsDocuments
         [DataMember] public string paymentProprietaryCode;
         [DataMember] public string paymentReceipt;
 
-        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
-        public void setDefaultValuesForNullMembers()
-        {
-            if (internalID == null) internalID = "";
-            if (keyPaymentTypeID == null) keyPaymentTypeID = "";
-            if (paymentMethod == null) paymentMethod = "";
-            if (paymentProprietaryCode == null) paymentProprietaryCode = "";
-            if (paymentReceipt == null) paymentReceipt = "";
-        }
     }
 
     /// <summary>A delivery (and its invoice) of an order line's product.</summary>
@@ -525,97 +413,6 @@ namespace EcommerceStandardsDocuments
         [DataMember] public decimal totalWeight;
         [DataMember] public string totalWeightMeasureCode;
 
-        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
-        public void setDefaultValuesForNullMembers()
-        {
-            if (accountTerritory == null) accountTerritory = "";
-            if (billingAddress1 == null) billingAddress1 = "";
-            if (billingAddress2 == null) billingAddress2 = "";
-            if (billingAddress3 == null) billingAddress3 = "";
-            if (billingContact == null) billingContact = "";
-            if (billingCountryCodeISO2 == null) billingCountryCodeISO2 = "";
-            if (billingCountryCodeISO3 == null) billingCountryCodeISO3 = "";
-            if (billingCountryName == null) billingCountryName = "";
-            if (billingDescription == null) billingDescription = "";
-            if (billingEmail == null) billingEmail = "";
-            if (billingFax == null) billingFax = "";
-            if (billingOrgName == null) billingOrgName = "";
-            if (billingPhone == null) billingPhone = "";
-            if (billingPostcode == null) billingPostcode = "";
-            if (billingRegionName == null) billingRegionName = "";
-            if (currencyISOCode == null) currencyISOCode = "";
-            if (deliveryAddress1 == null) deliveryAddress1 = "";
-            if (deliveryAddress2 == null) deliveryAddress2 = "";
-            if (deliveryAddress3 == null) deliveryAddress3 = "";
-            if (deliveryContact == null) deliveryContact = "";
-            if (deliveryCountryCodeISO2 == null) deliveryCountryCodeISO2 = "";
-            if (deliveryCountryCodeISO3 == null) deliveryCountryCodeISO3 = "";
-            if (deliveryCountryName == null) deliveryCountryName = "";
-            if (deliveryDescription == null) deliveryDescription = "";
-            if (deliveryEmail == null) deliveryEmail = "";
-            if (deliveryFax == null) deliveryFax = "";
-            if (deliveryOrgName == null) deliveryOrgName = "";
-            if (deliveryPhone == null) deliveryPhone = "";
-            if (deliveryPostcode == null) deliveryPostcode = "";
-            if (deliveryPurchaseOrderCode == null) deliveryPurchaseOrderCode = "";
-            if (deliveryRegionName == null) deliveryRegionName = "";
-            if (eCommerceSystemID == null) eCommerceSystemID = "";
-            if (eCommerceUserID == null) eCommerceUserID = "";
-            if (eCommerceUserName == null) eCommerceUserName = "";
-            if (email == null) email = "";
-            if (externalKeyLocationID == null) externalKeyLocationID = "";
-            if (externalLocationCode == null) externalLocationCode = "";
-            if (externalLocationName == null) externalLocationName = "";
-            if (freightCarrierAccountCode == null) freightCarrierAccountCode = "";
-            if (freightCarrierCode == null) freightCarrierCode = "";
-            if (freightCarrierConsignCode == null) freightCarrierConsignCode = "";
-            if (freightCarrierName == null) freightCarrierName = "";
-            if (freightCarrierServiceCode == null) freightCarrierServiceCode = "";
-            if (freightCarrierTrackingCode == null) freightCarrierTrackingCode = "";
-            if (freightSystemRefCode == null) freightSystemRefCode = "";
-            if (instructions == null) instructions = "";
-            if (internalID == null) internalID = "";
-            if (invoiceNumbers == null) invoiceNumbers = new string[0];
-            if (isDropship == null) isDropship = "";
-            if (isMultiLocation == null) isMultiLocation = "";
-            if (isProductsDelivered == null) isProductsDelivered = "";
-            if (keyLocationID == null) keyLocationID = "";
-            if (keyPurchaseOrderID == null) keyPurchaseOrderID = "";
-            if (keyPurchaserID == null) keyPurchaserID = "";
-            if (keySupplierAccountID == null) keySupplierAccountID = "";
-            if (lines == null) lines = new List<ESDRecordOrderPurchaseLine>();
-            if (locationCode == null) locationCode = "";
-            if (locationName == null) locationName = "";
-            if (paymentMethod == null) paymentMethod = "";
-            if (paymentProprietaryCode == null) paymentProprietaryCode = "";
-            if (paymentReceipt == null) paymentReceipt = "";
-            if (paymentStatus == null) paymentStatus = "";
-            if (payments == null) payments = new List<ESDRecordOrderPayment>();
-            if (purchaseOrderCode == null) purchaseOrderCode = "";
-            if (purchaseOrderNumber == null) purchaseOrderNumber = "";
-            if (purchaserCode == null) purchaserCode = "";
-            if (purchaserIndividual == null) purchaserIndividual = "";
-            if (purchaserName == null) purchaserName = "";
-            if (purchaserSystemCode == null) purchaserSystemCode = "";
-            if (purchaserSystemID == null) purchaserSystemID = "";
-            if (purchaserSystemName == null) purchaserSystemName = "";
-            if (salesOrderNumber == null) salesOrderNumber = "";
-            if (sellerSystemCode == null) sellerSystemCode = "";
-            if (sellerSystemID == null) sellerSystemID = "";
-            if (sellerSystemName == null) sellerSystemName = "";
-            if (shippingMethod == null) shippingMethod = "";
-            if (supplierAccountCode == null) supplierAccountCode = "";
-            if (supplierAccountName == null) supplierAccountName = "";
-            if (supplierAuthorityNumberLabels == null) supplierAuthorityNumberLabels = new string[0];
-            if (supplierAuthorityNumberTypes == null) supplierAuthorityNumberTypes = new int[0];
-            if (supplierAuthorityNumbers == null) supplierAuthorityNumbers = new string[0];
-            if (supplierEntity == null) supplierEntity = "";
-            if (supplierOrgName == null) supplierOrgName = "";
-            if (supplierPersonName == null) supplierPersonName = "";
-            if (surcharges == null) surcharges = new List<ESDRecordOrderSurcharge>();
-            if (totalVolumeMeasureCode == null) totalVolumeMeasureCode = "";
-            if (totalWeightMeasureCode == null) totalWeightMeasureCode = "";
-        }
     }
 
     /// <summary>A line of a purchase order.</summary>
@@ -685,53 +482,6 @@ namespace EcommerceStandardsDocuments
         [DataMember] public decimal width;
         [DataMember] public string widthUnitMeasureCode;
 
-        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
-        public void setDefaultValuesForNullMembers()
-        {
-            if (UNSPSC == null) UNSPSC = "";
-            if (attributes == null) attributes = new List<ESDRecordOrderLineAttributeProfile>();
-            if (depthUnitMeasureCode == null) depthUnitMeasureCode = "";
-            if (downloadCode == null) downloadCode = "";
-            if (downloadDescription == null) downloadDescription = "";
-            if (downloadName == null) downloadName = "";
-            if (entitySetPrice == null) entitySetPrice = "";
-            if (heightUnitMeasureCode == null) heightUnitMeasureCode = "";
-            if (internalID == null) internalID = "";
-            if (isKitted == null) isKitted = "";
-            if (isPriceFree == null) isPriceFree = "";
-            if (isReserved == null) isReserved = "";
-            if (keyDownloadID == null) keyDownloadID = "";
-            if (keyLabourID == null) keyLabourID = "";
-            if (keyLocationID == null) keyLocationID = "";
-            if (keyProductID == null) keyProductID = "";
-            if (keySellUnitID == null) keySellUnitID = "";
-            if (kittedProductSetPrice == null) kittedProductSetPrice = "";
-            if (labourCode == null) labourCode = "";
-            if (labourDescription == null) labourDescription = "";
-            if (labourName == null) labourName = "";
-            if (language == null) language = "";
-            if (lineType == null) lineType = "";
-            if (locationCode == null) locationCode = "";
-            if (locationName == null) locationName = "";
-            if (priceReferenceCode == null) priceReferenceCode = "";
-            if (priceReferenceType == null) priceReferenceType = "";
-            if (productCode == null) productCode = "";
-            if (productDeliveries == null) productDeliveries = new List<ESDRecordOrderProductDelivery>();
-            if (productDescription == null) productDescription = "";
-            if (productName == null) productName = "";
-            if (salesOrderDownloadCode == null) salesOrderDownloadCode = "";
-            if (salesOrderLabourCode == null) salesOrderLabourCode = "";
-            if (salesOrderLineCode == null) salesOrderLineCode = "";
-            if (salesOrderLineNumber == null) salesOrderLineNumber = "";
-            if (salesOrderProductCode == null) salesOrderProductCode = "";
-            if (supplierItemCode == null) supplierItemCode = "";
-            if (taxes == null) taxes = new List<ESDRecordOrderLineTax>();
-            if (textDescription == null) textDescription = "";
-            if (unitName == null) unitName = "";
-            if (volumeUnitMeasureCode == null) volumeUnitMeasureCode = "";
-            if (weightUnitMeasureCode == null) weightUnitMeasureCode = "";
-            if (widthUnitMeasureCode == null) widthUnitMeasureCode = "";
-        }
     }
 
     /// <summary>A sales order: its customer, billing and delivery details, totals, lines, surcharges and payments.</summary>
@@ -866,98 +616,6 @@ namespace EcommerceStandardsDocuments
         [DataMember] public decimal totalWeight;
         [DataMember] public string totalWeightMeasureCode;
 
-        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
-        public void setDefaultValuesForNullMembers()
-        {
-            if (accountTerritory == null) accountTerritory = "";
-            if (billingAddress1 == null) billingAddress1 = "";
-            if (billingAddress2 == null) billingAddress2 = "";
-            if (billingAddress3 == null) billingAddress3 = "";
-            if (billingContact == null) billingContact = "";
-            if (billingCountryCodeISO2 == null) billingCountryCodeISO2 = "";
-            if (billingCountryCodeISO3 == null) billingCountryCodeISO3 = "";
-            if (billingCountryName == null) billingCountryName = "";
-            if (billingDescription == null) billingDescription = "";
-            if (billingEmail == null) billingEmail = "";
-            if (billingFax == null) billingFax = "";
-            if (billingOrgName == null) billingOrgName = "";
-            if (billingPhone == null) billingPhone = "";
-            if (billingPostcode == null) billingPostcode = "";
-            if (billingRegionName == null) billingRegionName = "";
-            if (currencyISOCode == null) currencyISOCode = "";
-            if (customerAccountCode == null) customerAccountCode = "";
-            if (customerAccountName == null) customerAccountName = "";
-            if (customerAuthorityNumberLabels == null) customerAuthorityNumberLabels = new string[0];
-            if (customerAuthorityNumberTypes == null) customerAuthorityNumberTypes = new int[0];
-            if (customerAuthorityNumbers == null) customerAuthorityNumbers = new string[0];
-            if (customerEntity == null) customerEntity = "";
-            if (customerOrgName == null) customerOrgName = "";
-            if (customerPersonName == null) customerPersonName = "";
-            if (deliveryAddress1 == null) deliveryAddress1 = "";
-            if (deliveryAddress2 == null) deliveryAddress2 = "";
-            if (deliveryAddress3 == null) deliveryAddress3 = "";
-            if (deliveryContact == null) deliveryContact = "";
-            if (deliveryCountryCodeISO2 == null) deliveryCountryCodeISO2 = "";
-            if (deliveryCountryCodeISO3 == null) deliveryCountryCodeISO3 = "";
-            if (deliveryCountryName == null) deliveryCountryName = "";
-            if (deliveryDescription == null) deliveryDescription = "";
-            if (deliveryEmail == null) deliveryEmail = "";
-            if (deliveryFax == null) deliveryFax = "";
-            if (deliveryOrgName == null) deliveryOrgName = "";
-            if (deliveryPhone == null) deliveryPhone = "";
-            if (deliveryPostcode == null) deliveryPostcode = "";
-            if (deliveryPurchaseOrderCode == null) deliveryPurchaseOrderCode = "";
-            if (deliveryRegionName == null) deliveryRegionName = "";
-            if (eCommerceSystemID == null) eCommerceSystemID = "";
-            if (eCommerceUserID == null) eCommerceUserID = "";
-            if (eCommerceUserName == null) eCommerceUserName = "";
-            if (email == null) email = "";
-            if (externalKeyLocationID == null) externalKeyLocationID = "";
-            if (externalLocationCode == null) externalLocationCode = "";
-            if (externalLocationName == null) externalLocationName = "";
-            if (freightCarrierAccountCode == null) freightCarrierAccountCode = "";
-            if (freightCarrierCode == null) freightCarrierCode = "";
-            if (freightCarrierConsignCode == null) freightCarrierConsignCode = "";
-            if (freightCarrierName == null) freightCarrierName = "";
-            if (freightCarrierServiceCode == null) freightCarrierServiceCode = "";
-            if (freightCarrierTrackingCode == null) freightCarrierTrackingCode = "";
-            if (freightSystemRefCode == null) freightSystemRefCode = "";
-            if (instructions == null) instructions = "";
-            if (internalID == null) internalID = "";
-            if (invoiceNumbers == null) invoiceNumbers = new string[0];
-            if (isDropship == null) isDropship = "";
-            if (isMultiLocation == null) isMultiLocation = "";
-            if (isProductsDelivered == null) isProductsDelivered = "";
-            if (keyCustomerAccountID == null) keyCustomerAccountID = "";
-            if (keyLocationID == null) keyLocationID = "";
-            if (keyPaymentTypeID == null) keyPaymentTypeID = "";
-            if (keySalesOrderID == null) keySalesOrderID = "";
-            if (keySalesRepID == null) keySalesRepID = "";
-            if (lines == null) lines = new List<ESDRecordOrderSaleLine>();
-            if (locationCode == null) locationCode = "";
-            if (locationName == null) locationName = "";
-            if (paymentMethod == null) paymentMethod = "";
-            if (paymentProprietaryCode == null) paymentProprietaryCode = "";
-            if (paymentReceipt == null) paymentReceipt = "";
-            if (paymentStatus == null) paymentStatus = "";
-            if (payments == null) payments = new List<ESDRecordOrderPayment>();
-            if (purchaseOrderNumber == null) purchaseOrderNumber = "";
-            if (purchaserSystemCode == null) purchaserSystemCode = "";
-            if (purchaserSystemID == null) purchaserSystemID = "";
-            if (purchaserSystemName == null) purchaserSystemName = "";
-            if (salesOrderCode == null) salesOrderCode = "";
-            if (salesOrderNumber == null) salesOrderNumber = "";
-            if (salesRepCode == null) salesRepCode = "";
-            if (salesRepIndividual == null) salesRepIndividual = "";
-            if (salesRepName == null) salesRepName = "";
-            if (sellerSystemCode == null) sellerSystemCode = "";
-            if (sellerSystemID == null) sellerSystemID = "";
-            if (sellerSystemName == null) sellerSystemName = "";
-            if (shippingMethod == null) shippingMethod = "";
-            if (surcharges == null) surcharges = new List<ESDRecordOrderSurcharge>();
-            if (totalVolumeMeasureCode == null) totalVolumeMeasureCode = "";
-            if (totalWeightMeasureCode == null) totalWeightMeasureCode = "";
-        }
     }
 
     /// <summary>A line of a sales order: a product, download, labour or text line.</summary>
@@ -1040,54 +698,6 @@ namespace EcommerceStandardsDocuments
         [DataMember] public decimal width;
         [DataMember] public string widthUnitMeasureCode;
 
-        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
-        public void setDefaultValuesForNullMembers()
-        {
-            if (UNSPSC == null) UNSPSC = "";
-            if (attributes == null) attributes = new List<ESDRecordOrderLineAttributeProfile>();
-            if (depthUnitMeasureCode == null) depthUnitMeasureCode = "";
-            if (downloadCode == null) downloadCode = "";
-            if (downloadDescription == null) downloadDescription = "";
-            if (downloadName == null) downloadName = "";
-            if (entitySetPrice == null) entitySetPrice = "";
-            if (heightUnitMeasureCode == null) heightUnitMeasureCode = "";
-            if (internalID == null) internalID = "";
-            if (isKitted == null) isKitted = "";
-            if (isPriceFree == null) isPriceFree = "";
-            if (isReserved == null) isReserved = "";
-            if (keyDownloadID == null) keyDownloadID = "";
-            if (keyLabourID == null) keyLabourID = "";
-            if (keyLocationID == null) keyLocationID = "";
-            if (keyProductID == null) keyProductID = "";
-            if (keySellUnitID == null) keySellUnitID = "";
-            if (kittedProductSetPrice == null) kittedProductSetPrice = "";
-            if (labourCode == null) labourCode = "";
-            if (labourDescription == null) labourDescription = "";
-            if (labourName == null) labourName = "";
-            if (language == null) language = "";
-            if (lineType == null) lineType = "";
-            if (locationCode == null) locationCode = "";
-            if (locationName == null) locationName = "";
-            if (priceReferenceCode == null) priceReferenceCode = "";
-            if (priceReferenceType == null) priceReferenceType = "";
-            if (productCode == null) productCode = "";
-            if (productDeliveries == null) productDeliveries = new List<ESDRecordOrderProductDelivery>();
-            if (productDescription == null) productDescription = "";
-            if (productName == null) productName = "";
-            if (purchaseOrderDownloadCode == null) purchaseOrderDownloadCode = "";
-            if (purchaseOrderKeyPurchaseUnitID == null) purchaseOrderKeyPurchaseUnitID = "";
-            if (purchaseOrderLabourCode == null) purchaseOrderLabourCode = "";
-            if (purchaseOrderLineCode == null) purchaseOrderLineCode = "";
-            if (purchaseOrderLineNumber == null) purchaseOrderLineNumber = "";
-            if (purchaseOrderProductCode == null) purchaseOrderProductCode = "";
-            if (purchaseOrderUnitName == null) purchaseOrderUnitName = "";
-            if (taxes == null) taxes = new List<ESDRecordOrderLineTax>();
-            if (textDescription == null) textDescription = "";
-            if (unitName == null) unitName = "";
-            if (volumeUnitMeasureCode == null) volumeUnitMeasureCode = "";
-            if (weightUnitMeasureCode == null) weightUnitMeasureCode = "";
-            if (widthUnitMeasureCode == null) widthUnitMeasureCode = "";
-        }
     }
 
     /// <summary>A surcharge (such as freight) charged on an order.</summary>
@@ -1108,17 +718,6 @@ namespace EcommerceStandardsDocuments
         [DataMember] public string surchargeLabel;
         [DataMember] public List<ESDRecordOrderLineTax> taxes = new List<ESDRecordOrderLineTax>();
 
-        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
-        public void setDefaultValuesForNullMembers()
-        {
-            if (internalID == null) internalID = "";
-            if (keySurchargeID == null) keySurchargeID = "";
-            if (language == null) language = "";
-            if (surchargeCode == null) surchargeCode = "";
-            if (surchargeDescription == null) surchargeDescription = "";
-            if (surchargeLabel == null) surchargeLabel = "";
-            if (taxes == null) taxes = new List<ESDRecordOrderLineTax>();
-        }
     }
 
     /// <summary>An invoice that a supplier issued: its supplier, billing and delivery details, totals, lines, surcharges and payments.</summary>
@@ -1245,103 +844,6 @@ namespace EcommerceStandardsDocuments
         [DataMember] public decimal totalWeight;
         [DataMember] public string totalWeightMeasureCode;
 
-        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
-        public void setDefaultValuesForNullMembers()
-        {
-            if (accountTerritory == null) accountTerritory = "";
-            if (billingAddress1 == null) billingAddress1 = "";
-            if (billingAddress2 == null) billingAddress2 = "";
-            if (billingAddress3 == null) billingAddress3 = "";
-            if (billingContact == null) billingContact = "";
-            if (billingCountryCodeISO2 == null) billingCountryCodeISO2 = "";
-            if (billingCountryCodeISO3 == null) billingCountryCodeISO3 = "";
-            if (billingCountryName == null) billingCountryName = "";
-            if (billingDescription == null) billingDescription = "";
-            if (billingEmail == null) billingEmail = "";
-            if (billingFax == null) billingFax = "";
-            if (billingOrgName == null) billingOrgName = "";
-            if (billingPhone == null) billingPhone = "";
-            if (billingPostcode == null) billingPostcode = "";
-            if (billingRegionName == null) billingRegionName = "";
-            if (currencyISOCode == null) currencyISOCode = "";
-            if (deliveryAddress1 == null) deliveryAddress1 = "";
-            if (deliveryAddress2 == null) deliveryAddress2 = "";
-            if (deliveryAddress3 == null) deliveryAddress3 = "";
-            if (deliveryContact == null) deliveryContact = "";
-            if (deliveryCountryCodeISO2 == null) deliveryCountryCodeISO2 = "";
-            if (deliveryCountryCodeISO3 == null) deliveryCountryCodeISO3 = "";
-            if (deliveryCountryName == null) deliveryCountryName = "";
-            if (deliveryDescription == null) deliveryDescription = "";
-            if (deliveryEmail == null) deliveryEmail = "";
-            if (deliveryFax == null) deliveryFax = "";
-            if (deliveryOrgName == null) deliveryOrgName = "";
-            if (deliveryPhone == null) deliveryPhone = "";
-            if (deliveryPostcode == null) deliveryPostcode = "";
-            if (deliveryPurchaseOrderCode == null) deliveryPurchaseOrderCode = "";
-            if (deliveryRegionName == null) deliveryRegionName = "";
-            if (eCommerceSystemID == null) eCommerceSystemID = "";
-            if (eCommerceUserID == null) eCommerceUserID = "";
-            if (eCommerceUserName == null) eCommerceUserName = "";
-            if (email == null) email = "";
-            if (externalKeyLocationID == null) externalKeyLocationID = "";
-            if (externalLocationCode == null) externalLocationCode = "";
-            if (externalLocationName == null) externalLocationName = "";
-            if (freightCarrierAccountCode == null) freightCarrierAccountCode = "";
-            if (freightCarrierCode == null) freightCarrierCode = "";
-            if (freightCarrierConsignCode == null) freightCarrierConsignCode = "";
-            if (freightCarrierName == null) freightCarrierName = "";
-            if (freightCarrierServiceCode == null) freightCarrierServiceCode = "";
-            if (freightCarrierTrackingCode == null) freightCarrierTrackingCode = "";
-            if (freightSystemRefCode == null) freightSystemRefCode = "";
-            if (instructions == null) instructions = "";
-            if (internalID == null) internalID = "";
-            if (isDropship == null) isDropship = "";
-            if (isMultiLocation == null) isMultiLocation = "";
-            if (isProductsDelivered == null) isProductsDelivered = "";
-            if (keyLocationID == null) keyLocationID = "";
-            if (keyPaymentTypeID == null) keyPaymentTypeID = "";
-            if (keyPurchaseOrderID == null) keyPurchaseOrderID = "";
-            if (keyPurchaserID == null) keyPurchaserID = "";
-            if (keySupplierAccountID == null) keySupplierAccountID = "";
-            if (keySupplierInvoiceID == null) keySupplierInvoiceID = "";
-            if (lines == null) lines = new List<ESDRecordSupplierInvoiceLine>();
-            if (locationCode == null) locationCode = "";
-            if (locationName == null) locationName = "";
-            if (paymentMethod == null) paymentMethod = "";
-            if (paymentProprietaryCode == null) paymentProprietaryCode = "";
-            if (paymentReceipt == null) paymentReceipt = "";
-            if (paymentStatus == null) paymentStatus = "";
-            if (payments == null) payments = new List<ESDRecordInvoicePayment>();
-            if (purchaseOrderCode == null) purchaseOrderCode = "";
-            if (purchaseOrderNumber == null) purchaseOrderNumber = "";
-            if (purchaserCode == null) purchaserCode = "";
-            if (purchaserIndividual == null) purchaserIndividual = "";
-            if (purchaserName == null) purchaserName = "";
-            if (purchaserSystemCode == null) purchaserSystemCode = "";
-            if (purchaserSystemID == null) purchaserSystemID = "";
-            if (purchaserSystemName == null) purchaserSystemName = "";
-            if (salesOrderCode == null) salesOrderCode = "";
-            if (salesOrderNumber == null) salesOrderNumber = "";
-            if (sellerSystemCode == null) sellerSystemCode = "";
-            if (sellerSystemID == null) sellerSystemID = "";
-            if (sellerSystemName == null) sellerSystemName = "";
-            if (shippingMethod == null) shippingMethod = "";
-            if (supplierAccountCode == null) supplierAccountCode = "";
-            if (supplierAccountName == null) supplierAccountName = "";
-            if (supplierAuthorityNumberLabels == null) supplierAuthorityNumberLabels = new string[0];
-            if (supplierAuthorityNumberTypes == null) supplierAuthorityNumberTypes = new int[0];
-            if (supplierAuthorityNumbers == null) supplierAuthorityNumbers = new string[0];
-            if (supplierCustomerInvoiceCode == null) supplierCustomerInvoiceCode = "";
-            if (supplierCustomerInvoiceNumber == null) supplierCustomerInvoiceNumber = "";
-            if (supplierEntity == null) supplierEntity = "";
-            if (supplierInvoiceCode == null) supplierInvoiceCode = "";
-            if (supplierInvoiceNumber == null) supplierInvoiceNumber = "";
-            if (supplierOrgName == null) supplierOrgName = "";
-            if (supplierPersonName == null) supplierPersonName = "";
-            if (surcharges == null) surcharges = new List<ESDRecordInvoiceSurcharge>();
-            if (totalVolumeMeasureCode == null) totalVolumeMeasureCode = "";
-            if (totalWeightMeasureCode == null) totalWeightMeasureCode = "";
-        }
     }
 
     /// <summary>A line of a supplier invoice.</summary>
@@ -1430,69 +932,6 @@ namespace EcommerceStandardsDocuments
         [DataMember] public decimal width;
         [DataMember] public string widthUnitMeasureCode;
 
-        /// <summary>Sets every null text member to "" and every null list or array to an empty one.</summary>
-        public void setDefaultValuesForNullMembers()
-        {
-            if (UNSPSC == null) UNSPSC = "";
-            if (attributes == null) attributes = new List<ESDRecordInvoiceLineAttributeProfile>();
-            if (customerInvoiceDownloadCode == null) customerInvoiceDownloadCode = "";
-            if (customerInvoiceLabourCode == null) customerInvoiceLabourCode = "";
-            if (customerInvoiceLineCode == null) customerInvoiceLineCode = "";
-            if (customerInvoiceLineNumber == null) customerInvoiceLineNumber = "";
-            if (customerInvoiceProductCode == null) customerInvoiceProductCode = "";
-            if (depthUnitMeasureCode == null) depthUnitMeasureCode = "";
-            if (downloadCode == null) downloadCode = "";
-            if (downloadDescription == null) downloadDescription = "";
-            if (downloadName == null) downloadName = "";
-            if (entitySetPrice == null) entitySetPrice = "";
-            if (externalKeyLocationID == null) externalKeyLocationID = "";
-            if (externalLocationCode == null) externalLocationCode = "";
-            if (externalLocationName == null) externalLocationName = "";
-            if (glAccountCode == null) glAccountCode = "";
-            if (glAccountName == null) glAccountName = "";
-            if (heightUnitMeasureCode == null) heightUnitMeasureCode = "";
-            if (internalID == null) internalID = "";
-            if (isInventoried == null) isInventoried = "";
-            if (isKitted == null) isKitted = "";
-            if (isPriceFree == null) isPriceFree = "";
-            if (isReserved == null) isReserved = "";
-            if (keyDownloadID == null) keyDownloadID = "";
-            if (keyGLAccountID == null) keyGLAccountID = "";
-            if (keyLabourID == null) keyLabourID = "";
-            if (keyLocationID == null) keyLocationID = "";
-            if (keyProductID == null) keyProductID = "";
-            if (keySellUnitID == null) keySellUnitID = "";
-            if (kittedProductSetPrice == null) kittedProductSetPrice = "";
-            if (labourCode == null) labourCode = "";
-            if (labourDescription == null) labourDescription = "";
-            if (labourName == null) labourName = "";
-            if (language == null) language = "";
-            if (lineType == null) lineType = "";
-            if (locationCode == null) locationCode = "";
-            if (locationName == null) locationName = "";
-            if (priceReferenceCode == null) priceReferenceCode = "";
-            if (priceReferenceType == null) priceReferenceType = "";
-            if (productCode == null) productCode = "";
-            if (productDescription == null) productDescription = "";
-            if (productName == null) productName = "";
-            if (purchaseOrderDownloadCode == null) purchaseOrderDownloadCode = "";
-            if (purchaseOrderLabourCode == null) purchaseOrderLabourCode = "";
-            if (purchaseOrderLineCode == null) purchaseOrderLineCode = "";
-            if (purchaseOrderLineNumber == null) purchaseOrderLineNumber = "";
-            if (purchaseOrderProductCode == null) purchaseOrderProductCode = "";
-            if (salesOrderDownloadCode == null) salesOrderDownloadCode = "";
-            if (salesOrderLabourCode == null) salesOrderLabourCode = "";
-            if (salesOrderLineCode == null) salesOrderLineCode = "";
-            if (salesOrderLineNumber == null) salesOrderLineNumber = "";
-            if (salesOrderProductCode == null) salesOrderProductCode = "";
-            if (supplierItemCode == null) supplierItemCode = "";
-            if (taxes == null) taxes = new List<ESDRecordInvoiceLineTax>();
-            if (textDescription == null) textDescription = "";
-            if (unitName == null) unitName = "";
-            if (volumeUnitMeasureCode == null) volumeUnitMeasureCode = "";
-            if (weightUnitMeasureCode == null) weightUnitMeasureCode = "";
-            if (widthUnitMeasureCode == null) widthUnitMeasureCode = "";
-        }
     }
 
     /// <summary>A document of customer account payments.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for the members of WCF's web programming model that Mono 6.8 lacks at run time
-// (WebOperationContext.CreateStreamResponse, WebFaultException<T>). It is compiled into ConnectorService, so
+// (WebOperationContext.CreateStreamResponse; WebFaultException<T> is in WebFaultException.cs). It is compiled into ConnectorService, so
 // Service1 finds these before the System.ServiceModel.Web ones and stays as it is; every other member is handed on
 // to the real WebOperationContext.
 using System;
@@ -75,20 +75,6 @@ namespace ConnectorService
             message.Properties.Add(HttpResponseMessageProperty.Name, response);
             message.Properties.Add("ConnectorBodyEncoded", true);
             return message;
-        }
-    }
-
-    /// <summary>
-    /// A fault that the web host answers with the given HTTP status and the detail as its body
-    /// (see WebFaultErrorHandler).
-    /// </summary>
-    public class WebFaultException<T> : FaultException<T>
-    {
-        public HttpStatusCode StatusCode { get; private set; }
-
-        public WebFaultException(T detail, HttpStatusCode statusCode) : base(detail)
-        {
-            StatusCode = statusCode;
         }
     }
 }

@@ -19,7 +19,6 @@ namespace ConnectorTests
     public class Attache7Tests
     {
         private const string Key = "attache7";
-        private const int SmtpPort = 18125;
         private const string AttacheDatabase = "/tmp/connector-odbc/attache7.db";
         private static readonly string Repository = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".."));
         private static readonly string KfiFolder = Path.Combine(TestHost.Folder, "attache7-kfi");
@@ -31,9 +30,9 @@ namespace ConnectorTests
             Directory.CreateDirectory(Path.GetDirectoryName(AttacheDatabase));
             File.Delete(AttacheDatabase);
             attacheExecute(File.ReadAllText(Path.Combine(Repository, "stubs/odbc/attache7.sql")) + File.ReadAllText(Path.Combine(Repository, "tests/ConnectorTests/data/attache7/attache.sql")));
-            TestHost.AddAdaptor(2, Key, ("EmailSMTP", "127.0.0.1"), ("EmailSMTPPort", SmtpPort.ToString()), ("EmailFromAddress", "connector@example.com"), ("EmailToAddress", "accounts@example.com"));
+            Smtp = new SmtpSink();
+            TestHost.AddAdaptor(2, Key, ("EmailSMTP", "127.0.0.1"), ("EmailSMTPPort", Smtp.port.ToString()), ("EmailFromAddress", "connector@example.com"), ("EmailToAddress", "accounts@example.com"));
             TestHost.Execute(File.ReadAllText(Path.Combine(Repository, "tests/ConnectorTests/data/attache7/connector.sql")).Replace("{kfiFolder}", KfiFolder));
-            Smtp = new SmtpSink(SmtpPort);
             TestHost.Start();
         }
 
@@ -49,7 +48,7 @@ namespace ConnectorTests
             Assert.Contains("\"Payment:Account\",<F9>", kfi);
             Assert.Contains("\"P1\",\"3\",\"11\", \"0\",\"3\",\"33\",\"Y\",<F9>", kfi);
             Assert.Contains("\"FREIGHT\",\"1\",\"5.5\", \"0\",\"0.5\",\"5.5\",\"Y\",<F9>", kfi);
-            Assert.DoesNotContain(Smtp.Messages, m => m.Contains("5101"));
+            Assert.DoesNotContain(Smtp.messages, m => m.Contains("5101"));
         }
 
         [Fact]
@@ -58,7 +57,7 @@ namespace ConnectorTests
             postOrder("5202", "C200");
 
             Assert.True(File.Exists(Path.Combine(KfiFolder, "weborder-5202-MAIN.kfi")));
-            string mail = Assert.Single(Smtp.Messages, m => m.Contains("Accounting Connector Order Number: 5202"));
+            string mail = Assert.Single(Smtp.messages, m => m.Contains("Accounting Connector Order Number: 5202"));
             Assert.Contains("Ordering Account Is Outside its Limits or In Dispute", mail);
             Assert.Contains("Status: The account has been marked in dispute.", mail);
         }
@@ -334,64 +333,6 @@ namespace ConnectorTests
                 using (SQLiteCommand command = new SQLiteCommand(sql, connection))
                 {
                     command.ExecuteNonQuery();
-                }
-            }
-        }
-
-        /// <summary>
-        /// Stands in for the SMTP server of the adaptor's e-mail settings: takes every message and keeps its text.
-        /// </summary>
-        private class SmtpSink
-        {
-            public readonly List<string> Messages = new List<string>();
-            private readonly TcpListener listener;
-
-            public SmtpSink(int port)
-            {
-                listener = new TcpListener(IPAddress.Loopback, port);
-                listener.Start();
-                new Thread(serve) { IsBackground = true }.Start();
-            }
-
-            private void serve()
-            {
-                while (true)
-                {
-                    using (TcpClient client = listener.AcceptTcpClient())
-                    using (NetworkStream stream = client.GetStream())
-                    using (StreamReader reader = new StreamReader(stream))
-                    using (StreamWriter writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\r\n" })
-                    {
-                        writer.WriteLine("220 sink");
-                        string line;
-                        while ((line = reader.ReadLine()) != null)
-                        {
-                            string command = line.Length >= 4 ? line.Substring(0, 4).ToUpperInvariant() : line;
-                            if (command == "DATA")
-                            {
-                                writer.WriteLine("354 end with .");
-                                List<string> text = new List<string>();
-                                while ((line = reader.ReadLine()) != null && line != ".")
-                                {
-                                    text.Add(line);
-                                }
-                                lock (Messages)
-                                {
-                                    Messages.Add(string.Join("\n", text));
-                                }
-                                writer.WriteLine("250 OK");
-                            }
-                            else if (command == "QUIT")
-                            {
-                                writer.WriteLine("221 bye");
-                                break;
-                            }
-                            else
-                            {
-                                writer.WriteLine("250 OK");
-                            }
-                        }
-                    }
                 }
             }
         }

@@ -44,7 +44,7 @@ namespace ConnectorTests
             File.Delete(EllanorDatabase);
             ellanorExecute(File.ReadAllText(Path.Combine(Repository, "stubs/odbc/ellanor29.sql")) + File.ReadAllText(Path.Combine(Repository, "tests/ConnectorTests/data/ellanor29/ellanor.sql")));
 
-            int httpPort = freePort();
+            int httpPort = TestHost.FreePort();
             InvoiceReceiver = new InvoicePostServer(httpPort, "poster", "postpass", null);
             InvoiceReceiver.start();
             TestHost.Execute(File.ReadAllText(Path.Combine(Repository, "tests/ConnectorTests/data/ellanor29/connector.sql"))
@@ -394,15 +394,6 @@ namespace ConnectorTests
                 }
             }
             return rows;
-        }
-
-        private static int freePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

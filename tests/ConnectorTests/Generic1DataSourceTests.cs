@@ -263,10 +263,7 @@ namespace ConnectorTests
             public WebServiceStandIn(string root)
             {
                 this.root = root;
-                System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
+                Port = TestHost.FreePort();
                 listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
                 listener.Start();
                 new Thread(serve) { IsBackground = true }.Start();

@@ -30,7 +30,7 @@ namespace ConnectorTests
             {
                 Directory.CreateDirectory(PlatformFolder);
                 File.Copy(Path.Combine(Repository, "tests/ConnectorTests/data/generic1sysavik/projects.json"), Path.Combine(PlatformFolder, "projects.json"), true);
-                int port = freePort();
+                int port = TestHost.FreePort();
                 new Thread(new SYSAVIKPlatformServer(port, PlatformFolder, certificate).run) { IsBackground = true }.Start();
                 TestHost.Execute(File.ReadAllText(Path.Combine(Repository, "003_AdaptorGeneric1/database/generic1_routine_types.sql")));
                 int adaptorID = TestHost.AddAdaptor(ConnectorHostConfig.CONNECTOR_TYPE_GENERIC1, "gen1sysavik", ("OosURI", "127.0.0.1:" + port), ("OosNetworkPort", port.ToString()),
@@ -77,15 +77,6 @@ namespace ConnectorTests
                 Assert.Equal(0, process.ExitCode);
                 return output;
             }
-        }
-
-        private static int freePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

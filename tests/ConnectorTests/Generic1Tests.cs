@@ -33,7 +33,7 @@ namespace ConnectorTests
             Directory.CreateDirectory(PlatformFolder);
             TestHost.Execute(File.ReadAllText(Path.Combine(Repository, "003_AdaptorGeneric1/database/generic1_routine_types.sql")));
             File.WriteAllText(Path.Combine(PlatformFolder, "organisations.json"), "{\"SUPPLIERORG\": {\"api_org_key\": \"apikey1\", \"api_org_password\": \"apipass1\", \"customers\": {\"CUSTORG\": [\"SUPP-ACC-1\"]}}}");
-            PlatformPort = freePort();
+            PlatformPort = TestHost.FreePort();
             PlatformServer platform = new PlatformServer(PlatformPort, PlatformFolder);
             new Thread(platform.run) { IsBackground = true }.Start();
         }
@@ -42,7 +42,7 @@ namespace ConnectorTests
         public void HttpGetRoutine_PassesOnlyWhenTheBodyMatches()
         {
             string receivedHeader = null;
-            int port = freePort();
+            int port = TestHost.FreePort();
             HttpListener server = new HttpListener();
             server.Prefixes.Add("http://127.0.0.1:" + port + "/");
             server.Start();
@@ -362,71 +362,6 @@ namespace ConnectorTests
             {
                 connection.Open();
                 return Convert.ToString(new SQLiteCommand(sql, connection).ExecuteScalar());
-            }
-        }
-
-        private static int freePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        /// <summary>
-        /// An SMTP server on 127.0.0.1 that accepts every message and keeps it.
-        /// </summary>
-        private class SmtpSink
-        {
-            public readonly List<string> messages = new List<string>();
-            public readonly int port;
-
-            public SmtpSink()
-            {
-                TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                new Thread(() =>
-                {
-                    while (true)
-                    {
-                        using (TcpClient client = listener.AcceptTcpClient())
-                        using (StreamReader reader = new StreamReader(client.GetStream(), Encoding.ASCII))
-                        using (StreamWriter writer = new StreamWriter(client.GetStream(), Encoding.ASCII) { AutoFlush = true, NewLine = "\r\n" })
-                        {
-                            writer.WriteLine("220 sink");
-                            string line;
-                            while ((line = reader.ReadLine()) != null)
-                            {
-                                string command = line.ToUpperInvariant();
-                                if (command.StartsWith("DATA"))
-                                {
-                                    writer.WriteLine("354 go ahead");
-                                    StringBuilder message = new StringBuilder();
-                                    while ((line = reader.ReadLine()) != null && line != ".")
-                                    {
-                                        message.AppendLine(line);
-                                    }
-                                    lock (messages)
-                                    {
-                                        messages.Add(message.ToString());
-                                    }
-                                    writer.WriteLine("250 kept");
-                                }
-                                else if (command.StartsWith("QUIT"))
-                                {
-                                    writer.WriteLine("221 bye");
-                                    break;
-                                }
-                                else
-                                {
-                                    writer.WriteLine("250 ok");
-                                }
-                            }
-                        }
-                    }
-                }) { IsBackground = true }.Start();
             }
         }
     }

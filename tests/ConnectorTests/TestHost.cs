@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using ConnectorLibrary;
 using Xunit;
 
@@ -132,24 +134,33 @@ namespace ConnectorTests
         }
 
         /// <summary>
+        /// A port of 127.0.0.1 that is free now.
+        /// </summary>
+        public static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>
         /// A port that is free now, with the next one (the internal service's) free too.
         /// </summary>
         private static int freePort()
         {
             while (true)
             {
-                System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
+                int port = FreePort();
                 try
                 {
-                    System.Net.Sockets.TcpListener next = new System.Net.Sockets.TcpListener(IPAddress.Loopback, port + 1);
+                    TcpListener next = new TcpListener(IPAddress.Loopback, port + 1);
                     next.Start();
                     next.Stop();
                     return port;
                 }
-                catch (System.Net.Sockets.SocketException)
+                catch (SocketException)
                 {
                 }
             }
@@ -163,6 +174,62 @@ namespace ConnectorTests
                 parameters.Add(name, value);
             }
             return parameters;
+        }
+    }
+
+    /// <summary>
+    /// An SMTP server on 127.0.0.1 that accepts every message and keeps it.
+    /// </summary>
+    public class SmtpSink
+    {
+        public readonly List<string> messages = new List<string>();
+        public readonly int port;
+
+        public SmtpSink()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    using (TcpClient client = listener.AcceptTcpClient())
+                    using (StreamReader reader = new StreamReader(client.GetStream(), Encoding.ASCII))
+                    using (StreamWriter writer = new StreamWriter(client.GetStream(), Encoding.ASCII) { AutoFlush = true, NewLine = "\r\n" })
+                    {
+                        writer.WriteLine("220 sink");
+                        string line;
+                        while ((line = reader.ReadLine()) != null)
+                        {
+                            string command = line.ToUpperInvariant();
+                            if (command.StartsWith("DATA"))
+                            {
+                                writer.WriteLine("354 go ahead");
+                                StringBuilder message = new StringBuilder();
+                                while ((line = reader.ReadLine()) != null && line != ".")
+                                {
+                                    message.AppendLine(line);
+                                }
+                                lock (messages)
+                                {
+                                    messages.Add(message.ToString());
+                                }
+                                writer.WriteLine("250 kept");
+                            }
+                            else if (command.StartsWith("QUIT"))
+                            {
+                                writer.WriteLine("221 bye");
+                                break;
+                            }
+                            else
+                            {
+                                writer.WriteLine("250 ok");
+                            }
+                        }
+                    }
+                }
+            }) { IsBackground = true }.Start();
         }
     }
 }
