@@ -117,10 +117,10 @@ namespace ConnectorLibrary
 
         /// <summary>
         /// The active fields that have a source, keyed by document field name, in field order. Each
-        /// value holds the source field, then (export) the column alias of the field in
-        /// builtDataQuery or (import) the field's position in builtDataQuery, then the field's data
-        /// type (a key of AdaptorDataMappingField.DB_FIELD_TYPE_LABELS, or DB_FIELD_TYPE_NOT_SET) and
-        /// the field's data size.
+        /// value holds the source field, then the field's position in builtDataQuery (export: the
+        /// column's ordinal from 0, which is also its alias; import: its placeholder number from 1),
+        /// then the field's data type (a key of AdaptorDataMappingField.DB_FIELD_TYPE_LABELS, or
+        /// DB_FIELD_TYPE_NOT_SET) and the field's data size.
         /// </summary>
         public Dictionary<string, string[]> exportFieldMap = new Dictionary<string, string[]>();
 
@@ -131,8 +131,9 @@ namespace ConnectorLibrary
         public Dictionary<string, string[]> allFieldsMap = new Dictionary<string, string[]>();
 
         /// <summary>
-        /// An export: "SELECT source AS alias, ... FROM table [joins] [WHERE condition]", the text
-        /// after the table always ending with the where clause (a space when there is none). An
+        /// An export: "SELECT source AS "0", ... FROM table [joins] [WHERE condition]" (each alias
+        /// the column's position, in [ ] on SQL Server), the text after the table always ending
+        /// with the where clause (a space when there is none). An
         /// import: "INSERT INTO table (source, ...) VALUES (@1 , @2 , ...)", where "@N " is the
         /// placeholder of the field at position N. Empty when the mapping has no active fields.
         /// </summary>
@@ -382,10 +383,10 @@ namespace ConnectorLibrary
 
             if (dataMappingField.isActive == "Y" && !String.IsNullOrWhiteSpace(dataMappingField.sourceField))
             {
-                // An export names each column after its document field; an import numbers its
-                // fields from 1 in the order they are added.
-                string fieldAliasOrPosition = dataMappingType == DATA_MAPPING_TYPE_IMPORT ? (exportFieldMap.Count + 1).ToString() : fieldName;
-                exportFieldMap[fieldName] = new string[] { dataMappingField.sourceField, fieldAliasOrPosition, fieldDataType, fieldSize };
+                // An export names each column after its position in the SELECT, from 0 (the
+                // reader's ordinal); an import numbers its fields from 1 in the order they are added.
+                string fieldPosition = (dataMappingType == DATA_MAPPING_TYPE_IMPORT ? exportFieldMap.Count + 1 : exportFieldMap.Count).ToString();
+                exportFieldMap[fieldName] = new string[] { dataMappingField.sourceField, fieldPosition, fieldDataType, fieldSize };
             }
         }
 
@@ -410,7 +411,7 @@ namespace ConnectorLibrary
             foreach (string[] fieldMapping in exportFieldMap.Values)
             {
                 sourceFields.Add(fieldMapping[0]);
-                destinationFields.Add(dataMappingType == DATA_MAPPING_TYPE_IMPORT ? "@" + fieldMapping[1] + " " : fieldMapping[0] + " AS " + fieldMapping[1]);
+                destinationFields.Add(dataMappingType == DATA_MAPPING_TYPE_IMPORT ? "@" + fieldMapping[1] + " " : fieldMapping[0] + " AS " + quoteAlias(fieldMapping[1]));
             }
 
             if (dataMappingType == DATA_MAPPING_TYPE_IMPORT)
@@ -427,6 +428,15 @@ namespace ConnectorLibrary
                 }
                 builtDataQuery = builtDataQueryFields + " FROM " + sourceTable + (String.IsNullOrWhiteSpace(sourceTableJoins) ? "" : " " + sourceTableJoins) + " " + builtDataQueryWhereClause;
             }
+        }
+
+        /// <summary>
+        /// An export column's alias (its position) quoted for the mapping's data source, so that
+        /// the number stands as a column name: [alias] on SQL Server, "alias" elsewhere (ODBC, SQLite).
+        /// </summary>
+        private string quoteAlias(string alias)
+        {
+            return adaptorDataSource is AdaptorDataSourceMSSQLServer ? "[" + alias + "]" : "\"" + alias + "\"";
         }
 
         private static string getString(object value)

@@ -160,7 +160,7 @@ namespace ConnectorTests
         {
             JArray records = dataRecords("getCustomerAccounts?key=" + Key);
 
-            Assert.Equal(new[] { "C100:Acme Pty Ltd:2:-500", "C200:Overdue Co:1:-1300" }, records.Select(r => r["keyCustomerAccountID"] + ":" + r["orgName"] + ":" + r["keyPriceLevelID"] + ":" + (decimal)r["balance"]));
+            Assert.Equal(new[] { "C100:Acme Pty Ltd:2:-500:1000", "C200:Overdue Co:1:-1300:1000" }, records.Select(r => r["keyCustomerAccountID"] + ":" + r["orgName"] + ":" + r["keyPriceLevelID"] + ":" + (decimal)r["balance"] + ":" + (decimal)r["limit"]));
         }
 
         [Fact]

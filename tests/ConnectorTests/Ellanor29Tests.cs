@@ -112,6 +112,22 @@ namespace ConnectorTests
         }
 
         [Fact]
+        public void Taxcodes_AreRateColumnsOfCompanyRowWithTheirLabels()
+        {
+            JArray records = dataRecords("getTaxcodes?key=" + Key);
+
+            Assert.Equal(new[] { "1:GST:10", "2:GST Free:0" }, records.Select(r => r["keyTaxcodeID"] + ":" + r["taxcode"] + ":" + (decimal)(r["taxcodePercentageRate"] ?? 0)));
+        }
+
+        [Fact]
+        public void PriceLevels_AreLabelsOfCompanyRow()
+        {
+            JArray records = dataRecords("getPriceLevels?key=" + Key);
+
+            Assert.Equal(new[] { "priceLevel00:Trade 0", "priceLevel02:Trade 2", "priceLevel13:Retail 3" }, records.Select(r => r["keyPriceLevelID"] + ":" + r["label"]));
+        }
+
+        [Fact]
         public void StockQuantities_OfOneProductAndOfAll()
         {
             JObject p1 = (JObject)Assert.Single(dataRecords("getProductStockQuantities?key=" + Key + "&keyProductID=P1&obtainAll=N"));

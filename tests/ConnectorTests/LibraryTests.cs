@@ -212,7 +212,7 @@ namespace ConnectorTests
             AdaptorDataMapping mapping = AdaptorDataMapping.getAdaptorsDataMappings(file, MAPPING_ADAPTOR_ID, 0, false)[MAPPING_ADAPTOR_ID]["inventory"];
             Dictionary<string, AdaptorDataMappingRoute> routes = AdaptorDataMappingRoute.getAdaptorDataMappingRoutes(MAPPING_ADAPTOR_ID, file);
 
-            Assert.Equal("SELECT item.code AS productCode, item.description || ' (' || item_group.name || ')' AS name FROM item INNER JOIN item_group ON (item_group.id = item.group_id) WHERE item.active = 1", mapping.builtDataQuery);
+            Assert.Equal("SELECT item.code AS \"0\", item.description || ' (' || item_group.name || ')' AS \"1\" FROM item INNER JOIN item_group ON (item_group.id = item.group_id) WHERE item.active = 1", mapping.builtDataQuery);
             Assert.Equal(2, mapping.dataMappingFields.Count);
             Assert.Equal("item.description", mapping.getMappingAllSourceField("description1"));
             Assert.Equal("", mapping.getDataMappingSourceField("description1"));
@@ -222,8 +222,8 @@ namespace ConnectorTests
             Assert.True(LocalDatabaseConnector.executeNonQuery(File.ReadAllText(Path.Combine(DataFolder, "source.sql")), source).result);
             DataTable records = query(mapping.builtDataQuery, source);
             Assert.Single(records.Rows);
-            Assert.Equal("WID-1", records.Rows[0]["productCode"]);
-            Assert.Equal("Widget (Widgets)", records.Rows[0]["name"]);
+            Assert.Equal("WID-1", records.Rows[0][mapping.getDataMappingFieldAlias("productCode")]);
+            Assert.Equal("Widget (Widgets)", records.Rows[0][mapping.getDataMappingFieldAlias("name")]);
 
             Assert.Equal(ROUTED_ADAPTOR_ID, routes["inventory"].routingConnectorAdaptorID);
             Assert.Equal(AdaptorDataMappingRoute.ROUTING_METHOD_PROCESS_AND_ROUTE, routes["inventory"].routingMethod);
