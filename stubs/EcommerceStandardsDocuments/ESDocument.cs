@@ -40,7 +40,14 @@ namespace EcommerceStandardsDocuments
         public const int RESULT_ERROR_INVALID_DATA = 8;
         public const int RESULT_ERROR_DATA_DESTINATION_CONFIGURATION = 12;
 
-        [DataMember] public Dictionary<string, string> configs = new Dictionary<string, string>();
+        private Dictionary<string, string> configsValue;
+
+        /// <summary>The document's settings (such as "dataFields"); never null: an empty dictionary when none is given.</summary>
+        [DataMember] public Dictionary<string, string> configs
+        {
+            get { return configsValue ?? (configsValue = new Dictionary<string, string>()); }
+            set { configsValue = value; }
+        }
 
         /// <summary>The number of data records the document holds.</summary>
         [DataMember] public int totalDataRecords;
@@ -62,7 +69,7 @@ namespace EcommerceStandardsDocuments
     {
         /// <summary>Sets every null text member to "" and every null list or array to an empty one. A record read by
         /// DataContractJsonSerializer gets no field initialisers, so members missing from the JSON arrive as null.</summary>
-        public void setDefaultValuesForNullMembers()
+        public virtual void setDefaultValuesForNullMembers()
         {
             foreach (FieldInfo field in GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
             {

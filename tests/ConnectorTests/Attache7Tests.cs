@@ -164,6 +164,13 @@ namespace ConnectorTests
         }
 
         [Fact]
+        public void WarehousesAndCombinations_AreNoneWithSuccess()
+        {
+            Assert.Empty(dataRecords("getProductWarehouses?key=" + Key));
+            Assert.Empty(dataRecords("getProductCombinations?key=" + Key));
+        }
+
+        [Fact]
         public void CustomerAccountAddresses_AreBillingThenDeliveryAddresses()
         {
             JArray records = dataRecords("getCustomerAccountAddresses?key=" + Key);
