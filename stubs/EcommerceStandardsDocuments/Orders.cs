@@ -64,6 +64,14 @@ namespace EcommerceStandardsDocuments
         [DataMember] public string referenceNumber;
         [DataMember] public List<ESDRecordAccountPaymentSurcharge> surcharges = new List<ESDRecordAccountPaymentSurcharge>();
 
+        /// <summary>Also fills the defaults of the payment's records, as the sales order import fills its lines': the
+        /// payment import fills only the payment's, and its records are stored as they are.</summary>
+        public override void setDefaultValuesForNullMembers()
+        {
+            base.setDefaultValuesForNullMembers();
+            records.ForEach(record => record.setDefaultValuesForNullMembers());
+        }
+
     }
 
     /// <summary>A record (invoice, sales order) that a customer account payment pays, with the amount paid on it.</summary>

@@ -97,7 +97,7 @@ namespace ConnectorTests
         public void ImportCustomerAccountPayment_QueuesInvoicePaymentForDataConnect()
         {
             string body = TestHost.Post("importCustomerAccountPayment", Key, "{\"dataRecords\":[{\"paymentID\":\"PAY-1\",\"keyCustomerAccountID\":\"C100\",\"customerAccountCode\":\"C100\",\"paymentMethod\":\"ACCOUNT\",\"paymentAmount\":29.6," +
-                "\"records\":[{\"keyRecordID\":\"5001\",\"recordID\":\"5001\",\"recordType\":\"INVOICE\",\"amount\":29.6}]}]}", out HttpStatusCode status);
+                "\"records\":[{\"keyRecordID\":\"5001\",\"recordType\":\"INVOICE\",\"amount\":29.6}]}]}", out HttpStatusCode status);
 
             Assert.Equal(1, (int)JObject.Parse(body)["resultStatus"]);
             Assert.Equal(new[] { "4|C100|5001|73|29.6|0" }, ellanorRows("SELECT dcp_type || '|' || dcp_dbtno || '|' || dcp_invno || '|' || dcp_invtype || '|' || dcp_invamt || '|' || dcp_spare0 FROM Data_Connect_Process_File WHERE dcp_invno = '5001'"));
