@@ -230,6 +230,7 @@ namespace AdaptorGeneric1
                         // holds more than one account even if the query returns several.
                         break;
                     }
+                    dataReader.Close();
 
                     // exportCompleted is set only after the read loop ends without an exception.
                     // An empty result set still counts as completed and returns success with zero

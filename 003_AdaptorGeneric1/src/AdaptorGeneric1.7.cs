@@ -359,8 +359,6 @@ namespace AdaptorGeneric1
 
             if(adaptorDataImport_adaptorStatus!=null && adaptorDataImport_adaptorStatus.adaptorDataSource!=null)
             {
-                // Unlike the exports, this switch has no SQLite case. A SQLite status mapping
-                // therefore ends as a configuration error.
                 switch(adaptorDataImport_adaptorStatus.adaptorDataSource.dataSourceTypeID)
                 {
                     case 4:
@@ -413,6 +411,12 @@ namespace AdaptorGeneric1
 
                         adaptorDataSourceSuccess=true;
                         adaptorStatusResult=AdaptorDataSourceTypeWSJSONDataExporter.getAdaptorStatus(this,adaptorDataImport_adaptorStatus,dataSourceSessionID);
+
+                        break;
+                    case 6:
+
+                        adaptorDataSourceSuccess=true;
+                        adaptorStatusResult=AdaptorDataSourceTypeSQLiteDB.getAdaptorStatus(this,adaptorDataImport_adaptorStatus);
 
                         break;
                 }

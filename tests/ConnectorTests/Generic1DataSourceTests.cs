@@ -180,6 +180,20 @@ namespace ConnectorTests
         }
 
         [Fact]
+        public void SQLite_ConnectorStatus_IsAvailableOfStatusMapping()
+        {
+            Assert.Equal(1, (int)get("g1ds-sqlite", "getConnectorStatus?key=x")["adaptorStatus"]);
+        }
+
+        [Fact]
+        public void SQLite_CustomerAccountStatus_LeavesTheFileWritable()
+        {
+            Assert.Equal("C100:500", string.Join(",", dataRecords("g1ds-sqlite", "getCustomerAccountStatus?key=x&keyCustomerAccountID=C100&checkOnHold=Y&checkBalance=Y&checkTerms=Y").Select(r => r["keyCustomerAccountID"] + ":" + (decimal)r["balance"])));
+
+            accountingExecute(SqliteDatabase, "UPDATE customer SET email = email WHERE customer_id = 'C100'");
+        }
+
+        [Fact]
         public void SQLite_ImportWithFailingLine_RollsBackTheOrder()
         {
             accountingExecute(SqliteDatabase, "CREATE TRIGGER no_p9 BEFORE INSERT ON sales_order_line WHEN NEW.product_code = 'P9' BEGIN SELECT RAISE(ABORT, 'unknown product'); END;");

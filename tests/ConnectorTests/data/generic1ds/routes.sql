@@ -7,4 +7,4 @@ INSERT INTO adaptor_route_data_mapping (ConnectorAdaptor_id, DataMapping_id, Rou
 SELECT a.ConnectorAdaptor_id, d.DataMapping_id, 'NO ROUTING' FROM connector_adaptor a, data_mapping d
 WHERE a.ConnectorKey = '{key}' AND d.DataMappingName IN ('inventory', 'taxcode', 'pricelevel', 'productpricing', 'useraccount',
     'productstock', 'category', 'importordersale', 'importorderpurchase', 'importcustomeraccountpayment', 'importsupplierinvoice',
-    'exportlocationcontact', 'exportsupplieraccountcontact');
+    'exportlocationcontact', 'exportsupplieraccountcontact', 'exportcustomeraccountstatus', 'exportadaptorstatus');
