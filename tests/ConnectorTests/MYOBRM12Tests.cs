@@ -13,7 +13,8 @@ namespace ConnectorTests
 {
     /// <summary>
     /// AdaptorMYOBRM12 (connector type 3) through the REST service, reading and writing the MYOB RetailManager stand-in
-    /// (PostgreSQL started by stubs/MYOBRM12DB/start.sh; DSN MYOBRM12 of stubs/odbc/myobrm12.ini, needs ODBCINI), which
+    /// (PostgreSQL started by stubs/MYOBRM12DB/start.sh; DSN MYOBRM12 of stubs/odbc/myobrm12.ini, needs ODBCINI, and the
+    /// host in an Australian English culture, LANG=en_AU.UTF-8, as .ci/test runs it), which
     /// each test refills from stubs/MYOBRM12DB/schema.sql and data/myobrm12/records.sql, with the adaptor's settings,
     /// data mappings and routes from data/myobrm12/adaptor.sql.
     /// </summary>
@@ -47,16 +48,19 @@ namespace ConnectorTests
         {
             postOrder(null);
 
-            DataRow order = retailManagerQuery("SELECT salesorder_id, customer_id, transaction, total_inc, comments, status FROM SalesOrder WHERE custom = 'WEB1001-PO77'").Rows.Cast<DataRow>().Single();
-            Assert.Equal("1|SO|124.3|Instruction: Leave at the gate; Credit Card, Receipt: R123|0", text(order, 1));
+            // sent on the 20th, read as day/month in the host's Australian culture
+            string sent = new DateTime(2024, 6, 20, 6, 13, 20, DateTimeKind.Utc).ToLocalTime().ToString(CultureInfo.InvariantCulture);
+            DataRow order = retailManagerQuery("SELECT salesorder_id, customer_id, transaction, total_inc, comments, status, salesorder_date FROM SalesOrder WHERE custom = 'WEB1001-PO77'").Rows.Cast<DataRow>().Single();
+            Assert.Equal("1|SO|125.9|Instruction: Leave at the gate; Credit Card, Receipt: R123|0|" + sent, text(order, 1));
             int id = Convert.ToInt32(order[0]);
             Assert.Equal("Jane Smith|Green Thumbs|1 Garden St|Unit 2|Springfield NSW|2000", text(retailManagerQuery("SELECT attention, companyname, addr3, suburb, state, postcode FROM SalesOrderAddress WHERE salesorder_id = " + id).Rows[0]));
-            // the kit line (3) is followed by its components, priced by their share of the kit's components' sell prices
-            Assert.Equal(new[] { "2|101|32|35.2|2|0", "3|103|49|53.9|1|0", "4|102|2.5|2.75|2|3", "5|101|44|48.4|1|3", "6|900|10|11|1|0" },
-                rows("SELECT line_id, stock_id, sell_ex, sell_inc, quantity, parentline_id FROM SalesOrderLine WHERE salesorder_id = " + id + " ORDER BY line_id"));
+            // the kit line (3) is followed by its components, priced by their share of the kit's components' sell prices;
+            // cost_inc is the cost with the line's tax ratio (12.5% on the first line)
+            Assert.Equal(new[] { "2|101|32|36|2|0|22.5", "3|103|49|53.9|1|0|26.4", "4|102|2.5|2.75|2|3|2", "5|101|44|48.4|1|3|22", "6|900|10|11|1|0|11" },
+                rows("SELECT line_id, stock_id, sell_ex, sell_inc, quantity, parentline_id, cost_inc FROM SalesOrderLine WHERE salesorder_id = " + id + " ORDER BY line_id"));
             Assert.Equal(new[] { "101|10|4", "103|0|1" }, rows("SELECT stock_id, quantity, salesorder_qty FROM Stock WHERE stock_id IN (101, 103) ORDER BY stock_id"));
             Assert.Equal(new[] { "101|-2|TS", "103|-1|TS" }, rows("SELECT stock_id, movement, tran_type FROM Audit WHERE source_id = " + id + " ORDER BY audit_id"));
-            Assert.Equal("11|101|35.2|32|40", text(retailManagerQuery("SELECT promotions_items_id, stock_id, sell_inc, sell_inc_gp, rrp_gp FROM Promotion_Activity WHERE type_id = " + id).Rows.Cast<DataRow>().Single()));
+            Assert.Equal("11|101|36|32|39.1111|" + sent, text(retailManagerQuery("SELECT promotions_items_id, stock_id, sell_inc, sell_inc_gp, rrp_gp, activity_date FROM Promotion_Activity WHERE type_id = " + id).Rows.Cast<DataRow>().Single()));
         }
 
         [Fact]
