@@ -146,6 +146,16 @@ namespace ConnectorTests
         }
 
         [Fact]
+        public void CustomerAccountEnquiry_SalesOrdersNewestFirstAndOneWithItsItemLines()
+        {
+            JArray orders = (JArray)get("getCustomerAccountEnquiry?" + Enquiry.Replace("&beginDate", "&recordType=ORDER_SALE&beginDate"))["orderSaleRecords"];
+            JObject order = (JObject)Assert.Single(get("getCustomerAccountRecord?adaptorKey=&adaptorPassword=&keyCustomerAccountID=101&recordType=ORDER_SALE&keyRecordID=1004")["orderSaleRecords"]);
+
+            Assert.Equal(new[] { "SO1005", "SO1004" }, orders.Select(r => (string)r["orderNumber"]));
+            Assert.Equal("P1:2:25", string.Join(",", order["lines"].Select(l => l["lineItemCode"] + ":" + (decimal)l["quantityOrdered"] + ":" + (decimal)l["totalPriceExTax"])));
+        }
+
+        [Fact]
         public void CustomerAccountEnquiry_BackOrdersLeaveOutFirstOrderOfChainAndRecordBillsOrganisation()
         {
             JObject backOrder = (JObject)Assert.Single(get("getCustomerAccountEnquiry?" + Enquiry.Replace("&beginDate", "&recordType=BACKORDER&beginDate"))["backOrderRecords"]);

@@ -192,10 +192,13 @@ namespace ConnectorTests
         }
 
         [Fact]
-        public void CustomerAccountEnquiry_PagesAndPicksInvoicesByKey()
+        public void CustomerAccountEnquiry_PagesAndPicksInvoicesByKeyOrDates()
         {
+            string dates = "beginDate=" + new DateTimeOffset(new DateTime(2024, 2, 15)).ToUnixTimeMilliseconds() + "&endDate=" + new DateTimeOffset(new DateTime(2024, 3, 15)).ToUnixTimeMilliseconds();
+
             Assert.Equal(new[] { "5001" }, get(Enquiry + "&pageNumber=2&numberOfRecords=1&keyRecordIDs=")["invoiceRecords"].Select(r => (string)r["keyInvoiceID"]));
             Assert.Equal(new[] { "5001" }, get(Enquiry + "&pageNumber=1&numberOfRecords=10&keyRecordIDs=5001,abc")["invoiceRecords"].Select(r => (string)r["keyInvoiceID"]));
+            Assert.Equal(new[] { "5001" }, get(Enquiry.Replace("beginDate=0&endDate=0", dates) + "&pageNumber=1&numberOfRecords=10&keyRecordIDs=")["invoiceRecords"].Select(r => (string)r["keyInvoiceID"]));
         }
 
         [Fact]

@@ -15,6 +15,7 @@ SELECT (SELECT MAX(ConnectorAdaptor_id) FROM connector_adaptor), column1, column
     ('categoryproduct', 'Product Categories', 'Items', '', 'CustomField1 IS NOT NULL'),
     ('useraccount', 'Customer Accounts', 'Customers', '', ''),
     ('exportcustomeraccountrecordinvoice', 'Customer Account Invoices', 'Sales', 'INNER JOIN Customers ON (Sales.CardRecordID = Customers.CardRecordID) LEFT JOIN Terms ON (Sales.TermsID = Terms.TermsID)', 'Customers.CardRecordID = ''{keyCustomerAccountID}'' AND Sales.InvoiceStatusID IN (''O'', ''C'') AND Sales.TotalCredits = 0 {whereClause} {orderByClause} {limitClause}'),
+    ('exportcustomeraccountrecordordersale', 'Customer Account Sales Orders', 'Sales', 'INNER JOIN Customers ON (Sales.CardRecordID = Customers.CardRecordID) LEFT JOIN Terms ON (Sales.TermsID = Terms.TermsID)', 'Customers.CardRecordID = ''{keyCustomerAccountID}'' AND Sales.InvoiceStatusID = ''OR'' {whereClause} {orderByClause} {limitClause}'),
     ('exportsupplieraccount', 'Supplier Accounts', 'Suppliers', '', '')
 );
 INSERT INTO adaptor_data_mapping_field (AdaptorDataMapping_id, DestinationField, SourceField, IsActive)
@@ -59,6 +60,21 @@ SELECT m.AdaptorDataMapping_id, f.column2, f.column3, 'Y' FROM adaptor_data_mapp
     ('exportcustomeraccountrecordinvoice', 'totalTax', 'Sales.TotalTax'),
     ('exportcustomeraccountrecordinvoice', 'totalIncTax', 'Sales.TotalLines + Sales.TotalTax + Sales.TaxExclusiveFreight'),
     ('exportcustomeraccountrecordinvoice', 'balance', 'Sales.OutstandingBalance'),
+    ('exportcustomeraccountrecordordersale', 'keyOrderSaleID', 'Sales.SaleID'),
+    ('exportcustomeraccountrecordordersale', 'orderID', 'Sales.InvoiceNumber'),
+    ('exportcustomeraccountrecordordersale', 'orderNumber', 'Sales.InvoiceNumber'),
+    ('exportcustomeraccountrecordordersale', 'invoiceTypeID', 'Sales.InvoiceTypeID'),
+    ('exportcustomeraccountrecordordersale', 'keyCustomerAccountID', 'Customers.CardRecordID'),
+    ('exportcustomeraccountrecordordersale', 'customerAccountCode', 'Customers.CardIdentification'),
+    ('exportcustomeraccountrecordordersale', 'customerReference', 'Sales.CustomerPONumber'),
+    ('exportcustomeraccountrecordordersale', 'orderDate', 'Sales.InvoiceDate'),
+    ('exportcustomeraccountrecordordersale', 'termsID', 'Terms.TermsOfPaymentID'),
+    ('exportcustomeraccountrecordordersale', 'termsDueDays', 'Terms.BalanceDueDays'),
+    ('exportcustomeraccountrecordordersale', 'termsDueDate', 'Terms.BalanceDueDate'),
+    ('exportcustomeraccountrecordordersale', 'totalExTax', 'Sales.TotalLines'),
+    ('exportcustomeraccountrecordordersale', 'totalTax', 'Sales.TotalTax'),
+    ('exportcustomeraccountrecordordersale', 'totalIncTax', 'Sales.TotalLines + Sales.TotalTax + Sales.TaxExclusiveFreight'),
+    ('exportcustomeraccountrecordordersale', 'balance', 'Sales.OutstandingBalance'),
     ('exportsupplieraccount', 'keySupplierAccountID', 'CardRecordID'),
     ('exportsupplieraccount', 'supplierAccountCode', 'CardIdentification'),
     ('exportsupplieraccount', 'orgName', 'Name')
@@ -66,5 +82,5 @@ SELECT m.AdaptorDataMapping_id, f.column2, f.column3, 'Y' FROM adaptor_data_mapp
 WHERE m.ConnectorAdaptor_id = (SELECT MAX(ConnectorAdaptor_id) FROM connector_adaptor);
 
 -- the data mapping kinds its REST calls route through, each processed by the adaptor itself
-INSERT INTO data_mapping (DataMappingName, DataMappingLabel) SELECT column1, column1 FROM (VALUES ('importordersale'), ('inventory'), ('taxcode'), ('pricelevel'), ('productpricing'), ('productkit'), ('productstock'), ('category'), ('useraccount'), ('exportcustomeraccountstatus'), ('customeraccountrecordinvoice'), ('customeraccountrecordinvoiceline'), ('customeraccountrecordorderback'), ('customeraccountrecordorderbackline'), ('customeraccountrecordcredit'), ('customeraccountrecordcreditline'), ('customeraccountrecordpayment'), ('customeraccountrecordpaymentline'), ('exportsupplieraccount'), ('exportsupplieraccountrecordorderpurchase'), ('exportsupplieraccountrecordorderpurchaseline'), ('exportadaptorstatus')) WHERE column1 NOT IN (SELECT DataMappingName FROM data_mapping);
-INSERT INTO adaptor_route_data_mapping (ConnectorAdaptor_id, DataMapping_id, RoutingMethod) SELECT (SELECT MAX(ConnectorAdaptor_id) FROM connector_adaptor), DataMapping_id, 'NO ROUTING' FROM data_mapping WHERE DataMappingName IN ('importordersale', 'inventory', 'taxcode', 'pricelevel', 'productpricing', 'productkit', 'productstock', 'category', 'useraccount', 'exportcustomeraccountstatus', 'customeraccountrecordinvoice', 'customeraccountrecordinvoiceline', 'customeraccountrecordorderback', 'customeraccountrecordorderbackline', 'customeraccountrecordcredit', 'customeraccountrecordcreditline', 'customeraccountrecordpayment', 'customeraccountrecordpaymentline', 'exportsupplieraccount', 'exportsupplieraccountrecordorderpurchase', 'exportsupplieraccountrecordorderpurchaseline', 'exportadaptorstatus');
+INSERT INTO data_mapping (DataMappingName, DataMappingLabel) SELECT column1, column1 FROM (VALUES ('importordersale'), ('inventory'), ('taxcode'), ('pricelevel'), ('productpricing'), ('productkit'), ('productstock'), ('category'), ('useraccount'), ('exportcustomeraccountstatus'), ('customeraccountrecordinvoice'), ('customeraccountrecordinvoiceline'), ('customeraccountrecordordersale'), ('customeraccountrecordordersaleline'), ('customeraccountrecordorderback'), ('customeraccountrecordorderbackline'), ('customeraccountrecordcredit'), ('customeraccountrecordcreditline'), ('customeraccountrecordpayment'), ('customeraccountrecordpaymentline'), ('exportsupplieraccount'), ('exportsupplieraccountrecordorderpurchase'), ('exportsupplieraccountrecordorderpurchaseline'), ('exportadaptorstatus')) WHERE column1 NOT IN (SELECT DataMappingName FROM data_mapping);
+INSERT INTO adaptor_route_data_mapping (ConnectorAdaptor_id, DataMapping_id, RoutingMethod) SELECT (SELECT MAX(ConnectorAdaptor_id) FROM connector_adaptor), DataMapping_id, 'NO ROUTING' FROM data_mapping WHERE DataMappingName IN ('importordersale', 'inventory', 'taxcode', 'pricelevel', 'productpricing', 'productkit', 'productstock', 'category', 'useraccount', 'exportcustomeraccountstatus', 'customeraccountrecordinvoice', 'customeraccountrecordinvoiceline', 'customeraccountrecordordersale', 'customeraccountrecordordersaleline', 'customeraccountrecordorderback', 'customeraccountrecordorderbackline', 'customeraccountrecordcredit', 'customeraccountrecordcreditline', 'customeraccountrecordpayment', 'customeraccountrecordpaymentline', 'exportsupplieraccount', 'exportsupplieraccountrecordorderpurchase', 'exportsupplieraccountrecordorderpurchaseline', 'exportadaptorstatus');

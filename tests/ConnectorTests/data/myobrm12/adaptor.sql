@@ -16,7 +16,7 @@ FROM connector_adaptor a, (VALUES
     ('categoryproduct', 'Product Categories', '(Stock INNER JOIN Departments ON Departments.dept_id = Stock.dept_id)', '', 'Stock.inactive = FALSE ORDER BY Stock.stock_id'),
     ('useraccount', 'Customer Accounts', 'Customer', '', 'Customer.inactive = FALSE ORDER BY Customer.customer_id'),
     ('exportsupplieraccount', 'Supplier Accounts', 'Supplier', '', '1 = 1 ORDER BY Supplier.supplier_id'),
-    ('exportcustomeraccountrecordinvoice', 'Customer Account Invoices', '(Docket INNER JOIN Customer ON Customer.customer_id = Docket.customer_id)', '', 'Docket.customer_id = {keyCustomerAccountID} AND Docket.transaction = ''IV'' {whereClause} {orderByClause} {limitClause}'),
+    ('exportcustomeraccountrecordinvoice', 'Customer Account Invoices', '(Docket INNER JOIN Customer ON Customer.customer_id = Docket.customer_id)', '', 'Docket.customer_id = {keyCustomerAccountID} AND Docket.transaction = ''IV'' {whereClauseDateStringMatching} {orderByClause} {limitClause}'),
     ('exportcustomeraccountrecordinvoiceline', 'Customer Account Invoice Lines', '(DocketLine INNER JOIN Stock ON Stock.stock_id = DocketLine.stock_id)', '', 'DocketLine.docket_id > 0 {whereClause} ORDER BY DocketLine.line_id')
 ) m
 WHERE a.ConnectorKey = 'MYOBRM12';
