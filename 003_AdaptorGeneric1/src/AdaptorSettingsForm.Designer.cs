@@ -25,6 +25,7 @@ namespace AdaptorGeneric1
 				loadDataSources();
 				loadDataMappingTypes( DATA_MAPPING_TYPE_EXPORT );
 				loadDataMappingTypes( DATA_MAPPING_TYPE_IMPORT );
+				requestAdaptorUpdate( 0 );
 			}
 			else
 			{

@@ -10,8 +10,8 @@ namespace AdaptorGeneric1
 {
     /// <summary>
     /// The settings window's construction: its fields, the IAccountingSettingsForm members, the controls (one tab each
-    /// for the adaptor's settings, data sources, data exports, data imports, routines and presets) and the loading of
-    /// the adaptor's rows from the local database into them.
+    /// for the adaptor's settings, data sources, data exports, data imports, routines and presets), the loading of
+    /// the adaptor's rows from the local database into them and the saving of the data mapping edits.
     /// </summary>
     public partial class AdaptorSettingsForm : Form, IAccountingSettingsForm
     {
@@ -29,6 +29,12 @@ namespace AdaptorGeneric1
         private const int DATA_SOURCE_COLUMN_ID = 0;
         private const int DATA_SOURCE_COLUMN_LABEL = 1;
         private const int DATA_SOURCE_COLUMN_TYPE_ID = 2;
+
+        /// <summary>
+        /// The adaptor_data_mapping_field column that each column of the export and import field grids saves (see
+        /// loadDataMapping), or "" for a column that is only shown; ticks are saved as Y or N.
+        /// </summary>
+        private static readonly string[] DATA_FIELD_COLUMNS = { "", "IsActive", "", "", "SourceField", "", "SetCustomSourceField", "CustomSourceField" };
 
         private string databaseFile = "";
         private int connectorAdaptorID = 0;
@@ -68,10 +74,12 @@ namespace AdaptorGeneric1
         private TextBox txtDataExportSourceJSONXMLResponseFolderLocation;
         private Button btnDataExportSourceJSONXMLResponseFolderLocation;
         private Button btnExportTestQuery;
+        private Button btnUpdateExportSettings;
         private DataGridView dgvExportDataFields;
         private ComboBox cmbImportType;
         private ComboBox cmbDataImportDataSource;
         private Button btnImportTestQuery;
+        private Button btnUpdateImportSettings;
         private DataGridView dgvImportDataFields;
         private ComboBox cmbAdaptorRoutineTypes;
         private ComboBox cmbAdaptorRoutines;
@@ -191,7 +199,8 @@ namespace AdaptorGeneric1
         }
 
         /// <summary>
-        /// Sets the label of a data source in the grid and the data source lists, after its settings window saved it.
+        /// Sets the label of a data source in the grid and the data source lists, after its settings window saved it, and
+        /// hands the saved data source to the running host.
         /// </summary>
         /// <param name="dataSourceRowIndex">The data source's row in the data source grid</param>
         /// <param name="dataSourceLabel">The new label</param>
@@ -203,6 +212,7 @@ namespace AdaptorGeneric1
                 cmbDataExportDataSource.Items[dataSourceRowIndex + 1] = dataSourceLabel;
                 cmbDataImportDataSource.Items[dataSourceRowIndex + 1] = dataSourceLabel;
             }
+            requestAdaptorUpdate(0);
         }
 
         /// <summary>
@@ -267,7 +277,7 @@ namespace AdaptorGeneric1
             }
             if (!isImport)
             {
-                cmbExportJSONXMLRequestMethod.Text = mapping.sourceMethod;
+                cmbExportJSONXMLRequestMethod.SelectedIndex = cmbExportJSONXMLRequestMethod.FindStringExact(mapping.sourceMethod);
                 rtbExportContent.Text = mapping.sourceContent;
                 txtDataExportSourceJSONXMLResponseFolderLocation.Text = mapping.sourceResponseStorageLocation;
             }
@@ -275,6 +285,8 @@ namespace AdaptorGeneric1
             dbResult fieldsResult = LocalDatabaseConnector.executeQuery("SELECT AdaptorDataMappingField_id, IsActive, CASE WHEN data_mapping_field.FieldLabel IS NULL THEN adaptor_data_mapping_field.DestinationFieldLabel ELSE data_mapping_field.FieldLabel END AS FieldLabel, SourceFieldLabel, SourceField, DestinationFieldDataType, SetCustomSourceField, CustomSourceField FROM adaptor_data_mapping_field LEFT JOIN data_mapping_field ON (adaptor_data_mapping_field.DataMappingField_id = data_mapping_field.DataMappingField_id) WHERE AdaptorDataMapping_id = @adaptorDataMappingID ORDER BY AdaptorDataMappingField_id ASC", databaseFile, new Dictionary<string, object> { { "@adaptorDataMappingID", Convert.ToInt32(cmbDataMappings.SelectedValue) } });
             if (fieldsResult.result)
             {
+                // the rows added are not edits to save
+                dgvDataFields.CellValueChanged -= dgvDataFields_CellValueChanged;
                 foreach (DataRow row in fieldsResult.resultSet.Rows)
                 {
                     string dataTypeLabel = "";
@@ -284,6 +296,94 @@ namespace AdaptorGeneric1
                     }
                     dgvDataFields.Rows.Add(Convert.ToInt32(row["AdaptorDataMappingField_id"]), row["IsActive"].ToString() == "Y", row["FieldLabel"].ToString(), row["SourceFieldLabel"].ToString(), row["SourceField"].ToString(), dataTypeLabel, row["SetCustomSourceField"].ToString() == "Y", row["CustomSourceField"].ToString());
                 }
+                dgvDataFields.CellValueChanged += dgvDataFields_CellValueChanged;
+            }
+        }
+
+        /// <summary>
+        /// Saves the data source of the shown export (or import) and, for an export, its request method, response file and
+        /// request content, then hands the mapping to the running host.
+        /// </summary>
+        private void btnUpdateDataMappingSettings_Click(object sender, EventArgs e)
+        {
+            bool isImport = sender == btnUpdateImportSettings;
+            ComboBox cmbDataMappings = isImport ? cmbImportType : cmbExportType;
+            ComboBox cmbDataSource = isImport ? cmbDataImportDataSource : cmbDataExportDataSource;
+            if (cmbDataMappings.SelectedValue == null || cmbDataMappings.SelectedValue is DataRowView)
+            {
+                return;
+            }
+            int adaptorDataMappingID = Convert.ToInt32(cmbDataMappings.SelectedValue);
+            dbResult saveResult = LocalDatabaseConnector.executeNonQuery("UPDATE adaptor_data_mapping SET AdaptorDataSource_id = @adaptorDataSourceID" + (isImport ? "" : ", SourceMethod = @sourceMethod, SourceResponseStorageLocation = @sourceResponseStorageLocation, SourceContent = @sourceContent") + " WHERE AdaptorDataMapping_id = @adaptorDataMappingID", databaseFile, new Dictionary<string, object> {
+                { "@adaptorDataSourceID", cmbDataSource.SelectedIndex > 0 ? dgvDataSources.Rows[cmbDataSource.SelectedIndex - 1].Cells[DATA_SOURCE_COLUMN_ID].Value : DBNull.Value },
+                { "@sourceMethod", cmbExportJSONXMLRequestMethod.Text },
+                { "@sourceResponseStorageLocation", txtDataExportSourceJSONXMLResponseFolderLocation.Text },
+                { "@sourceContent", rtbExportContent.Text },
+                { "@adaptorDataMappingID", adaptorDataMappingID } });
+            if (saveResult.result && saveResult.rowsAffected == 1)
+            {
+                requestAdaptorUpdate(adaptorDataMappingID);
+            }
+            else
+            {
+                MessageBox.Show("Unable to save the settings of the data mapping.\n\nError: " + saveResult.message, "Unable To Save Settings", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        /// <summary>
+        /// Saves an edited cell of the export (or import) field grid to its field (DATA_FIELD_COLUMNS), then hands the
+        /// field's mapping to the running host.
+        /// </summary>
+        private void dgvDataFields_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        {
+            DataGridView dgvDataFields = (DataGridView)sender;
+            if (!formReady || e.RowIndex < 0 || DATA_FIELD_COLUMNS[e.ColumnIndex] == "")
+            {
+                return;
+            }
+            object fieldValue = dgvDataFields.Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
+            if (fieldValue is bool)
+            {
+                fieldValue = (bool)fieldValue ? "Y" : "N";
+            }
+            dbResult saveResult = LocalDatabaseConnector.executeNonQuery("UPDATE adaptor_data_mapping_field SET " + DATA_FIELD_COLUMNS[e.ColumnIndex] + " = @fieldValue WHERE AdaptorDataMappingField_id = @adaptorDataMappingFieldID", databaseFile, new Dictionary<string, object> {
+                { "@fieldValue", fieldValue ?? "" },
+                { "@adaptorDataMappingFieldID", dgvDataFields.Rows[e.RowIndex].Cells[0].Value } });
+            if (saveResult.result && saveResult.rowsAffected == 1)
+            {
+                requestAdaptorUpdate(Convert.ToInt32((dgvDataFields == dgvImportDataFields ? cmbImportType : cmbExportType).SelectedValue));
+            }
+            else
+            {
+                MessageBox.Show("Unable to save the field of the data mapping.\n\nError: " + saveResult.message, "Unable To Save Field", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        /// <summary>
+        /// Hands a saved change to the running host as the settings windows of 004 and 005 do: the host reloads the data
+        /// mapping, or else (for 0, or when that fails) the adaptor's settings with all its data mappings and data sources.
+        /// </summary>
+        private void requestAdaptorUpdate(int adaptorDataMappingID)
+        {
+            try
+            {
+                if (adaptorDataMappingID > 0)
+                {
+                    try
+                    {
+                        UpdateRequestEvent.requestUpdate(UpdateRequestEvent.ADAPTOR_DATA_MAPPING_UPDATE, new string[] { connectorAdaptorID.ToString(), adaptorDataMappingID.ToString() });
+                        return;
+                    }
+                    catch (Exception)
+                    {
+                        // the adaptor's settings are reloaded instead
+                    }
+                }
+                UpdateRequestEvent.requestUpdate(UpdateRequestEvent.CONNECTOR_PROPERTIES_UPDATE, new string[] { adaptorKey });
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("The settings have been saved but the connector service could not be reloaded with the changes. Please restart the service for the changes to take effect.", "Settings saved but not reloaded.", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
         }
 
@@ -359,10 +459,12 @@ namespace AdaptorGeneric1
             this.txtDataExportSourceJSONXMLResponseFolderLocation = new TextBox();
             this.btnDataExportSourceJSONXMLResponseFolderLocation = new Button();
             this.btnExportTestQuery = new Button();
+            this.btnUpdateExportSettings = new Button();
             this.dgvExportDataFields = new DataGridView();
             this.cmbImportType = new ComboBox();
             this.cmbDataImportDataSource = new ComboBox();
             this.btnImportTestQuery = new Button();
+            this.btnUpdateImportSettings = new Button();
             this.dgvImportDataFields = new DataGridView();
             this.cmbAdaptorRoutineTypes = new ComboBox();
             this.cmbAdaptorRoutines = new ComboBox();
@@ -426,10 +528,12 @@ namespace AdaptorGeneric1
             this.tabDataExports.Controls.Add(createLabel("Request Content:", new Point(8, 68)));
             this.rtbExportContent.Location = new Point(110, 66);
             this.rtbExportContent.Size = new Size(838, 80);
-            setupGrid(this.dgvExportDataFields, new Point(8, 156), new Size(940, 440), false);
+            setupGrid(this.dgvExportDataFields, new Point(8, 156), new Size(940, 412), false);
             addDataFieldColumns(this.dgvExportDataFields);
             this.dgvExportDataFields.KeyDown += new KeyEventHandler(this.dgvExportDataFields_KeyDown);
-            this.tabDataExports.Controls.AddRange(new Control[] { this.cmbExportType, this.cmbDataExportDataSource, this.btnExportTestQuery, this.cmbExportJSONXMLRequestMethod, this.txtDataExportSourceJSONXMLResponseFolderLocation, this.btnDataExportSourceJSONXMLResponseFolderLocation, this.rtbExportContent, this.dgvExportDataFields });
+            this.dgvExportDataFields.CellValueChanged += new DataGridViewCellEventHandler(this.dgvDataFields_CellValueChanged);
+            setupButton(this.btnUpdateExportSettings, "Save Settings", new Point(8, 578), 140, this.btnUpdateDataMappingSettings_Click);
+            this.tabDataExports.Controls.AddRange(new Control[] { this.cmbExportType, this.cmbDataExportDataSource, this.btnExportTestQuery, this.cmbExportJSONXMLRequestMethod, this.txtDataExportSourceJSONXMLResponseFolderLocation, this.btnDataExportSourceJSONXMLResponseFolderLocation, this.rtbExportContent, this.dgvExportDataFields, this.btnUpdateExportSettings });
 
             // --- Data imports --- //
             this.tabDataImports.Controls.Add(createLabel("Import:", new Point(8, 11)));
@@ -437,10 +541,12 @@ namespace AdaptorGeneric1
             this.tabDataImports.Controls.Add(createLabel("Data Source:", new Point(430, 11)));
             setupList(this.cmbDataImportDataSource, new Point(530, 8), 250);
             setupButton(this.btnImportTestQuery, "Test Query", new Point(800, 6), 120, this.btnImportTestQuery_Click);
-            setupGrid(this.dgvImportDataFields, new Point(8, 40), new Size(940, 556), false);
+            setupGrid(this.dgvImportDataFields, new Point(8, 40), new Size(940, 528), false);
             addDataFieldColumns(this.dgvImportDataFields);
             this.dgvImportDataFields.KeyDown += new KeyEventHandler(this.dgvImportDataFields_KeyDown);
-            this.tabDataImports.Controls.AddRange(new Control[] { this.cmbImportType, this.cmbDataImportDataSource, this.btnImportTestQuery, this.dgvImportDataFields });
+            this.dgvImportDataFields.CellValueChanged += new DataGridViewCellEventHandler(this.dgvDataFields_CellValueChanged);
+            setupButton(this.btnUpdateImportSettings, "Save Settings", new Point(8, 578), 140, this.btnUpdateDataMappingSettings_Click);
+            this.tabDataImports.Controls.AddRange(new Control[] { this.cmbImportType, this.cmbDataImportDataSource, this.btnImportTestQuery, this.dgvImportDataFields, this.btnUpdateImportSettings });
 
             // --- Routines --- //
             this.tabDataRoutines.Controls.Add(createLabel("Routine Type:", new Point(8, 11)));
@@ -538,7 +644,9 @@ namespace AdaptorGeneric1
         }
 
         /// <summary>
-        /// The columns of the export and import field grids; column 7 is the custom source field that pasting fills.
+        /// The columns of the export and import field grids; column 7 is the custom source field that pasting fills. The
+        /// cells of DATA_FIELD_COLUMNS can be edited; a click on a tick box sets its value at once, so that it is saved at
+        /// once, as in the settings windows of 004 and 005.
         /// </summary>
         private static void addDataFieldColumns(DataGridView grid)
         {
@@ -546,13 +654,20 @@ namespace AdaptorGeneric1
             grid.Columns.AddRange(new DataGridViewColumn[] {
                 new DataGridViewTextBoxColumn() { Name = "colFieldID", HeaderText = "ID" },
                 new DataGridViewCheckBoxColumn() { Name = "colFieldActive", HeaderText = "Active" },
-                new DataGridViewTextBoxColumn() { Name = "colFieldLabel", HeaderText = "Field" },
-                new DataGridViewTextBoxColumn() { Name = "colSourceFieldLabel", HeaderText = "Source Label" },
+                new DataGridViewTextBoxColumn() { Name = "colFieldLabel", HeaderText = "Field", ReadOnly = true },
+                new DataGridViewTextBoxColumn() { Name = "colSourceFieldLabel", HeaderText = "Source Label", ReadOnly = true },
                 new DataGridViewTextBoxColumn() { Name = "colSourceField", HeaderText = "Source Field" },
-                new DataGridViewTextBoxColumn() { Name = "colDataType", HeaderText = "Data Type" },
+                new DataGridViewTextBoxColumn() { Name = "colDataType", HeaderText = "Data Type", ReadOnly = true },
                 new DataGridViewCheckBoxColumn() { Name = "colSetCustomSourceField", HeaderText = "Custom" },
                 new DataGridViewTextBoxColumn() { Name = "colCustomSourceField", HeaderText = "Custom Source Field" } });
             grid.Columns[0].Visible = false;
+            grid.CellContentClick += (sender, e) =>
+            {
+                if (e.RowIndex >= 0 && grid.Columns[e.ColumnIndex] is DataGridViewCheckBoxColumn)
+                {
+                    grid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = !Convert.ToBoolean(grid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value);
+                }
+            };
         }
     }
 }

@@ -5,8 +5,11 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
+using AdaptorGeneric1;
 using ConnectorLibrary;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -17,7 +20,8 @@ namespace ConnectorTests
     /// AdaptorGeneric1 (connector type 8) through the REST service, one adaptor per kind of data source that runs here,
     /// each with the data mappings of data/generic1ds/ and the routes of data/generic1ds/routes.sql: SQLite (6) and ODBC (2)
     /// reading and writing the SQL stand-in (stubs/odbc/generic1.sql, DSN Generic1, needs ODBCINI), a CSV folder (4), and a
-    /// JSON web service (5) and an ESD web service (3) answered by a stand-in HTTP server on 127.0.0.1.
+    /// JSON web service (5) and an ESD web service (3) answered by a stand-in HTTP server on 127.0.0.1. Two more CSV
+    /// adaptors are changed in the settings window while the host runs.
     /// </summary>
     public class Generic1DataSourceTests
     {
@@ -48,7 +52,10 @@ namespace ConnectorTests
 
             addAdaptor("g1ds-sqlite", 6, "INSERT INTO adaptor_data_source_sqlite_db (AdaptorDataSource_id, DataSourceFilePath, WriteDataWithTransactions) VALUES (@source, @value, 1)", SqliteDatabase, "sql-mappings.sql");
             addAdaptor("g1ds-odbc", 2, "INSERT INTO adaptor_data_source_odbc (AdaptorDataSource_id, DataSourceName, WriteDataWithTransactions) VALUES (@source, @value, 1)", "Generic1", "sql-mappings.sql");
-            addAdaptor("g1ds-csv", 4, "INSERT INTO adaptor_data_source_csv (AdaptorDataSource_id, FolderLocation, DataFieldDelimiter, DataRowDelimiter, DataFieldEnclosingCharacter, DataFieldEscapingCharacter) VALUES (@source, @value, ',', '\\r\\n', '\"', '\"')", CsvFolder, "csv-mappings.sql");
+            foreach (string key in new[] { "g1ds-csv", "g1ds-fields", "g1ds-folder" })
+            {
+                addAdaptor(key, 4, "INSERT INTO adaptor_data_source_csv (AdaptorDataSource_id, FolderLocation, DataFieldDelimiter, DataRowDelimiter, DataFieldEnclosingCharacter, DataFieldEscapingCharacter) VALUES (@source, @value, ',', '\\r\\n', '\"', '\"')", CsvFolder, "csv-mappings.sql");
+            }
             addAdaptor("g1ds-json", 5, "INSERT INTO adaptor_data_source_http_json (AdaptorDataSource_id, DataSourceHTTPProtocol, DataSourceAddress, DataSourceDataType) VALUES (@source, 'http://', @value, 'JSON')", address + "/ws", "ws-mappings.sql");
             addAdaptor("g1ds-esd", 3, "INSERT INTO adaptor_data_source_http_esd (AdaptorDataSource_id, DataSourceHTTPProtocol, DataSourceAddress) VALUES (@source, 'http://', @value)", address + "/esd", "esd-mappings.sql");
             // the JSON web service's products again, asked for a page of one record at a time
@@ -190,6 +197,104 @@ namespace ConnectorTests
             Assert.Equal(HttpStatusCode.OK, status);
             Assert.Empty(accountingQuery(SqliteDatabase, "SELECT * FROM sales_order WHERE order_code = 'WEB-5999'").Rows);
             Assert.Equal("N", TestHost.Query("SELECT Imported FROM adaptor_order_sale WHERE SalesOrderCode = 'WEB-5999'").Rows[0][0]);
+        }
+
+        [Fact]
+        public void SettingsWindow_EditedSourceFieldAndDataSource_AreUsedByTheRunningHost()
+        {
+            onSettingsWindow("g1ds-fields", form =>
+            {
+                field<TabControl>(form, "tbcSettings").SelectedIndex = 2;
+                ComboBox exports = field<ComboBox>(form, "cmbExportType");
+                exports.SelectedIndex = exports.FindStringExact("products");
+                DataGridView fields = field<DataGridView>(form, "dgvExportDataFields");
+                fields.CurrentCell = fields.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[2].Value == "name").Cells[4];
+                fields.BeginEdit(true);
+                fields.EditingControl.Text = "Category";
+                fields.EndEdit();
+                exports.SelectedIndex = exports.FindStringExact("taxcode");
+                field<ComboBox>(form, "cmbDataExportDataSource").SelectedIndex = 0;
+                field<Button>(form, "btnUpdateExportSettings").PerformClick();
+            });
+
+            Assert.Equal(new[] { "P1:TOOLS", "P2:TOOLS" }, dataRecords("g1ds-fields", "getProducts?key=x").Select(r => r["keyProductID"] + ":" + r["name"]));
+            Assert.Equal(12, (int)JObject.Parse(TestHost.Get("getTaxcodes?key=x", "g1ds-fields"))["resultStatus"]);
+        }
+
+        [Fact]
+        public void SettingsWindow_SavedCsvFolder_IsUsedByTheRunningHost()
+        {
+            string folder = Path.Combine(Folder, "csv-wholesale") + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "pricelevels.csv"), "Level,Name\r\n3,Wholesale\r\n");
+
+            onSettingsWindow("g1ds-folder", form =>
+            {
+                AdaptorDataSourceCSVForm dataSourceForm = new AdaptorDataSourceCSVForm(Convert.ToInt32(field<DataGridView>(form, "dgvDataSources").Rows[0].Cells[0].Value), form, 0, TestHost.Database);
+                dataSourceForm.Show();
+                field<TextBox>(dataSourceForm, "txtFolderLocation").Text = folder;
+                field<Button>(dataSourceForm, "btnSaveSettings").PerformClick();
+            });
+
+            Assert.Equal(new[] { "3:Wholesale" }, dataRecords("g1ds-folder", "getPriceLevels?key=x").Select(r => r["keyPriceLevelID"] + ":" + r["label"]));
+        }
+
+        /// <summary>
+        /// Opens the adaptor's settings window with its update requests handed on to the running host as
+        /// `ConnectorHost settings` hands them (through the internal service), acts on it, and asserts that no message
+        /// box (error, or saved but not reloaded) was shown.
+        /// </summary>
+        private static void onSettingsWindow(string key, Action<AdaptorSettingsForm> action)
+        {
+            UpdateRequestEvent.UpdateRequestHandler toHost = (UpdateRequestEvent.UpdateRequestHandler)Delegate.CreateDelegate(typeof(UpdateRequestEvent.UpdateRequestHandler), typeof(ConnectorHost.Program).GetMethod("requestServiceUpdate", BindingFlags.NonPublic | BindingFlags.Static));
+            int adaptorID = Convert.ToInt32(TestHost.Query("SELECT ConnectorAdaptor_id FROM connector_adaptor WHERE ConnectorKey = @key", ("@key", key)).Rows[0][0]);
+            List<string> dialogs = new List<string>();
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    using (AdaptorSettingsForm form = new AdaptorSettingsForm(TestHost.Database, adaptorID, key, key))
+                    {
+                        form.initialiseForm();
+                        form.Show();
+                        System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 200 };
+                        closer.Tick += (sender, e) =>
+                        {
+                            foreach (Form open in Application.OpenForms.Cast<Form>().Where(open => open.GetType().Name.Contains("MessageBox")).ToList())
+                            {
+                                dialogs.Add(open.Text);
+                                open.Close();
+                            }
+                        };
+                        closer.Start();
+                        action(form);
+                        closer.Stop();
+                    }
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            }) { IsBackground = true };
+            UpdateRequestEvent.updateRequested += toHost;
+            try
+            {
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
+                Assert.True(thread.Join(60000));
+            }
+            finally
+            {
+                UpdateRequestEvent.updateRequested -= toHost;
+            }
+            Assert.Null(failure);
+            Assert.Empty(dialogs);
+        }
+
+        private static T field<T>(object form, string name)
+        {
+            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
 
         /// <summary>
