@@ -219,19 +219,19 @@ namespace ConnectorTests
             preset.addPresetHooksFromGenericAdaptorDataSources();
             Assert.Contains("accountingFolder", preset.dataHooks.Keys);
             Assert.True(preset.saveAdaptorPresetToConnector(TestHost.Database, Path.Combine(Folder, "preset.json")).result);
-            // the other adaptor has the same kinds of mappings, not yet set up
-            int targetID = addAdaptor("gen1presetto", false);
-            TestHost.Execute("INSERT INTO adaptor_data_mapping (ConnectorAdaptor_id, AdaptorDataMappingTemplate_id, DataMappingName, DataMappingType) SELECT @target, AdaptorDataMappingTemplate_id, DataMappingName, DataMappingType FROM adaptor_data_mapping WHERE ConnectorAdaptor_id = @source;" +
-                "INSERT INTO adaptor_data_mapping_field (AdaptorDataMapping_id, SourceField, DestinationField, IsActive) SELECT t.AdaptorDataMapping_id, f.SourceField, f.DestinationField, 'N' FROM adaptor_data_mapping_field f INNER JOIN adaptor_data_mapping s ON (s.AdaptorDataMapping_id = f.AdaptorDataMapping_id) INNER JOIN adaptor_data_mapping t ON (t.AdaptorDataMappingTemplate_id = s.AdaptorDataMappingTemplate_id AND t.ConnectorAdaptor_id = @target) WHERE s.ConnectorAdaptor_id = @source",
-                ("@target", targetID), ("@source", sourceID));
+            // the other adaptor has the same kinds of mappings from the same example data, its fields turned off
+            int targetID = addAdaptor("gen1presetto", true);
+            TestHost.Execute("UPDATE adaptor_data_mapping_field SET IsActive = 'N' WHERE AdaptorDataMapping_id IN (SELECT AdaptorDataMapping_id FROM adaptor_data_mapping WHERE ConnectorAdaptor_id = @id)", ("@id", targetID));
 
             dbResult loaded = AdaptorPresetGeneric1.loadPresetIntoAdaptor(TestHost.Database, preset.adaptorPresetID, AdaptorSettingsForm.ADAPTOR_TYPE_ID, targetID,
                 new Dictionary<string, AdaptorPresetDataHook> { { "accountingFolder", new AdaptorPresetDataHook { hookName = "accountingFolder", hookValue = "/srv/accounts" } } }, Folder);
 
             Assert.True(loaded.result, loaded.message);
-            System.Data.DataTable dataSource = TestHost.Query("SELECT AdaptorDataSource_id, DataSourceFilePath FROM adaptor_data_source_sqlite_db INNER JOIN adaptor_data_source USING (AdaptorDataSource_id) WHERE ConnectorAdaptor_id = @id", ("@id", targetID));
+            System.Data.DataTable dataSource = TestHost.Query("SELECT AdaptorDataSource_id, DataSourceFilePath FROM adaptor_data_source_sqlite_db INNER JOIN adaptor_data_source USING (AdaptorDataSource_id) WHERE ConnectorAdaptor_id = @id ORDER BY AdaptorDataSource_id DESC", ("@id", targetID));
             Assert.Equal("/srv/accounts/accounting.db", dataSource.Rows[0]["DataSourceFilePath"]);
-            Assert.Equal("sales_order|" + dataSource.Rows[0]["AdaptorDataSource_id"], TestHost.Query("SELECT SourceTable || '|' || AdaptorDataSource_id FROM adaptor_data_mapping WHERE ConnectorAdaptor_id = @id AND DataMappingName = 'importordersale'", ("@id", targetID)).Rows[0][0]);
+            // each mapping its own, on the preset's data source
+            Assert.Equal("customeraccountrecordinvoice:invoice,customeraccountrecordinvoiceline:invoice_line,customeraccountstatus:customer,importordersale:sales_order,importordersaleline:sales_order_line",
+                TestHost.Query("SELECT group_concat(DataMappingName || ':' || SourceTable) FROM (SELECT * FROM adaptor_data_mapping WHERE ConnectorAdaptor_id = @id AND AdaptorDataSource_id = @source ORDER BY DataMappingName)", ("@id", targetID), ("@source", dataSource.Rows[0]["AdaptorDataSource_id"])).Rows[0][0]);
             Assert.Equal(0L, TestHost.Query("SELECT COUNT(*) FROM adaptor_data_mapping_field INNER JOIN adaptor_data_mapping USING (AdaptorDataMapping_id) WHERE ConnectorAdaptor_id = @id AND adaptor_data_mapping_field.IsActive = 'N'", ("@id", targetID)).Rows[0][0]);
         }
 

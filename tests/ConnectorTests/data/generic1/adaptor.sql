@@ -8,11 +8,11 @@ INSERT INTO adaptor_data_source_sqlite_db (AdaptorDataSource_id, DataSourceFileP
 CREATE TEMP TABLE mapping_field (DataMappingName TEXT, SourceField TEXT, DestinationField TEXT);
 INSERT INTO adaptor_data_mapping (ConnectorAdaptor_id, AdaptorDataSource_id, AdaptorDataMappingTemplate_id, DataMappingName, DataMappingLabel, DataMappingType, SourceTable, SourceCondition)
 SELECT {{ADAPTOR_ID}}, (SELECT MAX(AdaptorDataSource_id) FROM adaptor_data_source WHERE ConnectorAdaptor_id = {{ADAPTOR_ID}}), m.* FROM (
-    SELECT 801 AS AdaptorDataMappingTemplate_id, 'importordersale' AS DataMappingName, 'Sales Orders' AS DataMappingLabel, 'IMPORT' AS DataMappingType, 'sales_order' AS SourceTable, 'SELECT last_insert_rowid()' AS SourceCondition
-    UNION ALL SELECT 802, 'importordersaleline', 'Sales Order Lines', 'IMPORT', 'sales_order_line', ''
-    UNION ALL SELECT 803, 'customeraccountstatus', 'Customer Account Status', 'EXPORT', 'customer', '{whereClause}'
-    UNION ALL SELECT 804, 'customeraccountrecordinvoice', 'Customer Invoices', 'EXPORT', 'invoice', 'customer_id = {keyCustomerAccountID} {whereClause}'
-    UNION ALL SELECT 805, 'customeraccountrecordinvoiceline', 'Customer Invoice Lines', 'EXPORT', 'invoice_line', '1=1 {whereClause}'
+    SELECT 9 AS AdaptorDataMappingTemplate_id, 'importordersale' AS DataMappingName, 'Sales Orders' AS DataMappingLabel, 'IMPORT' AS DataMappingType, 'sales_order' AS SourceTable, 'SELECT last_insert_rowid()' AS SourceCondition
+    UNION ALL SELECT 10, 'importordersaleline', 'Sales Order Lines', 'IMPORT', 'sales_order_line', ''
+    UNION ALL SELECT 18, 'customeraccountstatus', 'Customer Account Status', 'EXPORT', 'customer', '{whereClause}'
+    UNION ALL SELECT 19, 'customeraccountrecordinvoice', 'Customer Invoices', 'EXPORT', 'invoice', 'customer_id = {keyCustomerAccountID} {whereClause}'
+    UNION ALL SELECT 20, 'customeraccountrecordinvoiceline', 'Customer Invoice Lines', 'EXPORT', 'invoice_line', '1=1 {whereClause}'
 ) m;
 INSERT INTO mapping_field VALUES
     ('importordersale', 'order_code', 'salesOrderCode'), ('importordersale', 'customer_id', 'keyCustomerAccountID'),

@@ -3,16 +3,16 @@
 -- pattern) in the folder, {#} standing for the adaptor's ID in the files that imports write; SourceField: the column
 -- header; DestinationField: the document field. Import files start with a record type column (O/L, P, I...), line
 -- files with the line number.
-CREATE TEMP TABLE g1_mapping (DataMappingName TEXT, DataMappingType TEXT, SourceFileLocation TEXT);
+CREATE TEMP TABLE g1_mapping (DataMappingName TEXT, AdaptorDataMappingTemplate_id INTEGER, DataMappingType TEXT, SourceFileLocation TEXT);
 CREATE TEMP TABLE g1_field (DataMappingName TEXT, DestinationField TEXT, SourceField TEXT);
 INSERT INTO g1_mapping VALUES
-    ('products', 'EXPORT', 'products.csv'), ('taxcode', 'EXPORT', 'taxcodes.csv'), ('pricelevel', 'EXPORT', 'pricelevels.csv'),
-    ('productpricing', 'EXPORT', 'prices.csv'), ('customeraccount', 'EXPORT', 'customers.csv'), ('productstock', 'EXPORT', 'products.csv'),
-    ('category', 'EXPORT', 'categories.csv'), ('categoryproduct', 'EXPORT', 'products.csv'),
-    ('importordersale', 'IMPORT', 'order-{#}.csv'), ('importordersaleline', 'IMPORT', 'order-{#}-lines.csv'),
-    ('importorderpurchase', 'IMPORT', 'purchase-order-{#}.csv'), ('importorderpurchaseline', 'IMPORT', 'purchase-order-{#}-lines.csv'),
-    ('importcustomeraccountpayment', 'IMPORT', 'payment-{#}.csv'),
-    ('importsupplierinvoice', 'IMPORT', 'supplier-invoice-{#}.csv'), ('importsupplierinvoiceline', 'IMPORT', 'supplier-invoice-{#}-lines.csv');
+    ('products', 1, 'EXPORT', 'products.csv'), ('taxcode', 2, 'EXPORT', 'taxcodes.csv'), ('pricelevel', 3, 'EXPORT', 'pricelevels.csv'),
+    ('productpricing', 4, 'EXPORT', 'prices.csv'), ('customeraccount', 5, 'EXPORT', 'customers.csv'), ('productstock', 6, 'EXPORT', 'products.csv'),
+    ('category', 7, 'EXPORT', 'categories.csv'), ('categoryproduct', 8, 'EXPORT', 'products.csv'),
+    ('importordersale', 9, 'IMPORT', 'order-{#}.csv'), ('importordersaleline', 10, 'IMPORT', 'order-{#}-lines.csv'),
+    ('importorderpurchase', 11, 'IMPORT', 'purchase-order-{#}.csv'), ('importorderpurchaseline', 12, 'IMPORT', 'purchase-order-{#}-lines.csv'),
+    ('importcustomeraccountpayment', 13, 'IMPORT', 'payment-{#}.csv'),
+    ('importsupplierinvoice', 14, 'IMPORT', 'supplier-invoice-{#}.csv'), ('importsupplierinvoiceline', 15, 'IMPORT', 'supplier-invoice-{#}-lines.csv');
 INSERT INTO g1_field VALUES
     ('products', 'keyProductID', 'Code'), ('products', 'productCode', 'Code'), ('products', 'name', 'Name'),
     ('products', 'barcode', 'Barcode'), ('products', 'keyTaxcodeID', 'TaxCode'),
@@ -41,9 +41,9 @@ INSERT INTO g1_field VALUES
     ('importsupplierinvoice', 'totalPriceIncTax', 'Total'),
     ('importsupplierinvoiceline', 'productCode', 'Product'),
     ('importsupplierinvoiceline', 'quantityInvoiced', 'Quantity');
-INSERT INTO adaptor_data_mapping (ConnectorAdaptor_id, AdaptorDataSource_id, DataMappingName, DataMappingLabel, DataMappingType, SourceFileLocation)
+INSERT INTO adaptor_data_mapping (ConnectorAdaptor_id, AdaptorDataSource_id, AdaptorDataMappingTemplate_id, DataMappingName, DataMappingLabel, DataMappingType, SourceFileLocation)
 SELECT a.ConnectorAdaptor_id, (SELECT MAX(AdaptorDataSource_id) FROM adaptor_data_source s WHERE s.ConnectorAdaptor_id = a.ConnectorAdaptor_id),
-    m.DataMappingName, m.DataMappingName, m.DataMappingType, m.SourceFileLocation
+    m.AdaptorDataMappingTemplate_id, m.DataMappingName, m.DataMappingName, m.DataMappingType, m.SourceFileLocation
 FROM g1_mapping m, connector_adaptor a WHERE a.ConnectorKey = '{key}';
 INSERT INTO adaptor_data_mapping_field (AdaptorDataMapping_id, DestinationField, DestinationFieldLabel, SourceField, SourceFieldLabel, IsUserDefined, IsActive)
 SELECT d.AdaptorDataMapping_id, f.DestinationField, f.DestinationField, f.SourceField, f.SourceField, 'Y', 'Y'

@@ -2,26 +2,26 @@
 -- (stubs/odbc/generic1.sql), all on the adaptor's last data source (SQLite or ODBC), with the routes of the REST calls.
 -- SourceField: the accounting column or expression; DestinationField: the document field. An import's SourceCondition
 -- is the query that gives the ID of the row just inserted.
-CREATE TEMP TABLE g1_mapping (DataMappingName TEXT, DataMappingType TEXT, SourceTable TEXT, SourceCondition TEXT);
+CREATE TEMP TABLE g1_mapping (DataMappingName TEXT, AdaptorDataMappingTemplate_id INTEGER, DataMappingType TEXT, SourceTable TEXT, SourceCondition TEXT);
 CREATE TEMP TABLE g1_field (DataMappingName TEXT, DestinationField TEXT, SourceField TEXT);
 INSERT INTO g1_mapping VALUES
-    ('exportlocationcontact', 'EXPORT', 'contact', 'contact_id = ''K1'''),
-    ('exportsupplieraccountcontact', 'EXPORT', 'contact', 'contact_id = ''K2'''),
-    ('products', 'EXPORT', 'product', 'active = ''Y'' ORDER BY product_id'),
-    ('taxcode', 'EXPORT', 'taxcode', ''),
-    ('pricelevel', 'EXPORT', 'price_level', ''),
-    ('productpricing', 'EXPORT', 'product_price', ''),
-    ('customeraccount', 'EXPORT', 'customer', ''),
-    ('productstock', 'EXPORT', 'product', '{whereClause} ORDER BY product_id'),
-    ('category', 'EXPORT', 'category', ''),
-    ('categoryproduct', 'EXPORT', 'product', 'active = ''Y'''),
-    ('importordersale', 'IMPORT', 'sales_order', 'SELECT last_insert_rowid()'),
-    ('importordersaleline', 'IMPORT', 'sales_order_line', ''),
-    ('importorderpurchase', 'IMPORT', 'purchase_order', 'SELECT last_insert_rowid()'),
-    ('importorderpurchaseline', 'IMPORT', 'purchase_order_line', ''),
-    ('importcustomeraccountpayment', 'IMPORT', 'customer_payment', ''),
-    ('importsupplierinvoice', 'IMPORT', 'supplier_invoice', 'SELECT last_insert_rowid()'),
-    ('importsupplierinvoiceline', 'IMPORT', 'supplier_invoice_line', '');
+    ('exportlocationcontact', 16, 'EXPORT', 'contact', 'contact_id = ''K1'''),
+    ('exportsupplieraccountcontact', 17, 'EXPORT', 'contact', 'contact_id = ''K2'''),
+    ('products', 1, 'EXPORT', 'product', 'active = ''Y'' ORDER BY product_id'),
+    ('taxcode', 2, 'EXPORT', 'taxcode', ''),
+    ('pricelevel', 3, 'EXPORT', 'price_level', ''),
+    ('productpricing', 4, 'EXPORT', 'product_price', ''),
+    ('customeraccount', 5, 'EXPORT', 'customer', ''),
+    ('productstock', 6, 'EXPORT', 'product', '{whereClause} ORDER BY product_id'),
+    ('category', 7, 'EXPORT', 'category', ''),
+    ('categoryproduct', 8, 'EXPORT', 'product', 'active = ''Y'''),
+    ('importordersale', 9, 'IMPORT', 'sales_order', 'SELECT last_insert_rowid()'),
+    ('importordersaleline', 10, 'IMPORT', 'sales_order_line', ''),
+    ('importorderpurchase', 11, 'IMPORT', 'purchase_order', 'SELECT last_insert_rowid()'),
+    ('importorderpurchaseline', 12, 'IMPORT', 'purchase_order_line', ''),
+    ('importcustomeraccountpayment', 13, 'IMPORT', 'customer_payment', ''),
+    ('importsupplierinvoice', 14, 'IMPORT', 'supplier_invoice', 'SELECT last_insert_rowid()'),
+    ('importsupplierinvoiceline', 15, 'IMPORT', 'supplier_invoice_line', '');
 INSERT INTO g1_field VALUES
     ('exportlocationcontact', 'keyContactID', 'contact_id'), ('exportlocationcontact', 'keyLocationID', 'owner_id'), ('exportlocationcontact', 'name1', 'name'),
     ('exportsupplieraccountcontact', 'keyContactID', 'contact_id'), ('exportsupplieraccountcontact', 'keySupplierAccountID', 'owner_id'), ('exportsupplieraccountcontact', 'name1', 'name'),
@@ -53,9 +53,9 @@ INSERT INTO g1_field VALUES
     ('importsupplierinvoice', 'totalPriceIncTax', 'total_inc_tax'),
     ('importsupplierinvoiceline', 'keySupplierInvoiceID', 'supplier_invoice_id'), ('importsupplierinvoiceline', 'productCode', 'product_code'),
     ('importsupplierinvoiceline', 'quantityInvoiced', 'quantity');
-INSERT INTO adaptor_data_mapping (ConnectorAdaptor_id, AdaptorDataSource_id, DataMappingName, DataMappingLabel, DataMappingType, SourceTable, SourceCondition)
+INSERT INTO adaptor_data_mapping (ConnectorAdaptor_id, AdaptorDataSource_id, AdaptorDataMappingTemplate_id, DataMappingName, DataMappingLabel, DataMappingType, SourceTable, SourceCondition)
 SELECT a.ConnectorAdaptor_id, (SELECT MAX(AdaptorDataSource_id) FROM adaptor_data_source s WHERE s.ConnectorAdaptor_id = a.ConnectorAdaptor_id),
-    m.DataMappingName, m.DataMappingName, m.DataMappingType, m.SourceTable, m.SourceCondition
+    m.AdaptorDataMappingTemplate_id, m.DataMappingName, m.DataMappingName, m.DataMappingType, m.SourceTable, m.SourceCondition
 FROM g1_mapping m, connector_adaptor a WHERE a.ConnectorKey = '{key}';
 INSERT INTO adaptor_data_mapping_field (AdaptorDataMapping_id, DestinationField, DestinationFieldLabel, SourceField, SourceFieldLabel, IsUserDefined, IsActive)
 SELECT d.AdaptorDataMapping_id, f.DestinationField, f.DestinationField, f.SourceField, f.SourceField, 'Y', 'Y'

@@ -4,24 +4,24 @@
 -- records in the response, SourceField the JSON path of a field in a record. Imports: SourceContent is the body sent
 -- (SourceMethod) to SourceURILocation, {field} standing for the document field's value (its SourceField is the JSON
 -- path in the document record) and {lines} for the line bodies; SourceResult is the pattern a good answer matches.
-CREATE TEMP TABLE g1_mapping (DataMappingName TEXT, DataMappingType TEXT, SourceURILocation TEXT, SourceTable TEXT, SourceMethod TEXT, SourceContent TEXT, SourceResult TEXT);
+CREATE TEMP TABLE g1_mapping (DataMappingName TEXT, AdaptorDataMappingTemplate_id INTEGER, DataMappingType TEXT, SourceURILocation TEXT, SourceTable TEXT, SourceMethod TEXT, SourceContent TEXT, SourceResult TEXT);
 CREATE TEMP TABLE g1_field (DataMappingName TEXT, DestinationField TEXT, SourceField TEXT);
 INSERT INTO g1_mapping VALUES
-    ('products', 'EXPORT', '/products.json', 'products[*]', 'GET', '', ''),
-    ('taxcode', 'EXPORT', '/taxcodes.json', 'taxcodes[*]', 'GET', '', ''),
-    ('pricelevel', 'EXPORT', '/pricelevels.json', 'levels[*]', 'GET', '', ''),
-    ('productpricing', 'EXPORT', '/prices.json', 'prices[*]', 'GET', '', ''),
-    ('customeraccount', 'EXPORT', '/customers.json', 'data.customers[*]', 'GET', '', ''),
-    ('productstock', 'EXPORT', '/products.json', 'products[?(@.id == ''{keyProductIDRaw}'')]', 'GET', '', ''),
-    ('category', 'EXPORT', '/categories.json', 'categories[*]', 'GET', '', ''),
-    ('categoryproduct', 'EXPORT', '/products.json', 'products[*]', 'GET', '', ''),
-    ('importordersale', 'IMPORT', '/orders', '', 'POST', '{"orderCode": "{salesOrderCode}", "customer": "{customerAccountCode}", "reference": "{purchaseOrderNumber}", "lines": [{lines}]}', '"accepted"'),
-    ('importordersaleline', 'IMPORT', '', '', '', '{"product": "{productCode}", "quantity": {quantity}, "price": {priceExTax}}', ''),
-    ('importorderpurchase', 'IMPORT', '/purchase-orders', '', 'POST', '{"orderCode": "{purchaseOrderCode}", "supplier": "{supplierAccountCode}", "lines": [{lines}]}', '"accepted"'),
-    ('importorderpurchaseline', 'IMPORT', '', '', '', '{"product": "{productCode}", "quantity": {quantity}}', ''),
-    ('importcustomeraccountpayment', 'IMPORT', '/payments', '', 'POST', '{"payment": "{paymentID}", "customer": "{customerAccountCode}", "amount": {paymentAmount}}', '"accepted"'),
-    ('importsupplierinvoice', 'IMPORT', '/supplier-invoices', '', 'POST', '{"invoice": "{supplierInvoiceCode}", "supplier": "{supplierAccountCode}", "lines": [{lines}]}', '"accepted"'),
-    ('importsupplierinvoiceline', 'IMPORT', '', '', '', '{"product": "{productCode}", "quantity": {quantityInvoiced}}', '');
+    ('products', 1, 'EXPORT', '/products.json', 'products[*]', 'GET', '', ''),
+    ('taxcode', 2, 'EXPORT', '/taxcodes.json', 'taxcodes[*]', 'GET', '', ''),
+    ('pricelevel', 3, 'EXPORT', '/pricelevels.json', 'levels[*]', 'GET', '', ''),
+    ('productpricing', 4, 'EXPORT', '/prices.json', 'prices[*]', 'GET', '', ''),
+    ('customeraccount', 5, 'EXPORT', '/customers.json', 'data.customers[*]', 'GET', '', ''),
+    ('productstock', 6, 'EXPORT', '/products.json', 'products[?(@.id == ''{keyProductIDRaw}'')]', 'GET', '', ''),
+    ('category', 7, 'EXPORT', '/categories.json', 'categories[*]', 'GET', '', ''),
+    ('categoryproduct', 8, 'EXPORT', '/products.json', 'products[*]', 'GET', '', ''),
+    ('importordersale', 9, 'IMPORT', '/orders', '', 'POST', '{"orderCode": "{salesOrderCode}", "customer": "{customerAccountCode}", "reference": "{purchaseOrderNumber}", "lines": [{lines}]}', '"accepted"'),
+    ('importordersaleline', 10, 'IMPORT', '', '', '', '{"product": "{productCode}", "quantity": {quantity}, "price": {priceExTax}}', ''),
+    ('importorderpurchase', 11, 'IMPORT', '/purchase-orders', '', 'POST', '{"orderCode": "{purchaseOrderCode}", "supplier": "{supplierAccountCode}", "lines": [{lines}]}', '"accepted"'),
+    ('importorderpurchaseline', 12, 'IMPORT', '', '', '', '{"product": "{productCode}", "quantity": {quantity}}', ''),
+    ('importcustomeraccountpayment', 13, 'IMPORT', '/payments', '', 'POST', '{"payment": "{paymentID}", "customer": "{customerAccountCode}", "amount": {paymentAmount}}', '"accepted"'),
+    ('importsupplierinvoice', 14, 'IMPORT', '/supplier-invoices', '', 'POST', '{"invoice": "{supplierInvoiceCode}", "supplier": "{supplierAccountCode}", "lines": [{lines}]}', '"accepted"'),
+    ('importsupplierinvoiceline', 15, 'IMPORT', '', '', '', '{"product": "{productCode}", "quantity": {quantityInvoiced}}', '');
 INSERT INTO g1_field VALUES
     ('products', 'keyProductID', 'id'), ('products', 'productCode', 'code'), ('products', 'name', 'description'),
     ('products', 'barcode', 'barcodes.ean'), ('products', 'keyTaxcodeID', 'tax'),
@@ -45,9 +45,9 @@ INSERT INTO g1_field VALUES
     ('importcustomeraccountpayment', 'paymentAmount', 'paymentAmount'),
     ('importsupplierinvoice', 'supplierInvoiceCode', 'supplierInvoiceCode'), ('importsupplierinvoice', 'supplierAccountCode', 'supplierAccountCode'),
     ('importsupplierinvoiceline', 'productCode', 'productCode'), ('importsupplierinvoiceline', 'quantityInvoiced', 'quantityInvoiced');
-INSERT INTO adaptor_data_mapping (ConnectorAdaptor_id, AdaptorDataSource_id, DataMappingName, DataMappingLabel, DataMappingType, SourceURILocation, SourceTable, SourceMethod, SourceContent, SourceResult)
+INSERT INTO adaptor_data_mapping (ConnectorAdaptor_id, AdaptorDataSource_id, AdaptorDataMappingTemplate_id, DataMappingName, DataMappingLabel, DataMappingType, SourceURILocation, SourceTable, SourceMethod, SourceContent, SourceResult)
 SELECT a.ConnectorAdaptor_id, (SELECT MAX(AdaptorDataSource_id) FROM adaptor_data_source s WHERE s.ConnectorAdaptor_id = a.ConnectorAdaptor_id),
-    m.DataMappingName, m.DataMappingName, m.DataMappingType, m.SourceURILocation, m.SourceTable, m.SourceMethod, m.SourceContent, m.SourceResult
+    m.AdaptorDataMappingTemplate_id, m.DataMappingName, m.DataMappingName, m.DataMappingType, m.SourceURILocation, m.SourceTable, m.SourceMethod, m.SourceContent, m.SourceResult
 FROM g1_mapping m, connector_adaptor a WHERE a.ConnectorKey = '{key}';
 INSERT INTO adaptor_data_mapping_field (AdaptorDataMapping_id, DestinationField, DestinationFieldLabel, SourceField, SourceFieldLabel, IsUserDefined, IsActive)
 SELECT d.AdaptorDataMapping_id, f.DestinationField, f.DestinationField, f.SourceField, f.SourceField, 'Y', 'Y'
