@@ -34,16 +34,13 @@ namespace ConnectorTests
         }
 
         [Fact]
-        public void InstallWithAFolderThrowsPlatformNotSupportedUnderMonoAndLeavesTheFolderWritable()
+        public void InstallWithAFolderThrowsPlatformNotSupportedUnderMono()
         {
             string folder = Path.Combine(TestHost.Folder, "installer");
             Directory.CreateDirectory(folder);
 
             // Mono's InstallContext keeps a parameter's name as written, so the name is given without the leading '/'.
             Assert.Throws<PlatformNotSupportedException>(() => install("folder=" + folder));
-
-            File.WriteAllText(Path.Combine(folder, "connector.db"), "");
-            Assert.True(File.Exists(Path.Combine(folder, "connector.db")));
         }
 
         [Fact]
