@@ -32,9 +32,10 @@ namespace ConnectorLibrary
         public const string DEFAULT_BOARDCAST_LOG_MESSAGE_TYPES = "INFO,WARNING,ERROR,ERROR_SEVERE,UPDATE";
 
         /// <summary>
-        /// The name of the callback operation of the user interfaces' callback contract
+        /// The user interfaces' callback contract and its callback operation
         /// (IConnectorServiceCallbacks.LogMessage(message, technicalMessage, messageType)).
         /// </summary>
+        private const string CALLBACK_CONTRACT_NAME = "ConnectorServiceContract.IConnectorServiceCallbacks, ConnectorServiceContract";
         private const string CALLBACK_METHOD_NAME = "LogMessage";
 
         /// <summary>
@@ -126,11 +127,9 @@ namespace ConnectorLibrary
             {
                 try
                 {
-                    MethodInfo logMessageMethod = getCallbackMethod(callback.GetType());
-                    if (logMessageMethod == null)
-                    {
-                        throw new MissingMethodException(callback.GetType().FullName, CALLBACK_METHOD_NAME);
-                    }
+                    // Called through the contract: a callback channel's own type (under Mono a proxy of
+                    // IClientChannel) does not hold LogMessage.
+                    MethodInfo logMessageMethod = Type.GetType(CALLBACK_CONTRACT_NAME, true).GetMethod(CALLBACK_METHOD_NAME);
                     logMessageMethod.Invoke(callback, new object[] { message ?? "", details ?? "", messageType ?? "" });
                 }
                 catch (Exception)
@@ -141,28 +140,6 @@ namespace ConnectorLibrary
                     }
                 }
             }
-        }
-
-        /// <summary>
-        /// Finds LogMessage(string, string, string) on the callback's type or on one of its
-        /// interfaces (callback channels implement the contract interface).
-        /// </summary>
-        private static MethodInfo getCallbackMethod(Type callbackType)
-        {
-            Type[] parameterTypes = new Type[] { typeof(string), typeof(string), typeof(string) };
-            MethodInfo method = callbackType.GetMethod(CALLBACK_METHOD_NAME, parameterTypes);
-            if (method == null)
-            {
-                foreach (Type interfaceType in callbackType.GetInterfaces())
-                {
-                    method = interfaceType.GetMethod(CALLBACK_METHOD_NAME, parameterTypes);
-                    if (method != null)
-                    {
-                        break;
-                    }
-                }
-            }
-            return method;
         }
     }
 }

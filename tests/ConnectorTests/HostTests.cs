@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
 using System.ServiceModel;
@@ -82,17 +83,23 @@ namespace ConnectorTests
 
         private class LogCallback : IConnectorServiceCallbacks
         {
-            public void LogMessage(string message, string technicalMessage, string messageType) { }
+            public readonly BlockingCollection<string> messages = new BlockingCollection<string>();
+
+            public void LogMessage(string message, string technicalMessage, string messageType)
+            {
+                messages.Add(message);
+            }
         }
 
         [Fact]
-        public void InternalServiceReloadsConnectorsAndReportsItsStatus()
+        public void InternalServiceReloadsConnectorsReportsItsStatusAndSendsTheLogToSubscribers()
         {
             addTestAdaptor("host-internal-running");
             // added after the host loaded its adaptors: only a reload brings it in
             TestHost.AddAdaptor(TEST_ADAPTOR_TYPE_ID, "host-internal");
             Assert.Null(ConnectorHostConfig.getAccountingAdaptor("host-internal"));
-            DuplexChannelFactory<IConnectorService> factory = new DuplexChannelFactory<IConnectorService>(new InstanceContext(new LogCallback()),
+            LogCallback callback = new LogCallback();
+            DuplexChannelFactory<IConnectorService> factory = new DuplexChannelFactory<IConnectorService>(new InstanceContext(callback),
                 ConnectorHost.Program.getInternalServiceBinding(), new EndpointAddress(ConnectorHost.Program.getInternalServiceAddress()));
             IConnectorService service = factory.CreateChannel();
             try
@@ -100,6 +107,12 @@ namespace ConnectorTests
                 Assert.True(service.reloadConnectors());
                 Assert.Equal(ConnectorHostConfig.HOST_VERSION, (string)JObject.Parse(service.getStatus())["version"]);
                 Assert.NotNull(ConnectorHostConfig.getAccountingAdaptor("host-internal"));
+
+                Assert.True(service.subscribeConnectorUI());
+                TestHost.Get("getProducts?key=x", "wrong-key");
+                string message;
+                while (callback.messages.TryTake(out message, 10000) && message != "Incoming Data Request Failed Authentication") { }
+                Assert.Equal("Incoming Data Request Failed Authentication", message);
             }
             finally
             {
