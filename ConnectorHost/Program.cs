@@ -26,7 +26,13 @@ namespace ConnectorHost
         {
             bool settings = args.Length >= 2 && args[0] == "settings";
             int fileArg = settings ? 2 : 0;
-            string databaseFile = args.Length > fileArg ? Path.GetFullPath(args[fileArg]) : LocalDatabaseConnector.LOCALDBFOLDERPATH + LocalDatabaseConnector.LOCALDBFILENAME;
+            if (args.Length > fileArg)
+            {
+                // the database's folder also holds the adaptor caches and temporary files
+                LocalDatabaseConnector.LOCALDBFOLDERPATH = Path.GetDirectoryName(Path.GetFullPath(args[fileArg])) + Path.DirectorySeparatorChar;
+                LocalDatabaseConnector.LOCALDBFILENAME = Path.GetFileName(args[fileArg]);
+            }
+            string databaseFile = LocalDatabaseConnector.LOCALDBFOLDERPATH + LocalDatabaseConnector.LOCALDBFILENAME;
             LocalDatabaseConnector.createDatabaseIfMissing(databaseFile);
             ConnectorHostConfig.localDataSourceLocation = databaseFile;
 
