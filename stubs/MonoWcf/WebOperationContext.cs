@@ -83,10 +83,10 @@ namespace ConnectorService
 {
     /// <summary>
     /// Answers a WebFaultException with its HTTP status and its detail as a JSON string, as WCF's web host does on
-    /// Windows, and any other exception with a 500 and its message; gzips the JSON replies that asked for it. The host
-    /// adds it to the REST service's behaviours.
+    /// Windows, any other exception with a 500 and its message, and a request that can't be read with a 400; gzips the
+    /// JSON replies that asked for it. The host adds it to the REST service's behaviours.
     /// </summary>
-    public class WebFaultErrorHandler : IErrorHandler, IServiceBehavior, IDispatchMessageInspector
+    public class WebFaultErrorHandler : IErrorHandler, IServiceBehavior, IEndpointBehavior, IDispatchMessageInspector
     {
         public bool HandleError(Exception error)
         {
@@ -121,9 +121,66 @@ namespace ConnectorService
                     endpoint.DispatchRuntime.MessageInspectors.Add(this);
                 }
             }
+            // Mono applies the endpoints' behaviours after the service's: added last, this one finds the formatters
+            // of the endpoint's WebHttpBehavior.
+            foreach (ServiceEndpoint endpoint in serviceDescription.Endpoints)
+            {
+                endpoint.Behaviors.Add(this);
+            }
         }
 
         public void Validate(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase) { }
+
+        public void AddBindingParameters(ServiceEndpoint endpoint, BindingParameterCollection bindingParameters) { }
+
+        public void ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime clientRuntime) { }
+
+        public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
+        {
+            foreach (DispatchOperation operation in endpointDispatcher.DispatchRuntime.Operations)
+            {
+                operation.Formatter = new RequestFormatter(operation.Name, operation.Formatter);
+            }
+        }
+
+        public void Validate(ServiceEndpoint endpoint) { }
+
+        /// <summary>
+        /// Mono hands only the operation's own exceptions to the error handlers: one thrown while it reads the request
+        /// (a query value that can't be converted, a body of another format than the operation takes) ends in an empty
+        /// 200. This formatter passes such an exception on as the operation's (in a TargetInvocationException, as the
+        /// invoker wraps them), a 400 with its message, as WCF answers.
+        /// </summary>
+        private class RequestFormatter : IDispatchMessageFormatter
+        {
+            private readonly string operationName;
+            private readonly IDispatchMessageFormatter formatter;
+
+            public RequestFormatter(string operationName, IDispatchMessageFormatter formatter)
+            {
+                this.operationName = operationName;
+                this.formatter = formatter;
+            }
+
+            public void DeserializeRequest(Message message, object[] parameters)
+            {
+                try
+                {
+                    formatter.DeserializeRequest(message, parameters);
+                }
+                catch (Exception error)
+                {
+                    string contentType = WebOperationContext.Current.IncomingRequest.ContentType;
+                    throw new TargetInvocationException(new WebFaultException<string>("The request to " + operationName + (String.IsNullOrEmpty(contentType) ? "" : " (Content-Type " + contentType + ")")
+                        + " could not be read: " + error.Message, HttpStatusCode.BadRequest));
+                }
+            }
+
+            public Message SerializeReply(MessageVersion messageVersion, object[] parameters, object result)
+            {
+                return formatter.SerializeReply(messageVersion, parameters, result);
+            }
+        }
 
         public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
         {
