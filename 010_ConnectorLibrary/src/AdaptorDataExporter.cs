@@ -860,6 +860,7 @@ namespace ConnectorLibrary
 
                                     // The cacher replaces the document through the out parameter,
                                     // so everything after this point works on the reduced set.
+                                    adaptorESDocumentCacheID = Convert.ToInt32(AdaptorDataMappingRoute.DataMappingRecordType.PRODUCT_PRICE_LEVEL_PRICING);
                                     WebResult cacheExportResult = AdaptorESDCacher.cacheProductPriceLevelPrice(adaptor.connectorAdaptorID, ecommerceSystemID, esdProductPricing, Convert.ToInt32(AdaptorDataMappingRoute.DataMappingRecordType.PRODUCT_PRICE_LEVEL_PRICING), out esdProductPricing, out recordsAdded, out recordsModified, out recordsRemoved);
                                     if (cacheExportResult.resultStatus == WebResult.WEB_RESULT_STATUS_SUCCESS)
                                     {
@@ -1101,6 +1102,7 @@ namespace ConnectorLibrary
                                     // acknowledgeCache through the out parameter, unlike price
                                     // level pricing, which derives it from the remaining record
                                     // count.
+                                    adaptorESDocumentCacheID = Convert.ToInt32(AdaptorDataMappingRoute.DataMappingRecordType.PRODUCT_ACCOUNT_PRICING);
                                     WebResult cacheExportResult = AdaptorESDCacher.cacheProductAccountPrice(adaptor.connectorAdaptorID, ecommerceSystemID, esdProductAccountPricing, Convert.ToInt32(AdaptorDataMappingRoute.DataMappingRecordType.PRODUCT_ACCOUNT_PRICING), out esdProductAccountPricing, out recordsAdded, out recordsModified, out recordsRemoved, out acknowledgeCache);
                                     if (cacheExportResult.resultStatus == WebResult.WEB_RESULT_STATUS_SUCCESS)
                                     {

@@ -97,6 +97,20 @@ namespace ConnectorTests
         }
 
         [Fact]
+        public void ProductPricingIncrementExport_SendsNothingWhenNoPriceChanged()
+        {
+            string exportFile = Path.Combine(TestHost.Folder, "attache7-pricing.json");
+            ConnectorServiceContract.InternalCommunicator service = new ConnectorServiceContract.InternalCommunicator();
+
+            Assert.True(service.runDataExport(Key, "productpricing", -1, "INCREMENT", ConnectorLibrary.EcommerceSystem.ECOMMERCE_SYSTEM_ID_ESD_JSON_FILE, 0, exportFile));
+            Assert.Equal(12, JObject.Parse(File.ReadAllText(exportFile))["dataRecords"].Count());
+            File.Delete(exportFile);
+            Assert.True(service.runDataExport(Key, "productpricing", -1, "INCREMENT", ConnectorLibrary.EcommerceSystem.ECOMMERCE_SYSTEM_ID_ESD_JSON_FILE, 0, exportFile));
+
+            Assert.False(File.Exists(exportFile));
+        }
+
+        [Fact]
         public void AccountPricing_KeepsLowestPriceOfRulesInDate()
         {
             // C100/P1: fixed 7.50 beats TRADE's 10% off level 2 (8.10); P2 takes no discount (AllowDisc 0) but every
