@@ -861,7 +861,7 @@ namespace ConnectorLibrary
                                     // The cacher replaces the document through the out parameter,
                                     // so everything after this point works on the reduced set.
                                     adaptorESDocumentCacheID = Convert.ToInt32(AdaptorDataMappingRoute.DataMappingRecordType.PRODUCT_PRICE_LEVEL_PRICING);
-                                    WebResult cacheExportResult = AdaptorESDCacher.cacheProductPriceLevelPrice(adaptor.connectorAdaptorID, ecommerceSystemID, esdProductPricing, Convert.ToInt32(AdaptorDataMappingRoute.DataMappingRecordType.PRODUCT_PRICE_LEVEL_PRICING), out esdProductPricing, out recordsAdded, out recordsModified, out recordsRemoved);
+                                    WebResult cacheExportResult = AdaptorESDCacher.cacheProductPriceLevelPrice(adaptor.connectorAdaptorID, ecommerceSystemID, esdProductPricing, adaptorESDocumentCacheID, out esdProductPricing, out recordsAdded, out recordsModified, out recordsRemoved);
                                     if (cacheExportResult.resultStatus == WebResult.WEB_RESULT_STATUS_SUCCESS)
                                     {
                                         recordProcessCount = esdProductPricing.dataRecords.Length;
@@ -1103,7 +1103,7 @@ namespace ConnectorLibrary
                                     // level pricing, which derives it from the remaining record
                                     // count.
                                     adaptorESDocumentCacheID = Convert.ToInt32(AdaptorDataMappingRoute.DataMappingRecordType.PRODUCT_ACCOUNT_PRICING);
-                                    WebResult cacheExportResult = AdaptorESDCacher.cacheProductAccountPrice(adaptor.connectorAdaptorID, ecommerceSystemID, esdProductAccountPricing, Convert.ToInt32(AdaptorDataMappingRoute.DataMappingRecordType.PRODUCT_ACCOUNT_PRICING), out esdProductAccountPricing, out recordsAdded, out recordsModified, out recordsRemoved, out acknowledgeCache);
+                                    WebResult cacheExportResult = AdaptorESDCacher.cacheProductAccountPrice(adaptor.connectorAdaptorID, ecommerceSystemID, esdProductAccountPricing, adaptorESDocumentCacheID, out esdProductAccountPricing, out recordsAdded, out recordsModified, out recordsRemoved, out acknowledgeCache);
                                     if (cacheExportResult.resultStatus == WebResult.WEB_RESULT_STATUS_SUCCESS)
                                     {
                                         recordProcessCount = esdProductAccountPricing.dataRecords.Length;
