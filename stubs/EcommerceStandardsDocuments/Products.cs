@@ -672,7 +672,7 @@ namespace EcommerceStandardsDocuments
     public class ESDocumentPrice : ESDocument
     {
         [DataMember] public ESDRecordPrice[] dataRecords;
-        [DataMember] public Dictionary<string, string[]> priceGroups;
+        [DataMember] public Dictionary<string, string[]> priceGroups = new Dictionary<string, string[]>();
 
         public ESDocumentPrice() { }
 

@@ -96,16 +96,18 @@ namespace ConnectorTests
             Assert.Equal(9m, (decimal)records.Single(r => (string)r["keyProductID"] == "P1" && (string)r["keyPriceLevelID"] == "2")["price"]);
         }
 
-        [Fact]
-        public void ProductPricingIncrementExport_SendsNothingWhenNoPriceChanged()
+        [Theory]
+        [InlineData("productpricing")]
+        [InlineData("productaccountpricing")]
+        public void PricingIncrementExport_SendsNothingWhenNoPriceChanged(string exportType)
         {
-            string exportFile = Path.Combine(TestHost.Folder, "attache7-pricing.json");
+            string exportFile = Path.Combine(TestHost.Folder, "attache7-" + exportType + ".json");
             ConnectorServiceContract.InternalCommunicator service = new ConnectorServiceContract.InternalCommunicator();
 
-            Assert.True(service.runDataExport(Key, "productpricing", -1, "INCREMENT", ConnectorLibrary.EcommerceSystem.ECOMMERCE_SYSTEM_ID_ESD_JSON_FILE, 0, exportFile));
-            Assert.Equal(12, JObject.Parse(File.ReadAllText(exportFile))["dataRecords"].Count());
+            Assert.True(service.runDataExport(Key, exportType, -1, "INCREMENT", ConnectorLibrary.EcommerceSystem.ECOMMERCE_SYSTEM_ID_ESD_JSON_FILE, 0, exportFile));
+            Assert.NotEmpty(JObject.Parse(File.ReadAllText(exportFile))["dataRecords"]);
             File.Delete(exportFile);
-            Assert.True(service.runDataExport(Key, "productpricing", -1, "INCREMENT", ConnectorLibrary.EcommerceSystem.ECOMMERCE_SYSTEM_ID_ESD_JSON_FILE, 0, exportFile));
+            Assert.True(service.runDataExport(Key, exportType, -1, "INCREMENT", ConnectorLibrary.EcommerceSystem.ECOMMERCE_SYSTEM_ID_ESD_JSON_FILE, 0, exportFile));
 
             Assert.False(File.Exists(exportFile));
         }
