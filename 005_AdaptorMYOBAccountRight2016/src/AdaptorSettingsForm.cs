@@ -109,6 +109,8 @@ namespace AdaptorMYOBAccountRight2016
             catch (Exception ex)
             {
                 MessageBox.Show("Please ensure that the \"Discount Days\" setting is whole number", "Incorrect Value", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                btnUpdateGeneralSettings.Text = "Update";
+                btnUpdateGeneralSettings.Enabled = true;
                 return;
             }
 
@@ -119,6 +121,8 @@ namespace AdaptorMYOBAccountRight2016
             catch (Exception ex)
             {
                 MessageBox.Show("Please ensure that the \"Balance Due Days/Date\" setting is whole number", "Incorrect Value", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                btnUpdateGeneralSettings.Text = "Update";
+                btnUpdateGeneralSettings.Enabled = true;
                 return;
             }
 
@@ -135,6 +139,8 @@ namespace AdaptorMYOBAccountRight2016
             catch (Exception ex)
             {
                 MessageBox.Show("Please ensure that the \"% Discount For Early Payments\" setting is decimal number between 0.01 and 100", "Incorrect Value", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                btnUpdateGeneralSettings.Text = "Update";
+                btnUpdateGeneralSettings.Enabled = true;
                 return;
             }
 
@@ -150,6 +156,8 @@ namespace AdaptorMYOBAccountRight2016
             catch (Exception ex)
             {
                 MessageBox.Show("Please ensure that the \"% Monthly Change For Late Payment\" setting is decimal number between 0.01 and 100", "Incorrect Value", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                btnUpdateGeneralSettings.Text = "Update";
+                btnUpdateGeneralSettings.Enabled = true;
                 return;
             }
 

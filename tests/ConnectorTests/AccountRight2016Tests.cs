@@ -408,14 +408,19 @@ namespace ConnectorTests
         [Fact]
         public void SettingsForm_SaveSettings_WritesTheProperties()
         {
-            onSettingsForm(form =>
+            List<string> dialogs = onSettingsForm(form =>
             {
                 Assert.Equal("http://127.0.0.1:18500/AccountRight", control<TextBox>(form, "txtAccountRightAPIURI").Text);
                 control<TextBox>(form, "txtCloudOAuthRefreshToken").Text = "saved-refresh-token";
+                // A refused value leaves Update usable: corrected, the next press saves.
+                control<TextBox>(form, "txtPaymentDiscountDays").Text = "abc";
+                control<Button>(form, "btnUpdateGeneralSettings").PerformClick();
+                control<TextBox>(form, "txtPaymentDiscountDays").Text = "7";
                 control<Button>(form, "btnUpdateGeneralSettings").PerformClick();
             });
 
-            Assert.Equal("saved-refresh-token", TestHost.Query("SELECT CloudOAuthRefreshToken FROM adaptor_properties_MYOBAccountRight2016 WHERE ConnectorAdaptor_id = @id", ("@id", formAdaptorID)).Rows[0][0]);
+            Assert.Equal("Incorrect Value", dialogs[0]);
+            Assert.Equal("saved-refresh-token|7", string.Join("|", TestHost.Query("SELECT CloudOAuthRefreshToken, PaymentTermsDiscountDays FROM adaptor_properties_MYOBAccountRight2016 WHERE ConnectorAdaptor_id = @id", ("@id", formAdaptorID)).Rows[0].ItemArray));
         }
 
         [Fact]
