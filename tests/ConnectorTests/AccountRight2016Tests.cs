@@ -361,42 +361,27 @@ namespace ConnectorTests
         private static List<string> onSettingsForm(Action<Form> action)
         {
             List<string> dialogs = new List<string>();
-            Exception failure = null;
-            Thread thread = new Thread(() =>
+            TestHost.OnWindowThread(() =>
             {
-                try
+                Form form = (Form)Activator.CreateInstance(Type.GetType("AdaptorMYOBAccountRight2016.AdaptorSettingsForm, AdaptorMYOBAccountRight2016"), TestHost.Database, formAdaptorID, KeyForm, KeyForm);
+                form.Show();
+                System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 200 };
+                closer.Tick += (sender, e) =>
                 {
-                    Form form = (Form)Activator.CreateInstance(Type.GetType("AdaptorMYOBAccountRight2016.AdaptorSettingsForm, AdaptorMYOBAccountRight2016"), TestHost.Database, formAdaptorID, KeyForm, KeyForm);
-                    form.Show();
-                    System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 200 };
-                    closer.Tick += (sender, e) =>
+                    foreach (Form open in Application.OpenForms.Cast<Form>().ToList())
                     {
-                        foreach (Form open in Application.OpenForms.Cast<Form>().ToList())
+                        if (open != form && open.GetType().Name != "CloudAccessForm")
                         {
-                            if (open != form && open.GetType().Name != "CloudAccessForm")
-                            {
-                                dialogs.Add(open.Text);
-                                open.Close();
-                            }
+                            dialogs.Add(open.Text);
+                            open.Close();
                         }
-                    };
-                    closer.Start();
-                    action(form);
-                    closer.Stop();
-                    form.Close();
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
+                    }
+                };
+                closer.Start();
+                action(form);
+                closer.Stop();
+                form.Close();
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(60000));
-            if (failure != null)
-            {
-                throw new Exception("Settings window failed", failure);
-            }
             return dialogs;
         }
 

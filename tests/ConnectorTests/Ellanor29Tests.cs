@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using System.Windows.Forms;
 using Ellanor29InvoicePost;
 using Newtonsoft.Json.Linq;
@@ -321,28 +320,16 @@ namespace ConnectorTests
         public void SettingsForm_ShowsTheAdaptorsSettings()
         {
             Dictionary<string, string> shown = new Dictionary<string, string>();
-            Exception failure = null;
-            Thread thread = new Thread(() =>
+            TestHost.OnWindowThread(() =>
             {
-                try
+                using (Form form = (Form)Activator.CreateInstance(Type.GetType("AdaptorEllanor29.AccountingSettingsForm, AdaptorEllanor29"), TestHost.Database, AdaptorID, "ellanor29", "Ellanor"))
                 {
-                    using (Form form = (Form)Activator.CreateInstance(Type.GetType("AdaptorEllanor29.AccountingSettingsForm, AdaptorEllanor29"), TestHost.Database, AdaptorID, "ellanor29", "Ellanor"))
+                    foreach (string name in new[] { "txtDataSourceName", "cmbDataConnectFileType", "cmbExportCategoryDiscountMatrixProductPricing", "txtDocumentXCBL3InvoicePostUser" })
                     {
-                        foreach (string name in new[] { "txtDataSourceName", "cmbDataConnectFileType", "cmbExportCategoryDiscountMatrixProductPricing", "txtDocumentXCBL3InvoicePostUser" })
-                        {
-                            shown[name] = form.Controls.Find(name, true).Single().Text;
-                        }
+                        shown[name] = form.Controls.Find(name, true).Single().Text;
                     }
                 }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(60000));
-            Assert.Null(failure);
             Assert.Equal(new Dictionary<string, string> { { "txtDataSourceName", "Ellanor29" }, { "cmbDataConnectFileType", "V,B,1" }, { "cmbExportCategoryDiscountMatrixProductPricing", "Yes" }, { "txtDocumentXCBL3InvoicePostUser", "poster" } }, shown);
         }
 

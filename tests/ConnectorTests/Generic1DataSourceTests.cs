@@ -263,10 +263,10 @@ namespace ConnectorTests
             UpdateRequestEvent.UpdateRequestHandler toHost = (UpdateRequestEvent.UpdateRequestHandler)Delegate.CreateDelegate(typeof(UpdateRequestEvent.UpdateRequestHandler), typeof(ConnectorHost.Program).GetMethod("requestServiceUpdate", BindingFlags.NonPublic | BindingFlags.Static));
             int adaptorID = Convert.ToInt32(TestHost.Query("SELECT ConnectorAdaptor_id FROM connector_adaptor WHERE ConnectorKey = @key", ("@key", key)).Rows[0][0]);
             List<string> dialogs = new List<string>();
-            Exception failure = null;
-            Thread thread = new Thread(() =>
+            UpdateRequestEvent.updateRequested += toHost;
+            try
             {
-                try
+                TestHost.OnWindowThread(() =>
                 {
                     using (AdaptorSettingsForm form = new AdaptorSettingsForm(TestHost.Database, adaptorID, key, key))
                     {
@@ -285,24 +285,12 @@ namespace ConnectorTests
                         action(form);
                         closer.Stop();
                     }
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-            }) { IsBackground = true };
-            UpdateRequestEvent.updateRequested += toHost;
-            try
-            {
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.Start();
-                Assert.True(thread.Join(60000));
+                });
             }
             finally
             {
                 UpdateRequestEvent.updateRequested -= toHost;
             }
-            Assert.Null(failure);
             Assert.Empty(dialogs);
         }
 

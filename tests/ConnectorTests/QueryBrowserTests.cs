@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using ConnectorLibrary;
 using Xunit;
@@ -22,35 +21,23 @@ namespace ConnectorTests
         public void RunQuery_JSONFile_ShowsTheRecordsInTheResultSet()
         {
             List<string> rows = null;
-            Exception failure = null;
-            Thread thread = new Thread(() =>
+            TestHost.OnWindowThread(() =>
             {
-                try
+                List<Tuple<string, string, string>> dataFields = new List<Tuple<string, string, string>>
                 {
-                    List<Tuple<string, string, string>> dataFields = new List<Tuple<string, string, string>>
-                    {
-                        Tuple.Create("productCode", "Code", QueryBrowserJSONXML.DATA_FIELD_TYPE_STRING),
-                        Tuple.Create("name", "Name", QueryBrowserJSONXML.DATA_FIELD_TYPE_STRING),
-                        Tuple.Create("price", "Price", QueryBrowserJSONXML.DATA_FIELD_TYPE_DECIMAL)
-                    };
-                    using (QueryBrowserJSONXML form = new QueryBrowserJSONXML(QueryBrowserJSONXML.DATA_SOURCE_TYPE_JSON_FILE, Path.Combine(DataFolder, "products.json"), "", "", "GET", "", 15, "dataRecords[*]", dataFields))
-                    {
-                        form.Show();
-                        ((Button)form.Controls.Find("btnRunQuery", true).Single()).PerformClick();
-                        rows = ((DataGridView)form.Controls.Find("dgvResultSet", true).Single()).Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow)
-                            .Select(r => r.Cells[0].Value + "|" + r.Cells[1].Value + "|" + Convert.ToDecimal(r.Cells[2].Value)).ToList();
-                        form.Close();
-                    }
-                }
-                catch (Exception e)
+                    Tuple.Create("productCode", "Code", QueryBrowserJSONXML.DATA_FIELD_TYPE_STRING),
+                    Tuple.Create("name", "Name", QueryBrowserJSONXML.DATA_FIELD_TYPE_STRING),
+                    Tuple.Create("price", "Price", QueryBrowserJSONXML.DATA_FIELD_TYPE_DECIMAL)
+                };
+                using (QueryBrowserJSONXML form = new QueryBrowserJSONXML(QueryBrowserJSONXML.DATA_SOURCE_TYPE_JSON_FILE, Path.Combine(DataFolder, "products.json"), "", "", "GET", "", 15, "dataRecords[*]", dataFields))
                 {
-                    failure = e;
+                    form.Show();
+                    ((Button)form.Controls.Find("btnRunQuery", true).Single()).PerformClick();
+                    rows = ((DataGridView)form.Controls.Find("dgvResultSet", true).Single()).Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow)
+                        .Select(r => r.Cells[0].Value + "|" + r.Cells[1].Value + "|" + Convert.ToDecimal(r.Cells[2].Value)).ToList();
+                    form.Close();
                 }
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(60000));
-            Assert.Null(failure);
             Assert.Equal(new[] { "WIDGET-01|Blue Widget|" + 12.5m, "WIDGET-02|Red Widget|" + 14.75m, "GADGET-01|Small Gadget|" + 3m }, rows);
         }
 
@@ -65,33 +52,21 @@ namespace ConnectorTests
             }
             List<string> rows = null;
             string error = null;
-            Exception failure = null;
-            Thread thread = new Thread(() =>
+            TestHost.OnWindowThread(() =>
             {
-                try
+                using (QueryBrowserSQLiteDB form = new QueryBrowserSQLiteDB(database, "SELECT code, name FROM product ORDER BY code"))
                 {
-                    using (QueryBrowserSQLiteDB form = new QueryBrowserSQLiteDB(database, "SELECT code, name FROM product ORDER BY code"))
-                    {
-                        form.Show();
-                        rows = form.Controls.OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells[0].Value + "|" + r.Cells[1].Value).ToList();
-                        form.Close();
-                    }
-                    using (QueryBrowserSQLiteDB form = new QueryBrowserSQLiteDB(database, "SELECT missing FROM product"))
-                    {
-                        form.Show();
-                        error = string.Join(" ", form.Controls.OfType<Label>().Select(l => l.Text));
-                        form.Close();
-                    }
+                    form.Show();
+                    rows = form.Controls.OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells[0].Value + "|" + r.Cells[1].Value).ToList();
+                    form.Close();
                 }
-                catch (Exception e)
+                using (QueryBrowserSQLiteDB form = new QueryBrowserSQLiteDB(database, "SELECT missing FROM product"))
                 {
-                    failure = e;
+                    form.Show();
+                    error = string.Join(" ", form.Controls.OfType<Label>().Select(l => l.Text));
+                    form.Close();
                 }
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(60000));
-            Assert.Null(failure);
             Assert.Equal(new[] { "P1|Widget", "P2|Gadget" }, rows);
             Assert.Contains("no such column: missing", error);
         }

@@ -134,6 +134,30 @@ namespace ConnectorTests
         }
 
         /// <summary>
+        /// Runs the action on a thread of its own in a single-threaded apartment, as a window needs, and fails with what
+        /// it threw.
+        /// </summary>
+        public static void OnWindowThread(Action action)
+        {
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Assert.True(thread.Join(60000));
+            Assert.Null(failure);
+        }
+
+        /// <summary>
         /// A port of 127.0.0.1 that is free now.
         /// </summary>
         public static int FreePort()
