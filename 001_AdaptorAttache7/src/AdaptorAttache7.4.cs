@@ -98,6 +98,7 @@ namespace AdaptorAttache7
                 catch (Exception err)
                 {
                     MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error whilst trying to determine products for Account Product Prices.", err.Message + " Query: " + databaseQuery, MessageLogEvent.ERROR);
+                    dbConnection.Close();
                     ESDocumentResponce.message = "The account product prices could not be retrived from " + CONNECTOR_EXTERNAL_NAME + " due to a processing error. Please try again later or inform us of the issue.";
                     ESDocumentResponce.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                     return ESDocumentResponce;
@@ -128,6 +129,7 @@ namespace AdaptorAttache7
                 catch (Exception err)
                 {
                     MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error whilst trying to determine accounts for Account Product Prices.", err.Message + " Query: " + databaseQueryA, MessageLogEvent.ERROR);
+                    dbConnection.Close();
                     ESDocumentResponce.message = "The account product prices could not be retrived from " + CONNECTOR_EXTERNAL_NAME + " due to a processing error. Please try again later or inform us of the issue.";
                     ESDocumentResponce.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                     return ESDocumentResponce;
@@ -240,6 +242,7 @@ namespace AdaptorAttache7
                 catch (Exception err)
                 {
                     MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error whilst trying to obtain products for Account Product Prices.", err.Message + " Query: " + databaseQueryC, MessageLogEvent.ERROR);
+                    dbConnection.Close();
                     ESDocumentResponce.message = "The account product prices could not be retrived from " + CONNECTOR_EXTERNAL_NAME + " due to a processing error. Please try again later or inform us of the issue.";
                     ESDocumentResponce.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                     return ESDocumentResponce;
@@ -304,6 +307,7 @@ namespace AdaptorAttache7
                 catch (Exception err)
                 {
                     MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error whilst trying to obtain accounts for Account Product Prices.", err.Message + " Query: " + databaseQueryB, MessageLogEvent.ERROR);
+                    dbConnection.Close();
                     ESDocumentResponce.message = "The account product prices could not be retrived from " + CONNECTOR_EXTERNAL_NAME + " due to a processing error. Please try again later or inform us of the issue.";
                     ESDocumentResponce.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                     return ESDocumentResponce;
@@ -413,6 +417,7 @@ namespace AdaptorAttache7
                 catch (Exception err)
                 {
                     MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error whilst trying to obtain accounts for Account Product Prices.", err.Message + " Query: " + databaseQueryD + "\r\nrecordNumber: " + recordNumber + " price level: " + priceLevel, MessageLogEvent.ERROR);
+                    dbConnection.Close();
                     ESDocumentResponce.message = "The account product prices could not be retrived from " + CONNECTOR_EXTERNAL_NAME + " due to a processing error. Please try again later or inform us of the issue.";
                     ESDocumentResponce.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                     return ESDocumentResponce;
