@@ -352,6 +352,7 @@ namespace AdaptorAttache7
                             }
                         }
 
+                        objODBCDataReader.Close();
                         productCategoryMapLoaded = true;
                     }
                     catch (Exception ex1)
