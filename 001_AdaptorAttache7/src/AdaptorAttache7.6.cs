@@ -66,7 +66,7 @@ namespace AdaptorAttache7
         /// </summary>
         public override ESDocumentAttribute getProductAttributes()
         {
-            ESDocumentAttribute esDocument = new ESDocumentAttribute(WebResultConstants.RESULT_ERROR_UNKNOWN, "No product attribute data is set to return from the adaptor.", new ESDRecordAttributeProfile[0], new ESDRecordAttributeValue[0], null);
+            ESDocumentAttribute esDocument = new ESDocumentAttribute(WebResultConstants.RESULT_SUCCESS, "No product attribute data is set to return from the adaptor.", new ESDRecordAttributeProfile[0], new ESDRecordAttributeValue[0], null);
             return esDocument;
         }
 
