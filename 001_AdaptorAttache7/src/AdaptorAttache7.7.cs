@@ -196,12 +196,11 @@ namespace AdaptorAttache7
                                     {
                                         if (transactionAmount >= 0)
                                         {
-                                            transactionRecord.creditAmount = (-1 * transactionAmount);
-                                            transactionAmount = (-1 * transactionAmount);
+                                            transactionRecord.debitAmount = transactionAmount;
                                         }
                                         else
                                         {
-                                            transactionRecord.debitAmount = transactionAmount;
+                                            transactionRecord.creditAmount = transactionAmount;
                                         }
                                         transactionRecord.description = "Invoice";
                                     }
@@ -233,7 +232,7 @@ namespace AdaptorAttache7
                                     transactionRecord.language = WebResultConstants.LANG_EN_AU;
                                     transactionRecord.keyCustomerAccountID = keyCustomerAccountID;
                                     transactionRecord.customerAccountCode = keyCustomerAccountID;
-                                    runningBalance = runningBalance - transactionAmount;
+                                    runningBalance = runningBalance + transactionAmount;
                                 }
 
                                 if (invoiceNum != "unalloc" && attacheDataReader["InvNum"] != DBNull.Value)

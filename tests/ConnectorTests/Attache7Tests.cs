@@ -219,12 +219,15 @@ namespace ConnectorTests
 
             JObject invoice = (JObject)Assert.Single(get(query + "INVOICE")["invoiceRecords"]);
             JObject payment = (JObject)Assert.Single(get(query + "PAYMENT")["paymentRecords"]);
+            JArray transactions = (JArray)get(query + "TRANSACTION")["transactionRecords"];
 
             Assert.Equal("INV1001", (string)invoice["invoiceNumber"]);
             Assert.Equal(100m, (decimal)invoice["totalExTax"]);
             Assert.Equal("SO900", (string)invoice["referenceNumber"]);
             Assert.Equal("PAY1", (string)payment["paymentID"]);
             Assert.Equal(-50m, (decimal)payment["totalAmount"]);
+            Assert.Equal(110m, (decimal)transactions.Single(t => (string)t["description"] == "Invoice")["debitAmount"]);
+            Assert.Equal(-440m, (decimal)transactions.Last()["balance"]);
         }
 
         [Fact]
