@@ -100,11 +100,11 @@ namespace AdaptorAttache7
 
                 //Create and Fill file:
                 kfifile = @"<KFI_version=1.0>" + "\n" + @"<Object_Id=107>" + "\n" + @"<Minimize>" + "\n" + "<CloseonSuccess>" + "\n" + "<IgnoreCR>" + "\n"
-                        + "\"" + webDataOrder.customerAccountCode + "\",,," + "\n"
+                        + "\"" + webDataOrder.customerAccountCode.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",,," + "\n"
                         + "\"" + (orgLine1.Length > 35 ? orgLine1.Substring(0, 35) : orgLine1) + "\"," + "\n"
                         + "\"" + (orgLine2.Length > 35 ? orgLine2.Substring(0, 35) : orgLine2) + "\"," + "\n"
                         + "\"" + (orgLine3.Length + orgPostcode.Length > 34 ? (orgLine3 + " " + orgPostcode).Substring(0, 35) : orgLine3 + " " + orgPostcode) + "\"," + "\n"
-                        + "\"" + webDataOrder.salesOrderCode + "\"," + "\n"
+                        + "\"" + webDataOrder.salesOrderCode.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"," + "\n"
                         + ",,\"" + orderType + "\"," + "\n"
                         + "\"" + (contact.Length > 20 ? contact.Substring(0, 20) : contact) + "\"," + "\n"
                         + "\"" + webDataOrder.salesRepCode.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"," + "\n";
@@ -128,13 +128,13 @@ namespace AdaptorAttache7
                 if (webDataOrder.paymentMethod == ESDRecordOrderSale.PAYMENT_METHOD_CREDIT)
                 {
                     kfifile += "\"Payment:Credit Card\",<F9>" + "\n"
-                    + "\"RECEIPT: " + webDataOrder.paymentReceipt + "\",<F9>" + "\n"
+                    + "\"RECEIPT: " + webDataOrder.paymentReceipt.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",<F9>" + "\n"
                     + "\"TOTAL PAID: " + webDataOrder.paymentAmount + "\",<F9>" + "\n";
                 }
                 else if (webDataOrder.paymentMethod == ESDRecordOrderSale.PAYMENT_METHOD_PROPRIETARY)
                 {
-                    kfifile += "\"Payment:" + webDataOrder.paymentProprietaryCode + "\",<F9>" + "\n"
-                    + "\"RECEIPT: " + webDataOrder.paymentReceipt + "\",<F9>" + "\n"
+                    kfifile += "\"Payment:" + webDataOrder.paymentProprietaryCode.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",<F9>" + "\n"
+                    + "\"RECEIPT: " + webDataOrder.paymentReceipt.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",<F9>" + "\n"
                     + "\"TOTAL PAID: " + webDataOrder.paymentAmount + "\",<F9>" + "\n";
                 }
                 else if (webDataOrder.paymentMethod == ESDRecordOrderSale.PAYMENT_METHOD_ACCOUNT)
@@ -176,7 +176,7 @@ namespace AdaptorAttache7
                             reservation = "0,";
                         }
 
-                        kfifile += "\"" + webDataOrder.lines[i].productCode + "\""
+                        kfifile += "\"" + webDataOrder.lines[i].productCode.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\""
                             + ",\"" + Convert.ToInt32(webDataOrder.lines[i].quantity) + "\""
                             + ",\"" + Math.Round(webDataOrder.lines[i].priceIncTax, 2, MidpointRounding.AwayFromZero)
                             + "\", \"0\",\"" + Math.Round(webDataOrder.lines[i].priceTotalTax, 2, MidpointRounding.AwayFromZero)
