@@ -32,8 +32,8 @@ namespace AdaptorAttache7
         /// </summary>
         public static ESDRecordPrice[] calculateSpecialPricingRules(List<ProductSpecialPriceRules> specialPriceRules, Dictionary<string, ProductPricing> products, Dictionary<string, List<ProductPricing>> productsPriceCats, Dictionary<string, List<ProductPricing>> productsGroups, Dictionary<string, UserAccountPricing> accounts, Dictionary<string, List<UserAccountPricing>> accountPriceCats, Dictionary<string, List<UserAccountPricing>> accountCats)
         {
-            // The key is plain concatenation with no separator, so IDs that run together the same
-            // way share a slot.
+            // The key carries the account ID length and a separator before the quantity, so each
+            // account, product and quantity has its own slot.
             Dictionary<string, ESDRecordPrice> prices = new Dictionary<string, ESDRecordPrice>(); // Key = AccountID, ProductID, Quantity
             foreach (ProductSpecialPriceRules specialPrRule in specialPriceRules)
             {
@@ -190,19 +190,20 @@ namespace AdaptorAttache7
                                 priceRecord.price = Convert.ToDecimal(calculatedPrice);
                                 priceRecord.quantity = Convert.ToDecimal(specialPrRule.maxQty);
                                 ESDRecordPrice outPriceRecord;
-                                if (prices.TryGetValue(priceRecord.keyAccountID + priceRecord.keyProductID + priceRecord.quantity, out outPriceRecord))
+                                string priceKey = priceRecord.keyAccountID.Length + ":" + priceRecord.keyAccountID + priceRecord.keyProductID + "|" + priceRecord.quantity;
+                                if (prices.TryGetValue(priceKey, out outPriceRecord))
                                 {
                                     // Among rules for the same key, the lowest price wins whatever
                                     // the rule order.
                                     if (outPriceRecord.price > priceRecord.price)
                                     {
                                         // If the existing price is greater then replace it with the lower one...
-                                        prices[priceRecord.keyAccountID + priceRecord.keyProductID + priceRecord.quantity] = priceRecord;
+                                        prices[priceKey] = priceRecord;
                                     }
                                 }
                                 else
                                 {
-                                    prices.Add(priceRecord.keyAccountID + priceRecord.keyProductID + priceRecord.quantity, priceRecord);
+                                    prices.Add(priceKey, priceRecord);
                                 }
 
                             }
