@@ -125,10 +125,8 @@ namespace AdaptorWelbedexWMS9
                                 {
                                     // InvoiceTypeID decides how the lines are read. "S" selects
                                     // service lines and "I" selects item lines. Any other value
-                                    // sets no line query. Because invoice and order records are
-                                    // only attached to the response after their lines are read,
-                                    // such a record is left out of the result even though success
-                                    // is still reported.
+                                    // sets no line query, and such a record is then attached to
+                                    // the response without lines.
                                     recordTypeID = dataSourceQueryRead["InvoiceTypeID"].ToString();
                                     string salesRecordID = dataSourceQueryRead["SalesRecordID"].ToString();
                                     string customerAccountID = dataSourceQueryRead["AccountCardRecordID"].ToString();
@@ -258,6 +256,12 @@ namespace AdaptorWelbedexWMS9
                                         //Set to get item sale lines
                                         sqlStrLines = "SELECT Items.ItemNumber AS ItmNum, Description, Quantity, TaxExclusiveTotal, TaxExclusiveUnitPrice FROM ItemSaleLines, Items WHERE ItemSaleLines.ItemID = Items.ItemID AND SaleID = ?";
                                         lineParams.Add(salesRecordID);
+                                    }
+                                    else
+                                    {
+                                        //No line query for this type, so attach the record without lines
+                                        if (invoiceRecords != null) customerAccountEnquiry.invoiceRecords = invoiceRecords.ToArray();
+                                        if (orderSaleRecords != null) customerAccountEnquiry.orderSaleRecords = orderSaleRecords.ToArray();
                                     }
                                 }
                                 else if (recordType == ESDocumentCustomerAccountEnquiry.RECORD_TYPE_CREDIT)
@@ -422,8 +426,8 @@ namespace AdaptorWelbedexWMS9
                                     }
 
                                     invoiceRecord.lines = invoiceLines.ToArray();
-                                    // Invoice records are only attached here, after their lines
-                                    // are read.
+                                    // Invoice records with a line query are attached here, after
+                                    // their lines are read.
                                     customerAccountEnquiry.invoiceRecords = invoiceRecords.ToArray();
 
                                 }
@@ -465,8 +469,8 @@ namespace AdaptorWelbedexWMS9
                                     }
 
                                     orderSaleRecord.lines = orderSaleLines.ToArray();
-                                    // Order records are only attached here, after their lines are
-                                    // read.
+                                    // Order records with a line query are attached here, after
+                                    // their lines are read.
                                     customerAccountEnquiry.orderSaleRecords = orderSaleRecords.ToArray();
 
                                 }

@@ -177,6 +177,10 @@ namespace ConnectorTests
             Assert.Equal("WIDGET", (string)line["lineItemCode"]);
             Assert.Equal(4m, (decimal)line["quantityOrdered"]);
             Assert.Equal(100m, (decimal)line["totalPriceExTax"]);
+
+            // a professional invoice (type P) has no line query and comes without lines
+            JObject professional = JObject.Parse(TestHost.Get("getCustomerAccountRecord?adaptorKey=&adaptorPassword=&keyCustomerAccountID=1001&recordType=INVOICE&keyRecordID=INV-102", Key));
+            Assert.Equal("INV-102", (string)professional["invoiceRecords"].Single()["invoiceNumber"]);
         }
 
         [Fact]
