@@ -84,11 +84,12 @@ namespace AdaptorWelbedexWMS9
                 if (recordType == ESDocumentCustomerAccountEnquiry.RECORD_TYPE_INVOICE || recordType == ESDocumentCustomerAccountEnquiry.RECORD_LINE_TYPE_ORDER_SALE || recordType == ESDocumentCustomerAccountEnquiry.RECORD_TYPE_CREDIT ||
                     recordType == ESDocumentCustomerAccountEnquiry.RECORD_TYPE_PAYMENT)
                 {
+                    OdbcConnection wmsV9Connect = null;
                     try
                     {
                         //Connect to the Welbedex WMS v9 datasource to get the Sales and Transaction data
                         string wmsV9ConnectionString = "dsn=" + this.properties.getAdaptorProperty("ODBCAccountRightDSN") + ";" + "SUPPRESS_WARNINGS=true;";
-                        OdbcConnection wmsV9Connect = new OdbcConnection(wmsV9ConnectionString);
+                        wmsV9Connect = new OdbcConnection(wmsV9ConnectionString);
 
                         //Get the customer table record id
                         OdbcCommand customerInfoCmd = new OdbcCommand("SELECT CardRecordID FROM Customers WHERE " + keyCustomerAccountFieldName + " = ? ", wmsV9Connect);
@@ -493,8 +494,6 @@ namespace AdaptorWelbedexWMS9
                                 records.message = "An error occurred whilst trying to obtain Customer Account Enquiry records from the accounting/ERP system. Either gathering the data has become unresponsive or a data error has occurred. Try requesting the data again or informing us of the issue if it still occurs.";
                                 records.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                             }
-                            // This close runs only on the customer-found path, after the inner
-                            // try/catch.
                             wmsV9Connect.Close();
                         }
                         else
@@ -509,6 +508,13 @@ namespace AdaptorWelbedexWMS9
                         MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Unable to connect to " + CONNECTOR_INTERNAL_NAME + " datasource or close its connection.", exp.Message + "\nQuery: " + queryString, MessageLogEvent.ERROR);
                         records.message = "The Customer Account Enquiry records could not be retrived from the accounting/ERP system due to a connection issue. Please inform us of this issue.";
                         records.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING;
+                    }
+                    finally
+                    {
+                        if (wmsV9Connect != null)
+                        {
+                            wmsV9Connect.Close();
+                        }
                     }
                 }
                 else
