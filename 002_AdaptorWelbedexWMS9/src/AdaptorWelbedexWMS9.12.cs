@@ -354,9 +354,9 @@ namespace AdaptorWelbedexWMS9
                         }
                         else
                         {
-                            // This throws ArgumentOutOfRangeException when termsDate exceeds the
-                            // days in the invoice month, for example 31 in a 30-day month.
-                            dueDate = new DateTime(termsStartDate.Year, termsStartDate.Month, Convert.ToInt32(termsDate));
+                            // A termsDate past the days in the invoice month gives its last day,
+                            // for example 31 in a 30-day month gives the 30th.
+                            dueDate = new DateTime(termsStartDate.Year, termsStartDate.Month, Math.Min(Convert.ToInt32(termsDate), DateTime.DaysInMonth(termsStartDate.Year, termsStartDate.Month)));
                         }
                     }
                     break;

@@ -163,6 +163,10 @@ namespace ConnectorTests
             Assert.Equal(115m, (decimal)invoice["totalIncTax"]);
             Assert.Equal(40m, (decimal)invoice["balance"]);
             Assert.Equal((long)invoice["invoiceDate"] + 30L * 86400000, (long)invoice["dueDate"]);
+
+            // due on day 31 of the month: the last day of a 30-day April
+            invoice = JObject.Parse(TestHost.Get("getCustomerAccountEnquiry?adaptorKey=&adaptorPassword=&keyCustomerAccountID=1001&recordType=INVOICE&beginDate=0&endDate=0&pageNumber=1&numberOfRecords=10&outstandingRecords=false&searchString=&keyRecordIDs=INV-102&searchType=", Key))["invoiceRecords"].Single();
+            Assert.Equal((long)invoice["invoiceDate"] + 25L * 86400000, (long)invoice["dueDate"]);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 -- Rows of the AccountRight stand-in (stubs/odbc/welbedexwms9.sql) that the WelbedexWMS9 tests read.
 INSERT INTO Terms VALUES (1, 'GND', 30, '0');
+INSERT INTO Terms VALUES (2, 'DOM', 0, '31');
 INSERT INTO Customers VALUES (1001, 'ACME01', 'Acme Pty Ltd', 1200, 1000, 'Y', 1);
 INSERT INTO Address VALUES (1001, '1 Main St', 'Kew', 'VIC', 'Australia');
 INSERT INTO Employees VALUES (2001, 'Sam Seller');
