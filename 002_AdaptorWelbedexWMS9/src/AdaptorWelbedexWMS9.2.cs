@@ -121,7 +121,7 @@ namespace AdaptorWelbedexWMS9
                             while (sqlKitReader.Read())
                             {
                                 if (sqlKitReader[adaptorDataMappingKit.getDataMappingFieldAlias(AdaptorPropertiesWelbedexWMS9.SYSTEMFIELD_KITACCOUNTINGPRODUCTID)] != DBNull.Value)
-                                    kitProductCodes[sqlKitReader[adaptorDataMappingKit.getDataMappingFieldAlias(AdaptorPropertiesWelbedexWMS9.SYSTEMFIELD_KITACCOUNTINGPRODUCTID)].ToString().ToUpper()] = 1;
+                                    kitProductCodes[sqlKitReader[adaptorDataMappingKit.getDataMappingFieldAlias(AdaptorPropertiesWelbedexWMS9.SYSTEMFIELD_KITACCOUNTINGPRODUCTID)].ToString().Trim().ToUpper()] = 1;
                             }
 
                             // The kit reader must be closed before the product query below opens
@@ -378,7 +378,7 @@ namespace AdaptorWelbedexWMS9
                                         dataRecord.kitProductsSetPrice = AdaptorPropertiesWelbedexWMS9.WEBPROPERTYVALUE_YES;
                                 }
 
-                                if (adaptorDataMapping.exportFieldMap.ContainsKey(AdaptorPropertiesWelbedexWMS9.SYSTEMFIELD_ORDERING))
+                                if (adaptorDataMapping.exportFieldMap.ContainsKey(AdaptorPropertiesWelbedexWMS9.SYSTEMFIELD_ORDERING) && sqlReader[adaptorDataMapping.getDataMappingFieldAlias(AdaptorPropertiesWelbedexWMS9.SYSTEMFIELD_ORDERING)] != DBNull.Value)
                                     dataRecord.ordering = Convert.ToInt32(sqlReader[adaptorDataMapping.getDataMappingFieldAlias(AdaptorPropertiesWelbedexWMS9.SYSTEMFIELD_ORDERING)]);
                                 
 
