@@ -317,10 +317,10 @@ namespace AdaptorWelbedexWMS9
                             if (Reader2[0] != DBNull.Value)
                             {
                                 string customerIDValue = Reader2[0].ToString();
-                                // Maps the key as read to its upper-case form. Accounts sharing an
+                                // Maps the trimmed upper-case key to the key as read. Accounts sharing an
                                 // uppercased CRD_IdentifierID are gathered under that value for
                                 // group contracts. Group keys are not trimmed.
-                                customerAccountIDByCustomerAccountCode[customerIDValue] = customerIDValue.ToUpper();
+                                customerAccountIDByCustomerAccountCode[customerIDValue.Trim().ToUpper()] = customerIDValue;
                                 // Dictionary of group to list accounts
                                 if (Reader2["CRD_IdentifierID"] != DBNull.Value)
                                 {
