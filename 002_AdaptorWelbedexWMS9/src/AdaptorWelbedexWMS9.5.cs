@@ -190,7 +190,7 @@ namespace AdaptorWelbedexWMS9
                             }
                         }
 
-                        esDocConfigs.Add("dataFields", "keyProductID,keyPriceLevelID,price");
+                        esDocConfigs.Add("dataFields", "keyProductID,keyPriceLevelID,price,quantity");
 
                         dataLoad = true;
                         MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Product quantity pricing data obtained from WelbedexWMS9 Adaptor data source.", "Price Query: " + productQuantityPricingDataMapping.builtDataQuery, MessageLogEvent.DEBUG);
@@ -415,7 +415,7 @@ namespace AdaptorWelbedexWMS9
                                     // This is null when the product has no price at this level.
                                     // The comparisons below then treat the contract price as
                                     // acceptable.
-                                    productPricingList.TryGetValue(System.Tuple.Create<string, string>(contractProductPrice.keyProductID.ToLower(), WMS_PRICE_LEVELS[i]), out otherAccountPriceLevelPrice);
+                                    productPricingList.TryGetValue(System.Tuple.Create<string, string>(contractProductPrice.keyProductID, WMS_PRICE_LEVELS[i]), out otherAccountPriceLevelPrice);
 
                                     if (customerGroupAccountIDs.Count == 1)
                                     {
