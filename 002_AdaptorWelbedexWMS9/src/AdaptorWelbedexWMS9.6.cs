@@ -497,7 +497,7 @@ namespace AdaptorWelbedexWMS9
                         // built query. With no WHERE clause at all, a new one is started instead.
                         if (string.IsNullOrWhiteSpace(aDataMap.builtDataQueryWhereClause))
                         {
-                            sqlQuery += "WHERE " + newFieldName + "=@keyProductID";
+                            sqlQuery += " WHERE " + newFieldName + "=@keyProductID";
                         }
                         else
                         {
