@@ -137,7 +137,7 @@ namespace AdaptorWelbedexWMS9
             if (!String.IsNullOrWhiteSpace(esDocumentSalesOrder.salesRepCode))
             {
                 // This value is kept if the lookup below is skipped, fails or returns no row.
-                salesPersonCode = esDocumentSalesOrder.salesRepName;
+                salesPersonCode = esDocumentSalesOrder.salesRepCode;
 
                 // Check for the sales rep within the WelbedexWMS9 data source using the ES sales rep ID for a match and get the name if found.
                 long keySalesRepIDTemp = 0;

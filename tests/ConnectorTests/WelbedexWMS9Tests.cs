@@ -76,7 +76,7 @@ namespace ConnectorTests
         [Fact]
         public void ImportSalesOrder_ReachesTheWarehouseAsTheOrderXML()
         {
-            string orderCode = postOrder(Key, null);
+            string orderCode = postOrder(Key, o => { o["salesRepCode"] = "REP7"; o["salesRepName"] = "Sam Seller"; });
 
             Assert.Equal("Y", imported(orderCode));
             Assert.Equal("QUEUE", wms.getPostedOrders().Last().importMode);
@@ -88,6 +88,7 @@ namespace ConnectorTests
             Assert.Equal("ACME01", (string)header.Element("CardIdentification"));
             Assert.Equal("PO55 urgent  co", (string)header.Element("Special2"));
             Assert.Equal("FALSE", (string)header.Element("SuppressKits"));
+            Assert.Equal("REP7", (string)header.Element("SalesPerson"));
 
             XElement[] lines = order.Elements("tREMOTETransSaleLines").ToArray();
             Assert.Equal(new[] { "WIDGET", "TEXT", "FREIGHT" }, lines.Select(l => (string)l.Element("SKU")));
