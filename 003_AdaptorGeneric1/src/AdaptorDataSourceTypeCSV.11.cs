@@ -140,7 +140,7 @@ namespace AdaptorGeneric1
 
                                     }
 
-                                    configs.Add("dataFieldsCategoryTree", generateColumnList(categoryTreeExport.exportFieldMap));
+                                    configs["dataFieldsCategoryTree"] = generateColumnList(categoryTreeExport.exportFieldMap);
                                 }
                                 catch (Exception e)
                                 {
@@ -399,7 +399,7 @@ namespace AdaptorGeneric1
                                         // category 'cat-7' attaches its products to a category row
                                         // whose ID is 'CAT-7'. Categories with no link rows leave
                                         // keyProductIDs unset.
-                                        if (productCategoryIDs.TryGetValue(record.keyCategoryID.ToUpper(), out linkedProductIDs))
+                                        if (record.keyCategoryID != null && productCategoryIDs.TryGetValue(record.keyCategoryID.ToUpper(), out linkedProductIDs))
                                         {
                                             record.keyProductIDs = linkedProductIDs.ToArray();
                                         }
