@@ -477,14 +477,21 @@ namespace AdaptorGeneric1
                                             docFlagRecords.Add(docFlagRecord);
                                         }
                                     }
+                                    if (flagProductExport == null)
+                                    {
+                                        configsResults["dataFields"] = generateColumnList(flagExport.exportFieldMap);
+                                        result = true;
+                                        document.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", 1, flagExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
+                                    }
                                 }
                                 catch (Exception ex)
                                 {
                                     document.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", 4, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                                     document.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                     continueToMainFlag = false;
+                                    result = false;
                                     // This stops reading further flag files. Flags already
-                                    // collected are discarded because result never becomes true.
+                                    // collected are discarded because result is false.
                                     break;
                                 }
                             }
@@ -493,6 +500,7 @@ namespace AdaptorGeneric1
                                 document.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", 4, "Could not parse the CSV file that was located at: " + file + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                                 document.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                 continueToMainFlag = false;
+                                result = false;
                                 break;
                             }
                         }
@@ -540,10 +548,8 @@ namespace AdaptorGeneric1
                                     // The reported data fields come only from the link mapping,
                                     // and the flag mapping's fields are not listed.
                                     configsResults["dataFields"] = generateColumnList(flagProductExport.exportFieldMap);
-                                    // result is set true only in the link pass. A call with
-                                    // flagProductExport null therefore returns the initial
-                                    // unknown-error status with no records, even when flags were
-                                    // read.
+                                    // When a link mapping is given, result is set true only in
+                                    // the link pass.
                                     result = true;
                                     document.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", 1, flagProductExport.builtDataQuery, DATA_SOURCE_INTERNAL_NAME);
                                 }
