@@ -292,7 +292,8 @@ namespace AdaptorGeneric1 {
 
                                         //turn local file path into http path by adding product attachment directory from config to the file name
 
-                                        if (productAttachmentDirectory != null && !esdRecordAttachment.fullFilePath.StartsWith("/")
+                                        if (productAttachmentDirectory != null && !esdRecordAttachment.fullFilePath.StartsWith("/") && !esdRecordAttachment.fullFilePath.ToLower().StartsWith("http://".ToLower()) &&
+                                                !esdRecordAttachment.fullFilePath.ToLower().StartsWith("https://".ToLower())
                                                 && (esdRecordAttachment.fullFilePath.Length <= 2 || esdRecordAttachment.fullFilePath.Substring(1, 1) != ":")) {
                                             esdRecordAttachment.fullFilePath = productAttachmentDirectory + esdRecordAttachment.fullFilePath;
                                         }
