@@ -36,14 +36,14 @@ namespace AdaptorGeneric1
             // This is declared outside the loops and reassigned for each row before use.
             ESDRecordProductCombination combination = null;
             ESDRecordProductCombinationParent productParent = null;
-            // Only this flag leads to records and a success status being put on the document.
+            // Only this flag, together with didExecute, leads to records and a success status being put on the document.
             bool foundMappings = false;
             Dictionary<string, string> dataRecordConfigs = new Dictionary<string, string>();
             Dictionary<string, int> fieldColumnsLookup = new Dictionary<string, int>();
             AdaptorDataSourceCSV CsvDataSource;
 
-            // Cleared by any failure in the first three stages, and checked only before the
-            // product parent stage.
+            // Cleared by any failure in the first three stages or the combinations stage, and
+            // checked before the product parent stage and before success is set.
             bool didExecute = true;
             try
             {
@@ -651,7 +651,7 @@ namespace AdaptorGeneric1
             // This is the only place success is set. If no parent file matched the pattern,
             // foundMappings is still false and the document keeps the unknown-error status it was
             // created with.
-            if (foundMappings)
+            if (foundMappings && didExecute)
             {
                 // Profiles are returned only alongside the parents, so a failed parent stage also
                 // withholds profiles that loaded without error.
