@@ -1467,7 +1467,7 @@ namespace AdaptorGeneric1
                                                 quoteRecord.salesRepName = getDataSourceFieldString("salesRepName", dataExport, dataColumns, dataRow, "");
                                                 quoteRecord.taxNumber = getDataSourceFieldString("taxNumber", dataExport, dataColumns, dataRow, "");
                                                 quoteRecord.taxRate = getDataSourceFieldDecimal("taxRate", dataExport, dataColumns, dataRow, 0.0000m, 0.0000m);
-                                                quoteRecord.taxRate = getDataSourceFieldDecimal("taxLabel", dataExport, dataColumns, dataRow, 0.0000m, 0.0000m);
+                                                quoteRecord.taxLabel = getDataSourceFieldString("taxLabel", dataExport, dataColumns, dataRow, "");
                                                 quoteRecord.totalDiscountsExTax = getDataSourceFieldDecimal("totalDiscountsExTax", dataExport, dataColumns, dataRow, 0.0000m, 0.0000m);
                                                 quoteRecord.totalDiscountsIncTax = getDataSourceFieldDecimal("totalDiscountsIncTax", dataExport, dataColumns, dataRow, 0.0000m, 0.0000m);
                                                 quoteRecord.totalExTax = getDataSourceFieldDecimal("totalExTax", dataExport, dataColumns, dataRow, 0.0000m, 0.0000m);
