@@ -398,6 +398,7 @@ namespace AdaptorGeneric1
                                     localESDocument.message = setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, dataIterationError.Message, DATA_SOURCE_INTERNAL_NAME);
                                     localESDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                                     success = false;
+                                    break;
                                 }
                             }
                             else
