@@ -551,10 +551,11 @@ namespace AdaptorGeneric1
                             }
 
                             // A relative path is prefixed with the attachment directory by plain
-                            // concatenation. A path stays as read when it starts with "/" or has
-                            // ":" as its second character. A path of two characters or fewer is
+                            // concatenation. A path stays as read when it starts with "/", "http://"
+                            // or "https://", or has ":" as its second character. A path of two characters or fewer is
                             // always prefixed. A null directory leaves every path as read.
-                            if (productAttachmentDirectory != null && !Attachment.fullFilePath.StartsWith("/") && (Attachment.fullFilePath.Length <= 2 || Attachment.fullFilePath.Substring(1, 1) != ":"))
+                            if (productAttachmentDirectory != null && !Attachment.fullFilePath.StartsWith("/") && !Attachment.fullFilePath.ToLower().StartsWith("http://".ToLower())
+                                && !Attachment.fullFilePath.ToLower().StartsWith("https://".ToLower()) && (Attachment.fullFilePath.Length <= 2 || Attachment.fullFilePath.Substring(1, 1) != ":"))
                             {
                                 Attachment.fullFilePath = productAttachmentDirectory + Attachment.fullFilePath;
                             }
