@@ -111,6 +111,7 @@ namespace AdaptorGeneric1 {
 
         // Get the location records
         if (okToRun) {
+          dataReturned = false;
           AdaptorDataSourceMSSQLServer thisDataSource = (AdaptorDataSourceMSSQLServer)locationExport.adaptorDataSource;
           SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
           builder.DataSource = thisDataSource.dataSourceLocation;
