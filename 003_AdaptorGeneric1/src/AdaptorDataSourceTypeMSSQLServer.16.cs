@@ -1024,9 +1024,9 @@ namespace AdaptorGeneric1
 
                     if (!string.IsNullOrWhiteSpace(searchType))
                     {
-                        if (searchType.ToLower() == "referencerecordid" && dataExport.exportFieldMap.ContainsKey("invoiceID"))
+                        if (searchType.ToLower() == "referencerecordid" && dataExport.exportFieldMap.ContainsKey("orderID"))
                         {
-                            strWhereDateClause += " AND " + dataExport.getDataMappingSourceField("invoiceID") + " LIKE '%" + (!string.IsNullOrWhiteSpace(searchString) ? searchString.Replace("'", "''") : "") + "%' ";
+                            strWhereDateClause += " AND " + dataExport.getDataMappingSourceField("orderID") + " LIKE '%" + (!string.IsNullOrWhiteSpace(searchString) ? searchString.Replace("'", "''") : "") + "%' ";
                         }
                         else if (searchType.ToLower() == "invoiceid" && dataExport.exportFieldMap.ContainsKey("referenceNumber") && dataExport.exportFieldMap.ContainsKey("referenceType"))
                         {
