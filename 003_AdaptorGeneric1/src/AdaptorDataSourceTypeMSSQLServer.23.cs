@@ -47,7 +47,7 @@ namespace AdaptorGeneric1
                         {
                             dbFieldSize = Convert.ToInt32(dataFieldMappings[sourceFieldName][3]);
                         }
-                        sqlCommand.Parameters.Add("@" + dataFieldMappings[sourceFieldName][1], dbFieldType, dbFieldSize).Value = ((destinationValue == null) ? "" : destinationValue);
+                        sqlCommand.Parameters.Add("@" + dataFieldMappings[sourceFieldName][1], dbFieldType, dbFieldSize).Value = ((destinationValue == null) ? (isDataMappingFieldAText(dataFieldMappings, sourceFieldName) ? (object)"" : DBNull.Value) : destinationValue);
 
 
                         if (dbFieldType == SqlDbType.Decimal || dbFieldType == SqlDbType.Float || dbFieldType == SqlDbType.Money)
@@ -69,7 +69,7 @@ namespace AdaptorGeneric1
                     {
                         valueDelimiter = "";
                     }
-                    insertSqlQuery = insertSqlQuery.Replace("@" + dataFieldMappings[sourceFieldName][1] + " ", (valueDelimiter + ((destinationValue == null) ? "" : destinationValue.ToString().Replace("'", "''")) + valueDelimiter));
+                    insertSqlQuery = insertSqlQuery.Replace("@" + dataFieldMappings[sourceFieldName][1] + " ", ((destinationValue == null) ? (isDataMappingFieldAText(dataFieldMappings, sourceFieldName) ? "''" : "NULL") : (valueDelimiter + destinationValue.ToString().Replace("'", "''") + valueDelimiter)));
 
                 }
             }
@@ -156,6 +156,13 @@ namespace AdaptorGeneric1
                 columnListDelimiter = ",";
             }
             return columnList;
+        }
+
+        // A missing value goes to a text column, or one whose type is not set, as an empty string.
+        private static bool isDataMappingFieldAText(Dictionary<string, string[]> dataFieldMappings, string sourceFieldName)
+        {
+            string dbFieldType = dataFieldMappings[sourceFieldName][2];
+            return dbFieldType == DB_FIELD_TYPE_NOT_SET || Array.IndexOf(new SqlDbType[] { SqlDbType.VarChar, SqlDbType.Text, SqlDbType.Char, SqlDbType.NVarChar, SqlDbType.NText }, DB_FIELD_TYPES[dbFieldType]) >= 0;
         }
 
         private static bool isDataMappingFieldANumber(Dictionary<string, string[]> dataFieldMappings, string sourceFieldName, bool checkIsInteger)
