@@ -65,7 +65,7 @@ namespace AdaptorGeneric1 {
 
 									if ( dataExport.exportFieldMap.ContainsKey( "taxcodeLabel" ) == true ) {
 										if ( dbReader[dataExport.getDataMappingFieldAlias( "taxcodeLabel" )] != System.DBNull.Value ) {
-											dataRecord.taxcode = dbReader[dataExport.getDataMappingFieldAlias( "taxcodeLabel" )].ToString();
+											dataRecord.taxcodeLabel = dbReader[dataExport.getDataMappingFieldAlias( "taxcodeLabel" )].ToString();
 										}
 									}
 
@@ -508,10 +508,9 @@ namespace AdaptorGeneric1 {
 							// APPEND LOCATIONS
 							List<string> locations = null;
 
-							// Every row must have a non-null keyCustomerAccountID. A null key
-							// makes TryGetValue throw, which ends the read at the catch below, so
-							// no records are returned.
-							if ( customerLocationIDs.TryGetValue( dataRecord.keyCustomerAccountID, out locations ) == true ) {
+							// A row with a null keyCustomerAccountID gets no location IDs or
+							// payment types.
+							if ( dataRecord.keyCustomerAccountID != null && customerLocationIDs.TryGetValue( dataRecord.keyCustomerAccountID, out locations ) == true ) {
 								dataRecord.keyLocationIDs = locations.ToArray();
 							}
 
@@ -520,7 +519,7 @@ namespace AdaptorGeneric1 {
 
 							// The payment type dictionary ignores case, so the upper-casing does
 							// not change which entry matches.
-							if ( customerAccountPaymentTypeIDs.TryGetValue( dataRecord.keyCustomerAccountID.ToUpper(), out paymentTypes ) == true ) {
+							if ( dataRecord.keyCustomerAccountID != null && customerAccountPaymentTypeIDs.TryGetValue( dataRecord.keyCustomerAccountID.ToUpper(), out paymentTypes ) == true ) {
 								dataRecord.keyPaymentTypeIDs = paymentTypes.ToArray();
 							}
 
