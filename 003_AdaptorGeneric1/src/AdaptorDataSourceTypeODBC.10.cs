@@ -489,10 +489,9 @@ namespace AdaptorGeneric1
                             {
                                 try
                                 {
-                                    // Quantity goes through Convert.ToInt32 before being widened
-                                    // to decimal, so a decimal 2.5 becomes 2 and 3.5 becomes 4. A
-                                    // value that cannot be converted gives 0.
-                                    temp.quantity = (decimal)Convert.ToInt32(sqlReader[dataExport.getDataMappingFieldAlias("quantity")]);
+                                    // Quantity is converted straight to decimal, so fractional
+                                    // amounts are kept. A value that cannot be converted gives 0.
+                                    temp.quantity = Convert.ToDecimal(sqlReader[dataExport.getDataMappingFieldAlias("quantity")]);
                                 }
                                 catch (Exception)
                                 {
