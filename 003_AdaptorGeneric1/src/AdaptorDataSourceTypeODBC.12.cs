@@ -82,6 +82,8 @@ namespace AdaptorGeneric1
 
                             // Make absolute path if the product attachment directory is provided
                             if (productAttachmentDirectory != null &&
+                                !dataRecord.fullFilePath.ToLower().StartsWith("http://") &&
+                                !dataRecord.fullFilePath.ToLower().StartsWith("https://") &&
                                 !dataRecord.fullFilePath.StartsWith("/") &&
                                 (dataRecord.fullFilePath.Length <= 2 || dataRecord.fullFilePath.Substring(1, 1) != ":"))
                             {
