@@ -1162,9 +1162,9 @@ namespace AdaptorGeneric1
                     if (!string.IsNullOrWhiteSpace(searchType))
                     {
                         // Lower-case comparison, so the caller's letter case does not matter.
-                        if (searchType.ToLower() == "referencerecordid" && dataExport.exportFieldMap.ContainsKey("invoiceID"))
+                        if (searchType.ToLower() == "referencerecordid" && dataExport.exportFieldMap.ContainsKey("orderID"))
                         {
-                            whereClause2 += " AND " + dataExport.getDataMappingSourceField("invoiceID") + " LIKE ? ";
+                            whereClause2 += " AND " + dataExport.getDataMappingSourceField("orderID") + " LIKE ? ";
                             // A blank searchString gives "%%", which keeps every non-NULL value.
                             whereParameters2.Add("%" + (!string.IsNullOrWhiteSpace(searchString) ? searchString : "") + "%");
                         }
