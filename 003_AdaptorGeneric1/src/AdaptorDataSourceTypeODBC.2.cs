@@ -1141,10 +1141,11 @@ namespace AdaptorGeneric1
                 // or transaction start, a non-ODBC data source on the header mapping, a null
                 // header mapping, and errors raised by Commit, Rollback or Close.
                 esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                success = false;
             }
 
             // success is set only at the end of the inner try. A commit or close failure reported
-            // by the outer catch still leaves success as it was at this point.
+            // by the outer catch clears it again.
             if (success == true)
             {
                 // When success is false, resultStatus keeps the value from whichever catch ran. If
