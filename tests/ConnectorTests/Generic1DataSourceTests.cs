@@ -52,6 +52,7 @@ namespace ConnectorTests
 
             addAdaptor("g1ds-sqlite", 6, "INSERT INTO adaptor_data_source_sqlite_db (AdaptorDataSource_id, DataSourceFilePath, WriteDataWithTransactions) VALUES (@source, @value, 1)", SqliteDatabase, "sql-mappings.sql");
             addAdaptor("g1ds-odbc", 2, "INSERT INTO adaptor_data_source_odbc (AdaptorDataSource_id, DataSourceName, WriteDataWithTransactions) VALUES (@source, @value, 1)", "Generic1", "sql-mappings.sql");
+            addAdaptor("g1ds-odbc-prepared", 2, "INSERT INTO adaptor_data_source_odbc (AdaptorDataSource_id, DataSourceName, WriteDataWithTransactions, WriteDataWithPreparedStatements) VALUES (@source, @value, 1, 1)", "Generic1", "sql-mappings.sql");
             foreach (string key in new[] { "g1ds-csv", "g1ds-fields", "g1ds-folder" })
             {
                 addAdaptor(key, 4, "INSERT INTO adaptor_data_source_csv (AdaptorDataSource_id, FolderLocation, DataFieldDelimiter, DataRowDelimiter, DataFieldEnclosingCharacter, DataFieldEscapingCharacter) VALUES (@source, @value, ',', '\\r\\n', '\"', '\"')", CsvFolder, "csv-mappings.sql");
@@ -99,9 +100,11 @@ namespace ConnectorTests
         public void ODBC_ImportPurchaseOrder_InsertsOrderAndItsLines()
         {
             post("g1ds-odbc", "importPurchaseOrders?adaptorKey=&adaptorPassword=", "order_purchase.json");
+            // the same order again with prepared statements, whose fields have no database type set
+            TestHost.Post("importPurchaseOrders?adaptorKey=&adaptorPassword=", "g1ds-odbc-prepared", File.ReadAllText(Path.Combine(Data, "order_purchase.json")).Replace("PO9001", "PO9002"), out HttpStatusCode status);
 
-            DataTable lines = accountingQuery(OdbcDatabase, "SELECT order_code, supplier_code, instructions, product_code, quantity FROM purchase_order INNER JOIN purchase_order_line USING (purchase_order_id) WHERE order_code = 'PO9001'");
-            Assert.Equal("PO9001|S1|Deliver to back door|P2|12", string.Join("|", Assert.Single(lines.Rows.Cast<DataRow>()).ItemArray));
+            DataTable lines = accountingQuery(OdbcDatabase, "SELECT order_code, supplier_code, instructions, product_code, quantity FROM purchase_order INNER JOIN purchase_order_line USING (purchase_order_id) WHERE order_code IN ('PO9001', 'PO9002') ORDER BY order_code");
+            Assert.Equal(new[] { "PO9001|S1|Deliver to back door|P2|12", "PO9002|S1|Deliver to back door|P2|12" }, lines.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
         }
 
         [Fact]
