@@ -45,8 +45,7 @@ namespace AdaptorGeneric1
                 OdbcConnection connection = new OdbcConnection(getODBCConnectionString(adaptorDataSource.dataSourceName, adaptorDataSource.dataSourceUserName, adaptorDataSource.dataSourceUserPassword));
                 connection.Open();
                 // One transaction covers the whole payment. The header and record commands always
-                // join it. The surcharge and surcharge tax commands join it only when
-                // writeDataWithTransactions is set.
+                // join it. The surcharge and surcharge tax commands join it as well.
                 OdbcTransaction trans = connection.BeginTransaction();
 
                 try
@@ -90,6 +89,7 @@ namespace AdaptorGeneric1
                     // Exactly one affected row is treated as success. Any other count stops all
                     // child sections and ends in rollback.
                     int result = odbcCommand.ExecuteNonQuery();
+                    odbcCommand.Parameters.Clear();
 
                     //If successful, then we want to retrieve the key customer account payment ID
                     if (result == 1)
@@ -210,12 +210,8 @@ namespace AdaptorGeneric1
                     {
                         odbcCommand = new OdbcCommand();
                         odbcCommand.Connection = connection;
-                        // Unlike the record section, this command joins the transaction only when
-                        // the data source enables writeDataWithTransactions.
-                        if (adaptorDataSource.writeDataWithTransactions)
-                        {
-                            odbcCommand.Transaction = trans;
-                        }
+                        // Like the record section, this command joins the transaction.
+                        odbcCommand.Transaction = trans;
                         // Surcharge numbering restarts at 1 and is independent of the record
                         // count.
                         int lineCount = 0;
@@ -286,9 +282,7 @@ namespace AdaptorGeneric1
                     {
                         odbcCommand = new OdbcCommand();
                         odbcCommand.Connection = connection;
-                        if (adaptorDataSource.writeDataWithTransactions) {
-                            odbcCommand.Transaction = trans;
-                        }
+                        odbcCommand.Transaction = trans;
 
                         int surchargeLineCount = 0;
                         // The same surcharges list is walked a second time, after every surcharge
