@@ -143,7 +143,7 @@ namespace AdaptorGeneric1
                     preparedDataValueParameters.Add(new KeyValuePair<int, DataMappingImportField>(getFieldMappingPos(supplierInvoiceImport.exportFieldMap, "createdDate"), 
                         new DataMappingImportField("createdDate", esRecordSupplierInvoice.createdDate)));
                     preparedDataValueParameters.Add(new KeyValuePair<int, DataMappingImportField>(getFieldMappingPos(supplierInvoiceImport.exportFieldMap, "fullyPaidDate"), 
-                        new DataMappingImportField("fullyPaidDate", esRecordSupplierInvoice.createdDate)));
+                        new DataMappingImportField("fullyPaidDate", esRecordSupplierInvoice.fullyPaidDate)));
                     preparedDataValueParameters.Add(new KeyValuePair<int, DataMappingImportField>(getFieldMappingPos(supplierInvoiceImport.exportFieldMap, "eCommerceUserID"), 
                         new DataMappingImportField("eCommerceUserID", esRecordSupplierInvoice.eCommerceUserID)));
                     preparedDataValueParameters.Add(new KeyValuePair<int, DataMappingImportField>(getFieldMappingPos(supplierInvoiceImport.exportFieldMap, "eCommerceUserName"), 
