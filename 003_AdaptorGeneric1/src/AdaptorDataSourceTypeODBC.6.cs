@@ -56,7 +56,7 @@ namespace AdaptorGeneric1
                                 }
                                 if (dataExport.exportFieldMap.ContainsKey("taxcodeLabel") && odbcDataReader[dataExport.getDataMappingFieldAlias("taxcodeLabel")] != DBNull.Value)
                                 {
-                                    record.taxcode = odbcDataReader[dataExport.getDataMappingFieldAlias("taxcodeLabel")].ToString();
+                                    record.taxcodeLabel = odbcDataReader[dataExport.getDataMappingFieldAlias("taxcodeLabel")].ToString();
                                 }
                                 if (dataExport.exportFieldMap.ContainsKey("description") && odbcDataReader[dataExport.getDataMappingFieldAlias("description")] != DBNull.Value)
                                 {
@@ -156,7 +156,7 @@ namespace AdaptorGeneric1
                             if (odbcDataReader[customerAccountPaymentTypesExport.getDataMappingFieldAlias("keyPaymentTypeID")] != DBNull.Value && odbcDataReader[customerAccountPaymentTypesExport.getDataMappingFieldAlias("keyCustomerAccountID")] != DBNull.Value)
                             {
                                 String keyPaymentTypeID = odbcDataReader[customerAccountPaymentTypesExport.getDataMappingFieldAlias("keyPaymentTypeID")].ToString().Trim();
-                                String keyCustomerAccountID = odbcDataReader[customerAccountPaymentTypesExport.getDataMappingFieldAlias("keyCustomerAccountID")].ToString().Trim();
+                                String keyCustomerAccountID = odbcDataReader[customerAccountPaymentTypesExport.getDataMappingFieldAlias("keyCustomerAccountID")].ToString().Trim().ToUpper();
                                 if (!String.IsNullOrWhiteSpace(keyPaymentTypeID) && !String.IsNullOrWhiteSpace(keyCustomerAccountID))
                                 {
                                     List<String> keyPaymentTypeIDs;
