@@ -578,6 +578,18 @@ namespace AdaptorGeneric1
                             }
                         }
 
+                        //onHoldAction
+                        if (dataExport.exportFieldMap.ContainsKey("onHoldAction") && (queryReader[dataExport.getDataMappingFieldAlias("onHoldAction")] != DBNull.Value))
+                            record.onHoldAction = queryReader[dataExport.getDataMappingFieldAlias("onHoldAction")].ToString().Trim();
+
+                        //outTermsAction
+                        if (dataExport.exportFieldMap.ContainsKey("outTermsAction") && (queryReader[dataExport.getDataMappingFieldAlias("outTermsAction")] != DBNull.Value))
+                            record.outTermsAction = queryReader[dataExport.getDataMappingFieldAlias("outTermsAction")].ToString().Trim();
+
+                        //outCreditAction
+                        if (dataExport.exportFieldMap.ContainsKey("outCreditAction") && (queryReader[dataExport.getDataMappingFieldAlias("outCreditAction")] != DBNull.Value))
+                            record.outCreditAction = queryReader[dataExport.getDataMappingFieldAlias("outCreditAction")].ToString().Trim();
+
                         //Validation
                         if ((record.isOnHold != "Y") && (record.isOnHold != "N"))
                             record.isOnHold = null;
