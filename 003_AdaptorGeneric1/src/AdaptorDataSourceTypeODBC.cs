@@ -1160,13 +1160,14 @@ namespace AdaptorGeneric1
                 // opening the connection, starting the transaction, and ending it. The message
                 // holds only the exception text, with no query.
                 esd.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 102, e.Message, DATA_SOURCE_INTERNAL_NAME);
+                successfulTransaction = false;
                 // The status is the same one the inner catch uses, so a caller cannot tell the two
                 // kinds of failure apart by status alone. Only the message code differs.
                 esd.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
             // RESULT_SUCCESS is given only when successfulTransaction was set at the end of the
-            // write steps. A status set by either catch block is kept unless successfulTransaction
-            // is already true. esd.message stays the one built at the start unless a catch
+            // write steps and no later step failed. A status set by either catch block is kept.
+            // esd.message stays the one built at the start unless a catch
             // replaced it.
             if ( successfulTransaction )
             {
