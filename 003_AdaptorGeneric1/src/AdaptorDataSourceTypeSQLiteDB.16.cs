@@ -959,11 +959,11 @@ namespace AdaptorGeneric1 {
           }
           //search filter matching
           if (string.IsNullOrWhiteSpace(searchType) == false) {
-            // Here "referencerecordid" matches on the invoiceID field, and "invoiceid" matches
+            // Here "referencerecordid" matches on the orderID field, and "invoiceid" matches
             // referenceNumber restricted to the invoice line type. This branch has no "orderid"
             // search.
-            if (searchType.ToLower() == "referencerecordid" && dataExport.exportFieldMap.ContainsKey("invoiceID")) {
-              whereClauseFilters = whereClauseFilters + " AND " + dataExport.getDataMappingSourceField("invoiceID") + " LIKE '%' || @searchString || '%' ";
+            if (searchType.ToLower() == "referencerecordid" && dataExport.exportFieldMap.ContainsKey("orderID")) {
+              whereClauseFilters = whereClauseFilters + " AND " + dataExport.getDataMappingSourceField("orderID") + " LIKE '%' || @searchString || '%' ";
             } else if (searchType.ToLower() == "invoiceid" && dataExport.exportFieldMap.ContainsKey("referenceNumber") && dataExport.exportFieldMap.ContainsKey("referenceType")) {
               // Only rows whose referenceType equals the invoice line-type constant pass, and both
               // fields must be mapped.
