@@ -51,7 +51,7 @@ namespace AdaptorGeneric1
                                 }
                                 if (dataExport.exportFieldMap.ContainsKey("taxcodeLabel") && oReader[dataExport.getDataMappingFieldAlias("taxcodeLabel")] != DBNull.Value)
                                 {
-                                    t.taxcode = oReader[dataExport.getDataMappingFieldAlias("taxcodeLabel")].ToString();
+                                    t.taxcodeLabel = oReader[dataExport.getDataMappingFieldAlias("taxcodeLabel")].ToString();
                                 }
                                 if (dataExport.exportFieldMap.ContainsKey("description") && oReader[dataExport.getDataMappingFieldAlias("description")] != DBNull.Value)
                                 {
@@ -476,7 +476,7 @@ namespace AdaptorGeneric1
                             }
 
                             List<string> xCAPaymentTypeIDs = null;
-                            if (dataMappingPaymentTypeDict.TryGetValue(ca.keyCustomerAccountID.ToUpper(), out xCAPaymentTypeIDs))
+                            if (dataMappingPaymentTypeDict.TryGetValue(ca.keyCustomerAccountID, out xCAPaymentTypeIDs))
                             {
                                 // the key exists in the dictionary
                                 ca.keyPaymentTypeIDs = xCAPaymentTypeIDs.ToArray();

@@ -72,6 +72,12 @@ namespace ConnectorTests
         }
 
         [Fact]
+        public void SQLite_Taxcodes_AreTaxcodesOfTableWithTheirLabels()
+        {
+            Assert.Equal(new[] { "FRE:Tax free", "GST:Goods and services tax" }, dataRecords("g1ds-sqlite", "getTaxcodes?key=x").Select(r => r["taxcode"] + ":" + r["taxcodeLabel"]).OrderBy(t => t));
+        }
+
+        [Fact]
         public void SQLite_ImportSalesOrder_InsertsOrderAndItsLines()
         {
             post("g1ds-sqlite", "importSalesOrders?key=x", "order_sale.json");

@@ -30,7 +30,7 @@ INSERT INTO g1_field VALUES
     ('products', 'keyProductID', 'product_id'), ('products', 'productCode', 'product_code'), ('products', 'name', 'name'),
     ('products', 'barcode', 'barcode'), ('products', 'keyTaxcodeID', 'tax_code'),
     ('taxcode', 'keyTaxcodeID', 'taxcode'), ('taxcode', 'taxcode', 'taxcode'), ('taxcode', 'description', 'description'),
-    ('taxcode', 'taxcodePercentageRate', 'rate'),
+    ('taxcode', 'taxcodePercentageRate', 'rate'), ('taxcode', 'taxcodeLabel', 'description'),
     ('pricelevel', 'keyPriceLevelID', 'price_level_id'), ('pricelevel', 'label', 'name'),
     ('productpricing', 'keyProductID', 'product_id'), ('productpricing', 'keyPriceLevelID', 'price_level_id'), ('productpricing', 'price', 'price'),
     ('customeraccount', 'keyCustomerAccountID', 'customer_id'), ('customeraccount', 'customerAccountCode', 'customer_code'),
