@@ -36,13 +36,14 @@ namespace AdaptorGeneric1
                 SQLiteConnection conn = new SQLiteConnection(getDatabaseConnectionString(dataSource.dataSourceFilePath));
                 SQLiteCommand cmd = new SQLiteCommand(dataExport.builtDataQuery, conn);
                 conn.Open();
+                SQLiteDataReader dr = null;
 
                 try
                 {
                     // A field listed in exportFieldMap but missing from the query's columns makes
                     // the reader's name lookup throw. That fails the whole export rather than
                     // leaving the one field empty.
-                    SQLiteDataReader dr = cmd.ExecuteReader();
+                    dr = cmd.ExecuteReader();
 
                     while (dr.Read())
                     {
@@ -85,6 +86,11 @@ namespace AdaptorGeneric1
 
                 // The inner catch swallows every query error, so this close is reached after both
                 // successful and failed reads.
+                if (dr != null)
+                {
+                    dr.Close();
+                }
+                cmd.Dispose();
                 conn.Close();
             }
             catch (Exception e)
@@ -126,10 +132,11 @@ namespace AdaptorGeneric1
                 SQLiteConnection conn = new SQLiteConnection(getDatabaseConnectionString(dataSource.dataSourceFilePath));
                 SQLiteCommand cmd = new SQLiteCommand(dataExport.builtDataQuery, conn);
                 conn.Open();
+                SQLiteDataReader dr = null;
 
                 try
                 {
-                    SQLiteDataReader dr = cmd.ExecuteReader();
+                    dr = cmd.ExecuteReader();
 
                     while (dr.Read())
                     {
@@ -228,7 +235,13 @@ namespace AdaptorGeneric1
                     results.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
 
+                if (dr != null)
+                {
+                    dr.Close();
+                }
+                cmd.Dispose();
                 conn.Close();
+                conn.Dispose();
             }
             catch (Exception e)
             {
@@ -265,10 +278,11 @@ namespace AdaptorGeneric1
                 SQLiteConnection conn = new SQLiteConnection(getDatabaseConnectionString(dataSource.dataSourceFilePath));
                 SQLiteCommand cmd = new SQLiteCommand(dataExport.builtDataQuery, conn);
                 conn.Open();
+                SQLiteDataReader dr = null;
 
                 try
                 {
-                    SQLiteDataReader dr = cmd.ExecuteReader();
+                    dr = cmd.ExecuteReader();
 
                     while (dr.Read())
                     {
@@ -375,6 +389,11 @@ namespace AdaptorGeneric1
                     results.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
 
+                if (dr != null)
+                {
+                    dr.Close();
+                }
+                cmd.Dispose();
                 conn.Close();
             }
             catch (Exception e)
@@ -435,10 +454,11 @@ namespace AdaptorGeneric1
                             // catch and reaches the outer one. The account pricing query then
                             // never runs and the status becomes incorrect configuration.
                             conn.Open();
+                            SQLiteDataReader dr = null;
 
                             try
                             {
-                                SQLiteDataReader dr = cmd.ExecuteReader();
+                                dr = cmd.ExecuteReader();
 
                                 while (dr.Read())
                                 {
@@ -496,6 +516,11 @@ namespace AdaptorGeneric1
                                 proceed = false;
                             }
 
+                            if (dr != null)
+                            {
+                                dr.Close();
+                            }
+                            cmd.Dispose();
                             conn.Close();
                         }
                     }
@@ -510,10 +535,11 @@ namespace AdaptorGeneric1
                     SQLiteConnection conn = new SQLiteConnection(getDatabaseConnectionString(dataSource.dataSourceFilePath));
                     SQLiteCommand cmd = new SQLiteCommand(dataExport.builtDataQuery, conn);
                     conn.Open();
+                    SQLiteDataReader dr = null;
 
                     try
                     {
-                        SQLiteDataReader dr = cmd.ExecuteReader();
+                        dr = cmd.ExecuteReader();
 
                         while (dr.Read())
                         {
@@ -644,6 +670,11 @@ namespace AdaptorGeneric1
                         results.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                     }
 
+                    if (dr != null)
+                    {
+                        dr.Close();
+                    }
+                    cmd.Dispose();
                     conn.Close();
                 }
             }
