@@ -1261,6 +1261,7 @@ namespace AdaptorGeneric1
                     102, ex.Message, DATA_SOURCE_INTERNAL_NAME);
 
                 targetOrderSaleRecord.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                bIsTransactionCommit = false;
             }
 
             // Decided after both catches, from the commit flag alone.
