@@ -124,7 +124,7 @@ namespace AdaptorGeneric1
                 {
                     if (writeDataWithPreparedStatements)
                     {
-                        if (dataFieldMappings[sourceFieldName][1] != DB_FIELD_TYPE_NOT_SET)
+                        if (dataFieldMappings[sourceFieldName][2] != DB_FIELD_TYPE_NOT_SET)
                         {
                             DbType destinationFieldDBType = DB_FIELD_TYPES[dataFieldMappings[sourceFieldName][2]];
                             int destinationFieldP = 30;
@@ -160,7 +160,7 @@ namespace AdaptorGeneric1
                         }
                         else
                         {
-                            insertSqlQuery = insertSqlQuery.Replace("?" + sourceFieldName, "'" + (sourceFieldValue != null ? sourceFieldValue.ToString().Replace("'", "''") : "NULL") + "'" );
+                            insertSqlQuery = insertSqlQuery.Replace("?" + sourceFieldName, (sourceFieldValue != null ? "'" + sourceFieldValue.ToString().Replace("'", "''") + "'" : "NULL") );
                         }
                     }
                     else
