@@ -157,7 +157,7 @@ namespace AdaptorGeneric1
                     invoices.Add(invoice);
                     // The callback appends each parsed line to invoiceLines. The key set holds
                     // only the requested record.
-                    ESDocument returnResult = requestRecordData<ESDRecordCustomerAccountEnquiryInvoiceLine>(addCustomerAccountEnquiryInvoiceLineRecordToList, invoiceLines, new HashSet<String>() { keyRecordID }, adaptor, dataLines, "Customer Account Enquiry", requestMethodParameters, dataSourceSessionID, builtURIQuery, builtTableQuery, builtBodyQuery, builtHeadersQuery, dataLines.sourceResult);
+                    ESDocument returnResult = requestRecordData<ESDRecordCustomerAccountEnquiryInvoiceLine>(addCustomerAccountEnquiryInvoiceLineRecordToList, invoiceLines, new HashSet<String>() { keyRecordID }, adaptor, dataLines, "Customer Account Enquiry", requestMethodParameters, dataSourceSessionID, builtURIQuery, builtTableQuery, builtBodyQuery, builtHeadersQuery, sourceResult);
 
                     if (returnResult.resultStatus == 1)
                     {
@@ -208,7 +208,7 @@ namespace AdaptorGeneric1
                         return customerAccountEnquiry;
                     }
                     orderSales.Add(orderSale);
-                    ESDocument returnResult = requestRecordData<ESDRecordCustomerAccountEnquiryOrderSaleLine>(addCustomerAccountEnquiryOrderSaleLineRecordToList, orderSaleLines, new HashSet<String>() { keyRecordID }, adaptor, dataLines, "Customer Account Enquiry", requestMethodParameters, dataSourceSessionID, builtURIQuery, builtTableQuery, builtBodyQuery, builtHeadersQuery, dataLines.sourceResult);
+                    ESDocument returnResult = requestRecordData<ESDRecordCustomerAccountEnquiryOrderSaleLine>(addCustomerAccountEnquiryOrderSaleLineRecordToList, orderSaleLines, new HashSet<String>() { keyRecordID }, adaptor, dataLines, "Customer Account Enquiry", requestMethodParameters, dataSourceSessionID, builtURIQuery, builtTableQuery, builtBodyQuery, builtHeadersQuery, sourceResult);
 
                     if (returnResult.resultStatus == 1)
                     {
@@ -253,7 +253,7 @@ namespace AdaptorGeneric1
                         return customerAccountEnquiry;
                     }
                     backOrders.Add(backOrder);
-                    ESDocument returnResult = requestRecordData<ESDRecordCustomerAccountEnquiryBackOrderLine>(addCustomerAccountEnquiryBackOrderLineRecordToList, backOrderLines, new HashSet<String>() { keyRecordID }, adaptor, dataLines, "Customer Account Enquiry", requestMethodParameters, dataSourceSessionID, builtURIQuery, builtTableQuery, builtBodyQuery, builtHeadersQuery, dataLines.sourceResult);
+                    ESDocument returnResult = requestRecordData<ESDRecordCustomerAccountEnquiryBackOrderLine>(addCustomerAccountEnquiryBackOrderLineRecordToList, backOrderLines, new HashSet<String>() { keyRecordID }, adaptor, dataLines, "Customer Account Enquiry", requestMethodParameters, dataSourceSessionID, builtURIQuery, builtTableQuery, builtBodyQuery, builtHeadersQuery, sourceResult);
 
                     if (returnResult.resultStatus == 1)
                     {
@@ -298,7 +298,7 @@ namespace AdaptorGeneric1
                         return customerAccountEnquiry;
                     }
                     credits.Add(credit);
-                    ESDocument returnResult = requestRecordData<ESDRecordCustomerAccountEnquiryCreditLine>(addCustomerAccountEnquiryCreditLineRecordToList, creditLines, new HashSet<String>() { keyRecordID }, adaptor, dataLines, "Customer Account Enquiry", requestMethodParameters, dataSourceSessionID, builtURIQuery, builtTableQuery, builtBodyQuery, builtHeadersQuery, dataLines.sourceResult);
+                    ESDocument returnResult = requestRecordData<ESDRecordCustomerAccountEnquiryCreditLine>(addCustomerAccountEnquiryCreditLineRecordToList, creditLines, new HashSet<String>() { keyRecordID }, adaptor, dataLines, "Customer Account Enquiry", requestMethodParameters, dataSourceSessionID, builtURIQuery, builtTableQuery, builtBodyQuery, builtHeadersQuery, sourceResult);
 
                     if (returnResult.resultStatus == 1)
                     {
@@ -343,7 +343,7 @@ namespace AdaptorGeneric1
                         return customerAccountEnquiry;
                     }
                     payments.Add(payment);
-                    ESDocument returnResult = requestRecordData<ESDRecordCustomerAccountEnquiryPaymentLine>(addCustomerAccountEnquiryPaymentLineRecordToList, paymentLines, new HashSet<String>() { keyRecordID }, adaptor, dataLines, "Customer Account Enquiry", requestMethodParameters, dataSourceSessionID, builtURIQuery, builtTableQuery, builtBodyQuery, builtHeadersQuery, dataLines.sourceResult);
+                    ESDocument returnResult = requestRecordData<ESDRecordCustomerAccountEnquiryPaymentLine>(addCustomerAccountEnquiryPaymentLineRecordToList, paymentLines, new HashSet<String>() { keyRecordID }, adaptor, dataLines, "Customer Account Enquiry", requestMethodParameters, dataSourceSessionID, builtURIQuery, builtTableQuery, builtBodyQuery, builtHeadersQuery, sourceResult);
 
                     if (returnResult.resultStatus == 1)
                     {
@@ -388,7 +388,7 @@ namespace AdaptorGeneric1
                         return customerAccountEnquiry;
                     }
                     quotes.Add(quote);
-                    ESDocument returnResult = requestRecordData<ESDRecordCustomerAccountEnquiryQuoteLine>(addCustomerAccountEnquiryQuoteLineRecordToList, quoteLines, new HashSet<String>() { keyRecordID }, adaptor, dataLines, "Customer Account Enquiry", requestMethodParameters, dataSourceSessionID, builtURIQuery, builtTableQuery, builtBodyQuery, builtHeadersQuery, dataLines.sourceResult);
+                    ESDocument returnResult = requestRecordData<ESDRecordCustomerAccountEnquiryQuoteLine>(addCustomerAccountEnquiryQuoteLineRecordToList, quoteLines, new HashSet<String>() { keyRecordID }, adaptor, dataLines, "Customer Account Enquiry", requestMethodParameters, dataSourceSessionID, builtURIQuery, builtTableQuery, builtBodyQuery, builtHeadersQuery, sourceResult);
 
                     if (returnResult.resultStatus == 1)
                     {
