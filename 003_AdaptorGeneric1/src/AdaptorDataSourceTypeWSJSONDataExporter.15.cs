@@ -684,7 +684,7 @@ namespace AdaptorGeneric1
 							}
 							else if ( searchType.ToLower () == "paymentid" && dataExport.exportFieldMap.ContainsKey ( "referenceNumber" ) && dataExport.exportFieldMap.ContainsKey ( "referenceType" ) )
 							{
-								filterRecordsByReferenceNumber = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
+								requestFilterValues [ "filterRecordsByReferenceNumber" ] = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
 
 								wherePaymentClause = wherePaymentClause + dataSource.dataSourceURLAndOperator + dataExport.getDataMappingSourceField ( "referenceNumber" ) + dataSource.dataSourceURLLikeOperator + dataSource.dataSourceURLValueEncloser + dataSource.dataSourceURLWildcardOperator + ( !String.IsNullOrWhiteSpace ( searchString ) ? searchString.Replace ( dataSource.dataSourceURLValueEncloser , dataSource.dataSourceURLValueEscaper ) : "" ) + dataSource.dataSourceURLWildcardOperator + dataSource.dataSourceURLValueEncloser + dataSource.dataSourceURLAndOperator + dataExport.getDataMappingSourceField ( "referenceType" ) + dataSource.dataSourceURLEqualOperator + dataSource.dataSourceURLValueEncloser + ESDocumentCustomerAccountEnquiry.RECORD_LINE_TYPE_INVOICE + dataSource.dataSourceURLValueEncloser;
 							}
@@ -834,7 +834,7 @@ namespace AdaptorGeneric1
 						}
 						else if ( !String.IsNullOrWhiteSpace ( searchString ) && dataExport.exportFieldMap.ContainsKey ( "creditNumber" ) )
 						{
-							filterRecordsByOrderNumber = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
+							requestFilterValues [ "filterRecordsByOrderNumber" ] = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
 
 							whereCreditClause = whereCreditClause + dataSource.dataSourceURLAndOperator + dataExport.getDataMappingSourceField ( "creditNumber" ) + dataSource.dataSourceURLLikeOperator + dataSource.dataSourceURLValueEncloser + dataSource.dataSourceURLWildcardOperator + ( searchString ).Replace ( dataSource.dataSourceURLValueEncloser , dataSource.dataSourceURLValueEscaper ) + dataSource.dataSourceURLWildcardOperator + dataSource.dataSourceURLValueEncloser;
 						}
@@ -940,7 +940,7 @@ namespace AdaptorGeneric1
 
 						if ( !String.IsNullOrWhiteSpace ( keyRecordIDs ) && dataExport.exportFieldMap.ContainsKey ( "keyQuoteID" ) )
 						{
-							filterRecordsByKeyRecordID = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
+							requestFilterValues [ "filterRecordsByKeyRecordID" ] = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
 
 							List<string> quoteKeyRecordIDs = new List<string> ();
 
@@ -957,32 +957,34 @@ namespace AdaptorGeneric1
 							{
 								whereQuoteClause = whereQuoteClause + dataSource.dataSourceURLAndOperator + dataExport.getDataMappingSourceField ( "keyQuoteID" ) + dataSource.dataSourceURLInListOperator + string.Join ( dataSource.dataSourceURLSeparatorListOperator , quoteKeyRecordIDs ) + dataSource.dataSourceURLClosingListOperator;
 							}
+
+							requestFilterValues [ "allowedKeyRecordIDs" ] = JArray.FromObject ( allowedKeyRecords );
 						}
 						if ( !String.IsNullOrWhiteSpace ( searchType ) )
 						{
 							if ( searchType.ToLower () == "referencerecordid" && dataExport.exportFieldMap.ContainsKey ( "invoiceID" ) )
 							{
-								filterRecordsByInvoiceID = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
+								requestFilterValues [ "filterRecordsByInvoiceID" ] = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
 
 								whereQuoteClause = whereQuoteClause + dataSource.dataSourceURLAndOperator + dataExport.getDataMappingSourceField ( "invoiceID" ) + dataSource.dataSourceURLLikeOperator + dataSource.dataSourceURLValueEncloser + dataSource.dataSourceURLWildcardOperator + ( !String.IsNullOrWhiteSpace ( searchString ) ? searchString.Replace ( dataSource.dataSourceURLValueEncloser , dataSource.dataSourceURLValueEscaper ) : "" ) + dataSource.dataSourceURLWildcardOperator + dataSource.dataSourceURLValueEncloser;
 							}
 							else if ( searchType.ToLower () == "invoiceid" && dataExport.exportFieldMap.ContainsKey ( "referenceNumber" ) && dataExport.exportFieldMap.ContainsKey ( "referenceType" ) )
 							{
-								filterRecordsByReferenceNumber = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
+								requestFilterValues [ "filterRecordsByReferenceNumber" ] = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
 
 								whereQuoteClause = whereQuoteClause + dataSource.dataSourceURLAndOperator + dataExport.getDataMappingSourceField ( "referenceNumber" ) + dataSource.dataSourceURLLikeOperator + dataSource.dataSourceURLValueEncloser + dataSource.dataSourceURLWildcardOperator + ( !String.IsNullOrWhiteSpace ( searchString ) ? searchString.Replace ( dataSource.dataSourceURLValueEncloser , dataSource.dataSourceURLValueEscaper ) : "" ) + dataSource.dataSourceURLWildcardOperator + dataSource.dataSourceURLValueEncloser + dataSource.dataSourceURLAndOperator + dataExport.getDataMappingSourceField ( "referenceType" ) + dataSource.dataSourceURLEqualOperator + dataSource.dataSourceURLValueEncloser + ESDocumentCustomerAccountEnquiry.RECORD_LINE_TYPE_INVOICE + dataSource.dataSourceURLValueEncloser;
 							}
 						}
 						else if ( !String.IsNullOrWhiteSpace ( searchString ) && dataExport.exportFieldMap.ContainsKey ( "orderNumber" ) )
 						{
-							filterRecordsByOrderNumber = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
+							requestFilterValues [ "filterRecordsByOrderNumber" ] = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
 
 							whereQuoteClause = whereQuoteClause + dataSource.dataSourceURLAndOperator + dataExport.getDataMappingSourceField ( "orderNumber" ) + dataSource.dataSourceURLLikeOperator + dataSource.dataSourceURLValueEncloser + dataSource.dataSourceURLWildcardOperator + ( searchString ).Replace ( dataSource.dataSourceURLValueEncloser , dataSource.dataSourceURLValueEscaper ) + dataSource.dataSourceURLWildcardOperator + dataSource.dataSourceURLValueEncloser;
 						}
 
 						if ( !String.IsNullOrWhiteSpace ( outstandingRecords ) && outstandingRecords.ToUpper () == "TRUE" && !String.IsNullOrWhiteSpace ( outstandingRecords ) && dataExport.exportFieldMap.ContainsKey ( "balance" ) )
 						{
-							filterRecordsByBalance = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
+							requestFilterValues [ "filterRecordsByBalance" ] = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
 
 							whereQuoteClause = whereQuoteClause + dataSource.dataSourceURLAndOperator + dataExport.getDataMappingSourceField ( "balance" ) + dataSource.dataSourceURLGreaterThanOperator + "0 ";
 						}
@@ -995,7 +997,7 @@ namespace AdaptorGeneric1
 							whereClause = setRecordDateClause ( beginDate , endDate , dataExport.getDataMappingSourceField ( "orderDate" ) , dataSource.dataSourceURLAndOperator , dataSource.dataSourceURLLessThanEqualOperator , dataSource.dataSourceURLGreaterThanEqualOperator ) + " ";
 							whereClauseDateStringMatching = setRecordDateStringClause ( beginDate , endDate , dataExport.getDataMappingSourceField ( "orderDate" ) , dataSource.dataSourceURLDateFormat , dataSource.dataSourceURLAndOperator , dataSource.dataSourceURLLessThanEqualOperator , dataSource.dataSourceURLGreaterThanEqualOperator ) + " ";
 
-							filterRecordsByDate = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
+							requestFilterValues [ "filterRecordsByDate" ] = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
 						}
 
 						string limitClause = "";
