@@ -490,6 +490,8 @@ namespace AdaptorGeneric1
                                 //// Raw values placed within the SQL statement have their quotes escaped as SQL string literals
                                 string keyCustomerAccountIDRawValue = (i == 1 && keyCustomerAccountID != null) ? keyCustomerAccountID.Replace("'", "''") : keyCustomerAccountID;
                                 string reportIDRawValue = (i == 1 && reportID != null) ? reportID.Replace("'", "''") : reportID;
+                                //// Only mapped field names are placed within the SQL statement as the order by field
+                                string orderByFieldValue = (i == 1 && !string.IsNullOrEmpty(orderByField) && !dataExport.exportFieldMap.ContainsKey(orderByField)) ? "" : orderByField;
                                 tagReplacementURI = tagReplacementURI.Replace("{keyCustomerAccountID}", HttpUtility.UrlEncode(keyCustomerAccountID))
                                 .Replace("{keyCustomerAccountIDRaw}", keyCustomerAccountIDRawValue)
 
@@ -498,7 +500,7 @@ namespace AdaptorGeneric1
                                 .Replace("{reportID}", HttpUtility.UrlEncode(reportID))
                                 .Replace("{reportIDRaw}", reportIDRawValue)
                 
-                                .Replace("{orderByField}", orderByField)
+                                .Replace("{orderByField}", orderByFieldValue)
                                 .Replace("{numberOfRecords}", numberOfRecords + "")
                                 .Replace("{orderByClause}", orderByClause);
 
