@@ -397,7 +397,7 @@ namespace AdaptorGeneric1
 
 			if (exportMapping != null && exportMapping.builtDataQuery.Length > 0) {
 				try {
-					ESDocument esdWSResult = requestRecordData<ESDRecordContact>(addCustomerAccountContactRecordToList, recordList, null, adaptor, dataExport, "Supplier Account Contacts", jsonRequestParams, dataSourceSessionID);
+					ESDocument esdWSResult = requestRecordData<ESDRecordContact>(addSupplierAccountContactRecordToList, recordList, null, adaptor, dataExport, "Supplier Account Contacts", jsonRequestParams, dataSourceSessionID);
 					if (esdWSResult.resultStatus == WebResultConstants.RESULT_SUCCESS) {
 						configs.Add("dataFields", generateColumnList(exportMapping.exportFieldMap));
 						exportCompleted = true;
