@@ -532,12 +532,12 @@ namespace AdaptorGeneric1
                     // This checks the status of the last request made. That is a detail or child
                     // request of the last order reached, or the order list request when every
                     // order was skipped before its details were requested.
-                    if (orderListResult.resultStatus == 1)
+                    if (noError && orderListResult.resultStatus == 1)
                     {
                         configInfo.Add("dataFields", generateColumnList(orderSaleExport.exportFieldMap));
                         dataFound = true;
                     }
-                    else
+                    else if (orderListResult.resultStatus != 1)
                     {
                         // The failed request's status and message are copied so that the caller
                         // sees the actual error.
