@@ -917,7 +917,7 @@ namespace AdaptorGeneric1
                         // unchanged.
                         if (UtilsDataParserTextFile.tryParseTextFileToJSON(
                                 "",
-                                requestContentEscaped.Replace("\n", "\r\n"),
+                                Regex.Replace(requestContentEscaped, "(?<!\r)\n", "\r\n"),
                                 false,
                                 UtilsDataParserTextFile.replaceControlChars(dataSource.dataRowDelimiter),
                                 UtilsDataParserTextFile.replaceControlChars(dataSource.dataFieldDelimiter),
