@@ -52,7 +52,7 @@ namespace AdaptorGeneric1
                     string evaluatedFilePath = filePath.Replace(DATA_FILES_INCOMPLETE_FILE_PARAM_NAME_IGNORE, "");
                     try
                     {
-                        evaluatedFilePath = UtilsDataParserWebServiceJSON.evaluateJSONExpression("file:///" + filePath.Replace("\\", "/"), requestParams, 0, 0, 1);
+                        evaluatedFilePath = UtilsDataParserWebServiceJSON.evaluateJSONExpression("file:///" + evaluatedFilePath.Replace("\\", "/"), requestParams, 0, 0, 1);
 
                         Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 10, "File Path:" + "\n\n" +  evaluatedFilePath);
 
