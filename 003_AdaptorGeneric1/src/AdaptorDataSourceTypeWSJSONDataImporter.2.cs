@@ -453,9 +453,9 @@ namespace AdaptorGeneric1
                             line = line.Replace("{productDeliveries}", jsonImportedProductDelivery);
                             line = line.Replace("{attributes}", jsonLineAttributeProfileValues);
 
-                            // The separator depends on the line's position in the order (i), not
-                            // on how many lines have been rendered so far.
-                            lineOut = lineOut + (i > 0 ? jsonSeparator : "") + UtilsDataParserWebServiceJSON.evaluateJSONExpression(line.Replace(DATA_SOURCE_SESSION_HOOK_NAME, dataSourceSessionID), jTokenRequestParams, i, 0, 1);
+                            // The separator depends on whether any line has been rendered so far,
+                            // not on the line's position in the order (i).
+                            lineOut = lineOut + (lineOut.Length > 0 ? jsonSeparator : "") + UtilsDataParserWebServiceJSON.evaluateJSONExpression(line.Replace(DATA_SOURCE_SESSION_HOOK_NAME, dataSourceSessionID), jTokenRequestParams, i, 0, 1);
 
                             //clear out old values
                             dataMappingImportFields.Clear();
@@ -562,7 +562,7 @@ namespace AdaptorGeneric1
                                 line = line.Replace("{" + dataMappingImportField.sourceFieldName + "}", dataMappingImportField.destinationFieldValue.ToString());
                             }
 
-                            lineOut = lineOut + (i > 0 ? jsonSeparator : "") + UtilsDataParserWebServiceJSON.evaluateJSONExpression(line.Replace(DATA_SOURCE_SESSION_HOOK_NAME, dataSourceSessionID), jTokenRequestParams, i, 0, 1);
+                            lineOut = lineOut + (lineOut.Length > 0 ? jsonSeparator : "") + UtilsDataParserWebServiceJSON.evaluateJSONExpression(line.Replace(DATA_SOURCE_SESSION_HOOK_NAME, dataSourceSessionID), jTokenRequestParams, i, 0, 1);
 
                             //clear out old values
                             dataMappingImportFields.Clear();
@@ -1015,6 +1015,7 @@ namespace AdaptorGeneric1
                             // error as the document's result.
                             esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                             esDocument.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", ConnectorLibrary.WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_REQUEST_FAIL, "An error occurred while trying to write data to file. Error: " + e.Message + " File Path: " + urlFormatted, DATA_SOURCE_INTERNAL_NAME);
+                            dataImportSkipped = false;
                             break;
                         }
                     }
