@@ -317,7 +317,7 @@ namespace AdaptorGeneric1
                 Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 108, "Generated XML Data: \n\n" + customerAccountPaymentRequestContent, DATA_SOURCE_INTERNAL_NAME);
               }
 
-              string uriRequest = adaptorDataSourceWSJSON.dataSourceHTTPProtocol + adaptorDataSourceWSJSON.dataSourceAddress + customerAccountPaymentImport.sourceURILocation.Replace(DATA_SOURCE_SESSION_HOOK_NAME, dataSourceSessionID);
+              string uriRequest = adaptorDataSourceWSJSON.dataSourceHTTPProtocol + adaptorDataSourceWSJSON.dataSourceAddress + uriStringLocation.Replace(DATA_SOURCE_SESSION_HOOK_NAME, dataSourceSessionID);
 
               // A local file target writes the body to disk instead of calling the service, with
               // {#} replaced by the payment's internalID.
