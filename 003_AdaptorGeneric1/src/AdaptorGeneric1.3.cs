@@ -539,10 +539,9 @@ namespace AdaptorGeneric1
                             int returnCode = 3;
 
                             AdaptorDataSourceTypeESDocument<ESDocumentFlag> datasource = new AdaptorDataSourceTypeESDocument<ESDocumentFlag>(document);
-                            // Here the HTTP request is made with the flag mapping, while the
-                            // switch above chose this case by the flagged product mapping's data
-                            // source type.
-                            document = datasource.requestESDocumentOverHTTP(this, adaptorDataMappingFlag, "Flag", out message, out returnCode);
+                            // Here the HTTP request is made with the flagged product mapping,
+                            // whose data source type the switch above chose this case by.
+                            document = datasource.requestESDocumentOverHTTP(this, adaptorDataMappingFlaggedProduct, "Flag", out message, out returnCode);
                             document.message = message;
                             document.version = 1.5M;
                             document.totalDataRecords = document.dataRecords != null ? document.dataRecords.Length : 0;
