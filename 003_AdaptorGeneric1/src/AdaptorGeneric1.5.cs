@@ -210,7 +210,7 @@ namespace AdaptorGeneric1
                     adaptorDataMapping = adaptorDataMappingList["customeraccountrecordinvoice"];
                 }
             }
-            else if (recordType == ESDocumentCustomerAccountEnquiry.RECORD_LINE_TYPE_ORDER_SALE)
+            else if (recordType == ESDocumentCustomerAccountEnquiry.RECORD_TYPE_ORDER_SALE)
             {
                 if (adaptorDataMappingList.ContainsKey("customeraccountrecordordersale"))
                 {
@@ -426,8 +426,9 @@ namespace AdaptorGeneric1
                             break;
                         case 5:
                             hasDataSources = true;
-                            // This source opens a second session on top of the one opened at the
-                            // start of the method.
+                            // This source closes the session opened at the start of the method
+                            // and opens its own.
+                            destroyDataSourceSession(dataSourceSessionID);
                             if (createDataSourceSession(out dataSourceSessionID).resultStatus != WebResultConstants.RESULT_SUCCESS)
                                 return outputDocument;
                             outputDocument = AdaptorDataSourceTypeWSJSONDataExporter.getCustomerAccountEnquiryLineReport(this, adaptorDataMapping, keyCustomerAccountID, recordType, reportID, orderByField, orderByDirection, pageNumber, numberOfRecords, dataSourceSessionID);
