@@ -767,11 +767,11 @@ namespace AdaptorGeneric1
                         foreach (EcommerceStandardsDocuments.ESDRecordMakerModelMapping record in document.dataRecords)
                         {
                             // Builds the five-part lookup key in the same upper-case form the
-                            // attribute dictionary is keyed by. Null product, download and labour
-                            // IDs become an empty string so records without them still match. For
+                            // attribute dictionary is keyed by. Null category, product, download and
+                            // labour IDs become an empty string so records without them still match. For
                             // example, a record with maker model "ab1", category "c2" and no
                             // product, download or labour ID looks up ("AB1", "C2", "", "", "").
-                            Tuple<string, string, string, string, string> compositeKey = new Tuple<string, string, string, string, string>(record.keyMakerModelID.ToUpper(), record.keyCategoryID.ToUpper(), (record.keyProductID != null ? record.keyProductID.ToUpper() : ""), (record.keyDownloadID != null ? record.keyDownloadID.ToUpper() : ""), (record.keyLabourID != null ? record.keyLabourID.ToUpper() : ""));
+                            Tuple<string, string, string, string, string> compositeKey = new Tuple<string, string, string, string, string>(record.keyMakerModelID.ToUpper(), (record.keyCategoryID != null ? record.keyCategoryID.ToUpper() : ""), (record.keyProductID != null ? record.keyProductID.ToUpper() : ""), (record.keyDownloadID != null ? record.keyDownloadID.ToUpper() : ""), (record.keyLabourID != null ? record.keyLabourID.ToUpper() : ""));
                             if (attributeRecords.TryGetValue(compositeKey, out List<ESDRecordAttributeValue> attributes))
                             {
                                 record.attributes = attributes;
