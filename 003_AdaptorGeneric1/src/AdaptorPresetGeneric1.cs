@@ -294,12 +294,13 @@ namespace AdaptorGeneric1
                             // written in full or not at all.
                             if (dbResult.result)
                             {
-                                // Starts at -1 and is incremented only for recognised data source
-                                // types. The first accepted source therefore reads
-                                // "dataSources[0]".
+                                // Starts at -1 and is incremented for every data source, so it
+                                // always matches the element's position in the JSON array.
                                 int tokenIndex = -1;
                                 foreach (AdaptorDataSource dataSource in adaptorPresetFull.dataSources)
                                 {
+                                    tokenIndex++;
+
                                     switch (dataSource.dataSourceTypeID)
                                     {
                                         case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
@@ -312,16 +313,15 @@ namespace AdaptorGeneric1
 
                                         default:
                                             // Unrecognised data source types are skipped entirely.
-                                            // They get no row, no token index and no entry in
+                                            // They get no row and no entry in
                                             // addedDataSources, and mappings that point at them
                                             // are skipped later.
                                             continue;
                                     }
 
-                                    tokenIndex++;
-
                                     sqliteCmd.CommandText = "INSERT INTO adaptor_data_source (DataSourceName, DataSourceType_id, ConnectorAdaptor_id) VALUES (?, ?, ?)";
                                     sqliteCmd.Prepare();
+                                    sqliteCmd.Parameters.Clear();
 
                                     // The label in the preset may contain hooks, so it is
                                     // substituted like the other text values. The type id and
@@ -341,6 +341,7 @@ namespace AdaptorGeneric1
                                         // transaction. No other statement may run between the two.
                                         sqliteCmd.CommandText = "SELECT last_insert_rowid()";
                                         int dataSourceID = Convert.ToInt32(sqliteCmd.ExecuteScalar());
+                                        sqliteCmd.Parameters.Clear();
 
                                         // Insert the data source depending on its type
 
@@ -528,6 +529,7 @@ namespace AdaptorGeneric1
                                     // written. All others are left as they are in the database.
                                     if (addedDataSources.ContainsKey(dataMapping.adaptorDataSourceID))
                                     {
+                                        sqliteCmd.Parameters.Clear();
                                         // Every text column of the mapping passes through hook
                                         // substitution before it is written.
                                         sqliteCmd.Parameters.AddWithValue("@param1", AdaptorPresetDataHook.susbstituteDataHookInText(dataMapping.sourceTable, adaptorPresetFull.dataHooks, regExpDataHook));
@@ -585,6 +587,7 @@ namespace AdaptorGeneric1
                                         // count is not checked.
                                         foreach (AdaptorDataMappingField dataMappingField in dataMapping.dataMappingFields)
                                         {
+                                            sqliteCmd.Parameters.Clear();
                                             // The flags, data type and size are written without
                                             // hook substitution. Only the custom source field text
                                             // may contain hooks.
@@ -631,9 +634,10 @@ namespace AdaptorGeneric1
 
                     catch (Exception exc)
                     {
-                        // The message is replaced, but the result flag is not changed here.
+                        // The message is replaced and the result flag is cleared here.
                         sqliteTransaction.Rollback();
                         dbResult.message = "Unable to add the preset to the Connector's database. Error: " + exc.Message;
+                        dbResult.result = false;
                     }
 
                     finally
@@ -645,6 +649,7 @@ namespace AdaptorGeneric1
                 catch (Exception exc)
                 {
                     dbResult.message = "Unable to add the preset to the Connector's database due to a connection issue. Error: " + exc.Message;
+                    dbResult.result = false;
                 }
             }
 
