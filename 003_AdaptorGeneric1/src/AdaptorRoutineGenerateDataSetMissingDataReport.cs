@@ -94,9 +94,9 @@ namespace AdaptorGeneric1
                 // example, active only gives IsActive IN('','Y'), and both flags give
                 // IN('','Y','N').
                 filterCondition = "IsActive IN(''" + (includeActiveRecords ? ",'Y'" : "") + (includeInActiveRecords ? ",'N'" : "") + ")";
-                // The two filter groups are joined with OR, so a record that passes either group
-                // is included.
-                filterConditionSeparator = " OR";
+                // The two filter groups are joined with AND, so a record must pass both groups
+                // to be included.
+                filterConditionSeparator = " AND";
             }
 
             if (includeUpdatedRecords || includeNotUpdatedRecords)

@@ -101,7 +101,7 @@ namespace ConnectorTests
         {
             string dataSet = Path.Combine(Folder, "dataset.db");
             sqlite(dataSet, "CREATE TABLE product (dataSetProductID INTEGER PRIMARY KEY, keyProductID TEXT, productCode TEXT, name TEXT, description1 TEXT, barcode TEXT, IsActive TEXT, IsUpdated TEXT);" +
-                "INSERT INTO product (keyProductID, productCode, name, description1, barcode, IsActive, IsUpdated) VALUES ('P1', 'C1', 'Widget', 'A widget', '111', 'Y', 'N'), ('P2', 'C2', 'Gadget', '', '222', 'Y', 'N'), ('P3', 'C3', 'Gizmo', 'Text', '', 'Y', 'N');");
+                "INSERT INTO product (keyProductID, productCode, name, description1, barcode, IsActive, IsUpdated) VALUES ('P1', 'C1', 'Widget', 'A widget', '111', 'Y', 'N'), ('P2', 'C2', 'Gadget', '', '222', 'Y', 'N'), ('P3', 'C3', 'Gizmo', 'Text', '', 'Y', 'N'), ('P4', 'C4', 'Retired', '', '', 'N', 'N');");
             SmtpSink mail = new SmtpSink();
             int adaptorID = addAdaptor("gen1report", false, ("EmailSMTP", "127.0.0.1"), ("EmailSMTPPort", mail.port.ToString()));
             int routineID = createRoutine(adaptorID, 8);
