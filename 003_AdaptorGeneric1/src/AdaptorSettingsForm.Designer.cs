@@ -259,6 +259,7 @@ namespace AdaptorGeneric1
 				if( editingControl != null )
 				{
 					editingControl.DropDownStyle = ComboBoxStyle.DropDown;
+					editingControl.SelectedIndexChanged -= new EventHandler( dgvAdaptorRoutineFields_SelectedIndexChanged );
 					editingControl.SelectedIndexChanged += new EventHandler( dgvAdaptorRoutineFields_SelectedIndexChanged );
 				}
 			}
