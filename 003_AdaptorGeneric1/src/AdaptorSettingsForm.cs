@@ -632,7 +632,7 @@ namespace AdaptorGeneric1
 
         private void btnAdaptorPresetLoad_Click(object sender, EventArgs e)
         {
-            if (MessageBox.Show("Do you wish to load in the adaptor preset?\n\nThe preset may irreversibly change existing configurations of data imports, data exports, and properties for this adaptor.", "Load Adaptor Preset?", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button3) == DialogResult.Yes)
+            if (cmbAdaptorPresets.SelectedValue != null && MessageBox.Show("Do you wish to load in the adaptor preset?\n\nThe preset may irreversibly change existing configurations of data imports, data exports, and properties for this adaptor.", "Load Adaptor Preset?", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button3) == DialogResult.Yes)
             {
                 AdaptorPreset adaptorPreset;
                 dbResult dbRes = AdaptorPreset.getAdaptorPresetFromFile(databaseFile,
