@@ -495,10 +495,10 @@ namespace AdaptorEllanor29
                             //Check to see if it is editable
                             if (!isEditable)
                             {
-                                // Only column 3 of a non-editable property is shaded and locked;
+                                // Only column 2 (the value) of a non-editable property is shaded and locked;
                                 // the other cells keep their settings.
-                                dgvAdaptorRoutineProperties[3, i].Style.BackColor = Color.MistyRose;
-                                dgvAdaptorRoutineProperties[3, i].ReadOnly = true;
+                                dgvAdaptorRoutineProperties[2, i].Style.BackColor = Color.MistyRose;
+                                dgvAdaptorRoutineProperties[2, i].ReadOnly = true;
                             }
                         }
                     }
