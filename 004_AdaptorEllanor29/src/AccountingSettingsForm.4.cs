@@ -142,7 +142,7 @@ namespace AdaptorEllanor29
 				}
 				else
 				{
-					if (dgvAdaptorRoutineFields.Rows[e.RowIndex].Cells[1].Value == (object)"Yes")
+					if ("Yes".Equals(dgvAdaptorRoutineFields.Rows[e.RowIndex].Cells[1].Value))
 					{
 						active = "Y";
 					}
