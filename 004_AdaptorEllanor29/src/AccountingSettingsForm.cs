@@ -572,13 +572,13 @@ namespace AdaptorEllanor29
 					MessageBox.Show("An error has occurred whilst trying to load in the connector credentials. \nTechnical details: The connector credentials could not be found most likely due to a installation or upgrade issue.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 					// The form is closed here and below when the properties cannot be read, so
 					// nothing else on it is loaded.
-					this.Close();
+					if(this.IsHandleCreated) this.Close(); else this.Load += delegate { this.Close(); };
 				}
 			}
 			else
 			{
 				MessageBox.Show("An error has occurred whilst trying to load in the connector credentials. \nTechnical details: " + result.message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-				this.Close();
+				if(this.IsHandleCreated) this.Close(); else this.Load += delegate { this.Close(); };
 			}
 		}
 			
