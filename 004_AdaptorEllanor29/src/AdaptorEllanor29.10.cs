@@ -535,14 +535,18 @@ namespace AdaptorEllanor29
                             else if (recordType == ESDocumentCustomerAccountEnquiry.RECORD_LINE_TYPE_ORDER_SALE && custAcctEnqOrderSaleLineRecords != null)
                             {
                                 DateTime orderDate = Convert.ToDateTime(reader1["DIH_DATE"]);
-                                if (!(beginDateFilter > DateTime.MinValue && endDateFilter > DateTime.MinValue && orderDate > beginDateFilter && orderDate < endDateFilter) &&
-                                    !(orderDate > endDateFilter && orderDate < beginDateFilter))
+                                if (beginDateFilter > DateTime.MinValue && endDateFilter > DateTime.MinValue)
                                 {
-                                    if (!(beginDateFilter > DateTime.MinValue && orderDate > beginDateFilter) &&
-                                        !(endDateFilter > DateTime.MinValue && orderDate < endDateFilter))
+                                    if (!(orderDate > beginDateFilter && orderDate < endDateFilter) &&
+                                        !(orderDate > endDateFilter && orderDate < beginDateFilter))
                                     {
                                         continue;
                                     }
+                                }
+                                else if (!(beginDateFilter > DateTime.MinValue && orderDate > beginDateFilter) &&
+                                    !(endDateFilter > DateTime.MinValue && orderDate < endDateFilter))
+                                {
+                                    continue;
                                 }
 
                                 custAcctEnqOrderSaleLineRecord = new ESDRecordCustomerAccountEnquiryOrderSale();

@@ -212,11 +212,14 @@ namespace ConnectorTests
         {
             JObject invoice = (JObject)get("getCustomerAccountRecord?adaptorKey=" + Key + "&adaptorPassword=&keyCustomerAccountID=C100&recordType=INVOICE&keyRecordID=5001")["invoiceRecords"].Single();
             JArray invoices = (JArray)get("getCustomerAccountEnquiry?adaptorKey=" + Key + "&adaptorPassword=&keyCustomerAccountID=C100&recordType=INVOICE&beginDate=0&endDate=0&pageNumber=1&numberOfRecords=10&outstandingRecords=N&searchString=&keyRecordIDs=&searchType=")["invoiceRecords"];
+            // March 2024 holds order 6001 only
+            JArray orders = (JArray)get("getCustomerAccountEnquiry?adaptorKey=" + Key + "&adaptorPassword=&keyCustomerAccountID=C100&recordType=ORDER_SALE&beginDate=1709251200000&endDate=1711843200000&pageNumber=1&numberOfRecords=10&outstandingRecords=N&searchString=&keyRecordIDs=&searchType=")["orderSaleRecords"];
 
             Assert.Equal("SO-9", (string)invoice["customerReference"]);
             Assert.Equal(29.6m, (decimal)invoice["balance"]);
             Assert.Equal("P1:2:36", string.Join(",", invoice["lines"].Select(l => l["lineItemCode"] + ":" + (decimal)l["quantityOrdered"] + ":" + (decimal)l["totalPriceExTax"])));
             Assert.Equal(new[] { "5001", "5003" }, invoices.Select(i => (string)i["keyInvoiceID"]).OrderBy(i => i));
+            Assert.Equal(new[] { "6001" }, orders.Select(o => (string)o["keyOrderSaleID"]));
         }
 
         [Fact]
