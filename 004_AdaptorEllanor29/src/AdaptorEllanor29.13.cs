@@ -56,12 +56,16 @@ namespace AdaptorEllanor29
                         xmlDocument.Load(rawDocumentBody);
                         orderSaleRecord = OrderHandler.parsexCBL3Order(xmlDocument, userAccountID, out ESDRecordCustomerAccountAddress orderAddress);
 
-                        // A null record from the parser leaves webOrder empty. The whole save
-                        // block below is then skipped, and the method still reaches "success".
+                        // A null record from the parser means no order could be read, so the
+                        // document is reported as unparsable.
                         if(orderSaleRecord != null)
                         {
                             webOrder.esdOrderSaleRecord = orderSaleRecord;
                             webOrder.connectorAdaptorID = this.connectorAdaptorID;
+                        }
+                        else
+                        {
+                            throw new InvalidDataException("No order could be read from the xCBL document.");
                         }
 
                         MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Web order has been created for the xCBL XML file.", "Document Type: " + documentType + " Adaptor: " + this.connectorKey + " " + webOrder.connectorAdaptorID, MessageLogEvent.DEBUG);
