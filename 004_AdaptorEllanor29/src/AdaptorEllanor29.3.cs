@@ -101,6 +101,7 @@ namespace AdaptorEllanor29
                                     }
                                 }
                             }
+                            dbWarehouseResultSet.Close();
 
                         }
 
@@ -596,6 +597,7 @@ namespace AdaptorEllanor29
                             // Clearing the flag keeps the error message and status set above from
                             // being replaced by a success result.
                             dataObjectPass = false;
+                            break;
                         }
 
                     }
