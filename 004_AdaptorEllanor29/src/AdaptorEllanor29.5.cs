@@ -639,6 +639,13 @@ namespace AdaptorEllanor29
                                                 //Obtain current price break
                                                 decimal currentBreakPrice = Convert.ToDecimal(adoRecordSet[exporter.getDataMappingFieldAlias(ELLANOR_PRICE_LEVEL_PREFIX + (microstarPriceLevelSuffix < 8 ? "0" + microstarPriceLevelSuffix : "" + microstarPriceLevelSuffix))]);
 
+                                                //Alter price for pack qty
+                                                if (hasPackQuantity && productPricingStoredFor == "PACK")
+                                                {
+                                                    //Divide by pack quantity to get pack price and divide by sell unit quantity to get correct single sell unit price
+                                                    currentBreakPrice = Math.Round(currentBreakPrice / packQuantityValue / exporterSaleUnitQtyValue, 4, MidpointRounding.AwayFromZero);
+                                                }
+
                                                 //Set if valid
                                                 if (currentBreakPrice > 0)
                                                 {
