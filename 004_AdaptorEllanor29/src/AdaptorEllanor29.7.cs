@@ -125,7 +125,7 @@ namespace AdaptorEllanor29
                             }
                             // Configs are added only after all three queries have been read. An
                             // exception in any of them leaves the document without records.
-                            configs.Add("dataFields", "linkProductID,alternateCode,isUseCode,isSupplierCode");
+                            configs.Add("dataFields", "keyProductID,alternateCode,isUseCode,isSupplierCode");
                             isSuccess = true;
                             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Product Alternate Codes data obtained from " + CONNECTOR_INTERNAL_NAME + " data source.", "", MessageLogEvent.DEBUG);
                         }
