@@ -457,6 +457,7 @@ namespace AdaptorEllanor29
                 }
                 catch (Exception e)
                 {
+                    validInvoiceFound = false;
                     MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Error whilst trying to obtain invoice data from " + CONNECTOR_INTERNAL_NAME + " data source.", e.Message,
                         MessageLogEvent.ERROR);
                     classResult.message = "An error occurred whilst trying to obtain product data from " + CONNECTOR_EXTERNAL_NAME + ". Either " + CONNECTOR_EXTERNAL_NAME +
