@@ -367,7 +367,7 @@ namespace AdaptorEllanor29
                                     }
                                     else
                                     {
-                                        matchingCategoryIDsAndProductIDs.Add(currentCategoryID, new List<string> { Reader[ipmapping2.getDataMappingFieldAlias("keyProductID")].ToString().ToUpper() });
+                                        matchingCategoryIDsAndProductIDs.Add(currentCategoryID, new List<string> { Reader[ipmapping2.getDataMappingFieldAlias("keyProductID")].ToString().Trim().ToUpper() });
                                     }
                                 }
                             }
