@@ -307,11 +307,10 @@ namespace AdaptorEllanor29
                             }
                             foreach (ESDRecordOrderSaleLine saleLine in orderLinesDeliveriesNeeded)
                             {
-                                // This total is not reset per invoice line. Existing deliveries
-                                // are summed again for each invoice line that matches, and the
-                                // inner loop stops early when it finds a delivery already recorded
-                                // against that invoice line.
-                                decimal aggregateAccountingLineQuantity = 0;
+                                // This total starts from the existing deliveries, summed once per
+                                // sale line, and the inner loop stops early when it finds a
+                                // delivery already recorded against that invoice line.
+                                decimal aggregateAccountingLineQuantity = saleLine.productDeliveries.Sum(d => d.quantity);
                                 List<ESDRecordOrderProductDelivery> productTextFileDeliveryEntries = new List<ESDRecordOrderProductDelivery>();
                                 List<Tuple<AdaptorRecordOrderSale, ESDRecordOrderSaleLine, ESDRecordOrderProductDelivery, WebDataAccountRecordLine, WebDataAccountRecord>> productTextFileRecordDataEntries = new List<Tuple<AdaptorRecordOrderSale, ESDRecordOrderSaleLine, ESDRecordOrderProductDelivery, WebDataAccountRecordLine, WebDataAccountRecord>>();
                                 foreach (KeyValuePair<Tuple<WebDataAccountRecordLine, WebDataAccountRecord>, decimal> ordProWebAccQua in invoiceLineProductQuantities)
@@ -329,7 +328,6 @@ namespace AdaptorEllanor29
                                         bool existingProductDelivered = false;
                                         foreach (ESDRecordOrderProductDelivery entry in saleLine.productDeliveries)
                                         {
-                                            aggregateAccountingLineQuantity = aggregateAccountingLineQuantity + entry.quantity;
                                             // A delivery already recorded against this invoice and
                                             // invoice line sequence means the invoice line was
                                             // handled in an earlier run, so it is not added again.
@@ -862,6 +860,7 @@ namespace AdaptorEllanor29
                                 lineEntry.referenceLineItemCode = invReader["DIL_USER1"].ToString();
                                 invoiceLineList.Add(lineEntry);
                             }
+                            invReader.Close();
                             invoice.recordLines = invoiceLineList.ToArray();
                         }
                     }
