@@ -138,12 +138,11 @@ namespace AdaptorEllanor29
                                 stream.Close();
 
                                 // The account code is taken from between the first and second dash
-                                // of the full path, so the folder path itself must contain no
-                                // dash. For example "C:\po\PO-1234-GEN.xml" splits into
-                                // "C:\po\PO", "1234" and "GEN.xml", giving account "1234".
-                                if (inputFilePath.Split('-').Length > 2 && !string.IsNullOrWhiteSpace(inputFilePath.Split('-')[1]))
+                                // of the file name. For example "PO-1234-GEN.xml" splits into
+                                // "PO", "1234" and "GEN.xml", giving account "1234".
+                                if (Path.GetFileName(inputFilePath).Split('-').Length > 2 && !string.IsNullOrWhiteSpace(Path.GetFileName(inputFilePath).Split('-')[1]))
                                 {
-                                    debtorID = inputFilePath.Split('-')[1];
+                                    debtorID = Path.GetFileName(inputFilePath).Split('-')[1];
 
                                     MessageLogEvent.addMessage(adaptor.CONNECTOR_INTERNAL_NAME, "XML has been validated. Attempting to parse the XML order file.", "File Path: " + inputFilePath + " Adaptor: " + adaptor.connectorKey + " Account ID: " + debtorID, MessageLogEvent.DEBUG);
 
@@ -634,7 +633,7 @@ namespace AdaptorEllanor29
                                 {
                                     result.message = sendFileDebtorFailMessage + "Cannot find the ordering account ID in the order file name. File: " + inputFilePath;
 
-                                    // Raised when the path splits into fewer than three
+                                    // Raised when the file name splits into fewer than three
                                     // dash-separated parts, or when the part after the first dash
                                     // is blank.
                                     failMessage += " Cannot find the ordering debtor account ID in the order file name. The file name should multiple dashes with the account ID after the first dash.";

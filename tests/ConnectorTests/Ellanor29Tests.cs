@@ -26,8 +26,8 @@ namespace ConnectorTests
         private static readonly string Repository = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".."));
         private static readonly string DataConnectFolder = Path.Combine(TestHost.Folder, "ellanor29-dataconnect");
         private static readonly string RoutineFolder = Path.Combine(TestHost.Folder, "ellanor29-routines");
-        // the xCBL routine takes the account from between the first two dashes of the order file's path
-        private static readonly string XcblFolder = Path.Combine(Path.GetTempPath(), "ellanor29xcbl" + System.Diagnostics.Process.GetCurrentProcess().Id);
+        // the xCBL routine takes the account from between the first two dashes of the order file's name, whatever dashes its folder has
+        private static readonly string XcblFolder = Path.Combine(TestHost.Folder, "ellanor29-xcbl");
         private static readonly InvoicePostServer InvoiceReceiver;
         private static readonly int AdaptorID;
 
