@@ -281,9 +281,8 @@ namespace AdaptorEllanor29
             // sentDate is read as milliseconds since the Unix epoch and written as UTC
             // day/month/year.
             orderCommonFields.Add(new string[] { "ArrivalDate", epoch.AddMilliseconds(order.sentDate).ToString("dd/MM/yyyy") });
-            // "hh" is a 12-hour clock with no AM/PM marker, so 1 am and 1 pm are written the same
-            // way.
-            orderCommonFields.Add(new string[] { "ArrivalTime", epoch.AddMilliseconds(order.sentDate).ToString("hh:mm:ss") });
+            // "HH" is a 24-hour clock, so 1 am and 1 pm are written differently.
+            orderCommonFields.Add(new string[] { "ArrivalTime", epoch.AddMilliseconds(order.sentDate).ToString("HH:mm:ss") });
             orderCommonFields.Add(new string[] { "AccountID", order.customerAccountCode });
             orderCommonFields.Add(new string[] { "LoginID", order.eCommerceUserName });
             orderCommonFields.Add(new string[] { "SalesRepID", order.salesRepCode });
@@ -546,8 +545,8 @@ namespace AdaptorEllanor29
 
 
                     orderLineFields[13][1] = order.lines[i].weight.ToString("F4");
-                    // TotalWeight is filled with the unit weight, just as Weight is.
-                    orderLineFields[14][1] = order.lines[i].weight.ToString("F4");
+                    // TotalWeight is the unit weight multiplied by the quantity.
+                    orderLineFields[14][1] = (order.lines[i].weight * order.lines[i].quantity).ToString("F4");
                     orderLineFields[15][1] = order.lines[i].volume.ToString("F4");
                     orderLineFields[16][1] = order.lines[i].locationCode;
                     orderLineFields[17][1] = order.lines[i].purchaseOrderLineNumber;
