@@ -29,9 +29,9 @@ namespace AdaptorEllanor29
 
             //Generate the date (UTC timezone).
             DateTime UTC1970 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            // DateTime.Subtract ignores Kind, so this counts milliseconds from the epoch to the
-            // local wall-clock time, not to the UTC instant.
-            webOrder.sentDate = (long)DateTime.Now.Subtract(UTC1970).TotalMilliseconds;
+            // DateTime.Subtract ignores Kind, so the current time is taken in UTC to count
+            // milliseconds from the epoch to the UTC instant.
+            webOrder.sentDate = (long)DateTime.UtcNow.Subtract(UTC1970).TotalMilliseconds;
 
             //Set payment methodt to Account (no credict card used).
             webOrder.paymentMethod = EcommerceStandardsDocuments.ESDRecordOrderSale.PAYMENT_METHOD_ACCOUNT;
@@ -591,10 +591,11 @@ namespace AdaptorEllanor29
                 System.Xml.XmlNode invoiceItemPartNumbersBuyerNode = invoiceItemPartNumbersNode.AppendChild(xCBL30XMLDocument.CreateElement("BuyerPartNumber"));
                 invoiceItemPartNumbersBuyerNode.AppendChild(xCBL30XMLDocument.CreateElement("PartNum"))
                                                .AppendChild(xCBL30XMLDocument.CreateElement("PartID"));
-                // The description is written as a text node directly inside ItemIdentifiers. Every
+                // The description is written in an ItemDescription element inside ItemIdentifiers. Every
                 // character other than a letter, digit, space or hyphen is removed, so "Box (12) &
                 // lid" becomes "Box 12  lid".
-                invoiceItemIdentifiersNode.AppendChild(xCBL30XMLDocument.CreateTextNode(System.Text.RegularExpressions.Regex.Replace(description, alphaNumericPattern, "")));
+                invoiceItemIdentifiersNode.AppendChild(xCBL30XMLDocument.CreateElement("ItemDescription"))
+                                          .AppendChild(xCBL30XMLDocument.CreateTextNode(System.Text.RegularExpressions.Regex.Replace(description, alphaNumericPattern, "")));
 
                 System.Xml.XmlNode invoiceItemTotalQtyNode = invoiceBaseItemDetailNode.AppendChild(xCBL30XMLDocument.CreateElement("TotalQuantity"))
                                                                                       .AppendChild(xCBL30XMLDocument.CreateElement("Quantity"));

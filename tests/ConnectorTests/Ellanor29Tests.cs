@@ -290,7 +290,7 @@ namespace ConnectorTests
 
             runRoutine("xCBL Invoices");
 
-            Assert.Contains(InvoiceReceiver.posted, p => p.userName == "poster" && p.body.Contains("<RefNum>5003</RefNum>") && p.body.Contains("<RefNum>PO777</RefNum>"));
+            Assert.Contains(InvoiceReceiver.posted, p => p.userName == "poster" && p.body.Contains("<RefNum>5003</RefNum>") && p.body.Contains("<RefNum>PO777</RefNum>") && p.body.Contains("<ItemDescription>Widget</ItemDescription>"));
             Assert.True(File.Exists(Path.Combine(XcblFolder, "po", "orders_sent", "PO-C100-GEN.xml")));
         }
 
