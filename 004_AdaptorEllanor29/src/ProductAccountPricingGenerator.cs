@@ -183,10 +183,8 @@ namespace AdaptorEllanor29
                                     if (baseLevelPrice > 0)
                                     {
                                         // The price is divided by pack and sale unit quantity
-                                        // here, then divided by both again below. For example,
-                                        // 12.00 with pack 2 and sale unit 3 gives 2.00 here and
-                                        // 0.3333... after the second division.
-                                        productPrice.price = baseLevelPrice / pricePackQty / saleUnitQty;
+                                        // below.
+                                        productPrice.price = baseLevelPrice;
                                     }
                                 }
                                 
@@ -585,7 +583,7 @@ namespace AdaptorEllanor29
                                 if (productPrices.TryGetValue(System.Tuple.Create(currentKeyProductID.ToLower(), priceGroupIndex), out basePriceLevel) && basePriceLevel.price > 0 && contractLineExport.exportFieldMap.ContainsKey(categoryPriceBreakField) && reader[contractLineExport.getDataMappingFieldAlias(categoryPriceBreakField)] != DBNull.Value)
                                 {
                                     percentageDiscount = Convert.ToDecimal(reader[contractLineExport.getDataMappingFieldAlias(categoryPriceBreakField)]);
-                                    levelPrice = basePriceLevel.price - (basePriceLevel.price / 100 * percentageDiscount);
+                                    levelPrice = (basePriceLevel.price - (basePriceLevel.price / 100 * percentageDiscount)) * storedUnitQty * saleUnitQty;
                                 }
                                 else {
                                     storedValidContractData = false;
@@ -658,7 +656,7 @@ namespace AdaptorEllanor29
                                             if (contractLineExport.exportFieldMap.ContainsKey(priceBreakField) && reader[contractLineExport.getDataMappingFieldAlias(priceBreakField)] != DBNull.Value)
                                             {
                                                 percentageDiscount = Convert.ToDecimal(reader[contractLineExport.getDataMappingFieldAlias(priceBreakField)]);
-                                                priceBreakLevelPrice = basePriceLevel.price;
+                                                priceBreakLevelPrice = basePriceLevel.price * storedUnitQty * saleUnitQty;
                                             }
                                             else {
                                                 continue;
@@ -675,9 +673,8 @@ namespace AdaptorEllanor29
                                         priceBreakLevelPrice = (priceBreakLevelPrice / storedUnitQty / saleUnitQty);
 
                                         // A break must undercut this line's own quantity-1 price,
-                                        // which is still undivided here while the break price has
-                                        // been divided.
-                                        if (priceBreakLevelPrice > 0 && priceBreakLevelPrice < levelPrice)
+                                        // divided here the same way as the break price.
+                                        if (priceBreakLevelPrice > 0 && priceBreakLevelPrice < levelPrice / storedUnitQty / saleUnitQty)
                                         {
                                             if (tempPriceBreakPricing.TryGetValue(priceBreak, out contractPricingProduct))
                                             {
@@ -733,7 +730,7 @@ namespace AdaptorEllanor29
                                             if (contractLineExport.exportFieldMap.ContainsKey(priceBreakField) && reader[contractLineExport.getDataMappingFieldAlias(priceBreakField)] != DBNull.Value)
                                             {
                                                 percentageDiscount = Convert.ToDecimal(reader[contractLineExport.getDataMappingFieldAlias(priceBreakField)]);
-                                                priceBreakLevelPrice = basePriceLevel.price; 
+                                                priceBreakLevelPrice = basePriceLevel.price * storedUnitQty * saleUnitQty; 
                                             }
                                             else {
                                                 continue; 
@@ -750,14 +747,20 @@ namespace AdaptorEllanor29
                                         }
                                         
                                         priceBreakLevelPrice = priceBreakLevelPrice / storedUnitQty / saleUnitQty;
-                                        if (priceBreakLevelPrice > 0 && priceBreakLevelPrice < levelPrice)
+                                        if (priceBreakLevelPrice > 0 && priceBreakLevelPrice < levelPrice / storedUnitQty / saleUnitQty)
                                         {
                                             // When the last record is not for the matching break
                                             // quantity, a new record is created. This record is
-                                            // not added to priceGroupContractPrice.
+                                            // added to priceGroupContractPrice.
                                             if (contractPricingProduct == null || contractPricingProduct.quantity != (priceBreak * -1 ))
                                             {
                                                 contractPricingProduct = new ESDRecordPrice();
+                                                if (!priceGroupContractPrice.TryGetValue(priceGroupIndex, out tempContractPricingLine))
+                                                {
+                                                    tempContractPricingLine = new List<ESDRecordPrice>();
+                                                    priceGroupContractPrice[priceGroupIndex] = tempContractPricingLine;
+                                                }
+                                                tempContractPricingLine.Add(contractPricingProduct);
                                             }
                                             contractPricingProduct.keyProductID = currentKeyProductID;
                                             contractPricingProduct.price = priceBreakLevelPrice;
@@ -853,9 +856,9 @@ namespace AdaptorEllanor29
                                     {
                                         categoryPriceGroupIDs.Add(priceGroupCategoryKeyPriceGroupID);
                                     }
-                                    if (pricesByCategoryPriceGroup.ContainsKey(priceGroupMappingKey))
+                                    if (pricesByCategoryPriceGroup.ContainsKey(new Tuple<string, string>(contractLineCategory.ToLower(), keyPriceGroupID)))
                                     {
-                                        pricesByCategoryPriceGroup.Remove(priceGroupMappingKey);
+                                        pricesByCategoryPriceGroup.Remove(new Tuple<string, string>(contractLineCategory.ToLower(), keyPriceGroupID));
                                     }
                                     totalPriceGroupLines += priceGroupContractPrice[priceListID].Count;
                                     totalCompressedPriceGroups++;
