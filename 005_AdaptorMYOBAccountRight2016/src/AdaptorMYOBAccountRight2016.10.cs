@@ -636,12 +636,14 @@ namespace AdaptorMYOBAccountRight2016
                     // exception text with a data-source processing status.
                     document.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Accounts", WebResultConstants.DATA_EXPORT_MSG_ERROR, e.Message);
                     document.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
+                    resultIsOkay = false;
                 }
             }
             else
             {
                 document.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Accounts", WebResultConstants.DATA_EXPORT_MSG_MISSING_CONFIG, "");
                 document.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                resultIsOkay = false;
             }
 
 
@@ -906,12 +908,14 @@ namespace AdaptorMYOBAccountRight2016
                     // processing status.
                     document.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Account Addresses", WebResultConstants.DATA_EXPORT_MSG_ERROR, e.Message);
                     document.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
+                    resultIsOkay = false;
                 }
             }
             else
             {
                 document.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Account Addresses", WebResultConstants.DATA_EXPORT_MSG_MISSING_CONFIG, "");
                 document.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                resultIsOkay = false;
             }
 
 
