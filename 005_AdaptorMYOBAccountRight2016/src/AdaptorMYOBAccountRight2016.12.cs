@@ -233,8 +233,8 @@ namespace AdaptorMYOBAccountRight2016
                         // $top and $skip are the OData page-size and offset options. Both this
                         // fragment and the order-by fragment start with "&", so the URI template
                         // must place them after an existing query parameter. With numberOfRecords
-                        // at 0 or below, no limit is sent, pageOffset stays 0 and recordsPerPage
-                        // keeps the API default.
+                        // at 0 or below, the first request sends no limit, starts at offset 0 and
+                        // recordsPerPage keeps the API default.
                         limitClause = "&$top=" + numberOfRecords.ToString() + "&$skip=" + pageOffset.ToString();
 
                         recordsPerPage = numberOfRecords;
@@ -251,27 +251,27 @@ namespace AdaptorMYOBAccountRight2016
                     }
 
 
-                    // build API query statement
-                    string requestURI = getWebServiceURI() + adaptorDataMapping.sourceURILocation.Replace("{keySupplierAccountID}", keySupplierAccountID.Replace("'", "''"))
-                                                                                                  .Replace("{recordType}", recordType)
-                                                                                                  .Replace("{pageNumber}", pageNumber.ToString())
-                                                                                                  .Replace("{numberOfRecords}", numberOfRecords.ToString())
-                                                                                                  .Replace("{orderByClause}", orderByClause)
-                                                                                                  .Replace("{limitClause}", limitClause)
-                                                                                                  .Replace("{whereClause}", whereClause)
-                                                                                                  .Replace("{recordsPerPage}", recordsPerPage.ToString())
-                                                                                                  .Replace("{pageOffset}", pageOffset.ToString());
-
                     // execute API query and process results
                     bool loopThruAllPages = true;
 
-                    // The request URI is built once before this loop, and every pass sends it
-                    // unchanged.
+                    // The request URI is rebuilt at the start of each pass from the current
+                    // page offset and limit.
                     while (loopThruAllPages)
                     {
                         // Cleared at the start of each pass, so only the full-page test can keep
                         // the loop running.
                         loopThruAllPages = false;
+
+                        // build API query statement
+                        string requestURI = getWebServiceURI() + adaptorDataMapping.sourceURILocation.Replace("{keySupplierAccountID}", keySupplierAccountID.Replace("'", "''"))
+                                                                                                      .Replace("{recordType}", recordType)
+                                                                                                      .Replace("{pageNumber}", pageNumber.ToString())
+                                                                                                      .Replace("{numberOfRecords}", numberOfRecords.ToString())
+                                                                                                      .Replace("{orderByClause}", orderByClause)
+                                                                                                      .Replace("{limitClause}", limitClause)
+                                                                                                      .Replace("{whereClause}", whereClause)
+                                                                                                      .Replace("{recordsPerPage}", recordsPerPage.ToString())
+                                                                                                      .Replace("{pageOffset}", pageOffset.ToString());
 
                         // get data from web service api
                         JToken jtokenData = null;
@@ -670,6 +670,8 @@ namespace AdaptorMYOBAccountRight2016
                         if (pageNumber == 0)
                         {
                             pageNumber++;
+                            pageOffset += recordsPerPage;
+                            limitClause = "&$top=" + recordsPerPage.ToString() + "&$skip=" + pageOffset.ToString();
                         }
                         else
                         {

@@ -49,6 +49,9 @@ namespace ConnectorTests
             File.WriteAllText(Path.Combine(apiFolder, PagingCompanyFile, "companyfile.json"), "{\"Cloud\": false, \"Users\": {\"Administrator\": \"\"}}");
             File.WriteAllText(Path.Combine(apiFolder, PagingCompanyFile, "Inventory", "Item.json"), new JArray(Enumerable.Range(1, 1001).Select(i =>
                 new JObject { ["UID"] = Guid.NewGuid().ToString(), ["Number"] = "P" + i.ToString("D4"), ["Name"] = "Part " + i, ["IsActive"] = true, ["IsSold"] = true })).ToString());
+            Directory.CreateDirectory(Path.Combine(apiFolder, PagingCompanyFile, "Purchase", "Order"));
+            File.WriteAllText(Path.Combine(apiFolder, PagingCompanyFile, "Purchase", "Order", "Item.json"), new JArray(Enumerable.Range(1, 1001).Select(i =>
+                new JObject { ["UID"] = Guid.NewGuid().ToString(), ["Number"] = i.ToString("D8"), ["Date"] = new DateTime(2020, 1, 1).AddDays(i).ToString("s"), ["Supplier"] = new JObject { ["UID"] = Supplier1 } })).ToString());
             api = new AccountRightAPIServer(apiFolder, APIPort);
             api.start();
 
@@ -329,6 +332,15 @@ namespace ConnectorTests
             Assert.Equal(2, pages.Count);
             Assert.EndsWith("$top=1000&$skip=0", pages[0]);
             Assert.EndsWith("$top=1000&$skip=1000", pages[1]);
+        }
+
+        [Fact]
+        public void SupplierAccountEnquiry_PageZeroFullPageAsksForTheNext()
+        {
+            JObject body = get("getSupplierAccountEnquiry?keySupplierAccountID=" + Supplier1 + "&recordType=ORDER_PURCHASE&beginDate=0&endDate=0&pageNumber=0&numberOfRecords=1000&outstandingRecords=&searchString=&keyRecordIDs=&searchType=&orderByField=&orderByDirection=", KeyPaging);
+
+            Assert.Equal(1001, values(body, "orderPurchaseRecords", "orderNumber").Distinct().Count());
+            Assert.Equal(1001, body["orderPurchaseRecords"].Count());
         }
 
         [Fact]
