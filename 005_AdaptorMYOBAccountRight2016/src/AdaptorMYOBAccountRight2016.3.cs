@@ -507,12 +507,14 @@ namespace AdaptorMYOBAccountRight2016
                     // document.
                     products.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Product", ConnectorLibrary.WebResultConstants.PROCESS_FAIL, ex.Message);
                     products.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
+                    error_free = false;
                 }
             }
             else
             {
                 products.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Product", ConnectorLibrary.WebResultConstants.PROCESS_FAIL_CONFIG);
                 products.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                error_free = false;
             }
 
             if (error_free == true)
@@ -646,12 +648,14 @@ namespace AdaptorMYOBAccountRight2016
                     // An exception on any page discards all tax codes gathered so far.
                     productclasses.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Taxcode", ConnectorLibrary.WebResultConstants.PROCESS_FAIL, ex.Message);
                     productclasses.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
+                    error_free = false;
                 }
             }
             else
             {
                 productclasses.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Taxcode", ConnectorLibrary.WebResultConstants.PROCESS_FAIL_CONFIG);
                 productclasses.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                error_free = false;
             }
 
             if (error_free == true)
