@@ -334,6 +334,7 @@ namespace AdaptorMYOBAccountRight2016
                 {
                     // Set data export message
                     processResult.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account", 4, exp.Message);
+                    exportStatus = false;
                     // Set status
                     processResult.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
@@ -342,6 +343,7 @@ namespace AdaptorMYOBAccountRight2016
             {
                 // Set data export message
                 processResult.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account", 6, "");
+                exportStatus = false;
                 // Set status
                 processResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
@@ -592,6 +594,7 @@ namespace AdaptorMYOBAccountRight2016
                 {
                     // Set data export message
                     processResult.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Address", 4, exp.Message);
+                    exportStatus = false;
                     // Set status
                     processResult.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
@@ -600,6 +603,7 @@ namespace AdaptorMYOBAccountRight2016
             {
                 // Set data export message
                 processResult.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Address", 6, "");
+                exportStatus = false;
                 // Set status
                 processResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
