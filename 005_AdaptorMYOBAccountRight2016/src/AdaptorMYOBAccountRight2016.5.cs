@@ -290,6 +290,7 @@ namespace AdaptorMYOBAccountRight2016
                 catch (Exception ex)
                 {
                     exportDocumentCustomerAccount.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account", 4, ex.Message);
+                    exportResult = false;
                     exportDocumentCustomerAccount.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
             }
@@ -526,6 +527,7 @@ namespace AdaptorMYOBAccountRight2016
                 catch (Exception ex)
                 {
                     exportDocumentProductPricing.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", 4, ex.Message);
+                    exportResult = false;
                     exportDocumentProductPricing.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
             }
@@ -671,6 +673,7 @@ namespace AdaptorMYOBAccountRight2016
                 catch (Exception ex)
                 {
                     exportDocumentProductQuantityPricing.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", 4, ex.Message);
+                    exportResult = false;
                     exportDocumentProductQuantityPricing.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
             }
