@@ -293,12 +293,14 @@ namespace AdaptorMYOBAccountRight2016
                 catch (Exception ex)
                 {
                     wrRetVal.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Category", 4, ex.Message);
+                    commFound = false;
                     wrRetVal.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
             }
             else
             {
                 wrRetVal.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Category", 6, "");
+                commFound = false;
                 wrRetVal.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
@@ -471,12 +473,14 @@ namespace AdaptorMYOBAccountRight2016
                 catch (Exception ex)
                 {
                     wrRetVal.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", 4, ex.Message);
+                    commFound = false;
                     wrRetVal.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
             }
             else
             {
                 wrRetVal.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", 6, "");
+                commFound = false;
                 wrRetVal.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
@@ -604,12 +608,14 @@ namespace AdaptorMYOBAccountRight2016
                 catch (Exception ex)
                 {
                     wrRetVal.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Sales Representative", 4, ex.Message);
+                    commFound = false;
                     wrRetVal.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
             }
             else
             {
                 wrRetVal.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Sales Representative", 6, "");
+                commFound = false;
                 wrRetVal.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
