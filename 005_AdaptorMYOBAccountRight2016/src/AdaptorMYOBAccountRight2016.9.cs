@@ -357,9 +357,9 @@ namespace AdaptorMYOBAccountRight2016
                                     {
                                         orderSaleRecord.deliveryAddress3 = UtilsDataParserWebServiceJSON.getRecordFieldValueString(adaptorDataMapping.getDataMappingSourceField("deliveryAddress3"), packageRecord, recordIndex);
                                     }
-                                    if (adaptorDataMapping.exportFieldMap.ContainsKey("deliveryStateProvince"))
+                                    if (adaptorDataMapping.exportFieldMap.ContainsKey("deliveryAddress1"))
                                     {
-                                        orderSaleRecord.deliveryStateProvince = UtilsDataParserWebServiceJSON.getRecordFieldValueString(adaptorDataMapping.getDataMappingSourceField("deliveryStateProvince"), packageRecord, recordIndex);
+                                        orderSaleRecord.deliveryAddress1 = UtilsDataParserWebServiceJSON.getRecordFieldValueString(adaptorDataMapping.getDataMappingSourceField("deliveryAddress1"), packageRecord, recordIndex);
                                     }
                                     if (adaptorDataMapping.exportFieldMap.ContainsKey("deliveryStateProvince"))
                                     {
@@ -587,6 +587,7 @@ namespace AdaptorMYOBAccountRight2016
                     // Any exception while building the filters, calling the service or reading
                     // fields stores the exception message with a data source processing status.
                     returnData.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, ex.Message);
+                    validParameters = false;
                     returnData.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
             }
@@ -1056,6 +1057,7 @@ namespace AdaptorMYOBAccountRight2016
                {
                    // An exception records its message with a data source processing status.
                    returnData.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, ex.Message);
+                   validParameters = false;
                    returnData.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                }
             }
@@ -1258,6 +1260,7 @@ namespace AdaptorMYOBAccountRight2016
                 }
                 catch (Exception ex)
                 {
+                    validParameters = false;
                     returnData.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, ex.Message);
                     returnData.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
@@ -1628,6 +1631,7 @@ namespace AdaptorMYOBAccountRight2016
                 }
                 catch (Exception ex)
                 {
+                    validParameters = false;
                     returnData.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 4, ex.Message);
                     returnData.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }

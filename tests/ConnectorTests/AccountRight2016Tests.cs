@@ -264,7 +264,7 @@ namespace ConnectorTests
             JObject body = get("getCustomerAccountRecord?adaptorKey=&adaptorPassword=&keyCustomerAccountID=" + Customer1 + "&recordType=ORDER_SALE&keyRecordID=77777777-0000-0000-0000-000000000001");
 
             JToken order = body["orderSaleRecords"].Single();
-            Assert.Equal("00000201", (string)order["orderNumber"]);
+            Assert.Equal("00000201|12 Wharf Road", order["orderNumber"] + "|" + order["deliveryAddress1"]);
             Assert.Equal("SCR-PH2|10|95", order["lines"].Single()["lineItemCode"] + "|" + order["lines"][0]["quantityOrdered"] + "|" + order["lines"][0]["totalPriceIncTax"]);
         }
 

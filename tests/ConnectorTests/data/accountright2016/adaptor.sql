@@ -98,6 +98,7 @@ INSERT INTO adaptor_data_mapping_field (AdaptorDataMapping_id, SourceField, Dest
     ((SELECT MAX(AdaptorDataMapping_id) FROM adaptor_data_mapping), 'TotalAmount', 'totalIncTax', 'totalIncTax', 'Y', 'Y'),
     ((SELECT MAX(AdaptorDataMapping_id) FROM adaptor_data_mapping), 'TotalTax', 'totalTax', 'totalTax', 'Y', 'Y'),
     ((SELECT MAX(AdaptorDataMapping_id) FROM adaptor_data_mapping), 'BalanceDueAmount', 'balance', 'balance', 'Y', 'Y'),
+    ((SELECT MAX(AdaptorDataMapping_id) FROM adaptor_data_mapping), 'ShipToAddress', 'deliveryAddress1', 'deliveryAddress1', 'Y', 'Y'),
     ((SELECT MAX(AdaptorDataMapping_id) FROM adaptor_data_mapping), 'Date', 'record_where_order_date_field', 'record_where_order_date_field', 'Y', 'N');
 INSERT INTO adaptor_data_mapping (ConnectorAdaptor_id, DataMappingName, DataMappingLabel, DataMappingType, SourceTable, SourceURILocation) VALUES ({adaptorID}, 'exportcustomeraccountrecordordersaleline', 'Customer Account Enquiry Sales Order Lines', 'EXPORT', '$.Lines[*]', '/Sale/Order/Item/{keyRecordID}');
 INSERT INTO adaptor_data_mapping_field (AdaptorDataMapping_id, SourceField, DestinationField, DestinationFieldLabel, IsUserDefined, IsActive) VALUES
