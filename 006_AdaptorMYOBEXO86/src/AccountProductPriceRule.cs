@@ -188,6 +188,7 @@ namespace AdaptorMYOBEXO86
                 if (newProductPrice > 0)
                 { 
                     ESDRecordPrice accountProductPrice = null;
+                    Decimal keyQuantity = priceRule.minQty == 0m ? 1m : priceRule.minQty;
                     Decimal standardProductPrice;
                     standardProductPrice = 0;
 
@@ -195,7 +196,7 @@ namespace AdaptorMYOBEXO86
                     productPriceLevelPrices.TryGetValue(Tuple.Create(keyProductID, userAccount.keyPriceLevelID), out standardProductPrice);
 
                     //Check if there is an already existing product price for this product and qty, unless the product price has been forced
-                    accountProductPrices.TryGetValue(Tuple.Create(keyProductID, priceRule.minQty), out accountProductPrice); 
+                    accountProductPrices.TryGetValue(Tuple.Create(keyProductID, keyQuantity), out accountProductPrice); 
                     // A forced policy price always passes. Any other price must beat the price
                     // already held for this product and quantity, and it must also undercut the
                     // account's standard level price, unless that standard price is zero or
@@ -244,9 +245,8 @@ namespace AdaptorMYOBEXO86
                             //Create the new price
                             ESDRecordPrice newAccountProductPrice = new ESDRecordPrice();
                             // A minimum quantity of zero is exported as quantity 1. The dictionary
-                            // key still uses the rule's raw minQty, so a price keyed at 0 is
-                            // stored with quantity 1, and the removal by quantity above will not
-                            // find it.
+                            // key uses the same quantity, so the removal by quantity above finds
+                            // it.
                             newAccountProductPrice.quantity = priceRule.minQty == 0m ? 1m : priceRule.minQty;
                             newAccountProductPrice.price = newProductPrice;
                             newAccountProductPrice.keyProductID = keyProductID;
@@ -270,15 +270,16 @@ namespace AdaptorMYOBEXO86
                             //Replace any existing prices with new price and if not add a new price
                             if (accountProductPrice != null)
                             {
-                                // Only the dictionary entry is replaced here. The old record stays
-                                // in the per-product list, so later lower-quantity checks still
-                                // see the old price.
-                                accountProductPrices[Tuple.Create(keyProductID, priceRule.minQty)] = newAccountProductPrice;
+                                // The dictionary entry and the per-product list are both updated
+                                // so that later lower-quantity checks see the new price.
+                                accountProductPrices[Tuple.Create(keyProductID, keyQuantity)] = newAccountProductPrice;
+                                accountProductPricesList.Remove(accountProductPrice);
+                                accountProductPricesList.Add(newAccountProductPrice);
                                 accountProductPrice = newAccountProductPrice;
                             }
                             else
                             {
-                                accountProductPrices.Add(Tuple.Create(keyProductID, priceRule.minQty), newAccountProductPrice);
+                                accountProductPrices.Add(Tuple.Create(keyProductID, keyQuantity), newAccountProductPrice);
                                 if (accountProductPricesLists.TryGetValue(keyProductID, out accountProductPricesList))
                                 {
                                     accountProductPricesList.Add(newAccountProductPrice);

@@ -137,6 +137,23 @@ namespace ConnectorTests
             Assert.Equal("", invoke("generateColumnList", new Dictionary<string, string[]>()));
         }
 
+        [Fact]
+        public void AccountProductPrices_ACheaperRuleAtQuantityOneReplacesTheRuleOfQuantityZero()
+        {
+            ESDRecordCustomerAccount account = new ESDRecordCustomerAccount { keyCustomerAccountID = "10", keyPriceLevelID = "1" };
+            Dictionary<Tuple<string, decimal>, ESDRecordPrice> prices = new Dictionary<Tuple<string, decimal>, ESDRecordPrice>();
+            Dictionary<string, List<ESDRecordPrice>> pricesOfProducts = new Dictionary<string, List<ESDRecordPrice>>();
+            Dictionary<Tuple<string, string>, decimal> levelPrices = new Dictionary<Tuple<string, string>, decimal> { { Tuple.Create("ABC123", "1"), 12m } };
+
+            foreach ((decimal minQty, decimal price) in new[] { (0m, 10m), (1m, 8m), (5m, 8.5m) })
+            {
+                AdaptorMYOBEXO86.AccountProductPriceRule.generateRuleProductPrice(account, new AdaptorMYOBEXO86.AccountProductPriceRule { priceSet = "Y", price = price, minQty = minQty }, "ABC123", prices, levelPrices, pricesOfProducts);
+            }
+
+            ESDRecordPrice only = Assert.Single(prices.Values);
+            Assert.Equal("1/8", only.quantity + "/" + only.price);
+        }
+
         [Theory]
         [InlineData(0L, 0L, "")]
         [InlineData(1709294400000L, 0L, " AND TRANSDATE >= '{0}'")]
