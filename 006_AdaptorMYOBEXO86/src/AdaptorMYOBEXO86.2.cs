@@ -1012,7 +1012,7 @@ namespace AdaptorMYOBEXO86
                                             dbCm.Parameters.Add("@ID3", System.Data.SqlDbType.VarChar).Value = surcharge.surchargeCode;
                                             dbCm.Parameters.Add("@ID4", System.Data.SqlDbType.VarChar).Value = surcharge.surchargeLabel.Substring(0, Math.Min(surcharge.surchargeLabel.Length, 40));
                                             dbCm.Parameters.Add("@ID5", System.Data.SqlDbType.Decimal).Value = 1;
-                                            dbCm.Parameters.Add("@ID6", System.Data.SqlDbType.Decimal).Value = surcharge.priceExTax;
+                                            dbCm.Parameters.Add("@ID6", System.Data.SqlDbType.Decimal).Value = priceSurcharge;
                                             dbCm.Parameters.Add("@ID7", System.Data.SqlDbType.VarChar).Value = taxCodeSurcharge;
                                             dbCm.Parameters.Add("@ID8", System.Data.SqlDbType.Decimal).Value = taxRateSurcharge;
                                             dbCm.Parameters.Add("@ID9", System.Data.SqlDbType.VarChar).Value = surcharge.surchargeCode;
