@@ -306,7 +306,7 @@ namespace AdaptorMYOBEXO86
                 adm = adaptorDataMappingList["inventory"];
                 // Everything from the first "FROM" onward is kept so the same tables, joins and
                 // filters can be reused with a narrower select list. The match is case-sensitive.
-                dbQueryFromClause = adm.builtDataQuery.Substring(adm.builtDataQuery.IndexOf("FROM"));
+                dbQueryFromClause = adm.builtDataQuery.IndexOf("FROM") >= 0 ? adm.builtDataQuery.Substring(adm.builtDataQuery.IndexOf("FROM")) : "";
             }
             // All three conditions must hold before querying. A missing mapping, an empty query or
             // an empty FROM part is reported as incorrect configuration.
@@ -348,6 +348,8 @@ namespace AdaptorMYOBEXO86
                             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Error whilst trying to obtain product image data from " + CONNECTOR_INTERNAL_NAME + " data source.", ex.Message, MessageLogEvent.ERROR);
                             result.message = "An error occurred whilst trying to obtain product image data from " + CONNECTOR_EXTERNAL_NAME + ". Either the data source has become unresponsive or a data error has occurred. Try running the export again, check your accounting system and lastly inform us of the issue if it still occurs.";
                             result.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
+                            myConnection.Close();
+                            return result;
                         }
                         // Image matching runs after the connection is closed, so the connection is
                         // not held open during file system work.
