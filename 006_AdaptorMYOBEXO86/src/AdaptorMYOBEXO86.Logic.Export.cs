@@ -32,9 +32,13 @@ namespace AdaptorMYOBEXO86
                 dataMappingEntry = adaptorDataMappingList["inventory"];
                 // Keeps everything from the first "FROM" onward so that the inventory query's
                 // joins and filters are reused with a single key column. If "FROM" is absent,
-                // IndexOf returns -1 and Substring throws, so the mapped query must contain it in
-                // upper case.
-                productQuery = dataMappingEntry.builtDataQuery.Substring(dataMappingEntry.builtDataQuery.IndexOf("FROM"));
+                // the query stays empty and is reported as a configuration error, so the mapped
+                // query must contain it in upper case.
+                int fromIndex = dataMappingEntry.builtDataQuery.IndexOf("FROM");
+                if (fromIndex >= 0)
+                {
+                    productQuery = dataMappingEntry.builtDataQuery.Substring(fromIndex);
+                }
             }
 
             // An empty query, or one with nothing after "FROM", is reported as a configuration
@@ -61,9 +65,8 @@ namespace AdaptorMYOBEXO86
                         SqlConnection sqlMYOBConnection = new SqlConnection(sqlConnectionStringBuilder.ConnectionString);
                         // Create connection to MYOB and obtains list of products that can be used to query the attachment
                         sqlMYOBConnection.Open();
-                        // A failed product query is caught here so the connection is still closed.
-                        // The file scan still runs with an empty ID set and the result is then
-                        // marked a success, which replaces the error status set in this catch.
+                        // A failed product query is caught here, which closes the connection and
+                        // returns the error status without scanning the attachment files.
                         try
                         {
 
@@ -89,9 +92,11 @@ namespace AdaptorMYOBEXO86
                             ConnectorLibrary.MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Error whilst trying to obtain product attachment data from " + CONNECTOR_INTERNAL_NAME + " data source.", exception.Message, ConnectorLibrary.MessageLogEvent.ERROR);
                             returnDoc.message = "An error occurred whilst trying to obtain product attachment data from " + CONNECTOR_EXTERNAL_NAME + ". Either the data source has become unresponsive or a data error has occurred. Try running the export again, check your accounting system and lastly inform us of the issue if it still occurs.";
                             returnDoc.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
+                            sqlMYOBConnection.Close();
+                            return returnDoc;
                         }
-                        // Reached after both success and a failed query, since the inner catch
-                        // does not rethrow; an exception from Open skips it and goes to the outer
+                        // Reached only after a successful query, since the inner catch returns
+                        // early; an exception from Open skips it and goes to the outer
                         // catch.
                         sqlMYOBConnection.Close();
 
@@ -414,7 +419,7 @@ namespace AdaptorMYOBEXO86
 
 
                             // Check if the warehouse has stock data
-                            if (warehouseStockLevels.ContainsKey(warehouseRecord.keyLocationID))
+                            if (warehouseRecord.keyLocationID != null && warehouseStockLevels.ContainsKey(warehouseRecord.keyLocationID))
                             {
                                 warehouseRecord.productStock = warehouseStockLevels[warehouseRecord.keyLocationID].ToArray();
                             }
