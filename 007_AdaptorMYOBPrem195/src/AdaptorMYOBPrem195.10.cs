@@ -283,7 +283,7 @@ namespace AdaptorMYOBPrem195
 
                   // Lines 4, 5 and 6 are joined with single spaces and trimmed, so empty trailing
                   // lines leave no padding. For example, "Town", "NSW" and "" become "Town NSW".
-                  deliveryAddress3 = orgNameLineNumber != 4 ? ADLine4.ToString() : "";
+                  deliveryAddress3 = orgNameLineNumber != 4 ? ADLine4.ToString() : deliveryAddress3;
                   deliveryAddress3 = (deliveryAddress3 + " " + ADLine5.ToString() + " " + ADLine6.ToString()).Trim();
 
                   decimal totalPriceExTax = Convert.ToDecimal(dr["TotalLines"]);
