@@ -98,11 +98,10 @@ namespace AdaptorMYOBPrem195{
                         Dictionary<int, int> builtItems = new Dictionary<int, int>();
                         // BuiltItems is read fully before the main query runs. The dictionary is
                         // only used as a set, so the value 1 means nothing. A duplicate ItemID
-                        // makes Add throw, and the whole product read then fails with a processing
-                        // error.
+                        // simply sets the same entry again.
                         OdbcDataReader builtItemsReader = myobsqlKittingReplaceQueryCommand.ExecuteReader();
                         while (builtItemsReader.Read()) {
-                            builtItems.Add(Convert.ToInt32(builtItemsReader["ItemID"]), 1);
+                            builtItems[Convert.ToInt32(builtItemsReader["ItemID"])] = 1;
                         }
 
                         OdbcDataReader myobsqlReader = myobsqlSelectCommand.ExecuteReader();
