@@ -150,7 +150,7 @@ namespace AdaptorMYOBPrem195{
                             }
 
                             // An unmapped discount is written as 0 rather than left unset.
-                            if (dmUserAccount.exportFieldMap.ContainsKey("discount")) {
+                            if (dmUserAccount.exportFieldMap.ContainsKey("discount") && dr[dmUserAccount.getDataMappingFieldAlias("discount")] != DBNull.Value) {
                                 dataRecord.discount = Convert.ToDecimal(dr[dmUserAccount.getDataMappingFieldAlias("discount")]);
                             } else {
                                 dataRecord.discount = 0;
