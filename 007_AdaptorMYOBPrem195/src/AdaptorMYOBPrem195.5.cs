@@ -531,6 +531,21 @@ namespace AdaptorMYOBPrem195
                                 {
                                     stockItem.qtyAvailable = Convert.ToDecimal(OdbcReader[stockData.getDataMappingFieldAlias("qtyAvailable")]);
                                 }
+
+                                if (stockData.exportFieldMap.ContainsKey("qtyOnHand"))
+                                {
+                                    stockItem.qtyOnHand = Convert.ToDecimal(OdbcReader[stockData.getDataMappingFieldAlias("qtyOnHand")]);
+                                }
+
+                                if (stockData.exportFieldMap.ContainsKey("qtyOrdered"))
+                                {
+                                    stockItem.qtyOrdered = Convert.ToDecimal(OdbcReader[stockData.getDataMappingFieldAlias("qtyOrdered")]);
+                                }
+
+                                if (stockData.exportFieldMap.ContainsKey("qtyReserved"))
+                                {
+                                    stockItem.qtyReserved = Convert.ToDecimal(OdbcReader[stockData.getDataMappingFieldAlias("qtyReserved")]);
+                                }
                             }
                             else
                             {

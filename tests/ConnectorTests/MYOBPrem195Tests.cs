@@ -84,6 +84,7 @@ namespace ConnectorTests
 
             Assert.Equal(new[] { 90m, 100m, 25m }, new[] { (decimal)p1["qtyAvailable"], (decimal)p1["qtyOnHand"], (decimal)p1["qtyReserved"] });
             Assert.Equal(new[] { "1:90", "2:50", "3:10" }, all.Select(r => r["keyProductID"] + ":" + (decimal)r["qtyAvailable"]));
+            Assert.Equal(new[] { 100m, 50m, 10m }, all.Select(r => (decimal)r["qtyOnHand"]));
         }
 
         [Fact]

@@ -36,6 +36,7 @@ SELECT m.AdaptorDataMapping_id, f.column2, f.column3, 'Y' FROM adaptor_data_mapp
     ('productkit', 'quantity', 'QuantityUsed'),
     ('productstock', 'keyProductID', 'ItemID'),
     ('productstock', 'qtyAvailable', 'QuantityAvailable'),
+    ('productstock', 'qtyOnHand', 'QuantityOnHand'),
     ('categoryproduct', 'keyProductID', 'ItemID'),
     ('categoryproduct', 'categoryPath', 'CustomField1'),
     ('categoryproduct', 'keyCategoryTreeID', '''PRODUCTS'''),
