@@ -577,7 +577,6 @@ namespace AdaptorMYOBPrem195
                                         try
                                         {
                                             string termsId = Rec[dataMapping.getDataMappingFieldAlias("termsID")].ToString();
-                                            termDueDate = termsId;
                                             DateTime dueDate = getAccountRecordTermsDueDate(
                                                 termsId,
                                                 termDueDays,
