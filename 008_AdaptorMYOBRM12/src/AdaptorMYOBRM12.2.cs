@@ -44,7 +44,7 @@ namespace AdaptorMYOBRM12 {
 
                 // Quotes are written as transaction QU with status 3. Everything else is SO with
                 // status 0.
-                if (webDataOrder.paymentStatus == ESDRecordOrderSale.PAYMENT_METHOD_QUOTE) {
+                if (webDataOrder.paymentMethod == ESDRecordOrderSale.PAYMENT_METHOD_QUOTE) {
                     transaction = "QU";
                     status = 3;
                 }
@@ -570,7 +570,7 @@ namespace AdaptorMYOBRM12 {
                                                 dbCMW.Parameters.Add("?ID11", OdbcType.Int).Value = 0;
                                                 dbCMW.Parameters.Add("?ID12", OdbcType.Int).Value = 0;
                                                 dbCMW.Parameters.Add("?ID13", OdbcType.Int).Value = 0;
-                                                dbCMW.Parameters.Add("?ID14", OdbcType.TinyInt).Value = packageType;
+                                                dbCMW.Parameters.Add("?ID14", OdbcType.TinyInt).Value = kunitOfMeasre;
                                                 dbCMW.Parameters.Add("?ID15", OdbcType.Numeric).Value = kCost;
                                                 // A cost of 10 with a component tax of 10% gives 11.
                                                 dbCMW.Parameters.Add("?ID16", OdbcType.Numeric).Value = kCost * (kTax / 100) + kCost;
@@ -621,7 +621,7 @@ namespace AdaptorMYOBRM12 {
                                                 // Removes the line tax from the sold price, so 110
                                                 // at 10% gives 100. At 0% the price is unchanged.
                                                 dbdt.Parameters.Add("?ID10", OdbcType.Numeric).Value = webDataOrder.lines[i].priceIncTax / (1 + (lineTax / 100));
-                                                dbdt.Parameters.Add("?ID11", OdbcType.Numeric).Value = webDataOrder.lines[i].priceReferenceCode;
+                                                dbdt.Parameters.Add("?ID11", OdbcType.Numeric).Value = priceIncTax;
                                                 dbdt.Parameters.Add("?ID12", OdbcType.Numeric).Value = priceIncTax / (1 + (lineTax / 100));
                                                 dbdt.Parameters.Add("?ID13", OdbcType.TinyInt).Value = priceType;
                                                 ret = dbdt.ExecuteNonQuery();

@@ -61,6 +61,9 @@ namespace ConnectorTests
             Assert.Equal(new[] { "101|10|4", "103|0|1" }, rows("SELECT stock_id, quantity, salesorder_qty FROM Stock WHERE stock_id IN (101, 103) ORDER BY stock_id"));
             Assert.Equal(new[] { "101|-2|TS", "103|-1|TS" }, rows("SELECT stock_id, movement, tran_type FROM Audit WHERE source_id = " + id + " ORDER BY audit_id"));
             Assert.Equal("11|101|36|32|39.1111|" + sent, text(retailManagerQuery("SELECT promotions_items_id, stock_id, sell_inc, sell_inc_gp, rrp_gp, activity_date FROM Promotion_Activity WHERE type_id = " + id).Rows.Cast<DataRow>().Single()));
+            // the kit's components keep their own units; the promotion's rrp is the spade's stock price with tax
+            Assert.Equal(new[] { "102|2", "101|0" }, rows("SELECT stock_id, unitof_measure FROM SalesOrderLine WHERE parentline_id = 3 AND salesorder_id = " + id + " ORDER BY line_id"));
+            Assert.Equal(new[] { "44" }, rows("SELECT rrp FROM Promotion_Activity WHERE type_id = " + id));
         }
 
         [Fact]
@@ -69,6 +72,9 @@ namespace ConnectorTests
             postOrder(order => { order["isDropship"] = "Y"; order["paymentStatus"] = "QUOTE"; order["paymentMethod"] = "QUOTE"; });
 
             Assert.Equal(new[] { "QU|3|Instruction: Web Quote. Leave at the gate;" }, rows("SELECT transaction, status, comments FROM SalesOrder WHERE custom = 'WEB1001DS-PO77'"));
+            // a quote is told by its payment method alone
+            postOrder(order => { order["salesOrderCode"] = "WEB1002"; order["salesOrderNumber"] = "1002"; order["paymentMethod"] = "QUOTE"; });
+            Assert.Equal(new[] { "QU|3" }, rows("SELECT transaction, status FROM SalesOrder WHERE custom = 'WEB1002-PO77'"));
         }
 
         [Fact]
