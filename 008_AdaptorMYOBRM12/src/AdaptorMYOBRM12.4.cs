@@ -180,7 +180,8 @@ namespace AdaptorMYOBRM12
                                 }
                                 // When discount is not mapped it is set to 0 explicitly rather
                                 // than left at the record default.
-                                if (adaptorDataObject.exportFieldMap.ContainsKey("discount"))
+                                if (adaptorDataObject.exportFieldMap.ContainsKey("discount") &&
+                                    reader[adaptorDataObject.getDataMappingFieldAlias("discount")] != DBNull.Value)
                                 {
                                     account.discount =
                                         Convert.ToDecimal(
