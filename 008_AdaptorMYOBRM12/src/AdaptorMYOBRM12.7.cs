@@ -88,6 +88,9 @@ namespace AdaptorMYOBRM12 {
                                 if (adaptorDataMapping.exportFieldMap.ContainsKey("qtyAvailable")) {
                                     eSDRecordStockQuantity.qtyAvailable = Convert.ToDecimal(odbcDataReader[adaptorDataMapping.getDataMappingFieldAlias("qtyAvailable")]);
                                 }
+                                if (adaptorDataMapping.exportFieldMap.ContainsKey("qtyReserved")) {
+                                    eSDRecordStockQuantity.qtyReserved = Convert.ToDecimal(odbcDataReader[adaptorDataMapping.getDataMappingFieldAlias("qtyReserved")]);
+                                }
                             }
                             eSDRecordStockQuantities.Add(eSDRecordStockQuantity);
                         }

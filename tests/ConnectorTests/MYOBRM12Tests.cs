@@ -112,6 +112,7 @@ namespace ConnectorTests
             // 12 spades at 1 a kit, 100 seed packets at 2 a kit
             Assert.Equal(new[] { 12m, 50m }, kit.Select(r => (decimal)r["qtyAvailable"]));
             Assert.Equal(new[] { "101:9", "102:100" }, all.Take(2).Select(r => r["keyProductID"] + ":" + (decimal)r["qtyAvailable"]));
+            Assert.Equal(3m, (decimal)all[0]["qtyReserved"]);
         }
 
         [Fact]

@@ -38,6 +38,7 @@ FROM adaptor_data_mapping m INNER JOIN connector_adaptor a ON (a.ConnectorAdapto
     ('taxcode', 'taxcodePercentageRate', 'TaxCodes.percentage'),
     ('productstock', 'keyProductID', 'Stock.stock_id'),
     ('productstock', 'qtyAvailable', 'Stock.quantity - Stock.salesorder_qty - Stock.layby_qty'),
+    ('productstock', 'qtyReserved', 'Stock.salesorder_qty + Stock.layby_qty'),
     ('productflag', 'keyProductID', 'Stock.stock_id'),
     ('productflag', 'keyFlagIDs', 'Stock.custom1'),
     ('productkit', 'keyKitProductID', 'Package.package_id'),
