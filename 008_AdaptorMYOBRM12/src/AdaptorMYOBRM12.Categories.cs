@@ -180,6 +180,7 @@ namespace AdaptorMYOBRM12
                                             // "Mens_Wear_Boots". Raw IDs that differ only in these
                                             // characters merge into one category.
                                             categoryID = Regex.Replace(categoryID, "[\\[\\]#%&*{}\\\\:<>?/+,.| ]", "_").Trim();
+                                            categoryParentID = Regex.Replace(categoryParentID, "[\\[\\]#%&*{}\\\\:<>?/+,.| ]", "_").Trim();
 
                                             //get the category record from the recordset
                                             if (!processedCategories.ContainsKey(categoryID))

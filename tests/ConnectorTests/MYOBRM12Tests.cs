@@ -135,6 +135,10 @@ namespace ConnectorTests
         {
             Assert.Equal(new[] { "Digging<Tools:101", "Seeds<Garden:102", "Garden<1:103", "Tools<1:900" },
                 dataRecords("getProductCategories?key=" + Key).Select(r => r["keyCategoryID"] + "<" + r["keyCategoryParentID"] + ":" + string.Join(",", r["keyProductIDs"])));
+
+            // a department name with a space gives its categories the same safe parent key as its own
+            retailManagerExecute("INSERT INTO Departments (dept_id, dept_name) VALUES (3, 'Lawn Care'); INSERT INTO Stock (stock_id, Barcode, dept_id, cat1) VALUES (105, 'MOWER', 3, 'Mowers')");
+            Assert.Contains("Mowers<Lawn_Care:105", dataRecords("getProductCategories?key=" + Key).Select(r => r["keyCategoryID"] + "<" + r["keyCategoryParentID"] + ":" + string.Join(",", r["keyProductIDs"])));
         }
 
         [Fact]
