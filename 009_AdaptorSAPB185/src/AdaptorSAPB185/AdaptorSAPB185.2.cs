@@ -450,10 +450,9 @@ namespace AdaptorSAPB185
                             {
                                 taxcode.description = sqlReader[taxcodeExport.getDataMappingFieldAlias("description")].ToString();
                             }
-                            // A null rate makes Convert.ToDecimal throw on DBNull. That ends the
-                            // read loop and the whole taxcode export returns the processing error
-                            // with no records.
-                            if (taxcodeExport.exportFieldMap.ContainsKey("taxcodePercentageRate"))
+                            // A null rate is skipped and leaves the record's default, so the row
+                            // is still exported.
+                            if (taxcodeExport.exportFieldMap.ContainsKey("taxcodePercentageRate") && sqlReader[taxcodeExport.getDataMappingFieldAlias("taxcodePercentageRate")] != DBNull.Value)
                             {
                                 taxcode.taxcodePercentageRate = Convert.ToDecimal(sqlReader[taxcodeExport.getDataMappingFieldAlias("taxcodePercentageRate")]);
                             }
