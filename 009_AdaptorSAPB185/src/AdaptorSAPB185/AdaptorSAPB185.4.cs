@@ -91,7 +91,8 @@ namespace AdaptorSAPB185
                             }
                             // Each extra month counts as 29 days, so ExtraMonth 1 and ExtraDays 3
                             // give termsValue1 "32". A null ExtraMonth or ExtraDays counts as 0.
-                            // Every terms branch below stores this same total.
+                            // Every terms branch below stores this total; the middle of the month
+                            // branch adds 15 days to it.
                             Int32 totalDays = (paymentExtraMonth * 29) + paymentExtraDays;
                             if (sapB1PaymentTerms == "E")
                             {
@@ -107,10 +108,9 @@ namespace AdaptorSAPB185
                             {
                                 // this is middle of the month payment terms (e.g. pay 3 days after the middle of the month)
                                 accountRecord.termsType = ESDRecordCustomerAccount.ACCOUNT_PAYMENT_TERMS_DAY_OF_MONTH;
-                                accountRecord.termsValue1 = totalDays.ToString();
-                                // Only the text adds 15 days; termsValue1 stays the plain total.
-                                // ExtraDays 3 with no extra month gives termsValue1 "3" but a
-                                // description quoting 18.
+                                accountRecord.termsValue1 = (15 + totalDays).ToString();
+                                // Both the text and termsValue1 add 15 days. ExtraDays 3 with no
+                                // extra month gives termsValue1 "18" and a description quoting 18.
                                 accountRecord.termsDescription = "Pay " + (15 + paymentExtraDays).ToString() + "days after the middle of the month";
                             }
                             else if (sapB1PaymentTerms == "Y")
