@@ -286,6 +286,7 @@ namespace ConnectorLibrary
             int foundCount = 0;
             int processedCount = 0;
             string allImportedMessages = "";
+            Boolean adaptorGiven = adaptor != null;
 
             if (importUnimported)
             {
@@ -339,9 +340,9 @@ namespace ConnectorLibrary
                     {
                         MessageLogEvent.addMessage("Accounting Connector", "Attempting to import sales order ID:" + currentSaleID.ToString() + " into the adaptor's data source", "", MessageLogEvent.DEBUG);
 
-                        // When no adaptor is passed, the first order's adaptor is kept for every
-                        // later order, even orders that belong to another adaptor.
-                        if (adaptor == null)
+                        // When no adaptor is passed, each order is imported through the adaptor
+                        // that it belongs to.
+                        if (!adaptorGiven)
                         {
                             adaptor = ConnectorHostConfig.getAccountingAdaptor(localAccountingSystem.resultSet.Rows[0][0].ToString());
                         }
