@@ -122,7 +122,7 @@ namespace ConnectorLibrary
             // records and routes to a second that returns 2. That takes two passes, so the result
             // holds all 5 records. After a single pass, the first adaptor's document is returned
             // unchanged.
-            if (eSDocument.resultStatus == 1 && loopCount > 1)
+            if (eSDocument != null && eSDocument.resultStatus == 1 && loopCount > 1)
             {
                 eSDocument.dataRecords = outDataRecords.ToArray();
                 eSDocument.totalDataRecords = outDataRecords.Count;
@@ -223,7 +223,7 @@ namespace ConnectorLibrary
 
             // Merging happens only after more than one pass and a final success status. With a
             // single pass, the first document is returned as produced.
-            if (eSDocument.resultStatus == 1 && loopCount > 1)
+            if (eSDocument != null && eSDocument.resultStatus == 1 && loopCount > 1)
             {
                 eSDocument.dataRecords = outDataRecords.ToArray();
                 eSDocument.totalDataRecords = outDataRecords.Count;
@@ -321,7 +321,7 @@ namespace ConnectorLibrary
 
             // Kit components from all hops are combined only after more than one pass that ends in
             // success.
-            if (eSDocument.resultStatus == 1 && loopCount > 1)
+            if (eSDocument != null && eSDocument.resultStatus == 1 && loopCount > 1)
             {
                 eSDocument.dataRecords = outRecords.ToArray();
                 eSDocument.totalDataRecords = outRecords.Count;
@@ -419,7 +419,7 @@ namespace ConnectorLibrary
 
             // Product images from every hop are combined only after more than one pass that ends
             // in success.
-            if (eSDocument.resultStatus == 1 && loopCount > 1)
+            if (eSDocument != null && eSDocument.resultStatus == 1 && loopCount > 1)
             {
                 eSDocument.dataRecords = outDataRecords.ToArray();
                 eSDocument.totalDataRecords = outDataRecords.Count;
@@ -517,7 +517,7 @@ namespace ConnectorLibrary
 
             // Attachments from every hop are combined only after more than one pass that ends in
             // success.
-            if (eSDocument.resultStatus == 1 && loopCount > 1)
+            if (eSDocument != null && eSDocument.resultStatus == 1 && loopCount > 1)
             {
                 eSDocument.dataRecords = outRecords.ToArray();
                 eSDocument.totalDataRecords = outRecords.Count;
@@ -617,7 +617,7 @@ namespace ConnectorLibrary
 
             // Stock records from all hops are appended without combining entries for the same
             // product. Two sources for one product give two records.
-            if (eSDocument.resultStatus == 1 && loopCount > 1)
+            if (eSDocument != null && eSDocument.resultStatus == 1 && loopCount > 1)
             {
                 eSDocument.dataRecords = outDataRecords.ToArray();
                 eSDocument.totalDataRecords = outDataRecords.Count;
@@ -715,7 +715,7 @@ namespace ConnectorLibrary
 
             // Sales reps from all hops are appended as they come, so the same rep supplied by two
             // sources appears twice.
-            if (eSDocument.resultStatus == 1 && loopCount > 1)
+            if (eSDocument != null && eSDocument.resultStatus == 1 && loopCount > 1)
             {
                 eSDocument.dataRecords = outDataRecords.ToArray();
                 eSDocument.totalDataRecords = outDataRecords.Count;
@@ -813,7 +813,7 @@ namespace ConnectorLibrary
 
             // Alternate codes from all hops are appended as they come, and are combined only after
             // more than one pass that ends in success.
-            if (eSDocument.resultStatus == 1 && loopCount > 1)
+            if (eSDocument != null && eSDocument.resultStatus == 1 && loopCount > 1)
             {
                 eSDocument.dataRecords = outRecords.ToArray();
                 eSDocument.totalDataRecords = outRecords.Count;
