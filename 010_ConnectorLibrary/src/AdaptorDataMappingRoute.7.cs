@@ -121,10 +121,18 @@ namespace ConnectorLibrary
                         }
                         else
                         {
-                            // A null or unsuccessful document becomes the result and stops the
-                            // chain. Records gathered from earlier adaptors are then not merged
-                            // in.
-                            esDocumentSellUnit = esDocumentObjectRoute;
+                            // An unsuccessful document, or an error document in place of a null,
+                            // becomes the result and stops the chain. Records gathered from
+                            // earlier adaptors are then not merged in.
+                            esDocumentSellUnit = esDocumentObjectRoute ?? new ESDocumentSellUnit(
+                                WebResultConstants.RESULT_ERROR_UNKNOWN,
+                                Adaptor.setDataExportMessage(
+                                    adaptor.connectorAdaptorID.ToString(), 
+                                    adaptor.adaptorName, 
+                                    "Sell Units", 
+                                    (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
+                                new ESDRecordSellUnit[0], 
+                                new Dictionary<string, string>());
                             proceed = false;
                         }
                     }
@@ -258,9 +266,17 @@ namespace ConnectorLibrary
                         }
                         else
                         {
-                            // The failing document, which may be null, becomes the result. The
-                            // merge below then does not run.
-                            esDocumentMaker = esDocumentObjectRoute;
+                            // The failing document, or an error document in place of a null,
+                            // becomes the result. The merge below then does not run.
+                            esDocumentMaker = esDocumentObjectRoute ?? new ESDocumentMaker(
+                                WebResultConstants.RESULT_ERROR_UNKNOWN,
+                                Adaptor.setDataExportMessage(
+                                    adaptor.connectorAdaptorID.ToString(), 
+                                    adaptor.adaptorName, 
+                                    "Makers", 
+                                    (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
+                                new ESDRecordMaker[0], 
+                                new Dictionary<string, string>());
                             proceed = false;
                         }
                     }
@@ -383,9 +399,17 @@ namespace ConnectorLibrary
                         }
                         else
                         {
-                            // A null or failed document ends the chain and becomes the return
-                            // value.
-                            esDocumentMakerModel = esDocumentObjectRoute;
+                            // A failed document ends the chain and becomes the return value; a
+                            // null is returned as an error document.
+                            esDocumentMakerModel = esDocumentObjectRoute ?? new ESDocumentMakerModel(
+                                WebResultConstants.RESULT_ERROR_UNKNOWN,
+                                Adaptor.setDataExportMessage(
+                                    adaptor.connectorAdaptorID.ToString(), 
+                                    adaptor.adaptorName, 
+                                    "Maker Models", 
+                                    (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
+                                new ESDRecordMakerModel[0], 
+                                new Dictionary<string, string>());
                             proceed = false;
                         }
                     }
@@ -506,7 +530,15 @@ namespace ConnectorLibrary
                         {
                             // Failure, including a null document, stops routing and discards the
                             // merge.
-                            esDocumentMakerModelMapping = esDocumentObjectRoute;
+                            esDocumentMakerModelMapping = esDocumentObjectRoute ?? new ESDocumentMakerModelMapping(
+                                WebResultConstants.RESULT_ERROR_UNKNOWN,
+                                Adaptor.setDataExportMessage(
+                                    adaptor.connectorAdaptorID.ToString(), 
+                                    adaptor.adaptorName, 
+                                    "Maker Model Mappings", 
+                                    (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
+                                new ESDRecordMakerModelMapping[0], 
+                                new Dictionary<string, string>());
                             proceed = false;
                         }
                     }
@@ -625,9 +657,17 @@ namespace ConnectorLibrary
                         }
                         else
                         {
-                            // The failed or null document is returned as is, without merged
-                            // records.
-                            esDocumentGeneralLedgerAccount = esDocumentObjectRoute;
+                            // The failed document, or an error document in place of a null, is
+                            // returned without merged records.
+                            esDocumentGeneralLedgerAccount = esDocumentObjectRoute ?? new ESDocumentGeneralLedgerAccount(
+                                WebResultConstants.RESULT_ERROR_UNKNOWN,
+                                Adaptor.setDataExportMessage(
+                                    adaptor.connectorAdaptorID.ToString(), 
+                                    adaptor.adaptorName, 
+                                    "General Ledger Accounts", 
+                                    (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
+                                new ESDRecordGeneralLedgerAccount[0], 
+                                new Dictionary<string, string>());
                             proceed = false;
                         }
                     }
@@ -747,9 +787,17 @@ namespace ConnectorLibrary
                         }
                         else
                         {
-                            // The failed or null document is returned as is, without merged
-                            // records.
-                            esDocumentCurrencyExchangeRate = esDocumentObjectRoute;
+                            // The failed document, or an error document in place of a null, is
+                            // returned without merged records.
+                            esDocumentCurrencyExchangeRate = esDocumentObjectRoute ?? new ESDocumentCurrencyExchangeRate(
+                                WebResultConstants.RESULT_ERROR_UNKNOWN,
+                                Adaptor.setDataExportMessage(
+                                    adaptor.connectorAdaptorID.ToString(), 
+                                    adaptor.adaptorName, 
+                                    "Currency Exchange Rates", 
+                                    (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
+                                new ESDRecordCurrencyExchangeRate[0], 
+                                new Dictionary<string, string>());
                             proceed = false;
                         }
                     }
@@ -870,7 +918,15 @@ namespace ConnectorLibrary
                         {
                             // A failure ends the chain, and orders already collected from earlier
                             // adaptors are not returned.
-                            esDocumentOrderSale = esDocumentObjectRoute;
+                            esDocumentOrderSale = esDocumentObjectRoute ?? new ESDocumentOrderSale(
+                                WebResultConstants.RESULT_ERROR_UNKNOWN,
+                                Adaptor.setDataExportMessage(
+                                    adaptor.connectorAdaptorID.ToString(), 
+                                    adaptor.adaptorName, 
+                                    "Sales Orders", 
+                                    (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
+                                new ESDRecordOrderSale[0], 
+                                new Dictionary<string, string>());
                             proceed = false;
                         }
                     }
