@@ -303,10 +303,10 @@ namespace ConnectorLibrary
                                 // check if the pricing group exists in the cache dictionary
                                 if (dictionaryPriceGroupCacheDBData.ContainsKey(newPriceGroupKeyID.ToUpper()))
                                 {
-                                    // This indexer throws if a group exists in the cache with no
-                                    // accounts under it. The catch then turns the whole run into
-                                    // an error.
-                                    List<string> duplicateNewPriceGroupAccountKeyIDs = dictionaryPriceGroupAccountsCacheDBDataGroup[newPriceGroupKeyID.ToUpper()];
+                                    // A group cached with no accounts under it has no entry here,
+                                    // so it is treated as having an empty account list.
+                                    List<string> duplicateNewPriceGroupAccountKeyIDs;
+                                    if (!(dictionaryPriceGroupAccountsCacheDBDataGroup.TryGetValue(newPriceGroupKeyID.ToUpper(), out duplicateNewPriceGroupAccountKeyIDs))) duplicateNewPriceGroupAccountKeyIDs = new List<string>();
                                     // loop through each account key id in pricing data and see if a cached exists
                                     foreach (string newPriceGroupAccountKeyID in newPriceGroupAccountKeyIDs)
                                     {
