@@ -455,7 +455,8 @@ namespace ConnectorLibrary
         {
             string sqlInsertPaymentSurcharges = "INSERT INTO adaptor_customer_account_payment_surcharge (SurchargeCode, SurchargeLabel, PriceExTax, " +
                 "PriceIncTax, PriceTax, SurchargeDescription, " +
-            "KeySurchargeID, AdaptorCustomerAccountPayment_id) VALUES(?, ?, ?, ?, ?, ?, ?, ?)";
+            "KeySurchargeID, AdaptorCustomerAccountPayment_id, PriceUndiscountedExTax, PriceUndiscountedIncTax, PriceUndiscountedTax) " +
+            "VALUES(?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)";
 
             bool insertSuccessful = false;
             bool errorOccured = false;
@@ -479,6 +480,9 @@ namespace ConnectorLibrary
                     sqlCommand.Parameters.AddWithValue("@param6", esdPaymentSurcharge.surchargeDescription);
                     sqlCommand.Parameters.AddWithValue("@param7", esdPaymentSurcharge.keySurchargeID);
                     sqlCommand.Parameters.AddWithValue("@param8", adaptorCustomerAccountPayment.esdRecordCustomerAccountPaymentID);
+                    sqlCommand.Parameters.AddWithValue("@param9", esdPaymentSurcharge.priceUndiscountedExTax);
+                    sqlCommand.Parameters.AddWithValue("@param10", esdPaymentSurcharge.priceUndiscountedIncTax);
+                    sqlCommand.Parameters.AddWithValue("@param11", esdPaymentSurcharge.priceUndiscountedTax);
 
                     rowsChanged = sqlCommand.ExecuteNonQuery();
                     if (rowsChanged == 1)
