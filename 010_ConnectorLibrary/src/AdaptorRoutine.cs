@@ -363,10 +363,12 @@ namespace ConnectorLibrary
                             dgvAdaptorRoutineProperties.Rows.Add(Convert.ToInt32(loadRoutineFormSettingsResult.resultSet.Rows[currentIndex]["AdaptorRoutineProperty_id"]).ToString(), (String)loadRoutineFormSettingsResult.resultSet.Rows[currentIndex]["PropertyLabel"], (String)loadRoutineFormSettingsResult.resultSet.Rows[currentIndex]["PropertyValue"], (String)loadRoutineFormSettingsResult.resultSet.Rows[currentIndex]["PropertyDescription"], (String)loadRoutineFormSettingsResult.resultSet.Rows[currentIndex]["ValueValidationRegex"]);
                             if (!isEditable)
                             {
-                                // This locks column 3, the description. Column 2, the value, stays
-                                // editable even for non-editable settings.
+                                // This locks column 3, the description, and column 2, the value,
+                                // for non-editable settings.
                                 dgvAdaptorRoutineProperties[3, currentIndex].Style.BackColor = Color.MistyRose;
                                 dgvAdaptorRoutineProperties[3, currentIndex].ReadOnly = true;
+                                dgvAdaptorRoutineProperties[2, currentIndex].Style.BackColor = Color.MistyRose;
+                                dgvAdaptorRoutineProperties[2, currentIndex].ReadOnly = true;
                             }
                         }
                     }
