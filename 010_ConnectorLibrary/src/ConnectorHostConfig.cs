@@ -492,8 +492,9 @@ namespace ConnectorLibrary
             // Routes are read before registration, so the adaptor carries them once it is visible
             // in the lookups.
             adaptor.dataMappingRoutes = AdaptorDataMappingRoute.getAdaptorDataMappingRoutes(connectorAdaptorID, localDataSourceLocation);
-            // With update false, setAdaptor uses Add. A second adaptor with the same key, ID or
-            // authentication key throws ArgumentException, which is not caught here.
+            // With update false, setAdaptor uses Add. A second adaptor with the same key or
+            // authentication key is refused, and a second adaptor with the same ID throws
+            // ArgumentException, which is not caught here.
             if (setAdaptor(adaptor, adaptor.connectorKey, false, adaptor.authenticationKey, connectorAdaptorID))
             {
                 // The adaptor is already registered at this point. If its properties fail to load
@@ -529,6 +530,11 @@ namespace ConnectorLibrary
             // exist.
             if (accountingAdaptors != null && adaptor != null && adaptorKey != null)
             {
+                if (!update && (accountingAdaptors.ContainsKey(adaptorKey) || (!String.IsNullOrWhiteSpace(authenticationKey) && authenticationAdaptors.ContainsKey("Basic " + authenticationKey))))
+                {
+                    return false;
+                }
+
                 if(update && accountingAdaptors.ContainsKey( adaptorKey ) )
                 {
                     accountingAdaptors[adaptorKey] = adaptor;

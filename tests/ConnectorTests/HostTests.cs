@@ -95,6 +95,8 @@ namespace ConnectorTests
         public void InternalServiceReloadsConnectorsReportsItsStatusAndSendsTheLogToSubscribers()
         {
             addTestAdaptor("host-internal-running");
+            // a second adaptor with a key already taken is skipped, and the adaptors after it still load
+            TestHost.AddAdaptor(TEST_ADAPTOR_TYPE_ID, "host-internal-running");
             // added after the host loaded its adaptors: only a reload brings it in
             TestHost.AddAdaptor(TEST_ADAPTOR_TYPE_ID, "host-internal");
             Assert.Null(ConnectorHostConfig.getAccountingAdaptor("host-internal"));
