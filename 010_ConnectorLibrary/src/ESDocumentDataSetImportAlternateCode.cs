@@ -259,12 +259,12 @@ namespace ConnectorLibrary
             SQLiteDataReader reader = sqlSelectAlternateCodeCommand.ExecuteReader();
             while (reader.Read())
             {
-                // Only the ID and product key columns are checked for null before the row is
+                // The ID, product key and code columns are checked for null before the row is
                 // stored.
-                if (!reader.IsDBNull(0) && !reader.IsDBNull(1))
+                if (!reader.IsDBNull(0) && !reader.IsDBNull(1) && !reader.IsDBNull(2))
                 {
                     // Both parts of the key are upper-cased, so "ab1"/"x" and "AB1"/"X" map to the
-                    // same row. Rows with a null ID or product key are skipped.
+                    // same row. Rows with a null ID, product key or code are skipped.
                     alternateCodeKeys[new Tuple<string, string>(reader.GetString(1).ToUpper(), reader.GetString(2).ToUpper())] = reader.GetInt32(0);
                 }
             }
