@@ -212,9 +212,9 @@ namespace ConnectorLibrary
                     foreach (ESDRecordAttachment esdRecord in this.esdAttachment.dataRecords)
                     {
                         recordCounter++;
-                        // A record is skipped only when both its attachment key and its product
-                        // key are blank.
-                        if (String.IsNullOrWhiteSpace(esdRecord.keyAttachmentID) && String.IsNullOrWhiteSpace(esdRecord.keyProductID))
+                        // A record is skipped when its attachment key is blank, whatever its
+                        // product key.
+                        if (String.IsNullOrWhiteSpace(esdRecord.keyAttachmentID))
                         {
                             continue;
                         }
