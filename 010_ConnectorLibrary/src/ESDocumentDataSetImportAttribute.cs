@@ -235,15 +235,17 @@ namespace ConnectorLibrary
             reader = selectProductAttributeValueCommand.ExecuteReader();
             while (reader.Read())
             {
-                // The row is skipped if any column is null. A string value row whose number column
-                // is null is therefore never loaded, so it is neither matched nor inactivated.
-                if (!reader.IsDBNull(0) && !reader.IsDBNull(1) && !reader.IsDBNull(2) && !reader.IsDBNull(3) && !reader.IsDBNull(4) && !reader.IsDBNull(5) && !reader.IsDBNull(6)) 
+                // The row is skipped if any key column is null, or if the value column used by its
+                // data type is null.
+                if (!reader.IsDBNull(0) && !reader.IsDBNull(1) && !reader.IsDBNull(2) && !reader.IsDBNull(3) && !reader.IsDBNull(4)) 
                 {
                     if (reader.GetString(4).ToUpper() == ESDRecordAttribute.DATA_TYPE_NUMBER)
                     {
+                        if (reader.IsDBNull(5)) continue;
                         Tuple<string, string, string, decimal> theKey = new Tuple<string, string, string, decimal>(reader.GetString(1).ToUpper(), reader.GetString(2).ToUpper(), reader.GetString(3).ToUpper(), reader.GetDecimal(5));
                         productAttributeNumberValueKeys[theKey] = (int)reader.GetInt32(0);
                     } else {
+                        if (reader.IsDBNull(6)) continue;
                         Tuple<string, string, string, string> theKey = new Tuple<string, string, string, string>(reader.GetString(1).ToUpper(), reader.GetString(2).ToUpper(), reader.GetString(3).ToUpper(), reader.GetString(6).ToUpper());
                         productAttributeStringValueKeys[theKey] = (int)reader.GetInt32(0);
                     }
@@ -434,11 +436,9 @@ namespace ConnectorLibrary
                         {
                             // determine if the data record already exists
                             Tuple<string, string, string, decimal> theKey = new Tuple<string, string, string, decimal>(esdRecord.keyAttributeProfileID.ToUpper(), esdRecord.keyAttributeID.ToUpper(), esdRecord.keyProductID.ToUpper(), esdRecord.numberValue);
-                            // TryGetValue already returns false only when the key is absent, so
-                            // the ContainsKey test adds nothing. A value that was already created
-                            // earlier in this run is not in this dictionary, so a repeated record
-                            // inserts a second row.
-                            if (!productAttributeNumberValueKeys.TryGetValue(theKey, out theAttributeValueID) && !productAttributeNumberValueKeys.ContainsKey(theKey)) 
+                            // A value is looked up among the pending rows and then among the rows
+                            // already written in this run, so a repeated record reuses its row.
+                            if (!productAttributeNumberValueKeys.TryGetValue(theKey, out theAttributeValueID) && !productAttributeNumberValueUpdatedKeys.TryGetValue(theKey, out theAttributeValueID)) 
                             {
                                 createProductAttributeNumberValueCommand.Parameters.Clear();
                                 createProductAttributeNumberValueCommand.Parameters.AddWithValue("@param1", esdRecord.keyAttributeProfileID);
@@ -469,7 +469,7 @@ namespace ConnectorLibrary
                             }
                             // determine if the data record already exists
                             Tuple<string, string, string, string> theKey = new Tuple<string, string, string, string>(esdRecord.keyAttributeProfileID.ToUpper(), esdRecord.keyAttributeID.ToUpper(), esdRecord.keyProductID.ToUpper(), esdRecord.stringValue.ToUpper());
-                            if (!productAttributeStringValueKeys.TryGetValue(theKey, out theAttributeValueID) && !productAttributeStringValueKeys.ContainsKey(theKey)) 
+                            if (!productAttributeStringValueKeys.TryGetValue(theKey, out theAttributeValueID) && !productAttributeStringValueUpdatedKeys.TryGetValue(theKey, out theAttributeValueID)) 
                             {
                                 createProductAttributeStringValueCommand.Parameters.Clear();
                                 createProductAttributeStringValueCommand.Parameters.AddWithValue("@param1", esdRecord.keyAttributeProfileID);
