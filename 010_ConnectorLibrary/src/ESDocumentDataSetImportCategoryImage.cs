@@ -257,8 +257,8 @@ namespace ConnectorLibrary
                     //Updated count.
                     updateCount++;
 
-                    //Check if the image and category keys are set.
-                    if (String.IsNullOrWhiteSpace(image.keyImageID) && String.IsNullOrWhiteSpace(image.keyCategoryID))
+                    //Check if the image key is set.
+                    if (String.IsNullOrWhiteSpace(image.keyImageID))
                     {
                         continue;
                     }
