@@ -205,9 +205,9 @@ namespace ConnectorLibrary
                 {
                     recordNumber++;
 
-                    // A record is skipped only when both keys are blank; a record with a category
-                    // tree ID but a null image ID goes on and fails on the ToUpper call below.
-                    if (string.IsNullOrWhiteSpace(esdRecord.keyImageID) && string.IsNullOrWhiteSpace(esdRecord.keyCategoryTreeID))
+                    // A record is skipped when its image ID is blank, since the image ID keys the
+                    // row; this includes a record with a category tree ID but no image ID.
+                    if (string.IsNullOrWhiteSpace(esdRecord.keyImageID))
                     {
                         continue;
                     }
