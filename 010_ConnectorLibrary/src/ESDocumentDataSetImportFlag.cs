@@ -418,7 +418,7 @@ namespace ConnectorLibrary
                         Tuple<string, string> flagKeyproductKey = new Tuple<string, string>(esdRecord.keyFlagID.ToUpper(), esdRecord.keyProductID.ToUpper());
                         if (!productFlagKeys.TryGetValue(flagKeyproductKey, out productFlagID))
                         {
-                            if (!productFlagKeys.ContainsKey(flagKeyproductKey))
+                            if (!productFlagUpdatedKeys.TryGetValue(flagKeyproductKey, out productFlagID))
                             {
                                 //Create a new Product Flag Record
                                 createProductFlagCommand.Parameters.AddWithValue("@param1", esdRecord.keyFlagID);
