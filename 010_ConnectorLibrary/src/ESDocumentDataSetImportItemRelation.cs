@@ -33,7 +33,7 @@ namespace ConnectorLibrary
         public const string IMPORT_LABEL = "Item Relation";
 
         const string selectItemRelationSQL = "SELECT dataSetItemRelationID, keyProductID, keyRelatedProductID FROM item_relation WHERE keyProductID!='' AND keyRelatedProductID != ''";
-        const string createItemRelationSQL = "INSERT INTO item_relation (keyProductID, createdDateTime, lastModifiedDateTime, isActive, isUpdated) VALUES (?,STRFTIME('%s', 'now') * 1000, STRFTIME('%s', 'now') * 1000, 'Y','Y')";
+        const string createItemRelationSQL = "INSERT INTO item_relation (keyProductID, keyRelatedProductID, createdDateTime, lastModifiedDateTime, isActive, isUpdated) VALUES (?,?,STRFTIME('%s', 'now') * 1000, STRFTIME('%s', 'now') * 1000, 'Y','Y')";
         const string updateItemRelationSQL = "UPDATE item_relation SET lastModifiedDateTime=STRFTIME('%s', 'now') * 1000, isActive='Y', isUpdated='Y' {0} WHERE dataSetItemRelationID = ?";
         const string selectNewRecordSQL = "SELECT last_insert_rowid()";
         const string inactivateItemRelationString = "UPDATE item_relation SET IsActive='N', isUpdated='N' WHERE dataSetItemRelationID = ?";
@@ -267,6 +267,7 @@ namespace ConnectorLibrary
                     if (dataSetItemRelationID == 0)
                     {
                         sqlCreateItemRelationCommand.Parameters.AddWithValue("@param1", esdrItemRelation.keyProductID);
+                        sqlCreateItemRelationCommand.Parameters.AddWithValue("@param2", esdrItemRelation.keyRelatedProductID);
 
                         int createdRows = sqlCreateItemRelationCommand.ExecuteNonQuery();
                         // Parameters are cleared after each execution so the next record starts
