@@ -68,7 +68,7 @@ namespace ConnectorLibrary
         /// milliseconds at one-second resolution; for example, 1700000000 seconds becomes
         /// 1700000000000.
         /// </summary>
-        private const string createKitSQL = "INSERT INTO product_kit_component (keyComponentProductID, createdDateTime, lastModifiedDateTime, isActive, isUpdated) VALUES (?,STRFTIME('%s', 'now') * 1000, STRFTIME('%s', 'now') * 1000, 'Y','Y')";
+        private const string createKitSQL = "INSERT INTO product_kit_component (keyComponentProductID, keyKitProductID, createdDateTime, lastModifiedDateTime, isActive, isUpdated) VALUES (?,?,STRFTIME('%s', 'now') * 1000, STRFTIME('%s', 'now') * 1000, 'Y','Y')";
         /// <summary>
         /// {0} receives the optional ",field = ?" list, so the row ID placeholder is always the
         /// last one bound.
@@ -186,6 +186,7 @@ namespace ConnectorLibrary
         /// <param name="databaseTransaction">Database transaction to bind to the SQL commands</param>
         private void processConfigs(SQLiteConnection databaseConnection, SQLiteTransaction databaseTransaction)
         {
+            string[] dataFieldNames = new string[0];
             if (this.esdKit.configs != null)
             {
                 if (this.esdKit.configs.ContainsKey(ESD_CONFIG_DATA_FIELDS))
@@ -195,10 +196,11 @@ namespace ConnectorLibrary
                     {
                         // No whitespace is trimmed, so "quantity, ordering" will not match "
                         // ordering" and that field is left out of the update.
-                        this.prepareDatabaseStatements(databaseConnection, databaseTransaction, fieldsValue.Split(','));
+                        dataFieldNames = fieldsValue.Split(',');
                     }
                 }
             } 
+            this.prepareDatabaseStatements(databaseConnection, databaseTransaction, dataFieldNames);
         } //End function 'processConfig'
 
         /// <summary>
@@ -330,7 +332,9 @@ namespace ConnectorLibrary
                                     // Placeholders are positional, so the parameter name only
                                     // needs to be unique; binding follows the order parameters are
                                     // added.
+                                    this.sqlCreateKitCommand.Parameters.Clear();
                                     this.sqlCreateKitCommand.Parameters.AddWithValue("@param1", kitComponent.keyComponentProductID);
+                                    this.sqlCreateKitCommand.Parameters.AddWithValue("@param2", kitComponent.keyKitProductID);
                                     if (this.sqlCreateKitCommand.ExecuteNonQuery() == 1)
                                     {
                                         // last_insert_rowid on the same connection returns the row
@@ -416,6 +420,7 @@ namespace ConnectorLibrary
                     // because a product was missing.
                     foreach(int kitKey in this.kitKeys.Values)
                     {
+                        this.sqlInactivateKitCommand.Parameters.Clear();
                         this.sqlInactivateKitCommand.Parameters.AddWithValue("@param1", kitKey);
                         this.sqlInactivateKitCommand.ExecuteNonQuery();
                     }

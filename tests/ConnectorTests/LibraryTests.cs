@@ -92,6 +92,26 @@ namespace ConnectorTests
         }
 
         [Fact]
+        public void KitDocumentWithoutDataFieldsStoresEachLinkOnceAndACompleteReimportDeactivatesTheMissingLinks()
+        {
+            int dataSetID = NewDataSet("kits", out string file);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, importProducts(readProducts(), dataSetID, "COMPLETE").resultStatus);
+            ESDRecordKitComponent[] links = { new ESDRecordKitComponent { keyKitProductID = "P1", keyComponentProductID = "P2" }, new ESDRecordKitComponent { keyKitProductID = "P2", keyComponentProductID = "P1" } };
+
+            // The same two links twice, then a document without them.
+            foreach (ESDRecordKitComponent[] records in new[] { links, links, new ESDRecordKitComponent[0] })
+            {
+                ESDocumentKit kits = new ESDocumentKit(WebResultConstants.RESULT_SUCCESS, "", records, new Dictionary<string, string>());
+                Assert.Equal(WebResultConstants.RESULT_SUCCESS, new EcommerceSystemESDDataSet().uploadESDocument(null, kits, 60, records.Length, ESDL.productkit, false, dataSetID, "COMPLETE", "").resultStatus);
+            }
+
+            DataTable rows = query("SELECT keyKitProductID, keyComponentProductID, isActive FROM product_kit_component ORDER BY dataSetProductKitComponentID", file);
+            Assert.Equal(2, rows.Rows.Count);
+            Assert.Equal(new object[] { "P1", "P2", "N" }, rows.Rows[0].ItemArray);
+            Assert.Equal(new object[] { "P2", "P1", "N" }, rows.Rows[1].ItemArray);
+        }
+
+        [Fact]
         public void FailedImportRollsTheDataSetBack()
         {
             int dataSetID = NewDataSet("products-rollback", out string file);
