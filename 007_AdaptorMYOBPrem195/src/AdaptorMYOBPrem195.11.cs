@@ -616,7 +616,7 @@ namespace AdaptorMYOBPrem195
                     // next month; otherwise it is termsDate in the start month. Starting on the
                     // 20th with termsDate 15 gives the 15th of the next month; starting on the
                     // 10th gives the 15th of the same month. A termsDate larger than the month's
-                    // length makes the DateTime constructor throw.
+                    // length gives its last day, so 31 in a 30-day month gives the 30th.
                     if (termsStartDate.Day > Convert.ToInt32(termsDate))
                     {
                         useDueDate = new DateTime(termsStartDate.Year, termsStartDate.Month, Convert.ToInt32(termsDate));
@@ -624,7 +624,7 @@ namespace AdaptorMYOBPrem195
                     }
                     else
                     {
-                        useDueDate = new DateTime(termsStartDate.Year, termsStartDate.Month, Convert.ToInt32(termsDate));
+                        useDueDate = new DateTime(termsStartDate.Year, termsStartDate.Month, Math.Min(Convert.ToInt32(termsDate), DateTime.DaysInMonth(termsStartDate.Year, termsStartDate.Month)));
                     }
                 }
             }
