@@ -775,6 +775,13 @@ namespace AdaptorMYOBPrem195
                                         + "AND SaleID = ?";
                                     lineQueryParameters = new List<OdbcParameter> { new OdbcParameter("SaleID", OdbcType.VarChar) { Value = invoiceID } };
                                 }
+                                else
+                                {
+                                    //No line query for this type, so attach the record without lines
+                                    if (recordInvoices != null) response.invoiceRecords = recordInvoices.ToArray();
+                                    if (recordOrderSales != null) response.orderSaleRecords = recordOrderSales.ToArray();
+                                    if (recordBackOrders != null) response.backOrderRecords = recordBackOrders.ToArray();
+                                }
                             }
                             //Try the line item data query
                             if (strLineQuery != string.Empty)

@@ -154,6 +154,18 @@ namespace ConnectorTests
 
             Assert.Equal(new[] { "SO1005", "SO1004" }, orders.Select(r => (string)r["orderNumber"]));
             Assert.Equal("P1:2:25", string.Join(",", order["lines"].Select(l => l["lineItemCode"] + ":" + (decimal)l["quantityOrdered"] + ":" + (decimal)l["totalPriceExTax"])));
+
+            // a miscellaneous sale (no line query) on day-of-month terms, due the 15th
+            premierExecute("INSERT INTO Sales (SaleID, CardRecordID, InvoiceTypeID, InvoiceStatusID, InvoiceNumber, InvoiceDate, TotalLines, TotalTax, TaxExclusiveFreight, TotalCredits, OutstandingBalance, TermsID) VALUES (1006, 101, 'M', 'OR', 'SO1006', '2024-03-08', 10, 1, 0, 0, 11, 2)");
+            try
+            {
+                JObject other = (JObject)Assert.Single(get("getCustomerAccountRecord?adaptorKey=&adaptorPassword=&keyCustomerAccountID=101&recordType=ORDER_SALE&keyRecordID=1006")["orderSaleRecords"]);
+                Assert.Equal(new DateTime(2024, 3, 15, 0, 0, 0, DateTimeKind.Utc), DateTimeOffset.FromUnixTimeMilliseconds((long)other["dueDate"]).UtcDateTime);
+            }
+            finally
+            {
+                premierExecute("DELETE FROM Sales WHERE SaleID = 1006");
+            }
         }
 
         [Fact]
