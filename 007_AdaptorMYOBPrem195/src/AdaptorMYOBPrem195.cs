@@ -125,7 +125,7 @@ namespace AdaptorMYOBPrem195
                 }
 
                 // A quote status always wins over the configured import sale status.
-                if (webDataOrder.paymentStatus == "QUOTE")
+                if (webDataOrder.paymentMethod == ESDRecordOrderSale.PAYMENT_METHOD_QUOTE)
                 {
                     webOrderImportStatusType = "Q";
                 }

@@ -56,6 +56,10 @@ namespace ConnectorTests
 
             Assert.Equal(2, premierQuery("SELECT * FROM IMPORT_ITEM_SALES WHERE CustomersNumber = 'SO7002DS-PO-91'").Rows.Count);
             Assert.Equal(0, premierQuery("SELECT * FROM IMPORT_RECEIVE_PAYMENTS WHERE CustomersNumber LIKE 'SO7002%'").Rows.Count);
+
+            // a quote (told by its payment method) is imported with sale status Q
+            postOrder("SO7003", order => order["paymentMethod"] = "QUOTE");
+            Assert.Equal(new[] { "Q", "Q" }, premierQuery("SELECT SaleStatus FROM IMPORT_ITEM_SALES WHERE CustomersNumber = 'SO7003-PO-91'").Rows.Cast<DataRow>().Select(r => (string)r[0]));
         }
 
         [Fact]
