@@ -389,6 +389,7 @@ namespace AdaptorGeneric1
                 returnDoc.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 102,
                     e.Message, DATA_SOURCE_INTERNAL_NAME);
                 returnDoc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                success = false;
             }
 
             // The success status is applied last, so it holds only when success was set in the
