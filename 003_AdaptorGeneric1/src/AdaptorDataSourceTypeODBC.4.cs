@@ -1625,6 +1625,7 @@ namespace AdaptorGeneric1
                 // The status is set here for errors from opening, starting the transaction,
                 // committing, rolling back or closing.
                 esDResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                transactionResult = false;
             }
 
 
