@@ -1083,6 +1083,7 @@ namespace AdaptorGeneric1
             {
                 esDocument.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 102, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                 esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                dataOK = false;
             }
 
             if (dataOK)
