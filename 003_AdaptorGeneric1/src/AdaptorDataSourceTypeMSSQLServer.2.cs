@@ -985,6 +985,7 @@ namespace AdaptorGeneric1
                 // output error
                 esDocument.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 102, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                 esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                writeDataImportHeaderRecord = false;
             }
 
             // output
