@@ -430,6 +430,7 @@ namespace AdaptorGeneric1
                 // BeginTransaction, Commit and Rollback errors.
                 esDocument.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 102, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                 esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                success = false;
             }
 
             //==========================================================================================
