@@ -924,6 +924,7 @@ namespace AdaptorGeneric1
             {
                 returnDoc.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 102, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                 returnDoc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                mainProcessSucceeded = false;
             }
 
             if (mainProcessSucceeded)
