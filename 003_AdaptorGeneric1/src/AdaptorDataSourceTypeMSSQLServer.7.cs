@@ -109,6 +109,15 @@ namespace AdaptorGeneric1 {
 								parm.termsType = ESDRecordCustomerAccount.ACCOUNT_PAYMENT_TERMS_NA;
 							}
 						}
+						if (dataExport.exportFieldMap.ContainsKey("onHoldAction") && reader[dataExport.getDataMappingFieldAlias("onHoldAction")] != DBNull.Value) {
+							parm.onHoldAction = reader[dataExport.getDataMappingFieldAlias("onHoldAction")].ToString().Trim();
+						}
+						if (dataExport.exportFieldMap.ContainsKey("outTermsAction") && reader[dataExport.getDataMappingFieldAlias("outTermsAction")] != DBNull.Value) {
+							parm.outTermsAction = reader[dataExport.getDataMappingFieldAlias("outTermsAction")].ToString().Trim();
+						}
+						if (dataExport.exportFieldMap.ContainsKey("outCreditAction") && reader[dataExport.getDataMappingFieldAlias("outCreditAction")] != DBNull.Value) {
+							parm.outCreditAction = reader[dataExport.getDataMappingFieldAlias("outCreditAction")].ToString().Trim();
+						}
 						if (parm.isOnHold != "Y" && parm.isOnHold != "N") {
 							parm.isOnHold = null;
 						}
