@@ -425,9 +425,9 @@ namespace AdaptorGeneric1
                             {
                                 try
                                 {
-                                    // Quantity is whole-number only. A decimal such as 1.5 rounds
-                                    // to even and becomes 2, and 2.5 becomes 2.
-                                    dataRecord.quantity = Convert.ToInt32(sqlDataReader[dataExport.getDataMappingFieldAlias("quantity")]);
+                                    // Quantity is converted straight to decimal, so fractional
+                                    // amounts are kept. A value that cannot be converted gives 0.
+                                    dataRecord.quantity = Convert.ToDecimal(sqlDataReader[dataExport.getDataMappingFieldAlias("quantity")]);
                                 }
                                 catch (Exception ex)
                                 {
