@@ -423,12 +423,12 @@ namespace AdaptorGeneric1
                                 record.isOutsideTerms = null;
                             }
                             List<string> accountLocations = null;
-                            if (customerAccountLocationMap.TryGetValue(record.keyCustomerAccountID, out accountLocations))
+                            if (record.keyCustomerAccountID != null && customerAccountLocationMap.TryGetValue(record.keyCustomerAccountID, out accountLocations))
                             {
                                 record.keyLocationIDs = accountLocations.ToArray();
                             }
                             List<string> customerAccountPaymentTypes = null;
-                            if (customerAccountPaymentTypeMap.TryGetValue(record.keyCustomerAccountID.ToUpper(), out customerAccountPaymentTypes))
+                            if (record.keyCustomerAccountID != null && customerAccountPaymentTypeMap.TryGetValue(record.keyCustomerAccountID.ToUpper(), out customerAccountPaymentTypes))
                             {
                                 record.keyPaymentTypeIDs = customerAccountPaymentTypes.ToArray();
                             }
