@@ -389,11 +389,11 @@ namespace AdaptorGeneric1
 						}
 						if ( !String.IsNullOrWhiteSpace ( searchType ) )
 						{
-							if ( searchType.ToLower () == "referencerecordid" && dataExport.exportFieldMap.ContainsKey ( "invoiceID" ) )
+							if ( searchType.ToLower () == "referencerecordid" && dataExport.exportFieldMap.ContainsKey ( "orderID" ) )
 							{
 								requestFilterValues [ "filterRecordsByInvoiceID" ] = ( dataSource.dataSourceFilterRecordsAfterRetrieval == "Y" );
 
-								whereOrderSaleClause = whereOrderSaleClause + dataSource.dataSourceURLAndOperator + dataExport.getDataMappingSourceField ( "invoiceID" ) + dataSource.dataSourceURLLikeOperator + dataSource.dataSourceURLValueEncloser + dataSource.dataSourceURLWildcardOperator + ( !String.IsNullOrWhiteSpace ( searchString ) ? searchString.Replace ( dataSource.dataSourceURLValueEncloser , dataSource.dataSourceURLValueEscaper ) : "" ) + dataSource.dataSourceURLWildcardOperator + dataSource.dataSourceURLValueEncloser;
+								whereOrderSaleClause = whereOrderSaleClause + dataSource.dataSourceURLAndOperator + dataExport.getDataMappingSourceField ( "orderID" ) + dataSource.dataSourceURLLikeOperator + dataSource.dataSourceURLValueEncloser + dataSource.dataSourceURLWildcardOperator + ( !String.IsNullOrWhiteSpace ( searchString ) ? searchString.Replace ( dataSource.dataSourceURLValueEncloser , dataSource.dataSourceURLValueEscaper ) : "" ) + dataSource.dataSourceURLWildcardOperator + dataSource.dataSourceURLValueEncloser;
 							}
 							else if ( searchType.ToLower () == "invoiceid" && dataExport.exportFieldMap.ContainsKey ( "referenceNumber" ) && dataExport.exportFieldMap.ContainsKey ( "referenceType" ) )
 							{
