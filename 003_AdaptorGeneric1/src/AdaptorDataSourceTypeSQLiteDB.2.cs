@@ -1320,6 +1320,7 @@ namespace AdaptorGeneric1
                 // transaction. It records message code 102 with the exception text only.
                 esDocument.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 102, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                 esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                dbInsertSuccess = false;
             }
 
             // Success is decided by dbInsertSuccess alone and replaces whatever status was set
