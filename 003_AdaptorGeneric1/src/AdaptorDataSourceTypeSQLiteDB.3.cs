@@ -378,6 +378,7 @@ namespace AdaptorGeneric1
                 // starting the transaction, or committing or rolling back.
                 importESDocument.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 102, sqlE.Message, AdaptorDataSourceTypeSQLiteDB.DATA_SOURCE_INTERNAL_NAME);
                 importESDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                commit = false;
             }
 
             // When an insert affected other than one row without throwing, neither catch runs. The
