@@ -1137,6 +1137,7 @@ namespace AdaptorGeneric1
                 result.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 102, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                 // Overwrites any status the inner catch may already have set.
                 result.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                importTransactionStatus = false;
             }
 
             // When a write affected other than one row without throwing, nothing above replaced
