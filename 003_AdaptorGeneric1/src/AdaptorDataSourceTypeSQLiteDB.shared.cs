@@ -160,7 +160,7 @@ namespace AdaptorGeneric1
                         }
                         else
                         {
-                            insertSqlQuery = insertSqlQuery.Replace("?" + sourceFieldName, (sourceFieldValue != null ? "'" + sourceFieldValue.ToString().Replace("'", "''") + "'" : "NULL") );
+                            insertSqlQuery = insertSqlQuery.Replace("@" + dataFieldMappings[sourceFieldName][1] + " ", (sourceFieldValue != null ? "'" + sourceFieldValue.ToString().Replace("'", "''") + "'" : "NULL") );
                         }
                     }
                     else
