@@ -216,7 +216,7 @@ namespace AdaptorGeneric1
                             else
                             {
                                 //DB Field type is no set, need to replace the prepared field with the actual field value instead
-                                insertSqlQuery = insertSqlQuery.Replace("@" + dataFieldMappings[sourceFieldName][1] + " ", "'" + (destinationFieldValue == null ? "NULL" : destinationFieldValue.ToString().Replace("'", "''")) + "'");
+                                insertSqlQuery = insertSqlQuery.Replace("@" + dataFieldMappings[sourceFieldName][1] + " ", (destinationFieldValue == null ? "NULL" : "'" + destinationFieldValue.ToString().Replace("'", "''") + "'"));
                             }
                         }
                         else
