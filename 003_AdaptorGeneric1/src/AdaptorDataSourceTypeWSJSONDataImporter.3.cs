@@ -1389,12 +1389,11 @@ namespace AdaptorGeneric1
 								.Replace("{productDeliveries}", importSerializedPurchaseOrderLineProduceDelivery)
 								.Replace("{attributes}", importSerializedPurchaseOrderLineAttributeSet);
 
-							// A separator goes before every fragment whose line index is above
-							// zero. That index counts every line in the record, including lines
-							// that produce no fragment here. The child fragments inserted above
+							// A separator goes before every fragment but the first one output.
+							// The child fragments inserted above
 							// were already evaluated once and are evaluated again as part of this
 							// line's text.
-							importDataSerializedLines += (lineIndexLine > 0 ? lineItemSeperator : "") +
+							importDataSerializedLines += (importDataSerializedLines.Length > 0 ? lineItemSeperator : "") +
 								UtilsDataParserWebServiceJSON.evaluateJSONExpression(
 									importDataSerializedLineContent.Replace(
 										DATA_SOURCE_SESSION_HOOK_NAME,
@@ -2038,8 +2037,8 @@ namespace AdaptorGeneric1
 							}
 
 							// Text line fragments share the lines output and the same separator
-							// rule, keyed on the index of the line in the whole record.
-							importDataSerializedLines += (lineIndexLine > 0 ? lineItemSeperator : "") +
+							// rule.
+							importDataSerializedLines += (importDataSerializedLines.Length > 0 ? lineItemSeperator : "") +
 								UtilsDataParserWebServiceJSON.evaluateJSONExpression(
 									importDataSerializedLineContentText.Replace(
 										DATA_SOURCE_SESSION_HOOK_NAME,
@@ -3817,6 +3816,7 @@ namespace AdaptorGeneric1
 							);
 							// Stops at the first failed write, and later requests are not
 							// attempted.
+							resultSet = false;
 							break;
 						}
 					}
