@@ -271,7 +271,7 @@ namespace AdaptorGeneric1
                             lineIndividualString = lineIndividualString.Replace("{taxes}", taxString);
                             lineIndividualString = lineIndividualString.Replace("{attributes}", attributeProfileString);
 
-                            lineString = lineString + (taxLineIndex > 0 ? jsonStructureDataTypeEnding : "") + UtilsDataParserWebServiceJSON.evaluateJSONExpression(lineIndividualString.Replace(DATA_SOURCE_SESSION_HOOK_NAME, dataSourceSessionID), httpRequestParameters, taxLineIndex, 0, 1);
+                            lineString = lineString + (lineString.Length > 0 ? jsonStructureDataTypeEnding : "") + UtilsDataParserWebServiceJSON.evaluateJSONExpression(lineIndividualString.Replace(DATA_SOURCE_SESSION_HOOK_NAME, dataSourceSessionID), httpRequestParameters, taxLineIndex, 0, 1);
                             lineFieldList.Clear();
                         }
 
@@ -370,7 +370,7 @@ namespace AdaptorGeneric1
                             {
                                 lineTextIndividualString = lineTextIndividualString.Replace("{" + field.sourceFieldName + "}", field.destinationFieldValue.ToString());
                             }
-                            lineString = lineString + (taxLineIndex > 0 ? jsonStructureDataTypeEnding : "") + UtilsDataParserWebServiceJSON.evaluateJSONExpression(lineTextIndividualString.Replace(DATA_SOURCE_SESSION_HOOK_NAME, dataSourceSessionID), httpRequestParameters, taxLineIndex, 0, 1);
+                            lineString = lineString + (lineString.Length > 0 ? jsonStructureDataTypeEnding : "") + UtilsDataParserWebServiceJSON.evaluateJSONExpression(lineTextIndividualString.Replace(DATA_SOURCE_SESSION_HOOK_NAME, dataSourceSessionID), httpRequestParameters, taxLineIndex, 0, 1);
                             lineFieldList.Clear();
                         }    
                     }
@@ -682,6 +682,7 @@ namespace AdaptorGeneric1
                         {
                             esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                             esDocument.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 104, "An error occurred while trying to write data to file. Error: " + fileException.Message + " File Path: " + invoiceDataURIString, DATA_SOURCE_INTERNAL_NAME);
+                            importsComplete = false;
                             break;
                         }
                     }
