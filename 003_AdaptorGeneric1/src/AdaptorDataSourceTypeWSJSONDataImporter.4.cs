@@ -361,6 +361,7 @@ namespace AdaptorGeneric1
                   result.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 104, "An error occurred while trying to write data to file. Error: " + e.Message + " File Path: " + uriRequest, DATA_SOURCE_INTERNAL_NAME);
 
                   // A failed file write stops any remaining requests.
+                  isSuccess = false;
                   break;
                 }
               }
