@@ -668,7 +668,7 @@ namespace AdaptorGeneric1
                         Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, "Generated XML Data: \n\n" + subSupplierInvoiceContent, DATA_SOURCE_INTERNAL_NAME);
                     }
 
-                    string invoiceDataURIString = adaptorDataSource.dataSourceHTTPProtocol + adaptorDataSource.dataSourceAddress + supplierInvoiceImport.sourceURILocation.Replace(DATA_SOURCE_SESSION_HOOK_NAME, dataSourceSessionID);
+                    string invoiceDataURIString = adaptorDataSource.dataSourceHTTPProtocol + adaptorDataSource.dataSourceAddress + subSupplierInvoiceUriString.Replace(DATA_SOURCE_SESSION_HOOK_NAME, dataSourceSessionID);
                     if (invoiceDataURIString.StartsWith(URL_PROTOCOL_LOCAL_FILE_SUFFIX))
                     {
                         invoiceDataURIString = invoiceDataURIString.Substring(URL_PROTOCOL_LOCAL_FILE_SUFFIX.Length).Replace("{#}", esRecordSupplierInvoice.internalID);
