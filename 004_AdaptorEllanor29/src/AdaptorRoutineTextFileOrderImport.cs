@@ -317,11 +317,11 @@ namespace AdaptorEllanor29 {
 
                                             // Orders whose file gave no created date, or a date at
                                             // or before 1970, are stamped with the current time as
-                                            // milliseconds since 1970-01-01. DateTime.Now is local
-                                            // time, while the reference date is UTC.
+                                            // milliseconds since 1970-01-01. The current time is
+                                            // taken in UTC, as the reference date is.
                                             if (tempOrder.sentDate <= 0) {
                                                 DateTime date_1970_01_01 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-                                                tempOrder.sentDate = (long)DateTime.Now.Subtract(date_1970_01_01).TotalMilliseconds;
+                                                tempOrder.sentDate = (long)DateTime.UtcNow.Subtract(date_1970_01_01).TotalMilliseconds;
                                             }
 
 
