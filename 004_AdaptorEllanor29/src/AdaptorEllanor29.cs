@@ -494,7 +494,7 @@ namespace AdaptorEllanor29
                                 //Add another value(s) to the insert query
                                 sqlClauseBase += ((i == 0) ? "" : ",") +
                                 "(4,?,?," +
-                                EllanorRecordTypeInvoice + "," + currentRecord.amount.ToString("F2") + "," + customerAccountPayment.internalID + "," +
+                                EllanorRecordTypeInvoice + "," + currentRecord.amount.ToString("F2", System.Globalization.CultureInfo.InvariantCulture) + "," + customerAccountPayment.internalID + "," +
                                 ((customerAccountPayment.paymentMethod.ToUpper() == ESDocumentCustomerAccountEnquiry.RECORD_TYPE_CREDIT) ? backInvTypeCreditNote : backInvType) + ")";
                                 // OdbcCommand binds parameters by position, not by name, so each
                                 // row must add its account code and then its invoice number in the
