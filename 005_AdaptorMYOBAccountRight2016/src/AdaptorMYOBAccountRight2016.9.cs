@@ -188,7 +188,7 @@ namespace AdaptorMYOBAccountRight2016
                     string limitClause = "";
                     int pageOffset = 0;
                     int recordsPerPage = API_RECORDS_PER_PAGE;
-                    // When numberOfRecords is 0 or negative, no $top or $skip is sent.
+                    // When numberOfRecords is 0 or negative, no $top or $skip is sent at first.
                     // recordsPerPage then keeps API_RECORDS_PER_PAGE for the {recordsPerPage}
                     // placeholder.
                     if (numberOfRecords > 0)
@@ -214,24 +214,24 @@ namespace AdaptorMYOBAccountRight2016
                     }
 
                     // CALL AN API AND PROCESS
-                    string apiURI = getWebServiceURI() + adaptorDataMapping.sourceURILocation.
-                        Replace("{keyCustomerAccountID}", keyCustomerAccountID.Replace("'", "''")).
-                        Replace("{recordType}", recordType).
-                        Replace("{pageNumber}", pageNumber.ToString()).
-                        Replace("{numberOfRecords}", numberOfRecords.ToString()).
-                        Replace("{orderByClause}", orderByClause).
-                        Replace("{limitClause}", limitClause).
-                        Replace("{whereClause}", whereClause).
-                        Replace("{recordsPerPage}", recordsPerPage.ToString()).
-                        Replace("{pageOffset}", pageOffset.ToString());
                     // At most two requests are made. A call with pageNumber 0 can repeat once, and
                     // only when its first response was a full page. pageNumber then becomes 1, so
                     // the second pass always ends the loop. A call with any other pageNumber makes
-                    // exactly one request. apiURI is built before the loop, and both passes add to
-                    // the same record list.
+                    // exactly one request. apiURI is rebuilt on each pass from the current offset,
+                    // and both passes add to the same record list.
                     while (executeAPILoop)
                     {
                         executeAPILoop = false;
+                        string apiURI = getWebServiceURI() + adaptorDataMapping.sourceURILocation.
+                            Replace("{keyCustomerAccountID}", keyCustomerAccountID.Replace("'", "''")).
+                            Replace("{recordType}", recordType).
+                            Replace("{pageNumber}", pageNumber.ToString()).
+                            Replace("{numberOfRecords}", numberOfRecords.ToString()).
+                            Replace("{orderByClause}", orderByClause).
+                            Replace("{limitClause}", limitClause).
+                            Replace("{whereClause}", whereClause).
+                            Replace("{recordsPerPage}", recordsPerPage.ToString()).
+                            Replace("{pageOffset}", pageOffset.ToString());
                         JToken jsonSourceData = null;
                         setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 10, "API URI: " + apiURI);
                         // actualURL is passed by ref, so each call can change what the next call
@@ -562,9 +562,10 @@ namespace AdaptorMYOBAccountRight2016
                         {
                             // pageNumber moves from 0 to 1 only after the first pass. On the next
                             // pass this sends control to the else branch, so the loop cannot run a
-                            // third time. pageOffset was fixed to 0 before the loop, so this
-                            // increment does not change $skip.
+                            // third time. The second pass asks for the page after the first.
                             pageNumber++;
+                            pageOffset += recordsPerPage;
+                            limitClause = "&$top=" + recordsPerPage.ToString() + "&$skip=" + pageOffset.ToString();
                         }
                         else
                         {
@@ -682,8 +683,8 @@ namespace AdaptorMYOBAccountRight2016
                            // 20. pageNumber 0 or 1 gives 0.
                            pageOffset = (pageNumber - 1) * numberOfRecords;
                        }
-                       // $top and $skip are sent only when numberOfRecords is positive. Otherwise
-                       // the service decides how many records come back.
+                       // The first request sends $top and $skip only when numberOfRecords is
+                       // positive. Otherwise the service decides how many records come back.
                        limitClause = "&$top=" + numberOfRecords.ToString() + "&$skip=" + pageOffset.ToString();
                        recordsPerPage = numberOfRecords;
                    }
@@ -697,21 +698,21 @@ namespace AdaptorMYOBAccountRight2016
                    }
 
                    // CALL AN API AND PROCESS
-                   string apiURI = getWebServiceURI() + adaptorDataMapping.sourceURILocation.
-                       Replace("{keyCustomerAccountID}", keyCustomerAccountID.Replace("'", "''")).
-                       Replace("{recordType}", recordType).
-                       Replace("{pageNumber}", pageNumber.ToString()).
-                       Replace("{numberOfRecords}", numberOfRecords.ToString()).
-                       Replace("{orderByClause}", orderByClause).
-                       Replace("{limitClause}", limitClause).
-                       Replace("{whereClause}", whereClause).
-                       Replace("{recordsPerPage}", recordsPerPage.ToString()).
-                       Replace("{pageOffset}", pageOffset.ToString());
                    // This loop has the same two-request limit as the order loop. A second pass
                    // happens only from pageNumber 0 after a full first page.
                    while (executeAPILoop)
                    {
                        executeAPILoop = false;
+                       string apiURI = getWebServiceURI() + adaptorDataMapping.sourceURILocation.
+                           Replace("{keyCustomerAccountID}", keyCustomerAccountID.Replace("'", "''")).
+                           Replace("{recordType}", recordType).
+                           Replace("{pageNumber}", pageNumber.ToString()).
+                           Replace("{numberOfRecords}", numberOfRecords.ToString()).
+                           Replace("{orderByClause}", orderByClause).
+                           Replace("{limitClause}", limitClause).
+                           Replace("{whereClause}", whereClause).
+                           Replace("{recordsPerPage}", recordsPerPage.ToString()).
+                           Replace("{pageOffset}", pageOffset.ToString());
                        JToken jsonSourceData = null;
                        setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 10, "API URI: " + apiURI);
                        WebResultHTTPResponse resultAccount = getExportDataFromWebService(adaptorDataMapping, apiURI, "Customer Account Enquiry", properties.getAdaptorProperty("AccountRightEnvironment"), ref actualURL, out jsonSourceData);
@@ -1038,6 +1039,8 @@ namespace AdaptorMYOBAccountRight2016
                            // pageNumber moves from 0 to 1 here, so a repeat pass can happen at
                            // most once.
                            pageNumber++;
+                           pageOffset += recordsPerPage;
+                           limitClause = "&$top=" + recordsPerPage.ToString() + "&$skip=" + pageOffset.ToString();
                        }
                        else
                        {
@@ -1129,21 +1132,21 @@ namespace AdaptorMYOBAccountRight2016
                     }
 
                     // CALL AN API AND PROCESS
-                    string apiURI = getWebServiceURI() + adaptorDataMapping.sourceURILocation.
-                        Replace("{keyCustomerAccountID}", keyCustomerAccountID.Replace("'", "''")).
-                        Replace("{recordType}", recordType).
-                        Replace("{pageNumber}", pageNumber.ToString()).
-                        Replace("{numberOfRecords}", numberOfRecords.ToString()).
-                        Replace("{orderByClause}", orderByClause).
-                        Replace("{limitClause}", limitClause).
-                        Replace("{whereClause}", whereClause).
-                        Replace("{recordsPerPage}", recordsPerPage.ToString()).
-                        Replace("{pageOffset}", pageOffset.ToString());
                     // This loop has the same limit of at most two requests, the second only from
                     // pageNumber 0 after a full page.
                     while (executeAPILoop)
                     {
                         executeAPILoop = false;
+                        string apiURI = getWebServiceURI() + adaptorDataMapping.sourceURILocation.
+                            Replace("{keyCustomerAccountID}", keyCustomerAccountID.Replace("'", "''")).
+                            Replace("{recordType}", recordType).
+                            Replace("{pageNumber}", pageNumber.ToString()).
+                            Replace("{numberOfRecords}", numberOfRecords.ToString()).
+                            Replace("{orderByClause}", orderByClause).
+                            Replace("{limitClause}", limitClause).
+                            Replace("{whereClause}", whereClause).
+                            Replace("{recordsPerPage}", recordsPerPage.ToString()).
+                            Replace("{pageOffset}", pageOffset.ToString());
                         JToken jsonSourceData = null;
                         setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 10, "API URI: " + apiURI);
                         WebResultHTTPResponse resultAccount = getExportDataFromWebService(adaptorDataMapping, apiURI, "Customer Account Enquiry", properties.getAdaptorProperty("AccountRightEnvironment"), ref actualURL, out jsonSourceData);
@@ -1244,6 +1247,8 @@ namespace AdaptorMYOBAccountRight2016
                         {
                             // pageNumber 0 becomes 1, so any next pass is the last one.
                             pageNumber++;
+                            pageOffset += recordsPerPage;
+                            limitClause = "&$top=" + recordsPerPage.ToString() + "&$skip=" + pageOffset.ToString();
                         }
                         else
                         {
@@ -1332,21 +1337,21 @@ namespace AdaptorMYOBAccountRight2016
                     }
 
                     // CALL AN API AND PROCESS
-                    string apiURI = getWebServiceURI() + adaptorDataMapping.sourceURILocation.
-                        Replace("{keyCustomerAccountID}", keyCustomerAccountID.Replace("'", "''")).
-                        Replace("{recordType}", recordType).
-                        Replace("{pageNumber}", pageNumber.ToString()).
-                        Replace("{numberOfRecords}", numberOfRecords.ToString()).
-                        Replace("{orderByClause}", orderByClause).
-                        Replace("{limitClause}", limitClause).
-                        Replace("{whereClause}", whereClause).
-                        Replace("{recordsPerPage}", recordsPerPage.ToString()).
-                        Replace("{pageOffset}", pageOffset.ToString());
                     // This loop has the same limit of at most two requests, the second only from
                     // pageNumber 0 after a full first page.
                     while (executeAPILoop)
                     {
                         executeAPILoop = false;
+                        string apiURI = getWebServiceURI() + adaptorDataMapping.sourceURILocation.
+                            Replace("{keyCustomerAccountID}", keyCustomerAccountID.Replace("'", "''")).
+                            Replace("{recordType}", recordType).
+                            Replace("{pageNumber}", pageNumber.ToString()).
+                            Replace("{numberOfRecords}", numberOfRecords.ToString()).
+                            Replace("{orderByClause}", orderByClause).
+                            Replace("{limitClause}", limitClause).
+                            Replace("{whereClause}", whereClause).
+                            Replace("{recordsPerPage}", recordsPerPage.ToString()).
+                            Replace("{pageOffset}", pageOffset.ToString());
                         JToken jsonSourceData = null;
                         setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account Enquiry", 10, "API URI: " + apiURI);
                         WebResultHTTPResponse resultAccount = getExportDataFromWebService(adaptorDataMapping, apiURI, "Customer Account Enquiry", properties.getAdaptorProperty("AccountRightEnvironment"), ref actualURL, out jsonSourceData);
@@ -1615,6 +1620,8 @@ namespace AdaptorMYOBAccountRight2016
                         {
                             // pageNumber 0 becomes 1, so a repeat happens at most once.
                             pageNumber++;
+                            pageOffset += recordsPerPage;
+                            limitClause = "&$top=" + recordsPerPage.ToString() + "&$skip=" + pageOffset.ToString();
                         }
                         else
                         {

@@ -52,6 +52,9 @@ namespace ConnectorTests
             Directory.CreateDirectory(Path.Combine(apiFolder, PagingCompanyFile, "Purchase", "Order"));
             File.WriteAllText(Path.Combine(apiFolder, PagingCompanyFile, "Purchase", "Order", "Item.json"), new JArray(Enumerable.Range(1, 1001).Select(i =>
                 new JObject { ["UID"] = Guid.NewGuid().ToString(), ["Number"] = i.ToString("D8"), ["Date"] = new DateTime(2020, 1, 1).AddDays(i).ToString("s"), ["Supplier"] = new JObject { ["UID"] = Supplier1 } })).ToString());
+            Directory.CreateDirectory(Path.Combine(apiFolder, PagingCompanyFile, "Sale", "Invoice"));
+            File.WriteAllText(Path.Combine(apiFolder, PagingCompanyFile, "Sale", "Invoice", "Item.json"), new JArray(Enumerable.Range(1, 1001).Select(i =>
+                new JObject { ["UID"] = Guid.NewGuid().ToString(), ["Number"] = i.ToString("D8"), ["Date"] = new DateTime(2020, 1, 1).AddDays(i).ToString("s"), ["Customer"] = new JObject { ["UID"] = Customer1 } })).ToString());
             api = new AccountRightAPIServer(apiFolder, APIPort);
             api.start();
 
@@ -341,6 +344,15 @@ namespace ConnectorTests
 
             Assert.Equal(1001, values(body, "orderPurchaseRecords", "orderNumber").Distinct().Count());
             Assert.Equal(1001, body["orderPurchaseRecords"].Count());
+        }
+
+        [Fact]
+        public void CustomerAccountEnquiry_PageZeroFullPageAsksForTheNext()
+        {
+            JObject body = get("getCustomerAccountEnquiry?adaptorKey=&adaptorPassword=&keyCustomerAccountID=" + Customer1 + "&recordType=INVOICE&beginDate=0&endDate=0&pageNumber=0&numberOfRecords=1000&outstandingRecords=&searchString=&keyRecordIDs=&searchType=", KeyPaging);
+
+            Assert.Equal(1001, values(body, "invoiceRecords", "invoiceNumber").Distinct().Count());
+            Assert.Equal(1001, body["invoiceRecords"].Count());
         }
 
         [Fact]
