@@ -297,6 +297,7 @@ namespace AdaptorMYOBAccountRight2016
             else
             {
                 exportDocumentCustomerAccount.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Customer Account", 6, "");
+                exportResult = false;
                 exportDocumentCustomerAccount.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
@@ -534,6 +535,7 @@ namespace AdaptorMYOBAccountRight2016
             else
             {
                 exportDocumentProductPricing.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", 6, "");
+                exportResult = false;
                 exportDocumentProductPricing.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
@@ -680,6 +682,7 @@ namespace AdaptorMYOBAccountRight2016
             else
             {
                 exportDocumentProductQuantityPricing.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", 6, "");
+                exportResult = false;
                 exportDocumentProductQuantityPricing.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
