@@ -233,9 +233,8 @@ namespace ConnectorLibrary
                 foreach (ESDRecordImage esdImage in this.esdImage.dataRecords)
                 {
                     rNum++;
-                    // Records with neither an image key nor a product key are skipped without any
-                    // error.
-                    if (String.IsNullOrWhiteSpace(esdImage.keyImageID) && String.IsNullOrWhiteSpace(esdImage.keyProductID))
+                    // Records without an image key are skipped without any error.
+                    if (String.IsNullOrWhiteSpace(esdImage.keyImageID))
                         continue;
                     Int32 dataSetProductImageID = 0;
                     // If the key is absent, the ID stays 0, and 0 is treated below as "not yet in
