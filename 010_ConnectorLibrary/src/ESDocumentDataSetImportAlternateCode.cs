@@ -91,7 +91,7 @@ namespace ConnectorLibrary
         /// <summary>
         /// The SQL to create new product_alternate_code records in data set database.
         /// </summary>
-        private const string createAlternateCodeSQL = "INSERT INTO product_alternate_code (keyProductID, createdDateTime, lastModifiedDateTime, isActive, isUpdated) VALUES (?,STRFTIME('%s', 'now') * 1000, STRFTIME('%s', 'now') * 1000, 'Y','Y')";
+        private const string createAlternateCodeSQL = "INSERT INTO product_alternate_code (keyProductID, alternateCode, createdDateTime, lastModifiedDateTime, isActive, isUpdated) VALUES (?,?,STRFTIME('%s', 'now') * 1000, STRFTIME('%s', 'now') * 1000, 'Y','Y')";
         /// <summary>
         /// The SQL to update product_alternate_code records in data set database.
         /// </summary>
@@ -316,10 +316,11 @@ namespace ConnectorLibrary
                             if (dataSetProductAlternateCodeID == 0)
                             {
                                 sqlCreateAlternateCodeCommand.Parameters.Clear();
-                                // The insert sets only the product key and the active and updated
-                                // flags. All other columns, including the code itself, are filled
-                                // only by the update below and only for the configured fields.
+                                // The insert sets only the product key, the code and the active
+                                // and updated flags. All other columns are filled only by the
+                                // update below and only for the configured fields.
                                 sqlCreateAlternateCodeCommand.Parameters.AddWithValue("@param1", esdRecord.keyProductID);
+                                sqlCreateAlternateCodeCommand.Parameters.AddWithValue("@param2", esdRecord.alternateCode);
                                 if (sqlCreateAlternateCodeCommand.ExecuteNonQuery() == 1)
                                 {
                                     // last_insert_rowid() is scoped to this connection, so it
