@@ -413,8 +413,8 @@ namespace AdaptorGeneric1
                                 {
                                     // A quantity that cannot be converted becomes 0 instead of
                                     // skipping the row. Component rows are therefore kept even
-                                    // with a zero quantity.
-                                    resultRecord.quantity = Convert.ToInt32(resultsDataReader[dataExport.getDataMappingFieldAlias("quantity")]);
+                                    // with a zero quantity. Fractional amounts are kept.
+                                    resultRecord.quantity = Convert.ToDecimal(resultsDataReader[dataExport.getDataMappingFieldAlias("quantity")]);
                                 }
                                 catch (Exception error)
                                 {
