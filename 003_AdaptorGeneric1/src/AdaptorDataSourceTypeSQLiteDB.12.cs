@@ -84,12 +84,13 @@ namespace AdaptorGeneric1
                             //build the fill file path
                             if (productAttachmentDirectory != null)
                             {
-                                // A path counts as absolute when it starts with "/" or its second
+                                // A web address (http or https) is left as it is. A path counts
+                                // as absolute when it starts with "/" or its second
                                 // character is ":", as in "C:\img\a.jpg". Anything else gets the
                                 // directory prefixed by plain concatenation, so the directory must
                                 // end with its own separator: "D:\files\" + "img\a.jpg" gives
                                 // "D:\files\img\a.jpg".
-                                if (!attachment_ESDocument.fullFilePath.StartsWith("/") && (attachment_ESDocument.fullFilePath.Length <= 2 || attachment_ESDocument.fullFilePath.Substring(1, 1) != ":"))
+                                if (!attachment_ESDocument.fullFilePath.ToLower().StartsWith("http://") && !attachment_ESDocument.fullFilePath.ToLower().StartsWith("https://") && !attachment_ESDocument.fullFilePath.StartsWith("/") && (attachment_ESDocument.fullFilePath.Length <= 2 || attachment_ESDocument.fullFilePath.Substring(1, 1) != ":"))
                                 {
                                     //we have a relative path and not an absolute path - make it absolute
                                     attachment_ESDocument.fullFilePath = productAttachmentDirectory + attachment_ESDocument.fullFilePath;
