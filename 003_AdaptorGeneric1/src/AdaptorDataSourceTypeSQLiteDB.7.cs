@@ -173,11 +173,25 @@ namespace AdaptorGeneric1
                             record.isOnHold = null;
                         }
 
+                        if ((dataExport.exportFieldMap.ContainsKey("onHoldAction")) && !(dataReader[dataExport.getDataMappingFieldAlias("onHoldAction")] == DBNull.Value))
+                        {
+                            record.onHoldAction = dataReader[dataExport.getDataMappingFieldAlias("onHoldAction")].ToString().Trim();
+                        }
+
+                        if ((dataExport.exportFieldMap.ContainsKey("outTermsAction")) && !(dataReader[dataExport.getDataMappingFieldAlias("outTermsAction")] == DBNull.Value))
+                        {
+                            record.outTermsAction = dataReader[dataExport.getDataMappingFieldAlias("outTermsAction")].ToString().Trim();
+                        }
+
+                        if ((dataExport.exportFieldMap.ContainsKey("outCreditAction")) && !(dataReader[dataExport.getDataMappingFieldAlias("outCreditAction")] == DBNull.Value))
+                        {
+                            record.outCreditAction = dataReader[dataExport.getDataMappingFieldAlias("outCreditAction")].ToString().Trim();
+                        }
+
                         // Set either null or leave as found for known SC export values
                         if (!(record.onHoldAction == "OFF") && !(record.onHoldAction == "BLOCK") && !(record.onHoldAction == "WARN") && !(record.onHoldAction == "WARNCC"))
                         {
-                            // These action fields are not read from the data source here. Anything
-                            // outside the four known action codes is cleared to null.
+                            // Anything outside the four known action codes is cleared to null.
                             record.onHoldAction= null;
                         }
 
