@@ -24,7 +24,7 @@ namespace AdaptorGeneric1
             {
                 if (writeDataWithPreparedStatements == true)
                 {
-                    if (dataFieldMappings[sourceFieldName][1] != "-1")
+                    if (dataFieldMappings[sourceFieldName][2] != DB_FIELD_TYPE_NOT_SET)
                     {
                         SqlDbType dbFieldType = DB_FIELD_TYPES[dataFieldMappings[sourceFieldName][2]];
                         int dbFieldSize = 30;
@@ -59,7 +59,7 @@ namespace AdaptorGeneric1
                     }
                     else
                     {
-                        insertSqlQuery = insertSqlQuery.Replace("?" + sourceFieldName, ((destinationValue == null) ? "NULL" : toSqlLiteral(destinationValue)));
+                        insertSqlQuery = insertSqlQuery.Replace("@" + dataFieldMappings[sourceFieldName][1] + " ", ((destinationValue == null) ? "NULL" : toSqlLiteral(destinationValue)));
                     }
                 }
                 else
