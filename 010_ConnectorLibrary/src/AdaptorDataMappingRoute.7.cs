@@ -40,6 +40,7 @@ namespace ConnectorLibrary
                     (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
                 new ESDRecordSellUnit[0], 
                 new Dictionary<string, string>());
+            ESDocumentSellUnit notCompletedDocument = esDocumentSellUnit;
             //****************************************************************************************************************************
             AdaptorDataMappingRoute adaptorDataMappingRoute = null;
             // proceed ends the loop. first marks that no adaptor has returned a successful
@@ -124,15 +125,7 @@ namespace ConnectorLibrary
                             // An unsuccessful document, or an error document in place of a null,
                             // becomes the result and stops the chain. Records gathered from
                             // earlier adaptors are then not merged in.
-                            esDocumentSellUnit = esDocumentObjectRoute ?? new ESDocumentSellUnit(
-                                WebResultConstants.RESULT_ERROR_UNKNOWN,
-                                Adaptor.setDataExportMessage(
-                                    adaptor.connectorAdaptorID.ToString(), 
-                                    adaptor.adaptorName, 
-                                    "Sell Units", 
-                                    (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
-                                new ESDRecordSellUnit[0], 
-                                new Dictionary<string, string>());
+                            esDocumentSellUnit = esDocumentObjectRoute ?? notCompletedDocument;
                             proceed = false;
                         }
                     }
@@ -207,6 +200,7 @@ namespace ConnectorLibrary
                     (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
                 new ESDRecordMaker[0], 
                 new Dictionary<string, string>());
+            ESDocumentMaker notCompletedDocument = esDocumentMaker;
             //****************************************************************************************************************
             AdaptorDataMappingRoute adaptorDataMappingRoute = null;
             // proceed ends the loop. first marks that no successful document has been taken yet.
@@ -268,15 +262,7 @@ namespace ConnectorLibrary
                         {
                             // The failing document, or an error document in place of a null,
                             // becomes the result. The merge below then does not run.
-                            esDocumentMaker = esDocumentObjectRoute ?? new ESDocumentMaker(
-                                WebResultConstants.RESULT_ERROR_UNKNOWN,
-                                Adaptor.setDataExportMessage(
-                                    adaptor.connectorAdaptorID.ToString(), 
-                                    adaptor.adaptorName, 
-                                    "Makers", 
-                                    (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
-                                new ESDRecordMaker[0], 
-                                new Dictionary<string, string>());
+                            esDocumentMaker = esDocumentObjectRoute ?? notCompletedDocument;
                             proceed = false;
                         }
                     }
@@ -339,6 +325,7 @@ namespace ConnectorLibrary
                     (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
                 new ESDRecordMakerModel[0], 
                 new Dictionary<string, string>());
+            ESDocumentMakerModel notCompletedDocument = esDocumentMakerModel;
             //****************************************************************************************************************
             AdaptorDataMappingRoute adaptorDataMappingRoute = null;
             // proceed ends the loop. first marks whether a successful document has been kept yet.
@@ -401,15 +388,7 @@ namespace ConnectorLibrary
                         {
                             // A failed document ends the chain and becomes the return value; a
                             // null is returned as an error document.
-                            esDocumentMakerModel = esDocumentObjectRoute ?? new ESDocumentMakerModel(
-                                WebResultConstants.RESULT_ERROR_UNKNOWN,
-                                Adaptor.setDataExportMessage(
-                                    adaptor.connectorAdaptorID.ToString(), 
-                                    adaptor.adaptorName, 
-                                    "Maker Models", 
-                                    (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
-                                new ESDRecordMakerModel[0], 
-                                new Dictionary<string, string>());
+                            esDocumentMakerModel = esDocumentObjectRoute ?? notCompletedDocument;
                             proceed = false;
                         }
                     }
@@ -471,6 +450,7 @@ namespace ConnectorLibrary
                     (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
                 new ESDRecordMakerModelMapping[0], 
                 new Dictionary<string, string>());
+            ESDocumentMakerModelMapping notCompletedDocument = esDocumentMakerModelMapping;
             //****************************************************************************************************************
             AdaptorDataMappingRoute adaptorDataMappingRoute = null;
             // proceed ends the loop. first marks whether a successful document has been kept yet.
@@ -530,15 +510,7 @@ namespace ConnectorLibrary
                         {
                             // Failure, including a null document, stops routing and discards the
                             // merge.
-                            esDocumentMakerModelMapping = esDocumentObjectRoute ?? new ESDocumentMakerModelMapping(
-                                WebResultConstants.RESULT_ERROR_UNKNOWN,
-                                Adaptor.setDataExportMessage(
-                                    adaptor.connectorAdaptorID.ToString(), 
-                                    adaptor.adaptorName, 
-                                    "Maker Model Mappings", 
-                                    (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
-                                new ESDRecordMakerModelMapping[0], 
-                                new Dictionary<string, string>());
+                            esDocumentMakerModelMapping = esDocumentObjectRoute ?? notCompletedDocument;
                             proceed = false;
                         }
                     }
@@ -599,6 +571,7 @@ namespace ConnectorLibrary
                         (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
                 new ESDRecordGeneralLedgerAccount[0], 
                 new Dictionary<string, string>());
+            ESDocumentGeneralLedgerAccount notCompletedDocument = esDocumentGeneralLedgerAccount;
             //**********************************************************************************************************************
             AdaptorDataMappingRoute adaptorDataMappingRoute = null;
             // proceed ends the loop. first marks whether a successful document has been kept yet.
@@ -659,15 +632,7 @@ namespace ConnectorLibrary
                         {
                             // The failed document, or an error document in place of a null, is
                             // returned without merged records.
-                            esDocumentGeneralLedgerAccount = esDocumentObjectRoute ?? new ESDocumentGeneralLedgerAccount(
-                                WebResultConstants.RESULT_ERROR_UNKNOWN,
-                                Adaptor.setDataExportMessage(
-                                    adaptor.connectorAdaptorID.ToString(), 
-                                    adaptor.adaptorName, 
-                                    "General Ledger Accounts", 
-                                    (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
-                                new ESDRecordGeneralLedgerAccount[0], 
-                                new Dictionary<string, string>());
+                            esDocumentGeneralLedgerAccount = esDocumentObjectRoute ?? notCompletedDocument;
                             proceed = false;
                         }
                     }
@@ -728,6 +693,7 @@ namespace ConnectorLibrary
                         (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
                 new ESDRecordCurrencyExchangeRate[0], 
                 new Dictionary<string, string>());
+            ESDocumentCurrencyExchangeRate notCompletedDocument = esDocumentCurrencyExchangeRate;
             //**********************************************************************************************************************
             AdaptorDataMappingRoute adaptorDataMappingRoute = null;
             // proceed ends the loop. first marks whether a successful document has been kept yet.
@@ -789,15 +755,7 @@ namespace ConnectorLibrary
                         {
                             // The failed document, or an error document in place of a null, is
                             // returned without merged records.
-                            esDocumentCurrencyExchangeRate = esDocumentObjectRoute ?? new ESDocumentCurrencyExchangeRate(
-                                WebResultConstants.RESULT_ERROR_UNKNOWN,
-                                Adaptor.setDataExportMessage(
-                                    adaptor.connectorAdaptorID.ToString(), 
-                                    adaptor.adaptorName, 
-                                    "Currency Exchange Rates", 
-                                    (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
-                                new ESDRecordCurrencyExchangeRate[0], 
-                                new Dictionary<string, string>());
+                            esDocumentCurrencyExchangeRate = esDocumentObjectRoute ?? notCompletedDocument;
                             proceed = false;
                         }
                     }
@@ -858,6 +816,7 @@ namespace ConnectorLibrary
                         (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
                 new ESDRecordOrderSale[0], 
                 new Dictionary<string, string>());
+            ESDocumentOrderSale notCompletedDocument = esDocumentOrderSale;
             //**********************************************************************************************************************
             AdaptorDataMappingRoute adaptorDataMappingRoute = null;
             // proceed ends the loop. first marks whether a successful document has been kept yet.
@@ -918,15 +877,7 @@ namespace ConnectorLibrary
                         {
                             // A failure ends the chain, and orders already collected from earlier
                             // adaptors are not returned.
-                            esDocumentOrderSale = esDocumentObjectRoute ?? new ESDocumentOrderSale(
-                                WebResultConstants.RESULT_ERROR_UNKNOWN,
-                                Adaptor.setDataExportMessage(
-                                    adaptor.connectorAdaptorID.ToString(), 
-                                    adaptor.adaptorName, 
-                                    "Sales Orders", 
-                                    (int)ECOMMERCE_SYNC_STATUS_CODES.ECOMMERCE_SYNC_STATUS_NOT_COMPLETED), 
-                                new ESDRecordOrderSale[0], 
-                                new Dictionary<string, string>());
+                            esDocumentOrderSale = esDocumentObjectRoute ?? notCompletedDocument;
                             proceed = false;
                         }
                     }
