@@ -502,6 +502,7 @@ namespace ConnectorLibrary
                     if (locationID == 0)
                     {
                         //CREATE NEW LOCATION
+                        sqlCreateLocationCommand.Parameters.Clear();
                         sqlCreateLocationCommand.Parameters.AddWithValue("@param1", esdrLocation.keyLocationID);
 
                         if (sqlCreateLocationCommand.ExecuteNonQuery() == 1)
@@ -653,6 +654,7 @@ namespace ConnectorLibrary
                                         else if (!locationProductKeys.TryGetValue(locationProduct, out locationStockID))
                                         {
                                             //create location product stock
+                                            sqlCreateLocationStockCommand.Parameters.Clear();
                                             sqlCreateLocationStockCommand.Parameters.AddWithValue("@param1", esdrLocation.keyLocationID);
                                             sqlCreateLocationStockCommand.Parameters.AddWithValue("@param2", esdrlpStock.keyProductID);
 
@@ -785,6 +787,7 @@ namespace ConnectorLibrary
                                     if (!locationAttributeNumberValueKeys.TryGetValue(key, out locationAttributeValueID) && !locationAttributeNumberValueKeys.ContainsKey(key))
                                     {
                                         //create location attribute value
+                                        createLocationAttributeNumberValueCommand.Parameters.Clear();
                                         createLocationAttributeNumberValueCommand.Parameters.AddWithValue("@param1", esdrAttributeValue.keyAttributeProfileID);
                                         createLocationAttributeNumberValueCommand.Parameters.AddWithValue("@param2", esdrAttributeValue.keyAttributeID);
                                         createLocationAttributeNumberValueCommand.Parameters.AddWithValue("@param3", esdrLocation.keyLocationID);
@@ -821,6 +824,7 @@ namespace ConnectorLibrary
                                     if (!locationAttributeStringValueKeys.TryGetValue(key, out locationAttributeValueID) && !locationAttributeStringValueKeys.ContainsKey(key))
                                     {
                                         //create location attribute value
+                                        createLocationAttributeStringValueCommand.Parameters.Clear();
                                         createLocationAttributeStringValueCommand.Parameters.AddWithValue("@param1", esdrAttributeValue.keyAttributeProfileID);
                                         createLocationAttributeStringValueCommand.Parameters.AddWithValue("@param2", esdrAttributeValue.keyAttributeID);
                                         createLocationAttributeStringValueCommand.Parameters.AddWithValue("@param3", esdrLocation.keyLocationID);
@@ -851,6 +855,7 @@ namespace ConnectorLibrary
                                 if (_update)
                                 {
                                     //update the 'isActive' and 'lastModifiedDateTime' field to latest date and time
+                                    updateLocationAttributeValueCommand.Parameters.Clear();
                                     updateLocationAttributeValueCommand.Parameters.AddWithValue("@param1", locationAttributeValueID);
                                     // The ID comes from the preloaded key map, so exactly one row
                                     // must change. Anything else rolls back the import.
@@ -881,6 +886,7 @@ namespace ConnectorLibrary
                     // statement.
                     foreach (int locationID in locationKeys.Values)
                     {
+                        sqlInactivateLocationCommand.Parameters.Clear();
                         sqlInactivateLocationCommand.Parameters.AddWithValue("@param1", locationID);
                         sqlInactivateLocationCommand.ExecuteNonQuery();
                     }
@@ -898,6 +904,7 @@ namespace ConnectorLibrary
                     // counts as absent.
                     foreach (int locationStockID in locationProductKeys.Values)
                     {
+                        sqlInactivateLocationStockCommand.Parameters.Clear();
                         sqlInactivateLocationStockCommand.Parameters.AddWithValue("@param1", locationStockID);
                         sqlInactivateLocationStockCommand.ExecuteNonQuery();
                     }
@@ -914,6 +921,7 @@ namespace ConnectorLibrary
                     // statement, since both kinds live in one table.
                     foreach (int locationAttributeValueID in locationAttributeStringValueKeys.Values)
                     {
+                        inactivateLocationAttributeValueCommand.Parameters.Clear();
                         inactivateLocationAttributeValueCommand.Parameters.AddWithValue("@param1", locationAttributeValueID);
                         inactivateLocationAttributeValueCommand.ExecuteNonQuery();
                     }
@@ -928,6 +936,7 @@ namespace ConnectorLibrary
                 {
                     foreach (int locationAttributeValueID in locationAttributeNumberValueKeys.Values)
                     {
+                        inactivateLocationAttributeValueCommand.Parameters.Clear();
                         inactivateLocationAttributeValueCommand.Parameters.AddWithValue("@param1", locationAttributeValueID);
                         inactivateLocationAttributeValueCommand.ExecuteNonQuery();
                     }
