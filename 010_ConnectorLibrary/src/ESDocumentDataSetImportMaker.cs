@@ -281,6 +281,7 @@ namespace ConnectorLibrary
                         // No record was found, create a new one and add it to the list.
 
                         // INSERT INTO maker (keyMakerID, createdDateTime, lastModifiedDateTime, isActive, isUpdated) VALUES (?,STRFTIME('%s', 'now') * 1000, STRFTIME('%s', 'now') * 1000, 'Y','Y')
+                        sqlCreateMakerCommand.Parameters.Clear();
                         sqlCreateMakerCommand.Parameters.AddWithValue("@param1", record.keyMakerID);
 
                         // Insert a new record and get the rowid
@@ -396,6 +397,7 @@ namespace ConnectorLibrary
                     // Loop through all the remaining items and update them to inactive
                     foreach (int dataSetMakerID in makerKeys.Values)
                     {
+                        sqlInactivateMakerCommand.Parameters.Clear();
                         sqlInactivateMakerCommand.Parameters.AddWithValue("@param1", dataSetMakerID);
                         sqlInactivateMakerCommand.ExecuteNonQuery();
                     }
