@@ -263,6 +263,7 @@ namespace ConnectorLibrary
         {
             //Set up maker model mapping fields
             string sqlSetCommandString = "";
+            updateMakerModelMappingRecordFields.Clear();
             // The outer loop runs over the known field list, so SET columns follow that list's
             // order, not the order given in the config. Unknown names in the config are ignored.
             // The break adds each known field only once, even if it is listed more than once.
