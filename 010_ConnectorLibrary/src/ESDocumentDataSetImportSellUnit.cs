@@ -254,6 +254,7 @@ namespace ConnectorLibrary
                     // fields.
                     if (importSellUnitID == 0)
                     {
+                        sqlCreateSellUnitCommand.Parameters.Clear();
                         sqlCreateSellUnitCommand.Parameters.AddWithValue("@param1", esdrSellUnit.keySellUnitID);
 
                         if (sqlCreateSellUnitCommand.ExecuteNonQuery() == 1)
@@ -351,6 +352,7 @@ namespace ConnectorLibrary
                     // Every unit left here was present before the import but not supplied in it.
                     foreach (int importSellUnitID in sellUnitKeys.Values)
                     {
+                        sqlInactivateSellUnitCommand.Parameters.Clear();
                         sqlInactivateSellUnitCommand.Parameters.AddWithValue("@param1", importSellUnitID);
                         sqlInactivateSellUnitCommand.ExecuteNonQuery();
                     }
