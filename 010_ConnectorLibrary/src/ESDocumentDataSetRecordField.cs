@@ -454,12 +454,12 @@ namespace ConnectorLibrary
             new ESDocumentDataSetRecordField{ fieldName="keyMakerModelID", dataType=DATA_TYPE_TEXT, defaultValue="" },
             new ESDocumentDataSetRecordField{ fieldName="keyCategoryID", dataType=DATA_TYPE_TEXT, defaultValue="" },
             new ESDocumentDataSetRecordField{ fieldName="keyProductID", dataType=DATA_TYPE_TEXT, defaultValue="" },
-            new ESDocumentDataSetRecordField{ fieldName="quantity", dataType=DATA_TYPE_DECIMAL, defaultValue="0", dbFieldName="maker_model_mapping.dataSetMakerModelMappingID" },
-            new ESDocumentDataSetRecordField{ fieldName="isActive", dataType=DATA_TYPE_ENUM_YN, defaultValue="Y", dbFieldName="maker_model_mapping.dataSetMakerModelMappingID" },
-            new ESDocumentDataSetRecordField{ fieldName="isUpdated", dataType=DATA_TYPE_ENUM_YN, defaultValue="Y", dbFieldName="maker_model_mapping.dataSetMakerModelMappingID" },
-            new ESDocumentDataSetRecordField{ fieldName="createdDateTime", dataType=DATA_TYPE_LONG, defaultValue="0", dbFieldName="maker_model_mapping.dataSetMakerModelMappingID" },
-            new ESDocumentDataSetRecordField{ fieldName="lastModifiedDateTime", dataType=DATA_TYPE_LONG, defaultValue="0", dbFieldName="maker_model_mapping.dataSetMakerModelMappingID" },
-            new ESDocumentDataSetRecordField{ fieldName="notes", dataType=DATA_TYPE_TEXT, defaultValue="", dbFieldName="maker_model_mapping.dataSetMakerModelMappingID" }};
+            new ESDocumentDataSetRecordField{ fieldName="quantity", dataType=DATA_TYPE_DECIMAL, defaultValue="0", dbFieldName="maker_model_mapping.quantity" },
+            new ESDocumentDataSetRecordField{ fieldName="isActive", dataType=DATA_TYPE_ENUM_YN, defaultValue="Y", dbFieldName="maker_model_mapping.isActive" },
+            new ESDocumentDataSetRecordField{ fieldName="isUpdated", dataType=DATA_TYPE_ENUM_YN, defaultValue="Y", dbFieldName="maker_model_mapping.isUpdated" },
+            new ESDocumentDataSetRecordField{ fieldName="createdDateTime", dataType=DATA_TYPE_LONG, defaultValue="0", dbFieldName="maker_model_mapping.createdDateTime" },
+            new ESDocumentDataSetRecordField{ fieldName="lastModifiedDateTime", dataType=DATA_TYPE_LONG, defaultValue="0", dbFieldName="maker_model_mapping.lastModifiedDateTime" },
+            new ESDocumentDataSetRecordField{ fieldName="notes", dataType=DATA_TYPE_TEXT, defaultValue="", dbFieldName="maker_model_mapping.notes" }};
 
         public static ESDocumentDataSetRecordField[] RECORD_CHANGE_FILTER_FIELDS = {
             new ESDocumentDataSetRecordField{ fieldName="Show All Records", dataType=DATA_TYPE_TEXT, defaultValue="", dbFieldName="" },
@@ -604,7 +604,7 @@ namespace ConnectorLibrary
                             epochTo = new DateTime(epochFrom.Year + 1, 1, 1, 0, 0, 1);
                             TimeSpan timeFrom = (epochTo.ToUniversalTime() - epoch);
                             TimeSpan timeTo = (epochFrom.ToUniversalTime() - epoch);
-                            fieldValue += (v > 0 ? " OR " : "") + " " + fieldName + " " + (searchFieldOperatorID == SEARCH_OPERATOR_NOT_IN ? "NOT " : "") + "BETWEEN " + ((long)timeTo.TotalMilliseconds).ToString() + " AND " + ((long)timeFrom.TotalMilliseconds).ToString();
+                            fieldValue += (v > 0 ? (searchFieldOperatorID == SEARCH_OPERATOR_NOT_IN ? " AND " : " OR ") : "") + " " + fieldName + " " + (searchFieldOperatorID == SEARCH_OPERATOR_NOT_IN ? "NOT " : "") + "BETWEEN " + ((long)timeTo.TotalMilliseconds).ToString() + " AND " + ((long)timeFrom.TotalMilliseconds).ToString();
                         }
                         else
                         {
@@ -685,7 +685,7 @@ namespace ConnectorLibrary
                             if (!string.IsNullOrWhiteSpace(dateTimeStringFormat) && dateTimeStringFormat == "yyyy")
                             {
                                 epochTo = DateTime.ParseExact(fieldValueTo.Trim(), dateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
-                                epochTo = new DateTime(epochTo.Year, 1, 2, 0, 0, 0);
+                                epochTo = new DateTime(epochTo.Year + 1, 1, 1, 0, 0, 0);
                             }
                             else
                             {
