@@ -1538,8 +1538,8 @@ namespace ConnectorLibrary
                             mimeType = webResponse.ContentType.ToLower();
 
                             // The content type picks the extension only when the record had none.
-                            // When an extension was already given, the download is treated as
-                            // unrecognised and rejected below.
+                            // When an extension was already given, that extension is kept and
+                            // the download is accepted.
                             if (String.IsNullOrWhiteSpace(fileExtension))
                             {
                                 // Try to calculate the file extension based on the mime type..
@@ -1655,7 +1655,7 @@ namespace ConnectorLibrary
                             }
                             else
                             {
-                                attachmentFileRecognised = false;
+                                attachmentFileRecognised = true;
                             }
 
                             if(attachmentFileRecognised)
