@@ -369,7 +369,16 @@ namespace ConnectorLibrary
             rtbResultStatus.AppendText("File Path: " + filePath + "\n");
 
             //Find files based on the file path (in case wildcard (*) is used in file name)
-            string[] foundFilePaths = Directory.GetFiles(Path.GetDirectoryName(filePath), Path.GetFileName(filePath));
+            string[] foundFilePaths;
+            try
+            {
+                foundFilePaths = Directory.GetFiles(Path.GetDirectoryName(filePath), Path.GetFileName(filePath));
+            }
+            catch (Exception ex)
+            {
+                appendStyledRichTextBoxText(rtbResultStatus, "Unable to locate any files, check that the file path is valid. Error: " + ex.Message + "\n", Color.Red);
+                return;
+            }
 
             List<JToken> queryDataDocuments = new List<JToken>();
             string[] csvColumnNames = null;
@@ -504,6 +513,15 @@ namespace ConnectorLibrary
                                 // \r\n) and go through replaceControlChars before use.
                                 if (UtilsDataParserTextFile.tryParseTextFileToJSON(foundFilePath, "", true, UtilsDataParserTextFile.replaceControlChars(txtDataRowDelimiter.Text), UtilsDataParserTextFile.replaceControlChars(txtDataFieldDelimiter.Text), UtilsDataParserTextFile.replaceControlChars(txtDataFieldEnclosingCharacter.Text), UtilsDataParserTextFile.replaceControlChars(txtDataFieldEscapingCharacter.Text), cmbCSVFirstRowContainsHeaders.SelectedIndex == DATA_SOURCE_TYPE_CSV_READ_HEADER_ROW_YES_INDEX, new string[] { }, out csvColumnNames, out csvObj, out errorTypeXML))
                                 {
+                                    if (dgvDataFields.Rows.Count == 1 && dgvDataFields.Rows[0].IsNewRow && csvColumnNames != null)
+                                    {
+                                        //Default the columns setup to be outputted if there were no columns set already
+                                        for (int i = 0; i < csvColumnNames.Length; i++)
+                                        {
+                                            dgvDataFields.Rows.Add(new Object[] { ((csvColumnNames[i].Contains(" ")) ? "['" + csvColumnNames[i] + "']" : csvColumnNames[i]), csvColumnNames[i] });
+                                        }
+                                    }
+
                                     rtbResultStatus.AppendText("Outputting the file's data converted from CSV to JSON\n");
                                     // Appended rather than replaced, so the JSON of every CSV file
                                     // read stays visible in the Raw Data tab.

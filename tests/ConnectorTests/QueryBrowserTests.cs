@@ -42,6 +42,26 @@ namespace ConnectorTests
         }
 
         [Fact]
+        public void RunQuery_CSVFileWithNoDataFields_ShowsItsColumnsAsTheFields()
+        {
+            string file = Path.Combine(TestHost.Folder, "querybrowser-products.csv");
+            File.WriteAllText(file, "code,name\r\nP1,Widget\r\nP2,\"Gadget, large\"\r\n");
+            List<string> rows = null;
+            TestHost.OnWindowThread(() =>
+            {
+                using (QueryBrowserJSONXML form = new QueryBrowserJSONXML(QueryBrowserJSONXML.DATA_SOURCE_TYPE_CSV_FILE, file, "", "", "GET", "", 15, "", null, ",", "\\r\\n", "\"", "\"", true))
+                {
+                    form.Show();
+                    ((Button)form.Controls.Find("btnRunQuery", true).Single()).PerformClick();
+                    rows = ((DataGridView)form.Controls.Find("dgvResultSet", true).Single()).Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow)
+                        .Select(r => r.Cells[0].Value + "|" + r.Cells[1].Value).ToList();
+                    form.Close();
+                }
+            });
+            Assert.Equal(new[] { "P1|Widget", "P2|Gadget, large" }, rows);
+        }
+
+        [Fact]
         public void SQLiteQueryBrowser_ShowsTheRowsOfTheQueryOrItsError()
         {
             string database = Path.Combine(TestHost.Folder, "querybrowser.db");
