@@ -215,12 +215,14 @@ namespace ConnectorLibrary
             // Removes the '\0' padding left by short reads of the fixed-size buffer.
             string[] cellData = unprocessedRowData.Replace("\0", "").Split(cellDelimiterArray, StringSplitOptions.None);
             forwardRowCount = 0;
+            bool cellDataCleaned = false;
             if (!headerSet)
             {
                 // The first row fixes the column count, so multi-line cells are merged here too.
                 // With readHeader the row gives the names; without it, the names are column1,
                 // column2 and so on.
                 cellData = cleanCellData(cellEncloser, cellEncloserEscaper, cellData, cellDelimiter, rowDelimiter, allRowsUnprocessedData, rowIndex + forwardRowCount, out forwardRowCount);
+                cellDataCleaned = true;
                 //Set column count on first loop
                 for (int i = 0; i < cellData.Length; i++)
                 {
@@ -259,7 +261,7 @@ namespace ConnectorLibrary
             }
             // Rows where every cell is blank are skipped. A row with more cells than the header
             // makes Rows.Add throw, and the caller reports this as a parse failure.
-            return records.Rows.Add(cleanCellData(cellEncloser, cellEncloserEscaper, cellData, cellDelimiter, rowDelimiter, allRowsUnprocessedData, rowIndex + forwardRowCount, out forwardRowCount));
+            return records.Rows.Add(cellDataCleaned ? cellData : cleanCellData(cellEncloser, cellEncloserEscaper, cellData, cellDelimiter, rowDelimiter, allRowsUnprocessedData, rowIndex + forwardRowCount, out forwardRowCount));
         }
 
         /// <summary>
@@ -284,7 +286,7 @@ namespace ConnectorLibrary
                 {
                     // Escaped enclosers are reduced to a bare encloser before the cell is checked
                     // and stored.
-                    partialCellData += cellData[i].Replace(cellEncloserEscaper + localCellEncloser, localCellEncloser);
+                    partialCellData += (cellEnder && cellData[i] == localCellEncloser + localCellEncloser) ? cellData[i] : cellData[i].Replace(cellEncloserEscaper + localCellEncloser, localCellEncloser);
                 }
                 else
                 {
@@ -305,8 +307,9 @@ namespace ConnectorLibrary
                 }
                 if (cellEncloser.Length == 0 || 
                     (partialCellData.Length >= (cellEncloser.Length * 2) && partialCellData.StartsWith(cellEncloser) && partialCellData.EndsWith(cellEncloser) && (cellData[i]).Replace(cellEncloserEscaper + cellEncloser, "").EndsWith(cellEncloser)) ||
-                    (cellData[i]).EndsWith(cellEncloser) &&
-                    !(cellData[i]).EndsWith(cellEncloserEscaper + cellEncloser))
+                    (cellEnder && cellData[i] == cellEncloser + cellEncloser) ||
+                    partialCellData.Length >= (cellEncloser.Length * 2) && (cellData[i]).EndsWith(cellEncloser) &&
+                    (string.IsNullOrEmpty(cellEncloserEscaper) || !(cellData[i]).EndsWith(cellEncloserEscaper + cellEncloser)))
                 {
                     cleanData.Add(replaceLast(replaceFirst(partialCellData, cellEncloser, ""), cellEncloser, ""));
                     partialCellData = "";

@@ -157,17 +157,19 @@ namespace ConnectorTests
             records.Columns.Add("1");
             records.Rows.Add("WID-1", "Widget, large");
             records.Rows.Add("RUL-12", "12\" ruler\r\nwooden");
+            records.Rows.Add("EMP-1", "");
 
             WebResult written = UtilsDataWriterTextFile.writeTextFile(file, "\r\n", ",", "\"", "\"", true, new[] { "code", "description" }, records);
             bool parsed = UtilsDataParserTextFile.tryParseTextFile(file, "\r\n", ",", "\"", "\"", true, new string[0], out string[] header, out DataTable parsedRecords, out string error);
 
             Assert.Equal(WebResult.WEB_RESULT_STATUS_SUCCESS, written.resultStatus);
-            Assert.Equal("\"code\",\"description\"\r\n\"WID-1\",\"Widget, large\"\r\n\"RUL-12\",\"12\"\" ruler\r\nwooden\"\r\n", File.ReadAllText(file));
+            Assert.Equal("\"code\",\"description\"\r\n\"WID-1\",\"Widget, large\"\r\n\"RUL-12\",\"12\"\" ruler\r\nwooden\"\r\n\"EMP-1\",\"\"\r\n", File.ReadAllText(file));
             Assert.True(parsed, error);
             Assert.Equal(new[] { "code", "description" }, header);
-            Assert.Equal(2, parsedRecords.Rows.Count);
+            Assert.Equal(3, parsedRecords.Rows.Count);
             Assert.Equal(records.Rows[0].ItemArray, parsedRecords.Rows[0].ItemArray);
             Assert.Equal(records.Rows[1].ItemArray, parsedRecords.Rows[1].ItemArray);
+            Assert.Equal(records.Rows[2].ItemArray, parsedRecords.Rows[2].ItemArray);
         }
 
         [Fact]
