@@ -697,8 +697,8 @@ namespace ConnectorService
             ESDocument cdocFailure = new ESDocument(10, "Unable to process the imported customer account payment.");
             Adaptor adaptor = null;
             ESDRecordCustomerAccountPayment esdCustomerAccountPaymentImportedRecord = null;
-            // A single payment record object serves every incoming record. Fields such as imported
-            // and isLocked are not reset per record, so values set for an earlier record remain.
+            // A new payment record object is created for each incoming record, so fields such as
+            // imported and isLocked start fresh for every record.
             AdaptorRecordCustomerAccountPayment adaptorCustomerAccountPaymentRecord = new AdaptorRecordCustomerAccountPayment();
             ESDocumentCustomerAccountPayment esdImportedCustomerAccountPayment = null;
             bool itemSuccessfullyProcessed = false;
@@ -724,6 +724,7 @@ namespace ConnectorService
                     for (int i = 0; i < esdImportedCustomerAccountPayment.dataRecords.Length; i++)
                     {
                         esdCustomerAccountPaymentImportedRecord = esdImportedCustomerAccountPayment.dataRecords[i];
+                        adaptorCustomerAccountPaymentRecord = new AdaptorRecordCustomerAccountPayment();
                         // Defaults are filled before the record is attached, so the adaptor record
                         // always gets the completed member values.
                         esdCustomerAccountPaymentImportedRecord.setDefaultValuesForNullMembers();

@@ -171,6 +171,17 @@ namespace ConnectorTests
             Assert.Equal(300m, (decimal)apiRecord("Sale/Invoice/Item", "Number", "00000102")["BalanceDueAmount"]);
         }
 
+        [Fact]
+        public void ImportCustomerAccountPayment_RecordFailingAfterAnImportedOne_IsNotImported()
+        {
+            JObject document = JObject.Parse("{\"dataRecords\": [" +
+                "{\"keyCustomerAccountID\": \"" + Customer1 + "\", \"paymentID\": \"PAY-9003\", \"paymentAmount\": 25.00, \"records\": [{\"keyRecordID\": \"66666666-0000-0000-0000-000000000001\", \"recordType\": \"INVOICE\", \"amount\": 25.00}]}," +
+                "{\"keyCustomerAccountID\": \"22222222-0000-0000-0000-000000000099\", \"paymentID\": \"PAY-9004\", \"paymentAmount\": 25.00, \"records\": [{\"keyRecordID\": \"66666666-0000-0000-0000-000000000001\", \"recordType\": \"INVOICE\", \"amount\": 25.00}]}]}");
+
+            Assert.Equal(1, (int)post("importCustomerAccountPayment", document)["resultStatus"]);
+            Assert.Equal(new[] { "PAY-9003|Y", "PAY-9004|N" }, TestHost.Query("SELECT Payment_id || '|' || Imported FROM adaptor_customer_account_payment WHERE Payment_id IN ('PAY-9003', 'PAY-9004') ORDER BY Payment_id").Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()));
+        }
+
         #endregion
 
         #region exports
