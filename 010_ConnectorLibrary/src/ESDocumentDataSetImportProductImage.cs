@@ -146,8 +146,10 @@ namespace ConnectorLibrary
                     // The names are split on commas only, with no trimming, so each one must match
                     // a field name exactly, including case and spaces.
                     prepareDatabaseStatements(databaseConnection, databaseTransaction, requestedDataFields.Split(new char[] { ',' }));
+                    return;
                 }
             }
+            prepareDatabaseStatements(databaseConnection, databaseTransaction, new String[0]);
         }
 
         private void prepareDatabaseStatements(SQLiteConnection databaseConnection, SQLiteTransaction databaseTransaction, String[] dataFieldNames)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
 using ConnectorLibrary;
 using EcommerceStandardsDocuments;
 using Newtonsoft.Json;
@@ -109,6 +110,23 @@ namespace ConnectorTests
             Assert.Equal(2, rows.Rows.Count);
             Assert.Equal(new object[] { "P1", "P2", "N" }, rows.Rows[0].ItemArray);
             Assert.Equal(new object[] { "P2", "P1", "N" }, rows.Rows[1].ItemArray);
+        }
+
+        [Fact]
+        public void ImageDocumentsWithoutDataFieldsAreStored()
+        {
+            int dataSetID = NewDataSet("images", out string file);
+            ESDRecordImage[] images = { new ESDRecordImage { keyImageID = "I1", keyProductID = "P1", keyCategoryID = "C1", keyCategoryTreeID = "T1" } };
+
+            foreach (string type in new[] { ESDL.productimage, ESDL.exportcategoryimage, ESDL.exportcategorytreeimage })
+            {
+                WebResultHTTPResponse result = new EcommerceSystemESDDataSet().uploadESDocument(null, new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "", images, new Dictionary<string, string>()), 60, 1, type, false, dataSetID, "COMPLETE", "");
+                Assert.True(result.resultStatus == WebResultConstants.RESULT_SUCCESS, result.message);
+            }
+
+            DataTable rows = query("SELECT keyImageID, isActive FROM product_image UNION ALL SELECT keyImageID, isActive FROM category_image UNION ALL SELECT keyImageID, isActive FROM category_tree_image", file);
+            Assert.Equal(3, rows.Rows.Count);
+            Assert.All(rows.Rows.Cast<DataRow>(), row => Assert.Equal(new object[] { "I1", "Y" }, row.ItemArray));
         }
 
         [Fact]
