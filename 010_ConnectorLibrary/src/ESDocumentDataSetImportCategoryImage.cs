@@ -148,12 +148,11 @@ namespace ConnectorLibrary
                 string configDataFields = esdImage.configs[ESD_CONFIG_DATA_FIELDS];
                 if (configDataFields != null)
                 {
-                    // With no data-fields config the statements are never prepared, and
-                    // preRecordProcessing then fails on a null command, which rolls back the
-                    // import.
                     prepareDatabaseStatements(databaseConnection, databaseTransaction, configDataFields.Split(','));
+                    return;
                 }
             }
+            prepareDatabaseStatements(databaseConnection, databaseTransaction, new string[0]);
         }
 
         //*******************************************************************************************
