@@ -114,8 +114,10 @@ namespace ConnectorLibrary
                 if ((configSellUnitFieldNames != null))
                 {
                     prepareDatabaseStatements(databaseConnection, databaseTransaction, configSellUnitFieldNames.Split(','));
+                    return;
                 }
             }
+            prepareDatabaseStatements(databaseConnection, databaseTransaction, new string[0]);
         }
 
         private void prepareDatabaseStatements(SQLiteConnection databaseConnection, SQLiteTransaction databaseTransaction, string[] dataFieldNames)
