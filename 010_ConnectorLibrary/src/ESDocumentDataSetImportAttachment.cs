@@ -130,9 +130,11 @@ namespace ConnectorLibrary
                     if (dataFields != null)
                     {
                         this.prepareDatabaseStatements(databaseConnection, databaseTransaction, dataFields.Split(','));
+                        return;
                     }
                 }
             }
+            this.prepareDatabaseStatements(databaseConnection, databaseTransaction, new string[0]);
         }
 
         private void prepareDatabaseStatements(SQLiteConnection databaseConnection, SQLiteTransaction databaseTransaction, string[] dataFieldNames)

@@ -113,19 +113,21 @@ namespace ConnectorTests
         }
 
         [Fact]
-        public void ImageDocumentsWithoutDataFieldsAreStored()
+        public void ImageAndAttachmentDocumentsWithoutDataFieldsAreStored()
         {
             int dataSetID = NewDataSet("images", out string file);
             ESDRecordImage[] images = { new ESDRecordImage { keyImageID = "I1", keyProductID = "P1", keyCategoryID = "C1", keyCategoryTreeID = "T1" } };
+            ESDocument attachments = new ESDocumentAttachment(WebResultConstants.RESULT_SUCCESS, "", new[] { new ESDRecordAttachment { keyAttachmentID = "I1", keyProductID = "P1" } }, null);
 
-            foreach (string type in new[] { ESDL.productimage, ESDL.exportcategoryimage, ESDL.exportcategorytreeimage })
+            foreach (string type in new[] { ESDL.productimage, ESDL.exportcategoryimage, ESDL.exportcategorytreeimage, ESDL.productattachment })
             {
-                WebResultHTTPResponse result = new EcommerceSystemESDDataSet().uploadESDocument(null, new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "", images, new Dictionary<string, string>()), 60, 1, type, false, dataSetID, "COMPLETE", "");
+                ESDocument document = type == ESDL.productattachment ? attachments : new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "", images, new Dictionary<string, string>());
+                WebResultHTTPResponse result = new EcommerceSystemESDDataSet().uploadESDocument(null, document, 60, 1, type, false, dataSetID, "COMPLETE", "");
                 Assert.True(result.resultStatus == WebResultConstants.RESULT_SUCCESS, result.message);
             }
 
-            DataTable rows = query("SELECT keyImageID, isActive FROM product_image UNION ALL SELECT keyImageID, isActive FROM category_image UNION ALL SELECT keyImageID, isActive FROM category_tree_image", file);
-            Assert.Equal(3, rows.Rows.Count);
+            DataTable rows = query("SELECT keyImageID, isActive FROM product_image UNION ALL SELECT keyImageID, isActive FROM category_image UNION ALL SELECT keyImageID, isActive FROM category_tree_image UNION ALL SELECT keyAttachmentID, isActive FROM product_attachment", file);
+            Assert.Equal(4, rows.Rows.Count);
             Assert.All(rows.Rows.Cast<DataRow>(), row => Assert.Equal(new object[] { "I1", "Y" }, row.ItemArray));
         }
 
