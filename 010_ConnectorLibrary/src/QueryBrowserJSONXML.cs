@@ -485,18 +485,6 @@ namespace ConnectorLibrary
                                 txtRecordSetPath.Text = "dataRecords[*]";
                             }
 
-                            if (dgvDataFields.Rows.Count == 1 && dgvDataFields.Rows[0].IsNewRow)
-                            {
-                                if (csvColumnNames != null)
-                                {
-                                    //Default the columns setup to be outputted if there were no columns set already
-                                    for (int i = 0; i < csvColumnNames.Length; i++)
-                                    {
-                                        dgvDataFields.Rows.Add(new Object[] { ((csvColumnNames[i].Contains(" ")) ? "['" + csvColumnNames[i] + "']" : csvColumnNames[i]), csvColumnNames[i] });
-                                    }
-                                }
-                            }
-
                             rtbResultStatus.AppendText("Converting raw CSV text file data to JSON\n");
                             foreach (string foundFilePath in foundFilePaths)
                             {
@@ -513,12 +501,15 @@ namespace ConnectorLibrary
                                 // \r\n) and go through replaceControlChars before use.
                                 if (UtilsDataParserTextFile.tryParseTextFileToJSON(foundFilePath, "", true, UtilsDataParserTextFile.replaceControlChars(txtDataRowDelimiter.Text), UtilsDataParserTextFile.replaceControlChars(txtDataFieldDelimiter.Text), UtilsDataParserTextFile.replaceControlChars(txtDataFieldEnclosingCharacter.Text), UtilsDataParserTextFile.replaceControlChars(txtDataFieldEscapingCharacter.Text), cmbCSVFirstRowContainsHeaders.SelectedIndex == DATA_SOURCE_TYPE_CSV_READ_HEADER_ROW_YES_INDEX, new string[] { }, out csvColumnNames, out csvObj, out errorTypeXML))
                                 {
-                                    if (dgvDataFields.Rows.Count == 1 && dgvDataFields.Rows[0].IsNewRow && csvColumnNames != null)
+                                    if (dgvDataFields.Rows.Count == 1 && dgvDataFields.Rows[0].IsNewRow)
                                     {
-                                        //Default the columns setup to be outputted if there were no columns set already
-                                        for (int i = 0; i < csvColumnNames.Length; i++)
+                                        if (csvColumnNames != null)
                                         {
-                                            dgvDataFields.Rows.Add(new Object[] { ((csvColumnNames[i].Contains(" ")) ? "['" + csvColumnNames[i] + "']" : csvColumnNames[i]), csvColumnNames[i] });
+                                            //Default the columns setup to be outputted if there were no columns set already
+                                            for (int i = 0; i < csvColumnNames.Length; i++)
+                                            {
+                                                dgvDataFields.Rows.Add(new Object[] { ((csvColumnNames[i].Contains(" ")) ? "['" + csvColumnNames[i] + "']" : csvColumnNames[i]), csvColumnNames[i] });
+                                            }
                                         }
                                     }
 
