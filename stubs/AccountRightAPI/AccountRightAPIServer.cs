@@ -1,5 +1,5 @@
 // Stand-in for the MYOB AccountRight API (the company file API of AccountRight and the MYOB cloud OAuth service), as
-// 005_AdaptorMYOBAccountRight2016 calls it: an HttpListener on 127.0.0.1 that answers from data files and keeps what is
+// AdaptorMYOBAccountRight2016 calls it: an HttpListener on 127.0.0.1 that answers from data files and keeps what is
 // posted (in memory).
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for SAP Business One's DI API (SAPbobsCOM): the database server types a Company connects to (only those
-// 009_AdaptorSAPB185 names). The stand-in's company database is always an SQLite file, whatever type is chosen.
+// AdaptorSAPB185 names). The stand-in's company database is always an SQLite file, whatever type is chosen.
 namespace SAPbobsCOM
 {
     /// <summary>

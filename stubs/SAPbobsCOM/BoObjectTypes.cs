@@ -1,5 +1,5 @@
 // Stand-in for SAP Business One's DI API (SAPbobsCOM): the business object types Company.GetBusinessObject makes (only
-// those 009_AdaptorSAPB185 asks for).
+// those AdaptorSAPB185 asks for).
 namespace SAPbobsCOM
 {
     /// <summary>

@@ -1,5 +1,5 @@
 // Stand-in for SAP Business One's DI API (SAPbobsCOM): the languages of a Company session (only the one
-// 009_AdaptorSAPB185 names).
+// AdaptorSAPB185 names).
 namespace SAPbobsCOM
 {
     /// <summary>

@@ -1,5 +1,5 @@
-// Stand-in for the SYSAVIK ecommerce platform's REST API (which can't be had here), as 010_ConnectorLibrary's
-// EcommerceSystemSYSAVIK calls it for 003_AdaptorGeneric1's routine 11 (Emedia e-mail send-out): an HttpListener
+// Stand-in for the SYSAVIK ecommerce platform's REST API (which can't be had here), as ConnectorLibrary's
+// EcommerceSystemSYSAVIK calls it for AdaptorGeneric1's routine 11 (Emedia e-mail send-out): an HttpListener
 // serving HTTPS on 127.0.0.1 with the certificate made by setup.sh, answering from a data file and keeping what it
 // receives.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the HTTP API of the Welbedex Warehouse Management System, as 002_AdaptorWelbedexWMS9 calls it to submit
+// Stand-in for the HTTP API of the Welbedex Warehouse Management System, as AdaptorWelbedexWMS9 calls it to submit
 // sales orders: an HttpListener on 127.0.0.1 that takes its API users from its data folder and keeps the orders posted
 // to it (in memory).
 using System;

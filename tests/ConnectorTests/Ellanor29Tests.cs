@@ -16,7 +16,7 @@ namespace ConnectorTests
     /// AdaptorEllanor29 (connector type 5) through the REST service, reading the Ellanor stand-in database (schema
     /// stubs/odbc/ellanor29.sql, DSN Ellanor29 of stubs/odbc/ellanor29.ini, needs ODBCINI) filled from
     /// data/ellanor29/ellanor.sql, with the adaptor's settings, data mappings, routes and routines from
-    /// data/ellanor29/connector.sql on the routine types of 004_AdaptorEllanor29/database/ellanor29_routine_types.sql;
+    /// data/ellanor29/connector.sql on the routine types of AdaptorEllanor29/database/ellanor29_routine_types.sql;
     /// xCBL invoices are posted to the stand-in receiver of stubs/Ellanor29InvoicePost.
     /// </summary>
     public class Ellanor29Tests
@@ -47,7 +47,7 @@ namespace ConnectorTests
             int httpPort = TestHost.FreePort();
             InvoiceReceiver = new InvoicePostServer(httpPort, "poster", "postpass", null);
             InvoiceReceiver.start();
-            TestHost.Execute(File.ReadAllText(Path.Combine(Repository, "004_AdaptorEllanor29/database/ellanor29_routine_types.sql")));
+            TestHost.Execute(File.ReadAllText(Path.Combine(Repository, "AdaptorEllanor29/database/ellanor29_routine_types.sql")));
             TestHost.Execute(File.ReadAllText(Path.Combine(Repository, "tests/ConnectorTests/data/ellanor29/connector.sql"))
                 .Replace("{dataConnectFolder}", DataConnectFolder).Replace("{routineFolder}", RoutineFolder).Replace("{httpPort}", httpPort.ToString())
                 .Replace("{xcblPOFolder}", Path.Combine(XcblFolder, "po")).Replace("{xcblInvoiceFolder}", Path.Combine(XcblFolder, "invoices")));

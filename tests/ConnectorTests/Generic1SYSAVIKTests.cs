@@ -32,7 +32,7 @@ namespace ConnectorTests
                 File.Copy(Path.Combine(Repository, "tests/ConnectorTests/data/generic1sysavik/projects.json"), Path.Combine(PlatformFolder, "projects.json"), true);
                 int port = TestHost.FreePort();
                 new Thread(new SYSAVIKPlatformServer(port, PlatformFolder, certificate).run) { IsBackground = true }.Start();
-                TestHost.Execute(File.ReadAllText(Path.Combine(Repository, "003_AdaptorGeneric1/database/generic1_routine_types.sql")));
+                TestHost.Execute(File.ReadAllText(Path.Combine(Repository, "AdaptorGeneric1/database/generic1_routine_types.sql")));
                 int adaptorID = TestHost.AddAdaptor(ConnectorHostConfig.CONNECTOR_TYPE_GENERIC1, "gen1sysavik", ("OosURI", "127.0.0.1:" + port), ("OosNetworkPort", port.ToString()),
                     ("OosAdminUserLoginID", "connector"), ("OosAdminUserPassword", "s3cret"), ("OOSProjectKey", "PROJ1"));
                 TestHost.Execute("INSERT INTO adaptor_properties_Generic1 (ConnectorAdaptor_id) VALUES (@id)", ("@id", adaptorID));

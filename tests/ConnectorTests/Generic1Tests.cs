@@ -17,7 +17,7 @@ namespace ConnectorTests
 {
     /// <summary>
     /// AdaptorGeneric1 (connector type 8) routines run through the REST service's runRoutine. The routine types come
-    /// from 003_AdaptorGeneric1/database/generic1_routine_types.sql; routines that reach the accounting system use an
+    /// from AdaptorGeneric1/database/generic1_routine_types.sql; routines that reach the accounting system use an
     /// SQLite accounting database made from data/generic1/accounting.sql with the data source and mappings of
     /// data/generic1/adaptor.sql; the platform is the stand-in of stubs/PlatformServer.
     /// </summary>
@@ -31,7 +31,7 @@ namespace ConnectorTests
         static Generic1Tests()
         {
             Directory.CreateDirectory(PlatformFolder);
-            TestHost.Execute(File.ReadAllText(Path.Combine(Repository, "003_AdaptorGeneric1/database/generic1_routine_types.sql")));
+            TestHost.Execute(File.ReadAllText(Path.Combine(Repository, "AdaptorGeneric1/database/generic1_routine_types.sql")));
             File.WriteAllText(Path.Combine(PlatformFolder, "organisations.json"), "{\"SUPPLIERORG\": {\"api_org_key\": \"apikey1\", \"api_org_password\": \"apipass1\", \"customers\": {\"CUSTORG\": [\"SUPP-ACC-1\"]}}}");
             PlatformPort = TestHost.FreePort();
             PlatformServer platform = new PlatformServer(PlatformPort, PlatformFolder);
