@@ -9,14 +9,14 @@ namespace AdaptorEllanor29
         public static Dictionary<string, string> getProductStockNextArrivalDates(OdbcCommand databaseCommand, string dateFormat, DateTime fromDateTime)
         {
             // Both date clauses take milliseconds elapsed since this instant.
-            DateTime epilefsi = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
             Dictionary<string, string> productCodeDate = new Dictionary<string, string>();
 
             string sqlCommand = "SELECT POL_ITMNO, POL_DUEDATE FROM PURCHASE_ORDER_LINE_FILE INNER JOIN PURCHASE_ORDER_HEADER_FILE ON (POL_LINK = POH_LINK) WHERE (POH_STATUS = 0 OR POH_STATUS IS NULL) ";
-            sqlCommand += AdaptorEllanor29.setAccountingRecordDateClause((long)(fromDateTime - epilefsi).TotalMilliseconds, 0L, "POH_DATE");
+            sqlCommand += AdaptorEllanor29.setAccountingRecordDateClause((long)(fromDateTime - epoch).TotalMilliseconds, 0L, "POH_DATE");
             sqlCommand += " AND POL_DUEDATE IS NOT NULL AND POH_TYPE='79' ";
-            sqlCommand += AdaptorEllanor29.setAccountingRecordDateClause((long)(DateTime.Now - epilefsi).TotalMilliseconds, 0L, "POL_DUEDATE");
+            sqlCommand += AdaptorEllanor29.setAccountingRecordDateClause((long)(DateTime.Now - epoch).TotalMilliseconds, 0L, "POL_DUEDATE");
             // Rows come back earliest due date first, so the first row kept for each product is
             // its next arrival; the dictionary depends on this order.
             sqlCommand += " ORDER BY POL_DUEDATE";
