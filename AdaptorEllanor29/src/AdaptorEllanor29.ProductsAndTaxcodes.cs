@@ -648,7 +648,7 @@ namespace AdaptorEllanor29
                                             // A rate that cannot be converted to decimal throws
                                             // and fails the whole fetch, unlike the product
                                             // fields, which fall back to 0.
-                                            selectedRecord.taxcodePercentageRate = (decimal)Convert.ToDecimal(rdr[Convert.ToInt32(pair.Value[1])]);
+                                            selectedRecord.taxcodePercentageRate = Convert.ToDecimal(rdr[Convert.ToInt32(pair.Value[1])]);
 
                                             dataRecords.Add(selectedRecord);
                                         }
