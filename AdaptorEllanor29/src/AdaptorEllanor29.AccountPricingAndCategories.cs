@@ -612,15 +612,13 @@ namespace AdaptorEllanor29
         {
             // No images are read. A success status with an empty array tells the caller there is
             // nothing to export, rather than reporting an error.
-            ESDocumentImage response = new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No category image data is set to return from the adaptor.", new ESDRecordImage[0], null);
-            return response;
+            return new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No category image data is set to return from the adaptor.", new ESDRecordImage[0], null);
         }
         public override ESDocumentImage getCategoryTreeImages()
         {
             // No images are read. A success status with an empty array tells the caller there is
             // nothing to export.
-            ESDocumentImage response = new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No category tree image data is set to return from the adaptor.", new ESDRecordImage[0], null);
-            return response;
+            return new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No category tree image data is set to return from the adaptor.", new ESDRecordImage[0], null);
         }
     }
 }

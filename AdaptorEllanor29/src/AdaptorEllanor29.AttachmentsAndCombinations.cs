@@ -132,8 +132,7 @@ namespace AdaptorEllanor29
         {
             // This adaptor exports no attributes. Callers always get an unknown error status with
             // empty profile and value arrays.
-            ESDocumentAttribute esDocument = new ESDocumentAttribute(WebResultConstants.RESULT_ERROR_UNKNOWN, "No product attribute data is set to return from the accounting connector.", new ESDRecordAttributeProfile[0], new ESDRecordAttributeValue[0], (Dictionary<string, string>)null);
-            return esDocument;
+            return new ESDocumentAttribute(WebResultConstants.RESULT_ERROR_UNKNOWN, "No product attribute data is set to return from the accounting connector.", new ESDRecordAttributeProfile[0], new ESDRecordAttributeValue[0], (Dictionary<string, string>)null);
         }
 
         /// <summary>

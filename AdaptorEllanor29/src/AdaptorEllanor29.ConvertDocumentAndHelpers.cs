@@ -182,9 +182,7 @@ namespace AdaptorEllanor29
         public override WebResult exportDocument()
         {
             // This adaptor exports nothing through this call, so it always returns this error.
-            WebResult webResult = new WebResult(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to export any documents");
-
-            return webResult;
+            return new WebResult(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to export any documents");
         }
 
         public override WebResult runRoutine(int adaptorRoutineID)
@@ -235,9 +233,7 @@ namespace AdaptorEllanor29
 
         public static string getDatabaseConnectionString(AdaptorPropertiesEllanor29 adaptorProperties)
         {
-            string databaseConnectionString = "dsn=" + adaptorProperties.getAdaptorProperty("DataSourceName") + ";UID=" + adaptorProperties.getAdaptorProperty("DataSourceUser") + ";PWD=" + adaptorProperties.getAdaptorProperty("DataSourcePass");
-
-            return databaseConnectionString;
+            return "dsn=" + adaptorProperties.getAdaptorProperty("DataSourceName") + ";UID=" + adaptorProperties.getAdaptorProperty("DataSourceUser") + ";PWD=" + adaptorProperties.getAdaptorProperty("DataSourcePass");
         }
 
         /* generates a comma seperated list of values from a list of list keys */
