@@ -322,15 +322,13 @@ namespace AdaptorMYOBAccountRight2016
         /// </summary>
         public override ESDocumentImage getCategoryImages()
         {
-            ESDocumentImage wr = new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No category image data is set to return from the adaptor.", new ESDRecordImage[] { }, null);
-            return wr;
+            return new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No category image data is set to return from the adaptor.", new ESDRecordImage[] { }, null);
         }
 
         public override ESDocumentImage getCategoryTreeImages()
         {
             // Same as category images: success with an empty record set.
-            ESDocumentImage wr = new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No category tree image data is set to return from the adaptor.", new ESDRecordImage[] { }, null);
-            return wr;
+            return new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No category tree image data is set to return from the adaptor.", new ESDRecordImage[] { }, null);
         }
 
         /// <summary>

@@ -40,17 +40,13 @@ namespace AdaptorMYOBAccountRight2016
         {
             // The request body and parameters are never read. A zero-length stream is returned
             // instead of null, so callers can read it without a null check.
-            MemoryStream getDocument = new MemoryStream(new byte[0]);
-
-            return getDocument;
+            return new MemoryStream(new byte[0]);
         }
 
         public override WebResult exportDocument()
         {
             // Always reports a connector processing error, and no document is sent.
-            WebResult fnReturn = new WebResult(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to export any documents");
-
-            return fnReturn;
+            return new WebResult(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to export any documents");
         }
 
         public override ESDocumentAttribute getProductAttributes()
