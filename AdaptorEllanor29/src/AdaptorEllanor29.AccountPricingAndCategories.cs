@@ -72,7 +72,7 @@ namespace AdaptorEllanor29
 
             // Every price level slot gets its own empty dictionary before the generators fill the
             // array by reference, so they can add entries without creating the slot first.
-            for (var i = 0; i < 16; i++)
+            for (var i = 0; i < ELLANOR_PRICE_LEVELS_TOTAL; i++)
             {
                 discountUserGroupsWithProductPriceIDs[i] = new Dictionary<string, List<ESDRecordPrice>>();
             }
