@@ -1,5 +1,5 @@
 #!/bin/bash
-# Stand-in for MYOB Premier's company file (AdaptorMYOBPrem195, 007): builds premier_functions.c (DECODE and CONCAT
+# Stand-in for MYOB Premier's company file (AdaptorMYOBPrem195): builds premier_functions.c (DECODE and CONCAT
 # as MYOB's ODBC driver has them) into /tmp/connector-odbc/myobprem195_functions.so, which the SQLite3 ODBC driver
 # loads for the DSNs MYOBPrem195 and MYOBPrem195Write (stubs/odbc/myobprem195.ini), and creates the database
 # /tmp/connector-odbc/myobprem195.db from stubs/odbc/myobprem195.sql when it is missing. Run again, it rebuilds

@@ -1,4 +1,4 @@
--- Stand-in for MYOB RetailManager's database (a Jet/Access file reached through ODBC), as AdaptorMYOBRM12 (008)
+-- Stand-in for MYOB RetailManager's database (a Jet/Access file reached through ODBC), as AdaptorMYOBRM12
 -- reaches it: a PostgreSQL database (start.sh) read through unixODBC's PostgreSQL driver (DSN in
 -- stubs/odbc/myobrm12.ini). It holds only the tables and columns that the adaptor's own SQL names, plus the few that
 -- the data mappings of the tests name (marked "mapping").

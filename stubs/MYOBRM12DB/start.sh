@@ -1,5 +1,5 @@
 #!/bin/bash
-# Stand-in for MYOB RetailManager's database server (AdaptorMYOBRM12, 008): starts a private PostgreSQL server on
+# Stand-in for MYOB RetailManager's database server (AdaptorMYOBRM12): starts a private PostgreSQL server on
 # 127.0.0.1 port 15432 with its data under /tmp/connector-pg-myobrm12, run by a non-root user (postgres when started
 # as root), creates the role and database rm12 and loads schema.sql into it. Run again, it keeps a running server and
 # reloads the schema (which empties every table). The DSN MYOBRM12 (stubs/odbc/myobrm12.ini) reaches it.

@@ -1,6 +1,6 @@
 -- Stand-in for a SAP Business One company database (the DI API stand-in's <CompanyDB>.db, see Company.cs): only the
 -- tables and columns the stand-in reads. OUSR: users who may log in (PASSWORD in plain text here); OCRD: business
--- partners (customers); OITM: items; OSHP: shipping types (carriers), queried by 009 through a Recordset; CUFD: the
+-- partners (customers); OITM: items; OSHP: shipping types (carriers), queried by AdaptorSAPB185 through a Recordset; CUFD: the
 -- user-defined fields of a table (TypeID A alphanumeric, M memo, N numeric, D date, B amount).
 CREATE TABLE OUSR (USER_CODE TEXT PRIMARY KEY, PASSWORD TEXT NOT NULL);
 CREATE TABLE OCRD (CardCode TEXT PRIMARY KEY);

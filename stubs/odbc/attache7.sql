@@ -1,4 +1,4 @@
--- Stand-in for the Attache accounting system's database, as AdaptorAttache7 (001) reaches it through ODBC:
+-- Stand-in for the Attache accounting system's database, as AdaptorAttache7 reaches it through ODBC:
 -- an SQLite database read through unixODBC's SQLite3 driver (DSN in stubs/odbc/attache7.ini). It holds only the
 -- tables and columns that the adaptor's own SQL names, plus the few that the data mappings of the tests name
 -- (marked "mapping"). The table names carry no prefix here: leave the adaptor's DataTableNamePrefix setting empty.

@@ -1,4 +1,4 @@
--- Stand-in for MYOB Premier's company file as AdaptorMYOBPrem195 (007) reaches it through MYOB's ODBC driver: an
+-- Stand-in for MYOB Premier's company file as AdaptorMYOBPrem195 reaches it through MYOB's ODBC driver: an
 -- SQLite database read through unixODBC's SQLite3 driver (DSNs MYOBPrem195 and MYOBPrem195Write in
 -- stubs/odbc/myobprem195.ini), which loads stubs/MYOBPremDB/premier_functions.c for the driver's DECODE and CONCAT.
 -- SQLite runs the adaptor's SQL as written: comma joins followed by LEFT JOINs that name the comma-joined table,

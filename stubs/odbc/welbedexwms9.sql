@@ -1,4 +1,4 @@
--- Stand-in for the MYOB AccountRight company file that AdaptorWelbedexWMS9 (002) reads through ODBC (adaptor
+-- Stand-in for the MYOB AccountRight company file that AdaptorWelbedexWMS9 reads through ODBC (adaptor
 -- setting ODBCAccountRightDSN) for customer account status and enquiries: an SQLite database read through
 -- unixODBC's SQLite3 driver (DSN WelbedexWMS9AccountRight in stubs/odbc/welbedexwms9.ini). It holds only the
 -- tables and columns that the adaptor's own SQL names. Amounts are DOUBLE, dates TIMESTAMP, flags and codes TEXT.

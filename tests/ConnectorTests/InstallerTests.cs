@@ -6,7 +6,7 @@ using Xunit;
 namespace ConnectorTests
 {
     /// <summary>
-    /// The database installer's action (013), run as an installer tool runs it: a context holding the command line's
+    /// The database installer's action, run as an installer tool runs it: a context holding the command line's
     /// parameters, then Install. Under Mono the Windows access control calls are not supported.
     /// </summary>
     public class InstallerTests

@@ -12,7 +12,7 @@ using Xunit;
 namespace ConnectorTests
 {
     /// <summary>
-    /// AdaptorWelbedexWMS9 (002) through the host's REST service: sales orders reach the warehouse API stand-in
+    /// AdaptorWelbedexWMS9 (connector type 7) through the host's REST service: sales orders reach the warehouse API stand-in
     /// (stubs/WelbedexWMS) as the order XML; customer account status and enquiries answer from the AccountRight
     /// stand-in (stubs/odbc/welbedexwms9.*, DSN WelbedexWMS9AccountRight, ODBCINI naming stubs/odbc/*.ini).
     /// </summary>
