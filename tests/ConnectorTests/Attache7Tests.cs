@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using ConnectorLibrary;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -31,7 +32,7 @@ namespace ConnectorTests
             File.Delete(AttacheDatabase);
             attacheExecute(File.ReadAllText(Path.Combine(Repository, "stubs/odbc/attache7.sql")) + File.ReadAllText(Path.Combine(Repository, "tests/ConnectorTests/data/attache7/attache.sql")));
             Smtp = new SmtpSink();
-            TestHost.AddAdaptor(2, Key, ("EmailSMTP", "127.0.0.1"), ("EmailSMTPPort", Smtp.port.ToString()), ("EmailFromAddress", "connector@example.com"), ("EmailToAddress", "accounts@example.com"));
+            TestHost.AddAdaptor(ConnectorHostConfig.CONNECTOR_TYPE_ATTACHE7, Key, ("EmailSMTP", "127.0.0.1"), ("EmailSMTPPort", Smtp.port.ToString()), ("EmailFromAddress", "connector@example.com"), ("EmailToAddress", "accounts@example.com"));
             TestHost.Execute(File.ReadAllText(Path.Combine(Repository, "tests/ConnectorTests/data/attache7/connector.sql")).Replace("{kfiFolder}", KfiFolder));
             TestHost.Start();
         }

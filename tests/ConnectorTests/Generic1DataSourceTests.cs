@@ -314,7 +314,7 @@ namespace ConnectorTests
         /// </summary>
         private static void addAdaptor(string key, int dataSourceType, string dataSourceSql, string location, string mappingsFile)
         {
-            int adaptorID = TestHost.AddAdaptor(8, key, ("PurchaseOrdersImportAutomatically", "Y"), ("CustomerAccountPaymentsImportAutomatically", "Y"), ("SupplierInvoicesImportAutomatically", "Y"));
+            int adaptorID = TestHost.AddAdaptor(ConnectorHostConfig.CONNECTOR_TYPE_GENERIC1, key, ("PurchaseOrdersImportAutomatically", "Y"), ("CustomerAccountPaymentsImportAutomatically", "Y"), ("SupplierInvoicesImportAutomatically", "Y"));
             TestHost.Execute("INSERT INTO adaptor_data_source (ConnectorAdaptor_id, DataSourceType_id, DataSourceName) VALUES (@adaptor, @type, @key)", ("@adaptor", adaptorID), ("@type", dataSourceType), ("@key", key));
             object source = TestHost.Query("SELECT MAX(AdaptorDataSource_id) FROM adaptor_data_source").Rows[0][0];
             TestHost.Execute(dataSourceSql, ("@source", source), ("@value", location));

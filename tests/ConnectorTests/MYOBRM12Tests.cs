@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using ConnectorLibrary;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -32,7 +33,7 @@ namespace ConnectorTests
                 start.WaitForExit();
                 Assert.Equal(0, start.ExitCode);
             }
-            TestHost.AddAdaptor(3, Key);
+            TestHost.AddAdaptor(ConnectorHostConfig.CONNECTOR_TYPE_MYOBRM12, Key);
             TestHost.Execute(File.ReadAllText(Path.Combine(Repository, "tests/ConnectorTests/data/myobrm12/adaptor.sql")));
             TestHost.Start();
         }
