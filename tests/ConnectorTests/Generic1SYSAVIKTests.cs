@@ -38,7 +38,7 @@ namespace ConnectorTests
                 TestHost.Execute("INSERT INTO adaptor_properties_Generic1 (ConnectorAdaptor_id) VALUES (@id)", ("@id", adaptorID));
                 TestHost.Start();
                 string message;
-                Assert.True(AdaptorRoutine.createRoutine(adaptorID, 11, TestHost.Database, out message), message);
+                Assert.True(AdaptorRoutine.createRoutine(adaptorID, AdaptorGeneric1.AdaptorRoutineSYSAVIKPlatformSendEmediaEmail.ROUTINE_TYPE_ID_SYSAVIK_PLATFORM_SEND_EMEDIA_EMAIL, TestHost.Database, out message), message);
                 int routineID = System.Convert.ToInt32(TestHost.Query("SELECT MAX(AdaptorRoutine_id) FROM adaptor_routine WHERE ConnectorAdaptor_id = @id", ("@id", adaptorID)).Rows[0][0]);
                 TestHost.Execute("UPDATE adaptor_routine_property SET PropertyValue = 'EM-42' WHERE AdaptorRoutine_id = @id AND PropertyName = 'emarketMediaID'", ("@id", routineID));
 

@@ -65,7 +65,7 @@ namespace ConnectorTests
                 }
             }) { IsBackground = true }.Start();
             int adaptorID = addAdaptor("gen1http", false);
-            int routineID = createRoutine(adaptorID, 5);
+            int routineID = createRoutine(adaptorID, AdaptorRoutineHTTPRequestGetGeneric.ROUTINE_TYPE_ID_GENERIC_HTTP_GET_REQUEST);
             setProperty(routineID, "requestURL", "127.0.0.1:" + port + "/status");
             setProperty(routineID, "expectedResponseRegex", "STATUS OK");
             TestHost.Execute("INSERT INTO adaptor_routine_field (AdaptorRoutine_id, SourceField, DestinationField, IsActive) VALUES (@id, 'X-Check', 'generic1', 'Y')", ("@id", routineID));
@@ -86,7 +86,7 @@ namespace ConnectorTests
             File.WriteAllText(script, "#!/bin/sh\necho \"$@\" > " + output + "\n");
             System.Diagnostics.Process.Start("chmod", "+x " + script).WaitForExit();
             int adaptorID = addAdaptor("gen1script", false);
-            int routineID = createRoutine(adaptorID, 9);
+            int routineID = createRoutine(adaptorID, AdaptorRoutineRunBatchScript.ROUTINE_TYPE_ID_RUN_BATCH_SCRIPT);
             setProperty(routineID, "batchFilePath", script);
             TestHost.Execute("INSERT INTO adaptor_routine_field (AdaptorRoutine_id, SourceField, IsActive) VALUES (@id, 'first', 'Y'), (@id, 'skipped', 'N'), (@id, 'second', 'Y')", ("@id", routineID));
 
@@ -104,7 +104,7 @@ namespace ConnectorTests
                 "INSERT INTO product (keyProductID, productCode, name, description1, barcode, IsActive, IsUpdated) VALUES ('P1', 'C1', 'Widget', 'A widget', '111', 'Y', 'N'), ('P2', 'C2', 'Gadget', '', '222', 'Y', 'N'), ('P3', 'C3', 'Gizmo', 'Text', '', 'Y', 'N'), ('P4', 'C4', 'Retired', '', '', 'N', 'N');");
             SmtpSink mail = new SmtpSink();
             int adaptorID = addAdaptor("gen1report", false, ("EmailSMTP", "127.0.0.1"), ("EmailSMTPPort", mail.port.ToString()));
-            int routineID = createRoutine(adaptorID, 8);
+            int routineID = createRoutine(adaptorID, AdaptorRoutineGenerateDataSetMissingDataReport.ROUTINE_TYPE_ID_DATA_SET_REPORT_MISSING_DATA_PRODUCT);
             string report = Path.Combine(Folder, "missing-report.csv");
             setProperty(routineID, "datasetSQLiteDBPath", dataSet);
             setProperty(routineID, "fileSavePath", report);
@@ -130,7 +130,7 @@ namespace ConnectorTests
         {
             string accounting;
             int adaptorID = addAdaptor("gen1import", true, out accounting);
-            int routineID = createRoutine(adaptorID, 7);
+            int routineID = createRoutine(adaptorID, AdaptorRoutineImportSalesOrder.ROUTINE_TYPE_ID_SALES_ORDER_IMPORT);
             postOrder("gen1import", "SO-7", "PO-7");
 
             JObject result = runRoutine("gen1import", routineID);
@@ -147,7 +147,7 @@ namespace ConnectorTests
         {
             string accounting;
             int adaptorID = addAdaptor("gen1invoice", true, out accounting);
-            int routineID = createRoutine(adaptorID, 6);
+            int routineID = createRoutine(adaptorID, AdaptorRoutineSquizzCustomerInvoiceExport.ROUTINE_TYPE_ID_SQUIZZ_CUSTOMER_INVOICE_EXPORT);
             setPlatformProperties(routineID, "SUPP-ACC-1");
             postOrder("gen1invoice", "SO-6", "PO-6");
             addInvoice(accounting, "INV-6", "PO-6", "CN-6", 5, 2);
@@ -165,7 +165,7 @@ namespace ConnectorTests
         {
             string accounting;
             int adaptorID = addAdaptor("gen1notice", true, out accounting);
-            int routineID = createRoutine(adaptorID, 10);
+            int routineID = createRoutine(adaptorID, AdaptorRoutineSquizzSmartFreightCustomerDeliveryNoticeExport.ROUTINE_TYPE_ID_SQUIZZ_SMART_FREIGHT_CUSTOMER_DELIVERY_NOTICE_EXPORT);
             setPlatformProperties(routineID, "SUPP-ACC-1");
             postOrder("gen1notice", "SO-10", "PO-10");
             addInvoice(accounting, "INV-10A", "PO-10", "CN-10A", 5, 0);
@@ -189,7 +189,7 @@ namespace ConnectorTests
         {
             string accounting;
             int adaptorID = addAdaptor("gen1refused", true, out accounting);
-            int routineID = createRoutine(adaptorID, 10);
+            int routineID = createRoutine(adaptorID, AdaptorRoutineSquizzSmartFreightCustomerDeliveryNoticeExport.ROUTINE_TYPE_ID_SQUIZZ_SMART_FREIGHT_CUSTOMER_DELIVERY_NOTICE_EXPORT);
             setPlatformProperties(routineID, "UNKNOWN-ACC");
             postOrder("gen1refused", "SO-11", "PO-11");
             addInvoice(accounting, "INV-11", "PO-11", "CN-11", 5, 2);
