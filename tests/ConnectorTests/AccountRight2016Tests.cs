@@ -103,7 +103,7 @@ namespace ConnectorTests
             string orderCode = "SO" + (6000 + Interlocked.Increment(ref orderNumber));
             document["dataRecords"][0]["salesOrderCode"] = orderCode;
             change?.Invoke((JObject)document["dataRecords"][0]);
-            Assert.Equal(1, (int)post("importSalesOrders?key=" + Key, document)["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)post("importSalesOrders?key=" + Key, document)["resultStatus"]);
             imported = TestHost.Query("SELECT Imported FROM adaptor_order_sale WHERE SalesOrderCode = @code", ("@code", orderCode)).Rows[0][0].ToString();
             return orderCode + "-PO-77";
         }
@@ -155,7 +155,7 @@ namespace ConnectorTests
         {
             JObject body = post("importPurchaseOrders?adaptorKey=&adaptorPassword=", data("order_purchase.json"));
 
-            Assert.Equal(1, (int)body["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)body["resultStatus"]);
             Assert.Equal("Y", TestHost.Query("SELECT Imported FROM adaptor_order_purchase WHERE PurchaseOrderCode = 'PO9001'").Rows[0][0].ToString());
             JObject order = apiRecord("Purchase/Order/Item", "SupplierInvoiceNumber", "PO9001-SO5001");
             Assert.Equal(Supplier1 + "|126", order["Supplier"]["UID"] + "|" + order["TotalAmount"]);
@@ -166,7 +166,7 @@ namespace ConnectorTests
         {
             JObject body = post("importCustomerAccountPayment", data("customer_payment.json"));
 
-            Assert.Equal(1, (int)body["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)body["resultStatus"]);
             Assert.Equal("Y", TestHost.Query("SELECT Imported FROM adaptor_customer_account_payment WHERE Payment_id = 'PAY-9002'").Rows[0][0].ToString());
             Assert.Equal(300m, (decimal)apiRecord("Sale/Invoice/Item", "Number", "00000102")["BalanceDueAmount"]);
         }
@@ -178,7 +178,7 @@ namespace ConnectorTests
                 "{\"keyCustomerAccountID\": \"" + Customer1 + "\", \"paymentID\": \"PAY-9003\", \"paymentAmount\": 25.00, \"records\": [{\"keyRecordID\": \"66666666-0000-0000-0000-000000000001\", \"recordType\": \"INVOICE\", \"amount\": 25.00}]}," +
                 "{\"keyCustomerAccountID\": \"22222222-0000-0000-0000-000000000099\", \"paymentID\": \"PAY-9004\", \"paymentAmount\": 25.00, \"records\": [{\"keyRecordID\": \"66666666-0000-0000-0000-000000000001\", \"recordType\": \"INVOICE\", \"amount\": 25.00}]}]}");
 
-            Assert.Equal(1, (int)post("importCustomerAccountPayment", document)["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)post("importCustomerAccountPayment", document)["resultStatus"]);
             Assert.Equal(new[] { "PAY-9003|Y", "PAY-9004|N" }, TestHost.Query("SELECT Payment_id || '|' || Imported FROM adaptor_customer_account_payment WHERE Payment_id IN ('PAY-9003', 'PAY-9004') ORDER BY Payment_id").Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()));
         }
 
@@ -191,7 +191,7 @@ namespace ConnectorTests
         {
             JObject body = get("getProducts?key=" + Key);
 
-            Assert.Equal(1, (int)body["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)body["resultStatus"]);
             Assert.Equal(new[] { "HAM-16", "SCR-PH2", "DRL-18V" }, values(body, "dataRecords", "productCode"));
         }
 
@@ -305,14 +305,14 @@ namespace ConnectorTests
         [Fact]
         public void ConnectorStatus_ReachesTheCompanyFile()
         {
-            Assert.Equal(1, (int)get("getConnectorStatus?key=" + Key)["adaptorStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)get("getConnectorStatus?key=" + Key)["adaptorStatus"]);
         }
 
         [Fact]
         public void ConnectorStatus_CloudCompanyFileThroughTheRefreshToken()
         {
             int requests = api.getRequests().Count;
-            Assert.Equal(1, (int)get("getConnectorStatus?key=" + KeyCloud, KeyCloud)["adaptorStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)get("getConnectorStatus?key=" + KeyCloud, KeyCloud)["adaptorStatus"]);
             Assert.Contains(api.getRequests().Skip(requests), r => r.StartsWith("POST /oauth2/v1/authorize"));
         }
 
@@ -326,7 +326,7 @@ namespace ConnectorTests
 
             JObject body = get("getTaxcodes?key=x", "ar2016badpass");
 
-            Assert.NotEqual(1, (int)body["resultStatus"]);
+            Assert.NotEqual(WebResultConstants.RESULT_SUCCESS, (int)body["resultStatus"]);
             Assert.Contains("401", (string)body["message"]);
         }
 

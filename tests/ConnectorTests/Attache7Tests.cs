@@ -42,7 +42,7 @@ namespace ConnectorTests
         {
             string body = postOrder("5101", "C100");
 
-            Assert.Equal(1, (int)JObject.Parse(body)["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)JObject.Parse(body)["resultStatus"]);
             string[] kfi = File.ReadAllLines(Path.Combine(KfiFolder, "weborder-5101-MAIN.kfi"));
             Assert.Equal("<KFI_version=1.0>", kfi[0]);
             Assert.Contains("\"C100\",,,", kfi);
@@ -267,7 +267,7 @@ namespace ConnectorTests
         {
             JObject status = get("getConnectorStatus?key=" + Key);
 
-            Assert.Equal(1, (int)status["adaptorStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)status["adaptorStatus"]);
             Assert.Equal("successfully connected to Attache", (string)status["message"]);
         }
 
@@ -343,7 +343,7 @@ namespace ConnectorTests
         private static JObject get(string pathAndQuery)
         {
             JObject document = JObject.Parse(TestHost.Get(pathAndQuery, Key));
-            Assert.True((int)document["resultStatus"] == 1, (string)document["message"]);
+            Assert.True((int)document["resultStatus"] == WebResultConstants.RESULT_SUCCESS, (string)document["message"]);
             return document;
         }
 

@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
 using Ellanor29InvoicePost;
+using ConnectorLibrary;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -60,7 +61,7 @@ namespace ConnectorTests
         {
             JObject result = postOrder("ACCOUNT", "TNT1", "");
 
-            Assert.Equal(1, (int)result["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)result["resultStatus"]);
             Assert.Equal(new[] {
                 "\"V,B,1\"",
                 "\"H\",\"O\",\"WEB\",\"C100\",\"SO-10-PO77\",\"1 Main St\",\"Sydney\",\"NSW\",\"2000\",\"\",\"ann@example.com\",\"PO77\",\"\",\"\",\"\",\"\"",
@@ -89,7 +90,7 @@ namespace ConnectorTests
         {
             JObject result = postOrder("CHEQUE", "TNT3", "");
 
-            Assert.Equal(1, (int)result["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)result["resultStatus"]);
             Assert.Empty(Directory.GetFiles(DataConnectFolder, "weborder-*-TNT3.txt"));
             Assert.Equal("N", (string)TestHost.Query("SELECT Imported FROM adaptor_order_sale WHERE OrderSaleData LIKE '%TNT3%'").Rows[0][0]);
         }
@@ -100,7 +101,7 @@ namespace ConnectorTests
             string body = TestHost.Post("importCustomerAccountPayment", Key, "{\"dataRecords\":[{\"paymentID\":\"PAY-1\",\"keyCustomerAccountID\":\"C100\",\"customerAccountCode\":\"C100\",\"paymentMethod\":\"ACCOUNT\",\"paymentAmount\":29.6," +
                 "\"records\":[{\"keyRecordID\":\"5001\",\"recordType\":\"INVOICE\",\"amount\":29.6}]}]}", out HttpStatusCode status);
 
-            Assert.Equal(1, (int)JObject.Parse(body)["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)JObject.Parse(body)["resultStatus"]);
             Assert.Equal(new[] { "4|C100|5001|73|29.6|0" }, ellanorRows("SELECT dcp_type || '|' || dcp_dbtno || '|' || dcp_invno || '|' || dcp_invtype || '|' || dcp_invamt || '|' || dcp_spare0 FROM Data_Connect_Process_File WHERE dcp_invno = '5001'"));
         }
 
@@ -229,7 +230,7 @@ namespace ConnectorTests
             JObject enquiry = get("getSupplierAccountRecord?keySupplierAccountID=S1&recordType=ORDER_PURCHASE&keyRecordID=1");
 
             Assert.Equal("S1:Supply Co:420", supplier["keySupplierAccountID"] + ":" + supplier["orgName"] + ":" + (decimal)supplier["balance"]);
-            Assert.NotEqual(1, (int)enquiry["resultStatus"]);
+            Assert.NotEqual(WebResultConstants.RESULT_SUCCESS, (int)enquiry["resultStatus"]);
             Assert.Contains("does not support", (string)enquiry["message"]);
         }
 
@@ -370,7 +371,7 @@ namespace ConnectorTests
         private static JArray dataRecords(string pathAndQuery)
         {
             JObject document = get(pathAndQuery);
-            Assert.True((int)document["resultStatus"] == 1, (string)document["message"]);
+            Assert.True((int)document["resultStatus"] == WebResultConstants.RESULT_SUCCESS, (string)document["message"]);
             return (JArray)document["dataRecords"];
         }
 

@@ -198,7 +198,7 @@ namespace ConnectorTests
         [Fact]
         public void SQLite_ConnectorStatus_IsAvailableOfStatusMapping()
         {
-            Assert.Equal(1, (int)get("g1ds-sqlite", "getConnectorStatus?key=x")["adaptorStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)get("g1ds-sqlite", "getConnectorStatus?key=x")["adaptorStatus"]);
         }
 
         [Fact]
@@ -241,7 +241,7 @@ namespace ConnectorTests
             });
 
             Assert.Equal(new[] { "P1:TOOLS", "P2:TOOLS" }, dataRecords("g1ds-fields", "getProducts?key=x").Select(r => r["keyProductID"] + ":" + r["name"]));
-            Assert.Equal(12, (int)JObject.Parse(TestHost.Get("getTaxcodes?key=x", "g1ds-fields"))["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION, (int)JObject.Parse(TestHost.Get("getTaxcodes?key=x", "g1ds-fields"))["resultStatus"]);
         }
 
         [Fact]
@@ -325,13 +325,13 @@ namespace ConnectorTests
         {
             JObject result = JObject.Parse(TestHost.Post(pathAndQuery, key, File.ReadAllText(Path.Combine(Data, dataFile)), out HttpStatusCode status));
             Assert.Equal(HttpStatusCode.OK, status);
-            Assert.True((int)result["resultStatus"] == 1, (string)result["message"]);
+            Assert.True((int)result["resultStatus"] == WebResultConstants.RESULT_SUCCESS, (string)result["message"]);
         }
 
         private static JObject get(string key, string pathAndQuery)
         {
             JObject document = JObject.Parse(TestHost.Get(pathAndQuery, key));
-            Assert.True((int)document["resultStatus"] == 1, (string)document["message"]);
+            Assert.True((int)document["resultStatus"] == WebResultConstants.RESULT_SUCCESS, (string)document["message"]);
             return document;
         }
 

@@ -42,8 +42,8 @@ namespace ConnectorTests
                 int routineID = System.Convert.ToInt32(TestHost.Query("SELECT MAX(AdaptorRoutine_id) FROM adaptor_routine WHERE ConnectorAdaptor_id = @id", ("@id", adaptorID)).Rows[0][0]);
                 TestHost.Execute("UPDATE adaptor_routine_property SET PropertyValue = 'EM-42' WHERE AdaptorRoutine_id = @id AND PropertyName = 'emarketMediaID'", ("@id", routineID));
 
-                Assert.Equal(1, runRoutine(routineID));
-                Assert.Equal(1, runRoutine(routineID));
+                Assert.Equal(WebResult.WEB_RESULT_STATUS_SUCCESS, runRoutine(routineID));
+                Assert.Equal(WebResult.WEB_RESULT_STATUS_SUCCESS, runRoutine(routineID));
 
                 // the second run checks the session of the first instead of logging in again
                 JObject[] received = Directory.GetFiles(Path.Combine(PlatformFolder, "received")).OrderBy(f => f).Select(f => JObject.Parse(File.ReadAllText(f))).ToArray();

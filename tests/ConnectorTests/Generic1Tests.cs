@@ -70,7 +70,7 @@ namespace ConnectorTests
             setProperty(routineID, "expectedResponseRegex", "STATUS OK");
             TestHost.Execute("INSERT INTO adaptor_routine_field (AdaptorRoutine_id, SourceField, DestinationField, IsActive) VALUES (@id, 'X-Check', 'generic1', 'Y')", ("@id", routineID));
 
-            Assert.Equal(1, (int)runRoutine("gen1http", routineID)["resultStatus"]);
+            Assert.Equal(WebResult.WEB_RESULT_STATUS_SUCCESS, (int)runRoutine("gen1http", routineID)["resultStatus"]);
             Assert.Equal("generic1", receivedHeader);
 
             setProperty(routineID, "expectedResponseRegex", "^DOWN");
@@ -90,7 +90,7 @@ namespace ConnectorTests
             setProperty(routineID, "batchFilePath", script);
             TestHost.Execute("INSERT INTO adaptor_routine_field (AdaptorRoutine_id, SourceField, IsActive) VALUES (@id, 'first', 'Y'), (@id, 'skipped', 'N'), (@id, 'second', 'Y')", ("@id", routineID));
 
-            Assert.Equal(1, (int)runRoutine("gen1script", routineID)["resultStatus"]);
+            Assert.Equal(WebResult.WEB_RESULT_STATUS_SUCCESS, (int)runRoutine("gen1script", routineID)["resultStatus"]);
 
             Assert.True(SpinWait.SpinUntil(() => File.Exists(output) && new FileInfo(output).Length > 0, 10000));
             Assert.Equal("first second", File.ReadAllText(output).Trim());
@@ -113,7 +113,7 @@ namespace ConnectorTests
             setProperty(routineID, "emailFromAddress", "connector@example.test");
             TestHost.Execute("INSERT INTO adaptor_routine_field (AdaptorRoutine_id, SourceField, DestinationFieldLabel, IsActive) VALUES (@id, 'description1', 'Description', 'Y'), (@id, 'barcode', 'Barcode', 'Y')", ("@id", routineID));
 
-            Assert.Equal(1, (int)runRoutine("gen1report", routineID)["resultStatus"]);
+            Assert.Equal(WebResult.WEB_RESULT_STATUS_SUCCESS, (int)runRoutine("gen1report", routineID)["resultStatus"]);
 
             Assert.Equal(new[] {
                 "\"dataSetProductID\",\"keyProductID\",\"productCode\",\"name\",\"Description\",\"Barcode\"",
@@ -122,7 +122,7 @@ namespace ConnectorTests
             Assert.True(SpinWait.SpinUntil(() => mail.messages.Count == 1, 10000));
             Assert.Contains("filename=missing-report.csv", mail.messages[0]);
             // the report file is closed after mailing, so the routine runs again
-            Assert.Equal(1, (int)runRoutine("gen1report", routineID)["resultStatus"]);
+            Assert.Equal(WebResult.WEB_RESULT_STATUS_SUCCESS, (int)runRoutine("gen1report", routineID)["resultStatus"]);
         }
 
         [Fact]
@@ -152,7 +152,7 @@ namespace ConnectorTests
             postOrder("gen1invoice", "SO-6", "PO-6");
             addInvoice(accounting, "INV-6", "PO-6", "CN-6", 5, 2);
 
-            Assert.Equal(1, (int)runRoutine("gen1invoice", routineID)["resultStatus"]);
+            Assert.Equal(WebResult.WEB_RESULT_STATUS_SUCCESS, (int)runRoutine("gen1invoice", routineID)["resultStatus"]);
 
             Assert.Equal("FULLY INVOICED: INV-6", TestHost.Query("SELECT InvoiceNumber FROM adaptor_order_sale WHERE ConnectorAdaptor_id = @id", ("@id", adaptorID)).Rows[0][0]);
             JObject sent = received("send_customer_invoice", "INV-6");
@@ -170,14 +170,14 @@ namespace ConnectorTests
             postOrder("gen1notice", "SO-10", "PO-10");
             addInvoice(accounting, "INV-10A", "PO-10", "CN-10A", 5, 0);
 
-            Assert.Equal(1, (int)runRoutine("gen1notice", routineID)["resultStatus"]);
+            Assert.Equal(WebResult.WEB_RESULT_STATUS_SUCCESS, (int)runRoutine("gen1notice", routineID)["resultStatus"]);
             Assert.Equal("N", isProductsDelivered(adaptorID));
             JObject notice = (JObject)received("send_customer_delivery_notice", "CN-10A")["esDocument"]["dataRecords"][0];
             Assert.Equal("TRK-CN-10A", (string)notice["freightCarrierTrackingCode"]);
             Assert.Equal("WID", (string)notice["lines"].Single()["productCode"]);
 
             addInvoice(accounting, "INV-10B", "PO-10", "CN-10B", 0, 2);
-            Assert.Equal(1, (int)runRoutine("gen1notice", routineID)["resultStatus"]);
+            Assert.Equal(WebResult.WEB_RESULT_STATUS_SUCCESS, (int)runRoutine("gen1notice", routineID)["resultStatus"]);
 
             Assert.Equal("Y", isProductsDelivered(adaptorID));
             Assert.Equal(1, receivedCount("CN-10A"));
@@ -196,12 +196,12 @@ namespace ConnectorTests
 
             JObject result = runRoutine("gen1refused", routineID);
 
-            Assert.NotEqual(1, (int)result["resultStatus"]);
+            Assert.NotEqual(WebResult.WEB_RESULT_STATUS_SUCCESS, (int)result["resultStatus"]);
             Assert.Contains("SERVER_ERROR_SUPPLIER_ACCOUNT_NOT_FOUND", (string)result["message"]);
             Assert.Equal(0L, TestHost.Query("SELECT COUNT(*) FROM adaptor_order_sale_product_delivery INNER JOIN adaptor_order_sale_line USING (AdaptorOrderSaleLine_id) INNER JOIN adaptor_order_sale USING (AdaptorOrderSale_id) WHERE ConnectorAdaptor_id = @id", ("@id", adaptorID)).Rows[0][0]);
 
             setPlatformProperties(routineID, "SUPP-ACC-1");
-            Assert.Equal(1, (int)runRoutine("gen1refused", routineID)["resultStatus"]);
+            Assert.Equal(WebResult.WEB_RESULT_STATUS_SUCCESS, (int)runRoutine("gen1refused", routineID)["resultStatus"]);
             Assert.Equal("Y", isProductsDelivered(adaptorID));
         }
 
@@ -296,7 +296,7 @@ namespace ConnectorTests
             HttpStatusCode status;
             string answer = TestHost.Post("importSalesOrders?key=" + key, key, "{\"resultStatus\":1,\"message\":\"\",\"dataRecords\":[{\"keySalesOrderID\":\"" + orderCode + "\",\"salesOrderCode\":\"" + orderCode + "\",\"keyCustomerAccountID\":\"CUST1\",\"customerAccountCode\":\"CUST1\",\"purchaseOrderNumber\":\"" + purchaseOrderNumber + "\",\"instructions\":\"\"," +
                 "\"lines\":[{\"lineType\":\"PRODUCT\",\"productCode\":\"WID\",\"productName\":\"Widget\",\"quantity\":5,\"purchaseOrderLineNumber\":\"001\"},{\"lineType\":\"PRODUCT\",\"productCode\":\"GAD\",\"productName\":\"Gadget\",\"quantity\":2,\"purchaseOrderLineNumber\":\"002\"}]}]}", out status);
-            Assert.Equal(1, (int)JObject.Parse(answer)["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)JObject.Parse(answer)["resultStatus"]);
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace ConnectorTests
 
             JObject result = JObject.Parse(TestHost.Post("importSalesOrders?key=x", key, order, out HttpStatusCode status));
 
-            Assert.Equal(1, (int)result["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)result["resultStatus"]);
             System.Data.DataTable stored = TestHost.Query("SELECT Imported, OrderSaleLineData FROM adaptor_order_sale INNER JOIN adaptor_order_sale_line USING (AdaptorOrderSale_id) WHERE SalesOrderCode = 'SO-1'");
             Assert.Equal("Y", stored.Rows[0]["Imported"]);
             Assert.Contains("P1", stored.Rows[0]["OrderSaleLineData"].ToString());
@@ -68,7 +68,7 @@ namespace ConnectorTests
             string key = addTestAdaptor("host-import-invalid");
             JObject result = JObject.Parse(TestHost.Post("importSalesOrders?key=x", key, "{\"dataRecords\":[{\"salesOrderCode\":\"SO-2\"}]}", out HttpStatusCode status));
 
-            Assert.Equal(11, (int)result["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA, (int)result["resultStatus"]);
             Assert.Equal(0, TestHost.Query("SELECT * FROM adaptor_order_sale WHERE SalesOrderCode = 'SO-2'").Rows.Count);
         }
 

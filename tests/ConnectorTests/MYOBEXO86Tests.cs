@@ -31,14 +31,14 @@ namespace ConnectorTests
         }
 
         [Theory]
-        [InlineData("getProducts?key=myobexo86", 4, "The products could not be retrived from MYOB EXO due to Accounting connector application being unable to connect to MYOB EXO.")]
-        [InlineData("getProductStockQuantities?key=myobexo86&keyProductID=ABC123&obtainAll=N", 4, "The Stock Levels could not be retrived from MYOB EXO due to Accounting connector application being unable to connect to MYOB EXO.")]
-        [InlineData("getSalesReps?key=myobexo86", 4, "The Sales Representatives could not be retrived from MYOB EXO due to Accounting connector application being unable to connect to MYOB EXO.")]
-        [InlineData("getProductWarehouses?key=myobexo86", 4, "The Warehouses could not be retrived from MYOB EXO due to Accounting connector application being unable to connect to MYOB EXO.")]
-        [InlineData("getCustomerAccountEnquiry?adaptorKey=&adaptorPassword=&keyCustomerAccountID=10&recordType=INVOICE&beginDate=0&endDate=0&pageNumber=1&numberOfRecords=10&outstandingRecords=false&searchString=&keyRecordIDs=&searchType=", 4, "The customer account enquiry records could not be retrived from the accounting/ERP system due to a connection issue.")]
-        [InlineData("getCustomerAccountRecord?adaptorKey=&adaptorPassword=&keyCustomerAccountID=10&recordType=INVOICE&keyRecordID=5", 4, "The accounting record could not be retrived from the accounting system due to a connection issue.")]
-        [InlineData("getSupplierAccounts", 12, "MYOBEXO86 Connector: Supplier Accounts data export from MYOB EXO: The adaptor could not connect to its data source.")]
-        [InlineData("getSupplierAccountAddresses", 12, "MYOBEXO86 Connector: Supplier Account Addresses data export from MYOB EXO: The adaptor could not connect to its data source.")]
+        [InlineData("getProducts?key=myobexo86", WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, "The products could not be retrived from MYOB EXO due to Accounting connector application being unable to connect to MYOB EXO.")]
+        [InlineData("getProductStockQuantities?key=myobexo86&keyProductID=ABC123&obtainAll=N", WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, "The Stock Levels could not be retrived from MYOB EXO due to Accounting connector application being unable to connect to MYOB EXO.")]
+        [InlineData("getSalesReps?key=myobexo86", WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, "The Sales Representatives could not be retrived from MYOB EXO due to Accounting connector application being unable to connect to MYOB EXO.")]
+        [InlineData("getProductWarehouses?key=myobexo86", WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, "The Warehouses could not be retrived from MYOB EXO due to Accounting connector application being unable to connect to MYOB EXO.")]
+        [InlineData("getCustomerAccountEnquiry?adaptorKey=&adaptorPassword=&keyCustomerAccountID=10&recordType=INVOICE&beginDate=0&endDate=0&pageNumber=1&numberOfRecords=10&outstandingRecords=false&searchString=&keyRecordIDs=&searchType=", WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, "The customer account enquiry records could not be retrived from the accounting/ERP system due to a connection issue.")]
+        [InlineData("getCustomerAccountRecord?adaptorKey=&adaptorPassword=&keyCustomerAccountID=10&recordType=INVOICE&keyRecordID=5", WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, "The accounting record could not be retrived from the accounting system due to a connection issue.")]
+        [InlineData("getSupplierAccounts", WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION, "MYOBEXO86 Connector: Supplier Accounts data export from MYOB EXO: The adaptor could not connect to its data source.")]
+        [InlineData("getSupplierAccountAddresses", WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION, "MYOBEXO86 Connector: Supplier Account Addresses data export from MYOB EXO: The adaptor could not connect to its data source.")]
         public void Export_ReachesSqlServerAndReportsItsConnectionFailure(string pathAndQuery, int resultStatus, string message)
         {
             JObject document = JObject.Parse(TestHost.Get(pathAndQuery, Key));
@@ -56,7 +56,7 @@ namespace ConnectorTests
             int id = Convert.ToInt32(TestHost.Query("SELECT AdaptorOrderSale_id FROM adaptor_order_sale WHERE SalesOrderCode = 'EXO-1001' AND Imported = 'N'").Rows[0][0]);
             ESDocument import = AdaptorDataImport.importOrderSaleToAdaptorDataSource(AdaptorRecordOrderSale.getWebDataOrderFromDatabase(id, TestHost.Database), ConnectorHostConfig.getAccountingAdaptor(Key), TestHost.Database);
 
-            Assert.Equal(1, (int)saved["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)saved["resultStatus"]);
             Assert.Equal(WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, import.resultStatus);
             Assert.Equal("An order could not be inserted into MYOB EXO due to Accounting connector application being unable to connect to MYOB EXO. Please review the credentials within the Accounting Connector application.", import.message);
         }
@@ -81,7 +81,7 @@ namespace ConnectorTests
                 JObject document = JObject.Parse(TestHost.Get("getTaxcodes?key=" + Key, Key));
 
                 Assert.Equal(0x12, await firstByte); // a TDS pre-login packet
-                Assert.Equal(4, (int)document["resultStatus"]);
+                Assert.Equal(WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, (int)document["resultStatus"]);
             }
             finally
             {
@@ -99,9 +99,9 @@ namespace ConnectorTests
             ESDocumentImage images = AdaptorDataMappingRoute.getRoutedDataExportProductImages(adaptor);
             ESDocumentAttachment attachments = AdaptorDataMappingRoute.getRoutedDataExportProductAttachments(adaptor);
 
-            Assert.Equal(4, images.resultStatus);
+            Assert.Equal(WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, images.resultStatus);
             Assert.StartsWith("The product images could not be retrived from MYOB EXO due to Accounting connector application being unable to connect", images.message);
-            Assert.Equal(4, attachments.resultStatus);
+            Assert.Equal(WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, attachments.resultStatus);
             Assert.StartsWith("The product attachments could not be retrived from MYOB EXO due to Accounting connector application being unable to connect", attachments.message);
         }
 

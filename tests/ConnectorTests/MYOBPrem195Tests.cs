@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using ConnectorLibrary;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -41,7 +42,7 @@ namespace ConnectorTests
         {
             string body = postOrder("SO7001", null);
 
-            Assert.Equal(1, (int)JObject.Parse(body)["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)JObject.Parse(body)["resultStatus"]);
             DataTable lines = premierQuery("SELECT RecordID, ItemNumber, Quantity, ExTaxTotal, IncTaxTotal, TaxCode, GSTAmount, Location, Description, FreightIncTaxAmount FROM IMPORT_ITEM_SALES WHERE CustomersNumber = 'SO7001-PO-91'");
             Assert.Equal(new[] { "101|P1|4|50.00|55.00|GST|5.00|MAIN|Widget, blue|15.4", "101|TEXT|1|0.00|0.00||0.00||Gift wrap please|15.4" },
                 lines.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
@@ -223,7 +224,7 @@ namespace ConnectorTests
         {
             JObject status = get("getConnectorStatus?key=" + Key);
 
-            Assert.Equal(1, (int)status["adaptorStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)status["adaptorStatus"]);
             Assert.Equal("successfully connected to MYOB Premier", (string)status["message"]);
         }
 
@@ -241,7 +242,7 @@ namespace ConnectorTests
         private static JObject get(string pathAndQuery)
         {
             JObject document = JObject.Parse(TestHost.Get(pathAndQuery, Key));
-            Assert.True((int)document["resultStatus"] == 1, (string)document["message"]);
+            Assert.True((int)document["resultStatus"] == WebResultConstants.RESULT_SUCCESS, (string)document["message"]);
             return document;
         }
 

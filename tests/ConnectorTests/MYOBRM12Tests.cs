@@ -154,7 +154,7 @@ namespace ConnectorTests
         {
             JObject document = JObject.Parse(TestHost.Get("getCustomerAccountStatus?key=" + Key + "&keyCustomerAccountID=1&checkOnHold=Y&checkBalance=Y&checkTerms=Y", Key));
 
-            Assert.Equal(7, (int)document["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING, (int)document["resultStatus"]);
             Assert.Contains("syntax error at or near \"limit\"", (string)TestHost.Query("SELECT TechnicalMessage FROM connector_log WHERE Message LIKE 'Error whilst trying to obtain user account status%' ORDER BY ConnectorLog_id DESC").Rows[0][0]);
         }
 
@@ -224,7 +224,7 @@ namespace ConnectorTests
         {
             JObject status = get("getConnectorStatus?key=" + Key);
 
-            Assert.Equal(1, (int)status["adaptorStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)status["adaptorStatus"]);
         }
 
         /// <summary>keyProductID:keyPriceLevelID:price:P and the promotion ID of each price record</summary>
@@ -239,13 +239,13 @@ namespace ConnectorTests
             change?.Invoke((JObject)document["dataRecords"][0]);
             string body = TestHost.Post("importSalesOrders?key=" + Key, Key, document.ToString(), out HttpStatusCode status);
             Assert.Equal(HttpStatusCode.OK, status);
-            Assert.Equal(1, (int)JObject.Parse(body)["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)JObject.Parse(body)["resultStatus"]);
         }
 
         private static JObject get(string pathAndQuery)
         {
             JObject document = JObject.Parse(TestHost.Get(pathAndQuery, Key));
-            Assert.True((int)document["resultStatus"] == 1, (string)document["message"]);
+            Assert.True((int)document["resultStatus"] == WebResultConstants.RESULT_SUCCESS, (string)document["message"]);
             return document;
         }
 

@@ -50,7 +50,7 @@ namespace ConnectorTests
             order["salesOrderCode"] = orderCode;
             change?.Invoke(order);
             JObject response = JObject.Parse(TestHost.Post("importSalesOrders?key=" + key, key, document.ToString(), out HttpStatusCode status));
-            Assert.Equal(1, (int)response["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)response["resultStatus"]);
             string code = orderCode;
             string folder = Path.Combine(Server, "SBODEMO", "ORDR");
             return !Directory.Exists(folder) ? null : Directory.GetFiles(folder, "*.json").Select(f => JObject.Parse(File.ReadAllText(f))).FirstOrDefault(d => (string)d["Reference1"] == code);
@@ -150,14 +150,14 @@ namespace ConnectorTests
         }
 
         [Theory]
-        [InlineData("getProducts?key=sapb185", 4, "The products could not be retrived from SAP Business One due to Accounting connector application being unable to connect to SAP Business One.")]
-        [InlineData("getTaxcodes?key=sapb185", 4, "The taxcodes could not be retrived from SAP Business One due to Accounting connector application being unable to connect to SAP Business One.")]
-        [InlineData("getCustomerAccounts?key=sapb185", 4, "The user accounts could not be retrived from SAP Business One due to Accounting connector application being unable to connect to SAP Business One.")]
-        [InlineData("getSalesReps?key=sapb185", 4, "The Sales Representatives could not be retrived from SAP Business One due to Accounting connector application being unable to connect to SAP Business One.")]
-        [InlineData("getCustomerAccountStatus?key=sapb185&keyCustomerAccountID=C20000&checkOnHold=Y&checkBalance=Y&checkTerms=Y", 4, "The user account status could not be retrived from SAP Business One due to Accounting connector application being unable to connect to SAP Business One.")]
-        [InlineData("getCustomerAccountRecord?adaptorKey=&adaptorPassword=&keyCustomerAccountID=C20000&recordType=INVOICE&keyRecordID=5", 4, "The accounting record could not be retrived from the accounting system due to a connection issue.")]
-        [InlineData("getCustomerAccountEnquiry?adaptorKey=&adaptorPassword=&keyCustomerAccountID=C20000&recordType=INVOICE&beginDate=0&endDate=0&pageNumber=1&numberOfRecords=10&outstandingRecords=false&searchString=&keyRecordIDs=&searchType=", 4, "The Customer Account Enquiry records could not be retrived from the accounting/ERP system due to a connection issue.")]
-        [InlineData("getSupplierAccounts", 12, "SAPB185 Adaptor: Supplier Accounts data export from SAP Business One: The adaptor could not connect to its data source.")]
+        [InlineData("getProducts?key=sapb185", WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, "The products could not be retrived from SAP Business One due to Accounting connector application being unable to connect to SAP Business One.")]
+        [InlineData("getTaxcodes?key=sapb185", WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, "The taxcodes could not be retrived from SAP Business One due to Accounting connector application being unable to connect to SAP Business One.")]
+        [InlineData("getCustomerAccounts?key=sapb185", WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, "The user accounts could not be retrived from SAP Business One due to Accounting connector application being unable to connect to SAP Business One.")]
+        [InlineData("getSalesReps?key=sapb185", WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, "The Sales Representatives could not be retrived from SAP Business One due to Accounting connector application being unable to connect to SAP Business One.")]
+        [InlineData("getCustomerAccountStatus?key=sapb185&keyCustomerAccountID=C20000&checkOnHold=Y&checkBalance=Y&checkTerms=Y", WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, "The user account status could not be retrived from SAP Business One due to Accounting connector application being unable to connect to SAP Business One.")]
+        [InlineData("getCustomerAccountRecord?adaptorKey=&adaptorPassword=&keyCustomerAccountID=C20000&recordType=INVOICE&keyRecordID=5", WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, "The accounting record could not be retrived from the accounting system due to a connection issue.")]
+        [InlineData("getCustomerAccountEnquiry?adaptorKey=&adaptorPassword=&keyCustomerAccountID=C20000&recordType=INVOICE&beginDate=0&endDate=0&pageNumber=1&numberOfRecords=10&outstandingRecords=false&searchString=&keyRecordIDs=&searchType=", WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING, "The Customer Account Enquiry records could not be retrived from the accounting/ERP system due to a connection issue.")]
+        [InlineData("getSupplierAccounts", WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION, "SAPB185 Adaptor: Supplier Accounts data export from SAP Business One: The adaptor could not connect to its data source.")]
         public void Export_ReachesSqlServerAndReportsItsConnectionFailure(string pathAndQuery, int resultStatus, string message)
         {
             JObject document = JObject.Parse(TestHost.Get(pathAndQuery, Key));

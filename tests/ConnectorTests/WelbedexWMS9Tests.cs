@@ -56,7 +56,7 @@ namespace ConnectorTests
             order["salesOrderCode"] = orderCode;
             change?.Invoke(order);
             JObject response = JObject.Parse(TestHost.Post("importSalesOrders?key=" + key, key, document.ToString(), out HttpStatusCode status));
-            Assert.Equal(1, (int)response["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)response["resultStatus"]);
             return orderCode;
         }
 
@@ -143,7 +143,7 @@ namespace ConnectorTests
         {
             JObject response = JObject.Parse(TestHost.Get("getCustomerAccountStatus?key=" + Key + "&keyCustomerAccountID=1001&checkOnHold=Y&checkBalance=Y&checkTerms=Y", Key));
 
-            Assert.Equal(1, (int)response["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)response["resultStatus"]);
             JToken account = response["dataRecords"][0];
             Assert.Equal("Acme Pty Ltd", (string)account["orgName"]);
             Assert.Equal(-1200m, (decimal)account["balance"]);
@@ -158,7 +158,7 @@ namespace ConnectorTests
         {
             JObject response = JObject.Parse(TestHost.Get("getCustomerAccountEnquiry?adaptorKey=&adaptorPassword=&keyCustomerAccountID=1001&recordType=INVOICE&beginDate=0&endDate=0&pageNumber=1&numberOfRecords=10&outstandingRecords=true&searchString=&keyRecordIDs=&searchType=", Key));
 
-            Assert.Equal(1, (int)response["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)response["resultStatus"]);
             JToken invoice = response["invoiceRecords"].Single();
             Assert.Equal("INV-100", (string)invoice["invoiceNumber"]);
             Assert.Equal(115m, (decimal)invoice["totalIncTax"]);
@@ -175,7 +175,7 @@ namespace ConnectorTests
         {
             JObject response = JObject.Parse(TestHost.Get("getCustomerAccountRecord?adaptorKey=&adaptorPassword=&keyCustomerAccountID=1001&recordType=INVOICE&keyRecordID=INV-100", Key));
 
-            Assert.Equal(1, (int)response["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)response["resultStatus"]);
             JToken invoice = response["invoiceRecords"].Single();
             Assert.Equal("VIC Australia", (string)invoice["billingAddress3"]);
             JToken line = invoice["lines"].Single();
@@ -193,7 +193,7 @@ namespace ConnectorTests
         {
             JObject response = JObject.Parse(TestHost.Get("getCustomerAccountRecord?adaptorKey=&adaptorPassword=&keyCustomerAccountID=1001&recordType=PAYMENT&keyRecordID=7001", Key));
 
-            Assert.Equal(1, (int)response["resultStatus"]);
+            Assert.Equal(WebResultConstants.RESULT_SUCCESS, (int)response["resultStatus"]);
             JToken payment = response["paymentRecords"].Single();
             Assert.Equal(75m, (decimal)payment["totalAmount"]);
             JToken line = payment["lines"].Single();
