@@ -17,7 +17,7 @@ namespace ConnectorTests
     /// </summary>
     public static class TestHost
     {
-        public static readonly int Port = freePort();
+        public static readonly int Port = freePortWithNext();
         public static readonly string Folder = Path.Combine(Path.GetTempPath(), "connector-tests-" + Process.GetCurrentProcess().Id);
         public static readonly string Database = Path.Combine(Folder, "connector.db");
         private static bool started;
@@ -172,7 +172,7 @@ namespace ConnectorTests
         /// <summary>
         /// A port that is free now, with the next one (the internal service's) free too.
         /// </summary>
-        private static int freePort()
+        private static int freePortWithNext()
         {
             while (true)
             {
