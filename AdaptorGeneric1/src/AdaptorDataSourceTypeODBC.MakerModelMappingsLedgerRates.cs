@@ -8,9 +8,9 @@ using EcommerceStandardsDocuments;
 namespace AdaptorGeneric1
 {
     /// <summary>
-    /// DataSourceType:ODBC - exports the callers need that the other data source types already
-    /// have: maker model mappings and their attributes, general ledger accounts, currency
-    /// exchange rates and sales orders, plus the date clause builders used by the enquiries.
+    /// DataSourceType:ODBC - exports of maker model mappings and their attributes, general
+    /// ledger accounts, currency exchange rates and sales orders, plus the date clause builders
+    /// used by the enquiries.
     /// </summary>
     public partial class AdaptorDataSourceTypeODBC
     {

@@ -9,9 +9,9 @@ using EcommerceStandardsDocuments;
 namespace AdaptorGeneric1
 {
     /// <summary>
-    /// DataSourceType:SQLiteDB - exports the callers need that the other data source types already
-    /// have: sell units, makers, maker models and their attributes, supplier accounts, their
-    /// addresses and contacts, and supplier account enquiry records.
+    /// DataSourceType:SQLiteDB - exports of sell units, makers, maker models and their
+    /// attributes, supplier accounts, their addresses and contacts, and supplier account enquiry
+    /// records.
     /// </summary>
     partial class AdaptorDataSourceTypeSQLiteDB
     {
