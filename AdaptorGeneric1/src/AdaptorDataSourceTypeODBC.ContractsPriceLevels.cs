@@ -28,9 +28,7 @@ namespace AdaptorGeneric1
         /// </summary>
         public static ESDocumentCustomerAccountEnquiryProductPrice getProductCustomerAccountPrice(AdaptorGeneric1 adaptor, String keyCustomerAccountID, String keyProductID, decimal quantity)
         {
-            ESDocumentCustomerAccountEnquiryProductPrice returnVal = new ESDocumentCustomerAccountEnquiryProductPrice(WebResultConstants.RESULT_SUCCESS, "No data is set to return from the accounting connector.", new ESDRecordCustomerAccountEnquiryProductPrice[0], new Dictionary<string, String>());
-
-            return returnVal;
+            return new ESDocumentCustomerAccountEnquiryProductPrice(WebResultConstants.RESULT_SUCCESS, "No data is set to return from the accounting connector.", new ESDRecordCustomerAccountEnquiryProductPrice[0], new Dictionary<string, String>());
         }
 
 

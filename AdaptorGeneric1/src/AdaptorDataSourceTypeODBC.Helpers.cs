@@ -299,8 +299,7 @@ namespace AdaptorGeneric1
         public static string getODBCConnectionString(string dataSourceName, string dataSourceUser, string dataSourcePassword)
         {
             // Produces the form "dsn=Name;UID=user;PWD=pass".
-            string connectionString = "dsn=" + dataSourceName + ";UID=" + dataSourceUser + ";PWD=" + dataSourcePassword;
-            return connectionString;
+            return "dsn=" + dataSourceName + ";UID=" + dataSourceUser + ";PWD=" + dataSourcePassword;
         }
 
         /// <summary>

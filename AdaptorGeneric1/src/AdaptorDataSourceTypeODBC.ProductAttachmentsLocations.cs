@@ -685,8 +685,7 @@ namespace AdaptorGeneric1
         {
             // Returns an empty stream whatever is passed; neither the raw body nor the request
             // parameters are read.
-            MemoryStream response = new MemoryStream(new byte[0]);
-            return response;
+            return new MemoryStream(new byte[0]);
         }
 
         /// <summary>
@@ -697,12 +696,10 @@ namespace AdaptorGeneric1
         public static WebResult exportDocument(AdaptorGeneric1 adaptor)
         {
             // Always reports a connector processing error; this method exports no documents.
-            WebResult webResult = new WebResult(
+            return new WebResult(
                 WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING,
                 "Unable to export any documents"
             );
-
-            return webResult;
         }
     }
 }

@@ -301,11 +301,9 @@ namespace AdaptorGeneric1
         public static ESDocumentCustomerAccountEnquiryProductPrice getProductCustomerAccountPrice(AdaptorGeneric1 adaptor, string keyCustomerAccountID, string keyProductID, decimal quantity)
         {
             // Create a new export document with a result status of success and no records
-            ESDocumentCustomerAccountEnquiryProductPrice doc = new ESDocumentCustomerAccountEnquiryProductPrice(WebResultConstants.RESULT_SUCCESS, "No data is set to return from the accounting connector.", new ESDRecordCustomerAccountEnquiryProductPrice[0], new Dictionary<string, string>());
-
             // This always returns success with an empty record array and empty configs, whatever
             // account, product or quantity is passed.
-            return doc;
+            return new ESDocumentCustomerAccountEnquiryProductPrice(WebResultConstants.RESULT_SUCCESS, "No data is set to return from the accounting connector.", new ESDRecordCustomerAccountEnquiryProductPrice[0], new Dictionary<string, string>());
         }
 
         /// <summary>

@@ -224,8 +224,7 @@ namespace AdaptorGeneric1
 
         public static string getDatabaseConnectionString(string dataSourceFilePath)
         {
-            string databaseConnectString = "Data Source=" + dataSourceFilePath;
-            return databaseConnectString;
+            return "Data Source=" + dataSourceFilePath;
         }
 
         private static int Compare(KeyValuePair<int, DataMappingImportField> a, KeyValuePair<int, DataMappingImportField> b)

@@ -90,9 +90,7 @@ namespace AdaptorGeneric1
         public static WebResult exportDocument(AdaptorGeneric1 adaptor)
         {
             // Always reports that nothing could be exported.
-            WebResult wr = new WebResult(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to export any documents");
-
-            return wr;
+            return new WebResult(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to export any documents");
         }
 
         /// <summary>
