@@ -483,7 +483,7 @@ namespace AdaptorGeneric1
                                 }
                                 if (dataExport.exportFieldMap.ContainsKey("unit") && resultSetAdaptor[dataExport.getDataMappingFieldAlias("unit")] != System.DBNull.Value)
                                 {
-                                    productRecord.unit = (String)resultSetAdaptor[dataExport.getDataMappingFieldAlias("unit")].ToString().Trim();
+                                    productRecord.unit = resultSetAdaptor[dataExport.getDataMappingFieldAlias("unit")].ToString().Trim();
                                 }
                                 if (dataExport.exportFieldMap.ContainsKey("packQuantity") && resultSetAdaptor[dataExport.getDataMappingFieldAlias("packQuantity")] != System.DBNull.Value)
                                 {
