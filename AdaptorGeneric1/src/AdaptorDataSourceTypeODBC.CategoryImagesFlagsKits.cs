@@ -325,7 +325,7 @@ namespace AdaptorGeneric1
             try
             {
                 //Get Flag Details
-                if (flagExport.adaptorDataSource != null && flagExport.adaptorDataSource.dataSourceTypeID == 2 && flagExport.exportFieldMap.ContainsKey("keyFlagID"))
+                if (flagExport.adaptorDataSource != null && flagExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC && flagExport.exportFieldMap.ContainsKey("keyFlagID"))
                 {
                     // This is reached only when a flag data source is set, its type ID is 2, and
                     // keyFlagID is mapped. Otherwise no flag details are read.

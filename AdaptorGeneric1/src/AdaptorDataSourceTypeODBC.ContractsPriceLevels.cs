@@ -79,7 +79,7 @@ namespace AdaptorGeneric1
             {
                 // The product link query runs only when its source is ODBC and both key fields are
                 // mapped. Otherwise no contract gets product IDs, and the export still continues.
-                if (contractProductExport.adaptorDataSource != null && contractProductExport.adaptorDataSource.dataSourceTypeID == 2 && contractProductExport.exportFieldMap.ContainsKey("keyContractID") && contractProductExport.exportFieldMap.ContainsKey("keyProductID"))
+                if (contractProductExport.adaptorDataSource != null && contractProductExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC && contractProductExport.exportFieldMap.ContainsKey("keyContractID") && contractProductExport.exportFieldMap.ContainsKey("keyProductID"))
                 {
                     AdaptorDataSourceODBC dataSource = (AdaptorDataSourceODBC)contractProductExport.adaptorDataSource;
 
@@ -148,7 +148,7 @@ namespace AdaptorGeneric1
                 {
                     // Account links follow the same rule as product links. Without an ODBC source
                     // and both key fields mapped, contracts are exported with no account IDs.
-                    if (contractCustomerAccountExport.adaptorDataSource != null && contractCustomerAccountExport.adaptorDataSource.dataSourceTypeID == 2 && contractCustomerAccountExport.exportFieldMap.ContainsKey("keyContractID") && contractCustomerAccountExport.exportFieldMap.ContainsKey("keyAccountID"))
+                    if (contractCustomerAccountExport.adaptorDataSource != null && contractCustomerAccountExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC && contractCustomerAccountExport.exportFieldMap.ContainsKey("keyContractID") && contractCustomerAccountExport.exportFieldMap.ContainsKey("keyAccountID"))
                     {
                         AdaptorDataSourceODBC dataSource = (AdaptorDataSourceODBC)contractCustomerAccountExport.adaptorDataSource;
 

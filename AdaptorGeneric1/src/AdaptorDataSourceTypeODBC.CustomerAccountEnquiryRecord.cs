@@ -124,7 +124,7 @@ namespace AdaptorGeneric1
                     // these fails, the header document is returned as it is (see the else branch).
                     // In that case the caller can receive a successful header with no lines
                     // attached.
-                    if (requestDataRecord.resultStatus == WebResultConstants.RESULT_SUCCESS && requestDataRecord.invoiceRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == 2)
+                    if (requestDataRecord.resultStatus == WebResultConstants.RESULT_SUCCESS && requestDataRecord.invoiceRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                     {
                         dataSubRecords = new List<ESDRecordCustomerAccountEnquiryInvoice>();
                         dataSubLineRecords = new List<ESDRecordCustomerAccountEnquiryInvoiceLine>();
@@ -357,7 +357,7 @@ namespace AdaptorGeneric1
                     // Lines are read only when the header lookup succeeded, returned at least one
                     // sales order, and the line source has type ID 2. Otherwise the header
                     // document is returned unchanged.
-                    if (requestDataRecord.resultStatus == WebResultConstants.RESULT_SUCCESS && requestDataRecord.orderSaleRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == 2)
+                    if (requestDataRecord.resultStatus == WebResultConstants.RESULT_SUCCESS && requestDataRecord.orderSaleRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                     {
                         salesSubRecords = new List<ESDRecordCustomerAccountEnquiryOrderSale>();
                         salesSubLineRecords = new List<ESDRecordCustomerAccountEnquiryOrderSaleLine>();
@@ -552,7 +552,7 @@ namespace AdaptorGeneric1
                                                                            "false", "", HttpUtility.UrlEncode(keyRecordID), "");
                     // Lines are read only when the lookup succeeded, returned at least one back
                     // order, and the line source has type ID 2.
-                    if (requestDataRecord.resultStatus == WebResultConstants.RESULT_SUCCESS && requestDataRecord.backOrderRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == 2)
+                    if (requestDataRecord.resultStatus == WebResultConstants.RESULT_SUCCESS && requestDataRecord.backOrderRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                     {
                         bKOrderSubRecords = new List<ESDRecordCustomerAccountEnquiryBackOrder>();
                         bKOrderSubLineRecords = new List<ESDRecordCustomerAccountEnquiryBackOrderLine>();
@@ -750,7 +750,7 @@ namespace AdaptorGeneric1
                                                                              "false", "", HttpUtility.UrlEncode(keyRecordID), "");
                     // Lines are read only when the lookup succeeded, found at least one credit,
                     // and the line source has type ID 2.
-                    if (requestDataRecord.resultStatus == WebResultConstants.RESULT_SUCCESS && requestDataRecord.creditRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == 2)
+                    if (requestDataRecord.resultStatus == WebResultConstants.RESULT_SUCCESS && requestDataRecord.creditRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                     {
                         creditSubRecords = new List<ESDRecordCustomerAccountEnquiryCredit>();
                         creditSubLineRecords = new List<ESDRecordCustomerAccountEnquiryCreditLine>();
@@ -931,7 +931,7 @@ namespace AdaptorGeneric1
                                                                              "false", "", HttpUtility.UrlEncode(keyRecordID), "");
                     // Lines are read only when the lookup succeeded, found at least one payment,
                     // and the line source has type ID 2.
-                    if (requestDataRecord.resultStatus == WebResultConstants.RESULT_SUCCESS && requestDataRecord.paymentRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == 2)
+                    if (requestDataRecord.resultStatus == WebResultConstants.RESULT_SUCCESS && requestDataRecord.paymentRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                     {
                         paymentSubRecords = new List<ESDRecordCustomerAccountEnquiryPayment>();
                         paymentSubLineRecords = new List<ESDRecordCustomerAccountEnquiryPaymentLine>();
@@ -1076,7 +1076,7 @@ namespace AdaptorGeneric1
                                                                              "false", "", HttpUtility.UrlEncode(keyRecordID), "");
                     // Lines are read only when the lookup succeeded, found at least one quote, and
                     // the line source has type ID 2.
-                    if (requestDataRecord.resultStatus == WebResultConstants.RESULT_SUCCESS && requestDataRecord.quoteRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == 2)
+                    if (requestDataRecord.resultStatus == WebResultConstants.RESULT_SUCCESS && requestDataRecord.quoteRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                     {
                         quoteSubRecords = new List<ESDRecordCustomerAccountEnquiryQuote>();
                         quoteSubLineRecords = new List<ESDRecordCustomerAccountEnquiryQuoteLine>();

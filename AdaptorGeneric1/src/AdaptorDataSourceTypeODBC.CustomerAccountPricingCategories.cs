@@ -28,7 +28,7 @@ namespace AdaptorGeneric1 {
             bool price_group_query_successful = true;
             try {
                 //extract price group data
-                if ((pricingGroupsDataExport.adaptorDataSource != null) && (pricingGroupsDataExport.adaptorDataSource.dataSourceTypeID == 2) && pricingGroupsDataExport.exportFieldMap.ContainsKey("keyAccountID") && pricingGroupsDataExport.exportFieldMap.ContainsKey("keyPriceGroupID")) {
+                if ((pricingGroupsDataExport.adaptorDataSource != null) && (pricingGroupsDataExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC) && pricingGroupsDataExport.exportFieldMap.ContainsKey("keyAccountID") && pricingGroupsDataExport.exportFieldMap.ContainsKey("keyPriceGroupID")) {
                     // This step is optional. It runs only with a pricing groups source of type ID
                     // 2 and both key fields mapped. If the source is not an AdaptorDataSourceODBC,
                     // the cast throws and the outer catch reports a configuration error.
@@ -186,7 +186,7 @@ namespace AdaptorGeneric1 {
                 // The tree step is optional. It is skipped when the export, its source or the ID
                 // mapping is absent, or when the type ID is not 2, and the categories are still
                 // read.
-                if ((categoryTreeExport != null) && (categoryTreeExport.adaptorDataSource != null) && (categoryTreeExport.adaptorDataSource.dataSourceTypeID == 2) && categoryTreeExport.exportFieldMap.ContainsKey("keyCategoryTreeID")) {
+                if ((categoryTreeExport != null) && (categoryTreeExport.adaptorDataSource != null) && (categoryTreeExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC) && categoryTreeExport.exportFieldMap.ContainsKey("keyCategoryTreeID")) {
                     AdaptorDataSourceODBC categoryTreeADS = (AdaptorDataSourceODBC)categoryTreeExport.adaptorDataSource;
                     OdbcConnection categoryTreeDBCON = new OdbcConnection(getODBCConnectionString(categoryTreeADS.dataSourceName, categoryTreeADS.dataSourceUserName, categoryTreeADS.dataSourceUserPassword));
                     OdbcCommand categoryTreeDBCMD = new OdbcCommand(categoryTreeExport.builtDataQuery, categoryTreeDBCON);
@@ -236,7 +236,7 @@ namespace AdaptorGeneric1 {
 
                 // The link step is skipped if the tree step failed, or if the export, its source
                 // or either key mapping is absent.
-                if (r_query_successful_ct && (categoryProductExport != null) && (categoryProductExport.adaptorDataSource != null) && (categoryProductExport.adaptorDataSource.dataSourceTypeID == 2) && categoryProductExport.exportFieldMap.ContainsKey("keyCategoryID") && categoryProductExport.exportFieldMap.ContainsKey("keyProductID")) {
+                if (r_query_successful_ct && (categoryProductExport != null) && (categoryProductExport.adaptorDataSource != null) && (categoryProductExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC) && categoryProductExport.exportFieldMap.ContainsKey("keyCategoryID") && categoryProductExport.exportFieldMap.ContainsKey("keyProductID")) {
                     AdaptorDataSourceODBC categoryProductADS = (AdaptorDataSourceODBC)categoryProductExport.adaptorDataSource;
                     OdbcConnection categoryProductDBCON = new OdbcConnection(getODBCConnectionString(categoryProductADS.dataSourceName, categoryProductADS.dataSourceUserName, categoryProductADS.dataSourceUserPassword));
                     OdbcCommand categoryProductDBCMD = new OdbcCommand(categoryProductExport.builtDataQuery, categoryProductDBCON);

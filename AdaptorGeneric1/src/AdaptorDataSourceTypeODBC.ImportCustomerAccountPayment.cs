@@ -126,7 +126,7 @@ namespace AdaptorGeneric1
 
                     //***************** Customer Account Payment Record Import ***************
 
-                    if (continueExecute && customerAccountPaymentRecordImport != null && customerAccountPaymentRecordImport.adaptorDataSource != null && customerAccountPaymentRecordImport.adaptorDataSource.dataSourceTypeID == 2 && customerAccountPaymentRecordImport.adaptorDataSource.adaptorDataSourceID == sourceDataSourceID)
+                    if (continueExecute && customerAccountPaymentRecordImport != null && customerAccountPaymentRecordImport.adaptorDataSource != null && customerAccountPaymentRecordImport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC && customerAccountPaymentRecordImport.adaptorDataSource.adaptorDataSourceID == sourceDataSourceID)
                     {
                         // Child rows are written only when their mapping points at the same data
                         // source ID as the header and that source has type ID 2, because they
@@ -206,7 +206,7 @@ namespace AdaptorGeneric1
 
 
                     //***************** Customer Surcharge Import ***************
-                    if (continueExecute && customerAccountPaymentSurchargeImport != null && customerAccountPaymentSurchargeImport.adaptorDataSource != null && customerAccountPaymentSurchargeImport.adaptorDataSource.dataSourceTypeID == 2 && customerAccountPaymentSurchargeImport.adaptorDataSource.adaptorDataSourceID == sourceDataSourceID)
+                    if (continueExecute && customerAccountPaymentSurchargeImport != null && customerAccountPaymentSurchargeImport.adaptorDataSource != null && customerAccountPaymentSurchargeImport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC && customerAccountPaymentSurchargeImport.adaptorDataSource.adaptorDataSourceID == sourceDataSourceID)
                     {
                         odbcCommand = new OdbcCommand();
                         odbcCommand.Connection = connection;
@@ -278,7 +278,7 @@ namespace AdaptorGeneric1
 
 
                     //***************** Customer Surcharge Tax Import ***************
-                    if (continueExecute && customerAccountPaymentSurchargeTaxImport != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource.dataSourceTypeID == 2 && customerAccountPaymentSurchargeTaxImport.adaptorDataSource.adaptorDataSourceID == sourceDataSourceID)
+                    if (continueExecute && customerAccountPaymentSurchargeTaxImport != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC && customerAccountPaymentSurchargeTaxImport.adaptorDataSource.adaptorDataSourceID == sourceDataSourceID)
                     {
                         odbcCommand = new OdbcCommand();
                         odbcCommand.Connection = connection;

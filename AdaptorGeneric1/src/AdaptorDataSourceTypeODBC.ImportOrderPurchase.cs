@@ -259,7 +259,7 @@ namespace AdaptorGeneric1
                     // same ID as the header's, because its statements go through the header's
                     // connection and transaction. A mapping that fails any of these tests is
                     // skipped silently; skipping is not counted as a failure.
-                    if ((dataImportOK == true) && (orderPurchaseImportLine != null) && (orderPurchaseImportLine.adaptorDataSource != null) && (orderPurchaseImportLine.adaptorDataSource.dataSourceTypeID == 2)
+                    if ((dataImportOK == true) && (orderPurchaseImportLine != null) && (orderPurchaseImportLine.adaptorDataSource != null) && (orderPurchaseImportLine.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                     && (orderPurchaseImportLine.adaptorDataSource.adaptorDataSourceID == dataSourceID))
                     {
                         // ESD Order Purchase Line
@@ -413,7 +413,7 @@ namespace AdaptorGeneric1
                     // Text lines use their own mapping and are written only when that mapping is
                     // on the header's data source. If it is not, text lines are dropped while
                     // product lines are still written.
-                    if ((dataImportOK == true) && (orderPurchaseImportLineText != null) && (orderPurchaseImportLineText.adaptorDataSource != null) && (orderPurchaseImportLineText.adaptorDataSource.dataSourceTypeID == 2)
+                    if ((dataImportOK == true) && (orderPurchaseImportLineText != null) && (orderPurchaseImportLineText.adaptorDataSource != null) && (orderPurchaseImportLineText.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
     && (orderPurchaseImportLineText.adaptorDataSource.adaptorDataSourceID == dataSourceID))
                     {
                         // ESD Order Purchase Line Text
@@ -550,7 +550,7 @@ namespace AdaptorGeneric1
                     // Line taxes must come after both line sections, because
                     // keyPurchaseOrderLineID is taken from the internalID those sections read
                     // back.
-                    if ((dataImportOK == true) && (orderPurchaseImportLineTax != null) && (orderPurchaseImportLineTax.adaptorDataSource != null) && (orderPurchaseImportLineTax.adaptorDataSource.dataSourceTypeID == 2)
+                    if ((dataImportOK == true) && (orderPurchaseImportLineTax != null) && (orderPurchaseImportLineTax.adaptorDataSource != null) && (orderPurchaseImportLineTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                     && (orderPurchaseImportLineTax.adaptorDataSource.adaptorDataSourceID == dataSourceID))
                     {
                         // ESD Order Purchase Line Tax
@@ -630,7 +630,7 @@ namespace AdaptorGeneric1
 
                     // Deliveries are written per line and linked to it by orderLine.internalID, so
                     // they depend on the line sections having run first.
-                    if ((dataImportOK == true) && (orderPurchaseImportProductDelivery != null) && (orderPurchaseImportProductDelivery.adaptorDataSource != null) && (orderPurchaseImportProductDelivery.adaptorDataSource.dataSourceTypeID == 2)
+                    if ((dataImportOK == true) && (orderPurchaseImportProductDelivery != null) && (orderPurchaseImportProductDelivery.adaptorDataSource != null) && (orderPurchaseImportProductDelivery.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                     && (orderPurchaseImportProductDelivery.adaptorDataSource.adaptorDataSourceID == dataSourceID))
                     {
                         // ESD Order Purchase Product Delivery
@@ -703,7 +703,7 @@ namespace AdaptorGeneric1
                     // Profiles must be written before attribute values, because each value row
                     // takes keyPurchaseOrderLineAttributeProfileID from the internalID read back
                     // here.
-                    if ((dataImportOK == true) && (orderPurchaseImportLineAttributeProfile != null) && (orderPurchaseImportLineAttributeProfile.adaptorDataSource != null) && (orderPurchaseImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == 2)
+                    if ((dataImportOK == true) && (orderPurchaseImportLineAttributeProfile != null) && (orderPurchaseImportLineAttributeProfile.adaptorDataSource != null) && (orderPurchaseImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                     && (orderPurchaseImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == dataSourceID))
                     {
                         // ESD Order Line Attribute Profile
@@ -786,7 +786,7 @@ namespace AdaptorGeneric1
 
                     // Attribute values walk the same lines and profiles in the same order as the
                     // profile section, so the counters here reproduce the numbers written there.
-                    if ((dataImportOK == true) && (orderPurchaseImportLineAttribute != null) && (orderPurchaseImportLineAttribute.adaptorDataSource != null) && (orderPurchaseImportLineAttribute.adaptorDataSource.dataSourceTypeID == 2)
+                    if ((dataImportOK == true) && (orderPurchaseImportLineAttribute != null) && (orderPurchaseImportLineAttribute.adaptorDataSource != null) && (orderPurchaseImportLineAttribute.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                     && (orderPurchaseImportLineAttribute.adaptorDataSource.adaptorDataSourceID == dataSourceID))
                     {
                         // ESD Order Line Attribute
@@ -874,7 +874,7 @@ namespace AdaptorGeneric1
                     // Surcharges belong to the order, not to a line, so they are keyed only by
                     // keyPurchaseOrderID. They must be written before surcharge taxes, which read
                     // their internalID.
-                    if ((dataImportOK == true) && (orderPurchaseImportSurcharge != null) && (orderPurchaseImportSurcharge.adaptorDataSource != null) && (orderPurchaseImportSurcharge.adaptorDataSource.dataSourceTypeID == 2)
+                    if ((dataImportOK == true) && (orderPurchaseImportSurcharge != null) && (orderPurchaseImportSurcharge.adaptorDataSource != null) && (orderPurchaseImportSurcharge.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                     && (orderPurchaseImportSurcharge.adaptorDataSource.adaptorDataSourceID == dataSourceID))
                     {
                         // ESD Order Surcharge
@@ -950,7 +950,7 @@ namespace AdaptorGeneric1
                     // Surcharge taxes use orderSurcharge.internalID, so the surcharge section must
                     // run first on the same data source. Otherwise they are linked by the
                     // surcharge's incoming ID.
-                    if ((dataImportOK == true) && (orderPurchaseImportSurchargeTax != null) && (orderPurchaseImportSurchargeTax.adaptorDataSource != null) && (orderPurchaseImportSurchargeTax.adaptorDataSource.dataSourceTypeID == 2)
+                    if ((dataImportOK == true) && (orderPurchaseImportSurchargeTax != null) && (orderPurchaseImportSurchargeTax.adaptorDataSource != null) && (orderPurchaseImportSurchargeTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                     && (orderPurchaseImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == dataSourceID))
                     {
                         // ESD Order Surcharge Tax
@@ -1026,7 +1026,7 @@ namespace AdaptorGeneric1
                     }
 
                     // Payments are written last and keyed only by the order ID.
-                    if ((dataImportOK == true) && (orderPurchaseImportPayment != null) && (orderPurchaseImportPayment.adaptorDataSource != null) && (orderPurchaseImportPayment.adaptorDataSource.dataSourceTypeID == 2)
+                    if ((dataImportOK == true) && (orderPurchaseImportPayment != null) && (orderPurchaseImportPayment.adaptorDataSource != null) && (orderPurchaseImportPayment.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                     && (orderPurchaseImportPayment.adaptorDataSource.adaptorDataSourceID == dataSourceID))
                     {
                         // ESD Order Payment

@@ -265,7 +265,7 @@ namespace AdaptorGeneric1
                     if (successfulDBWrite
                         && orderSaleImportLine != null
                         && orderSaleImportLine.adaptorDataSource != null
-                        && orderSaleImportLine.adaptorDataSource.dataSourceTypeID == 2
+                        && orderSaleImportLine.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC
                         && orderSaleImportLine.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID
                         )
                     {
@@ -431,7 +431,7 @@ namespace AdaptorGeneric1
                     if (successfulDBWrite
                         && orderSaleImportLineText != null
                         && orderSaleImportLineText.adaptorDataSource != null
-                        && orderSaleImportLineText.adaptorDataSource.dataSourceTypeID == 2
+                        && orderSaleImportLineText.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC
                         && orderSaleImportLineText.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID
                         )
                     {
@@ -568,7 +568,7 @@ namespace AdaptorGeneric1
                     if (successfulDBWrite
                         && orderSaleImportLineTax != null
                         && orderSaleImportLineTax.adaptorDataSource != null
-                        && orderSaleImportLineTax.adaptorDataSource.dataSourceTypeID == 2
+                        && orderSaleImportLineTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC
                         && orderSaleImportLineTax.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID
                         )
                     {
@@ -646,7 +646,7 @@ namespace AdaptorGeneric1
                     if (successfulDBWrite
                         && orderSaleImportProductDelivery != null
                         && orderSaleImportProductDelivery.adaptorDataSource != null
-                        && orderSaleImportProductDelivery.adaptorDataSource.dataSourceTypeID == 2
+                        && orderSaleImportProductDelivery.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC
                         && orderSaleImportProductDelivery.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID
                         )
                     {
@@ -719,7 +719,7 @@ namespace AdaptorGeneric1
                     if (successfulDBWrite
                         && orderSaleImportLineAttributeProfile != null
                         && orderSaleImportLineAttributeProfile.adaptorDataSource != null
-                        && orderSaleImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == 2
+                        && orderSaleImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC
                         && orderSaleImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID
                         )
                     {
@@ -803,7 +803,7 @@ namespace AdaptorGeneric1
                     if (successfulDBWrite
                         && orderSaleImportLineAttribute != null
                         && orderSaleImportLineAttribute.adaptorDataSource != null
-                        && orderSaleImportLineAttribute.adaptorDataSource.dataSourceTypeID == 2
+                        && orderSaleImportLineAttribute.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC
                         && orderSaleImportLineAttribute.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID
                         )
                     {
@@ -895,7 +895,7 @@ namespace AdaptorGeneric1
                     if (successfulDBWrite
                         && orderSaleImportSurcharge != null
                         && orderSaleImportSurcharge.adaptorDataSource != null
-                        && orderSaleImportSurcharge.adaptorDataSource.dataSourceTypeID == 2
+                        && orderSaleImportSurcharge.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC
                         && orderSaleImportSurcharge.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID
                         )
                     {
@@ -972,7 +972,7 @@ namespace AdaptorGeneric1
                     if (successfulDBWrite
                         && orderSaleImportSurchargeTax != null
                         && orderSaleImportSurchargeTax.adaptorDataSource != null
-                        && orderSaleImportSurchargeTax.adaptorDataSource.dataSourceTypeID == 2
+                        && orderSaleImportSurchargeTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC
                         && orderSaleImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID
                         )
                     {
@@ -1048,7 +1048,7 @@ namespace AdaptorGeneric1
                     if (successfulDBWrite
                         && orderSaleImportPayment != null
                         && orderSaleImportPayment.adaptorDataSource != null
-                        && orderSaleImportPayment.adaptorDataSource.dataSourceTypeID == 2
+                        && orderSaleImportPayment.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC
                         && orderSaleImportPayment.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID
                         )
                     {

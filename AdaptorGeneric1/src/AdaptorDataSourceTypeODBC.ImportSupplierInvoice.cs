@@ -421,7 +421,7 @@ namespace AdaptorGeneric1
                     if (continueDataImport        
                         && supplierInvoiceImportLine != null 
                         && supplierInvoiceImportLine.adaptorDataSource != null
-                        && supplierInvoiceImportLine.adaptorDataSource.dataSourceTypeID == 2 
+                        && supplierInvoiceImportLine.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC 
                         && supplierInvoiceImportLine.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         // Import the invoice lines
@@ -688,7 +688,7 @@ namespace AdaptorGeneric1
                     if (continueDataImport
                         && supplierInvoiceImportLineText != null 
                         && supplierInvoiceImportLineText.adaptorDataSource != null
-                        && supplierInvoiceImportLineText.adaptorDataSource.dataSourceTypeID == 2 
+                        && supplierInvoiceImportLineText.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC 
                         && supplierInvoiceImportLineText.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         // Import the invoice text lines
@@ -937,7 +937,7 @@ namespace AdaptorGeneric1
                     if (continueDataImport
                         && supplierInvoiceImportLineTax != null 
                         && supplierInvoiceImportLineTax.adaptorDataSource != null
-                        && supplierInvoiceImportLineTax.adaptorDataSource.dataSourceTypeID == 2 
+                        && supplierInvoiceImportLineTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC 
                         && supplierInvoiceImportLineTax.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         // Import the invoice line taxes
@@ -1044,7 +1044,7 @@ namespace AdaptorGeneric1
                     if (continueDataImport
                         && supplierInvoiceImportLineAttributeProfile != null 
                         && supplierInvoiceImportLineAttributeProfile.adaptorDataSource != null
-                        && supplierInvoiceImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == 2 
+                        && supplierInvoiceImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC 
                         && supplierInvoiceImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         // Import the invoice line attribute profiles
@@ -1149,7 +1149,7 @@ namespace AdaptorGeneric1
                     if (continueDataImport
                         && supplierInvoiceImportLineAttribute != null 
                         && supplierInvoiceImportLineAttribute.adaptorDataSource != null
-                        && supplierInvoiceImportLineAttribute.adaptorDataSource.dataSourceTypeID == 2 
+                        && supplierInvoiceImportLineAttribute.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC 
                         && supplierInvoiceImportLineAttribute.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         // Import the invoice line attributes
@@ -1269,7 +1269,7 @@ namespace AdaptorGeneric1
                     if (continueDataImport        
                         && supplierInvoiceImportSurcharge != null 
                         && supplierInvoiceImportSurcharge.adaptorDataSource != null
-                        && supplierInvoiceImportSurcharge.adaptorDataSource.dataSourceTypeID == 2 
+                        && supplierInvoiceImportSurcharge.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC 
                         && supplierInvoiceImportSurcharge.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         // Import the invoice surcharges
@@ -1378,7 +1378,7 @@ namespace AdaptorGeneric1
                     if (continueDataImport
                         && supplierInvoiceImportSurchargeTax != null 
                         && supplierInvoiceImportSurchargeTax.adaptorDataSource != null
-                        && supplierInvoiceImportSurchargeTax.adaptorDataSource.dataSourceTypeID == 2 
+                        && supplierInvoiceImportSurchargeTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC 
                         && supplierInvoiceImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         // Import the invoice surcharge taxes
@@ -1488,7 +1488,7 @@ namespace AdaptorGeneric1
                     if (continueDataImport
                         && supplierInvoiceImportPayment != null 
                         && supplierInvoiceImportPayment.adaptorDataSource != null
-                        && supplierInvoiceImportPayment.adaptorDataSource.dataSourceTypeID == 2 
+                        && supplierInvoiceImportPayment.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC 
                         && supplierInvoiceImportPayment.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         // Import the invoice payments

@@ -312,7 +312,7 @@ namespace AdaptorGeneric1
 				// Item Group Product Relations
 
 				// Load Product Relations
-				if ((groupProductsExport != null) && (groupProductsExport.adaptorDataSource != null) && (groupProductsExport.adaptorDataSource.dataSourceTypeID == 2) && (groupProductsExport.exportFieldMap.ContainsKey("keyItemGroupID")) && (groupProductsExport.exportFieldMap.ContainsKey("keyProductID")))
+				if ((groupProductsExport != null) && (groupProductsExport.adaptorDataSource != null) && (groupProductsExport.adaptorDataSource.dataSourceTypeID == (int)ConnectorLibrary.AdaptorDataSource.DataSourceTypes.ODBC) && (groupProductsExport.exportFieldMap.ContainsKey("keyItemGroupID")) && (groupProductsExport.exportFieldMap.ContainsKey("keyProductID")))
 				{
 					// Open Database Connection
 					var dataSourceODBC = ((ConnectorLibrary.AdaptorDataSourceODBC)groupProductsExport.adaptorDataSource);

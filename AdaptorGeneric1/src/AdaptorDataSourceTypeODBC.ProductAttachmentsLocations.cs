@@ -202,7 +202,7 @@ namespace AdaptorGeneric1
                 // Get Product Stock
                 if (locationProductExport != null &&
                     locationProductExport.adaptorDataSource != null &&
-                    locationProductExport.adaptorDataSource.dataSourceTypeID == 2 &&
+                    locationProductExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC &&
                     locationProductExport.exportFieldMap.ContainsKey("keyLocationID") &&
                     locationProductExport.exportFieldMap.ContainsKey("keyProductID"))
                 {
@@ -282,7 +282,7 @@ namespace AdaptorGeneric1
                 if (doContinue &&
                     locationAttributeExport != null &&
                     locationAttributeExport.adaptorDataSource != null &&
-                    locationAttributeExport.adaptorDataSource.dataSourceTypeID == 2 &&
+                    locationAttributeExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC &&
                     locationAttributeExport.exportFieldMap.ContainsKey("keyLocationID") &&
                     locationAttributeExport.exportFieldMap.ContainsKey("keyAttributeProfileID") &&
                     locationAttributeExport.exportFieldMap.ContainsKey("keyAttributeID"))

@@ -67,7 +67,7 @@ namespace AdaptorGeneric1
                 // COMBO PROFILE EXPORT
                 // perform export only if the keyComboProfileID field is referred in this DM
                 if ((combinationProfileExport.adaptorDataSource != null) &&
-                    (combinationProfileExport.adaptorDataSource.dataSourceTypeID == 2) &&
+                    (combinationProfileExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC) &&
                     (combinationProfileExport.exportFieldMap.ContainsKey("keyComboProfileID")))
                 {
                     // Each step opens its own connection from its own DM's data source, so the
@@ -141,7 +141,7 @@ namespace AdaptorGeneric1
                 if (exportStepsCompleted)
                 {
                     if ((combinationProfileFieldExport.adaptorDataSource != null) &&
-                        (combinationProfileFieldExport.adaptorDataSource.dataSourceTypeID == 2) &&
+                        (combinationProfileFieldExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC) &&
                         (combinationProfileFieldExport.exportFieldMap.ContainsKey("keyComboProfileID")) &&
                         (combinationProfileFieldExport.exportFieldMap.ContainsKey("keyComboProfileFieldID")))
                     {
@@ -251,7 +251,7 @@ namespace AdaptorGeneric1
                 if (exportStepsCompleted)
                 {
                     if ((combinationProfileFieldValueExport.adaptorDataSource != null) &&
-                        (combinationProfileFieldValueExport.adaptorDataSource.dataSourceTypeID == 2) &&
+                        (combinationProfileFieldValueExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC) &&
                         (combinationProfileFieldValueExport.exportFieldMap.ContainsKey("keyFieldValueID")) &&
                         (combinationProfileFieldValueExport.exportFieldMap.ContainsKey("keyComboProfileFieldID")))
                     {
@@ -336,7 +336,7 @@ namespace AdaptorGeneric1
                 if (exportStepsCompleted)
                 {
                     if ((combinationProfileProductParentsExport.adaptorDataSource != null) &&
-                        (combinationProfileProductParentsExport.adaptorDataSource.dataSourceTypeID == 2) &&
+                        (combinationProfileProductParentsExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC) &&
                         (combinationProfileProductParentsExport.exportFieldMap.ContainsKey("keyComboProfileID")) &&
                         (combinationProfileProductParentsExport.exportFieldMap.ContainsKey("keyProductID")))
                     {
@@ -415,7 +415,7 @@ namespace AdaptorGeneric1
                 if (exportStepsCompleted)
                 {
                     if ((combinationProfileProductsExport.adaptorDataSource != null) &&
-                        (combinationProfileProductsExport.adaptorDataSource.dataSourceTypeID == 2) &&
+                        (combinationProfileProductsExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC) &&
                         (combinationProfileProductsExport.exportFieldMap.ContainsKey("keyComboProfileFieldID")) &&
                         (combinationProfileProductsExport.exportFieldMap.ContainsKey("keyFieldValueID")) &&
                         (combinationProfileProductsExport.exportFieldMap.ContainsKey("keyParentProductID")) &&

@@ -42,7 +42,7 @@ namespace AdaptorGeneric1
 				// Sell units are read only when the export has a data source with type ID 2 and
 				// maps both keySellUnitID and keyProductID. The cast below depends on the type ID
 				// check. If any condition fails, this step is skipped with no message.
-				if (sellUnitsDataExport != null && sellUnitsDataExport.adaptorDataSource != null && sellUnitsDataExport.adaptorDataSource.dataSourceTypeID == 2 && sellUnitsDataExport.exportFieldMap.ContainsKey("keySellUnitID") && sellUnitsDataExport.exportFieldMap.ContainsKey("keyProductID"))
+				if (sellUnitsDataExport != null && sellUnitsDataExport.adaptorDataSource != null && sellUnitsDataExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC && sellUnitsDataExport.exportFieldMap.ContainsKey("keySellUnitID") && sellUnitsDataExport.exportFieldMap.ContainsKey("keyProductID"))
 				{
 					AdaptorDataSourceODBC odbcExportDataSource = (AdaptorDataSourceODBC)sellUnitsDataExport.adaptorDataSource;
 					odbcExportDataSource = (AdaptorDataSourceODBC)sellUnitsDataExport.adaptorDataSource;

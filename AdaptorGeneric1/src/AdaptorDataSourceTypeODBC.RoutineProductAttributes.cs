@@ -54,7 +54,7 @@ namespace AdaptorGeneric1
                 // skipped, the index stays empty and the attribute query attaches nothing.
                 if (attributeProfileExport != null
                     && attributeProfileExport.adaptorDataSource != null
-                    && attributeProfileExport.adaptorDataSource.dataSourceTypeID == 2
+                    && attributeProfileExport.adaptorDataSource.dataSourceTypeID == (int)ConnectorLibrary.AdaptorDataSource.DataSourceTypes.ODBC
                     && attributeProfileExport.exportFieldMap.ContainsKey("keyAttributeProfileID")
                 )
                 {
@@ -128,7 +128,7 @@ namespace AdaptorGeneric1
                     // mapped. Without the attribute key, no attributes are read at all.
                     if (attributeProfileAttributetExport != null
                         && attributeProfileAttributetExport.adaptorDataSource != null
-                        && attributeProfileAttributetExport.adaptorDataSource.dataSourceTypeID == 2
+                        && attributeProfileAttributetExport.adaptorDataSource.dataSourceTypeID == (int)ConnectorLibrary.AdaptorDataSource.DataSourceTypes.ODBC
                         && attributeProfileAttributetExport.exportFieldMap.ContainsKey("keyAttributeProfileID")
                         && attributeProfileAttributetExport.exportFieldMap.ContainsKey("keyAttributeID")
                     )

@@ -195,7 +195,7 @@ namespace AdaptorGeneric1
                 if (recordType == "ORDER_PURCHASE")
                 {
                     ESDocumentSupplierAccountEnquiry query = getSupplierAccountEnquiryRecords(adaptor, dataExport, keySupplierAccountID, recordType, 0, 0, 0, 0, "false", "", System.Web.HttpUtility.UrlEncode(keyRecordID), "", "", "");
-                    if (query.resultStatus == WebResultConstants.RESULT_SUCCESS && query.orderPurchaseRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == 2)
+                    if (query.resultStatus == WebResultConstants.RESULT_SUCCESS && query.orderPurchaseRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                     {
                         recordListPO = new List<ESDRecordSupplierAccountEnquiryOrderPurchase>();
                         recordLineListPO = new List<ESDRecordSupplierAccountEnquiryOrderPurchaseLine>();

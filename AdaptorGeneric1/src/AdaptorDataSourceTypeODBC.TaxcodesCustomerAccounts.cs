@@ -140,7 +140,7 @@ namespace AdaptorGeneric1
                 // Payment types are loaded only when this mapping exists and its data source has
                 // type ID 2, which is the source that is cast to AdaptorDataSourceODBC below. In
                 // any other case the map stays empty and no account gets keyPaymentTypeIDs.
-                if (customerAccountPaymentTypesExport != null && customerAccountPaymentTypesExport.adaptorDataSource != null && customerAccountPaymentTypesExport.adaptorDataSource.dataSourceTypeID == 2)
+                if (customerAccountPaymentTypesExport != null && customerAccountPaymentTypesExport.adaptorDataSource != null && customerAccountPaymentTypesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                 {
                     dataSource = (AdaptorDataSourceODBC)customerAccountPaymentTypesExport.adaptorDataSource;
                     OdbcConnection ODBCCon = new OdbcConnection(getODBCConnectionString(dataSource.dataSourceName, dataSource.dataSourceUserName, dataSource.dataSourceUserPassword));
@@ -189,7 +189,7 @@ namespace AdaptorGeneric1
                 // Locations are loaded only if the payment type step did not fail, and under the
                 // same type ID 2 rule. The grouping works the same way as for payment types, keyed
                 // by the keyAccountID column.
-                if (continueProcesing && locationCustomerAccountExport != null && locationCustomerAccountExport.adaptorDataSource != null && locationCustomerAccountExport.adaptorDataSource.dataSourceTypeID == 2)
+                if (continueProcesing && locationCustomerAccountExport != null && locationCustomerAccountExport.adaptorDataSource != null && locationCustomerAccountExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.ODBC)
                 {
                     dataSource = (AdaptorDataSourceODBC)locationCustomerAccountExport.adaptorDataSource;
                     OdbcConnection ODBCCon = new OdbcConnection(getODBCConnectionString(dataSource.dataSourceName, dataSource.dataSourceUserName, dataSource.dataSourceUserPassword));
