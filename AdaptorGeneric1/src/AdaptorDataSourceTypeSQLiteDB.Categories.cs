@@ -40,7 +40,7 @@ namespace AdaptorGeneric1
             {
 
                 /* collect the category tree data */ 
-                if (categoryTreeExport != null && categoryTreeExport.adaptorDataSource != null && categoryTreeExport.adaptorDataSource.dataSourceTypeID == 6 && categoryTreeExport.exportFieldMap.ContainsKey("keyCategoryTreeID"))
+                if (categoryTreeExport != null && categoryTreeExport.adaptorDataSource != null && categoryTreeExport.adaptorDataSource.dataSourceTypeID == (int)ConnectorLibrary.AdaptorDataSource.DataSourceTypes.SQLITE3 && categoryTreeExport.exportFieldMap.ContainsKey("keyCategoryTreeID"))
                 {
                     // This step is optional. It is skipped when the tree mapping is null, has no
                     // data source, is not data source type 6, or does not map keyCategoryTreeID.
@@ -108,7 +108,7 @@ namespace AdaptorGeneric1
                 }
 
                 /* process the category product records */
-                if (exportProcessing && categoryProductExport != null && categoryProductExport.adaptorDataSource != null && categoryProductExport.adaptorDataSource.dataSourceTypeID == 6 && categoryProductExport.exportFieldMap.ContainsKey("keyCategoryID") && categoryProductExport.exportFieldMap.ContainsKey("keyProductID"))
+                if (exportProcessing && categoryProductExport != null && categoryProductExport.adaptorDataSource != null && categoryProductExport.adaptorDataSource.dataSourceTypeID == (int)ConnectorLibrary.AdaptorDataSource.DataSourceTypes.SQLITE3 && categoryProductExport.exportFieldMap.ContainsKey("keyCategoryID") && categoryProductExport.exportFieldMap.ContainsKey("keyProductID"))
                 {
                     ConnectorLibrary.AdaptorDataSourceSQLiteDB adsSQLiteDatabase = (ConnectorLibrary.AdaptorDataSourceSQLiteDB)categoryProductExport.adaptorDataSource;
                     var dbconnection = new SQLiteConnection(getDatabaseConnectionString(adsSQLiteDatabase.dataSourceFilePath));

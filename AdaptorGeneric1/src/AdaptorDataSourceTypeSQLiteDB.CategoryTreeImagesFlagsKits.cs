@@ -229,7 +229,7 @@ namespace AdaptorGeneric1
                 SQLiteConnection resultsConnection;
 
                 //Flag dataExport is optional
-                if (flagExport.adaptorDataSource != null && flagExport.adaptorDataSource.dataSourceTypeID == 6 && flagExport.exportFieldMap.ContainsKey("keyFlagID"))
+                if (flagExport.adaptorDataSource != null && flagExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && flagExport.exportFieldMap.ContainsKey("keyFlagID"))
                 {
                     dataSource = (AdaptorDataSourceSQLiteDB)flagExport.adaptorDataSource;
                     resultsConnection = new SQLiteConnection(getDatabaseConnectionString(dataSource.dataSourceFilePath));

@@ -98,7 +98,7 @@ namespace AdaptorGeneric1
                     if (customerAccountEnquiry.resultStatus == WebResultConstants.RESULT_SUCCESS &&
                         customerAccountEnquiry.invoiceRecords.Length >= 1 &&
                         dataLinesExport.adaptorDataSource != null &&
-                        dataLinesExport.adaptorDataSource.dataSourceTypeID == 6
+                        dataLinesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3
                     ) {
                         eDocCustomerAccountEnquiryInvoices = new List<ESDRecordCustomerAccountEnquiryInvoice>();
                         eDocCustomerAccountEnquiryInvoiceLines = new List<ESDRecordCustomerAccountEnquiryInvoiceLine>();
@@ -341,7 +341,7 @@ namespace AdaptorGeneric1
                     if (customerAccountEnquiry.resultStatus == WebResultConstants.RESULT_SUCCESS &&
                         customerAccountEnquiry.orderSaleRecords.Length >= 1 &&
                         dataLinesExport.adaptorDataSource != null &&
-                        dataLinesExport.adaptorDataSource.dataSourceTypeID == 6
+                        dataLinesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3
                     ) {
                         eDocCustomerAccountEnquiryOrderSales = new List<ESDRecordCustomerAccountEnquiryOrderSale>();
                         eDocCustomerAccountEnquiryOrderSaleLines = new List<ESDRecordCustomerAccountEnquiryOrderSaleLine>();
@@ -553,7 +553,7 @@ namespace AdaptorGeneric1
                     if (customerAccountEnquiry.resultStatus == WebResultConstants.RESULT_SUCCESS &&
                         customerAccountEnquiry.backOrderRecords.Length >= 1 &&
                         dataLinesExport.adaptorDataSource != null &&
-                        dataLinesExport.adaptorDataSource.dataSourceTypeID == 6
+                        dataLinesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3
                     ) {
                         eDocCustomerAccountEnquiryBackOrders = new List<ESDRecordCustomerAccountEnquiryBackOrder>();
                         eDocCustomerAccountEnquiryBackOrderLines = new List<ESDRecordCustomerAccountEnquiryBackOrderLine>();
@@ -761,7 +761,7 @@ namespace AdaptorGeneric1
                     if (customerAccountEnquiry.resultStatus == WebResultConstants.RESULT_SUCCESS &&
                         customerAccountEnquiry.creditRecords.Length >= 1 &&
                         dataLinesExport.adaptorDataSource != null &&
-                        dataLinesExport.adaptorDataSource.dataSourceTypeID == 6
+                        dataLinesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3
                     ) {
                         eDocCustomerAccountEnquiryCredits = new List<ESDRecordCustomerAccountEnquiryCredit>();
                         eDocCustomerAccountEnquiryCreditLines = new List<ESDRecordCustomerAccountEnquiryCreditLine>();
@@ -940,7 +940,7 @@ namespace AdaptorGeneric1
                     if (customerAccountEnquiry.resultStatus == WebResultConstants.RESULT_SUCCESS &&
                         customerAccountEnquiry.paymentRecords.Length >= 1 &&
                         dataLinesExport.adaptorDataSource != null &&
-                        dataLinesExport.adaptorDataSource.dataSourceTypeID == 6
+                        dataLinesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3
                     ) {
                         eDocCustomerAccountEnquiryPayments = new List<ESDRecordCustomerAccountEnquiryPayment>();
                         eDocCustomerAccountEnquiryPaymentLines = new List<ESDRecordCustomerAccountEnquiryPaymentLine>();
@@ -1078,7 +1078,7 @@ namespace AdaptorGeneric1
                     if (customerAccountEnquiry.resultStatus == WebResultConstants.RESULT_SUCCESS &&
                         customerAccountEnquiry.quoteRecords.Length >= 1 &&
                         dataLinesExport.adaptorDataSource != null &&
-                        dataLinesExport.adaptorDataSource.dataSourceTypeID == 6
+                        dataLinesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3
                     ) {
                         eDocCustomerAccountEnquiryQuotes = new List<ESDRecordCustomerAccountEnquiryQuote>();
                         eDocCustomerAccountEnquiryQuoteLines = new List<ESDRecordCustomerAccountEnquiryQuoteLine>();

@@ -335,7 +335,7 @@ namespace AdaptorGeneric1
             try
             {
                 // Run the contract product map
-                if ((contractProductExport.adaptorDataSource != null) && (contractProductExport.adaptorDataSource.dataSourceTypeID == 6) && (contractProductExport.exportFieldMap.ContainsKey("keyContractID")) && (contractProductExport.exportFieldMap.ContainsKey("keyProductID")))
+                if ((contractProductExport.adaptorDataSource != null) && (contractProductExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3) && (contractProductExport.exportFieldMap.ContainsKey("keyContractID")) && (contractProductExport.exportFieldMap.ContainsKey("keyProductID")))
                 {
                     // Get the database connection
                     AdaptorDataSourceSQLiteDB dataSource = (AdaptorDataSourceSQLiteDB)contractProductExport.adaptorDataSource;
@@ -395,7 +395,7 @@ namespace AdaptorGeneric1
                 {
                     // The same conditions as the product map apply, with keyAccountID in place of
                     // keyProductID. When they are not met, no contract gets keyAccountIDs.
-                    if ((contractCustomerAccountExport.adaptorDataSource != null) && (contractCustomerAccountExport.adaptorDataSource.dataSourceTypeID == 6) && (contractCustomerAccountExport.exportFieldMap.ContainsKey("keyContractID")) && (contractCustomerAccountExport.exportFieldMap.ContainsKey("keyAccountID")))
+                    if ((contractCustomerAccountExport.adaptorDataSource != null) && (contractCustomerAccountExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3) && (contractCustomerAccountExport.exportFieldMap.ContainsKey("keyContractID")) && (contractCustomerAccountExport.exportFieldMap.ContainsKey("keyAccountID")))
                     {
                         // Get the database connection
                         AdaptorDataSourceSQLiteDB dataSource = (AdaptorDataSourceSQLiteDB)contractCustomerAccountExport.adaptorDataSource;

@@ -121,7 +121,7 @@ namespace AdaptorGeneric1
 
                     //CustomerAccountPayment - Records
                     if (exportToDataSourceSuccess && customerAccountPaymentRecordImport != null && customerAccountPaymentRecordImport.adaptorDataSource != null &&
-                        customerAccountPaymentRecordImport.adaptorDataSource.dataSourceTypeID == 6 &&
+                        customerAccountPaymentRecordImport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 &&
                         customerAccountPaymentRecordImport.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         // Each child section runs only when its mapping exists and points at a
@@ -193,7 +193,7 @@ namespace AdaptorGeneric1
 
                     //CustomerAccountPayment - Surcharges
                     if (exportToDataSourceSuccess && customerAccountPaymentSurchargeImport != null && customerAccountPaymentSurchargeImport.adaptorDataSource != null &&
-                        customerAccountPaymentSurchargeImport.adaptorDataSource.dataSourceTypeID == 6 &&
+                        customerAccountPaymentSurchargeImport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 &&
                         customerAccountPaymentSurchargeImport.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         sqlDatareaderCommand = new SQLiteCommand();
@@ -266,7 +266,7 @@ namespace AdaptorGeneric1
 
                     //CustomerAccountPayment - Surcharge Taxes
                     if (exportToDataSourceSuccess && customerAccountPaymentSurchargeTaxImport != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource != null &&
-                        customerAccountPaymentSurchargeTaxImport.adaptorDataSource.dataSourceTypeID == 6 &&
+                        customerAccountPaymentSurchargeTaxImport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 &&
                         customerAccountPaymentSurchargeTaxImport.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         sqlDatareaderCommand = new SQLiteCommand();

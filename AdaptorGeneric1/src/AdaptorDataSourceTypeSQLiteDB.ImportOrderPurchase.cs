@@ -294,7 +294,7 @@ namespace AdaptorGeneric1
                     //*************************
                     //START DOCUMENT ITEM LINE(S) / components ONLY
 
-                    if (addNext && orderPurchaseImportLine != null && orderPurchaseImportLine.adaptorDataSource != null && orderPurchaseImportLine.adaptorDataSource.dataSourceTypeID == 6 && orderPurchaseImportLine.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
+                    if (addNext && orderPurchaseImportLine != null && orderPurchaseImportLine.adaptorDataSource != null && orderPurchaseImportLine.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderPurchaseImportLine.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         // Each stage uses a fresh command, so no command text or transaction
                         // setting is carried over from the previous stage.
@@ -457,7 +457,7 @@ namespace AdaptorGeneric1
                     //*************************
                     //START DOCUMENT ITEM LINE TEXT(S) ONLY
                     
-                    if (addNext && orderPurchaseImportLineText != null && orderPurchaseImportLineText.adaptorDataSource != null && orderPurchaseImportLineText.adaptorDataSource.dataSourceTypeID == 6 && orderPurchaseImportLineText.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
+                    if (addNext && orderPurchaseImportLineText != null && orderPurchaseImportLineText.adaptorDataSource != null && orderPurchaseImportLineText.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderPurchaseImportLineText.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         sqlInsertStatement = new SQLiteCommand();
                         sqlInsertStatement.Connection = con;
@@ -606,7 +606,7 @@ namespace AdaptorGeneric1
                     //*************************
                     //START DOCUMENT ITEM LINE(S) TAX(es) ONLY
 
-                    if (addNext && orderPurchaseImportLineTax != null && orderPurchaseImportLineTax.adaptorDataSource != null && orderPurchaseImportLineTax.adaptorDataSource.dataSourceTypeID == 6 && orderPurchaseImportLineTax.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
+                    if (addNext && orderPurchaseImportLineTax != null && orderPurchaseImportLineTax.adaptorDataSource != null && orderPurchaseImportLineTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderPurchaseImportLineTax.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         sqlInsertStatement = new SQLiteCommand();
                         sqlInsertStatement.Connection = con;
@@ -707,7 +707,7 @@ namespace AdaptorGeneric1
                     //*************************
                     //START DOCUMENT ITEM LINE(s) DELIVERIES ONLY
 
-                    if (addNext && orderPurchaseImportProductDelivery != null && orderPurchaseImportProductDelivery.adaptorDataSource != null && orderPurchaseImportProductDelivery.adaptorDataSource.dataSourceTypeID == 6 && orderPurchaseImportProductDelivery.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
+                    if (addNext && orderPurchaseImportProductDelivery != null && orderPurchaseImportProductDelivery.adaptorDataSource != null && orderPurchaseImportProductDelivery.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderPurchaseImportProductDelivery.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         sqlInsertStatement = new SQLiteCommand();
                         sqlInsertStatement.Connection = con;
@@ -795,7 +795,7 @@ namespace AdaptorGeneric1
                     //*************************
                     //START DOCUMENT ITEM LINE(s) ATTRIBUTE PROFILE ONLY
 
-                    if (addNext && orderPurchaseImportLineAttributeProfile != null && orderPurchaseImportLineAttributeProfile.adaptorDataSource != null && orderPurchaseImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == 6 && orderPurchaseImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
+                    if (addNext && orderPurchaseImportLineAttributeProfile != null && orderPurchaseImportLineAttributeProfile.adaptorDataSource != null && orderPurchaseImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderPurchaseImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         sqlInsertStatement = new SQLiteCommand();
                         sqlInsertStatement.Connection = con;
@@ -894,7 +894,7 @@ namespace AdaptorGeneric1
                     //*************************
                     //START DOCUMENT ITEM LINE(s) ATTRIBUTE ONLY
 
-                    if (addNext && orderPurchaseImportLineAttribute != null && orderPurchaseImportLineAttribute.adaptorDataSource != null && orderPurchaseImportLineAttribute.adaptorDataSource.dataSourceTypeID == 6 && orderPurchaseImportLineAttribute.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
+                    if (addNext && orderPurchaseImportLineAttribute != null && orderPurchaseImportLineAttribute.adaptorDataSource != null && orderPurchaseImportLineAttribute.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderPurchaseImportLineAttribute.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         sqlInsertStatement = new SQLiteCommand();
                         sqlInsertStatement.Connection = con;
@@ -994,7 +994,7 @@ namespace AdaptorGeneric1
                     //*************************
                     //START DOCUMENT SURCHARGE ONLY
                     
-                    if (addNext && orderPurchaseImportSurcharge != null && orderPurchaseImportSurcharge.adaptorDataSource != null && orderPurchaseImportSurcharge.adaptorDataSource.dataSourceTypeID == 6 && orderPurchaseImportSurcharge.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
+                    if (addNext && orderPurchaseImportSurcharge != null && orderPurchaseImportSurcharge.adaptorDataSource != null && orderPurchaseImportSurcharge.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderPurchaseImportSurcharge.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         sqlInsertStatement = new SQLiteCommand();
                         sqlInsertStatement.Connection = con;
@@ -1089,7 +1089,7 @@ namespace AdaptorGeneric1
                     //*************************
                     //START DOCUMENT SURCHARGE TAX(es) ONLY
 
-                    if (addNext && orderPurchaseImportSurchargeTax != null && orderPurchaseImportSurchargeTax.adaptorDataSource != null && orderPurchaseImportSurchargeTax.adaptorDataSource.dataSourceTypeID == 6 && orderPurchaseImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
+                    if (addNext && orderPurchaseImportSurchargeTax != null && orderPurchaseImportSurchargeTax.adaptorDataSource != null && orderPurchaseImportSurchargeTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderPurchaseImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         sqlInsertStatement = new SQLiteCommand();
                         sqlInsertStatement.Connection = con;
@@ -1185,7 +1185,7 @@ namespace AdaptorGeneric1
                     //*************************
                     //START DOCUMENT PAYMENT ONLY
 
-                    if (addNext && orderPurchaseImportPayment != null && orderPurchaseImportPayment.adaptorDataSource != null && orderPurchaseImportPayment.adaptorDataSource.dataSourceTypeID == 6 && orderPurchaseImportPayment.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
+                    if (addNext && orderPurchaseImportPayment != null && orderPurchaseImportPayment.adaptorDataSource != null && orderPurchaseImportPayment.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderPurchaseImportPayment.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
                     {
                         sqlInsertStatement = new SQLiteCommand();
                         sqlInsertStatement.Connection = con;

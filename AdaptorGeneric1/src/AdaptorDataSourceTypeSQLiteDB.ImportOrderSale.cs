@@ -278,7 +278,7 @@ namespace AdaptorGeneric1
 
 
                     // do the rest
-                    if (bDataWriteOk && orderSaleImportLine != null && orderSaleImportLine.adaptorDataSource != null && orderSaleImportLine.adaptorDataSource.dataSourceTypeID == 6 && orderSaleImportLine.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
+                    if (bDataWriteOk && orderSaleImportLine != null && orderSaleImportLine.adaptorDataSource != null && orderSaleImportLine.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderSaleImportLine.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
                     {
                         // A fresh command per section starts with an empty parameter collection;
                         // the header command's parameters are never cleared. This section is
@@ -447,7 +447,7 @@ namespace AdaptorGeneric1
                     }
 
                     // do the rest
-                    if (bDataWriteOk && orderSaleImportLineText != null && orderSaleImportLineText.adaptorDataSource != null && orderSaleImportLineText.adaptorDataSource.dataSourceTypeID == 6 && orderSaleImportLineText.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
+                    if (bDataWriteOk && orderSaleImportLineText != null && orderSaleImportLineText.adaptorDataSource != null && orderSaleImportLineText.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderSaleImportLineText.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
                     {
                         // Text lines get their own pass after all non-text lines, so their rows
                         // are inserted after every non-text row rather than interleaved. Only the
@@ -596,7 +596,7 @@ namespace AdaptorGeneric1
                     }
 
                     // do the rest
-                    if (bDataWriteOk && orderSaleImportLineTax != null && orderSaleImportLineTax.adaptorDataSource != null && orderSaleImportLineTax.adaptorDataSource.dataSourceTypeID == 6 && orderSaleImportLineTax.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
+                    if (bDataWriteOk && orderSaleImportLineTax != null && orderSaleImportLineTax.adaptorDataSource != null && orderSaleImportLineTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderSaleImportLineTax.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
                     {
                         dbCommand = new SQLiteCommand();
                         dbCommand.Connection = dbConn;
@@ -685,7 +685,7 @@ namespace AdaptorGeneric1
                     }
 
                     // do the rest
-                    if (bDataWriteOk && orderSaleImportProductDelivery != null && orderSaleImportProductDelivery.adaptorDataSource != null && orderSaleImportProductDelivery.adaptorDataSource.dataSourceTypeID == 6 && orderSaleImportProductDelivery.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
+                    if (bDataWriteOk && orderSaleImportProductDelivery != null && orderSaleImportProductDelivery.adaptorDataSource != null && orderSaleImportProductDelivery.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderSaleImportProductDelivery.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
                     {
                         dbCommand = new SQLiteCommand();
                         dbCommand.Connection = dbConn;
@@ -769,7 +769,7 @@ namespace AdaptorGeneric1
                     }
 
                     // do the rest
-                    if (bDataWriteOk && orderSaleImportLineAttributeProfile != null && orderSaleImportLineAttributeProfile.adaptorDataSource != null && orderSaleImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == 6 && orderSaleImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
+                    if (bDataWriteOk && orderSaleImportLineAttributeProfile != null && orderSaleImportLineAttributeProfile.adaptorDataSource != null && orderSaleImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderSaleImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
                     {
                         // Profiles are written before attribute values because each value row
                         // binds its profile's internalID, which the profile's record-ID query
@@ -860,7 +860,7 @@ namespace AdaptorGeneric1
                     }
 
                     // do the rest
-                    if (bDataWriteOk && orderSaleImportLineAttribute != null && orderSaleImportLineAttribute.adaptorDataSource != null && orderSaleImportLineAttribute.adaptorDataSource.dataSourceTypeID == 6 && orderSaleImportLineAttribute.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
+                    if (bDataWriteOk && orderSaleImportLineAttribute != null && orderSaleImportLineAttribute.adaptorDataSource != null && orderSaleImportLineAttribute.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderSaleImportLineAttribute.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
                     {
                         dbCommand = new SQLiteCommand();
                         dbCommand.Connection = dbConn;
@@ -957,7 +957,7 @@ namespace AdaptorGeneric1
                     }
 
                     // do the rest
-                    if (bDataWriteOk && orderSaleImportSurcharge != null && orderSaleImportSurcharge.adaptorDataSource != null && orderSaleImportSurcharge.adaptorDataSource.dataSourceTypeID == 6 && orderSaleImportSurcharge.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
+                    if (bDataWriteOk && orderSaleImportSurcharge != null && orderSaleImportSurcharge.adaptorDataSource != null && orderSaleImportSurcharge.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderSaleImportSurcharge.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
                     {
                         dbCommand = new SQLiteCommand();
                         dbCommand.Connection = dbConn;
@@ -1041,7 +1041,7 @@ namespace AdaptorGeneric1
                     }
 
                     // do the rest
-                    if (bDataWriteOk && orderSaleImportSurchargeTax != null && orderSaleImportSurchargeTax.adaptorDataSource != null && orderSaleImportSurchargeTax.adaptorDataSource.dataSourceTypeID == 6 && orderSaleImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
+                    if (bDataWriteOk && orderSaleImportSurchargeTax != null && orderSaleImportSurchargeTax.adaptorDataSource != null && orderSaleImportSurchargeTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderSaleImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
                     {
                         dbCommand = new SQLiteCommand();
                         dbCommand.Connection = dbConn;
@@ -1127,7 +1127,7 @@ namespace AdaptorGeneric1
                     }
 
                     // do the rest
-                    if (bDataWriteOk && orderSaleImportPayment != null && orderSaleImportPayment.adaptorDataSource != null && orderSaleImportPayment.adaptorDataSource.dataSourceTypeID == 6 && orderSaleImportPayment.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
+                    if (bDataWriteOk && orderSaleImportPayment != null && orderSaleImportPayment.adaptorDataSource != null && orderSaleImportPayment.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && orderSaleImportPayment.adaptorDataSource.adaptorDataSourceID == orderSaleDataSourceID)
                     {
                         dbCommand = new SQLiteCommand();
                         dbCommand.Connection = dbConn;

@@ -259,7 +259,7 @@ namespace AdaptorGeneric1
                     }
 
                     //Supplier Invoice Line (Level 1).
-                    if (continueToNextStage && supplierInvoiceImportLine != null && supplierInvoiceImportLine.adaptorDataSource != null && supplierInvoiceImportLine.adaptorDataSource.dataSourceTypeID == 6 && supplierInvoiceImportLine.adaptorDataSource.adaptorDataSourceID == currentAdaptorDataSourceID)
+                    if (continueToNextStage && supplierInvoiceImportLine != null && supplierInvoiceImportLine.adaptorDataSource != null && supplierInvoiceImportLine.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && supplierInvoiceImportLine.adaptorDataSource.adaptorDataSourceID == currentAdaptorDataSourceID)
                     {
                         //Construct Database Query Statement.
                         adaptorDataSourcePreparedStatement = new System.Data.SQLite.SQLiteCommand();
@@ -435,7 +435,7 @@ namespace AdaptorGeneric1
 
 
                     //Supplier Invoice Line Text (Level 1).
-                    if (continueToNextStage && supplierInvoiceImportLineText != null && supplierInvoiceImportLineText.adaptorDataSource != null && supplierInvoiceImportLineText.adaptorDataSource.dataSourceTypeID == 6 && supplierInvoiceImportLineText.adaptorDataSource.adaptorDataSourceID == currentAdaptorDataSourceID)
+                    if (continueToNextStage && supplierInvoiceImportLineText != null && supplierInvoiceImportLineText.adaptorDataSource != null && supplierInvoiceImportLineText.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && supplierInvoiceImportLineText.adaptorDataSource.adaptorDataSourceID == currentAdaptorDataSourceID)
                     {
                         //Construct Database Query Statement.
                         adaptorDataSourcePreparedStatement = new System.Data.SQLite.SQLiteCommand();
@@ -589,7 +589,7 @@ namespace AdaptorGeneric1
                     }
 
                     //Supplier Invoice Line Tax (Level 2).
-                    if (continueToNextStage && supplierInvoiceImportLineTax != null && supplierInvoiceImportLineTax.adaptorDataSource != null && supplierInvoiceImportLineTax.adaptorDataSource.dataSourceTypeID == 6 && supplierInvoiceImportLineTax.adaptorDataSource.adaptorDataSourceID == currentAdaptorDataSourceID)
+                    if (continueToNextStage && supplierInvoiceImportLineTax != null && supplierInvoiceImportLineTax.adaptorDataSource != null && supplierInvoiceImportLineTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && supplierInvoiceImportLineTax.adaptorDataSource.adaptorDataSourceID == currentAdaptorDataSourceID)
                     {
                         //Construct Database Query Statement.
                         adaptorDataSourcePreparedStatement = new System.Data.SQLite.SQLiteCommand();
@@ -676,7 +676,7 @@ namespace AdaptorGeneric1
                     }
 
                     //Supplier Invoice Line Attribute Profile (Level 2).
-                    if (continueToNextStage && supplierInvoiceImportLineAttributeProfile != null && supplierInvoiceImportLineAttributeProfile.adaptorDataSource != null && supplierInvoiceImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == 6 && supplierInvoiceImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == currentAdaptorDataSourceID)
+                    if (continueToNextStage && supplierInvoiceImportLineAttributeProfile != null && supplierInvoiceImportLineAttributeProfile.adaptorDataSource != null && supplierInvoiceImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && supplierInvoiceImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == currentAdaptorDataSourceID)
                     {
                         //Construct Database Query Statement.
                         adaptorDataSourcePreparedStatement = new System.Data.SQLite.SQLiteCommand();
@@ -756,7 +756,7 @@ namespace AdaptorGeneric1
                     }
 
                     //Supplier Invoice Line Attribute (Level 3).
-                    if (continueToNextStage && supplierInvoiceImportLineAttribute != null && supplierInvoiceImportLineAttribute.adaptorDataSource != null && supplierInvoiceImportLineAttribute.adaptorDataSource.dataSourceTypeID == 6 && supplierInvoiceImportLineAttribute.adaptorDataSource.adaptorDataSourceID == currentAdaptorDataSourceID)
+                    if (continueToNextStage && supplierInvoiceImportLineAttribute != null && supplierInvoiceImportLineAttribute.adaptorDataSource != null && supplierInvoiceImportLineAttribute.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && supplierInvoiceImportLineAttribute.adaptorDataSource.adaptorDataSourceID == currentAdaptorDataSourceID)
                     {
                         //Construct Database Query Statement.
                         adaptorDataSourcePreparedStatement = new System.Data.SQLite.SQLiteCommand();
@@ -851,7 +851,7 @@ namespace AdaptorGeneric1
                     }
 
                     //Supplier Invoice Surcharge (Level 1).
-                    if (continueToNextStage && supplierInvoiceImportSurcharge != null && supplierInvoiceImportSurcharge.adaptorDataSource != null && supplierInvoiceImportSurcharge.adaptorDataSource.dataSourceTypeID == 6 && supplierInvoiceImportSurcharge.adaptorDataSource.adaptorDataSourceID == currentAdaptorDataSourceID)
+                    if (continueToNextStage && supplierInvoiceImportSurcharge != null && supplierInvoiceImportSurcharge.adaptorDataSource != null && supplierInvoiceImportSurcharge.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && supplierInvoiceImportSurcharge.adaptorDataSource.adaptorDataSourceID == currentAdaptorDataSourceID)
                     {
                         //Construct Database Query Statement.
                         adaptorDataSourcePreparedStatement = new System.Data.SQLite.SQLiteCommand();
@@ -932,7 +932,7 @@ namespace AdaptorGeneric1
                     }
 
                     //Supplier Invoice Surcharge Tax (Level 2).
-                    if (continueToNextStage && supplierInvoiceImportSurchargeTax != null && supplierInvoiceImportSurchargeTax.adaptorDataSource != null && supplierInvoiceImportSurchargeTax.adaptorDataSource.dataSourceTypeID == 6 && supplierInvoiceImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == currentAdaptorDataSourceID)
+                    if (continueToNextStage && supplierInvoiceImportSurchargeTax != null && supplierInvoiceImportSurchargeTax.adaptorDataSource != null && supplierInvoiceImportSurchargeTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && supplierInvoiceImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == currentAdaptorDataSourceID)
                     {
                         //Construct Database Query Statement.
                         adaptorDataSourcePreparedStatement = new System.Data.SQLite.SQLiteCommand();
@@ -1017,7 +1017,7 @@ namespace AdaptorGeneric1
 
 
                     //Supplier Invoice Payment (Level 1).
-                    if (continueToNextStage && supplierInvoiceImportPayment != null && supplierInvoiceImportPayment.adaptorDataSource != null && supplierInvoiceImportPayment.adaptorDataSource.dataSourceTypeID == 6 && supplierInvoiceImportPayment.adaptorDataSource.adaptorDataSourceID == currentAdaptorDataSourceID)
+                    if (continueToNextStage && supplierInvoiceImportPayment != null && supplierInvoiceImportPayment.adaptorDataSource != null && supplierInvoiceImportPayment.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && supplierInvoiceImportPayment.adaptorDataSource.adaptorDataSourceID == currentAdaptorDataSourceID)
                     {
                         //Construct Database Query Statement.
                         adaptorDataSourcePreparedStatement = new System.Data.SQLite.SQLiteCommand();

@@ -36,7 +36,7 @@ namespace AdaptorGeneric1
                 // ID is 6 and both key fields are mapped. The cast on the next line depends on the
                 // type check. If any condition fails, the groups still export but no product keys
                 // are attached.
-                if (groupProductsExport != null && groupProductsExport.adaptorDataSource != null && groupProductsExport.adaptorDataSource.dataSourceTypeID == 6 && groupProductsExport.exportFieldMap.ContainsKey("keyItemGroupID") && groupProductsExport.exportFieldMap.ContainsKey("keyProductID"))
+                if (groupProductsExport != null && groupProductsExport.adaptorDataSource != null && groupProductsExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && groupProductsExport.exportFieldMap.ContainsKey("keyItemGroupID") && groupProductsExport.exportFieldMap.ContainsKey("keyProductID"))
                 {
                     AdaptorDataSourceSQLiteDB adaptorDataSource = (AdaptorDataSourceSQLiteDB)groupProductsExport.adaptorDataSource;
                     SQLiteConnection dataSourceDBConnection = new SQLiteConnection(getDatabaseConnectionString(adaptorDataSource.dataSourceFilePath));

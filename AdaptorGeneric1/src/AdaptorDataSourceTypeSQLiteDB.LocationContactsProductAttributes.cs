@@ -140,7 +140,7 @@ namespace AdaptorGeneric1
 
                 // This stage is skipped when the source is not SQLite or has no profile key
                 // mapping. continueLoad stays true, so the later stages still run.
-                if (attributeProfileExport.adaptorDataSource != null && attributeProfileExport.adaptorDataSource.dataSourceTypeID == 6 && attributeProfileExport.exportFieldMap.ContainsKey("keyAttributeProfileID"))
+                if (attributeProfileExport.adaptorDataSource != null && attributeProfileExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && attributeProfileExport.exportFieldMap.ContainsKey("keyAttributeProfileID"))
                 {
                     adsSql = (AdaptorDataSourceSQLiteDB)attributeProfileExport.adaptorDataSource;
                     sqlLiteConnect = new SQLiteConnection(getDatabaseConnectionString(adsSql.dataSourceFilePath));
@@ -205,7 +205,7 @@ namespace AdaptorGeneric1
 
                 if (continueLoad)
                 {
-                    if (attributeProfileAttributetExport.adaptorDataSource != null && attributeProfileAttributetExport.adaptorDataSource.dataSourceTypeID == 6 && attributeProfileAttributetExport.exportFieldMap.ContainsKey("keyAttributeProfileID") && attributeProfileAttributetExport.exportFieldMap.ContainsKey("keyAttributeID"))
+                    if (attributeProfileAttributetExport.adaptorDataSource != null && attributeProfileAttributetExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && attributeProfileAttributetExport.exportFieldMap.ContainsKey("keyAttributeProfileID") && attributeProfileAttributetExport.exportFieldMap.ContainsKey("keyAttributeID"))
                     {
                         adsSql = (AdaptorDataSourceSQLiteDB)attributeProfileAttributetExport.adaptorDataSource;
                         sqlLiteConnect = new SQLiteConnection(getDatabaseConnectionString(adsSql.dataSourceFilePath));

@@ -198,7 +198,7 @@ namespace AdaptorGeneric1
             try
             {
                 //get the location stock data (store the stock data in a dictionary using the location id as the key
-                if (locationProductExport != null && locationProductExport.adaptorDataSource != null && locationProductExport.adaptorDataSource.dataSourceTypeID == 6 &&
+                if (locationProductExport != null && locationProductExport.adaptorDataSource != null && locationProductExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 &&
                      locationProductExport.exportFieldMap.ContainsKey("keyLocationID") && locationProductExport.exportFieldMap.ContainsKey("keyProductID"))
                 {
                     // Stock data is optional. It is read only when the stock mapping uses a SQLite
@@ -281,7 +281,7 @@ namespace AdaptorGeneric1
                 //get the location attribute data and store it in a dictionary nested into another dictionary using the keyLocationID and two IDs associated with the data
                 //note: this code that is getting the location attribute data has been separated out so that it can be accessed if needed in different data source types        
                 if (operationSuccessful == true && locationAttributeExport != null && locationAttributeExport.adaptorDataSource != null &&
-                    locationAttributeExport.adaptorDataSource.dataSourceTypeID == 6 &&
+                    locationAttributeExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 &&
                      locationAttributeExport.exportFieldMap.ContainsKey("keyLocationID") &&
                     locationAttributeExport.exportFieldMap.ContainsKey("keyAttributeProfileID") && locationAttributeExport.exportFieldMap.ContainsKey("keyAttributeID"))
                 {

@@ -41,7 +41,7 @@ namespace AdaptorGeneric1
             try
             {
                 //combination profile
-                if (combinationProfileExport.adaptorDataSource != null && combinationProfileExport.adaptorDataSource.dataSourceTypeID == 6 && combinationProfileExport.exportFieldMap.ContainsKey("keyComboProfileID"))
+                if (combinationProfileExport.adaptorDataSource != null && combinationProfileExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && combinationProfileExport.exportFieldMap.ContainsKey("keyComboProfileID"))
                 {
                     AdaptorDataSourceSQLiteDB combinationProfileDataSourceDB = (AdaptorDataSourceSQLiteDB)combinationProfileExport.adaptorDataSource;
 
@@ -94,7 +94,7 @@ namespace AdaptorGeneric1
                 }
 
                 //combination profile fields
-                if (nextStage && combinationProfileFieldExport.adaptorDataSource != null && combinationProfileFieldExport.adaptorDataSource.dataSourceTypeID == 6 && combinationProfileFieldExport.exportFieldMap.ContainsKey("keyComboProfileID") && combinationProfileFieldExport.exportFieldMap.ContainsKey("keyComboProfileFieldID"))
+                if (nextStage && combinationProfileFieldExport.adaptorDataSource != null && combinationProfileFieldExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && combinationProfileFieldExport.exportFieldMap.ContainsKey("keyComboProfileID") && combinationProfileFieldExport.exportFieldMap.ContainsKey("keyComboProfileFieldID"))
                 {
                     AdaptorDataSourceSQLiteDB combinationProfileFieldDataSourceDB = (AdaptorDataSourceSQLiteDB)combinationProfileFieldExport.adaptorDataSource;
 
@@ -178,7 +178,7 @@ namespace AdaptorGeneric1
                 }
 
                 //combination profile field values
-                if (nextStage && combinationProfileFieldValueExport.adaptorDataSource != null && combinationProfileFieldValueExport.adaptorDataSource.dataSourceTypeID == 6 && combinationProfileFieldValueExport.exportFieldMap.ContainsKey("keyFieldValueID") && combinationProfileFieldValueExport.exportFieldMap.ContainsKey("keyComboProfileFieldID"))
+                if (nextStage && combinationProfileFieldValueExport.adaptorDataSource != null && combinationProfileFieldValueExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && combinationProfileFieldValueExport.exportFieldMap.ContainsKey("keyFieldValueID") && combinationProfileFieldValueExport.exportFieldMap.ContainsKey("keyComboProfileFieldID"))
                 {
                     AdaptorDataSourceSQLiteDB combinationProfileFieldValueDataSourceDB = (AdaptorDataSourceSQLiteDB)combinationProfileFieldValueExport.adaptorDataSource;
 
@@ -241,7 +241,7 @@ namespace AdaptorGeneric1
                 }
 
                 //product combination profile parent assignment
-                if (nextStage && combinationProfileProductParentsExport.adaptorDataSource != null && combinationProfileProductParentsExport.adaptorDataSource.dataSourceTypeID == 6 && combinationProfileProductParentsExport.exportFieldMap.ContainsKey("keyComboProfileID") && combinationProfileProductParentsExport.exportFieldMap.ContainsKey("keyProductID"))
+                if (nextStage && combinationProfileProductParentsExport.adaptorDataSource != null && combinationProfileProductParentsExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && combinationProfileProductParentsExport.exportFieldMap.ContainsKey("keyComboProfileID") && combinationProfileProductParentsExport.exportFieldMap.ContainsKey("keyProductID"))
                 {
                     AdaptorDataSourceSQLiteDB combinationProfileProductParentsDataSourceDB = (AdaptorDataSourceSQLiteDB)combinationProfileProductParentsExport.adaptorDataSource;
 
@@ -301,7 +301,7 @@ namespace AdaptorGeneric1
                 }
 
                 //product combinations
-                if (nextStage && combinationProfileProductsExport.adaptorDataSource != null && combinationProfileProductsExport.adaptorDataSource.dataSourceTypeID == 6 && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyComboProfileFieldID") && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyFieldValueID") && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyParentProductID") && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyProductID"))
+                if (nextStage && combinationProfileProductsExport.adaptorDataSource != null && combinationProfileProductsExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyComboProfileFieldID") && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyFieldValueID") && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyParentProductID") && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyProductID"))
                 {
                     AdaptorDataSourceSQLiteDB combinationProfileProductsDataSourceDB = (AdaptorDataSourceSQLiteDB)combinationProfileProductsExport.adaptorDataSource;
 

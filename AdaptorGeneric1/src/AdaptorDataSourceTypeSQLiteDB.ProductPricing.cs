@@ -442,7 +442,7 @@ namespace AdaptorGeneric1
                     // equals 6. With any other type, or with a null data source, no group query
                     // runs, proceed stays true and the document goes out with an empty price group
                     // map.
-                    if (pricingGroupsDataExport.adaptorDataSource.dataSourceTypeID == 6)
+                    if (pricingGroupsDataExport.adaptorDataSource.dataSourceTypeID == (int)ConnectorLibrary.AdaptorDataSource.DataSourceTypes.SQLITE3)
                     {
                         // Retrieve price groups, such accounts can be added to a list of accounts with applicable pricing
                         if (pricingGroupsDataExport.exportFieldMap.ContainsKey("keyAccountID") && pricingGroupsDataExport.exportFieldMap.ContainsKey("keyPriceGroupID"))

@@ -141,7 +141,7 @@ namespace AdaptorGeneric1
                 // is 6, and both keySellUnitID and keyProductID are mapped. Otherwise this block
                 // is skipped silently and products are exported without sellUnits. The cast below
                 // is reached only after this check.
-                if (sellUnitsDataExport != null && sellUnitsDataExport.adaptorDataSource != null && sellUnitsDataExport.adaptorDataSource.dataSourceTypeID == 6 && sellUnitsDataExport.exportFieldMap.ContainsKey("keySellUnitID") && sellUnitsDataExport.exportFieldMap.ContainsKey("keyProductID"))
+                if (sellUnitsDataExport != null && sellUnitsDataExport.adaptorDataSource != null && sellUnitsDataExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3 && sellUnitsDataExport.exportFieldMap.ContainsKey("keySellUnitID") && sellUnitsDataExport.exportFieldMap.ContainsKey("keyProductID"))
                 {
                     AdaptorDataSourceSQLiteDB dataSourceDatabaseSQLITE_SellUnit = (AdaptorDataSourceSQLiteDB)sellUnitsDataExport.adaptorDataSource;
                     dataSourceDatabaseSQLITE_SellUnit = (AdaptorDataSourceSQLiteDB)sellUnitsDataExport.adaptorDataSource;

@@ -39,7 +39,7 @@ namespace AdaptorGeneric1 {
                     // and the line data source has type ID 6. The cast to
                     // AdaptorDataSourceSQLiteDB below depends on that check.
                     if (getPurchaseOrderRecords.resultStatus == WebResultConstants.RESULT_SUCCESS && getPurchaseOrderRecords.orderPurchaseRecords.Length >= 1 &&
-                       dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == 6) {
+                       dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3) {
 
                         dsOrderPurchaseRecords = new List<ESDRecordSupplierAccountEnquiryOrderPurchase>();
                         dsOrderPurchaseLines = new List<ESDRecordSupplierAccountEnquiryOrderPurchaseLine>();

@@ -135,7 +135,7 @@ namespace AdaptorGeneric1
 
                 // Payment types are loaded only when this mapping exists and its source type ID is
                 // 6. Otherwise the dictionary stays empty and no account gets keyPaymentTypeIDs.
-                if (customerAccountPaymentTypesExport != null && customerAccountPaymentTypesExport.adaptorDataSource != null && customerAccountPaymentTypesExport.adaptorDataSource.dataSourceTypeID == 6)
+                if (customerAccountPaymentTypesExport != null && customerAccountPaymentTypesExport.adaptorDataSource != null && customerAccountPaymentTypesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3)
                 {
                     dataSourceSQLiteDB = (ConnectorLibrary.AdaptorDataSourceSQLiteDB)customerAccountPaymentTypesExport.adaptorDataSource;
                     conn = new SQLiteConnection(getDatabaseConnectionString(dataSourceSQLiteDB.dataSourceFilePath));
@@ -190,7 +190,7 @@ namespace AdaptorGeneric1
 
                 // Locations load under the same conditions as payment types, but their account key
                 // comes from the keyAccountID alias of this mapping.
-                if (dataSuccess && locationCustomerAccountExport != null && locationCustomerAccountExport.adaptorDataSource != null && locationCustomerAccountExport.adaptorDataSource.dataSourceTypeID == 6)
+                if (dataSuccess && locationCustomerAccountExport != null && locationCustomerAccountExport.adaptorDataSource != null && locationCustomerAccountExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.SQLITE3)
                 {
                     dataSourceSQLiteDB = (ConnectorLibrary.AdaptorDataSourceSQLiteDB)locationCustomerAccountExport.adaptorDataSource;
                     conn = new SQLiteConnection(getDatabaseConnectionString(dataSourceSQLiteDB.dataSourceFilePath));
