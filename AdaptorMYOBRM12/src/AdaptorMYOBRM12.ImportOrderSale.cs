@@ -428,10 +428,10 @@ namespace AdaptorMYOBRM12 {
                                         // For a non-kit line this returns the cost and the cost
                                         // with the line tax added, so a cost of 20 at 10% gives
                                         // 22. A missing stock row leaves both at 0.
-                                        OdbcCommand ndqcnptcnptp = new OdbcCommand("SELECT Stock.cost, (stock.cost * (?/100) + Stock.cost) FROM Stock WHERE stock_id=?", dbconn, myTax);
-                                        ndqcnptcnptp.Parameters.Add("?ID1", OdbcType.Double).Value = Convert.ToDouble(lineTax);
-                                        ndqcnptcnptp.Parameters.Add("?ID2", OdbcType.VarChar).Value = webDataOrder.lines[i].keyProductID;
-                                        dbDR = ndqcnptcnptp.ExecuteReader();
+                                        OdbcCommand stockCostCommand = new OdbcCommand("SELECT Stock.cost, (stock.cost * (?/100) + Stock.cost) FROM Stock WHERE stock_id=?", dbconn, myTax);
+                                        stockCostCommand.Parameters.Add("?ID1", OdbcType.Double).Value = Convert.ToDouble(lineTax);
+                                        stockCostCommand.Parameters.Add("?ID2", OdbcType.VarChar).Value = webDataOrder.lines[i].keyProductID;
+                                        dbDR = stockCostCommand.ExecuteReader();
                                         if (dbDR.Read()) {
                                             productsCost = Convert.ToDecimal(dbDR[0]);
                                             productsCostTax = Convert.ToDecimal(dbDR[1]);
