@@ -80,13 +80,13 @@ namespace AdaptorMYOBRM12 {
                     dbconn.Open();
                     // Every ID lookup and write below runs on this one transaction, so a rollback
                     // also discards partial writes from earlier steps.
-                    OdbcTransaction myTax = dbconn.BeginTransaction();
+                    OdbcTransaction dbTransaction = dbconn.BeginTransaction();
                     MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Attempting to obtain IDs of records used to create order.", "", MessageLogEvent.DEBUG);
                     //Find max sales order ID
                     try {
                         // Returns the highest existing ID plus one. An empty table, or a maximum
                         // of 0, returns 2, and a maximum of 57 returns 58.
-                        dbCMA = new OdbcCommand("SELECT IIF(MAX(salesorder_id)=0 OR MAX(salesorder_id) IS NULL,1,MAX(salesorder_id))+1 FROM SalesOrder", dbconn, myTax);
+                        dbCMA = new OdbcCommand("SELECT IIF(MAX(salesorder_id)=0 OR MAX(salesorder_id) IS NULL,1,MAX(salesorder_id))+1 FROM SalesOrder", dbconn, dbTransaction);
                         dbDR = dbCMA.ExecuteReader();
                         if (dbDR.Read()) {
                             soID = Convert.ToInt32(dbDR[0]);
@@ -108,7 +108,7 @@ namespace AdaptorMYOBRM12 {
                             // Returns the current maximum rather than max+1, because solID is
                             // incremented before each line is written. An empty table yields 1, so
                             // the first line gets 2.
-                            dbCMA = new OdbcCommand("SELECT IIF(MAX(line_id)=0 OR MAX(line_id) IS NULL,1,MAX(line_id)) FROM SalesOrderLine", dbconn, myTax);
+                            dbCMA = new OdbcCommand("SELECT IIF(MAX(line_id)=0 OR MAX(line_id) IS NULL,1,MAX(line_id)) FROM SalesOrderLine", dbconn, dbTransaction);
                             dbDR = dbCMA.ExecuteReader();
                             if (dbDR.Read()) {
 
@@ -126,7 +126,7 @@ namespace AdaptorMYOBRM12 {
                             successful = false;
                             // Returns max+1, which is used directly as the address line_id. An
                             // empty table yields 1.
-                            dbCMA = new OdbcCommand("SELECT IIF(MAX(line_id)+1=0 OR MAX(line_id) IS NULL,1,MAX(line_id)+1) FROM SalesOrderAddress", dbconn, myTax);
+                            dbCMA = new OdbcCommand("SELECT IIF(MAX(line_id)+1=0 OR MAX(line_id) IS NULL,1,MAX(line_id)+1) FROM SalesOrderAddress", dbconn, dbTransaction);
                             dbDR = dbCMA.ExecuteReader();
                             if (dbDR.Read()) {
 
@@ -144,7 +144,7 @@ namespace AdaptorMYOBRM12 {
                             successful = false;
                             // Like the line ID, this holds the current maximum, and auditID is
                             // incremented before each audit insert.
-                            dbCMA = new OdbcCommand("SELECT IIF(MAX(audit_id)=0 OR MAX(audit_id) IS NULL,1,MAX(audit_id)) FROM Audit", dbconn, myTax);
+                            dbCMA = new OdbcCommand("SELECT IIF(MAX(audit_id)=0 OR MAX(audit_id) IS NULL,1,MAX(audit_id)) FROM Audit", dbconn, dbTransaction);
                             dbDR = dbCMA.ExecuteReader();
                             if (dbDR.Read()) {
 
@@ -160,7 +160,7 @@ namespace AdaptorMYOBRM12 {
                         //Find max Payment  ID
                         if (successful) {
                             successful = false;
-                            dbCMA = new OdbcCommand("SELECT IIF(MAX(payment_id)+1=0 OR MAX(payment_id)+1 IS NULL,1,MAX(payment_id)+1) FROM Payments", dbconn, myTax);
+                            dbCMA = new OdbcCommand("SELECT IIF(MAX(payment_id)+1=0 OR MAX(payment_id)+1 IS NULL,1,MAX(payment_id)+1) FROM Payments", dbconn, dbTransaction);
                             dbDR = dbCMA.ExecuteReader();
                             if (dbDR.Read()) {
 
@@ -177,7 +177,7 @@ namespace AdaptorMYOBRM12 {
                             // Returns max+1. A product's activity ID is this value plus the line's
                             // index in the order, so non-product lines leave gaps in the
                             // numbering.
-                            dbCMA = new OdbcCommand("SELECT IIF(MAX(activity_id)+1=0 OR MAX(activity_id)+1 IS NULL,1,MAX(activity_id)+1) FROM Promotion_Activity", dbconn, myTax);
+                            dbCMA = new OdbcCommand("SELECT IIF(MAX(activity_id)+1=0 OR MAX(activity_id)+1 IS NULL,1,MAX(activity_id)+1) FROM Promotion_Activity", dbconn, dbTransaction);
                             dbDR = dbCMA.ExecuteReader();
                             if (dbDR.Read()) {
                                 activityID = Convert.ToInt32(dbDR[0]);
@@ -196,9 +196,9 @@ namespace AdaptorMYOBRM12 {
                             // Prepared once and reused for product, kit component and surcharge
                             // lines. Parameters are cleared before each use, and all 17 must be
                             // added in column order.
-                            dbCMW = new OdbcCommand("INSERT INTO SalesOrderLine(line_id, salesorder_id, stock_id,sales_tax, sell_ex, sell_inc, print_ex, print_inc, rrp, quantity, package, status, orderline_id, unitof_measure, cost_ex, cost_inc, parentline_id) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)", dbconn, myTax);
+                            dbCMW = new OdbcCommand("INSERT INTO SalesOrderLine(line_id, salesorder_id, stock_id,sales_tax, sell_ex, sell_inc, print_ex, print_inc, rrp, quantity, package, status, orderline_id, unitof_measure, cost_ex, cost_inc, parentline_id) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)", dbconn, dbTransaction);
                             dbCMW.Prepare();
-                            dbCMA = new OdbcCommand("INSERT INTO SalesOrder(salesorder_id, salesorder_date,staff_id,customer_id,transaction,subtotal,total_ex,total_inc,custom,comments,status) VALUES (?,?,?,?,?,?,?,?,?,?,?)", dbconn, myTax);
+                            dbCMA = new OdbcCommand("INSERT INTO SalesOrder(salesorder_id, salesorder_date,staff_id,customer_id,transaction,subtotal,total_ex,total_inc,custom,comments,status) VALUES (?,?,?,?,?,?,?,?,?,?,?)", dbconn, dbTransaction);
                             dbCMA.Prepare();
 
                             dbCMA.Parameters.Add("?ID1", OdbcType.Int).Value = soID;
@@ -234,7 +234,7 @@ namespace AdaptorMYOBRM12 {
                                 // columns exist. If the SELECT throws, the exception is swallowed
                                 // on purpose, so those columns are left out of the INSERT and
                                 // their three parameters are never added.
-                                dbCMA = new OdbcCommand("SELECT attention, companyname, comment FROM SalesOrderAddress WHERE line_id = 0", dbconn, myTax);
+                                dbCMA = new OdbcCommand("SELECT attention, companyname, comment FROM SalesOrderAddress WHERE line_id = 0", dbconn, dbTransaction);
                                 dbDR = dbCMA.ExecuteReader();
                                 dbDR.Close();
 
@@ -246,7 +246,7 @@ namespace AdaptorMYOBRM12 {
                             }
 
                             successful = false;
-                            dbCMA = new OdbcCommand("INSERT INTO SalesOrderAddress (line_id, salesorder_id, addr1, addr2, addr3, suburb, state, postcode, country, phone, delivery_date " + fAttention + ") VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?" + vAttention + ")", dbconn, myTax);
+                            dbCMA = new OdbcCommand("INSERT INTO SalesOrderAddress (line_id, salesorder_id, addr1, addr2, addr3, suburb, state, postcode, country, phone, delivery_date " + fAttention + ") VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?" + vAttention + ")", dbconn, dbTransaction);
                             dbCMA.Prepare();
 
                             dbCMA.Parameters.Add("?ID1", OdbcType.Int).Value = soaID;
@@ -284,27 +284,27 @@ namespace AdaptorMYOBRM12 {
                         if (successful) {
                             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Attempting to create Sales Order Product Line Items.", "", MessageLogEvent.DEBUG);
                             //Prepare query for finding product in Stock
-                            OdbcCommand dbCMAST = new OdbcCommand("SELECT stock_id FROM Stock WHERE Barcode=?", dbconn, myTax);
+                            OdbcCommand dbCMAST = new OdbcCommand("SELECT stock_id FROM Stock WHERE Barcode=?", dbconn, dbTransaction);
                             dbCMAST.Prepare();
 
                             //Prepare query for Updating Stock Information on each successful line processed
-                            OdbcCommand dbCMU = new OdbcCommand("UPDATE stock SET salesorder_qty= salesorder_qty + ?, quantity = quantity - ? WHERE stock_id = ?", dbconn, myTax);
+                            OdbcCommand dbCMU = new OdbcCommand("UPDATE stock SET salesorder_qty= salesorder_qty + ?, quantity = quantity - ? WHERE stock_id = ?", dbconn, dbTransaction);
                             dbCMU.Prepare();
 
                             //Prepare query for creating new Audits when stock is updated
-                            OdbcCommand dbAdt = new OdbcCommand("INSERT INTO Audit(audit_date, audit_id, source_id, tran_type, stock_id, movement, drawer) VALUES (?, ?, ?, ?, ?, ?, ?)", dbconn, myTax);
+                            OdbcCommand dbAdt = new OdbcCommand("INSERT INTO Audit(audit_date, audit_id, source_id, tran_type, stock_id, movement, drawer) VALUES (?, ?, ?, ?, ?, ?, ?)", dbconn, dbTransaction);
                             dbAdt.Prepare();
 
                             //Prepare query for select products from Package
-                            OdbcCommand dbxKitProduct = new OdbcCommand("SELECT TaxCodes.code, Stock.stock_id, Package.quantity, Package.sell_inc, Stock.Cost, TaxCodes.percentage, unitof_measure FROM ((Package INNER JOIN Stock ON Stock.stock_id = Package.stock_id) INNER JOIN TaxCodes ON Stock.sales_tax = TaxCodes.code) WHERE package_id=?", dbconn, myTax);
+                            OdbcCommand dbxKitProduct = new OdbcCommand("SELECT TaxCodes.code, Stock.stock_id, Package.quantity, Package.sell_inc, Stock.Cost, TaxCodes.percentage, unitof_measure FROM ((Package INNER JOIN Stock ON Stock.stock_id = Package.stock_id) INNER JOIN TaxCodes ON Stock.sales_tax = TaxCodes.code) WHERE package_id=?", dbconn, dbTransaction);
                             dbxKitProduct.Prepare();
 
                             //Prepare query for insert promotion activity 
-                            OdbcCommand dbdt = new OdbcCommand("INSERT INTO Promotion_Activity(activity_id, promotions_items_id, stock_id, type, type_id, typeline_id, activity_date, movement, sell_inc, sell_inc_gp, rrp, rrp_gp, price_type) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)", dbconn, myTax);
+                            OdbcCommand dbdt = new OdbcCommand("INSERT INTO Promotion_Activity(activity_id, promotions_items_id, stock_id, type, type_id, typeline_id, activity_date, movement, sell_inc, sell_inc_gp, rrp, rrp_gp, price_type) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)", dbconn, dbTransaction);
                             dbdt.Prepare();
 
                             //Prepare query to find promotion item
-                            OdbcCommand dbprom = new OdbcCommand("SELECT Promotions.pricing_type, Stock.sell*(1+(Taxcodes.Percentage/100)), Promotion_Items.items_id FROM (((Promotions INNER JOIN Promotion_Items ON Promotions.promotion_id = Promotion_Items.promotion_id) INNER JOIN Stock ON Stock.stock_id = Promotion_Items.stock_id) INNER JOIN TaxCodes ON Stock.sales_tax = TaxCodes.code) WHERE Promotions.promotion_id = ? AND Promotion_Items.stock_id = ?", dbconn, myTax);
+                            OdbcCommand dbprom = new OdbcCommand("SELECT Promotions.pricing_type, Stock.sell*(1+(Taxcodes.Percentage/100)), Promotion_Items.items_id FROM (((Promotions INNER JOIN Promotion_Items ON Promotions.promotion_id = Promotion_Items.promotion_id) INNER JOIN Stock ON Stock.stock_id = Promotion_Items.stock_id) INNER JOIN TaxCodes ON Stock.sales_tax = TaxCodes.code) WHERE Promotions.promotion_id = ? AND Promotion_Items.stock_id = ?", dbconn, dbTransaction);
                             dbprom.Prepare();
                             // Only lines whose type is PRODUCT, in any letter case, are written.
                             // Other line types are skipped.
@@ -384,7 +384,7 @@ namespace AdaptorMYOBRM12 {
                                         // A kit's original price is the sum of its components'
                                         // sell_inc times their package quantity. With no
                                         // components the SUM is NULL and the value stays 0.
-                                        OdbcCommand kKitTotalPrice = new OdbcCommand("SELECT SUM(sell_inc * quantity) FROM Package WHERE package_id=?", dbconn, myTax);
+                                        OdbcCommand kKitTotalPrice = new OdbcCommand("SELECT SUM(sell_inc * quantity) FROM Package WHERE package_id=?", dbconn, dbTransaction);
                                         kKitTotalPrice.Parameters.Add("?ID1", OdbcType.VarChar).Value = webDataOrder.lines[i].keyProductID;
                                         dbDR = kKitTotalPrice.ExecuteReader();
                                         if (dbDR.Read()) {
@@ -404,7 +404,7 @@ namespace AdaptorMYOBRM12 {
                                             // plain sell_inc without quantity, and it is the
                                             // denominator used to split the kit price across its
                                             // components.
-                                            OdbcCommand kKitTotalCost = new OdbcCommand("SELECT SUM(Stock.cost * Package.quantity), SUM(((Stock.cost * Package.quantity) * (?/100)) + (Stock.cost * Package.quantity)), SUM(Sell_inc) FROM (Package INNER JOIN Stock ON Package.stock_id = Stock.Stock_id) WHERE package_id=?", dbconn, myTax);
+                                            OdbcCommand kKitTotalCost = new OdbcCommand("SELECT SUM(Stock.cost * Package.quantity), SUM(((Stock.cost * Package.quantity) * (?/100)) + (Stock.cost * Package.quantity)), SUM(Sell_inc) FROM (Package INNER JOIN Stock ON Package.stock_id = Stock.Stock_id) WHERE package_id=?", dbconn, dbTransaction);
                                             kKitTotalCost.Parameters.Add("?ID1", OdbcType.Double).Value = Convert.ToDouble(lineTax);
                                             kKitTotalCost.Parameters.Add("?ID2", OdbcType.VarChar).Value = webDataOrder.lines[i].keyProductID;
                                             dbDR = kKitTotalCost.ExecuteReader();
@@ -428,7 +428,7 @@ namespace AdaptorMYOBRM12 {
                                         // For a non-kit line this returns the cost and the cost
                                         // with the line tax added, so a cost of 20 at 10% gives
                                         // 22. A missing stock row leaves both at 0.
-                                        OdbcCommand stockCostCommand = new OdbcCommand("SELECT Stock.cost, (stock.cost * (?/100) + Stock.cost) FROM Stock WHERE stock_id=?", dbconn, myTax);
+                                        OdbcCommand stockCostCommand = new OdbcCommand("SELECT Stock.cost, (stock.cost * (?/100) + Stock.cost) FROM Stock WHERE stock_id=?", dbconn, dbTransaction);
                                         stockCostCommand.Parameters.Add("?ID1", OdbcType.Double).Value = Convert.ToDouble(lineTax);
                                         stockCostCommand.Parameters.Add("?ID2", OdbcType.VarChar).Value = webDataOrder.lines[i].keyProductID;
                                         dbDR = stockCostCommand.ExecuteReader();
@@ -650,7 +650,7 @@ namespace AdaptorMYOBRM12 {
                         //pushing values to MYOB
                         if (successful == true) {
                             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Attempting to create Sales Order Surcharge Line Items.", "", MessageLogEvent.DEBUG);
-                            OdbcCommand dbSrc = new OdbcCommand("SELECT Stock_id, Code, unitof_measure FROM (Stock INNER JOIN TaxCodes ON Stock.sales_tax = TaxCodes.code) WHERE barcode=?", dbconn, myTax);
+                            OdbcCommand dbSrc = new OdbcCommand("SELECT Stock_id, Code, unitof_measure FROM (Stock INNER JOIN TaxCodes ON Stock.sales_tax = TaxCodes.code) WHERE barcode=?", dbconn, dbTransaction);
                             dbSrc.Prepare();
 
                             // Each surcharge must match a stock barcode joined to a tax code. The
@@ -714,7 +714,7 @@ namespace AdaptorMYOBRM12 {
                         // Commits only when every step succeeded. An order with no product lines
                         // and no surcharges still commits its header and address.
                         if (successful == true) {
-                            myTax.Commit();
+                            dbTransaction.Commit();
                             esdResponse.message = "An order has been successfully been inserted into " + CONNECTOR_EXTERNAL_NAME + ".";
                             esdResponse.resultStatus = 1;
                             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Sales Order successfully inserted into " + CONNECTOR_INTERNAL_NAME + ".", "Order ID: " + webDataOrder.salesOrderNumber, MessageLogEvent.INFO);
@@ -722,7 +722,7 @@ namespace AdaptorMYOBRM12 {
                         else {
                             // Rolls back the header, address, line, stock, audit and promotion
                             // writes together.
-                            myTax.Rollback();
+                            dbTransaction.Rollback();
                             esdResponse.message = "Error(s) have occurred which caused the order to not allowed to be created in " + CONNECTOR_EXTERNAL_NAME + ". Order ID:" + webDataOrder.salesOrderNumber;
                             esdResponse.resultStatus = 10;
                             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Error(s) have occurred which caused the order to not allowed to be created in " + CONNECTOR_EXTERNAL_NAME + ". Order ID:" + webDataOrder.salesOrderNumber, "The order transaction was rolled back. Error Message: " + errorMessage, MessageLogEvent.ERROR);
