@@ -16,7 +16,7 @@ namespace AdaptorSAPB185
 			// Purchaser export reads no data. The document is rebuilt below with an empty record
 			// array and a not-supported message, and the result status stays RESULT_ERROR_UNKNOWN.
 			EcommerceStandardsDocuments.ESDocumentPurchaser responseData = new EcommerceStandardsDocuments.ESDocumentPurchaser(ConnectorLibrary.WebResultConstants.RESULT_ERROR_UNKNOWN,
-				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Purchasers", (int)ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_UNKNOWN, ""),
+				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Purchasers", ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_UNKNOWN, ""),
 				new EcommerceStandardsDocuments.ESDRecordPurchaser[0]);
 
 			// Status for processing the data export query
@@ -27,7 +27,7 @@ namespace AdaptorSAPB185
 
 			// No ESDocumentPurchaser data to export
 			responseData = new EcommerceStandardsDocuments.ESDocumentPurchaser(ConnectorLibrary.WebResultConstants.RESULT_ERROR_UNKNOWN,
-				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Purchasers", (int)ConnectorLibrary.WebResultConstants.MESSAGE_SUCCESS, "Adaptor does not support exporting data."), new EcommerceStandardsDocuments.ESDRecordPurchaser[0]);
+				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Purchasers", ConnectorLibrary.WebResultConstants.MESSAGE_SUCCESS, "Adaptor does not support exporting data."), new EcommerceStandardsDocuments.ESDRecordPurchaser[0]);
 
 			return responseData;
 		}
@@ -41,7 +41,7 @@ namespace AdaptorSAPB185
 			// Every failure path returns this document's null record array. Only a successful read
 			// assigns an array, and that array is empty when the query returns no keyed rows.
 			EcommerceStandardsDocuments.ESDocumentSupplierAccount responseData = new EcommerceStandardsDocuments.ESDocumentSupplierAccount(ConnectorLibrary.WebResultConstants.RESULT_ERROR_UNKNOWN,
-				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Accounts", (int)ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_UNKNOWN, ""), null);
+				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Accounts", ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_UNKNOWN, ""), null);
 
 			// Accounts data
 			List<EcommerceStandardsDocuments.ESDRecordSupplierAccount> supplierAccountRecords = new List<EcommerceStandardsDocuments.ESDRecordSupplierAccount>();
@@ -386,12 +386,12 @@ namespace AdaptorSAPB185
 						// failing row.
 						dataRetrieved = true;
 						responseData.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Accounts",
-							(int)ConnectorLibrary.WebResultConstants.MESSAGE_SUCCESS, dataExportMapping.builtDataQuery);
+							ConnectorLibrary.WebResultConstants.MESSAGE_SUCCESS, dataExportMapping.builtDataQuery);
 					}
 					catch (System.Exception exceptionSQLQuery)
 					{
 						responseData.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Accounts",
-							(int)ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, exceptionSQLQuery.Message);
+							ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, exceptionSQLQuery.Message);
 						// Failures while running or reading the query are reported as data source
 						// processing errors. The connection is still closed below, because this
 						// catch sits inside the connection's try.
@@ -405,7 +405,7 @@ namespace AdaptorSAPB185
 				catch (System.Exception exceptionSQLConnect)
 				{
 					responseData.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Accounts",
-						(int)ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_ADAPTOR_SETUP, exceptionSQLConnect.Message);
+						ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_ADAPTOR_SETUP, exceptionSQLConnect.Message);
 					// This catch also receives failures from building or opening the connection.
 					// Those are reported as configuration errors, and no Close is attempted
 					// because the connection never opened.
@@ -416,7 +416,7 @@ namespace AdaptorSAPB185
 			{
 				// No database access is attempted, and the record array stays null.
 				responseData.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Accounts",
-					(int)ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_ADAPTOR_SETUP_MAPPING, "");
+					ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_ADAPTOR_SETUP_MAPPING, "");
 				responseData.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 			}
 
@@ -439,7 +439,7 @@ namespace AdaptorSAPB185
 		public override EcommerceStandardsDocuments.ESDocumentSupplierAccountAddress getSupplierAccountAddresses()
 		{
 			EcommerceStandardsDocuments.ESDocumentSupplierAccountAddress responseData = new EcommerceStandardsDocuments.ESDocumentSupplierAccountAddress(ConnectorLibrary.WebResultConstants.RESULT_ERROR_UNKNOWN,
-				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Account Addresses", (int)ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_UNKNOWN, ""), null);
+				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Account Addresses", ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_UNKNOWN, ""), null);
 
 			// Supplier Account addresses data
 			List<EcommerceStandardsDocuments.ESDRecordSupplierAccountAddress> supplierAccountAddressRecords = new List<EcommerceStandardsDocuments.ESDRecordSupplierAccountAddress>();
@@ -680,14 +680,14 @@ namespace AdaptorSAPB185
 						// therefore carries the delivery query when one is configured, and the
 						// billing query only when delivery was skipped.
 						responseData.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Account Addresses",
-							(int)ConnectorLibrary.WebResultConstants.MESSAGE_SUCCESS, dataAddressMapping.builtDataQuery);
+							ConnectorLibrary.WebResultConstants.MESSAGE_SUCCESS, dataAddressMapping.builtDataQuery);
 					}
 					catch (System.Exception exceptionSQLQuery)
 					{
 						// A failure in either pass lands here, and the records from a billing pass
 						// that finished are discarded.
 						responseData.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Account Addresses",
-							(int)ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, exceptionSQLQuery.Message);
+							ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_DATA_SOURCE_PROCESSING, exceptionSQLQuery.Message);
 						// Reported as a data source processing error, separately from the
 						// connection failures caught below.
 						responseData.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
@@ -701,7 +701,7 @@ namespace AdaptorSAPB185
 					// Failures from building or opening the connection are reported as
 					// configuration errors.
 					responseData.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Account Addresses",
-						(int)ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_ADAPTOR_SETUP, exceptionSQLConnect.Message);
+						ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_ADAPTOR_SETUP, exceptionSQLConnect.Message);
 					responseData.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 				}
 			}
@@ -710,7 +710,7 @@ namespace AdaptorSAPB185
 				// The same not-defined result is returned whether only the delivery mapping exists
 				// or neither mapping exists.
 				responseData.message = setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Account Addresses",
-					(int)ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_ADAPTOR_SETUP_MAPPING, "");
+					ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_ADAPTOR_SETUP_MAPPING, "");
 				responseData.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
 			}
 
@@ -739,7 +739,7 @@ namespace AdaptorSAPB185
 			// The parameters are not read. The response below keeps RESULT_ERROR_UNKNOWN, a null
 			// record array and a not-supported message.
 			EcommerceStandardsDocuments.ESDocumentSupplierAccountEnquiry responseData = new EcommerceStandardsDocuments.ESDocumentSupplierAccountEnquiry(ConnectorLibrary.WebResultConstants.RESULT_ERROR_UNKNOWN,
-				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry", (int)ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_UNKNOWN, ""), null);
+				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry", ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_UNKNOWN, ""), null);
 
 			// Status for processing the data export query
 			bool dataRetrieved = false;
@@ -750,7 +750,7 @@ namespace AdaptorSAPB185
 			// No ESDocumentSupplierAccountEnquiry data to export
 			responseData = new EcommerceStandardsDocuments.ESDocumentSupplierAccountEnquiry(ConnectorLibrary.WebResultConstants.RESULT_ERROR_UNKNOWN,
 				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry",
-				(int)ConnectorLibrary.WebResultConstants.MESSAGE_SUCCESS, "Adaptor does not support exporting data."),  null);
+				ConnectorLibrary.WebResultConstants.MESSAGE_SUCCESS, "Adaptor does not support exporting data."),  null);
 
 			return responseData;
 		}
@@ -776,7 +776,7 @@ namespace AdaptorSAPB185
 			// None of the paging, date, search or ordering parameters are read. The response
 			// always carries RESULT_ERROR_UNKNOWN, null records and a not-supported message.
 			EcommerceStandardsDocuments.ESDocumentSupplierAccountEnquiry responseData = new EcommerceStandardsDocuments.ESDocumentSupplierAccountEnquiry(ConnectorLibrary.WebResultConstants.RESULT_ERROR_UNKNOWN,
-				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry", (int)ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_UNKNOWN, ""), null);
+				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry", ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_UNKNOWN, ""), null);
 
 			// Status for processing the data export query
 			bool dataRetrieved = false;
@@ -787,7 +787,7 @@ namespace AdaptorSAPB185
 			// No ESDocumentSupplierAccountEnquiry data to export
 			responseData = new EcommerceStandardsDocuments.ESDocumentSupplierAccountEnquiry(ConnectorLibrary.WebResultConstants.RESULT_ERROR_UNKNOWN,
 				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Supplier Account Enquiry",
-				(int)ConnectorLibrary.WebResultConstants.MESSAGE_SUCCESS, "Adaptor does not support exporting data."), null);
+				ConnectorLibrary.WebResultConstants.MESSAGE_SUCCESS, "Adaptor does not support exporting data."), null);
 
 			return responseData;
 		}
@@ -799,7 +799,7 @@ namespace AdaptorSAPB185
 		public override EcommerceStandardsDocuments.ESDocumentSellUnit getSellUnits()
 		{
 			EcommerceStandardsDocuments.ESDocumentSellUnit responseData = new EcommerceStandardsDocuments.ESDocumentSellUnit(ConnectorLibrary.WebResultConstants.RESULT_ERROR_UNKNOWN,
-				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Sell Units", (int)ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_UNKNOWN, ""), new EcommerceStandardsDocuments.ESDRecordSellUnit[0]);
+				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Sell Units", ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_UNKNOWN, ""), new EcommerceStandardsDocuments.ESDRecordSellUnit[0]);
 
 			// Sell Unit data
 			List<EcommerceStandardsDocuments.ESDRecordSellUnit> sellUnitRecords = new List<EcommerceStandardsDocuments.ESDRecordSellUnit>();
@@ -833,7 +833,7 @@ namespace AdaptorSAPB185
 			// or mapping is used, so this call never depends on configuration.
 			responseData = new EcommerceStandardsDocuments.ESDocumentSellUnit(ConnectorLibrary.WebResultConstants.RESULT_SUCCESS,
 				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Sell Units",
-				(int)ConnectorLibrary.WebResultConstants.MESSAGE_SUCCESS, ""), sellUnitRecords.ToArray<EcommerceStandardsDocuments.ESDRecordSellUnit>(), dataConfigs);
+				ConnectorLibrary.WebResultConstants.MESSAGE_SUCCESS, ""), sellUnitRecords.ToArray<EcommerceStandardsDocuments.ESDRecordSellUnit>(), dataConfigs);
 
 
 			return responseData;
@@ -848,7 +848,7 @@ namespace AdaptorSAPB185
 			// Maker export reads no data. It returns an empty record array, RESULT_ERROR_UNKNOWN
 			// and a not-supported message.
 			EcommerceStandardsDocuments.ESDocumentMaker responseData = new EcommerceStandardsDocuments.ESDocumentMaker(ConnectorLibrary.WebResultConstants.RESULT_ERROR_UNKNOWN,
-				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Makers", (int)ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_UNKNOWN, ""),
+				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Makers", ConnectorLibrary.WebResultConstants.MESSAGE_ERROR_UNKNOWN, ""),
 				new EcommerceStandardsDocuments.ESDRecordMaker[0]);
 
 			// Status for processing the data export query
@@ -860,7 +860,7 @@ namespace AdaptorSAPB185
 
 			// No ESDocumentMaker data to export
 			responseData = new EcommerceStandardsDocuments.ESDocumentMaker(ConnectorLibrary.WebResultConstants.RESULT_ERROR_UNKNOWN,
-				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Makers", (int)ConnectorLibrary.WebResultConstants.MESSAGE_SUCCESS, "Adaptor does not support exporting data."), new EcommerceStandardsDocuments.ESDRecordMaker[0]);
+				setDataExportMessage(CONNECTOR_INTERNAL_NAME, CONNECTOR_EXTERNAL_NAME, "Makers", ConnectorLibrary.WebResultConstants.MESSAGE_SUCCESS, "Adaptor does not support exporting data."), new EcommerceStandardsDocuments.ESDRecordMaker[0]);
 
 			return responseData;
 		}
