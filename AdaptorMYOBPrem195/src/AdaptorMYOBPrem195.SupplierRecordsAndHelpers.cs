@@ -320,10 +320,10 @@ namespace AdaptorMYOBPrem195
         public override ESDocumentMakerModelMapping getMakerModelMappings()
         {            
             // Create default result to reflect an error if not successful later on.            
-            ESDocumentMakerModelMapping esDocumentMakerModels = new ESDocumentMakerModelMapping(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(this.CONNECTOR_INTERNAL_NAME, this.CONNECTOR_EXTERNAL_NAME, "Maker Model Mappings", 5, ""), new ESDRecordMakerModelMapping[0], null);
+            ESDocumentMakerModelMapping esDocumentMakerModelMappings = new ESDocumentMakerModelMapping(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(this.CONNECTOR_INTERNAL_NAME, this.CONNECTOR_EXTERNAL_NAME, "Maker Model Mappings", 5, ""), new ESDRecordMakerModelMapping[0], null);
 
-            esDocumentMakerModels = new ESDocumentMakerModelMapping(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(this.CONNECTOR_INTERNAL_NAME, this.CONNECTOR_EXTERNAL_NAME, "Maker Model Mappings", 1, "Adaptor does not support exporting data."), new ESDRecordMakerModelMapping[0], null);
-            return esDocumentMakerModels;
+            esDocumentMakerModelMappings = new ESDocumentMakerModelMapping(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(this.CONNECTOR_INTERNAL_NAME, this.CONNECTOR_EXTERNAL_NAME, "Maker Model Mappings", 1, "Adaptor does not support exporting data."), new ESDRecordMakerModelMapping[0], null);
+            return esDocumentMakerModelMappings;
         }
 
         /// <summary>
