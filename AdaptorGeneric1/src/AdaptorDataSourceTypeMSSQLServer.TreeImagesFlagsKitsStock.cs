@@ -172,7 +172,7 @@ namespace AdaptorGeneric1
                 catch (Exception sqlex)
                 {
                     dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Category Tree Image", 4, sqlex.Message, DATA_SOURCE_INTERNAL_NAME);
-                    dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
+                    dataDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
 
                 sqlConnection.Close();
@@ -183,7 +183,7 @@ namespace AdaptorGeneric1
                 // Reached when the cast, the connection string or Open fails, for example when the
                 // data source is not an AdaptorDataSourceMSSQLServer. Failures here are reported
                 // as configuration errors, not processing errors.
-                dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                dataDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
             //  Ensure the dataset and document status are properly set if the category trees were obtained correctly.
@@ -193,7 +193,7 @@ namespace AdaptorGeneric1
                 // before an exception are never attached.
                 dataDocument.dataRecords = dataRecords.ToArray();
                 dataDocument.configs = dataConfigs;
-                dataDocument.resultStatus = (int)WebResultConstants.RESULT_SUCCESS;
+                dataDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
             }
 
             return dataDocument;
@@ -280,7 +280,7 @@ namespace AdaptorGeneric1
                     catch (Exception sqlex)
                     {
                         dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", 4, sqlex.Message, DATA_SOURCE_INTERNAL_NAME);
-                        dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
+                        dataDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 
                         //  Can't continue if the flag processing fails.
                         canContinue = false;
@@ -337,7 +337,7 @@ namespace AdaptorGeneric1
                     catch (Exception sqlex)
                     {
                         dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", 4, sqlex.Message, DATA_SOURCE_INTERNAL_NAME);
-                        dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
+                        dataDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                     }
 
                     sqlConnection.Close();
@@ -346,7 +346,7 @@ namespace AdaptorGeneric1
             catch (Exception ex)
             {
                 dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Flag", 3, ex.Message, DATA_SOURCE_INTERNAL_NAME);
-                dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                dataDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
             //  Ensure the dataset and document status are properly set if the flags were obtained correctly.
@@ -354,7 +354,7 @@ namespace AdaptorGeneric1
             {
                 dataDocument.dataRecords = dataRecords.ToArray();
                 dataDocument.configs = dataConfigs;
-                dataDocument.resultStatus = (int)WebResultConstants.RESULT_SUCCESS;
+                dataDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
 
                 //  Attach the flag records to the document as well.
                 dataDocument.flagRecords = flagRecords.ToArray();
@@ -448,7 +448,7 @@ namespace AdaptorGeneric1
                 catch (Exception sqlex)
                 {
                     dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Kit", 4, sqlex.Message, DATA_SOURCE_INTERNAL_NAME);
-                    dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
+                    dataDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
 
                 sqlConnection.Close();
@@ -456,7 +456,7 @@ namespace AdaptorGeneric1
             catch (Exception ex)
             {
                 dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Kit", 3, ex.Message, DATA_SOURCE_INTERNAL_NAME);
-                dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                dataDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
             //  Ensure the dataset and document status are properly set if the kits were obtained correctly.
@@ -464,7 +464,7 @@ namespace AdaptorGeneric1
             {
                 dataDocument.dataRecords = dataRecords.ToArray();
                 dataDocument.configs = dataConfigs;
-                dataDocument.resultStatus = (int)WebResultConstants.RESULT_SUCCESS;
+                dataDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
             }
 
             return dataDocument;
@@ -639,7 +639,7 @@ namespace AdaptorGeneric1
                 catch (Exception sqlex)
                 {
                     dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", 4, sqlex.Message, DATA_SOURCE_INTERNAL_NAME);
-                    dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
+                    dataDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
 
                 sqlConnection.Close();
@@ -647,7 +647,7 @@ namespace AdaptorGeneric1
             catch (Exception ex)
             {
                 dataDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Stock Quantity", 3, ex.Message, DATA_SOURCE_INTERNAL_NAME);
-                dataDocument.resultStatus = (int)WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
+                dataDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
             }
 
             //  Ensure the dataset and document status are properly set if the quantities were obtained correctly.
@@ -655,7 +655,7 @@ namespace AdaptorGeneric1
             {
                 dataDocument.dataRecords = dataRecords.ToArray();
                 dataDocument.configs = dataConfigs;
-                dataDocument.resultStatus = (int)WebResultConstants.RESULT_SUCCESS;
+                dataDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
             }
 
             return dataDocument;
