@@ -28,7 +28,7 @@ namespace AdaptorGeneric1
             // The response starts with this status and message. They stay unless an error branch
             // overwrites them or every write succeeds, in which case the status is forced to
             // success at the end.
-            ESDocument response = new ESDocument(3, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 105, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocument response = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_START_CODE, "", DATA_SOURCE_INTERNAL_NAME));
             bool fileSaved = false;
             try
             {
@@ -378,7 +378,7 @@ namespace AdaptorGeneric1
                         // Write Data
                         //-----------------------------------------  
                         string[] escapeFields = new string[maxColumnCount];
-                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 108, "Customer Account Payment File: " + customerAccountPaymentCSVFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Customer Account Payment File: " + customerAccountPaymentCSVFileLocation, DATA_SOURCE_INTERNAL_NAME);
                         // The main file is written first, with the main data source's delimiters.
                         // Merged sections are part of this table, so they share those settings.
                         WebResult customerAccountPaymentFileResponse = UtilsDataWriterTextFile.writeTextFile(customerAccountPaymentCSVFileLocation, replaceControlChars(dataSource.dataRowDelimiter), replaceControlChars(dataSource.dataFieldDelimiter), replaceControlChars(dataSource.dataFieldEnclosingCharacter), replaceControlChars(dataSource.dataFieldEscapingCharacter), false, escapeFields, customerAccountPaymentDataTable);
@@ -390,7 +390,7 @@ namespace AdaptorGeneric1
                         if (customerAccountPaymentFileResponse.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             writeFiles = false;
-                            response.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 104, customerAccountPaymentFileResponse.message, DATA_SOURCE_INTERNAL_NAME);
+                            response.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_REQUEST_FAIL, customerAccountPaymentFileResponse.message, DATA_SOURCE_INTERNAL_NAME);
                             // This status stays because fileSaved is never set once the main file
                             // write has failed.
                             response.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
@@ -399,7 +399,7 @@ namespace AdaptorGeneric1
                         // location was not merged into the main file.
                         if (writeFiles && !String.IsNullOrEmpty(customerAccountPaymentRecordCSVFileLocation) && customerAccountPaymentRecordCSVDataSource != null)
                         {
-                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 108, "Customer Account Payment Record File: " + customerAccountPaymentRecordCSVFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Customer Account Payment Record File: " + customerAccountPaymentRecordCSVFileLocation, DATA_SOURCE_INTERNAL_NAME);
                             // Each separate file uses its own data source's row and field
                             // delimiters, enclosing character and escape character.
                             customerAccountPaymentFileResponse = UtilsDataWriterTextFile.writeTextFile(customerAccountPaymentRecordCSVFileLocation, replaceControlChars(customerAccountPaymentRecordCSVDataSource.dataRowDelimiter), replaceControlChars(customerAccountPaymentRecordCSVDataSource.dataFieldDelimiter), replaceControlChars(customerAccountPaymentRecordCSVDataSource.dataFieldEnclosingCharacter), replaceControlChars(customerAccountPaymentRecordCSVDataSource.dataFieldEscapingCharacter), false, headerRowRecord, customerAccountPaymentRecordDataTable);
@@ -412,7 +412,7 @@ namespace AdaptorGeneric1
                         }
                         if (writeFiles && !String.IsNullOrEmpty(customerAccountPaymentSurchargeCSVFileLocation) && customerAccountPaymentSurchargeCSVDataSource != null)
                         {
-                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 108, "Customer Account Payment Surcharge File: " + customerAccountPaymentSurchargeCSVFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Customer Account Payment Surcharge File: " + customerAccountPaymentSurchargeCSVFileLocation, DATA_SOURCE_INTERNAL_NAME);
                             customerAccountPaymentFileResponse = UtilsDataWriterTextFile.writeTextFile(customerAccountPaymentSurchargeCSVFileLocation, replaceControlChars(customerAccountPaymentSurchargeCSVDataSource.dataRowDelimiter), replaceControlChars(customerAccountPaymentSurchargeCSVDataSource.dataFieldDelimiter), replaceControlChars(customerAccountPaymentSurchargeCSVDataSource.dataFieldEnclosingCharacter), replaceControlChars(customerAccountPaymentSurchargeCSVDataSource.dataFieldEscapingCharacter), false, headerRowSurcharge, customerAccountPaymentSurchargeDataTable);
                             if (customerAccountPaymentFileResponse.resultStatus != WebResultConstants.RESULT_SUCCESS)
                             {
@@ -421,7 +421,7 @@ namespace AdaptorGeneric1
                         }
                         if (writeFiles && !String.IsNullOrEmpty(customerAccountPaymentSurchargeTaxCSVFileLocation) && customerAccountPaymentSurchargeTaxCSVDataSource != null)
                         {
-                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 108, "Customer Account Payment Surcharge Tax File: " + customerAccountPaymentSurchargeTaxCSVFileLocation, DATA_SOURCE_INTERNAL_NAME);
+                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Customer Account Payment Surcharge Tax File: " + customerAccountPaymentSurchargeTaxCSVFileLocation, DATA_SOURCE_INTERNAL_NAME);
                             customerAccountPaymentFileResponse = UtilsDataWriterTextFile.writeTextFile(customerAccountPaymentSurchargeTaxCSVFileLocation, replaceControlChars(customerAccountPaymentSurchargeTaxCSVDataSource.dataRowDelimiter), replaceControlChars(customerAccountPaymentSurchargeTaxCSVDataSource.dataFieldDelimiter), replaceControlChars(customerAccountPaymentSurchargeTaxCSVDataSource.dataFieldEnclosingCharacter), replaceControlChars(customerAccountPaymentSurchargeTaxCSVDataSource.dataFieldEscapingCharacter), false, headerRowSurchargeTax, customerAccountPaymentSurchargeTaxDataTable);
                             if (customerAccountPaymentFileResponse.resultStatus != WebResultConstants.RESULT_SUCCESS)
                             {
@@ -440,7 +440,7 @@ namespace AdaptorGeneric1
                             // customerAccountPaymentFileResponse holds the result of the last
                             // write attempted. That is always the one that failed, since every
                             // write after a failure is skipped.
-                            response.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 104, customerAccountPaymentFileResponse.message, DATA_SOURCE_INTERNAL_NAME);
+                            response.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_REQUEST_FAIL, customerAccountPaymentFileResponse.message, DATA_SOURCE_INTERNAL_NAME);
                             response.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                         }
                     }
@@ -450,7 +450,7 @@ namespace AdaptorGeneric1
                         // reported as processing errors. Exceptions before this point, such as the
                         // data source cast, fall to the outer handler and are reported as
                         // configuration errors.
-                        response.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 104, ex.Message, DATA_SOURCE_INTERNAL_NAME);
+                        response.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_REQUEST_FAIL, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                         response.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                     }
                 }

@@ -15,7 +15,7 @@ namespace AdaptorGeneric1
 			AdaptorDataMapping orderPurchaseImport, AdaptorDataMapping orderPurchaseImportLine, AdaptorDataMapping orderPurchaseImportLineText, AdaptorDataMapping orderPurchaseImportLineTax, AdaptorDataMapping orderPurchaseImportLineAttribute, AdaptorDataMapping orderPurchaseImportLineAttributeProfile, 
 			AdaptorDataMapping orderPurchaseImportPayment, AdaptorDataMapping orderPurchaseImportProductDelivery, AdaptorDataMapping orderPurchaseImportSurcharge, AdaptorDataMapping orderPurchaseImportSurchargeTax)
 		{
-			ESDocument esResult = new ESDocument(3, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 105, "", DATA_SOURCE_INTERNAL_NAME));
+			ESDocument esResult = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_START_CODE, "", DATA_SOURCE_INTERNAL_NAME));
 
 			// This is set only when every attempted file write succeeds, and it alone decides the
 			// final success status.
@@ -1465,7 +1465,7 @@ namespace AdaptorGeneric1
 						// are null.
 						string[] dataFieldTypes = new string[purchaseOrderHeaderRowColumnCount];
 
-						Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, "Purchases Order File: " + purchaseOrderFile, DATA_SOURCE_INTERNAL_NAME);
+						Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Purchases Order File: " + purchaseOrderFile, DATA_SOURCE_INTERNAL_NAME);
 						// The order file uses the order data source's delimiter, enclosing and
 						// escaping characters, passed through replaceControlChars first. It
 						// contains every row in orderPurchaseData, including the rows of all
@@ -1481,7 +1481,7 @@ namespace AdaptorGeneric1
 						{
 							writeResult = false;
 
-							esResult.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 104, webResultWriteTextFileData.message, DATA_SOURCE_INTERNAL_NAME);
+							esResult.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_REQUEST_FAIL, webResultWriteTextFileData.message, DATA_SOURCE_INTERNAL_NAME);
 							esResult.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 						}
 
@@ -1491,7 +1491,7 @@ namespace AdaptorGeneric1
 						// chain, but files already written stay on disk.
 						if (writeResult && !String.IsNullOrEmpty(purchaseOrderLineFile) && adaptorDataSourceCSVOrderPurchaseLine != null)
 						{
-							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, "Purchases Order Line File: " + purchaseOrderLineFile, DATA_SOURCE_INTERNAL_NAME);
+							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Purchases Order Line File: " + purchaseOrderLineFile, DATA_SOURCE_INTERNAL_NAME);
 							// A separate line file is written with the line data source's own
 							// delimiter settings, and it still lives in the order source's folder.
 							webResultWriteTextFileData = UtilsDataWriterTextFile.writeTextFile(purchaseOrderLineFile, replaceControlChars(adaptorDataSourceCSVOrderPurchaseLine.dataRowDelimiter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseLine.dataFieldDelimiter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseLine.dataFieldEnclosingCharacter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseLine.dataFieldEscapingCharacter), false, purchaseOrderLineHeaderFieldNames, orderPurchaseLineData);
@@ -1504,7 +1504,7 @@ namespace AdaptorGeneric1
 
 						if (writeResult && !String.IsNullOrEmpty(purchaseOrderLineTextFile) && adaptorDataSourceCSVOrderPurchaseLineText != null)
 						{
-							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, "Purchases Order Text Line File: " + purchaseOrderLineTextFile, DATA_SOURCE_INTERNAL_NAME);
+							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Purchases Order Text Line File: " + purchaseOrderLineTextFile, DATA_SOURCE_INTERNAL_NAME);
 							// Text lines get their own file only when their location differs from
 							// the order file's. Like the line file, it uses its own data source's
 							// delimiter settings.
@@ -1518,7 +1518,7 @@ namespace AdaptorGeneric1
 
 						if (writeResult && !String.IsNullOrEmpty(purchaseOrderLineTaxFile) && adaptorDataSourceCSVOrderPurchaseLineTax != null)
 						{
-							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, "Purchases Order Line Tax File: " + purchaseOrderLineTaxFile, DATA_SOURCE_INTERNAL_NAME);
+							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Purchases Order Line Tax File: " + purchaseOrderLineTaxFile, DATA_SOURCE_INTERNAL_NAME);
 							webResultWriteTextFileData = UtilsDataWriterTextFile.writeTextFile(purchaseOrderLineTaxFile, replaceControlChars(adaptorDataSourceCSVOrderPurchaseLineTax.dataRowDelimiter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseLineTax.dataFieldDelimiter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseLineTax.dataFieldEnclosingCharacter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseLineTax.dataFieldEscapingCharacter), false, purchaseOrderLineTaxHeaderFieldNames, orderPurchaseLineTaxData);
 
 							if (!(webResultWriteTextFileData.resultStatus == WebResultConstants.RESULT_SUCCESS))
@@ -1529,7 +1529,7 @@ namespace AdaptorGeneric1
 
 						if (writeResult && !String.IsNullOrEmpty(purchaseOrderPaymentFile) && adaptorDataSourceCSVOrderPurchasePayment != null)
 						{
-							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, "Purchases Order Payment File: " + purchaseOrderPaymentFile, DATA_SOURCE_INTERNAL_NAME);
+							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Purchases Order Payment File: " + purchaseOrderPaymentFile, DATA_SOURCE_INTERNAL_NAME);
 							webResultWriteTextFileData = UtilsDataWriterTextFile.writeTextFile(purchaseOrderPaymentFile, replaceControlChars(adaptorDataSourceCSVOrderPurchasePayment.dataRowDelimiter), replaceControlChars(adaptorDataSourceCSVOrderPurchasePayment.dataFieldDelimiter), replaceControlChars(adaptorDataSourceCSVOrderPurchasePayment.dataFieldEnclosingCharacter), replaceControlChars(adaptorDataSourceCSVOrderPurchasePayment.dataFieldEscapingCharacter), false, purchaseOrderPaymentHeaderFieldNames, orderPurchasePaymentData);
 
 							if (!(webResultWriteTextFileData.resultStatus == WebResultConstants.RESULT_SUCCESS))
@@ -1540,7 +1540,7 @@ namespace AdaptorGeneric1
 
 						if (writeResult && !String.IsNullOrEmpty(purchaseOrderSurchargeFile) && adaptorDataSourceCSVOrderPurchaseSurcharge != null)
 						{
-							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, "Purchases Order Surcharge File: " + purchaseOrderSurchargeFile, DATA_SOURCE_INTERNAL_NAME);
+							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Purchases Order Surcharge File: " + purchaseOrderSurchargeFile, DATA_SOURCE_INTERNAL_NAME);
 							webResultWriteTextFileData = UtilsDataWriterTextFile.writeTextFile(purchaseOrderSurchargeFile, replaceControlChars(adaptorDataSourceCSVOrderPurchaseSurcharge.dataRowDelimiter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseSurcharge.dataFieldDelimiter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseSurcharge.dataFieldEnclosingCharacter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseSurcharge.dataFieldEscapingCharacter), false, purchaseOrderSurchargeHeaderFieldNames, orderPurchaseSurchargeData);
 
 							if (!(webResultWriteTextFileData.resultStatus == WebResultConstants.RESULT_SUCCESS))
@@ -1551,7 +1551,7 @@ namespace AdaptorGeneric1
 
 						if (writeResult && !String.IsNullOrEmpty(purchaseOrderSurchargeTaxFile) && adaptorDataSourceCSVOrderPurchaseSurchargeTax != null)
 						{
-							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, "Purchases Order Surcharge Tax File: " + purchaseOrderSurchargeTaxFile, DATA_SOURCE_INTERNAL_NAME);
+							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Purchases Order Surcharge Tax File: " + purchaseOrderSurchargeTaxFile, DATA_SOURCE_INTERNAL_NAME);
 							webResultWriteTextFileData = UtilsDataWriterTextFile.writeTextFile(purchaseOrderSurchargeTaxFile, replaceControlChars(adaptorDataSourceCSVOrderPurchaseSurchargeTax.dataRowDelimiter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseSurchargeTax.dataFieldDelimiter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseSurchargeTax.dataFieldEnclosingCharacter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseSurchargeTax.dataFieldEscapingCharacter), false, purchaseOrderSurchargeTaxHeaderFieldNames, orderPurchaseSurchargeTaxData);
 
 							if (!(webResultWriteTextFileData.resultStatus == WebResultConstants.RESULT_SUCCESS))
@@ -1562,7 +1562,7 @@ namespace AdaptorGeneric1
 
 						if (writeResult && !String.IsNullOrEmpty(purchaseOrderProductDeliveriesFile) && adaptorDataSourceCSVOrderPurchaseProductDelivery != null)
 						{
-							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, "Purchases Order Product Deliveries File: " + purchaseOrderProductDeliveriesFile, DATA_SOURCE_INTERNAL_NAME);
+							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Purchases Order Product Deliveries File: " + purchaseOrderProductDeliveriesFile, DATA_SOURCE_INTERNAL_NAME);
 							webResultWriteTextFileData = UtilsDataWriterTextFile.writeTextFile(purchaseOrderProductDeliveriesFile, replaceControlChars(adaptorDataSourceCSVOrderPurchaseProductDelivery.dataRowDelimiter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseProductDelivery.dataFieldDelimiter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseProductDelivery.dataFieldEnclosingCharacter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseProductDelivery.dataFieldEscapingCharacter), false, purchaseOrderProductDeliveryHeaderFieldNames, orderPurchaseProductDeliveryData);
 
 							if (!(webResultWriteTextFileData.resultStatus == WebResultConstants.RESULT_SUCCESS))
@@ -1573,7 +1573,7 @@ namespace AdaptorGeneric1
 
 						if (writeResult && !String.IsNullOrEmpty(purchaseOrderLineAttributeProfilesFile) && adaptorDataSourceCSVOrderPurchaseLineAttributeProfile != null)
 						{
-							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, "Purchases Order Line Attribute Profiles File: " + purchaseOrderLineAttributeProfilesFile, DATA_SOURCE_INTERNAL_NAME);
+							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Purchases Order Line Attribute Profiles File: " + purchaseOrderLineAttributeProfilesFile, DATA_SOURCE_INTERNAL_NAME);
 							webResultWriteTextFileData = UtilsDataWriterTextFile.writeTextFile(purchaseOrderLineAttributeProfilesFile, replaceControlChars(adaptorDataSourceCSVOrderPurchaseLineAttributeProfile.dataRowDelimiter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseLineAttributeProfile.dataFieldDelimiter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseLineAttributeProfile.dataFieldEnclosingCharacter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseLineAttributeProfile.dataFieldEscapingCharacter), false, purchaseOrderLineAttributeProfileHeaderFieldNames, orderPurchaseLineAttributeProfileData);
 
 							if (!(webResultWriteTextFileData.resultStatus == WebResultConstants.RESULT_SUCCESS))
@@ -1584,7 +1584,7 @@ namespace AdaptorGeneric1
 
 						if (writeResult && !String.IsNullOrEmpty(purchaseOrderLineAttributesFile) && adaptorDataSourceCSVOrderPurchaseLineAttribute != null)
 						{
-							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, "Purchases Order Line Attribute Profiles File: " + purchaseOrderLineAttributesFile, DATA_SOURCE_INTERNAL_NAME);
+							Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Purchases Order Line Attribute Profiles File: " + purchaseOrderLineAttributesFile, DATA_SOURCE_INTERNAL_NAME);
 							webResultWriteTextFileData = UtilsDataWriterTextFile.writeTextFile(purchaseOrderLineAttributesFile, replaceControlChars(adaptorDataSourceCSVOrderPurchaseLineAttribute.dataRowDelimiter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseLineAttribute.dataFieldDelimiter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseLineAttribute.dataFieldEnclosingCharacter), replaceControlChars(adaptorDataSourceCSVOrderPurchaseLineAttribute.dataFieldEscapingCharacter), false, purchaseOrderLineAttributeHeaderFieldNames, orderPurchaseLineAttributeData);
 
 							if (!(webResultWriteTextFileData.resultStatus == WebResultConstants.RESULT_SUCCESS))
@@ -1605,13 +1605,13 @@ namespace AdaptorGeneric1
 							// webResultWriteTextFileData holds the result of the last write
 							// attempted. No write is attempted after a failure, so this is always
 							// the failing one.
-							esResult.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 104, webResultWriteTextFileData.message, DATA_SOURCE_INTERNAL_NAME);
+							esResult.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_REQUEST_FAIL, webResultWriteTextFileData.message, DATA_SOURCE_INTERNAL_NAME);
 							esResult.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 						}
 					}
 					catch (Exception exceptionCreateCSVFiles)
 					{
-					esResult.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 104, exceptionCreateCSVFiles.Message, DATA_SOURCE_INTERNAL_NAME);
+					esResult.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_REQUEST_FAIL, exceptionCreateCSVFiles.Message, DATA_SOURCE_INTERNAL_NAME);
 						esResult.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
 					}
 				}

@@ -22,7 +22,7 @@ namespace AdaptorGeneric1
         {
             // The message built here, with code 105, is replaced on every path below. That
             // includes success, the missing-folder branch and both catch blocks.
-            ESDocument esDocument = new ESDocument(3, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 105, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocument esDocument = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_START_CODE, "", DATA_SOURCE_INTERNAL_NAME));
             // This is set to true only after every configured file has been written. It is checked
             // after both catch blocks, so the success status is set in one place at the end.
             bool tightValidation = false;
@@ -2412,7 +2412,7 @@ namespace AdaptorGeneric1
 
                         // The return value of this call is not kept. The document message is set
                         // only after all writes have finished or one has failed.
-                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, "Sales Order File: " + salesOrderCSVFile, DATA_SOURCE_INTERNAL_NAME);
+                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Sales Order File: " + salesOrderCSVFile, DATA_SOURCE_INTERNAL_NAME);
 
                         // The main file is written first, on its own, even when no section is
                         // configured. Every section that shares it has already been added to
@@ -2428,7 +2428,7 @@ namespace AdaptorGeneric1
                         if (writeDataResult.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             allWritesSuccess = false;
-                            esDocument.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 104, writeDataResult.message, DATA_SOURCE_INTERNAL_NAME);
+                            esDocument.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_REQUEST_FAIL, writeDataResult.message, DATA_SOURCE_INTERNAL_NAME);
                             esDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                         }
 
@@ -2443,7 +2443,7 @@ namespace AdaptorGeneric1
                                 // sections, and it supplies the delimiters for this file.
                                 if (orderSaleLineCSVDataSource != null)
                                 {
-                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, "Sales Order Line File: " + salesOrderLineCSVFile, DATA_SOURCE_INTERNAL_NAME);
+                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Sales Order Line File: " + salesOrderLineCSVFile, DATA_SOURCE_INTERNAL_NAME);
 
                                     // Section files use their own data source's delimiters. The
                                     // section header array goes in the same argument that takes
@@ -2469,7 +2469,7 @@ namespace AdaptorGeneric1
                                 {
                                     if (orderSaleTextLineCSVDataSource != null)
                                     {
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, "Sales Order Text Line File: " + salesOrderLineTextCSVFile, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Sales Order Text Line File: " + salesOrderLineTextCSVFile, DATA_SOURCE_INTERNAL_NAME);
 
                                         writeDataResult = UtilsDataWriterTextFile.writeTextFile(salesOrderLineTextCSVFile, replaceControlChars(orderSaleTextLineCSVDataSource.dataRowDelimiter), replaceControlChars(orderSaleTextLineCSVDataSource.dataFieldDelimiter), replaceControlChars(orderSaleTextLineCSVDataSource.dataFieldEnclosingCharacter), replaceControlChars(orderSaleTextLineCSVDataSource.dataFieldEscapingCharacter), false, headRowSalesOrderLineText, salesOrderLineTextDataTable);
                                         if (writeDataResult.resultStatus != WebResultConstants.RESULT_SUCCESS)
@@ -2486,7 +2486,7 @@ namespace AdaptorGeneric1
                                 {
                                     if (orderSaleLineTaxCSVDataSource != null)
                                     {
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, "Sales Order Line Tax File: " + salesOrderLineTaxCSVFile, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Sales Order Line Tax File: " + salesOrderLineTaxCSVFile, DATA_SOURCE_INTERNAL_NAME);
 
                                         writeDataResult = UtilsDataWriterTextFile.writeTextFile(salesOrderLineTaxCSVFile, replaceControlChars(orderSaleLineTaxCSVDataSource.dataRowDelimiter), replaceControlChars(orderSaleLineTaxCSVDataSource.dataFieldDelimiter), replaceControlChars(orderSaleLineTaxCSVDataSource.dataFieldEnclosingCharacter), replaceControlChars(orderSaleLineTaxCSVDataSource.dataFieldEscapingCharacter), false, headRowSalesOrderLineTax, salesOrderLineTaxDataTable);
                                         if (writeDataResult.resultStatus != WebResultConstants.RESULT_SUCCESS)
@@ -2503,7 +2503,7 @@ namespace AdaptorGeneric1
                                 {
                                     if (orderSalePaymentCSVDataSource != null)
                                     {
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, "Sales Order Payment File: " + salesOrderPaymentCSVFile, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Sales Order Payment File: " + salesOrderPaymentCSVFile, DATA_SOURCE_INTERNAL_NAME);
 
                                         writeDataResult = UtilsDataWriterTextFile.writeTextFile(salesOrderPaymentCSVFile, replaceControlChars(orderSalePaymentCSVDataSource.dataRowDelimiter), replaceControlChars(orderSalePaymentCSVDataSource.dataFieldDelimiter), replaceControlChars(orderSalePaymentCSVDataSource.dataFieldEnclosingCharacter), replaceControlChars(orderSalePaymentCSVDataSource.dataFieldEscapingCharacter), false, headRowSalesOrderPayment, salesOrderPaymentDataTable);
                                         if (writeDataResult.resultStatus != WebResultConstants.RESULT_SUCCESS)
@@ -2520,7 +2520,7 @@ namespace AdaptorGeneric1
                                 {
                                     if (orderSaleSurchargeCSVDataSource != null)
                                     {
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, "Sales Order Surcharge File: " + salesOrderSurchargeCSVFile, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Sales Order Surcharge File: " + salesOrderSurchargeCSVFile, DATA_SOURCE_INTERNAL_NAME);
 
                                         writeDataResult = UtilsDataWriterTextFile.writeTextFile(salesOrderSurchargeCSVFile, replaceControlChars(orderSaleSurchargeCSVDataSource.dataRowDelimiter), replaceControlChars(orderSaleSurchargeCSVDataSource.dataFieldDelimiter), replaceControlChars(orderSaleSurchargeCSVDataSource.dataFieldEnclosingCharacter), replaceControlChars(orderSaleSurchargeCSVDataSource.dataFieldEscapingCharacter), false, headRowSalesOrderSurcharge, salesOrderSurchargeDataTable);
                                         if (writeDataResult.resultStatus != WebResultConstants.RESULT_SUCCESS)
@@ -2537,7 +2537,7 @@ namespace AdaptorGeneric1
                                 {
                                     if (orderSaleSurchargeTaxCSVDataSource != null)
                                     {
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, "Sales Order Surcharge Tax File: " + salesOrderSurchargeTaxCSVFile, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Sales Order Surcharge Tax File: " + salesOrderSurchargeTaxCSVFile, DATA_SOURCE_INTERNAL_NAME);
 
                                         writeDataResult = UtilsDataWriterTextFile.writeTextFile(salesOrderSurchargeTaxCSVFile, replaceControlChars(orderSaleSurchargeTaxCSVDataSource.dataRowDelimiter), replaceControlChars(orderSaleSurchargeTaxCSVDataSource.dataFieldDelimiter), replaceControlChars(orderSaleSurchargeTaxCSVDataSource.dataFieldEnclosingCharacter), replaceControlChars(orderSaleSurchargeTaxCSVDataSource.dataFieldEscapingCharacter), false, headRowSalesOrderSurchargeTax, salesOrderSurchargeTaxDataTable);
                                         if (writeDataResult.resultStatus != WebResultConstants.RESULT_SUCCESS)
@@ -2554,7 +2554,7 @@ namespace AdaptorGeneric1
                                 {
                                     if (orderSaleProductDeliveryCSVDataSource != null)
                                     {
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, "Sales Order Product Deliveries File: " + salesOrderProductDeliveryCSVFile, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Sales Order Product Deliveries File: " + salesOrderProductDeliveryCSVFile, DATA_SOURCE_INTERNAL_NAME);
 
                                         writeDataResult = UtilsDataWriterTextFile.writeTextFile(salesOrderProductDeliveryCSVFile, replaceControlChars(orderSaleProductDeliveryCSVDataSource.dataRowDelimiter), replaceControlChars(orderSaleProductDeliveryCSVDataSource.dataFieldDelimiter), replaceControlChars(orderSaleProductDeliveryCSVDataSource.dataFieldEnclosingCharacter), replaceControlChars(orderSaleProductDeliveryCSVDataSource.dataFieldEscapingCharacter), false, headRowSalesOrderProductDelivery, salesOrderProductDeliveryDataTable);
                                         if (writeDataResult.resultStatus != WebResultConstants.RESULT_SUCCESS)
@@ -2571,7 +2571,7 @@ namespace AdaptorGeneric1
                                 {
                                     if (orderSaleLineAttributeProfileCSVDataSource != null)
                                     {
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, "Sales Order Line Attribute Profiles File: " + salesOrderLineAttributeProfileCSVFile, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Sales Order Line Attribute Profiles File: " + salesOrderLineAttributeProfileCSVFile, DATA_SOURCE_INTERNAL_NAME);
 
                                         writeDataResult = UtilsDataWriterTextFile.writeTextFile(salesOrderLineAttributeProfileCSVFile, replaceControlChars(orderSaleLineAttributeProfileCSVDataSource.dataRowDelimiter), replaceControlChars(orderSaleLineAttributeProfileCSVDataSource.dataFieldDelimiter), replaceControlChars(orderSaleLineAttributeProfileCSVDataSource.dataFieldEnclosingCharacter), replaceControlChars(orderSaleLineAttributeProfileCSVDataSource.dataFieldEscapingCharacter), false, headRowSalesOrderLineAttributeProfile, salesOrderLineAttributeProfileDataTable);
                                         if (writeDataResult.resultStatus != WebResultConstants.RESULT_SUCCESS)
@@ -2588,7 +2588,7 @@ namespace AdaptorGeneric1
                                 {
                                     if (orderSaleLineAttributeCSVDataSource != null)
                                     {
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, "Sales Order Line Attribute Profiles File: " + salesOrderLineAttributeCSVFile, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, "Sales Order Line Attribute Profiles File: " + salesOrderLineAttributeCSVFile, DATA_SOURCE_INTERNAL_NAME);
 
                                         writeDataResult = UtilsDataWriterTextFile.writeTextFile(salesOrderLineAttributeCSVFile, replaceControlChars(orderSaleLineAttributeCSVDataSource.dataRowDelimiter), replaceControlChars(orderSaleLineAttributeCSVDataSource.dataFieldDelimiter), replaceControlChars(orderSaleLineAttributeCSVDataSource.dataFieldEnclosingCharacter), replaceControlChars(orderSaleLineAttributeCSVDataSource.dataFieldEscapingCharacter), false, headRowSalesOrderLineAttribute, salesOrderLineAttributeDataTable);
                                         if (writeDataResult.resultStatus != WebResultConstants.RESULT_SUCCESS)
@@ -2618,7 +2618,7 @@ namespace AdaptorGeneric1
                             // writeDataResult still holds the last write attempted. Because the
                             // chain stops at the first failure, its message is the one from the
                             // write that failed.
-                            esDocument.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 104, writeDataResult.message, DATA_SOURCE_INTERNAL_NAME);
+                            esDocument.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_REQUEST_FAIL, writeDataResult.message, DATA_SOURCE_INTERNAL_NAME);
                             esDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                         }
 
@@ -2630,7 +2630,7 @@ namespace AdaptorGeneric1
                         // Catches errors while rows are built or files written, such as a position
                         // missing from a dictionary or a null value hit during formatting. Files
                         // written before the exception are left as they are.
-                        esDocument.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 104, ex.Message, DATA_SOURCE_INTERNAL_NAME);
+                        esDocument.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_REQUEST_FAIL, ex.Message, DATA_SOURCE_INTERNAL_NAME);
                         esDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                     }
 

@@ -26,7 +26,7 @@ namespace AdaptorGeneric1
             // when its file path matches the invoice path, or into its own table and file. The
             // returned document's message and status are the only report of the outcome. Every
             // failure path sets both, and success is set only at the bottom.
-            ESDocument eSDImportResult = new ESDocument(3, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 105, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocument eSDImportResult = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_START_CODE, "", DATA_SOURCE_INTERNAL_NAME));
 
             // Becomes true only after every attempted write has succeeded. It is read after both
             // catch blocks, so a thrown exception can never end with a success status.
@@ -1179,7 +1179,7 @@ namespace AdaptorGeneric1
                                     adaptor.CONNECTOR_INTERNAL_NAME,
                                     adaptor.CONNECTOR_EXTERNAL_NAME,
                                     "Supplier Invoice",
-                                    108,
+                                    WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT,
                                     "Supplier Invoice File: " + sourceFileLocation,
                                     DATA_SOURCE_INTERNAL_NAME);
 
@@ -1199,7 +1199,7 @@ namespace AdaptorGeneric1
                                         adaptor.CONNECTOR_INTERNAL_NAME,
                                         adaptor.CONNECTOR_EXTERNAL_NAME,
                                         "Supplier Invoice",
-                                        104,
+                                        WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_REQUEST_FAIL,
                                         writeFileResult.message,
                                         DATA_SOURCE_INTERNAL_NAME);
                             eSDImportResult.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
@@ -1212,7 +1212,7 @@ namespace AdaptorGeneric1
                                         adaptor.CONNECTOR_INTERNAL_NAME,
                                         adaptor.CONNECTOR_EXTERNAL_NAME,
                                         "Supplier Invoice",
-                                        108,
+                                        WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT,
                                         "Supplier Invoice Line File: " + sourceFileLocationLine,
                                         DATA_SOURCE_INTERNAL_NAME);
 
@@ -1236,7 +1236,7 @@ namespace AdaptorGeneric1
                                         adaptor.CONNECTOR_INTERNAL_NAME,
                                         adaptor.CONNECTOR_EXTERNAL_NAME,
                                         "Supplier Invoice",
-                                        108,
+                                        WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT,
                                         "Supplier Invoice Text Line File: " + sourceFileLocationText,
                                         DATA_SOURCE_INTERNAL_NAME);
 
@@ -1257,7 +1257,7 @@ namespace AdaptorGeneric1
                                         adaptor.CONNECTOR_INTERNAL_NAME,
                                         adaptor.CONNECTOR_EXTERNAL_NAME,
                                         "Supplier Invoice",
-                                        108,
+                                        WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT,
                                         "Supplier Invoice Line Tax File: " + sourceFileLocationTax,
                                         DATA_SOURCE_INTERNAL_NAME);
 
@@ -1277,7 +1277,7 @@ namespace AdaptorGeneric1
                                         adaptor.CONNECTOR_INTERNAL_NAME,
                                         adaptor.CONNECTOR_EXTERNAL_NAME,
                                         "Supplier Invoice",
-                                        108,
+                                        WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT,
                                         "Supplier Invoice Payment File: " + sourceFileLocationPayment,
                                         DATA_SOURCE_INTERNAL_NAME);
 
@@ -1297,7 +1297,7 @@ namespace AdaptorGeneric1
                                         adaptor.CONNECTOR_INTERNAL_NAME,
                                         adaptor.CONNECTOR_EXTERNAL_NAME,
                                         "Supplier Invoice",
-                                        108,
+                                        WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT,
                                         "Supplier Invoice Surcharge File: " + sourceFileLocationSurcharge,
                                         DATA_SOURCE_INTERNAL_NAME);
 
@@ -1317,7 +1317,7 @@ namespace AdaptorGeneric1
                                         adaptor.CONNECTOR_INTERNAL_NAME,
                                         adaptor.CONNECTOR_EXTERNAL_NAME,
                                         "Supplier Invoice",
-                                        108,
+                                        WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT,
                                         "Supplier Invoice Surcharge Tax File: " + sourceFileLocationSurchargeTax,
                                         DATA_SOURCE_INTERNAL_NAME);
 
@@ -1337,7 +1337,7 @@ namespace AdaptorGeneric1
                                         adaptor.CONNECTOR_INTERNAL_NAME,
                                         adaptor.CONNECTOR_EXTERNAL_NAME,
                                         "Supplier Invoice",
-                                        108,
+                                        WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT,
                                         "Supplier Invoice Line Attribute Profiles File: " + sourceFileLocationAttributeProfile,
                                         DATA_SOURCE_INTERNAL_NAME);
 
@@ -1357,7 +1357,7 @@ namespace AdaptorGeneric1
                                         adaptor.CONNECTOR_INTERNAL_NAME,
                                         adaptor.CONNECTOR_EXTERNAL_NAME,
                                         "Supplier Invoice",
-                                        108,
+                                        WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT,
                                         "Supplier Invoice Line Attribute Profiles File: " + sourceFileLocationAttribute,
                                         DATA_SOURCE_INTERNAL_NAME);
 
@@ -1398,7 +1398,7 @@ namespace AdaptorGeneric1
                                         adaptor.CONNECTOR_INTERNAL_NAME,
                                         adaptor.CONNECTOR_EXTERNAL_NAME,
                                         "Supplier Invoice",
-                                        104,
+                                        WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_REQUEST_FAIL,
                                         writeFileResult.message,
                                         DATA_SOURCE_INTERNAL_NAME);
 
@@ -1417,7 +1417,7 @@ namespace AdaptorGeneric1
                                     adaptor.CONNECTOR_INTERNAL_NAME,
                                     adaptor.CONNECTOR_EXTERNAL_NAME,
                                     "Supplier Invoice",
-                                    104,
+                                    WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_REQUEST_FAIL,
                                     e.Message,
                                     DATA_SOURCE_INTERNAL_NAME);
                         eSDImportResult.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;

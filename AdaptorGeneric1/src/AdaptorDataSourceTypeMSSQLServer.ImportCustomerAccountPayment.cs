@@ -29,7 +29,7 @@ namespace AdaptorGeneric1
             // reading back new ids so each child row can reference its parent. It returns a
             // document carrying the result status and any error message.
             ESDocument esDocument;
-            esDocument = new ESDocument(3, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 105, "", DATA_SOURCE_INTERNAL_NAME));
+            esDocument = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_START_CODE, "", DATA_SOURCE_INTERNAL_NAME));
 
             // success becomes true only after every enabled table is written. tableSuccess turns
             // false on the first insert that does not affect exactly one row.
@@ -108,7 +108,7 @@ namespace AdaptorGeneric1
                     setInsertPrepareStatementField(importCommand, customerAccountPaymentImport.exportFieldMap, "creationDate", esRecordCustomerAccountPayment.creationDate, preparedStatementImport, ref importCommandText);
                     setInsertPrepareStatementField(importCommand, customerAccountPaymentImport.exportFieldMap, "currencyCode", esRecordCustomerAccountPayment.currencyCode, preparedStatementImport, ref importCommandText);
 
-                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 108, importCommandText, DATA_SOURCE_INTERNAL_NAME);
+                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, importCommandText, DATA_SOURCE_INTERNAL_NAME);
 
                     importCommand.CommandText = importCommandText;
                     importCommand.Prepare();
@@ -124,7 +124,7 @@ namespace AdaptorGeneric1
                         // tables store.
                         if (!string.IsNullOrWhiteSpace(customerAccountPaymentImport.buildDataQuerySelectRecordIDQuery))
                         {
-                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 108, customerAccountPaymentImport.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, customerAccountPaymentImport.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                             importCommand.CommandText = customerAccountPaymentImport.buildDataQuerySelectRecordIDQuery;
                             importCommand.Prepare();
@@ -190,7 +190,7 @@ namespace AdaptorGeneric1
 
                             setInsertPrepareStatementField(importCommand, customerAccountPaymentRecordImport.exportFieldMap, "internalID", importRecord.internalID, preparedStatementImport, ref importCommandText);
 
-                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 108, importCommandText, DATA_SOURCE_INTERNAL_NAME);
+                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, importCommandText, DATA_SOURCE_INTERNAL_NAME);
 
                             importCommand.CommandText = importCommandText;
                             importCommand.Prepare();
@@ -203,7 +203,7 @@ namespace AdaptorGeneric1
                             {
                                 if (!string.IsNullOrWhiteSpace(customerAccountPaymentRecordImport.buildDataQuerySelectRecordIDQuery))
                                 {
-                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 108, customerAccountPaymentRecordImport.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, customerAccountPaymentRecordImport.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                     importCommand.CommandText = customerAccountPaymentRecordImport.buildDataQuerySelectRecordIDQuery;
                                     importCommand.Prepare();
@@ -269,7 +269,7 @@ namespace AdaptorGeneric1
                             setInsertPrepareStatementField(importCommand, customerAccountPaymentSurchargeImport.exportFieldMap, "surchargeLineNumber", lineNumber, preparedStatementImport, ref importCommandText);
                             setInsertPrepareStatementField(importCommand, customerAccountPaymentSurchargeImport.exportFieldMap, "internalID", surchargeRecord.internalID, preparedStatementImport, ref importCommandText);
 
-                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 108, importCommandText, DATA_SOURCE_INTERNAL_NAME);
+                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, importCommandText, DATA_SOURCE_INTERNAL_NAME);
 
                             importCommand.CommandText = importCommandText;
                             importCommand.Prepare();
@@ -280,7 +280,7 @@ namespace AdaptorGeneric1
                             {
                                 if (!string.IsNullOrWhiteSpace(customerAccountPaymentSurchargeImport.buildDataQuerySelectRecordIDQuery))
                                 {
-                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 108, customerAccountPaymentSurchargeImport.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, customerAccountPaymentSurchargeImport.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                     importCommand.CommandText = customerAccountPaymentSurchargeImport.buildDataQuerySelectRecordIDQuery;
                                     importCommand.Prepare();
@@ -355,7 +355,7 @@ namespace AdaptorGeneric1
 
                                 setInsertPrepareStatementField(importCommand, customerAccountPaymentSurchargeTaxImport.exportFieldMap, "surchargeLineNumber", lineNumber, preparedStatementImport, ref importCommandText);
 
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 108, importCommandText, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, importCommandText, DATA_SOURCE_INTERNAL_NAME);
 
                                 importCommand.CommandText = importCommandText;
                                 importCommand.Prepare();
@@ -366,7 +366,7 @@ namespace AdaptorGeneric1
                                 {
                                     if (!string.IsNullOrWhiteSpace(customerAccountPaymentSurchargeTaxImport.buildDataQuerySelectRecordIDQuery))
                                     {
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 108, customerAccountPaymentSurchargeTaxImport.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, customerAccountPaymentSurchargeTaxImport.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                         importCommand.CommandText = customerAccountPaymentSurchargeTaxImport.buildDataQuerySelectRecordIDQuery;
                                         importCommand.Prepare();

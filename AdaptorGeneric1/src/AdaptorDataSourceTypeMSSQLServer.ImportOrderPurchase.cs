@@ -12,7 +12,7 @@ namespace AdaptorGeneric1
 
         public static ESDocument importOrderPurchase(AdaptorGeneric1 adaptor, ESDRecordOrderPurchase esRecordPurchasesOrder, AdaptorDataMapping orderPurchaseImport, AdaptorDataMapping orderPurchaseImportLine, AdaptorDataMapping orderPurchaseImportLineText, AdaptorDataMapping orderPurchaseImportLineTax, AdaptorDataMapping orderPurchaseImportLineAttribute, AdaptorDataMapping orderPurchaseImportLineAttributeProfile, AdaptorDataMapping orderPurchaseImportPayment, AdaptorDataMapping orderPurchaseImportProductDelivery, AdaptorDataMapping orderPurchaseImportSurcharge, AdaptorDataMapping orderPurchaseImportSurchargeTax)
         {
-            ESDocument esDocument = new ESDocument(3, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 105, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocument esDocument = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_START_CODE, "", DATA_SOURCE_INTERNAL_NAME));
 
             bool writeDataImportHeaderRecord = false;
             bool writeDataComplete = true;
@@ -173,7 +173,7 @@ namespace AdaptorGeneric1
 					setInsertPrepareStatementField(mssqlServerCommand, orderPurchaseImport.exportFieldMap, "totalWeightMeasureCode", esRecordPurchasesOrder.totalWeightMeasureCode, usePreparedQueries, ref mssqlServerCommandText);
 
                     // write record
-                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
+                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
                     mssqlServerCommand.CommandText = mssqlServerCommandText;
                     mssqlServerCommand.Prepare();
                     int exitCode = mssqlServerCommand.ExecuteNonQuery();
@@ -186,7 +186,7 @@ namespace AdaptorGeneric1
                         // get record ID
                         if (!string.IsNullOrWhiteSpace(orderPurchaseImport.buildDataQuerySelectRecordIDQuery))
                         {
-                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, orderPurchaseImport.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderPurchaseImport.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
                             mssqlServerCommand.CommandText = orderPurchaseImport.buildDataQuerySelectRecordIDQuery;
                             mssqlServerCommand.Prepare();
                             mssqlServerDataReader = mssqlServerCommand.ExecuteReader();
@@ -293,7 +293,7 @@ namespace AdaptorGeneric1
 															setInsertPrepareStatementField(mssqlServerCommand, orderPurchaseImportLine.exportFieldMap, "supplierItemCode", orderLine.supplierItemCode, usePreparedQueries, ref mssqlServerCommandText);
 															setInsertPrepareStatementField(mssqlServerCommand, orderPurchaseImportLine.exportFieldMap, "internalID", orderLine.internalID, usePreparedQueries, ref mssqlServerCommandText);
                                 // write record
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
                                 mssqlServerCommand.CommandText = mssqlServerCommandText;
                                 mssqlServerCommand.Prepare();
                                 exitCode = mssqlServerCommand.ExecuteNonQuery();
@@ -305,7 +305,7 @@ namespace AdaptorGeneric1
                                     // get record ID
                                     if (!string.IsNullOrWhiteSpace(orderPurchaseImportLine.buildDataQuerySelectRecordIDQuery))
                                     {
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, orderPurchaseImportLine.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderPurchaseImportLine.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
                                         mssqlServerCommand.CommandText = orderPurchaseImportLine.buildDataQuerySelectRecordIDQuery;
                                         mssqlServerCommand.Prepare();
                                         mssqlServerDataReader = mssqlServerCommand.ExecuteReader();
@@ -415,7 +415,7 @@ namespace AdaptorGeneric1
 															setInsertPrepareStatementField(mssqlServerCommand, orderPurchaseImportLineText.exportFieldMap, "internalID", orderLine.internalID, usePreparedQueries, ref mssqlServerCommandText);
 															setInsertPrepareStatementField(mssqlServerCommand, orderPurchaseImportLineText.exportFieldMap, "textDescription", orderLine.textDescription, usePreparedQueries, ref mssqlServerCommandText);
                                 // write record
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
                                 mssqlServerCommand.CommandText = mssqlServerCommandText;
                                 mssqlServerCommand.Prepare();
                                 exitCode = mssqlServerCommand.ExecuteNonQuery();
@@ -427,7 +427,7 @@ namespace AdaptorGeneric1
                                     // get record ID
                                     if (!string.IsNullOrWhiteSpace(orderPurchaseImportLineText.buildDataQuerySelectRecordIDQuery))
                                     {
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, orderPurchaseImportLineText.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderPurchaseImportLineText.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
                                         mssqlServerCommand.CommandText = orderPurchaseImportLineText.buildDataQuerySelectRecordIDQuery;
                                         mssqlServerCommand.Prepare();
                                         mssqlServerDataReader = mssqlServerCommand.ExecuteReader();
@@ -488,7 +488,7 @@ namespace AdaptorGeneric1
 															setInsertPrepareStatementField(mssqlServerCommand, orderPurchaseImportLineTax.exportFieldMap, "lineNumber", itemOutputLineNumber, usePreparedQueries, ref mssqlServerCommandText);
 
                                 // write record
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
                                 mssqlServerCommand.CommandText = mssqlServerCommandText;
                                 mssqlServerCommand.Prepare();
                                 exitCode = mssqlServerCommand.ExecuteNonQuery();
@@ -500,7 +500,7 @@ namespace AdaptorGeneric1
                                     // get record ID
                                     if (!string.IsNullOrWhiteSpace(orderPurchaseImportLineTax.buildDataQuerySelectRecordIDQuery))
                                     {
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, orderPurchaseImportLineTax.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderPurchaseImportLineTax.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
                                         mssqlServerCommand.CommandText = orderPurchaseImportLineTax.buildDataQuerySelectRecordIDQuery;
                                         mssqlServerCommand.Prepare();
                                         mssqlServerDataReader = mssqlServerCommand.ExecuteReader();
@@ -559,7 +559,7 @@ namespace AdaptorGeneric1
 															setInsertPrepareStatementField(mssqlServerCommand, orderPurchaseImportProductDelivery.exportFieldMap, "lineNumber", itemOutputLineNumber, usePreparedQueries, ref mssqlServerCommandText);
 
                                 // write record
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
                                 mssqlServerCommand.CommandText = mssqlServerCommandText;
                                 mssqlServerCommand.Prepare();
                                 exitCode = mssqlServerCommand.ExecuteNonQuery();
@@ -571,7 +571,7 @@ namespace AdaptorGeneric1
                                     // get record ID
                                     if (!string.IsNullOrWhiteSpace(orderPurchaseImportProductDelivery.buildDataQuerySelectRecordIDQuery))
                                     {
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, orderPurchaseImportProductDelivery.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderPurchaseImportProductDelivery.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
                                         mssqlServerCommand.CommandText = orderPurchaseImportProductDelivery.buildDataQuerySelectRecordIDQuery;
                                         mssqlServerCommand.Prepare();
                                         mssqlServerDataReader = mssqlServerCommand.ExecuteReader();
@@ -631,7 +631,7 @@ namespace AdaptorGeneric1
 															setInsertPrepareStatementField(mssqlServerCommand, orderPurchaseImportLineAttributeProfile.exportFieldMap, "lineNumber", itemOutputLineNumber, usePreparedQueries, ref mssqlServerCommandText);
 
                                 // write record
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
                                 mssqlServerCommand.CommandText = mssqlServerCommandText;
                                 mssqlServerCommand.Prepare();
                                 exitCode = mssqlServerCommand.ExecuteNonQuery();
@@ -643,7 +643,7 @@ namespace AdaptorGeneric1
                                     // get record ID
                                     if (!string.IsNullOrWhiteSpace(orderPurchaseImportLineAttributeProfile.buildDataQuerySelectRecordIDQuery))
                                     {
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, orderPurchaseImportLineAttributeProfile.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderPurchaseImportLineAttributeProfile.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
                                         mssqlServerCommand.CommandText = orderPurchaseImportLineAttributeProfile.buildDataQuerySelectRecordIDQuery;
                                         mssqlServerCommand.Prepare();
                                         mssqlServerDataReader = mssqlServerCommand.ExecuteReader();
@@ -708,7 +708,7 @@ namespace AdaptorGeneric1
 															setInsertPrepareStatementField(mssqlServerCommand, orderPurchaseImportLineAttribute.exportFieldMap, "lineNumber", itemOutputLineNumber, usePreparedQueries, ref mssqlServerCommandText);
 
                                     // write record
-                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
+                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
                                     mssqlServerCommand.CommandText = mssqlServerCommandText;
                                     mssqlServerCommand.Prepare();
                                     exitCode = mssqlServerCommand.ExecuteNonQuery();
@@ -720,7 +720,7 @@ namespace AdaptorGeneric1
                                         // get record ID
                                         if (!string.IsNullOrWhiteSpace(orderPurchaseImportLineAttribute.buildDataQuerySelectRecordIDQuery))
                                         {
-                                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, orderPurchaseImportLineAttribute.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderPurchaseImportLineAttribute.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
                                             mssqlServerCommand.CommandText = orderPurchaseImportLineAttribute.buildDataQuerySelectRecordIDQuery;
                                             mssqlServerCommand.Prepare();
                                             mssqlServerDataReader = mssqlServerCommand.ExecuteReader();
@@ -781,7 +781,7 @@ namespace AdaptorGeneric1
 													setInsertPrepareStatementField(mssqlServerCommand, orderPurchaseImportSurcharge.exportFieldMap, "internalID", orderSurcharge.internalID, usePreparedQueries, ref mssqlServerCommandText);
 
                             // write record
-                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
+                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
                             mssqlServerCommand.CommandText = mssqlServerCommandText;
                             mssqlServerCommand.Prepare();
                             exitCode = mssqlServerCommand.ExecuteNonQuery();
@@ -793,7 +793,7 @@ namespace AdaptorGeneric1
                                 // get record ID
                                 if (!string.IsNullOrWhiteSpace(orderPurchaseImportSurcharge.buildDataQuerySelectRecordIDQuery))
                                 {
-                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, orderPurchaseImportSurcharge.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderPurchaseImportSurcharge.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
                                     mssqlServerCommand.CommandText = orderPurchaseImportSurcharge.buildDataQuerySelectRecordIDQuery;
                                     mssqlServerCommand.Prepare();
                                     mssqlServerDataReader = mssqlServerCommand.ExecuteReader();
@@ -854,7 +854,7 @@ namespace AdaptorGeneric1
 															setInsertPrepareStatementField(mssqlServerCommand, orderPurchaseImportSurchargeTax.exportFieldMap, "surchargeLineNumber", itemOutputLineNumber, usePreparedQueries, ref mssqlServerCommandText);
 
                                 // write record
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
                                 mssqlServerCommand.CommandText = mssqlServerCommandText;
                                 mssqlServerCommand.Prepare();
                                 exitCode = mssqlServerCommand.ExecuteNonQuery();
@@ -866,7 +866,7 @@ namespace AdaptorGeneric1
                                     // get record ID
                                     if (!string.IsNullOrWhiteSpace(orderPurchaseImportSurchargeTax.buildDataQuerySelectRecordIDQuery))
                                     {
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, orderPurchaseImportSurchargeTax.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderPurchaseImportSurchargeTax.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
                                         mssqlServerCommand.CommandText = orderPurchaseImportSurchargeTax.buildDataQuerySelectRecordIDQuery;
                                         mssqlServerCommand.Prepare();
                                         mssqlServerDataReader = mssqlServerCommand.ExecuteReader();
@@ -918,7 +918,7 @@ namespace AdaptorGeneric1
 													setInsertPrepareStatementField(mssqlServerCommand, orderPurchaseImportPayment.exportFieldMap, "internalID", orderSurcharge.internalID, usePreparedQueries, ref mssqlServerCommandText);
 
                             // write record
-                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
+                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, mssqlServerCommandText, DATA_SOURCE_INTERNAL_NAME);
                             mssqlServerCommand.CommandText = mssqlServerCommandText;
                             mssqlServerCommand.Prepare();
                             exitCode = mssqlServerCommand.ExecuteNonQuery();
@@ -930,7 +930,7 @@ namespace AdaptorGeneric1
                                 // get record ID
                                 if (!string.IsNullOrWhiteSpace(orderPurchaseImportPayment.buildDataQuerySelectRecordIDQuery))
                                 {
-                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 108, orderPurchaseImportPayment.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderPurchaseImportPayment.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
                                     mssqlServerCommand.CommandText = orderPurchaseImportPayment.buildDataQuerySelectRecordIDQuery;
                                     mssqlServerCommand.Prepare();
                                     mssqlServerDataReader = mssqlServerCommand.ExecuteReader();

@@ -15,7 +15,7 @@ namespace AdaptorGeneric1
         // SUPPLIER INVOICE - Save to DataBase
         public static ESDocument importSupplierInvoice(AdaptorGeneric1 adaptor, ESDRecordSupplierInvoice esRecordSupplierInvoice, AdaptorDataMapping supplierInvoiceImport, AdaptorDataMapping supplierInvoiceImportLine, AdaptorDataMapping supplierInvoiceImportLineText, AdaptorDataMapping supplierInvoiceImportLineTax, AdaptorDataMapping supplierInvoiceImportLineAttribute, AdaptorDataMapping supplierInvoiceImportLineAttributeProfile, AdaptorDataMapping supplierInvoiceImportPayment, AdaptorDataMapping supplierInvoiceImportSurcharge, AdaptorDataMapping supplierInvoiceImportSurchargeTax)
         {
-            ESDocument returnDoc = new ESDocument(3, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 105, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocument returnDoc = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_START_CODE, "", DATA_SOURCE_INTERNAL_NAME));
             bool mainProcessSucceeded = false;
             bool continueWithProcess = true;
 
@@ -175,7 +175,7 @@ namespace AdaptorGeneric1
                     
                     
                     // Log Query
-                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, queryStr, DATA_SOURCE_INTERNAL_NAME);
+                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, queryStr, DATA_SOURCE_INTERNAL_NAME);
 
                     cmd.CommandText = queryStr;
                     cmd.Prepare();
@@ -187,7 +187,7 @@ namespace AdaptorGeneric1
                         if (!String.IsNullOrWhiteSpace(supplierInvoiceImport.buildDataQuerySelectRecordIDQuery))
                         {
                             // Log Query
-                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, supplierInvoiceImport.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, supplierInvoiceImport.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                             cmd.CommandText = supplierInvoiceImport.buildDataQuerySelectRecordIDQuery;
                             cmd.Prepare();
@@ -309,7 +309,7 @@ namespace AdaptorGeneric1
                                 setInsertPrepareStatementField(cmd, supplierInvoiceImportLine.exportFieldMap, "salesOrderLineNumber", line.salesOrderLineNumber, preparedStatements, ref queryStr);
                                 
                                 // Log Query
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, queryStr, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, queryStr, DATA_SOURCE_INTERNAL_NAME);
 
                                 cmd.CommandText = queryStr;
                                 cmd.Prepare();
@@ -321,7 +321,7 @@ namespace AdaptorGeneric1
                                     if (!String.IsNullOrWhiteSpace(supplierInvoiceImportLine.buildDataQuerySelectRecordIDQuery))
                                     {
                                         // Log Query
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, supplierInvoiceImportLine.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, supplierInvoiceImportLine.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                         cmd.CommandText = supplierInvoiceImportLine.buildDataQuerySelectRecordIDQuery;
                                         cmd.Prepare();
@@ -449,7 +449,7 @@ namespace AdaptorGeneric1
                                 setInsertPrepareStatementField(cmd, supplierInvoiceImportLineText.exportFieldMap, "textDescription", line.textDescription, preparedStatements, ref queryStr);
 
                                 // Log Query
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, queryStr, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, queryStr, DATA_SOURCE_INTERNAL_NAME);
 
                                 cmd.CommandText = queryStr;
                                 cmd.Prepare();
@@ -461,7 +461,7 @@ namespace AdaptorGeneric1
                                     if (!String.IsNullOrWhiteSpace(supplierInvoiceImportLineText.buildDataQuerySelectRecordIDQuery))
                                     {
                                         // Log Query
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, supplierInvoiceImportLineText.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, supplierInvoiceImportLineText.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                         cmd.CommandText = supplierInvoiceImportLineText.buildDataQuerySelectRecordIDQuery;
                                         cmd.Prepare();
@@ -518,7 +518,7 @@ namespace AdaptorGeneric1
                                 setInsertPrepareStatementField(cmd, supplierInvoiceImportLineTax.exportFieldMap, "lineNumber", lc, preparedStatements, ref queryStr);
                                 
                                 // Log Query
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, queryStr, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, queryStr, DATA_SOURCE_INTERNAL_NAME);
 
                                 cmd.CommandText = queryStr;
                                 cmd.Prepare();
@@ -530,7 +530,7 @@ namespace AdaptorGeneric1
                                     if (!String.IsNullOrWhiteSpace(supplierInvoiceImportLineTax.buildDataQuerySelectRecordIDQuery))
                                     {
                                         // Log Query
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, supplierInvoiceImportLineTax.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, supplierInvoiceImportLineTax.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                         cmd.CommandText = supplierInvoiceImportLineTax.buildDataQuerySelectRecordIDQuery;
                                         cmd.Prepare();
@@ -586,7 +586,7 @@ namespace AdaptorGeneric1
                                 setInsertPrepareStatementField(cmd, supplierInvoiceImportLineAttributeProfile.exportFieldMap, "lineNumber", lc, preparedStatements, ref queryStr);
                                 
                                 // Log Query
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, queryStr, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, queryStr, DATA_SOURCE_INTERNAL_NAME);
 
                                 cmd.CommandText = queryStr;
                                 cmd.Prepare();
@@ -598,7 +598,7 @@ namespace AdaptorGeneric1
                                     if (!String.IsNullOrWhiteSpace(supplierInvoiceImportLineAttributeProfile.buildDataQuerySelectRecordIDQuery))
                                     {
                                         // Log Query
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, supplierInvoiceImportLineAttributeProfile.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, supplierInvoiceImportLineAttributeProfile.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                         cmd.CommandText = supplierInvoiceImportLineAttributeProfile.buildDataQuerySelectRecordIDQuery;
                                         cmd.Prepare();
@@ -660,7 +660,7 @@ namespace AdaptorGeneric1
                                     setInsertPrepareStatementField(cmd, supplierInvoiceImportLineAttribute.exportFieldMap, "lineNumber", lc, preparedStatements, ref queryStr);
                                     
                                     // Log Query
-                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, queryStr, DATA_SOURCE_INTERNAL_NAME);
+                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, queryStr, DATA_SOURCE_INTERNAL_NAME);
 
                                     cmd.CommandText = queryStr;
                                     cmd.Prepare();
@@ -672,7 +672,7 @@ namespace AdaptorGeneric1
                                         if (!String.IsNullOrWhiteSpace(supplierInvoiceImportLineAttribute.buildDataQuerySelectRecordIDQuery))
                                         {
                                             // Log Query
-                                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, supplierInvoiceImportLineAttribute.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, supplierInvoiceImportLineAttribute.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                             cmd.CommandText = supplierInvoiceImportLineAttribute.buildDataQuerySelectRecordIDQuery;
                                             cmd.Prepare();
@@ -729,7 +729,7 @@ namespace AdaptorGeneric1
                             setInsertPrepareStatementField(cmd, supplierInvoiceImportSurcharge.exportFieldMap, "internalID", surcharge.internalID, preparedStatements, ref queryStr);
                             
                             // Log Query
-                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, queryStr, DATA_SOURCE_INTERNAL_NAME);
+                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, queryStr, DATA_SOURCE_INTERNAL_NAME);
 
                             cmd.CommandText = queryStr;
                             cmd.Prepare();
@@ -741,7 +741,7 @@ namespace AdaptorGeneric1
                                 if (!String.IsNullOrWhiteSpace(supplierInvoiceImportSurcharge.buildDataQuerySelectRecordIDQuery))
                                 {
                                     // Log Query
-                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, supplierInvoiceImportSurcharge.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, supplierInvoiceImportSurcharge.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                     cmd.CommandText = supplierInvoiceImportSurcharge.buildDataQuerySelectRecordIDQuery;
                                     cmd.Prepare();
@@ -797,7 +797,7 @@ namespace AdaptorGeneric1
                                 setInsertPrepareStatementField(cmd, supplierInvoiceImportSurchargeTax.exportFieldMap, "surchargeLineNumber", sc, preparedStatements, ref queryStr);
                                 
                                 // Log Query
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, queryStr, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, queryStr, DATA_SOURCE_INTERNAL_NAME);
 
                                 cmd.CommandText = queryStr;
                                 cmd.Prepare();
@@ -809,7 +809,7 @@ namespace AdaptorGeneric1
                                     if (!String.IsNullOrWhiteSpace(supplierInvoiceImportSurchargeTax.buildDataQuerySelectRecordIDQuery))
                                     {
                                         // Log Query
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, supplierInvoiceImportSurchargeTax.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, supplierInvoiceImportSurchargeTax.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                         cmd.CommandText = supplierInvoiceImportSurchargeTax.buildDataQuerySelectRecordIDQuery;
                                         cmd.Prepare();
@@ -857,7 +857,7 @@ namespace AdaptorGeneric1
                             setInsertPrepareStatementField(cmd, supplierInvoiceImportPayment.exportFieldMap, "internalID", payment.internalID, preparedStatements, ref queryStr);
                             
                             // Log Query
-                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, queryStr, DATA_SOURCE_INTERNAL_NAME);
+                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, queryStr, DATA_SOURCE_INTERNAL_NAME);
 
                             cmd.CommandText = queryStr;
                             cmd.Prepare();
@@ -869,7 +869,7 @@ namespace AdaptorGeneric1
                                 if (!String.IsNullOrWhiteSpace(supplierInvoiceImportPayment.buildDataQuerySelectRecordIDQuery))
                                 {
                                     // Log Query
-                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, supplierInvoiceImportPayment.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, supplierInvoiceImportPayment.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                     cmd.CommandText = supplierInvoiceImportPayment.buildDataQuerySelectRecordIDQuery;
                                     cmd.Prepare();

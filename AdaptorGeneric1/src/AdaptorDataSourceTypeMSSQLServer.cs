@@ -36,7 +36,7 @@ namespace AdaptorGeneric1
             AdaptorDataMapping orderSaleImportSurcharge,
             AdaptorDataMapping orderSaleImportSurchargeTax)
         {
-            ESDocument esDocument = new ESDocument(3, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 105, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocument esDocument = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_START_CODE, "", DATA_SOURCE_INTERNAL_NAME));
 
             bool dataOK = false;
             bool keepTrying = true;
@@ -203,7 +203,7 @@ namespace AdaptorGeneric1
                     setInsertPrepareStatementField(sqlCommand, orderSaleImport.exportFieldMap, "totalVolumeMeasureCode", esRecordSalesOrder.totalVolumeMeasureCode, writeDataWithPreparedStatements, ref sql);
                     setInsertPrepareStatementField(sqlCommand, orderSaleImport.exportFieldMap, "totalWeightMeasureCode", esRecordSalesOrder.totalWeightMeasureCode, writeDataWithPreparedStatements, ref sql);
 
-                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, sql, DATA_SOURCE_INTERNAL_NAME);
+                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, sql, DATA_SOURCE_INTERNAL_NAME);
 
                     sqlCommand.CommandText = sql;
                     sqlCommand.Prepare();
@@ -214,7 +214,7 @@ namespace AdaptorGeneric1
                         if (!string.IsNullOrWhiteSpace(orderSaleImport.buildDataQuerySelectRecordIDQuery))
                         {
                             // Get the inserted row internalID
-                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, orderSaleImport.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderSaleImport.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                             sqlCommand.CommandText = orderSaleImport.buildDataQuerySelectRecordIDQuery;
                             sqlCommand.Prepare();
@@ -340,7 +340,7 @@ namespace AdaptorGeneric1
 
                                 setInsertPrepareStatementField(sqlCommand, orderSaleImportLine.exportFieldMap, "internalID", esSalesOrderLineRecord.internalID, writeDataWithPreparedStatements, ref sql);
 
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, sql, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, sql, DATA_SOURCE_INTERNAL_NAME);
 
                                 sqlCommand.CommandText = sql;
                                 sqlCommand.Prepare();
@@ -352,7 +352,7 @@ namespace AdaptorGeneric1
                                     if (!string.IsNullOrWhiteSpace(orderSaleImportLine.buildDataQuerySelectRecordIDQuery))
                                     {
                                         // Get the inserted row internalID
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, orderSaleImportLine.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderSaleImportLine.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                         sqlCommand.CommandText = orderSaleImportLine.buildDataQuerySelectRecordIDQuery;
                                         sqlCommand.Prepare();
@@ -483,7 +483,7 @@ namespace AdaptorGeneric1
                                 setInsertPrepareStatementField(sqlCommand, orderSaleImportLineText.exportFieldMap, "internalID", esSalesOrderLineRecord.internalID, writeDataWithPreparedStatements, ref sql);
                                 setInsertPrepareStatementField(sqlCommand, orderSaleImportLineText.exportFieldMap, "textDescription", esSalesOrderLineRecord.textDescription, writeDataWithPreparedStatements, ref sql);
 
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, sql, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, sql, DATA_SOURCE_INTERNAL_NAME);
 
                                 sqlCommand.CommandText = sql;
                                 sqlCommand.Prepare();
@@ -495,7 +495,7 @@ namespace AdaptorGeneric1
                                     if (!string.IsNullOrWhiteSpace(orderSaleImportLineText.buildDataQuerySelectRecordIDQuery))
                                     {
                                         // Get the inserted row internalID
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, orderSaleImportLineText.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderSaleImportLineText.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                         sqlCommand.CommandText = orderSaleImportLineText.buildDataQuerySelectRecordIDQuery;
                                         sqlCommand.Prepare();
@@ -564,7 +564,7 @@ namespace AdaptorGeneric1
 
                                 setInsertPrepareStatementField(sqlCommand, orderSaleImportLineTax.exportFieldMap, "lineNumber", lineCount, writeDataWithPreparedStatements, ref sql);
 
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, sql, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, sql, DATA_SOURCE_INTERNAL_NAME);
 
                                 sqlCommand.CommandText = sql;
                                 sqlCommand.Prepare();
@@ -576,7 +576,7 @@ namespace AdaptorGeneric1
                                     if (!string.IsNullOrWhiteSpace(orderSaleImportLineTax.buildDataQuerySelectRecordIDQuery))
                                     {
                                         // Get the inserted row internalID
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, orderSaleImportLineTax.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderSaleImportLineTax.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                         sqlCommand.CommandText = orderSaleImportLineTax.buildDataQuerySelectRecordIDQuery;
                                         sqlCommand.Prepare();
@@ -641,7 +641,7 @@ namespace AdaptorGeneric1
 
                                 setInsertPrepareStatementField(sqlCommand, orderSaleImportProductDelivery.exportFieldMap, "lineNumber", lineCount, writeDataWithPreparedStatements, ref sql);
 
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, sql, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, sql, DATA_SOURCE_INTERNAL_NAME);
 
                                 sqlCommand.CommandText = sql;
                                 sqlCommand.Prepare();
@@ -653,7 +653,7 @@ namespace AdaptorGeneric1
                                     if (!string.IsNullOrWhiteSpace(orderSaleImportProductDelivery.buildDataQuerySelectRecordIDQuery))
                                     {
                                         // Get the inserted row internalID
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, orderSaleImportProductDelivery.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderSaleImportProductDelivery.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                         sqlCommand.CommandText = orderSaleImportProductDelivery.buildDataQuerySelectRecordIDQuery;
                                         sqlCommand.Prepare();
@@ -719,7 +719,7 @@ namespace AdaptorGeneric1
 
                                 setInsertPrepareStatementField(sqlCommand, orderSaleImportLineAttributeProfile.exportFieldMap, "lineNumber", lineCount, writeDataWithPreparedStatements, ref sql);
 
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, sql, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, sql, DATA_SOURCE_INTERNAL_NAME);
 
                                 sqlCommand.CommandText = sql;
                                 sqlCommand.Prepare();
@@ -732,7 +732,7 @@ namespace AdaptorGeneric1
                                     if (!string.IsNullOrWhiteSpace(orderSaleImportLineAttributeProfile.buildDataQuerySelectRecordIDQuery))
                                     {
                                         // Get the inserted row internalID
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, orderSaleImportLineAttributeProfile.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderSaleImportLineAttributeProfile.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                         sqlCommand.CommandText = orderSaleImportLineAttributeProfile.buildDataQuerySelectRecordIDQuery;
                                         sqlCommand.Prepare();
@@ -804,7 +804,7 @@ namespace AdaptorGeneric1
 
                                     setInsertPrepareStatementField(sqlCommand, orderSaleImportLineAttribute.exportFieldMap, "lineNumber", lineCount, writeDataWithPreparedStatements, ref sql);
 
-                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, sql, DATA_SOURCE_INTERNAL_NAME);
+                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, sql, DATA_SOURCE_INTERNAL_NAME);
 
                                     sqlCommand.CommandText = sql;
                                     sqlCommand.Prepare();
@@ -816,7 +816,7 @@ namespace AdaptorGeneric1
                                         if (!string.IsNullOrWhiteSpace(orderSaleImportLineAttribute.buildDataQuerySelectRecordIDQuery))
                                         {
                                             // Get the inserted row internalID
-                                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, orderSaleImportLineAttribute.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderSaleImportLineAttribute.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                             sqlCommand.CommandText = orderSaleImportLineAttribute.buildDataQuerySelectRecordIDQuery;
                                             sqlCommand.Prepare();
@@ -876,7 +876,7 @@ namespace AdaptorGeneric1
                             setInsertPrepareStatementField(sqlCommand, orderSaleImportSurcharge.exportFieldMap, "surchargeLineNumber", lineCount, writeDataWithPreparedStatements, ref sql);
                             setInsertPrepareStatementField(sqlCommand, orderSaleImportSurcharge.exportFieldMap, "internalID", esSalesOrderSurchargeRecord.internalID, writeDataWithPreparedStatements, ref sql);
 
-                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, sql, DATA_SOURCE_INTERNAL_NAME);
+                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, sql, DATA_SOURCE_INTERNAL_NAME);
 
                             sqlCommand.CommandText = sql;
                             sqlCommand.Prepare();
@@ -888,7 +888,7 @@ namespace AdaptorGeneric1
                                 if (!string.IsNullOrWhiteSpace(orderSaleImportSurcharge.buildDataQuerySelectRecordIDQuery))
                                 {
                                     // Get the inserted row internalID
-                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, orderSaleImportSurcharge.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderSaleImportSurcharge.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                     sqlCommand.CommandText = orderSaleImportSurcharge.buildDataQuerySelectRecordIDQuery;
                                     sqlCommand.Prepare();
@@ -954,7 +954,7 @@ namespace AdaptorGeneric1
 
                                 setInsertPrepareStatementField(sqlCommand, orderSaleImportSurchargeTax.exportFieldMap, "surchargeLineNumber", lineCount, writeDataWithPreparedStatements, ref sql);
 
-                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, sql, DATA_SOURCE_INTERNAL_NAME);
+                                Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, sql, DATA_SOURCE_INTERNAL_NAME);
 
                                 sqlCommand.CommandText = sql;
                                 sqlCommand.Prepare();
@@ -966,7 +966,7 @@ namespace AdaptorGeneric1
                                     if (!string.IsNullOrWhiteSpace(orderSaleImportSurchargeTax.buildDataQuerySelectRecordIDQuery))
                                     {
                                         // Get the inserted row internalID
-                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, orderSaleImportSurchargeTax.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                        Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderSaleImportSurchargeTax.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                         sqlCommand.CommandText = orderSaleImportSurchargeTax.buildDataQuerySelectRecordIDQuery;
                                         sqlCommand.Prepare();
@@ -1020,7 +1020,7 @@ namespace AdaptorGeneric1
                             setInsertPrepareStatementField(sqlCommand, orderSaleImportPayment.exportFieldMap, "paymentProprietaryCode", esSalesOrderPaymentRecord.paymentProprietaryCode, writeDataWithPreparedStatements, ref sql);
                             setInsertPrepareStatementField(sqlCommand, orderSaleImportPayment.exportFieldMap, "internalID", esSalesOrderPaymentRecord.internalID, writeDataWithPreparedStatements, ref sql);
 
-                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, sql, DATA_SOURCE_INTERNAL_NAME);
+                            Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, sql, DATA_SOURCE_INTERNAL_NAME);
 
                             sqlCommand.CommandText = sql;
                             sqlCommand.Prepare();
@@ -1032,7 +1032,7 @@ namespace AdaptorGeneric1
                                 if (!string.IsNullOrWhiteSpace(orderSaleImportPayment.buildDataQuerySelectRecordIDQuery))
                                 {
                                     // Get the inserted row internalID
-                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 108, orderSaleImportPayment.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
+                                    Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", WebResultConstants.DATA_SOURCE_IMPORT_LOG_DATA_SOURCE_CREATED_CONTENT, orderSaleImportPayment.buildDataQuerySelectRecordIDQuery, DATA_SOURCE_INTERNAL_NAME);
 
                                     sqlCommand.CommandText = orderSaleImportPayment.buildDataQuerySelectRecordIDQuery;
                                     sqlCommand.Prepare();
