@@ -280,12 +280,7 @@ namespace AdaptorGeneric1
 
         public static ESDocumentOrderSale getOrderSales(AdaptorGeneric1 adaptor, AdaptorDataMapping dataExport)
         {
-            ESDocumentOrderSale document = new ESDocumentOrderSale(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Sales Orders", 5, ""), new ESDRecordOrderSale[0], null);
-            AdaptorDataMapping tDataExport = dataExport;
-            List<ESDRecordOrderSale> tOrderSaleRecordList = new List<ESDRecordOrderSale>();
-            Dictionary<string, string> documentConfigs = new Dictionary<string, string>();
-            bool dataReturned = false;
-            return document;
+            return new ESDocumentOrderSale(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Sales Orders", 5, ""), new ESDRecordOrderSale[0], null);
         }
 
         /// <summary>

@@ -199,10 +199,9 @@ namespace AdaptorGeneric1 {
 		/// </summary>
 		public static ESDocumentCustomerAccountEnquiryProductPrice getProductCustomerAccountPrice(AdaptorGeneric1 adaptor, string keyCustomerAccountID, string keyProductID, decimal quantity) {
 			// we need a blank return document
-			ESDocumentCustomerAccountEnquiryProductPrice productCustomerAccountEnquiryProductPrice = new ESDocumentCustomerAccountEnquiryProductPrice(WebResultConstants.RESULT_SUCCESS, "No data is set to return from the accounting connector.", new ESDRecordCustomerAccountEnquiryProductPrice[] {}, new Dictionary<string, string>());
 			// The document always reports success with an empty record array. The account, product
 			// and quantity arguments are not used.
-			return productCustomerAccountEnquiryProductPrice;
+			return new ESDocumentCustomerAccountEnquiryProductPrice(WebResultConstants.RESULT_SUCCESS, "No data is set to return from the accounting connector.", new ESDRecordCustomerAccountEnquiryProductPrice[] {}, new Dictionary<string, string>());
 		}
 
 		/// <summary>

@@ -377,7 +377,6 @@ namespace AdaptorGeneric1 {
       List<ESDRecordContact> contactRecords = new List<ESDRecordContact>();
       bool dataReturned = false;
       Dictionary<String, String> configs = new Dictionary<string, string>();
-      Dictionary<string, int> itIDTracker = new Dictionary<string, int>();
 
       try {
         // Setup the connection
@@ -433,15 +432,12 @@ namespace AdaptorGeneric1 {
     // Documents ----------------------------------------------------------------
     public static MemoryStream convertDocument(AdaptorGeneric1 adaptor, Stream rawDocumentBody, Dictionary<String, String> requestParams) {
       // The inputs are not read. The caller always gets an empty stream.
-      MemoryStream oStream = new MemoryStream(new byte[0]);
-
-      return oStream;
+      return new MemoryStream(new byte[0]);
     }
 
     public static WebResult exportDocument(AdaptorGeneric1 adaptor) {
       // Always reports a processing error. This data source type exports no documents.
-      WebResult wResult = new WebResult(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to export any documents");
-      return wResult;
+      return new WebResult(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to export any documents");
     }
 
     // Routines ----------------------------------------------------------------

@@ -374,17 +374,7 @@ namespace AdaptorGeneric1
         
         public static ESDocumentOrderSale getOrderSales(AdaptorGeneric1 adaptor, AdaptorDataMapping dataExport)
         {
-            ESDocumentOrderSale doc = new ESDocumentOrderSale(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Sales Orders", 5, ""), new ESDRecordOrderSale[0], null);
-                
-            AdaptorDataMapping dataProductCategoryMapping = dataExport;                
-            List<ESDRecordOrderSale> orderSaleRecords = new List<ESDRecordOrderSale>();
-            Dictionary<string, string> configs = new Dictionary<string, string>();
-
-            // Records returned flag
-            //        
-            bool dataReturned = false;   
-
-            return doc;
+            return new ESDocumentOrderSale(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Sales Orders", 5, ""), new ESDRecordOrderSale[0], null);
         }
         
         /// <summary>
