@@ -48,8 +48,6 @@ namespace AdaptorGeneric1
             List<ESDRecordCustomerAccountEnquiryCredit> credits = null; ESDRecordCustomerAccountEnquiryCredit credit = null; List<ESDRecordCustomerAccountEnquiryCreditLine> creditLines = null; ESDRecordCustomerAccountEnquiryCreditLine creditLine = null;
             List<ESDRecordCustomerAccountEnquiryQuote> quotes = null; ESDRecordCustomerAccountEnquiryQuote quote = null; List<ESDRecordCustomerAccountEnquiryQuoteLine> quoteLines = null; ESDRecordCustomerAccountEnquiryQuoteLine quoteLine = null;
             
-            DateTime CST_EPOCH_NIX = new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
-
             // Wrap everything in a big try catch to catch any unexpected errors
             try
             {
