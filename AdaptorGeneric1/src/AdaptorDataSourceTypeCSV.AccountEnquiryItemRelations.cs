@@ -252,9 +252,9 @@ namespace AdaptorGeneric1
                                             // text is not trimmed and the comparison below is
                                             // exact and case-sensitive, so padded or differently
                                             // cased identifiers are skipped.
-                                            string keyOPurID = row[dataColumns[dataLinesExport.getDataMappingSourceField("keyOrderPurchaseID").Trim().ToUpper()]].ToString();
+                                            string keyOrderPurchaseID = row[dataColumns[dataLinesExport.getDataMappingSourceField("keyOrderPurchaseID").Trim().ToUpper()]].ToString();
 
-                                            if (keyOPurID == keyRecordID)
+                                            if (keyOrderPurchaseID == keyRecordID)
                                             {
                                                 recordLine = new ESDRecordSupplierAccountEnquiryOrderPurchaseLine();
 

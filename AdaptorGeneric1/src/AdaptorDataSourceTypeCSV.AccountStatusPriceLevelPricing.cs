@@ -43,7 +43,7 @@ namespace AdaptorGeneric1
             ESDRecordCustomerAccount customerAccount = null;
 
             // whether the data source was successfully accessed or not
-            bool look = false;
+            bool lookupSucceeded = false;
 
             // a dictionary of configuration settings that may have been applied
             Dictionary<String, String> configs = new Dictionary<String, String>();
@@ -66,7 +66,7 @@ namespace AdaptorGeneric1
                     // The mapping's source file location is used as a search pattern inside the
                     // folder, so a wildcard can pick up several files and each is scanned in turn.
                     // The order of the returned names is not guaranteed. When nothing matches, the
-                    // loop never runs, look stays false and the document keeps its initial
+                    // loop never runs, lookupSucceeded stays false and the document keeps its initial
                     // unknown-error status and system error message.
                     string[] files = System.IO.Directory.GetFiles(dataSourceCSV.folderLocation, dataExport.sourceFileLocation);
                     foreach (String file in files)
@@ -234,9 +234,9 @@ namespace AdaptorGeneric1
                                 // same column list generated from the export field map.
                                 configs["dataFields"] = generateColumnList(dataExport.exportFieldMap);
 
-                                // look is set per file, so a later file that fails sets it back to
+                                // lookupSucceeded is set per file, so a later file that fails sets it back to
                                 // false and no records gathered from earlier files are returned.
-                                look = true;
+                                lookupSucceeded = true;
 
                                 // return success
                                 doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Status", 1,
@@ -249,7 +249,7 @@ namespace AdaptorGeneric1
                                 doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Status", 4, e.Message,
                                     DATA_SOURCE_INTERNAL_NAME);
                                 doc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
-                                look = false;
+                                lookupSucceeded = false;
 
                                 break;
                             }
@@ -261,7 +261,7 @@ namespace AdaptorGeneric1
                             doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Status", 4, "Could not parse the CSV file that was located at: "
                                 + file + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                             doc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
-                            look = false;
+                            lookupSucceeded = false;
 
                             break;
                         }
@@ -273,7 +273,7 @@ namespace AdaptorGeneric1
                         "The CSV folder directory could not be found, directory: " + dataSourceCSV.folderLocation, DATA_SOURCE_INTERNAL_NAME);
                     // A missing folder is reported as a configuration fault, not a data fault.
                     doc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
-                    look = false;
+                    lookupSucceeded = false;
                 }
             }
             catch (Exception e)
@@ -283,11 +283,11 @@ namespace AdaptorGeneric1
                 doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Status", 2, e.Message,
                     DATA_SOURCE_INTERNAL_NAME);
                 doc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
-                look = false;
+                lookupSucceeded = false;
             }
 
             // check the status of the data source look up
-            if (look)
+            if (lookupSucceeded)
             {
                 // Records, configs and success status are attached only when the last file
                 // processed succeeded. A run that reads every file without finding the account
@@ -323,7 +323,7 @@ namespace AdaptorGeneric1
             ESDRecordPrice price = null;
 
             // whether the data source was successfully accessed or not
-            bool look = false;
+            bool lookupSucceeded = false;
 
             // a dictionary of configuration settings that may have been applied
             Dictionary<String, String> configs = new Dictionary<String, String>();
@@ -415,11 +415,11 @@ namespace AdaptorGeneric1
                                     priceList.Add(price);
                                 }
 
-                                // As in the account lookup, this and look are set again for each
+                                // As in the account lookup, this and lookupSucceeded are set again for each
                                 // file, so any failing file discards the rows gathered so far.
                                 configs["dataFields"] = generateColumnList(dataExport.exportFieldMap);
 
-                                look = true;
+                                lookupSucceeded = true;
 
                                 // return success
                                 doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", 1,
@@ -430,7 +430,7 @@ namespace AdaptorGeneric1
                                 doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", 4, e.Message,
                                     DATA_SOURCE_INTERNAL_NAME);
                                 doc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
-                                look = false;
+                                lookupSucceeded = false;
 
                                 break;
                             }
@@ -440,7 +440,7 @@ namespace AdaptorGeneric1
                             doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", 4, "Could not parse the CSV file that was located at: "
                                 + file + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                             doc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
-                            look = false;
+                            lookupSucceeded = false;
 
                             break;
                         }
@@ -451,7 +451,7 @@ namespace AdaptorGeneric1
                     doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", 2,
                         "The CSV folder directory could not be found, directory: " + dataSourceCSV.folderLocation, DATA_SOURCE_INTERNAL_NAME);
                     doc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
-                    look = false;
+                    lookupSucceeded = false;
                 }
             }
             catch (Exception e)
@@ -459,11 +459,11 @@ namespace AdaptorGeneric1
                 doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Pricing", 2, e.Message,
                     DATA_SOURCE_INTERNAL_NAME);
                 doc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
-                look = false;
+                lookupSucceeded = false;
             }
 
             // check the status of the data source look up
-            if (look)
+            if (lookupSucceeded)
             {
                 // Attached only when the last file processed succeeded; a file with a header and
                 // no rows still gives success with an empty array.
@@ -495,7 +495,7 @@ namespace AdaptorGeneric1
             ESDRecordPrice price = null;
 
             // whether the data source was successfully accessed or not
-            bool look = false;
+            bool lookupSucceeded = false;
 
             // a dictionary of configuration settings that may have been applied
             Dictionary<String, String> configs = new Dictionary<String, String>();
@@ -602,7 +602,7 @@ namespace AdaptorGeneric1
 
                                 configs["dataFields"] = generateColumnList(dataExport.exportFieldMap);
 
-                                look = true;
+                                lookupSucceeded = true;
 
                                 // return success
                                 doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", 1,
@@ -613,7 +613,7 @@ namespace AdaptorGeneric1
                                 doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", 4, e.Message,
                                     DATA_SOURCE_INTERNAL_NAME);
                                 doc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
-                                look = false;
+                                lookupSucceeded = false;
 
                                 break;
                             }
@@ -623,7 +623,7 @@ namespace AdaptorGeneric1
                             doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", 4, "Could not parse the CSV file that was located at: "
                                 + file + " aborted processing any more files.", DATA_SOURCE_INTERNAL_NAME);
                             doc.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
-                            look = false;
+                            lookupSucceeded = false;
 
                             break;
                         }
@@ -634,7 +634,7 @@ namespace AdaptorGeneric1
                     doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", 2,
                         "The CSV folder directory could not be found, directory: " + dataSourceCSV.folderLocation, DATA_SOURCE_INTERNAL_NAME);
                     doc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
-                    look = false;
+                    lookupSucceeded = false;
                 }
             }
             catch (Exception e)
@@ -642,11 +642,11 @@ namespace AdaptorGeneric1
                 doc.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Product Price Level Quantity Pricing", 2, e.Message,
                     DATA_SOURCE_INTERNAL_NAME);
                 doc.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
-                look = false;
+                lookupSucceeded = false;
             }
 
             // check the status of the data source look up
-            if (look)
+            if (lookupSucceeded)
             {
                 // Attached only when the last file processed succeeded; otherwise the error status
                 // and message set above are returned with no records.

@@ -491,12 +491,12 @@ namespace AdaptorGeneric1
                                     }
                                     if (doesDataRowContainsFieldData("expireDate", contractExport, dataColumnLookup, rowData))
                                     {
-                                        String tempV = rowData[dataColumnLookup[contractExport.getDataMappingSourceField("expireDate").Trim().ToUpper()]].ToString();
+                                        String expireDateText = rowData[dataColumnLookup[contractExport.getDataMappingSourceField("expireDate").Trim().ToUpper()]].ToString();
                                         long dateVal = 0;
                                         // A value made only of digits is taken as a millisecond
                                         // count as it stands, so "1577836800000" is stored
                                         // unchanged and is never read as a date.
-                                        if (long.TryParse(tempV, out dateVal))
+                                        if (long.TryParse(expireDateText, out dateVal))
                                         {
                                             dataRecord.expireDate = dateVal;
                                         }
@@ -510,7 +510,7 @@ namespace AdaptorGeneric1
                                                 // stored as milliseconds since 1970-01-01 with no
                                                 // time-zone conversion, so "2020-01-01" becomes
                                                 // 1577836800000.
-                                                dataRecord.expireDate = (long)(DateTime.Parse(tempV) - new DateTime(1970, 1, 1)).TotalMilliseconds;
+                                                dataRecord.expireDate = (long)(DateTime.Parse(expireDateText) - new DateTime(1970, 1, 1)).TotalMilliseconds;
                                             }
                                             catch
                                             {
@@ -523,11 +523,11 @@ namespace AdaptorGeneric1
                                     }
                                     if (doesDataRowContainsFieldData("forceContractPrice", contractExport, dataColumnLookup, rowData))
                                     {
-                                        String tempY = rowData[dataColumnLookup[contractExport.getDataMappingSourceField("forceContractPrice").Trim().ToUpper()]].ToString();
+                                        String forceContractPriceText = rowData[dataColumnLookup[contractExport.getDataMappingSourceField("forceContractPrice").Trim().ToUpper()]].ToString();
                                         dataRecord.forceContractPrice = "N";
                                         // Only exactly "Y" forces the contract price. Any other
                                         // present value is stored as "N".
-                                        if (tempY == "Y")
+                                        if (forceContractPriceText == "Y")
                                         {
                                             dataRecord.forceContractPrice = "Y";
                                         }
