@@ -24,26 +24,26 @@ namespace AdaptorGeneric1
                 SqlCommand cmd;
                 SqlDataReader sqlReader;
                 
-                AdaptorDataSourceMSSQLServer ads1;
+                AdaptorDataSourceMSSQLServer mssqlServer;
 
                 int adsID = supplierInvoiceImport.adaptorDataSource.adaptorDataSourceID;
 
                 // Set the data source shortcut here so we can use it whist building the query - this avoids having to get it from the list each time
-                ads1 = (AdaptorDataSourceMSSQLServer)supplierInvoiceImport.adaptorDataSource;
-                bool preparedStatements = ads1.writeDataWithPreparedStatements;
+                mssqlServer = (AdaptorDataSourceMSSQLServer)supplierInvoiceImport.adaptorDataSource;
+                bool preparedStatements = mssqlServer.writeDataWithPreparedStatements;
 
                 // Create the connection string
                 SqlConnectionStringBuilder scsb = new SqlConnectionStringBuilder();
-                scsb.DataSource = ads1.dataSourceLocation;
-                scsb.InitialCatalog = ads1.dataSourceName;
-                scsb.UserID = ads1.dataSourceUserName;
-                scsb.Password = ads1.dataSourceUserPassword;
+                scsb.DataSource = mssqlServer.dataSourceLocation;
+                scsb.InitialCatalog = mssqlServer.dataSourceName;
+                scsb.UserID = mssqlServer.dataSourceUserName;
+                scsb.Password = mssqlServer.dataSourceUserPassword;
 
                 SqlConnection connection = new SqlConnection(scsb.ConnectionString);
                 connection.Open();
 
                 SqlTransaction transaction = null;
-                if (ads1.writeDataWithTransactions) transaction = connection.BeginTransaction();
+                if (mssqlServer.writeDataWithTransactions) transaction = connection.BeginTransaction();
 
                 string queryStr = "";
                 try
@@ -53,7 +53,7 @@ namespace AdaptorGeneric1
 
                     cmd = new SqlCommand();
                     cmd.Connection = connection;
-                    if (ads1.writeDataWithTransactions) cmd.Transaction = transaction;
+                    if (mssqlServer.writeDataWithTransactions) cmd.Transaction = transaction;
                     queryStr = supplierInvoiceImport.builtDataQuery;
 
                     // SUPPLIER INVOICE HEADER
@@ -213,7 +213,7 @@ namespace AdaptorGeneric1
                     {
                         cmd = new SqlCommand();
                         cmd.Connection = connection;
-                        if (ads1.writeDataWithTransactions) cmd.Transaction = transaction;
+                        if (mssqlServer.writeDataWithTransactions) cmd.Transaction = transaction;
 
                         int lc = 0; // Line count
 
@@ -352,7 +352,7 @@ namespace AdaptorGeneric1
                     {
                         cmd = new SqlCommand();
                         cmd.Connection = connection;
-                        if (ads1.writeDataWithTransactions) cmd.Transaction = transaction;
+                        if (mssqlServer.writeDataWithTransactions) cmd.Transaction = transaction;
 
                         int lc = 0; // Line count
 
@@ -491,7 +491,7 @@ namespace AdaptorGeneric1
                     {
                         cmd = new SqlCommand();
                         cmd.Connection = connection;
-                        if (ads1.writeDataWithTransactions) cmd.Transaction = transaction;
+                        if (mssqlServer.writeDataWithTransactions) cmd.Transaction = transaction;
 
                         int lc = 0; // Line count
 
@@ -559,7 +559,7 @@ namespace AdaptorGeneric1
                     {
                         cmd = new SqlCommand();
                         cmd.Connection = connection;
-                        if (ads1.writeDataWithTransactions) cmd.Transaction = transaction;
+                        if (mssqlServer.writeDataWithTransactions) cmd.Transaction = transaction;
 
                         int lc = 0; // Line count
                         int cc = 0; // Count
@@ -628,7 +628,7 @@ namespace AdaptorGeneric1
                     {
                         cmd = new SqlCommand();
                         cmd.Connection = connection;
-                        if (ads1.writeDataWithTransactions) cmd.Transaction = transaction;
+                        if (mssqlServer.writeDataWithTransactions) cmd.Transaction = transaction;
 
                         int lc = 0; // Line count
                         int cc = 0; // Count
@@ -702,7 +702,7 @@ namespace AdaptorGeneric1
                     {
                         cmd = new SqlCommand();
                         cmd.Connection = connection;
-                        if (ads1.writeDataWithTransactions) cmd.Transaction = transaction;
+                        if (mssqlServer.writeDataWithTransactions) cmd.Transaction = transaction;
 
                         int lc = 0; // Line count
 
@@ -770,7 +770,7 @@ namespace AdaptorGeneric1
                     {
                         cmd = new SqlCommand();
                         cmd.Connection = connection;
-                        if (ads1.writeDataWithTransactions) cmd.Transaction = transaction;
+                        if (mssqlServer.writeDataWithTransactions) cmd.Transaction = transaction;
 
                         int sc = 0; // Surcharge count
 
@@ -838,7 +838,7 @@ namespace AdaptorGeneric1
                     {
                         cmd = new SqlCommand();
                         cmd.Connection = connection;
-                        if (ads1.writeDataWithTransactions) cmd.Transaction = transaction;
+                        if (mssqlServer.writeDataWithTransactions) cmd.Transaction = transaction;
 
                         int lc = 0; // Line count
 
@@ -906,7 +906,7 @@ namespace AdaptorGeneric1
                 }
 
                 // Process Transaction
-                if (ads1.writeDataWithTransactions)
+                if (mssqlServer.writeDataWithTransactions)
                 {
                     if (mainProcessSucceeded)
                     {
