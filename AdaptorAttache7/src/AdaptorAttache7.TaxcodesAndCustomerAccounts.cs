@@ -22,7 +22,7 @@ namespace AdaptorAttache7 {
             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Request called to get taxcodes in " + CONNECTOR_INTERNAL_NAME + ".", "", MessageLogEvent.DEBUG);
 
             // Create response document.
-            ESDocumentTaxcode resultDocument = new ESDocumentTaxcode(WebResultConstants.RESULT_ERROR_UNKNOWN, "An unknown error occurred whilst try to obtain taxcodes from the adaptor's data source. Please inform us of this issue.", (ESDRecordTaxcode[])null);
+            ESDocumentTaxcode resultDocument = new ESDocumentTaxcode(WebResultConstants.RESULT_ERROR_UNKNOWN, "An unknown error occurred whilst try to obtain taxcodes from the adaptor's data source. Please inform us of this issue.", null);
 
             // Create Data records for response.
             List<ESDRecordTaxcode> ESDataRecords = new List<ESDRecordTaxcode>();
@@ -156,7 +156,7 @@ namespace AdaptorAttache7 {
             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Request called to get user accounts in " + CONNECTOR_INTERNAL_NAME + ".", "", MessageLogEvent.DEBUG);
 
             // Create response document.
-            ESDocumentCustomerAccount resultDocument = new ESDocumentCustomerAccount(WebResultConstants.RESULT_ERROR_UNKNOWN, "An unknown error occurred whilst try to obtain user accounts from the accounting system. Please inform us of this issue.", (ESDRecordCustomerAccount[])null, (Dictionary<string, string>)null);
+            ESDocumentCustomerAccount resultDocument = new ESDocumentCustomerAccount(WebResultConstants.RESULT_ERROR_UNKNOWN, "An unknown error occurred whilst try to obtain user accounts from the accounting system. Please inform us of this issue.", null, null);
 
             // Create Data records for response.
             List<ESDRecordCustomerAccount> ESDataRecords = new List<ESDRecordCustomerAccount>();
@@ -448,7 +448,7 @@ namespace AdaptorAttache7 {
             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Request called to get account addresses in " + CONNECTOR_INTERNAL_NAME + ".", "", MessageLogEvent.DEBUG);
 
             // Create response document.
-            ESDocumentCustomerAccountAddress resultDocument = new ESDocumentCustomerAccountAddress(WebResultConstants.RESULT_ERROR_UNKNOWN, "An unknown error occurred whilst try to obtain addresses from the accounting system. Please inform us of this issue.", new ESDRecordCustomerAccountAddress[0], (Dictionary<string, string>)null);
+            ESDocumentCustomerAccountAddress resultDocument = new ESDocumentCustomerAccountAddress(WebResultConstants.RESULT_ERROR_UNKNOWN, "An unknown error occurred whilst try to obtain addresses from the accounting system. Please inform us of this issue.", new ESDRecordCustomerAccountAddress[0], null);
 
             // Create Data records for response.
             List<ESDRecordCustomerAccountAddress> ESDataRecords = new List<ESDRecordCustomerAccountAddress>();

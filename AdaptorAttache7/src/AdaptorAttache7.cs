@@ -269,7 +269,7 @@ namespace AdaptorAttache7
             AdaptorDataMapping recordType = null;
             if (adaptorDataMappingList.ContainsKey("inventory") == true)
             {
-                recordType = (AdaptorDataMapping)adaptorDataMappingList["inventory"];
+                recordType = adaptorDataMappingList["inventory"];
             }
 
             ESDRecordSellUnit defaultSellUnit = new ESDRecordSellUnit();
