@@ -27,7 +27,7 @@ namespace AdaptorWelbedexWMS9
 
             // prepare the query if we have an export data mapping set for this data source
             AdaptorDataMapping adaptorDataMapping = null;
-            if (adaptorDataMappingList.ContainsKey("exportsupplieraccount")) { adaptorDataMapping = (AdaptorDataMapping)adaptorDataMappingList["exportsupplieraccount"]; }
+            if (adaptorDataMappingList.ContainsKey("exportsupplieraccount")) { adaptorDataMapping = adaptorDataMappingList["exportsupplieraccount"]; }
 
             if (adaptorDataMapping != null)
             {
@@ -258,7 +258,7 @@ namespace AdaptorWelbedexWMS9
             AdaptorDataMapping adaptorDataMapping = null;
             // Addresses use their own mapping key, so their query and field map are configured
             // separately from supplier accounts.
-            if (adaptorDataMappingList.ContainsKey("exportsupplieraccountaddress")) { adaptorDataMapping = (AdaptorDataMapping)adaptorDataMappingList["exportsupplieraccountaddress"]; }
+            if (adaptorDataMappingList.ContainsKey("exportsupplieraccountaddress")) { adaptorDataMapping = adaptorDataMappingList["exportsupplieraccountaddress"]; }
 
             if (adaptorDataMapping != null)
             {
