@@ -266,10 +266,10 @@ namespace AdaptorAttache7
             Dictionary<string, string> ProductCustomList = new Dictionary<string, string>();
             string UseProductCustomField = properties.getAdaptorProperty("UseProductCustomField");
 
-            AdaptorDataMapping recordType = null;
+            AdaptorDataMapping dataMapping = null;
             if (adaptorDataMappingList.ContainsKey("inventory") == true)
             {
-                recordType = adaptorDataMappingList["inventory"];
+                dataMapping = adaptorDataMappingList["inventory"];
             }
 
             ESDRecordSellUnit defaultSellUnit = new ESDRecordSellUnit();
@@ -282,7 +282,7 @@ namespace AdaptorAttache7
             defaultSellUnit.isPricedOffBaseUnit = "Y";
             
             //Check have required data:
-            if ((recordType != null) && (recordType.builtDataQuery.Length > 0))
+            if ((dataMapping != null) && (dataMapping.builtDataQuery.Length > 0))
             {
                 try {
 
@@ -318,157 +318,157 @@ namespace AdaptorAttache7
                             }
                         }
 
-                        objCommand = new OdbcCommand(setDatabaseSQLQueryHooks(recordType.builtDataQuery), conn);
+                        objCommand = new OdbcCommand(setDatabaseSQLQueryHooks(dataMapping.builtDataQuery), conn);
                         objDataReader = objCommand.ExecuteReader();
 
                         //Go through records recieved:
                         while (objDataReader.Read())
                         {
                             //Check have key field:
-                            if (recordType.exportFieldMap.ContainsKey("keyProductID"))
+                            if (dataMapping.exportFieldMap.ContainsKey("keyProductID"))
                             {
-                                string KeyProductId = objDataReader[recordType.getDataMappingFieldAlias("keyProductID")].ToString().Trim();
+                                string KeyProductId = objDataReader[dataMapping.getDataMappingFieldAlias("keyProductID")].ToString().Trim();
                                 //Prepare values:
                                 if (UseProductCustomField == "N" ||  (UseProductCustomField == "Y" && ProductCustomList.ContainsKey(KeyProductId)))
                                 {
                                     esDRecordProduct = new ESDRecordProduct();
                                     
                                     esDRecordProduct.keyProductID = KeyProductId;
-                                    if (recordType.exportFieldMap.ContainsKey("productCode"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("productCode"))
                                     {
-                                        esDRecordProduct.productCode = objDataReader[recordType.getDataMappingFieldAlias("productCode")].ToString().Trim();
+                                        esDRecordProduct.productCode = objDataReader[dataMapping.getDataMappingFieldAlias("productCode")].ToString().Trim();
                                     }
                                   
-                                    if (recordType.exportFieldMap.ContainsKey("itemSearchID"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("itemSearchID"))
                                     {
-                                        esDRecordProduct.productSearchCode = objDataReader[recordType.getDataMappingFieldAlias("itemSearchID")].ToString().Trim();
+                                        esDRecordProduct.productSearchCode = objDataReader[dataMapping.getDataMappingFieldAlias("itemSearchID")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("name"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("name"))
                                     {
-                                        esDRecordProduct.name = objDataReader[recordType.getDataMappingFieldAlias("name")].ToString().Trim();
+                                        esDRecordProduct.name = objDataReader[dataMapping.getDataMappingFieldAlias("name")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("barcode"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("barcode"))
                                     {
-                                        esDRecordProduct.barcode = objDataReader[recordType.getDataMappingFieldAlias("barcode")].ToString().Trim();
+                                        esDRecordProduct.barcode = objDataReader[dataMapping.getDataMappingFieldAlias("barcode")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("description1"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("description1"))
                                     {
-                                        esDRecordProduct.description1 = objDataReader[recordType.getDataMappingFieldAlias("description1")].ToString().Trim();
+                                        esDRecordProduct.description1 = objDataReader[dataMapping.getDataMappingFieldAlias("description1")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("description2"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("description2"))
                                     {
-                                        esDRecordProduct.description2 = objDataReader[recordType.getDataMappingFieldAlias("description2")].ToString().Trim();
+                                        esDRecordProduct.description2 = objDataReader[dataMapping.getDataMappingFieldAlias("description2")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("description3"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("description3"))
                                     {
-                                        esDRecordProduct.description3 = objDataReader[recordType.getDataMappingFieldAlias("description3")].ToString().Trim();
+                                        esDRecordProduct.description3 = objDataReader[dataMapping.getDataMappingFieldAlias("description3")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("description4"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("description4"))
                                     {
-                                        esDRecordProduct.description4 = objDataReader[recordType.getDataMappingFieldAlias("description4")].ToString().Trim();
+                                        esDRecordProduct.description4 = objDataReader[dataMapping.getDataMappingFieldAlias("description4")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("metaTitle"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("metaTitle"))
                                     {
-                                        esDRecordProduct.metaTitle = objDataReader[recordType.getDataMappingFieldAlias("metaTitle")].ToString().Trim();
+                                        esDRecordProduct.metaTitle = objDataReader[dataMapping.getDataMappingFieldAlias("metaTitle")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("metaDescription"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("metaDescription"))
                                     {
-                                        esDRecordProduct.metaDescription = objDataReader[recordType.getDataMappingFieldAlias("metaDescription")].ToString().Trim();
+                                        esDRecordProduct.metaDescription = objDataReader[dataMapping.getDataMappingFieldAlias("metaDescription")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("metaKeywords"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("metaKeywords"))
                                     {
-                                        esDRecordProduct.metaKeywords = objDataReader[recordType.getDataMappingFieldAlias("metaKeywords")].ToString().Trim();
+                                        esDRecordProduct.metaKeywords = objDataReader[dataMapping.getDataMappingFieldAlias("metaKeywords")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("productClass"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("productClass"))
                                     {
-                                        esDRecordProduct.productClass = objDataReader[recordType.getDataMappingFieldAlias("productClass")].ToString().Trim();
+                                        esDRecordProduct.productClass = objDataReader[dataMapping.getDataMappingFieldAlias("productClass")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("unit"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("unit"))
                                     {
-                                        esDRecordProduct.unit = objDataReader[recordType.getDataMappingFieldAlias("unit")].ToString().Trim();
+                                        esDRecordProduct.unit = objDataReader[dataMapping.getDataMappingFieldAlias("unit")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("packQuantity"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("packQuantity"))
                                     {
                                         esDRecordProduct.packQuantity = 1;
-                                        try { esDRecordProduct.packQuantity = Convert.ToInt32(objDataReader[recordType.getDataMappingFieldAlias("packQuantity")]); if (esDRecordProduct.packQuantity <= 0) { esDRecordProduct.packQuantity = 1; } } catch { }
+                                        try { esDRecordProduct.packQuantity = Convert.ToInt32(objDataReader[dataMapping.getDataMappingFieldAlias("packQuantity")]); if (esDRecordProduct.packQuantity <= 0) { esDRecordProduct.packQuantity = 1; } } catch { }
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("packUnit"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("packUnit"))
                                     {
-                                        esDRecordProduct.packUnit = objDataReader[recordType.getDataMappingFieldAlias("packUnit")].ToString().Trim();
+                                        esDRecordProduct.packUnit = objDataReader[dataMapping.getDataMappingFieldAlias("packUnit")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("weight"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("weight"))
                                     {
-                                        esDRecordProduct.weight = Convert.ToDecimal(objDataReader[recordType.getDataMappingFieldAlias("weight")]);
+                                        esDRecordProduct.weight = Convert.ToDecimal(objDataReader[dataMapping.getDataMappingFieldAlias("weight")]);
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("weightUnitMeasureCode"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("weightUnitMeasureCode"))
                                     {
-                                        esDRecordProduct.weightUnitMeasureCode = objDataReader[recordType.getDataMappingFieldAlias("weightUnitMeasureCode")].ToString().Trim();
+                                        esDRecordProduct.weightUnitMeasureCode = objDataReader[dataMapping.getDataMappingFieldAlias("weightUnitMeasureCode")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("width"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("width"))
                                     {
-                                        esDRecordProduct.width = Convert.ToDecimal(objDataReader[recordType.getDataMappingFieldAlias("width")]);
+                                        esDRecordProduct.width = Convert.ToDecimal(objDataReader[dataMapping.getDataMappingFieldAlias("width")]);
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("widthUnitMeasureCode"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("widthUnitMeasureCode"))
                                     {
-                                        esDRecordProduct.widthUnitMeasureCode = objDataReader[recordType.getDataMappingFieldAlias("widthUnitMeasureCode")].ToString().Trim();
+                                        esDRecordProduct.widthUnitMeasureCode = objDataReader[dataMapping.getDataMappingFieldAlias("widthUnitMeasureCode")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("height"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("height"))
                                     {
-                                        esDRecordProduct.height = Convert.ToDecimal(objDataReader[recordType.getDataMappingFieldAlias("height")]);
+                                        esDRecordProduct.height = Convert.ToDecimal(objDataReader[dataMapping.getDataMappingFieldAlias("height")]);
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("heightUnitMeasureCode"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("heightUnitMeasureCode"))
                                     {
-                                        esDRecordProduct.heightUnitMeasureCode = objDataReader[recordType.getDataMappingFieldAlias("heightUnitMeasureCode")].ToString().Trim();
+                                        esDRecordProduct.heightUnitMeasureCode = objDataReader[dataMapping.getDataMappingFieldAlias("heightUnitMeasureCode")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("depth"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("depth"))
                                     {
-                                        esDRecordProduct.depth = Convert.ToDecimal(objDataReader[recordType.getDataMappingFieldAlias("depth")]);
+                                        esDRecordProduct.depth = Convert.ToDecimal(objDataReader[dataMapping.getDataMappingFieldAlias("depth")]);
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("depthUnitMeasureCode"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("depthUnitMeasureCode"))
                                     {
-                                        esDRecordProduct.depthUnitMeasureCode = objDataReader[recordType.getDataMappingFieldAlias("depthUnitMeasureCode")].ToString().Trim();
+                                        esDRecordProduct.depthUnitMeasureCode = objDataReader[dataMapping.getDataMappingFieldAlias("depthUnitMeasureCode")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("averageCost"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("averageCost"))
                                     {
-                                        esDRecordProduct.averageCost = Convert.ToDecimal(objDataReader[recordType.getDataMappingFieldAlias("averageCost")]);
-                                    }
-
-                                    if (recordType.exportFieldMap.ContainsKey("warehouse"))
-                                    {
-                                        esDRecordProduct.warehouse = objDataReader[recordType.getDataMappingFieldAlias("warehouse")].ToString().Trim();
+                                        esDRecordProduct.averageCost = Convert.ToDecimal(objDataReader[dataMapping.getDataMappingFieldAlias("averageCost")]);
                                     }
 
-                                    if (recordType.exportFieldMap.ContainsKey("supplier"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("warehouse"))
                                     {
-                                        esDRecordProduct.supplier = objDataReader[recordType.getDataMappingFieldAlias("supplier")].ToString().Trim();
+                                        esDRecordProduct.warehouse = objDataReader[dataMapping.getDataMappingFieldAlias("warehouse")].ToString().Trim();
                                     }
 
-                                    if (recordType.exportFieldMap.ContainsKey("deliveryTimeNoStock"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("supplier"))
                                     {
-                                        esDRecordProduct.deliveryTimeNoStock = objDataReader[recordType.getDataMappingFieldAlias("deliveryTimeNoStock")].ToString().Trim();
-                                    }
-                                    if (recordType.exportFieldMap.ContainsKey("deliveryTimeInStock"))
-                                    {
-                                        esDRecordProduct.deliveryTimeInStock = objDataReader[recordType.getDataMappingFieldAlias("deliveryTimeInStock")].ToString().Trim();
+                                        esDRecordProduct.supplier = objDataReader[dataMapping.getDataMappingFieldAlias("supplier")].ToString().Trim();
                                     }
 
-                                    if (recordType.exportFieldMap.ContainsKey("stockQuantity"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("deliveryTimeNoStock"))
                                     {
-                                        esDRecordProduct.stockQuantity = Convert.ToDecimal(objDataReader[recordType.getDataMappingFieldAlias("stockQuantity")]);
+                                        esDRecordProduct.deliveryTimeNoStock = objDataReader[dataMapping.getDataMappingFieldAlias("deliveryTimeNoStock")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("stockNoneQuantity"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("deliveryTimeInStock"))
                                     {
-                                        esDRecordProduct.stockNoneQuantity = Convert.ToDecimal(objDataReader[recordType.getDataMappingFieldAlias("stockNoneQuantity")]);
+                                        esDRecordProduct.deliveryTimeInStock = objDataReader[dataMapping.getDataMappingFieldAlias("deliveryTimeInStock")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("stockLowQuantity"))
+
+                                    if (dataMapping.exportFieldMap.ContainsKey("stockQuantity"))
                                     {
-                                        esDRecordProduct.stockLowQuantity = Convert.ToDecimal(objDataReader[recordType.getDataMappingFieldAlias("stockLowQuantity")]);
+                                        esDRecordProduct.stockQuantity = Convert.ToDecimal(objDataReader[dataMapping.getDataMappingFieldAlias("stockQuantity")]);
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("stockAvailableSinceDate"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("stockNoneQuantity"))
                                     {
-                                        if (objDataReader[recordType.getDataMappingFieldAlias("stockAvailableSinceDate")] != DBNull.Value)
+                                        esDRecordProduct.stockNoneQuantity = Convert.ToDecimal(objDataReader[dataMapping.getDataMappingFieldAlias("stockNoneQuantity")]);
+                                    }
+                                    if (dataMapping.exportFieldMap.ContainsKey("stockLowQuantity"))
+                                    {
+                                        esDRecordProduct.stockLowQuantity = Convert.ToDecimal(objDataReader[dataMapping.getDataMappingFieldAlias("stockLowQuantity")]);
+                                    }
+                                    if (dataMapping.exportFieldMap.ContainsKey("stockAvailableSinceDate"))
+                                    {
+                                        if (objDataReader[dataMapping.getDataMappingFieldAlias("stockAvailableSinceDate")] != DBNull.Value)
                                         {
-                                            string dateValue = objDataReader[recordType.getDataMappingFieldAlias("stockAvailableSinceDate")].ToString().Trim();
+                                            string dateValue = objDataReader[dataMapping.getDataMappingFieldAlias("stockAvailableSinceDate")].ToString().Trim();
 
                                             long stockAvailableSinceDate = 0;
                                             if (Int64.TryParse(dateValue, out stockAvailableSinceDate))
@@ -489,41 +489,41 @@ namespace AdaptorAttache7
                                         }
                                     }
 
-                                    if (recordType.exportFieldMap.ContainsKey("isPriceTaxInclusive"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("isPriceTaxInclusive"))
                                     {
                                         esDRecordProduct.isPriceTaxInclusive = "Y";
-                                        if (objDataReader[recordType.getDataMappingFieldAlias("isPriceTaxInclusive")].ToString().Trim() == "E")
+                                        if (objDataReader[dataMapping.getDataMappingFieldAlias("isPriceTaxInclusive")].ToString().Trim() == "E")
                                         {
                                             esDRecordProduct.isPriceTaxInclusive = "N";
                                         }
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("keyTaxcodeID"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("keyTaxcodeID"))
                                     {
-                                        esDRecordProduct.keyTaxcodeID = objDataReader[recordType.getDataMappingFieldAlias("keyTaxcodeID")].ToString().Trim();
+                                        esDRecordProduct.keyTaxcodeID = objDataReader[dataMapping.getDataMappingFieldAlias("keyTaxcodeID")].ToString().Trim();
                                     }
-                                    if (recordType.exportFieldMap.ContainsKey("isKitted"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("isKitted"))
                                     {
                                         esDRecordProduct.isKitted = "N";
-                                        if (objDataReader[recordType.getDataMappingFieldAlias("isKitted")].ToString().Trim() == "Y")
+                                        if (objDataReader[dataMapping.getDataMappingFieldAlias("isKitted")].ToString().Trim() == "Y")
                                         {
                                             esDRecordProduct.isKitted = "Y";
                                         }
                                     }
 
-                                    if (recordType.exportFieldMap.ContainsKey("kitProductsSetPrice"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("kitProductsSetPrice"))
                                     {
                                         esDRecordProduct.kitProductsSetPrice = "N";
-                                        if (objDataReader[recordType.getDataMappingFieldAlias("kitProductsSetPrice")].ToString().Trim() == "Y")
+                                        if (objDataReader[dataMapping.getDataMappingFieldAlias("kitProductsSetPrice")].ToString().Trim() == "Y")
                                         {
                                             esDRecordProduct.kitProductsSetPrice = "Y";
                                         }
                                     }
 
-                                    if (recordType.exportFieldMap.ContainsKey("ordering"))
+                                    if (dataMapping.exportFieldMap.ContainsKey("ordering"))
                                     {
                                         try
                                         {
-                                            esDRecordProduct.ordering = Convert.ToInt32(objDataReader[recordType.getDataMappingFieldAlias("ordering")]);
+                                            esDRecordProduct.ordering = Convert.ToInt32(objDataReader[dataMapping.getDataMappingFieldAlias("ordering")]);
                                         }
                                         catch (Exception e) { }
                                     }
@@ -553,9 +553,9 @@ namespace AdaptorAttache7
                             }
                         }
 
-                        configList.Add("dataFields", generateColumnList(recordType.exportFieldMap) + ",keySellUnitID");
+                        configList.Add("dataFields", generateColumnList(dataMapping.exportFieldMap) + ",keySellUnitID");
                         exportSuccess = true;
-                        MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Product data obtained from " + CONNECTOR_INTERNAL_NAME + " data source.", setDatabaseSQLQueryHooks(recordType.builtDataQuery), MessageLogEvent.DEBUG);
+                        MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Product data obtained from " + CONNECTOR_INTERNAL_NAME + " data source.", setDatabaseSQLQueryHooks(dataMapping.builtDataQuery), MessageLogEvent.DEBUG);
                     }
                     catch (Exception product_data_read_error)
                     {
