@@ -26,21 +26,21 @@ namespace AdaptorWelbedexWMS9
             Dictionary<string, string> locConfigList = new Dictionary<string, string>();
             Dictionary<string, List<ESDRecordStockQuantity>> productList = new Dictionary<string, List<ESDRecordStockQuantity>>();
 
-            AdaptorDataMapping ocAdaptorDataMappingList = null;
-            AdaptorDataMapping ocProductAdaptorDataMappingList = null;
+            AdaptorDataMapping warehouseDataMapping = null;
+            AdaptorDataMapping warehouseProductDataMapping = null;
             // Check if data maps are loaded
             if (adaptorDataMappingList.ContainsKey("warehouse"))
             {
-                ocAdaptorDataMappingList = adaptorDataMappingList["warehouse"];
+                warehouseDataMapping = adaptorDataMappingList["warehouse"];
             }
             if (adaptorDataMappingList.ContainsKey("warehouseproduct"))
             {
-                ocProductAdaptorDataMappingList = adaptorDataMappingList["warehouseproduct"];
+                warehouseProductDataMapping = adaptorDataMappingList["warehouseproduct"];
             }
 
             // The warehouse query must be non-empty and both mappings must exist. Otherwise
             // nothing is queried and the document reports an incorrect configuration.
-            if (ocAdaptorDataMappingList != null && ocAdaptorDataMappingList.builtDataQuery.Length > 0 && ocProductAdaptorDataMappingList != null)
+            if (warehouseDataMapping != null && warehouseDataMapping.builtDataQuery.Length > 0 && warehouseProductDataMapping != null)
             {
                 try
                 {
@@ -65,9 +65,9 @@ namespace AdaptorWelbedexWMS9
                         // Without a stock query or both key fields, the stock step is skipped and
                         // locations are still exported with no stock attached. The stock column
                         // list is added to the configs either way.
-                        if (ocProductAdaptorDataMappingList.builtDataQuery.Length > 0 && ocProductAdaptorDataMappingList.exportFieldMap.ContainsKey("keyLocationID") && ocProductAdaptorDataMappingList.exportFieldMap.ContainsKey("keyProductID"))
+                        if (warehouseProductDataMapping.builtDataQuery.Length > 0 && warehouseProductDataMapping.exportFieldMap.ContainsKey("keyLocationID") && warehouseProductDataMapping.exportFieldMap.ContainsKey("keyProductID"))
                         {
-                            SqlCommand onlineCatalogCmd1 = new SqlCommand(ocProductAdaptorDataMappingList.builtDataQuery, conn);
+                            SqlCommand onlineCatalogCmd1 = new SqlCommand(warehouseProductDataMapping.builtDataQuery, conn);
                             SqlDataReader onlineCatalogReader1 = onlineCatalogCmd1.ExecuteReader();
 
                             while (onlineCatalogReader1.Read())
@@ -76,17 +76,17 @@ namespace AdaptorWelbedexWMS9
 
                                 // Stock rows with a null location or product key are dropped,
                                 // because they could never be matched to a location.
-                                if (onlineCatalogReader1[ocProductAdaptorDataMappingList.getDataMappingFieldAlias("keyLocationID")] != DBNull.Value && onlineCatalogReader1[ocProductAdaptorDataMappingList.getDataMappingFieldAlias("keyProductID")] != DBNull.Value)
+                                if (onlineCatalogReader1[warehouseProductDataMapping.getDataMappingFieldAlias("keyLocationID")] != DBNull.Value && onlineCatalogReader1[warehouseProductDataMapping.getDataMappingFieldAlias("keyProductID")] != DBNull.Value)
                                 {
-                                    string keyLocationID = onlineCatalogReader1[ocProductAdaptorDataMappingList.getDataMappingFieldAlias("keyLocationID")].ToString().Trim();
-                                    prodStock.keyProductID = onlineCatalogReader1[ocProductAdaptorDataMappingList.getDataMappingFieldAlias("keyProductID")].ToString().Trim();
-                                    if (ocProductAdaptorDataMappingList.exportFieldMap.ContainsKey("qtyAvailable") && onlineCatalogReader1[ocProductAdaptorDataMappingList.getDataMappingFieldAlias("qtyAvailable")] != DBNull.Value)
+                                    string keyLocationID = onlineCatalogReader1[warehouseProductDataMapping.getDataMappingFieldAlias("keyLocationID")].ToString().Trim();
+                                    prodStock.keyProductID = onlineCatalogReader1[warehouseProductDataMapping.getDataMappingFieldAlias("keyProductID")].ToString().Trim();
+                                    if (warehouseProductDataMapping.exportFieldMap.ContainsKey("qtyAvailable") && onlineCatalogReader1[warehouseProductDataMapping.getDataMappingFieldAlias("qtyAvailable")] != DBNull.Value)
                                     {
                                         // When qtyAvailable is unmapped or null, the record keeps
                                         // its default quantity. A non-numeric value throws here,
                                         // which fails the whole export through the data-source
                                         // error branch below.
-                                        prodStock.qtyAvailable = Convert.ToDecimal(onlineCatalogReader1[ocProductAdaptorDataMappingList.getDataMappingFieldAlias("qtyAvailable")]);
+                                        prodStock.qtyAvailable = Convert.ToDecimal(onlineCatalogReader1[warehouseProductDataMapping.getDataMappingFieldAlias("qtyAvailable")]);
                                     }
 
                                     // Stock rows are grouped per location in read order. A
@@ -110,7 +110,7 @@ namespace AdaptorWelbedexWMS9
                         // The location query must run after the stock query. Each location looks
                         // up its stock in productList as its row is read, so reversing the order
                         // would leave every location without stock.
-                        SqlCommand onlineCatalogCmd = new SqlCommand(ocAdaptorDataMappingList.builtDataQuery, conn);
+                        SqlCommand onlineCatalogCmd = new SqlCommand(warehouseDataMapping.builtDataQuery, conn);
                         SqlDataReader onlineCatalogReader = onlineCatalogCmd.ExecuteReader();
 
                         while (onlineCatalogReader.Read())
@@ -120,84 +120,84 @@ namespace AdaptorWelbedexWMS9
                             // Each field is read only when the mapping exports it. Indexing the
                             // reader by an alias the query does not return would throw. Null
                             // columns leave the field at its default.
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("keyLocationID") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("keyLocationID")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("keyLocationID") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("keyLocationID")] != DBNull.Value)
                             {
-                                dataRecord.keyLocationID = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("keyLocationID")].ToString().Trim();
+                                dataRecord.keyLocationID = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("keyLocationID")].ToString().Trim();
                             }
 
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("locationCode") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("locationCode")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("locationCode") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("locationCode")] != DBNull.Value)
                             {
-                                dataRecord.locationCode = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("locationCode")].ToString().Trim();
+                                dataRecord.locationCode = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("locationCode")].ToString().Trim();
                             }
 
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("locationName") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("locationName")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("locationName") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("locationName")] != DBNull.Value)
                             {
-                                dataRecord.locationName = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("locationName")].ToString().Trim();
+                                dataRecord.locationName = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("locationName")].ToString().Trim();
                             }
 
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("address1") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("address1")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("address1") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("address1")] != DBNull.Value)
                             {
-                                dataRecord.address1 = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("address1")].ToString().Trim();
+                                dataRecord.address1 = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("address1")].ToString().Trim();
                             }
 
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("address2") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("address2")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("address2") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("address2")] != DBNull.Value)
                             {
-                                dataRecord.address2 = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("address2")].ToString().Trim();
+                                dataRecord.address2 = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("address2")].ToString().Trim();
                             }
 
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("address3") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("address3")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("address3") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("address3")] != DBNull.Value)
                             {
-                                dataRecord.address3 = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("address3")].ToString().Trim();
+                                dataRecord.address3 = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("address3")].ToString().Trim();
                             }
 
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("region") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("region")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("region") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("region")] != DBNull.Value)
                             {
-                                dataRecord.region = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("region")].ToString().Trim();
+                                dataRecord.region = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("region")].ToString().Trim();
                             }
 
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("country") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("country")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("country") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("country")] != DBNull.Value)
                             {
-                                dataRecord.country = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("country")].ToString().Trim();
+                                dataRecord.country = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("country")].ToString().Trim();
                             }
 
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("postcode") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("postcode")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("postcode") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("postcode")] != DBNull.Value)
                             {
-                                dataRecord.postcode = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("postcode")].ToString().Trim();
+                                dataRecord.postcode = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("postcode")].ToString().Trim();
                             }
 
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("contact") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("contact")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("contact") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("contact")] != DBNull.Value)
                             {
-                                dataRecord.contact = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("contact")].ToString().Trim();
+                                dataRecord.contact = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("contact")].ToString().Trim();
                             }
 
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("phone") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("phone")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("phone") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("phone")] != DBNull.Value)
                             {
-                                dataRecord.phone = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("phone")].ToString().Trim();
+                                dataRecord.phone = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("phone")].ToString().Trim();
                             }
 
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("fax") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("fax")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("fax") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("fax")] != DBNull.Value)
                             {
-                                dataRecord.fax = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("fax")].ToString().Trim();
+                                dataRecord.fax = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("fax")].ToString().Trim();
                             }
 
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("email") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("email")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("email") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("email")] != DBNull.Value)
                             {
-                                dataRecord.email = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("email")].ToString().Trim();
+                                dataRecord.email = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("email")].ToString().Trim();
                             }
 
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("website") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("website")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("website") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("website")] != DBNull.Value)
                             {
-                                dataRecord.website = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("website")].ToString().Trim();
+                                dataRecord.website = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("website")].ToString().Trim();
                             }
 
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("locationType") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("locationType")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("locationType") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("locationType")] != DBNull.Value)
                             {
-                                dataRecord.locationType = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("locationType")].ToString().Trim();
+                                dataRecord.locationType = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("locationType")].ToString().Trim();
                             }
 
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("isGeographic") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("isGeographic")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("isGeographic") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("isGeographic")] != DBNull.Value)
                             {
-                                String tmpIsGeographic = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("isGeographic")].ToString().Trim();
+                                String tmpIsGeographic = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("isGeographic")].ToString().Trim();
 
                                 // Only an exact "Y" after trimming counts as geographic. Every
                                 // other non-null value becomes "N". If the column is unmapped or
@@ -209,9 +209,9 @@ namespace AdaptorWelbedexWMS9
                                 }
                             }
 
-                            if (ocAdaptorDataMappingList.exportFieldMap.ContainsKey("isActive") && onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("isActive")] != DBNull.Value)
+                            if (warehouseDataMapping.exportFieldMap.ContainsKey("isActive") && onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("isActive")] != DBNull.Value)
                             {
-                                dataRecord.isActive = onlineCatalogReader[ocAdaptorDataMappingList.getDataMappingFieldAlias("isActive")].ToString().Trim();
+                                dataRecord.isActive = onlineCatalogReader[warehouseDataMapping.getDataMappingFieldAlias("isActive")].ToString().Trim();
                             }
 
                             // Any isActive value other than exactly "N" becomes "Y". That includes
@@ -236,8 +236,8 @@ namespace AdaptorWelbedexWMS9
 
                         // These column lists are built from the same export maps used to read the
                         // rows, so they describe only the fields that could have been set.
-                        locConfigList.Add("dataFieldsLocation", generateColumnList(ocAdaptorDataMappingList.exportFieldMap));
-                        locConfigList.Add("dataFieldsLocationStock", generateColumnList(ocProductAdaptorDataMappingList.exportFieldMap));
+                        locConfigList.Add("dataFieldsLocation", generateColumnList(warehouseDataMapping.exportFieldMap));
+                        locConfigList.Add("dataFieldsLocationStock", generateColumnList(warehouseProductDataMapping.exportFieldMap));
                         // Set only after both queries and both config entries succeed. An
                         // exception in any earlier step leaves it false, so partial results are
                         // never returned.
@@ -245,7 +245,7 @@ namespace AdaptorWelbedexWMS9
 
                         // The detail text carries both built queries, so the exact SQL that
                         // produced the export can be seen in the debug log.
-                        MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Warehouse data obtained from WelbedexWMS9 Adaptor data source.", ocAdaptorDataMappingList.builtDataQuery + "; " + ocProductAdaptorDataMappingList.builtDataQuery, MessageLogEvent.DEBUG);
+                        MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Warehouse data obtained from WelbedexWMS9 Adaptor data source.", warehouseDataMapping.builtDataQuery + "; " + warehouseProductDataMapping.builtDataQuery, MessageLogEvent.DEBUG);
                     }
                     catch (Exception exc1)
                     {
