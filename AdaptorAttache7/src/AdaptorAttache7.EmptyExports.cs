@@ -17,8 +17,7 @@ namespace AdaptorAttache7
         {
             // A success status with an empty record array means "nothing to send" rather than
             // failure, and callers can iterate the records without a null check.
-            ESDocumentImage esDocument = new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No product image data is set to return from the adaptor.", new ESDRecordImage[0], null);
-            return esDocument;
+            return new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No product image data is set to return from the adaptor.", new ESDRecordImage[0], null);
         }
 
         /// <summary>
@@ -26,8 +25,7 @@ namespace AdaptorAttache7
         /// </summary>
         public override ESDocumentAttachment getProductAttachments()
         {
-            ESDocumentAttachment esDocument = new ESDocumentAttachment(WebResultConstants.RESULT_SUCCESS, "No product attachment data is set to return from the adaptor.", new ESDRecordAttachment[0], null);
-            return esDocument;
+            return new ESDocumentAttachment(WebResultConstants.RESULT_SUCCESS, "No product attachment data is set to return from the adaptor.", new ESDRecordAttachment[0], null);
         }
 
         /// <summary>
@@ -35,8 +33,7 @@ namespace AdaptorAttache7
         /// </summary>
         public override ESDocumentLocation getLocations()
         {
-            ESDocumentLocation esDocument = new ESDocumentLocation(WebResultConstants.RESULT_SUCCESS, "No product warehouse data is set to return from the adaptor.", new ESDRecordLocation[0], null);
-            return esDocument;
+            return new ESDocumentLocation(WebResultConstants.RESULT_SUCCESS, "No product warehouse data is set to return from the adaptor.", new ESDRecordLocation[0], null);
         }
        
         /// <summary>
@@ -57,8 +54,7 @@ namespace AdaptorAttache7
         {
             // Export always reports a connector processing error, so callers never treat an export
             // as having succeeded.
-            WebResult result = new WebResult(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to export any documents");
-            return result;
+            return new WebResult(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to export any documents");
         }
 
         /// <summary>
@@ -66,8 +62,7 @@ namespace AdaptorAttache7
         /// </summary>
         public override ESDocumentAttribute getProductAttributes()
         {
-            ESDocumentAttribute esDocument = new ESDocumentAttribute(WebResultConstants.RESULT_SUCCESS, "No product attribute data is set to return from the adaptor.", new ESDRecordAttributeProfile[0], new ESDRecordAttributeValue[0], null);
-            return esDocument;
+            return new ESDocumentAttribute(WebResultConstants.RESULT_SUCCESS, "No product attribute data is set to return from the adaptor.", new ESDRecordAttributeProfile[0], new ESDRecordAttributeValue[0], null);
         }
 
         /// <summary>
@@ -77,8 +72,7 @@ namespace AdaptorAttache7
         {
             // Both the parent and profile arrays are empty, so no combination references any
             // attribute profile.
-            ESDocumentProductCombination esDocument = new ESDocumentProductCombination(WebResultConstants.RESULT_SUCCESS, "No product attribute data is set to return from the adaptor in the adaptor.", new ESDRecordProductCombinationParent[0], new ESDRecordCombinationProfile[0], null);
-            return esDocument;
+            return new ESDocumentProductCombination(WebResultConstants.RESULT_SUCCESS, "No product attribute data is set to return from the adaptor in the adaptor.", new ESDRecordProductCombinationParent[0], new ESDRecordCombinationProfile[0], null);
         }
 
         /// <summary>

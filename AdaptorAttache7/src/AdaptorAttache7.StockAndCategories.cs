@@ -581,8 +581,7 @@ namespace AdaptorAttache7
         /// </summary>
         public override ESDocumentImage getCategoryImages()
         {
-            ESDocumentImage xmlDoc = new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No category image data is set to return from the adaptor.", new ESDRecordImage[] { }, null);
-            return xmlDoc;
+            return new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No category image data is set to return from the adaptor.", new ESDRecordImage[] { }, null);
         }
 
         /// <summary>
@@ -591,8 +590,7 @@ namespace AdaptorAttache7
         /// </summary>
         public override ESDocumentImage getCategoryTreeImages()
         {
-            ESDocumentImage xmlDoc = new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No category tree image data is set to return from the adaptor.", new ESDRecordImage[] { }, null);
-            return xmlDoc;
+            return new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No category tree image data is set to return from the adaptor.", new ESDRecordImage[] { }, null);
         }
 
         /// <summary>
