@@ -293,20 +293,17 @@ namespace AdaptorWelbedexWMS9
         /// </summary>
         public override ESDocumentImage getCategoryImages()
         {
-            ESDocumentImage response = new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No category image data is set to return from the adaptor.", new ESDRecordImage[] { }, null);
-            return response;
+            return new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No category image data is set to return from the adaptor.", new ESDRecordImage[] { }, null);
         }
 
         public override ESDocumentImage getCategoryTreeImages()
         {
-            ESDocumentImage response = new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No category tree image data is set to return from the adaptor.", new ESDRecordImage[] { }, null);
-            return response;
+            return new ESDocumentImage(WebResultConstants.RESULT_SUCCESS, "No category tree image data is set to return from the adaptor.", new ESDRecordImage[] { }, null);
         }
 
         public override ESDocumentFlag getProductFlagMappings()
         {
-            ESDocumentFlag response = new ESDocumentFlag(WebResultConstants.RESULT_SUCCESS, "No data is set to return from the connector.", new ESDRecordFlagMapping[] { }, new Dictionary<string, string>());
-            return response;
+            return new ESDocumentFlag(WebResultConstants.RESULT_SUCCESS, "No data is set to return from the connector.", new ESDRecordFlagMapping[] { }, new Dictionary<string, string>());
         }
         
         /// <summary>
