@@ -501,8 +501,7 @@ namespace AdaptorMYOBEXO86
         public override ConnectorLibrary.WebResult exportDocument()
         {
             // Returned if the correct document type and method could not be found
-            ConnectorLibrary.WebResult result = new ConnectorLibrary.WebResult(ConnectorLibrary.WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to export any documents");
-            return result;
+            return new ConnectorLibrary.WebResult(ConnectorLibrary.WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to export any documents");
         }
 
 
@@ -545,8 +544,7 @@ namespace AdaptorMYOBEXO86
         public override EcommerceStandardsDocuments.ESDocumentProductCombination getProductCombinations()
         {
             // Create a combinations document with no records (MYOB does not support this)
-            EcommerceStandardsDocuments.ESDocumentProductCombination returnDoc = new EcommerceStandardsDocuments.ESDocumentProductCombination(ConnectorLibrary.WebResultConstants.RESULT_SUCCESS, "No product attribute data is set to return from the adaptor in the connector.", new EcommerceStandardsDocuments.ESDRecordProductCombinationParent[0], new EcommerceStandardsDocuments.ESDRecordCombinationProfile[0], null);
-            return returnDoc;
+            return new EcommerceStandardsDocuments.ESDocumentProductCombination(ConnectorLibrary.WebResultConstants.RESULT_SUCCESS, "No product attribute data is set to return from the adaptor in the connector.", new EcommerceStandardsDocuments.ESDRecordProductCombinationParent[0], new EcommerceStandardsDocuments.ESDRecordCombinationProfile[0], null);
         }
     }
 }

@@ -283,8 +283,7 @@ namespace AdaptorMYOBEXO86
         {
             // Returns success with no records and an empty config map, so callers get a valid
             // document rather than an error.
-            ESDocumentAlternateCode result = new ESDocumentAlternateCode(WebResultConstants.RESULT_SUCCESS,"No data is set to return from the accounting connector.", new ESDRecordAlternateCode[0],new Dictionary<string, string>());
-            return result;
+            return new ESDocumentAlternateCode(WebResultConstants.RESULT_SUCCESS,"No data is set to return from the accounting connector.", new ESDRecordAlternateCode[0],new Dictionary<string, string>());
         }
         public override ESDocumentImage getProductImages()
         {
