@@ -25,7 +25,7 @@ namespace AdaptorAttache7
             // The sell units form a fixed chain: EA is the base unit with quantity 1, PK has EA as
             // its parent, and CN has PK as its parent.
             ESDRecordSellUnit webDataSellUnitRecord = new ESDRecordSellUnit();
-            webDataSellUnitRecord.keySellUnitID = "1";
+            webDataSellUnitRecord.keySellUnitID = KEY_SELL_UNIT_ID_EACH;
             webDataSellUnitRecord.sellUnitCode = "EA";
             webDataSellUnitRecord.sellUnitLabel = "EACH";
             webDataSellUnitRecord.isBaseUnit = "Y";
@@ -37,7 +37,7 @@ namespace AdaptorAttache7
             webDataSellUnitRecord.sellUnitCode = "PK";
             webDataSellUnitRecord.sellUnitLabel = "PACK";
             webDataSellUnitRecord.isBaseUnit = "N";
-            webDataSellUnitRecord.keySellUnitParentID = "1";
+            webDataSellUnitRecord.keySellUnitParentID = KEY_SELL_UNIT_ID_EACH;
             webDataSellUnitsRecords.Add(webDataSellUnitRecord);
 
             webDataSellUnitRecord = new ESDRecordSellUnit();
