@@ -68,7 +68,7 @@ namespace AdaptorWelbedexWMS9
 
                                 esDataRecord.price = Convert.ToDecimal(sqlReader[productPricingDataMapping.getDataMappingFieldAlias("price")]);
                                 // The sell unit is always "1" for these records.
-                                esDataRecord.keySellUnitID = "1";
+                                esDataRecord.keySellUnitID = KEY_SELL_UNIT_ID_EACH;
 
                                 // Only a zero price is dropped; negative prices are kept.
                                 if (esDataRecord.price != 0)
@@ -176,7 +176,7 @@ namespace AdaptorWelbedexWMS9
 
                                 esDataRecord.price = Convert.ToDecimal(sqlReader[productQuantityPricingDataMapping.getDataMappingFieldAlias("price")]);
                                 esDataRecord.quantity = Convert.ToDecimal(sqlReader[productQuantityPricingDataMapping.getDataMappingFieldAlias("quantity")]);
-                                esDataRecord.keySellUnitID = "1";
+                                esDataRecord.keySellUnitID = KEY_SELL_UNIT_ID_EACH;
 
                                 // For example, a row with a price of 5.00 and a quantity of 0 is
                                 // dropped; a quantity of 10 is kept.
@@ -484,7 +484,7 @@ namespace AdaptorWelbedexWMS9
                                         // contract's record.
                                         generatedAccountPrice = new ESDRecordPrice();
                                         generatedAccountPrice.keyProductID = contractProductPrice.keyProductID;
-                                        generatedAccountPrice.keySellUnitID = "1";
+                                        generatedAccountPrice.keySellUnitID = KEY_SELL_UNIT_ID_EACH;
                                         generatedAccountPrice.quantity = contractProductPrice.quantity;
                                         generatedAccountPrice.referenceType = contractProductPrice.referenceType;
                                         generatedAccountPrice.referenceID = contractProductPrice.referenceID;

@@ -45,7 +45,7 @@ namespace AdaptorWelbedexWMS9
             ESDRecordSellUnit eachSellUnit = new ESDRecordSellUnit();
             // Every product uses "1" as its base unit ID, and each pack unit refers back to it as
             // its parent.
-            eachSellUnit.keySellUnitID = "1";
+            eachSellUnit.keySellUnitID = KEY_SELL_UNIT_ID_EACH;
             eachSellUnit.sellUnitCode = "EA";
             eachSellUnit.sellUnitLabel = "EACH";
             eachSellUnit.isBaseUnit = "Y";
@@ -148,7 +148,7 @@ namespace AdaptorWelbedexWMS9
                                 // The trimmed value is the key for both the kit lookup and the
                                 // arrival date lookup below.
                                 dataRecord.keyProductID = sqlReader[adaptorDataMapping.getDataMappingFieldAlias(AdaptorPropertiesWelbedexWMS9.SYSTEMFIELD_KEYPRODUCTID)].ToString().Trim();
-                                dataRecord.keySellUnitID = "1";
+                                dataRecord.keySellUnitID = KEY_SELL_UNIT_ID_EACH;
 
                                 // Each optional field is assigned only when it is mapped and
                                 // non-null for this row; otherwise it is left untouched on the new
@@ -408,7 +408,7 @@ namespace AdaptorWelbedexWMS9
                                 }
 
                                 // build sell units
-                                dataRecord.keySellUnitID = "1";
+                                dataRecord.keySellUnitID = KEY_SELL_UNIT_ID_EACH;
 
                                 // check if there is a pack size
                                 if (dataRecord.packQuantity > 1)
@@ -419,7 +419,7 @@ namespace AdaptorWelbedexWMS9
                                     // label "12 Pack" and a base quantity of 12, while 0 or 1 gets
                                     // only the each unit.
                                     ESDRecordSellUnit packSellUnit = new ESDRecordSellUnit();
-                                    packSellUnit.keySellUnitID = "2";
+                                    packSellUnit.keySellUnitID = KEY_SELL_UNIT_ID_PACK;
                                     packSellUnit.sellUnitLabel = dataRecord.packQuantity + " Pack";
                                     packSellUnit.isBaseUnit = "N";
                                     packSellUnit.keySellUnitParentID = eachSellUnit.keySellUnitID;

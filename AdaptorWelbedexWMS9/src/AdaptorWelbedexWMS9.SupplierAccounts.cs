@@ -434,7 +434,7 @@ namespace AdaptorWelbedexWMS9
             // is the base unit, PK has EA as its parent, and CN has PK as its parent. The parent
             // IDs must match the keySellUnitID values given here.
             ESDRecordSellUnit newESDRecordSellUnit = new ESDRecordSellUnit();
-            newESDRecordSellUnit.keySellUnitID = "1";
+            newESDRecordSellUnit.keySellUnitID = KEY_SELL_UNIT_ID_EACH;
             newESDRecordSellUnit.sellUnitCode = "EA";
             newESDRecordSellUnit.sellUnitLabel = "EACH";
             newESDRecordSellUnit.isBaseUnit = "Y";
@@ -442,12 +442,12 @@ namespace AdaptorWelbedexWMS9
             newESDRecordSellUnit.baseQuantity = 1;
             newESDRecordSellUnitList.Add(newESDRecordSellUnit);
             newESDRecordSellUnit = new ESDRecordSellUnit();
-            newESDRecordSellUnit.keySellUnitID = "2";
+            newESDRecordSellUnit.keySellUnitID = KEY_SELL_UNIT_ID_PACK;
             newESDRecordSellUnit.sellUnitCode = "PK";
             newESDRecordSellUnit.sellUnitLabel = "PACK";
             newESDRecordSellUnit.isBaseUnit = "N";
             // "1" refers to the EA record above.
-            newESDRecordSellUnit.keySellUnitParentID = "1";
+            newESDRecordSellUnit.keySellUnitParentID = KEY_SELL_UNIT_ID_EACH;
             newESDRecordSellUnitList.Add(newESDRecordSellUnit);
             newESDRecordSellUnit = new ESDRecordSellUnit();
             newESDRecordSellUnit.keySellUnitID = "3";
@@ -455,7 +455,7 @@ namespace AdaptorWelbedexWMS9
             newESDRecordSellUnit.sellUnitLabel = "Container";
             newESDRecordSellUnit.isBaseUnit = "N";
             // "2" refers to the PK record, which makes CN the top of the chain.
-            newESDRecordSellUnit.keySellUnitParentID = "2";
+            newESDRecordSellUnit.keySellUnitParentID = KEY_SELL_UNIT_ID_PACK;
             newESDRecordSellUnitList.Add(newESDRecordSellUnit);
 
             // This list is written by hand, so it must be kept in step with the fields set on the
