@@ -251,7 +251,7 @@ namespace AdaptorMYOBEXO86
                             newAccountProductPrice.price = newProductPrice;
                             newAccountProductPrice.keyProductID = keyProductID;
                             newAccountProductPrice.keyAccountID = userAccount.keyCustomerAccountID;
-                            newAccountProductPrice.keySellUnitID = "1";
+                            newAccountProductPrice.keySellUnitID = AdaptorMYOBEXO86.KEY_SELL_UNIT_ID_EACH;
                             //Set whether or not it's a policy price and if it is whether or not it's forced
                             if (!String.IsNullOrWhiteSpace(priceRule.policyNumber))
                             {

@@ -44,7 +44,7 @@ namespace AdaptorMYOBEXO86
             // Every product's sellUnits array holds this one shared instance, so changing it after
             // the loop would change the base unit of every product.
             ESDRecordSellUnit baseSellUnit = new ESDRecordSellUnit();
-            baseSellUnit.keySellUnitID = "1";
+            baseSellUnit.keySellUnitID = KEY_SELL_UNIT_ID_EACH;
             baseSellUnit.sellUnitCode = "EA";
             baseSellUnit.sellUnitLabel = "EACH";
             baseSellUnit.isBaseUnit = "Y";
@@ -402,7 +402,7 @@ namespace AdaptorMYOBEXO86
                             }
 
                             //Assign sell units 
-                            product.keySellUnitID = "1";
+                            product.keySellUnitID = KEY_SELL_UNIT_ID_EACH;
 
                             // A pack quantity of 0 or 1, or one that failed to convert, leaves
                             // only the base unit. For example, a packQuantity of 12 adds unit "2",
