@@ -621,7 +621,7 @@ namespace ConnectorLibrary
                 // outside 1 to 6 gets a heading and an empty settings grid.
                 switch(adaptorDataSource.dataSourceTypeID)
                 {
-                    case 1://MSSQL Server       
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         AdaptorDataSourceMSSQLServer mssqlDS = (AdaptorDataSourceMSSQLServer)adaptorDataSource;
                         dataSourcesHTML += 
                             generateDocumentTable2ColumnRow("MSSQL Data Source Location", mssqlDS.dataSourceLocation) +
@@ -631,7 +631,7 @@ namespace ConnectorLibrary
                             generateDocumentTable2ColumnRow("Write Data Using Transactions", mssqlDS.writeDataWithTransactions.ToString()) +
                             generateDocumentTable2ColumnRow("Write Data Using Prepared Statements", mssqlDS.writeDataWithPreparedStatements.ToString());
                         break;
-                    case 2://ODBC
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         AdaptorDataSourceODBC odbcDS = (AdaptorDataSourceODBC)adaptorDataSource;
                         dataSourcesHTML += 
                             generateDocumentTable2ColumnRow("ODBC Data Source Name", odbcDS.dataSourceName) +
@@ -640,7 +640,7 @@ namespace ConnectorLibrary
                             generateDocumentTable2ColumnRow("Write Data Using Transactions", odbcDS.writeDataWithTransactions.ToString()) +
                             generateDocumentTable2ColumnRow("Write Data Using Prepared Statements", odbcDS.writeDataWithPreparedStatements.ToString());
                         break;
-                    case 3://ESD
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         AdaptorDataSourceESD esdDS = (AdaptorDataSourceESD)adaptorDataSource;
                         dataSourcesHTML +=
                             generateDocumentTable2ColumnRow("Protocol", esdDS.dataSourceHTTPProtocol) +
@@ -649,7 +649,7 @@ namespace ConnectorLibrary
                             generateDocumentTable2ColumnRow("Connection Testing SQL Query", esdDS.connectionTestingURL) +
                             generateDocumentTable2ColumnRow("Timeout Requests After Waiting", esdDS.connectionTimeoutSeconds.ToString()+" seconds");
                         break;
-                    case 4://CSV
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         AdaptorDataSourceCSV csvDS = (AdaptorDataSourceCSV)adaptorDataSource;
                         dataSourcesHTML +=
                             generateDocumentTable2ColumnRow("CSV Files Folder Location", csvDS.folderLocation) +
@@ -658,7 +658,7 @@ namespace ConnectorLibrary
                             generateDocumentTable2ColumnRow("Data Field Enclosing Character", csvDS.dataFieldEnclosingCharacter) +
                             generateDocumentTable2ColumnRow("Data Field Escaping Character", csvDS.dataFieldEscapingCharacter);
                         break;
-                    case 5://WSJSON
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         AdaptorDataSourceWSJSON wsjsonDS = (AdaptorDataSourceWSJSON)adaptorDataSource;
                         dataSourcesHTML +=
                             generateDocumentTable2ColumnRow("Protocol", wsjsonDS.dataSourceHTTPProtocol) +
@@ -692,7 +692,7 @@ namespace ConnectorLibrary
                             generateDocumentTable2ColumnRow("Data Field Escaping Character", wsjsonDS.dataFieldEscapingCharacter)+
                             generateDocumentTable2ColumnRow("First Data Row Is Header", (wsjsonDS.dataRowFirstIsHeader == "Y" ? "Yes" : "No"));
                         break;
-                    case 6://SQLite Database
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         AdaptorDataSourceSQLiteDB sqlite3DS = (AdaptorDataSourceSQLiteDB)adaptorDataSource;
                         dataSourcesHTML +=
                             generateDocumentTable2ColumnRow("SQLite Database File Path", sqlite3DS.dataSourceFilePath) +
