@@ -987,7 +987,7 @@ namespace ConnectorLibrary
 
             switch (ESDocumentTypeID)
             {
-                case 16: //Product Image
+                case (int)AdaptorDataMappingRoute.DataMappingRecordType.PRODUCT_IMAGE: //Product Image
                     cacheLinkField = AdaptorCacheDBDefinitions.FIELD_KEY_PRODUCT_ID;
                     cacheTableName = AdaptorCacheDBDefinitions.TABLE_ESD_PRODUCT_IMAGE;
                     break;
@@ -1025,7 +1025,7 @@ namespace ConnectorLibrary
                         adaptorCacheDBCommand.Parameters.AddWithValue("@param1", esdRecordImage.keyImageID.Trim());
                         switch (ESDocumentTypeID)
                         {
-                            case 16:
+                            case (int)AdaptorDataMappingRoute.DataMappingRecordType.PRODUCT_IMAGE:
                                 adaptorCacheDBCommand.Parameters.AddWithValue("@param2", esdRecordImage.keyProductID.Trim()); //Product Image
                                 break;
 
@@ -1101,7 +1101,7 @@ namespace ConnectorLibrary
 
             switch (ESDocumentTypeID)
             {
-                case 16: //Product Image
+                case (int)AdaptorDataMappingRoute.DataMappingRecordType.PRODUCT_IMAGE: //Product Image
                     cacheLinkField = AdaptorCacheDBDefinitions.FIELD_KEY_PRODUCT_ID;
                     cacheLinkFieldKeyValue = esdRecordImage.keyProductID.Trim();
                     cacheTableName = AdaptorCacheDBDefinitions.TABLE_ESD_PRODUCT_IMAGE;
@@ -1174,7 +1174,7 @@ namespace ConnectorLibrary
 
             switch (ESDocumentTypeID)
             {
-                case 16: //Product Image
+                case (int)AdaptorDataMappingRoute.DataMappingRecordType.PRODUCT_IMAGE: //Product Image
                     cacheLinkField = AdaptorCacheDBDefinitions.FIELD_KEY_PRODUCT_ID;
                     cacheLinkFieldKeyValue = esdRecordImage.keyProductID.Trim();
                     cacheTableName = AdaptorCacheDBDefinitions.TABLE_ESD_PRODUCT_IMAGE;
