@@ -536,7 +536,7 @@ namespace ConnectorLibrary
 
             // Starts as an empty document so the later status check and record count never see
             // null.
-            ESDocumentImage exportESDImage = new ESDocumentImage(3, "", new ESDRecordImage[0], new Dictionary<string, string>());
+            ESDocumentImage exportESDImage = new ESDocumentImage(WebResultConstants.RESULT_ERROR_UNKNOWN, "", new ESDRecordImage[0], new Dictionary<string, string>());
 
             string exportType = "";
 
