@@ -32,7 +32,7 @@ namespace ConnectorLibrary
         /// </summary>
         public static EcommerceStandardsDocuments.ESDocument importOrderSaleToAdaptorDataSource(AdaptorRecordOrderSale adaptorOrderSale, Adaptor adaptor, string dataFileLocation)
         {
-            EcommerceStandardsDocuments.ESDocument result = new EcommerceStandardsDocuments.ESDocument(12, "Unable to import sales order ID: " + adaptorOrderSale.adaptorOrderSaleID.ToString() + " since the accounting system has not been set.");
+            EcommerceStandardsDocuments.ESDocument result = new EcommerceStandardsDocuments.ESDocument(WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION, "Unable to import sales order ID: " + adaptorOrderSale.adaptorOrderSaleID.ToString() + " since the accounting system has not been set.");
 
             if (adaptor != null)
             {
@@ -49,10 +49,10 @@ namespace ConnectorLibrary
                         # region "- Import sales order into adaptor data source routine -"
                         EcommerceStandardsDocuments.ESDocument adaptorInsertionResult = AdaptorDataMappingRoute.insertedRoutedDataImportOrderSale(adaptor, adaptorOrderSale.esdOrderSaleRecord);
 
-                        if (adaptorInsertionResult.resultStatus == 1)
+                        if (adaptorInsertionResult.resultStatus == WebResultConstants.RESULT_SUCCESS)
                         {
                             MessageLogEvent.addMessage("Accounting Connector", "Order ID: " + adaptorOrderSale.adaptorOrderSaleID.ToString() + " has been imported into the adaptor's data source.", "Order ID: " + adaptorOrderSale.adaptorOrderSaleID.ToString(), MessageLogEvent.INFO);
-                            result.resultStatus = 1;
+                            result.resultStatus = WebResultConstants.RESULT_SUCCESS;
                             result.message = "Order ID: " + adaptorOrderSale.adaptorOrderSaleID.ToString() + " has been imported into the adaptor's data source. Order ID: " + adaptorOrderSale.adaptorOrderSaleID.ToString();
 
                             string lockOrderSQL = "";
@@ -104,7 +104,7 @@ namespace ConnectorLibrary
         /// </summary>
         public static EcommerceStandardsDocuments.ESDocument importOrderPurchaseToAdaptorDataSource(AdaptorRecordOrderPurchase adaptorOrderPurchase, Adaptor adaptor, string dataFileLocation)
         {
-            EcommerceStandardsDocuments.ESDocument result = new EcommerceStandardsDocuments.ESDocument(12, "Unable to import purchase order ID: " + adaptorOrderPurchase.adaptorOrderPurchaseID.ToString() + " since th adaptor has not been set.");
+            EcommerceStandardsDocuments.ESDocument result = new EcommerceStandardsDocuments.ESDocument(WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION, "Unable to import purchase order ID: " + adaptorOrderPurchase.adaptorOrderPurchaseID.ToString() + " since th adaptor has not been set.");
 
             if (adaptor != null)
             {
@@ -113,10 +113,10 @@ namespace ConnectorLibrary
                     # region "- Import purchase order into adaptor data source routine -"
                     EcommerceStandardsDocuments.ESDocument adaptorInsertionResult = AdaptorDataMappingRoute.insertedRoutedDataImportOrderPurchase(adaptor, adaptorOrderPurchase.esdOrderPurchaseRecord);
 
-                    if (adaptorInsertionResult.resultStatus == 1)
+                    if (adaptorInsertionResult.resultStatus == WebResultConstants.RESULT_SUCCESS)
                     {
                         MessageLogEvent.addMessage("Accounting Connector", "Order ID: " + adaptorOrderPurchase.adaptorOrderPurchaseID.ToString() + " has been imported into the adaptor's data source.", "Order ID: " + adaptorOrderPurchase.adaptorOrderPurchaseID.ToString(), MessageLogEvent.INFO);
-                        result.resultStatus = 1;
+                        result.resultStatus = WebResultConstants.RESULT_SUCCESS;
                         result.message = "Purchase Order ID: " + adaptorOrderPurchase.adaptorOrderPurchaseID.ToString() + " has been imported into the adaptor's data source. Order ID: " + adaptorOrderPurchase.adaptorOrderPurchaseID.ToString();
 
                         string lockOrderSQL = "";
@@ -156,15 +156,14 @@ namespace ConnectorLibrary
         }
 
         /// <summary>
-        /// Imports one customer account payment. Success is tested against
-        /// WebResultConstants.RESULT_SUCCESS here, where the other imports compare with 1.
+        /// Imports one customer account payment.
         /// </summary>
         public static EcommerceStandardsDocuments.ESDocument importCustomerAccountPaymentToAdaptorDataSource(AdaptorRecordCustomerAccountPayment customerAccountPayment, Adaptor adaptor, string dataFileLocation)
         {
             // Read before the null adaptor check because the default message uses the payment ID.
             ESDRecordCustomerAccountPayment customerAccountPaymentRecord = customerAccountPayment.esdPaymentRecord;
 
-            EcommerceStandardsDocuments.ESDocument result = new EcommerceStandardsDocuments.ESDocument(12, "Unable to import customer account payment, ID: " + customerAccountPaymentRecord.paymentID + " since the accounting/ERP system has not been set.");
+            EcommerceStandardsDocuments.ESDocument result = new EcommerceStandardsDocuments.ESDocument(WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION, "Unable to import customer account payment, ID: " + customerAccountPaymentRecord.paymentID + " since the accounting/ERP system has not been set.");
 
             if (adaptor != null)
             {
@@ -221,7 +220,7 @@ namespace ConnectorLibrary
         /// </summary>
         public static EcommerceStandardsDocuments.ESDocument importSupplierInvoiceToAdaptorDataSource(AdaptorRecordSupplierInvoice adaptorSupplierInvoice, Adaptor adaptor, string dataFileLocation)
         {
-            EcommerceStandardsDocuments.ESDocument result = new EcommerceStandardsDocuments.ESDocument(12, "Unable to import supplier invoice ID: " + adaptorSupplierInvoice.adaptorSupplierInvoiceID.ToString() + " since th adaptor has not been set.");
+            EcommerceStandardsDocuments.ESDocument result = new EcommerceStandardsDocuments.ESDocument(WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION, "Unable to import supplier invoice ID: " + adaptorSupplierInvoice.adaptorSupplierInvoiceID.ToString() + " since th adaptor has not been set.");
 
             if (adaptor != null)
             {
@@ -230,10 +229,10 @@ namespace ConnectorLibrary
                     # region "- Import supplier invoice data into adaptor data source routine -"
                     EcommerceStandardsDocuments.ESDocument adaptorInsertionResult = AdaptorDataMappingRoute.insertedRoutedDataImportSupplierInvoice(adaptor, adaptorSupplierInvoice.esdSupplierInvoiceRecord);
 
-                    if (adaptorInsertionResult.resultStatus == 1)
+                    if (adaptorInsertionResult.resultStatus == WebResultConstants.RESULT_SUCCESS)
                     {
                         MessageLogEvent.addMessage("Accounting Connector", "Supplier Invoice ID: " + adaptorSupplierInvoice.adaptorSupplierInvoiceID.ToString() + " has been imported into the adaptor's data source.", "Supplier Invoice ID: " + adaptorSupplierInvoice.adaptorSupplierInvoiceID.ToString(), MessageLogEvent.INFO);
-                        result.resultStatus = 1;
+                        result.resultStatus = WebResultConstants.RESULT_SUCCESS;
                         result.message = "Supplier Invoice ID: " + adaptorSupplierInvoice.adaptorSupplierInvoiceID.ToString() + " has been imported into the adaptor's data source. Supplier Invoice ID: " + adaptorSupplierInvoice.adaptorSupplierInvoiceID.ToString();
 
                         string lockOrderSQL = "";
@@ -279,7 +278,7 @@ namespace ConnectorLibrary
             // Status 3 is returned only when nothing changes it: with an empty ID list and no
             // query error the status becomes 1, so this value mostly shows a path that was never
             // taken.
-            EcommerceStandardsDocuments.ESDocument result = new EcommerceStandardsDocuments.ESDocument(3, "An unknown error occurred and no sales order(s) were able to be imported");
+            EcommerceStandardsDocuments.ESDocument result = new EcommerceStandardsDocuments.ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, "An unknown error occurred and no sales order(s) were able to be imported");
 
             List<int> salesOrderIDs = new List<int>();
             Boolean wasSuccessful = true;
@@ -307,13 +306,13 @@ namespace ConnectorLibrary
                     {
                         MessageLogEvent.addMessage("Accounting Connector", "No sales orders to import.", unimportedSaleOrdersResult.message, MessageLogEvent.INFO);
                         result.message = "No sales orders to import.";
-                        result.resultStatus = 1;
+                        result.resultStatus = WebResultConstants.RESULT_SUCCESS;
                     }
                 } else
                 {
                     MessageLogEvent.addMessage("Accounting Connector", "Unable to find any sales orders to import.", unimportedSaleOrdersResult.message, MessageLogEvent.ERROR);
                     result.message = "Unable to obtain the sales orders from the Connector's database to import it into the adaptor's data source.";
-                    result.resultStatus = 8;
+                    result.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_INVALID_DATA;
                 }
             } else
             {
@@ -351,7 +350,7 @@ namespace ConnectorLibrary
                         {
                             result = AdaptorDataImport.importOrderSaleToAdaptorDataSource(saleOrderContainer, adaptor, ConnectorHostConfig.localDataSourceLocation);
 
-                            if (result.resultStatus == 1)
+                            if (result.resultStatus == WebResultConstants.RESULT_SUCCESS)
                             {
                                 processedCount++;
                                 isImported = true;
@@ -366,7 +365,7 @@ namespace ConnectorLibrary
                     {
                         MessageLogEvent.addMessage("Accounting Connector", "Unable to import sales order ID:" + currentSaleID.ToString() + " into the adaptor data source.", localAccountingSystem.message, MessageLogEvent.ERROR);
                         result.message = "Unable to obtain the adaptor associated with the sales order from the local database.";
-                        result.resultStatus = 12;
+                        result.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                         importMessage = result.message;
                         // A missing adaptor row ends the whole run, and this order gets no report
                         // row because the break comes before the table is built.
@@ -385,7 +384,7 @@ namespace ConnectorLibrary
                 {
                     MessageLogEvent.addMessage("Accounting Connector", "Unable to import sales order ID:" + currentSaleID.ToString() + " into the adaptor's data source.", result.message, MessageLogEvent.ERROR);
                     result.message = "Unable to obtain the sales order from the local database to import it into the adaptor's data source.";
-                    result.resultStatus = 8;
+                    result.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_INVALID_DATA;
                     // Stops at the first order that cannot be loaded; the remaining orders are
                     // neither tried nor reported, and wasSuccessful is not cleared, so status 8
                     // holds.
@@ -398,7 +397,7 @@ namespace ConnectorLibrary
             if (!wasSuccessful)
             {
                 result.message = "Not all sales orders were able to be imported. See Connector messeage logs for details.";
-                result.resultStatus = 10;
+                result.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
             }
 
             // No report is sent when no adaptor was passed in or found, because the SMTP settings
@@ -417,7 +416,7 @@ namespace ConnectorLibrary
 
                 WebResult wbResult = AdaptorRoutine.sendEmailNotification(adaptor.emailSMTP, adaptor.emailSMTPUser, adaptor.emailSMTPPass, adaptor.emailSMTPEnableSSL, adaptor.emailSMTPPort, adaptor.emailSMTPTimeoutSeconds, reportToEmailAddress, reportFromEmailAddress, reportEmailSubject, importResultsReportHtml);
 
-                if (wbResult.resultStatus == 1)
+                if (wbResult.resultStatus == WebResult.WEB_RESULT_STATUS_SUCCESS)
                 {
                     MessageLogEvent.addMessage(adaptor.adaptorName, "An email notification has been sent out for the \"" + emailRoutinelabel + "\" routine.", "Routine: " + emailRoutinelabel, MessageLogEvent.DEBUG);
                 } else

@@ -701,7 +701,7 @@ namespace ConnectorLibrary
                 client.Send(mailMsg);
                 // Status 1 is set only after Send returns without throwing. Any failure keeps the
                 // FAIL status set at the start and adds the exception text to the message.
-                result.resultStatus = 1;
+                result.resultStatus = WebResult.WEB_RESULT_STATUS_SUCCESS;
             }
             catch (Exception e)
             {

@@ -21,7 +21,7 @@ namespace ConnectorLibrary
                                                                     out List<ESDocumentDataSetMissingReportField> fieldList, out DataTable missingDataRecordsTable,
                                                                     out Dictionary<int, int> missingFieldDataCounts)
         {
-            ESDocument esdMissingDataReport = new ESDocument(2, "");
+            ESDocument esdMissingDataReport = new ESDocument(WebResultConstants.RESULT_ERROR, "");
 
             fieldList = new List<ESDocumentDataSetMissingReportField>();
             missingDataRecordsTable = new DataTable();
@@ -89,7 +89,7 @@ namespace ConnectorLibrary
                         missingDataRecordsTable.Rows.Add(row.ItemArray);
                     }
                 }
-                esdMissingDataReport.resultStatus = 1;
+                esdMissingDataReport.resultStatus = WebResultConstants.RESULT_SUCCESS;
                 esdMissingDataReport.totalDataRecords = missingDataRecordsTable.Rows.Count;
             }
             else

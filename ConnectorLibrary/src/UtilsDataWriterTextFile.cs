@@ -100,7 +100,7 @@ namespace ConnectorLibrary {
 
                         // Success is only set once every row has been written without an
                         // exception.
-                        result.resultStatus = 1;
+                        result.resultStatus = WebResult.WEB_RESULT_STATUS_SUCCESS;
                         result.message = "The file has been successfully written to.";
                     }
                     catch (Exception ex2) {

@@ -67,7 +67,7 @@ namespace ConnectorService
 
             // Status 10 with this message is what the caller receives when no record sets a
             // status, e.g. an empty dataRecords array.
-            ESDocument cdocFailure = new ESDocument(10, "Unable to process the imported sales order.");
+            ESDocument cdocFailure = new ESDocument(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to process the imported sales order.");
             MemoryStream responseStream = new MemoryStream();
             Adaptor adaptor = null;
             ESDocumentOrderSale esdImportedOrder = null;
@@ -154,7 +154,7 @@ namespace ConnectorService
                         if (String.IsNullOrWhiteSpace(esdOrderSaleImportedRecord.salesOrderCode))
                         {
                             cdocFailure.message = "The sales order is missing the sales order code data field. This field is mandatory to import the sales order.";
-                            cdocFailure.resultStatus = 11;
+                            cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                             MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import sales order due to the sales order code missing.", "", MessageLogEvent.ERROR);
 
                             isVerified = false;
@@ -163,7 +163,7 @@ namespace ConnectorService
                         if (String.IsNullOrWhiteSpace(esdOrderSaleImportedRecord.customerAccountCode))
                         {
                             cdocFailure.message = "The sales order is missing the customer account code data field. This field is mandatory to import the sales order.";
-                            cdocFailure.resultStatus = 11;
+                            cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                             MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import sales order due to the customer account code missing.", "", MessageLogEvent.ERROR);
 
                             isVerified = false;
@@ -191,7 +191,7 @@ namespace ConnectorService
                             if (configFileSave.result)
                             {
                                 cdocFailure.message = "The sales order has been successfully imported into the Connector.";
-                                cdocFailure.resultStatus = 1;
+                                cdocFailure.resultStatus = WebResultConstants.RESULT_SUCCESS;
                                 MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "A new sales order has been imported into the Connector.", "Order ID: " + esdOrderSaleImportedRecord.salesOrderCode, MessageLogEvent.INFO);
 
                                 itemSuccessfullyProcessed = true;
@@ -202,7 +202,7 @@ namespace ConnectorService
                                 cdocFailure.message = "The sales order could not be inserted into the Connector. Please view the Connector application for the cause of this issue.";
                                 // Status 2 marks a failed local save. The order is then neither
                                 // imported nor marked as imported.
-                                cdocFailure.resultStatus = 2;
+                                cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR;
                                 MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "The web order could not be inserted into the connector.", configFileSave.message, MessageLogEvent.ERROR);
                             }
                         }
@@ -216,7 +216,7 @@ namespace ConnectorService
 
                             // Only status 1 counts as success. Any other status leaves imported
                             // unset and the local record unchanged.
-                            if (result.resultStatus == 1)
+                            if (result.resultStatus == WebResultConstants.RESULT_SUCCESS)
                             {
                                 adaptorOrderSaleRecord.imported = "Y";
 
@@ -345,25 +345,25 @@ namespace ConnectorService
                     // failed.
                     MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import sales order.", "A data value could not be parsed due to it being in the wrong format. " + formatExcep.Message, MessageLogEvent.ERROR);
                     cdocFailure.message = "An error occurred whilst trying to import the sales order. The order contained a data value that was set incorrectly. Please inform us of this issue if it continues.";
-                    cdocFailure.resultStatus = 11;
+                    cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 }
                 catch (InvalidCastException cast)
                 {
                     MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import web order.", "A data value could not be parsed due to it being in the wrong format. " + cast.Message, MessageLogEvent.ERROR);
                     cdocFailure.message = "An error occurred whilst trying to import the sales order. The order contained a data value that was set incorrectly. Please inform us of this issue if it continues.";
-                    cdocFailure.resultStatus = 11;
+                    cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 }
                 catch (JsonReaderException jsonRExcep)
                 {
                     MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import web order.", "An error occurred whist trying to read the web order with the " + WebResultConstants.Format.JSON + " data format. " + jsonRExcep.Message, MessageLogEvent.ERROR);
                     cdocFailure.message = "An error occurred whilst trying to import the sales order. This occurred due to the order not being correctly formatted to " + WebResultConstants.Format.JSON + " data format standards. Please inform us of this issue if it continues.";
-                    cdocFailure.resultStatus = 11;
+                    cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 }
                 catch (Exception e)
                 {
                     MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import web order.", "An error occurred whist trying to read the web order with the " + WebResultConstants.Format.JSON + " data format. " + e.Message, MessageLogEvent.ERROR);
                     cdocFailure.message = "An error occurred whilst trying to import the sales order. Please view the Accounting connector application log to view details of this error. Please inform us of this issue if it continues.";
-                    cdocFailure.resultStatus = 11;
+                    cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 }
             }
             else
@@ -371,7 +371,7 @@ namespace ConnectorService
                 // Status 9 means the Authorization header matched no adaptor, and no record is
                 // read.
                 cdocFailure.message = "The credentials to import the sales order is incorrect";
-                cdocFailure.resultStatus = 9;
+                cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_CREDENTIALS;
             }
 
 
@@ -419,7 +419,7 @@ namespace ConnectorService
 
             MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Attempting to import a purchase order.", "", MessageLogEvent.DEBUG);
 
-            ESDocument cdocFailure = new ESDocument(10, "Unable to process the imported purchase order.");
+            ESDocument cdocFailure = new ESDocument(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to process the imported purchase order.");
             Adaptor adaptor = null;
             ESDocumentOrderPurchase esdImportedPurchaseOrder = null;
             ESDRecordOrderPurchase esdOrderPurchaseImportedRecord = null;
@@ -480,7 +480,7 @@ namespace ConnectorService
                         if (String.IsNullOrWhiteSpace(esdOrderPurchaseImportedRecord.purchaseOrderCode))
                         {
                             cdocFailure.message = "The order is missing the pruchase order code data field. This field is mandatory to import the purchase order.";
-                            cdocFailure.resultStatus = 11;
+                            cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                             MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import purchase order due to the purchase order code missing.", "", MessageLogEvent.ERROR);
 
                             isVerified = false;
@@ -505,7 +505,7 @@ namespace ConnectorService
                             if (configFileSave.result)
                             {
                                 cdocFailure.message = "The purchase order has been successfully imported into the Connector.";
-                                cdocFailure.resultStatus = 1;
+                                cdocFailure.resultStatus = WebResultConstants.RESULT_SUCCESS;
                                 MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "A new purchase order has been imported into the Connector.", "Connector Order ID: " + adaptorRecordOrderPurchase.adaptorOrderPurchaseID.ToString(), MessageLogEvent.INFO);
 
                                 itemSuccessfullyProcessed = true;
@@ -514,7 +514,7 @@ namespace ConnectorService
                             {
                                 //report an irreversible error occurred.
                                 cdocFailure.message = "The purchase order could not be inserted into the Connector. Please view the Connector application for the cause of this issue.";
-                                cdocFailure.resultStatus = 2;
+                                cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR;
                                 MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "The purchase order could not be inserted into the connector.", configFileSave.message, MessageLogEvent.ERROR);
                             }
                         }
@@ -635,25 +635,25 @@ namespace ConnectorService
                 {
                     MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import purchase order.", "A data value could not be parsed due to it being in the wrong format. " + formatExcep.Message, MessageLogEvent.ERROR);
                     cdocFailure.message = "An error occurred whilst trying to import the purchase order. The order contained a data value that was set incorrectly. Please inform us of this issue if it continues.";
-                    cdocFailure.resultStatus = 11;
+                    cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 }
                 catch (InvalidCastException cast)
                 {
                     MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import purchase order.", "A data value could not be parsed due to it being in the wrong format. " + cast.Message, MessageLogEvent.ERROR);
                     cdocFailure.message = "An error occurred whilst trying to import the purchase order. The order contained a data value that was set incorrectly. Please inform us of this issue if it continues.";
-                    cdocFailure.resultStatus = 11;
+                    cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 }
                 catch (JsonReaderException jsonRExcep)
                 {
                     MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import purchase order.", "An error occurred whist trying to read the purchase order with the " + WebResultConstants.Format.JSON + " data format. " + jsonRExcep.Message, MessageLogEvent.ERROR);
                     cdocFailure.message = "An error occurred whilst trying to import the purchase order. This occurred due to the order not being correctly formatted to " + WebResultConstants.Format.JSON + " data format standards. Please inform us of this issue if it continues.";
-                    cdocFailure.resultStatus = 11;
+                    cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 }
                 catch (Exception e)
                 {
                     MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import purchase order.", "An error occurred whist trying to read the purchase order with the " + WebResultConstants.Format.JSON + " data format. " + e.Message, MessageLogEvent.ERROR);
                     cdocFailure.message = "An error occurred whilst trying to import the purchase order. Please view the Connector application log to view details of this error. Please inform us of this issue if it continues.";
-                    cdocFailure.resultStatus = 11;
+                    cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 }
             }
             else
@@ -661,7 +661,7 @@ namespace ConnectorService
                 // Status 9 is written as a literal, while the message comes from the shared
                 // constant.
                 cdocFailure.message = WebResultConstants.RESULT_MESSAGE_CONNECTOR_INVALID_CREDENTIALS;
-                cdocFailure.resultStatus = 9;
+                cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_CREDENTIALS;
             }
 
 
@@ -694,7 +694,7 @@ namespace ConnectorService
 
             MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Attempting to import a customer account payment.", "", MessageLogEvent.DEBUG);
 
-            ESDocument cdocFailure = new ESDocument(10, "Unable to process the imported customer account payment.");
+            ESDocument cdocFailure = new ESDocument(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to process the imported customer account payment.");
             Adaptor adaptor = null;
             ESDRecordCustomerAccountPayment esdCustomerAccountPaymentImportedRecord = null;
             // A new payment record object is created for each incoming record, so fields such as
@@ -976,7 +976,7 @@ namespace ConnectorService
 
             MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Attempting to import a supplier invoice.", "", MessageLogEvent.DEBUG);
 
-            ESDocument cdocFailure = new ESDocument(10, "Unable to process the imported supplier invoice.");
+            ESDocument cdocFailure = new ESDocument(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to process the imported supplier invoice.");
             MemoryStream responseStream = new MemoryStream();
             Adaptor adaptor = null;
             ESDocumentSupplierInvoice esdImportedSupplierInvoice = null;
@@ -1047,7 +1047,7 @@ namespace ConnectorService
                         if (String.IsNullOrWhiteSpace(esdSupplierInvoiceImportedRecord.supplierInvoiceCode))
                         {
                             cdocFailure.message = "The supplier invoice is missing the supplier invoice code data field. This field is mandatory to import the supplier invoice.";
-                            cdocFailure.resultStatus = 11;
+                            cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                             MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import supplier invoice due to the supplier invoice code missing.", "", MessageLogEvent.ERROR);
 
                             isVerified = false;
@@ -1056,7 +1056,7 @@ namespace ConnectorService
                         if (String.IsNullOrWhiteSpace(esdSupplierInvoiceImportedRecord.supplierAccountCode))
                         {
                             cdocFailure.message = "The supplier invoice is missing the supplier account code data field. This field is mandatory to import the supplier invoice.";
-                            cdocFailure.resultStatus = 11;
+                            cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                             MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import supplier invoice due to the customer account code missing.", "", MessageLogEvent.ERROR);
 
                             isVerified = false;
@@ -1081,7 +1081,7 @@ namespace ConnectorService
                             if (configFileSave.result)
                             {
                                 cdocFailure.message = "The supplier invoice has been successfully imported into the Connector.";
-                                cdocFailure.resultStatus = 1;
+                                cdocFailure.resultStatus = WebResultConstants.RESULT_SUCCESS;
                                 MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "A new supplier invoice has been imported into the Connector.", "Supplier Invoice Code: " + esdSupplierInvoiceImportedRecord.supplierInvoiceCode, MessageLogEvent.INFO);
 
                                 itemSuccessfullyProcessed = true;
@@ -1091,7 +1091,7 @@ namespace ConnectorService
                             {
                                 //report an irreversible error occurred.
                                 cdocFailure.message = "The supplier invoice could not be inserted into the Connector. Please view the Connector application for the cause of this issue.";
-                                cdocFailure.resultStatus = 2;
+                                cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR;
                                 MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "The supplier invoice could not be inserted into the connector.", configFileSave.message, MessageLogEvent.ERROR);
                             }
                         }
@@ -1105,7 +1105,7 @@ namespace ConnectorService
 
                             // Only status 1 counts as a successful import into the accounting
                             // data.
-                            if (result.resultStatus == 1)
+                            if (result.resultStatus == WebResultConstants.RESULT_SUCCESS)
                             {
                                 adaptorSupplierInvoiceRecord.imported = "Y";
 
@@ -1213,31 +1213,31 @@ namespace ConnectorService
                 {
                     MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import supplier invoice.", "A data value could not be parsed due to it being in the wrong format. " + formatExcep.Message, MessageLogEvent.ERROR);
                     cdocFailure.message = "An error occurred whilst trying to import the supplier invoice. The supplier invoice contained a data value that was set incorrectly. Please inform us of this issue if it continues.";
-                    cdocFailure.resultStatus = 11;
+                    cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 }
                 catch (InvalidCastException cast)
                 {
                     MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import supplier invoice.", "A data value could not be parsed due to it being in the wrong format. " + cast.Message, MessageLogEvent.ERROR);
                     cdocFailure.message = "An error occurred whilst trying to import the supplier invoice. The supplier invoice contained a data value that was set incorrectly. Please inform us of this issue if it continues.";
-                    cdocFailure.resultStatus = 11;
+                    cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 }
                 catch (JsonReaderException jsonRExcep)
                 {
                     MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import supplier invoice.", "An error occurred whist trying to read the supplier invoice with the " + WebResultConstants.Format.JSON + " data format. " + jsonRExcep.Message, MessageLogEvent.ERROR);
                     cdocFailure.message = "An error occurred whilst trying to import the supplier invoice. This occurred due to the supplier invoice not being correctly formatted to " + WebResultConstants.Format.JSON + " data format standards. Please inform us of this issue if it continues.";
-                    cdocFailure.resultStatus = 11;
+                    cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 }
                 catch (Exception e)
                 {
                     MessageLogEvent.addMessage(Connector.ACCOUNTING_CONNECTOR_NAME, "Unable to import supplier invoice.", "An error occurred whist trying to read the supplier invoice with the " + WebResultConstants.Format.JSON + " data format. " + e.Message, MessageLogEvent.ERROR);
                     cdocFailure.message = "An error occurred whilst trying to import the supplier invoice. Please view the Connector application log to view details of this error. Please inform us of this issue if it continues.";
-                    cdocFailure.resultStatus = 11;
+                    cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 }
             }
             else
             { //We didn't find the key asked for, or that login details was incorrect.
                 cdocFailure.message = "The credentials to import the supplier invoice are incorrect";
-                cdocFailure.resultStatus = 9;
+                cdocFailure.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_CREDENTIALS;
             }
 
 
@@ -3107,7 +3107,7 @@ namespace ConnectorService
                 // Streaming is used only for a successful result (status 1) with more than
                 // MAX_JSON_RECORDS_BEFORE_FILE_STREAMING records, e.g. 400001 or more. Smaller or
                 // failed results take the in-memory string path.
-                if (esdDocument.resultStatus == 1 && esdDocument.dataRecords != null && esdDocument.dataRecords.Length > MAX_JSON_RECORDS_BEFORE_FILE_STREAMING)
+                if (esdDocument.resultStatus == WebResultConstants.RESULT_SUCCESS && esdDocument.dataRecords != null && esdDocument.dataRecords.Length > MAX_JSON_RECORDS_BEFORE_FILE_STREAMING)
                 {
                     // The StreamWriter is not disposed on success, because disposing it would also
                     // close responseStream before WCF reads it.

@@ -108,7 +108,7 @@ namespace ConnectorServiceContract
         public EcommerceStandardsDocuments.ESDocument importPurchaseOrder(int esdrPurchaseOrderID, bool importUnimported)
         {
             // create artificial web result to initialise adaptorWebResult for messages
-            EcommerceStandardsDocuments.ESDocument adaptorESResult = new EcommerceStandardsDocuments.ESDocument(3,
+            EcommerceStandardsDocuments.ESDocument adaptorESResult = new EcommerceStandardsDocuments.ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN,
                 "An unknown error occurred and no purchase order(s) were able to be imported");
             // Holds the local purchase order row IDs to import in this call; it stays empty when
             // the query fails or finds nothing.
@@ -137,14 +137,14 @@ namespace ConnectorServiceContract
                     {
                         MessageLogEvent.addMessage("Accounting Connector", "No purchase orders to import.", adaptorOrderPurchaseIDResult.message, MessageLogEvent.INFO);
                         adaptorESResult.message = "No purchase orders to import.";
-                        adaptorESResult.resultStatus = 1;
+                        adaptorESResult.resultStatus = WebResultConstants.RESULT_SUCCESS;
                     }
                 }
                 else
                 {
                     MessageLogEvent.addMessage("Accounting Connector", "Unable to find any purchase orders to import.", adaptorOrderPurchaseIDResult.message, MessageLogEvent.ERROR);
                     adaptorESResult.message = "Unable to obtain the purchase orders from the Connector's database to import it into the adaptor's data source.";
-                    adaptorESResult.resultStatus = 8;
+                    adaptorESResult.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_INVALID_DATA;
                 }
             }
             else
@@ -176,7 +176,7 @@ namespace ConnectorServiceContract
                             ConnectorHostConfig.localDataSourceLocation);
                         // Only status 1 from the adaptor import counts as success; any other
                         // status marks the batch as partly failed.
-                        if (adaptorESResult.resultStatus != 1)
+                        if (adaptorESResult.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             isImported = false;
                         }
@@ -185,7 +185,7 @@ namespace ConnectorServiceContract
                     {
                         MessageLogEvent.addMessage("Accounting Connector", "Unable to import purchase order ID:" + adaptorRecordOrderPurchaseID + " into the adaptor data source.", adaptorConfigDBResult.message, MessageLogEvent.ERROR);
                         adaptorESResult.message = "Unable to obtain the adaptor associated with the purchase order from the local database.";
-                        adaptorESResult.resultStatus = 12;
+                        adaptorESResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                     }
                 }
                 else
@@ -194,7 +194,7 @@ namespace ConnectorServiceContract
                     // unknown-error text on the first pass.
                     MessageLogEvent.addMessage("Accounting Connector", "Unable to import purchase order ID:" + adaptorRecordOrderPurchaseID + " into the adaptor's data source.", adaptorESResult.message, MessageLogEvent.ERROR);
                     adaptorESResult.message = "Unable to obtain the purchase order from the local database to import it into the adaptor's data source.";
-                    adaptorESResult.resultStatus = 8;
+                    adaptorESResult.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_INVALID_DATA;
                 }
             }
             // Only adaptor import failures set this flag; the lookup failures handled above leave
@@ -202,7 +202,7 @@ namespace ConnectorServiceContract
             if (!isImported)
             {
                 adaptorESResult.message = "Not all purchase orders were able to be imported. See Connector messeage logs for details.";
-                adaptorESResult.resultStatus = 10;
+                adaptorESResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
             }
             return adaptorESResult;
         }
@@ -251,14 +251,14 @@ namespace ConnectorServiceContract
                     {
                         MessageLogEvent.addMessage("Accounting Connector", "No customer account payments to import.", adaptorCustomerAccountPaymentIDResult.message, MessageLogEvent.INFO);
                         adaptorESResult.message = "No customer account payments to import.";
-                        adaptorESResult.resultStatus = 1;
+                        adaptorESResult.resultStatus = WebResultConstants.RESULT_SUCCESS;
                     }
                 }
                 else
                 {
                     MessageLogEvent.addMessage("Accounting Connector", "Unable to find any customer account payments to import.", adaptorCustomerAccountPaymentIDResult.message, MessageLogEvent.ERROR);
                     adaptorESResult.message = "Unable to obtain the customer account payments from the Connector's database to import it into the adaptor's data source.";
-                    adaptorESResult.resultStatus = 8;
+                    adaptorESResult.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_INVALID_DATA;
                 }
             }
             else
@@ -285,7 +285,7 @@ namespace ConnectorServiceContract
                         adaptorESResult = AdaptorDataImport.importCustomerAccountPaymentToAdaptorDataSource(adaptorRecordCustomerAccountPayment,
                             ConnectorHostConfig.getAccountingAdaptor(adaptorConfigDBResult.resultSet.Rows[0][0].ToString()),
                             ConnectorHostConfig.localDataSourceLocation);
-                        if (adaptorESResult.resultStatus != 1)
+                        if (adaptorESResult.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             isImported = false;
                         }
@@ -308,7 +308,7 @@ namespace ConnectorServiceContract
             if (!isImported)
             {
                 adaptorESResult.message = "Not all customer account payments were able to be imported. See Connector messeage logs for details.";
-                adaptorESResult.resultStatus = 10;
+                adaptorESResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
             }
             return adaptorESResult;
         }
@@ -320,7 +320,7 @@ namespace ConnectorServiceContract
         public EcommerceStandardsDocuments.ESDocument importSupplierInvoice(int esdrSupplierInvoiceID, bool importUnimported)
         {
             // create artificial web result to initialise adaptorWebResult for messages
-            EcommerceStandardsDocuments.ESDocument adaptorESResult = new EcommerceStandardsDocuments.ESDocument(3,
+            EcommerceStandardsDocuments.ESDocument adaptorESResult = new EcommerceStandardsDocuments.ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN,
                 "An unknown error occurred and no supplier invoice(s) were able to be imported");
 
             List<int> adaptorRecordSupplierInvoiceToImport = new List<int>();
@@ -345,14 +345,14 @@ namespace ConnectorServiceContract
                     {
                         MessageLogEvent.addMessage("Accounting Connector", "No supplier invoices to import.", adaptorSalesInvoiceIDResult.message, MessageLogEvent.INFO);
                         adaptorESResult.message = "No supplier invoices to import.";
-                        adaptorESResult.resultStatus = 1;
+                        adaptorESResult.resultStatus = WebResultConstants.RESULT_SUCCESS;
                     }
                 }
                 else
                 {
                     MessageLogEvent.addMessage("Accounting Connector", "Unable to find any supplier invoices to import.", adaptorSalesInvoiceIDResult.message, MessageLogEvent.ERROR);
                     adaptorESResult.message = "Unable to obtain the supplier invoices from the Connector's database to import it into the adaptor's data source.";
-                    adaptorESResult.resultStatus = 8;
+                    adaptorESResult.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_INVALID_DATA;
                 }
             }
             else
@@ -378,7 +378,7 @@ namespace ConnectorServiceContract
                         adaptorESResult = AdaptorDataImport.importSupplierInvoiceToAdaptorDataSource(adaptorRecordSupplierInvoice,
                             ConnectorHostConfig.getAccountingAdaptor(adaptorConfigDBResult.resultSet.Rows[0][0].ToString()),
                             ConnectorHostConfig.localDataSourceLocation);
-                        if (adaptorESResult.resultStatus != 1)
+                        if (adaptorESResult.resultStatus != WebResultConstants.RESULT_SUCCESS)
                         {
                             isImported = false;
                         }
@@ -387,14 +387,14 @@ namespace ConnectorServiceContract
                     {
                         MessageLogEvent.addMessage("Accounting Connector", "Unable to import supplier invoice ID:" + adaptorRecordSupplierInvoiceID + " into the adaptor data source.", adaptorConfigDBResult.message, MessageLogEvent.ERROR);
                         adaptorESResult.message = "Unable to obtain the adaptor associated with the supplier invoice from the local database.";
-                        adaptorESResult.resultStatus = 12;
+                        adaptorESResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INCORRECT_CONFIGURATION;
                     }
                 }
                 else
                 {
                     MessageLogEvent.addMessage("Accounting Connector", "Unable to import supplier invoice ID:" + adaptorRecordSupplierInvoiceID + " into the adaptor's data source.", adaptorESResult.message, MessageLogEvent.ERROR);
                     adaptorESResult.message = "Unable to obtain the supplier invoice from the local database to import it into the adaptor's data source.";
-                    adaptorESResult.resultStatus = 8;
+                    adaptorESResult.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_INVALID_DATA;
                 }
             }
             // A failed adaptor import in any pass overrides the final status with 10, even when
@@ -402,7 +402,7 @@ namespace ConnectorServiceContract
             if (!isImported)
             {
                 adaptorESResult.message = "Not all supplier invoices were able to be imported. See Connector messeage logs for details.";
-                adaptorESResult.resultStatus = 10;
+                adaptorESResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
             }
             return adaptorESResult;
         }
