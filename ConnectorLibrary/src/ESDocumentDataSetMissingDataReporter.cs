@@ -46,8 +46,8 @@ namespace ConnectorLibrary
                     missingDataCheckField = reportMissingFields[i].customMatchingCondition;
                     recordSQLSelectClause += ", " + reportMissingFields[i].customMatchingCondition;
                 }
-                else if (missingField.dataType == 4 || missingField.dataType == 2 
-                    || missingField.dataType == 3 || missingField.dataType == 6)
+                else if (missingField.dataType == ESDocumentDataSetRecordField.DATA_TYPE_DECIMAL || missingField.dataType == ESDocumentDataSetRecordField.DATA_TYPE_INT 
+                    || missingField.dataType == ESDocumentDataSetRecordField.DATA_TYPE_LONG || missingField.dataType == ESDocumentDataSetRecordField.DATA_TYPE_LONG_DATETIME)
                 {
                     recordSQLSelectClause += ", CASE WHEN " + missingDataCheckField + " = 0 THEN 'Y' END";
                 }
