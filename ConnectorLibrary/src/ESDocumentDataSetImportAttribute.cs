@@ -212,7 +212,7 @@ namespace ConnectorLibrary
                 {
                     // When two rows differ only by case, the later row overwrites the earlier one,
                     // and only that later row can then be matched or inactivated.
-                    attributeProfileKeys[reader.GetString(1).ToUpper()] = (int)reader.GetInt32(0);
+                    attributeProfileKeys[reader.GetString(1).ToUpper()] = reader.GetInt32(0);
                 }
             }
             reader.Close();
@@ -223,7 +223,7 @@ namespace ConnectorLibrary
             {
                 if (!reader.IsDBNull(0) && !reader.IsDBNull(1)) 
                 {
-                    attributeKeys[reader.GetString(1).ToUpper()] = (int)reader.GetInt32(0);
+                    attributeKeys[reader.GetString(1).ToUpper()] = reader.GetInt32(0);
                     // The data type column is read without a null check, so an attribute row with
                     // a null data type throws and aborts the import.
                     attributeDataTypeKeys[reader.GetString(1).ToUpper()] = reader.GetString(2).ToUpper() == ESDRecordAttribute.DATA_TYPE_NUMBER ? ESDRecordAttribute.DATA_TYPE_NUMBER : ESDRecordAttribute.DATA_TYPE_STRING;
@@ -243,11 +243,11 @@ namespace ConnectorLibrary
                     {
                         if (reader.IsDBNull(5)) continue;
                         Tuple<string, string, string, decimal> theKey = new Tuple<string, string, string, decimal>(reader.GetString(1).ToUpper(), reader.GetString(2).ToUpper(), reader.GetString(3).ToUpper(), reader.GetDecimal(5));
-                        productAttributeNumberValueKeys[theKey] = (int)reader.GetInt32(0);
+                        productAttributeNumberValueKeys[theKey] = reader.GetInt32(0);
                     } else {
                         if (reader.IsDBNull(6)) continue;
                         Tuple<string, string, string, string> theKey = new Tuple<string, string, string, string>(reader.GetString(1).ToUpper(), reader.GetString(2).ToUpper(), reader.GetString(3).ToUpper(), reader.GetString(6).ToUpper());
-                        productAttributeStringValueKeys[theKey] = (int)reader.GetInt32(0);
+                        productAttributeStringValueKeys[theKey] = reader.GetInt32(0);
                     }
                 }
             }
