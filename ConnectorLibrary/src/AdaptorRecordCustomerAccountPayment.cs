@@ -831,9 +831,7 @@ namespace ConnectorLibrary
             string sqlQuery = "UPDATE adaptor_customer_account_payment SET ConnectorAdaptor_id = " + connnectorAdaptorID.ToString() +
                 " WHERE AdaptorCustomerAccountPayment_id IN (" + adaptorPaymentCustomerAccountIdsList + ")";
 
-            dbResult sqlResult = LocalDatabaseConnector.executeNonQuery(sqlQuery, dataSourceFilePath);
-
-            return sqlResult;
+            return LocalDatabaseConnector.executeNonQuery(sqlQuery, dataSourceFilePath);
         }
 
         #endregion

@@ -214,27 +214,23 @@ namespace ConnectorLibrary
 		/// </summary>
 		public override WebResultHTTPResponse uploadProductImagesToServer(Adaptor adaptor, ESDocumentImage productImages, string adaptorKey, string dataTransferMode)
 		{
-			WebResultHTTPResponse webResult = new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to upload the Product Image to the DataSet since data set's don't support storing images.");
-			return webResult;
+			return new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to upload the Product Image to the DataSet since data set's don't support storing images.");
 		}
 
 
         public override WebResultHTTPResponse uploadProductAttachmentsToServer(Adaptor adaptor, ESDocumentAttachment productAttachments, string adaptorKey, string dataTransferMode)
         {
-			WebResultHTTPResponse webResult = new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to upload the Product Attachment to the DataSet since data set's don't support storing attachment files.");
-			return webResult;
+			return new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to upload the Product Attachment to the DataSet since data set's don't support storing attachment files.");
         }
 
         public override WebResultHTTPResponse uploadCategoryImagesToServer(Adaptor adaptor, ESDocumentImage imageESD, string adaptorKey, string dataTransferMode)
         {
-			WebResultHTTPResponse webResult = new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to upload the Category Images to the DataSet since data set's don't support storing images.");
-			return webResult;
+			return new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to upload the Category Images to the DataSet since data set's don't support storing images.");
         }
 
         public override WebResultHTTPResponse uploadCategoryTreeImagesToServer(Adaptor adaptor, ESDocumentImage imageESD, string adaptorKey, string dataTransferMode)
         {
-			WebResultHTTPResponse webResult = new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to upload the Category Tree Images to the DataSet since data set's don't support storing images.");
-			return webResult;
+			return new WebResultHTTPResponse(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to upload the Category Tree Images to the DataSet since data set's don't support storing images.");
         }
 
 

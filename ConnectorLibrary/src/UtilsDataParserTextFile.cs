@@ -346,8 +346,7 @@ namespace ConnectorLibrary
         public static string replaceFirst(string text, string search, string replace)
         {
             int pos = text.IndexOf(search);
-            string result = text.Remove(pos, search.Length).Insert(pos, replace);
-            return result;
+            return text.Remove(pos, search.Length).Insert(pos, replace);
         }
 
         /// <summary>
@@ -356,8 +355,7 @@ namespace ConnectorLibrary
         public static string replaceLast(string text, string search, string replace)
         {
             int pos = text.LastIndexOf(search);
-            string result = text.Remove(pos, search.Length).Insert(pos, replace);
-            return result;
+            return text.Remove(pos, search.Length).Insert(pos, replace);
         }
 
         /// <summary>

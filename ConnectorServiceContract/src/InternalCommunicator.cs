@@ -32,8 +32,7 @@ namespace ConnectorServiceContract
         public string getConnectorHostLocation()
         {
             string strExeFilePath = Environment.GetCommandLineArgs()[0];
-            string strWorkPath = Path.GetDirectoryName(strExeFilePath);
-            return strWorkPath;
+            return Path.GetDirectoryName(strExeFilePath);
         }
 
         /// <summary>
