@@ -777,8 +777,8 @@ namespace ConnectorLibrary
 
                 // The box holds seconds, not milliseconds. Text that is not a whole number throws
                 // here, and the outer catch reports it as an incorrect connector configuration.
-                int httpTimeoutMilliSeconds = Convert.ToInt32(txtHTTPTimeout.Text);
-                rtbResultStatus.AppendText("Setting HTTP request timeout to  " + httpTimeoutMilliSeconds.ToString() + " seconds\n");
+                int httpTimeoutSeconds = Convert.ToInt32(txtHTTPTimeout.Text);
+                rtbResultStatus.AppendText("Setting HTTP request timeout to  " + httpTimeoutSeconds.ToString() + " seconds\n");
 
                 bool httpHeaderGZipEncodingSet = false;
 
@@ -796,7 +796,7 @@ namespace ConnectorLibrary
                         httpLocalFileRequest = (FileWebRequest)WebRequest.Create(new Uri(requestPath, UriKind.Absolute));
                         // Seconds are converted to milliseconds, so the default 15 becomes 15000.
                         // The product is an int, so more than 2147483 seconds overflows it.
-                        httpLocalFileRequest.Timeout = httpTimeoutMilliSeconds * 1000;
+                        httpLocalFileRequest.Timeout = httpTimeoutSeconds * 1000;
 
                         rtbResultStatus.AppendText("Making Local File Request\n");
                         httpLocalWebResponse = (FileWebResponse)httpLocalFileRequest.GetResponse();
@@ -838,7 +838,7 @@ namespace ConnectorLibrary
                         // Responses compressed with GZip or Deflate are decompressed
                         // automatically.
                         httpWebRequest.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
-                        httpWebRequest.Timeout = httpTimeoutMilliSeconds * 1000; //Time must be supplied in ms for httpWebRequest Timeout parameter. Multiply by 1000 to convert seconds to ms
+                        httpWebRequest.Timeout = httpTimeoutSeconds * 1000; //Time must be supplied in ms for httpWebRequest Timeout parameter. Multiply by 1000 to convert seconds to ms
                         rtbResultStatus.AppendText("Adding Request Headers\n");
                         WebHeaderCollection httpWebRequestHeaders = httpWebRequest.Headers;
 
@@ -1091,9 +1091,7 @@ namespace ConnectorLibrary
                     webResult.message = "An error occurred while trying to request data with a HTTP request. Technical message: " + ex.Message;
                     if (ex.Status == System.Net.WebExceptionStatus.Timeout)
                     {
-                        // httpTimeoutMilliSeconds still holds the seconds typed in, so the message
-                        // reports seconds.
-                        webResult.message = "The http request was aborted since it was taking too long for the data source to return a response. Timed out after: " + httpTimeoutMilliSeconds.ToString() + " seconds. Technical message: " + ex.Message;
+                        webResult.message = "The http request was aborted since it was taking too long for the data source to return a response. Timed out after: " + httpTimeoutSeconds.ToString() + " seconds. Technical message: " + ex.Message;
                     }
                     else
                     {
