@@ -165,8 +165,7 @@ namespace ConnectorLibrary
         public QueryBrowserJSONXML()
         {
             InitializeComponent();
-            // Index 0 selects "Yes", so the first CSV row is read as headers.
-            cmbCSVFirstRowContainsHeaders.SelectedIndex = 0;
+            cmbCSVFirstRowContainsHeaders.SelectedIndex = DATA_SOURCE_TYPE_CSV_READ_HEADER_ROW_YES_INDEX;
             setDataSourceForm();
         }
 
