@@ -365,10 +365,10 @@ namespace ConnectorLibrary
                             {
                                 // This locks column 3, the description, and column 2, the value,
                                 // for non-editable settings.
-                                dgvAdaptorRoutineProperties[3, currentIndex].Style.BackColor = Color.MistyRose;
-                                dgvAdaptorRoutineProperties[3, currentIndex].ReadOnly = true;
-                                dgvAdaptorRoutineProperties[2, currentIndex].Style.BackColor = Color.MistyRose;
-                                dgvAdaptorRoutineProperties[2, currentIndex].ReadOnly = true;
+                                dgvAdaptorRoutineProperties[AdaptorRoutine.PROPERTIES_TABLE_COLUMN_SETTING_DESC, currentIndex].Style.BackColor = Color.MistyRose;
+                                dgvAdaptorRoutineProperties[AdaptorRoutine.PROPERTIES_TABLE_COLUMN_SETTING_DESC, currentIndex].ReadOnly = true;
+                                dgvAdaptorRoutineProperties[AdaptorRoutine.PROPERTIES_TABLE_COLUMN_SETTING_VALUE, currentIndex].Style.BackColor = Color.MistyRose;
+                                dgvAdaptorRoutineProperties[AdaptorRoutine.PROPERTIES_TABLE_COLUMN_SETTING_VALUE, currentIndex].ReadOnly = true;
                             }
                         }
                     }
@@ -494,13 +494,13 @@ namespace ConnectorLibrary
         {
             // Only the value column (2) is checked. The cell's error text is cleared first, so a
             // value that is now valid drops its old error.
-            if (columnIndex == 2)
+            if (columnIndex == AdaptorRoutine.PROPERTIES_TABLE_COLUMN_SETTING_VALUE)
             {
-                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[2].ErrorText = String.Empty;
+                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[AdaptorRoutine.PROPERTIES_TABLE_COLUMN_SETTING_VALUE].ErrorText = String.Empty;
 
                 // Column 4 holds the validation type taken from ValueValidationRegex. A null cell
                 // value here would throw.
-                String validationType = dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[4].Value.ToString();
+                String validationType = dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[AdaptorRoutine.PROPERTIES_TABLE_COLUMN_VALIDATION].Value.ToString();
                 String value = formattedCellValue.ToString();
 
                 if (!String.IsNullOrWhiteSpace(validationType))
@@ -514,7 +514,7 @@ namespace ConnectorLibrary
                             // The check is case-insensitive, so "TRUE" or "False" pass.
                             if (value.ToLower() != "true" && value.ToLower() != "false")
                             {
-                                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[2].ErrorText = "Please enter a value that is either \"true\" or \"false\"";
+                                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[AdaptorRoutine.PROPERTIES_TABLE_COLUMN_SETTING_VALUE].ErrorText = "Please enter a value that is either \"true\" or \"false\"";
                             }
                             break;
                         case "EMAIL":
@@ -532,7 +532,7 @@ namespace ConnectorLibrary
                             }
                             catch (Exception)
                             {
-                                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[2].ErrorText = "Please enter a valid email address";
+                                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[AdaptorRoutine.PROPERTIES_TABLE_COLUMN_SETTING_VALUE].ErrorText = "Please enter a valid email address";
                             }
                             break;
                         case "FILESYSTEM_DIRECTORY":
@@ -540,13 +540,13 @@ namespace ConnectorLibrary
                             // the directory or file exists is not checked.
                             if (value.IndexOfAny(Path.GetInvalidPathChars()) != -1)
                             {
-                                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[2].ErrorText = "Please enter a valid directory path";
+                                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[AdaptorRoutine.PROPERTIES_TABLE_COLUMN_SETTING_VALUE].ErrorText = "Please enter a valid directory path";
                             }
                             break;
                         case "FILESYSTEM_FILE":
                             if (value.IndexOfAny(Path.GetInvalidPathChars()) != -1)
                             {
-                                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[2].ErrorText = "Please enter a valid file path";
+                                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[AdaptorRoutine.PROPERTIES_TABLE_COLUMN_SETTING_VALUE].ErrorText = "Please enter a valid file path";
                             }
                             break;
                         case "DECIMAL":
@@ -555,14 +555,14 @@ namespace ConnectorLibrary
                             // the user's locale settings.
                             if (!Decimal.TryParse(value, out dec))
                             {
-                                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[2].ErrorText = "Please enter a value that is a decimal number";
+                                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[AdaptorRoutine.PROPERTIES_TABLE_COLUMN_SETTING_VALUE].ErrorText = "Please enter a value that is a decimal number";
                             }
                             break;
                         case "INTEGER":
                             int integer = 0;
                             if (!Int32.TryParse(value, out integer))
                             {
-                                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[2].ErrorText = "Please enter a value that is a whole number";
+                                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[AdaptorRoutine.PROPERTIES_TABLE_COLUMN_SETTING_VALUE].ErrorText = "Please enter a value that is a whole number";
                             }
                             break;
                         case "DATE":
@@ -571,7 +571,7 @@ namespace ConnectorLibrary
                             // such as 2021-3-7 fails.
                             if (!DateTime.TryParseExact(value, @"yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out date))
                             {
-                                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[2].ErrorText = "Please enter a value that uses the \"YYYY-MM-DD\" date format";
+                                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[AdaptorRoutine.PROPERTIES_TABLE_COLUMN_SETTING_VALUE].ErrorText = "Please enter a value that uses the \"YYYY-MM-DD\" date format";
                             }
                             break;
                         case "DATETIME":
@@ -579,7 +579,7 @@ namespace ConnectorLibrary
                             // Hours use the 24-hour clock, for example 2021-03-07 14:05:00.
                             if (!DateTime.TryParseExact(value, @"yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateTime))
                             {
-                                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[2].ErrorText = "Please enter a value that uses the \"YYYY-MM-DD HH:MM:SS\" date time format";
+                                dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[AdaptorRoutine.PROPERTIES_TABLE_COLUMN_SETTING_VALUE].ErrorText = "Please enter a value that uses the \"YYYY-MM-DD HH:MM:SS\" date time format";
                             }
                             break;
                     }
@@ -603,9 +603,9 @@ namespace ConnectorLibrary
                 {
                     String settingValue = "";
                     // A null cell is saved as an empty string, not as NULL.
-                    if(dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[2].Value != null)
+                    if(dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[AdaptorRoutine.PROPERTIES_TABLE_COLUMN_SETTING_VALUE].Value != null)
                     {
-                        settingValue = dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[2].Value.ToString();
+                        settingValue = dgvAdaptorRoutineProperties.Rows[rowIndex].Cells[AdaptorRoutine.PROPERTIES_TABLE_COLUMN_SETTING_VALUE].Value.ToString();
                     }
                     String updateSettingQueryString = "UPDATE adaptor_routine_property SET PropertyValue = '" + settingValue.Replace("'", "''") + "' WHERE AdaptorRoutineProperty_id = " + settingID;
                     dbResult updateSettingResult = LocalDatabaseConnector.executeNonQuery(updateSettingQueryString, databaseFile);
