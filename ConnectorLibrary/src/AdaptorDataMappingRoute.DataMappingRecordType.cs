@@ -5,8 +5,8 @@ namespace ConnectorLibrary
         /// <summary>
         /// The record types that data exports handle by type rather than by name. The values are
         /// the document type IDs that AdaptorESDCacher keeps an adaptor's cache under; the image
-        /// types match the IDs the cacher switches on (16, WebResultConstants.ESD_RESULT_TYPE_109
-        /// and ESD_RESULT_TYPE_110).
+        /// types match the IDs the cacher switches on (16, WebResultConstants.ESD_RESULT_TYPE_CATEGORY_IMAGE
+        /// and ESD_RESULT_TYPE_CATEGORY_TREE_IMAGE).
         /// </summary>
         public enum DataMappingRecordType
         {

@@ -993,13 +993,13 @@ namespace ConnectorLibrary
                     break;
 
 
-                case WebResultConstants.ESD_RESULT_TYPE_109: //Category Image
+                case WebResultConstants.ESD_RESULT_TYPE_CATEGORY_IMAGE: //Category Image
                     cacheLinkField = AdaptorCacheDBDefinitions.FIELD_KEY_CATEGORY_ID;
                     cacheTableName = AdaptorCacheDBDefinitions.TABLE_ESD_CATEGORY_IMAGE;
                     break;
 
 
-                case WebResultConstants.ESD_RESULT_TYPE_110: //Category Tree Image
+                case WebResultConstants.ESD_RESULT_TYPE_CATEGORY_TREE_IMAGE: //Category Tree Image
                     cacheLinkField = AdaptorCacheDBDefinitions.FIELD_KEY_CATEGORY_TREE_ID;
                     cacheTableName = AdaptorCacheDBDefinitions.TABLE_ESD_CATEGORY_TREE_IMAGE;
                     break;
@@ -1030,12 +1030,12 @@ namespace ConnectorLibrary
                                 break;
 
 
-                            case WebResultConstants.ESD_RESULT_TYPE_109:
+                            case WebResultConstants.ESD_RESULT_TYPE_CATEGORY_IMAGE:
                                 adaptorCacheDBCommand.Parameters.AddWithValue("@param2", esdRecordImage.keyCategoryID.Trim()); //Category Image
                                 break;
 
 
-                            case WebResultConstants.ESD_RESULT_TYPE_110:
+                            case WebResultConstants.ESD_RESULT_TYPE_CATEGORY_TREE_IMAGE:
                                 adaptorCacheDBCommand.Parameters.AddWithValue("@param2", esdRecordImage.keyCategoryTreeID.Trim()); //Category Tree Image
                                 break;
                         }
@@ -1108,14 +1108,14 @@ namespace ConnectorLibrary
                     break;
 
 
-                case WebResultConstants.ESD_RESULT_TYPE_109: //Category Image
+                case WebResultConstants.ESD_RESULT_TYPE_CATEGORY_IMAGE: //Category Image
                     cacheLinkField = AdaptorCacheDBDefinitions.FIELD_KEY_CATEGORY_ID;
                     cacheLinkFieldKeyValue = esdRecordImage.keyCategoryID.Trim();
                     cacheTableName = AdaptorCacheDBDefinitions.TABLE_ESD_CATEGORY_IMAGE;
                     break;
 
 
-                case WebResultConstants.ESD_RESULT_TYPE_110: //Category Tree Image
+                case WebResultConstants.ESD_RESULT_TYPE_CATEGORY_TREE_IMAGE: //Category Tree Image
                     cacheLinkField = AdaptorCacheDBDefinitions.FIELD_KEY_CATEGORY_TREE_ID;
                     cacheLinkFieldKeyValue = esdRecordImage.keyCategoryTreeID.Trim();
                     cacheTableName = AdaptorCacheDBDefinitions.TABLE_ESD_CATEGORY_TREE_IMAGE;
@@ -1182,7 +1182,7 @@ namespace ConnectorLibrary
                     break;
 
 
-                case WebResultConstants.ESD_RESULT_TYPE_109: //Category Image
+                case WebResultConstants.ESD_RESULT_TYPE_CATEGORY_IMAGE: //Category Image
                     cacheLinkField = AdaptorCacheDBDefinitions.FIELD_KEY_CATEGORY_ID;
                     cacheLinkFieldKeyValue = esdRecordImage.keyCategoryID.Trim();
                     cacheTableName = AdaptorCacheDBDefinitions.TABLE_ESD_CATEGORY_IMAGE;
@@ -1190,7 +1190,7 @@ namespace ConnectorLibrary
                     break;
 
 
-                case WebResultConstants.ESD_RESULT_TYPE_110: //Category Tree Image
+                case WebResultConstants.ESD_RESULT_TYPE_CATEGORY_TREE_IMAGE: //Category Tree Image
                     cacheLinkField = AdaptorCacheDBDefinitions.FIELD_KEY_CATEGORY_TREE_ID;
                     cacheLinkFieldKeyValue = esdRecordImage.keyCategoryTreeID.Trim();
                     cacheTableName = AdaptorCacheDBDefinitions.TABLE_ESD_CATEGORY_TREE_IMAGE;

@@ -93,8 +93,8 @@ namespace ConnectorLibrary
         /// <summary>
         /// Document type IDs of category images and category tree images (product images are 16).
         /// </summary>
-        public const int ESD_RESULT_TYPE_109 = 109;
-        public const int ESD_RESULT_TYPE_110 = 110;
+        public const int ESD_RESULT_TYPE_CATEGORY_IMAGE = 109;
+        public const int ESD_RESULT_TYPE_CATEGORY_TREE_IMAGE = 110;
 
         public const string LANG_EN_AU = "en_AU";
         public const string LOCATION_TYPE_WAREHOUSE = "WAREHOUSE";
