@@ -44,7 +44,7 @@ namespace AdaptorEllanor29
         /// </summary>
         public override ESDocument importOrderSale(ESDRecordOrderSale webDataOrder)
         {
-            ESDocument classResult = new ESDocument(7, "Unable to insert order into " + CONNECTOR_EXTERNAL_NAME + ".");
+            ESDocument classResult = new ESDocument(WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING, "Unable to insert order into " + CONNECTOR_EXTERNAL_NAME + ".");
 
             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Attempting to create order using " + CONNECTOR_INTERNAL_NAME + ".",
                 "Order ID: " + webDataOrder.salesOrderNumber, MessageLogEvent.DEBUG);
@@ -396,7 +396,7 @@ namespace AdaptorEllanor29
         {
             // The invoice check sets at most the message, never the status, so a failed check
             // returns status 7.
-            ESDocument classResult = new ESDocument(7, "Unable to insert order into " + CONNECTOR_EXTERNAL_NAME + ".");
+            ESDocument classResult = new ESDocument(WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING, "Unable to insert order into " + CONNECTOR_EXTERNAL_NAME + ".");
 
             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Attempting to create order using " + CONNECTOR_INTERNAL_NAME + ".",
                 "Payment ID: " + customerAccountPayment.paymentID, MessageLogEvent.DEBUG);
@@ -517,7 +517,7 @@ namespace AdaptorEllanor29
                             {
                                 classResult.message = "The " + CONNECTOR_EXTERNAL_NAME + " customer account payment has been successfully imported against its records.";
 
-                                classResult.resultStatus = 1;
+                                classResult.resultStatus = WebResultConstants.RESULT_SUCCESS;
 
                                 MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Customer account payment has been successfully imported against its records in " + CONNECTOR_INTERNAL_NAME + ".",
                                     "Payment ID: " + customerAccountPayment.paymentID + " Internal payment ID: " + customerAccountPayment.internalID, MessageLogEvent.DEBUG);
@@ -526,7 +526,7 @@ namespace AdaptorEllanor29
                             {
                                 classResult.message = "An error occurred when trying to import the " + CONNECTOR_EXTERNAL_NAME + " customer account payment. Technical Details: Payment against the records failed to be inserted. SQL Query: " + sqlClauseBase;
 
-                                classResult.resultStatus = 10;
+                                classResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
 
                                 MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error occurred whilst trying to import an customer account invoice payment using " + CONNECTOR_INTERNAL_NAME + " for key payment ID: " + customerAccountPayment.paymentID +
                                     " Internal payment ID: " + customerAccountPayment.internalID, "Invoice payment import query failed to return correct response from the data source. SQL Query: " + sqlClauseBase, MessageLogEvent.ERROR);
@@ -536,7 +536,7 @@ namespace AdaptorEllanor29
                         {
                             classResult.message = "An error occurred when trying to import the " + CONNECTOR_EXTERNAL_NAME + " customer account payment. Technical Details: " + e.Message + " SQL Query: " + sqlClauseBase;
 
-                            classResult.resultStatus = 10;
+                            classResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
 
                             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error occurred whilst trying to import the customer account payment using " + CONNECTOR_INTERNAL_NAME + " for payment ID: " + customerAccountPayment.paymentID +
                                 " Internal payment ID: " + customerAccountPayment.internalID, e.Message, MessageLogEvent.ERROR);
@@ -550,7 +550,7 @@ namespace AdaptorEllanor29
                     {
                         classResult.message = "An error occurred when trying to import the " + CONNECTOR_EXTERNAL_NAME + " customer account payment. Technical Details: The payment contains no records to post the payment against.";
 
-                        classResult.resultStatus = 10;
+                        classResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
 
                         MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error occurred whilst trying to import an customer account invoice payment using " + CONNECTOR_INTERNAL_NAME + " for key payment ID: " + customerAccountPayment.paymentID +
                             " Internal payment ID: " + customerAccountPayment.internalID, "The payment contains no records to post the payment against.", MessageLogEvent.ERROR);
@@ -561,7 +561,7 @@ namespace AdaptorEllanor29
             {
                 classResult.message = "Anpayment datarinto thet trying to import the " + CONNECTOR_EXTERNAL_NAME + " customer account payment. Technical Details: " + e.Message;
 
-                classResult.resultStatus = 10;
+                classResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
 
                 MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error occurred whilst trying to import the customer account payment using " + CONNECTOR_INTERNAL_NAME + " for payment ID: " + customerAccountPayment.paymentID +
                     " Internal payment ID: " + customerAccountPayment.internalID, e.Message, MessageLogEvent.ERROR);

@@ -919,7 +919,7 @@ namespace AdaptorEllanor29 {
             if (allProductsExist & allProductsPricingMatch) {
                 // 1 is written directly here, where the rest of the file uses
                 // WEB_RESULT_STATUS_SUCCESS. The caller compares the result against that constant.
-                webResult.resultStatus = 1;
+                webResult.resultStatus = WebResult.WEB_RESULT_STATUS_SUCCESS;
                 webResult.message = "Products for an order have been successfully found and checked in the accounting system.";
             }
 
@@ -994,7 +994,7 @@ namespace AdaptorEllanor29 {
 
                 smtp.Send(mail);
 
-                sendMailResponse.resultStatus = 1;
+                sendMailResponse.resultStatus = WebResult.WEB_RESULT_STATUS_SUCCESS;
             } catch (Exception ex) {
                 sendMailResponse.message = "Unable to send out an email notification. Error: " + ex.Message;
             }

@@ -15,7 +15,7 @@ namespace AdaptorEllanor29
 
         public static ESDocument createDataConnectOrderTextFile(ESDRecordOrderSale order, AdaptorEllanor29 adaptor, out string orderTextFileContents)
         {
-            ESDocument response = new ESDocument(7, "Unable to create CSV order file for ." + adaptor.CONNECTOR_EXTERNAL_NAME);
+            ESDocument response = new ESDocument(WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING, "Unable to create CSV order file for ." + adaptor.CONNECTOR_EXTERNAL_NAME);
 
             //Settings
             String delimiter = ",";
@@ -91,7 +91,7 @@ namespace AdaptorEllanor29
                     ", " + ESDRecordOrderSale.PAYMENT_METHOD_ACCOUNT +
                     ", " + ESDRecordOrderSale.PAYMENT_METHOD_DIRECTDEPOSIT +
                     " or " + ESDRecordOrderSale.PAYMENT_METHOD_QUOTE + ". Please update the payment method of the order before trying to import it again.";
-                response.resultStatus = 11;
+                response.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 return response;
             }
 
@@ -499,7 +499,7 @@ namespace AdaptorEllanor29
                 //Check if the item id is blank
                 if (string.IsNullOrWhiteSpace(order.lines[i].productCode) && order.lines[i].lineType != "TEXT")
                 {
-                    response.resultStatus = 11;
+                    response.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                     response.message = "Unable to generate the Ellanor order file, since one or more products does not have an item ID set.";
                     return response;
                 }
@@ -703,7 +703,7 @@ namespace AdaptorEllanor29
 
             // Success is reported only after every row has been built. Every early return leaves a
             // failure status.
-            response.resultStatus = 1;
+            response.resultStatus = WebResultConstants.RESULT_SUCCESS;
             response.message = "Order File Data generated";
 
             return response;

@@ -108,7 +108,7 @@ namespace AdaptorMYOBAccountRight2016
                 // An unrecognised payment method stops the import with status 11 before any JSON
                 // is built or sent.
                 result.message = "The purchase order cannot be imported since it does not contain a valid payment method. The payment method given was: " + esRecordPurchaseOrder.paymentMethod + ". The payment method must be " + ESDRecordOrderPurchase.PAYMENT_METHOD_CREDIT + ", " + ESDRecordOrderPurchase.PAYMENT_METHOD_PROPRIETARY + ", " + ESDRecordOrderPurchase.PAYMENT_METHOD_ACCOUNT + ", " + ESDRecordOrderPurchase.PAYMENT_METHOD_DIRECTDEPOSIT + " or " + ESDRecordOrderPurchase.PAYMENT_METHOD_QUOTE + ". Please update the payment method of the order before trying to import it again.";
-                result.resultStatus = 11;
+                result.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 return result;
             }
 
@@ -389,19 +389,19 @@ namespace AdaptorMYOBAccountRight2016
 
                 if (webResponse.resultStatus == 1)
                 {
-                    result.resultStatus = 1;
+                    result.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_SUCCESS;
                     result.message = "The purchase order has been successfully imported.";
                 }
                 else
                 {
                     if (webResponse.message != null)
                     {
-                        result.resultStatus = 11;
+                        result.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                         result.message = webResponse.message.ToString();
                     }
                     else
                     {
-                        result.resultStatus = 11;
+                        result.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                         result.message = "Unable to understand the server response after uploading the purchase order to the data source.";
                     }
                 }
@@ -411,7 +411,7 @@ namespace AdaptorMYOBAccountRight2016
                 // Only the request and its response handling are inside the try. A null field or a
                 // bad payment amount while building the JSON throws before this point and reaches
                 // the caller instead of becoming status 10.
-                result.resultStatus = 10;
+                result.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                 result.message = e.Message;
             }
 
@@ -498,26 +498,26 @@ namespace AdaptorMYOBAccountRight2016
 
                 if (webResponse.resultStatus == 1)
                 {
-                    result.resultStatus = 1;
+                    result.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_SUCCESS;
                     result.message = "The customer account payment has been successfully imported.";
                 }
                 else
                 {
                     if (webResponse.message != null)
                     {
-                        result.resultStatus = 11;
+                        result.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                         result.message = webResponse.message.ToString();
                     }
                     else
                     {
-                        result.resultStatus = 11;
+                        result.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                         result.message = "Unable to understand the server response after uploading the customer account payment to the data source.";
                     }
                 }
             }
             catch (Exception e)
             {
-                result.resultStatus = 10;
+                result.resultStatus = ConnectorLibrary.WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                 result.message = e.Message;
             }
 

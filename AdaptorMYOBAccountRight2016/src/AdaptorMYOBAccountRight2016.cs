@@ -163,7 +163,7 @@ namespace AdaptorMYOBAccountRight2016
                 // An unrecognised payment method stops the import before anything is sent to
                 // AccountRight.
                 result.message = "The sales order cannot be imported since it does not contain a valid payment method. The payment method given was: " + webDataOrder.paymentMethod + ". The payment method must be " + ESDRecordOrderSale.PAYMENT_METHOD_CREDIT + ", " + ESDRecordOrderSale.PAYMENT_METHOD_PROPRIETARY + ", " + ESDRecordOrderSale.PAYMENT_METHOD_ACCOUNT + ", " + ESDRecordOrderSale.PAYMENT_METHOD_DIRECTDEPOSIT + " or " + ESDRecordOrderSale.PAYMENT_METHOD_QUOTE + ". Please update the payment method of the order before trying to import it again.";
-                result.resultStatus = 11;
+                result.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 return result;
             }
 
@@ -448,7 +448,7 @@ namespace AdaptorMYOBAccountRight2016
                 var createOrderResult = postExportDataFromWebService(null, aURI, "Order Sale", exportPostData, properties.getAdaptorProperty("AccountRightEnvironment"), ref cfID, HttpStatusCode.Created);
                 if (createOrderResult.resultStatus == 1)
                 {
-                    result.resultStatus = 1;
+                    result.resultStatus = WebResultConstants.RESULT_SUCCESS;
                     result.message = "The sales order has been successfully imported.";
                 }
                 else
@@ -457,18 +457,18 @@ namespace AdaptorMYOBAccountRight2016
                     // receives text.
                     if (createOrderResult.message != null)
                     {
-                        result.resultStatus = 11;
+                        result.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                         result.message = createOrderResult.message.ToString();
                     } else
                     {
-                        result.resultStatus = 11;
+                        result.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                         result.message = "Unable to understand the server response after uploading the sales order to the data source.";
                     }
                 }
             }
             catch (Exception ex)
             {
-                result.resultStatus = 10;
+                result.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                 result.message = ex.Message;
             }
 

@@ -20,7 +20,7 @@ namespace AdaptorMYOBEXO86
             ESDocument result;
 
             // Create esd response doc.
-            result = new ESDocument(7, "Unable to insert order into " + CONNECTOR_EXTERNAL_NAME + ".");
+            result = new ESDocument(WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING, "Unable to insert order into " + CONNECTOR_EXTERNAL_NAME + ".");
 
             // Log start to import.
             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Attempting to create order using " + CONNECTOR_INTERNAL_NAME + ".", "Order ID: " + webDataOrder.salesOrderNumber, MessageLogEvent.DEBUG);
@@ -118,7 +118,7 @@ namespace AdaptorMYOBEXO86
             else
             {
                 result.message = "The web order cannot be imported since it does not contain a valid payment method. The payment method given was: " + webDataOrder.paymentMethod + ". The payment method must be " + ESDRecordOrderSale.PAYMENT_METHOD_CREDIT + ", " + ESDRecordOrderSale.PAYMENT_METHOD_PROPRIETARY + ", " + ESDRecordOrderSale.PAYMENT_METHOD_ACCOUNT + ", " + ESDRecordOrderSale.PAYMENT_METHOD_DIRECTDEPOSIT + " or " + ESDRecordOrderSale.PAYMENT_METHOD_QUOTE + ". Please update the payment method of the order before trying to import it again.";
-                result.resultStatus = 11;
+                result.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 return result;
             }
 
@@ -208,7 +208,7 @@ namespace AdaptorMYOBEXO86
                     {
                         allSuccessfullyInserted = false;
                         result.message = "An error occurred before trying to create an order in " + CONNECTOR_EXTERNAL_NAME + ".";
-                        result.resultStatus = 10;
+                        result.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                         MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error occurred whilst trying to get currency data before inserting an order into " + CONNECTOR_EXTERNAL_NAME + ", order ID: " + webDataOrder.salesOrderNumber, " Error Msg: " + ex.Message + ", SQL Query: " + queryCurrencyData, MessageLogEvent.ERROR);
                         dbCon.Close();
                         return result;
@@ -236,7 +236,7 @@ namespace AdaptorMYOBEXO86
                     {
                         allSuccessfullyInserted = false;
                         result.message = "An error occurred before trying to create an order in " + CONNECTOR_EXTERNAL_NAME + ".";
-                        result.resultStatus = 10;
+                        result.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                         MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error occurred whilst trying to get taxcode data before inserting an order into " + CONNECTOR_EXTERNAL_NAME + ", order ID: " + webDataOrder.salesOrderNumber, ex.Message, MessageLogEvent.ERROR);
                         dbCon.Close();
                         return result;

@@ -37,7 +37,7 @@ namespace AdaptorMYOBPrem195
             // Starts with status 7. The branches below overwrite it with 1 on success, 4 when the
             // data source cannot be reached, 10 on an insert or processing error, and 11 for an
             // unknown payment method.
-            ESDocument importResult = new ESDocument(7, "Unable to insert order into " + CONNECTOR_EXTERNAL_NAME + ".");
+            ESDocument importResult = new ESDocument(WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING, "Unable to insert order into " + CONNECTOR_EXTERNAL_NAME + ".");
 
             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Attempting to create order using " + CONNECTOR_INTERNAL_NAME + ".", "Order ID: " + webDataOrder.salesOrderNumber, MessageLogEvent.DEBUG);
 
@@ -189,7 +189,7 @@ namespace AdaptorMYOBPrem195
                     // Returns before any connection is opened, so an unknown payment method never
                     // leaves partial rows behind.
                     importResult.message = "The web order cannot be imported since it does not contain a valid payment method. The payment method given was: " + webDataOrder.paymentMethod + ". The payment method must be " + ESDRecordOrderSale.PAYMENT_METHOD_CREDIT + ", " + ESDRecordOrderSale.PAYMENT_METHOD_PROPRIETARY + ", " + ESDRecordOrderSale.PAYMENT_METHOD_ACCOUNT + ", " + ESDRecordOrderSale.PAYMENT_METHOD_DIRECTDEPOSIT + " or " + ESDRecordOrderSale.PAYMENT_METHOD_QUOTE + ". Please update the payment method of the order before trying to import it again.";
-                    importResult.resultStatus = 11;
+                    importResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                     return importResult;
                 }
 
@@ -470,7 +470,7 @@ namespace AdaptorMYOBPrem195
                         {
                             winTransaction.Commit();
                             importResult.message = "An order has been successfully been inserted into " + CONNECTOR_EXTERNAL_NAME + ".";
-                            importResult.resultStatus = 1;
+                            importResult.resultStatus = WebResultConstants.RESULT_SUCCESS;
 
                             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Order successfully inserted into " + CONNECTOR_EXTERNAL_NAME + ".", "Order ID: " + webDataOrder.salesOrderNumber, MessageLogEvent.INFO);
                         }
@@ -549,7 +549,7 @@ namespace AdaptorMYOBPrem195
                         if (!result)
                         {
                             importResult.message = "An error occurred whilst trying to insert an order into " + CONNECTOR_EXTERNAL_NAME + ". Please check the message logs within the Accounting Connector for more details.";
-                            importResult.resultStatus = 10;
+                            importResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error occurred whilst trying to insert an order into " + CONNECTOR_EXTERNAL_NAME + ", order ID: " + webDataOrder.salesOrderNumber, "Order insertion transaction was rolled back. Either Item Sales records did not get inserted correctly ro the Received Payment record did not get inserted correctly.", MessageLogEvent.ERROR);
                         }
                     }
@@ -557,7 +557,7 @@ namespace AdaptorMYOBPrem195
                     {
                         result = false;
                         importResult.message = "An error occurred whilst trying to insert an order into " + CONNECTOR_EXTERNAL_NAME + ". Technical Details: " + e.Message + ", SQL Query: " + query;
-                        importResult.resultStatus = 10;
+                        importResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                         MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error occurred whilst trying to insert an order into " + CONNECTOR_EXTERNAL_NAME + ", order ID: " + webDataOrder.salesOrderNumber, e.Message, MessageLogEvent.ERROR);
                     }
 
@@ -568,14 +568,14 @@ namespace AdaptorMYOBPrem195
                     result = false;
                     MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Unable to connect to " + CONNECTOR_INTERNAL_NAME + " datasource or close its connection when creating an order. for order ID: " + webDataOrder.salesOrderNumber, e.Message, MessageLogEvent.ERROR);
                     importResult.message = "An order could not be inserted into " + CONNECTOR_EXTERNAL_NAME + " due to Accounting connector application being unable to connect to " + CONNECTOR_EXTERNAL_NAME + ". Please review the credentials within the Accounting Connector application.";
-                    importResult.resultStatus = 4;
+                    importResult.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING;
                 }
             }
             catch (Exception e)
             {
                 result = false;
                 importResult.message = "An error occurred whilst trying to create the " + CONNECTOR_EXTERNAL_NAME + " order. Technical Details: " + e.Message;
-                importResult.resultStatus = 10;
+                importResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                 MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error occurred whilst trying to create the order using " + CONNECTOR_INTERNAL_NAME + " for order ID: " + webDataOrder.salesOrderNumber, e.Message, MessageLogEvent.ERROR);
             }
 

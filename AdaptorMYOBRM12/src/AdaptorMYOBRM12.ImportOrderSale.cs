@@ -10,7 +10,7 @@ namespace AdaptorMYOBRM12 {
     public partial class AdaptorMYOBRM12 : ConnectorLibrary.Adaptor {
 
         public override ESDocument importOrderSale(ESDRecordOrderSale webDataOrder) {
-            ESDocument esdResponse = new ESDocument(7, "Unable to insert order into " + CONNECTOR_EXTERNAL_NAME + ".");
+            ESDocument esdResponse = new ESDocument(WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING, "Unable to insert order into " + CONNECTOR_EXTERNAL_NAME + ".");
             //Write Debug Debug message (message log event): attempting to insert into order into Accounting System, passing in the following data:
             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Attempting to create order using " + CONNECTOR_INTERNAL_NAME + ".", "Order ID: " + webDataOrder.salesOrderNumber, MessageLogEvent.DEBUG);
             bool successful = false;
@@ -716,7 +716,7 @@ namespace AdaptorMYOBRM12 {
                         if (successful == true) {
                             dbTransaction.Commit();
                             esdResponse.message = "An order has been successfully been inserted into " + CONNECTOR_EXTERNAL_NAME + ".";
-                            esdResponse.resultStatus = 1;
+                            esdResponse.resultStatus = WebResultConstants.RESULT_SUCCESS;
                             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Sales Order successfully inserted into " + CONNECTOR_INTERNAL_NAME + ".", "Order ID: " + webDataOrder.salesOrderNumber, MessageLogEvent.INFO);
                         }
                         else {
@@ -724,13 +724,13 @@ namespace AdaptorMYOBRM12 {
                             // writes together.
                             dbTransaction.Rollback();
                             esdResponse.message = "Error(s) have occurred which caused the order to not allowed to be created in " + CONNECTOR_EXTERNAL_NAME + ". Order ID:" + webDataOrder.salesOrderNumber;
-                            esdResponse.resultStatus = 10;
+                            esdResponse.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                             MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Error(s) have occurred which caused the order to not allowed to be created in " + CONNECTOR_EXTERNAL_NAME + ". Order ID:" + webDataOrder.salesOrderNumber, "The order transaction was rolled back. Error Message: " + errorMessage, MessageLogEvent.ERROR);
                         }
                     }
                     catch (Exception ex) {
                         esdResponse.message = "An error occurred whilst trying to insert an order into " + CONNECTOR_EXTERNAL_NAME + ". Technical Details: " + ex.Message;
-                        esdResponse.resultStatus = 10;
+                        esdResponse.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                         MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error occurred whilst trying to insert an order into " + CONNECTOR_EXTERNAL_NAME + ", order ID: " + webDataOrder.salesOrderNumber, ex.Message, MessageLogEvent.ERROR);
                     }
                     // Reached after a commit, a rollback, or an error caught by the handler above.
@@ -742,12 +742,12 @@ namespace AdaptorMYOBRM12 {
                     esdResponse.message = "An order could not be inserted into " + CONNECTOR_EXTERNAL_NAME + " due to Accounting connector application being unable to connect to " + CONNECTOR_EXTERNAL_NAME + ". Please review the credentials within the Accounting Connector application.";
                     // Status 4 marks a failure to connect or to close the connection, as distinct
                     // from the status 10 order errors.
-                    esdResponse.resultStatus = 4;
+                    esdResponse.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_CONNECTION_MISSING;
                 }
             }
             catch (Exception ex) {
                 esdResponse.message = "An error occurred whilst trying to create the " + CONNECTOR_EXTERNAL_NAME + " order. Technical Details: " + ex.Message;
-                esdResponse.resultStatus = 10;
+                esdResponse.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                 MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error occurred whilst trying to create the order using " + CONNECTOR_INTERNAL_NAME + " for order ID: " + webDataOrder.salesOrderNumber, ex.Message, MessageLogEvent.ERROR);
             }
 

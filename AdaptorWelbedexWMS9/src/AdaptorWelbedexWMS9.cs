@@ -35,7 +35,7 @@ namespace AdaptorWelbedexWMS9
         public override ESDocument importOrderSale(ESDRecordOrderSale esDocumentSalesOrder)
         {
             // Every path that reaches the final return replaces this message and status.
-            ESDocument esDocumentResult = new ESDocument(7, "Unable to insert sales order into Welbedex Warehouse Management System.");
+            ESDocument esDocumentResult = new ESDocument(WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING, "Unable to insert sales order into Welbedex Warehouse Management System.");
 
             // WelbedexWMS9 sales order fields allowable lengths
             int drivingInstructionsLength = 255;
@@ -107,7 +107,7 @@ namespace AdaptorWelbedexWMS9
             {
                 // Unknown methods stop the import before any lookup or API call, with status 11.
                 esDocumentResult.message = "The sales order cannot be imported since it does not contain a valid payment method. The payment method given was: " + esDocumentSalesOrder.paymentMethod + ". The payment method must be " + ESDRecordOrderSale.PAYMENT_METHOD_CREDIT + ", " + ESDRecordOrderSale.PAYMENT_METHOD_PROPRIETARY + ", " + ESDRecordOrderSale.PAYMENT_METHOD_ACCOUNT + ", " + ESDRecordOrderSale.PAYMENT_METHOD_DIRECTDEPOSIT + " or " + ESDRecordOrderSale.PAYMENT_METHOD_QUOTE + ". Please update the payment method of the order before trying to import it again.";
-                esDocumentResult.resultStatus = 11;
+                esDocumentResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                 return esDocumentResult;
             }
             // The reference goes to Notes on its own. It also starts the longer SaleNote text that
@@ -470,7 +470,7 @@ namespace AdaptorWelbedexWMS9
                 if (sessionHTTPResponse.resultStatus == 1)
                 {
                     esDocumentResult.message = "A sales order has been successfully been inserted into Welbedex Warehouse Management System.";
-                    esDocumentResult.resultStatus = 1;
+                    esDocumentResult.resultStatus = WebResultConstants.RESULT_SUCCESS;
                     MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "Sales order successfully inserted into Welbedex Warehouse Management System.", "Internal Order ID: " + esDocumentSalesOrder.internalID, MessageLogEvent.INFO);
                 }
                 else
@@ -478,7 +478,7 @@ namespace AdaptorWelbedexWMS9
                     esDocumentResult.message = "An error occurred whilst trying to insert a sales order into Welbedex Warehouse Management System. Technical Details: " + sessionHTTPResponse.message;
                     // Submission failures are always reported as status 10, with the API message
                     // added to the text.
-                    esDocumentResult.resultStatus = 10;
+                    esDocumentResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                     MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "An error occurred whilst trying to insert a sales order into Welbedex Warehouse Management System, order ID: " + esDocumentSalesOrder.salesOrderCode, "Internal Order ID: " + esDocumentSalesOrder.internalID + " " + sessionHTTPResponse.message, MessageLogEvent.ERROR);
                 }
             }

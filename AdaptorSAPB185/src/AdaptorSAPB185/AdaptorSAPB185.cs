@@ -50,7 +50,7 @@ namespace AdaptorSAPB185
                 "", MessageLogEvent.DEBUG);
 
             // Create a response document for the status of the order insert
-            var responseDocument = new ESDocument(7, "Unable to insert order into SAP Business One.");
+            var responseDocument = new ESDocument(WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING, "Unable to insert order into SAP Business One.");
 
             // Set the connection status to a default of no connection.
             var returnValue = 0;
@@ -333,7 +333,7 @@ namespace AdaptorSAPB185
                             // Insert the document array into SAP B1.
                             if (newSalesOrder.Add() == 0)
                             {
-                                responseDocument.resultStatus = 1;
+                                responseDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
                                 MessageLogEvent.addMessage(CONNECTOR_INTERNAL_NAME, "SAPB1 Sales Order document successfully added.", logDetails, MessageLogEvent.DEBUG);
                             }
                             else
