@@ -2,7 +2,7 @@ namespace AdaptorGeneric1
 {
     public partial class AdaptorDataSourceTypeWSJSONDataImporter
     {
-        // The names that the .2 and .3 pieces give to values that AdaptorDataSourceTypeWSJSONDataImporter.cs and
+        // The names that importOrderSale and importOrderPurchase give to values that AdaptorDataSourceTypeWSJSONDataImporter.cs and
         // AdaptorDataSource hold: the web service JSON data source type, the field types, and the document field names
         // (each the name itself, as the sibling data sources write them).
         private const int DATA_SOURCE_TYPE_WS_JSON = ConnectorLibrary.AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON;
