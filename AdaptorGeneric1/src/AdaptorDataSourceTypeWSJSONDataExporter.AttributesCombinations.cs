@@ -48,7 +48,7 @@ namespace AdaptorGeneric1
 				//proceed with data export - product attribute profiles and attribute (these must exist)
 				if (attributeProfileExport != null
 				    && attributeProfileExport.adaptorDataSource != null
-				    && attributeProfileExport.adaptorDataSource.dataSourceTypeID == 5
+				    && attributeProfileExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON
 				    && attributeProfileExport.exportFieldMap.ContainsKey("keyAttributeProfileID"))
 				{
 					// This stage is optional. If the mapping is absent or not a JSON web service,
@@ -66,7 +66,7 @@ namespace AdaptorGeneric1
 				{
 					if (attributeProfileAttributeExport != null
 					    && attributeProfileAttributeExport.adaptorDataSource != null
-					    && attributeProfileAttributeExport.adaptorDataSource.dataSourceTypeID == 5
+					    && attributeProfileAttributeExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON
 					    && attributeProfileAttributeExport.exportFieldMap.ContainsKey("keyAttributeProfileID")
 					    && attributeProfileAttributeExport.exportFieldMap.ContainsKey("keyAttributeID"))
 					{
@@ -338,7 +338,7 @@ namespace AdaptorGeneric1
 			{
 				//proceed with data export - combination profiles and fields for those profiles (these must exist)
 				if (combinationProfileExport.adaptorDataSource != null
-				    && combinationProfileExport.adaptorDataSource.dataSourceTypeID == 5
+				    && combinationProfileExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON
 				    && combinationProfileExport.exportFieldMap.ContainsKey("keyComboProfileID"))
 				{
 					ESDocument documentResult = requestRecordData<ESDRecordCombinationProfile>(addCombinationProfileRecordToDictionary, combinationProfilesDict, null, adaptor, combinationProfileExport, "Product Combination", requestParams, dataSourceSessionID);
@@ -361,7 +361,7 @@ namespace AdaptorGeneric1
 				if (okToProceed)
 				{
 					if (combinationProfileFieldExport.adaptorDataSource != null
-					    && combinationProfileFieldExport.adaptorDataSource.dataSourceTypeID == 5
+					    && combinationProfileFieldExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON
 					    && combinationProfileFieldExport.exportFieldMap.ContainsKey("keyComboProfileID")
 						&& combinationProfileFieldExport.exportFieldMap.ContainsKey("keyComboProfileFieldID"))
 					{
@@ -398,7 +398,7 @@ namespace AdaptorGeneric1
 				if (okToProceed)
 				{
 					if (combinationProfileFieldValueExport.adaptorDataSource != null
-					    && combinationProfileFieldValueExport.adaptorDataSource.dataSourceTypeID == 5
+					    && combinationProfileFieldValueExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON
 					    && combinationProfileFieldValueExport.exportFieldMap.ContainsKey("keyFieldValueID")
 					    && combinationProfileFieldValueExport.exportFieldMap.ContainsKey("keyComboProfileFieldID"))
 					{
@@ -446,7 +446,7 @@ namespace AdaptorGeneric1
 					combinationProfileFieldValues.Clear();
 
 					if (combinationProfileProductParentsExport.adaptorDataSource != null
-					    && combinationProfileProductParentsExport.adaptorDataSource.dataSourceTypeID == 5
+					    && combinationProfileProductParentsExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON
 					    && combinationProfileProductParentsExport.exportFieldMap.ContainsKey("keyComboProfileID")
 					    && combinationProfileProductParentsExport.exportFieldMap.ContainsKey("keyProductID"))
 					{
@@ -471,7 +471,7 @@ namespace AdaptorGeneric1
 				if (okToProceed)
 				{
 					if (combinationProfileProductsExport.adaptorDataSource != null
-					    && combinationProfileProductsExport.adaptorDataSource.dataSourceTypeID == 5
+					    && combinationProfileProductsExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON
 					    && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyComboProfileFieldID") 
 					    && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyFieldValueID") 
 					    && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyParentProductID")

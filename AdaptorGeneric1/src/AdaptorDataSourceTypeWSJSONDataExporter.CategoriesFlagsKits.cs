@@ -30,12 +30,12 @@ namespace AdaptorGeneric1
             // Only data source type 5 with a non-empty built query is handled. Any other
             // configuration is reported as an incorrect connector configuration, and nothing is
             // requested.
-            if (categoryExport != null && categoryExport.adaptorDataSource.dataSourceTypeID == 5 && categoryExport.builtDataQuery.Length > 0)
+            if (categoryExport != null && categoryExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && categoryExport.builtDataQuery.Length > 0)
             {
                 try
                 {
                     //Export Records
-                    if (categoryTreeExport != null && categoryTreeExport.adaptorDataSource != null && categoryTreeExport.adaptorDataSource.dataSourceTypeID == 5 && categoryTreeExport.exportFieldMap.ContainsKey("keyCategoryTreeID"))
+                    if (categoryTreeExport != null && categoryTreeExport.adaptorDataSource != null && categoryTreeExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && categoryTreeExport.exportFieldMap.ContainsKey("keyCategoryTreeID"))
                     {
                         ESDocument responseRecordData = AdaptorDataSourceTypeWSJSONDataExporter.requestRecordData<ESDRecordCategoryTree>(addCategoryTreeRecordToList, dataTreeRecords, null, adaptor, categoryTreeExport, "Category", requestParams, dataSourceSessionID);
 
@@ -55,7 +55,7 @@ namespace AdaptorGeneric1
                     }
                     // The link export needs both key fields mapped. If either is missing, the step
                     // is skipped and categories go out without product IDs.
-                    if (runExport && categoryProductExport != null && categoryProductExport.adaptorDataSource != null && categoryProductExport.adaptorDataSource.dataSourceTypeID == 5 && categoryProductExport.exportFieldMap.ContainsKey("keyCategoryID") && categoryProductExport.exportFieldMap.ContainsKey("keyProductID"))
+                    if (runExport && categoryProductExport != null && categoryProductExport.adaptorDataSource != null && categoryProductExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && categoryProductExport.exportFieldMap.ContainsKey("keyCategoryID") && categoryProductExport.exportFieldMap.ContainsKey("keyProductID"))
                     {
                         ESDocument responseRecordData = AdaptorDataSourceTypeWSJSONDataExporter.requestRecordData<List <string>>(addCategoryProductRecordToDictionary, recordProductIDDictionary, null, adaptor, categoryProductExport, "Category", requestParams, dataSourceSessionID);
 
@@ -327,7 +327,7 @@ namespace AdaptorGeneric1
             {
                 // This check sits inside the try, so an exception raised while checking or
                 // requesting is reported as a processing error.
-                if (flagExport != null && flagExport.adaptorDataSource.dataSourceTypeID == 5 && flagExport.builtDataQuery.Length > 0)
+                if (flagExport != null && flagExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && flagExport.builtDataQuery.Length > 0)
                 {
                     ESDocument responseRecordData = AdaptorDataSourceTypeWSJSONDataExporter.requestRecordData<ESDRecordFlag>(addFlagRecordToList, flagRecords, null, adaptor, flagExport, "Flag", requestParams, dataSourceSessionID);
 

@@ -217,7 +217,7 @@ namespace AdaptorGeneric1
                 try
                 {
                     //start with contract products & contract customer accounts so to have lists ready while processing contracts
-                    if ((contractProductExport !=null) && (contractProductExport.adaptorDataSource!=null) && contractProductExport.adaptorDataSource.dataSourceTypeID == 5 && contractProductExport.exportFieldMap.ContainsKey("keyContractID") && contractProductExport.exportFieldMap.ContainsKey("keyProductID"))
+                    if ((contractProductExport !=null) && (contractProductExport.adaptorDataSource!=null) && contractProductExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && contractProductExport.exportFieldMap.ContainsKey("keyContractID") && contractProductExport.exportFieldMap.ContainsKey("keyProductID"))
                     {
                         ESDocument contractProductdocument = requestRecordData<List<string>>(addContractProductRecordToDictionary, recordDictionaryContractProducts, null, adaptor, contractProductExport, "Contract", requestParams, dataSourceSessionID);
                         // A status other than 1 from the link load is copied into the result
@@ -231,7 +231,7 @@ namespace AdaptorGeneric1
                         }
                     }
                     // Account links are loaded only if the product link load did not fail.
-                    if (bExportedContractProducts && (contractCustomerAccountExport != null) && (contractCustomerAccountExport.adaptorDataSource != null) && contractCustomerAccountExport.adaptorDataSource.dataSourceTypeID == 5 && contractCustomerAccountExport.exportFieldMap.ContainsKey("keyAccountID") && contractCustomerAccountExport.exportFieldMap.ContainsKey("keyContractID"))
+                    if (bExportedContractProducts && (contractCustomerAccountExport != null) && (contractCustomerAccountExport.adaptorDataSource != null) && contractCustomerAccountExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && contractCustomerAccountExport.exportFieldMap.ContainsKey("keyAccountID") && contractCustomerAccountExport.exportFieldMap.ContainsKey("keyContractID"))
                     {
                         ESDocument contractCustomerAccountdocument = requestRecordData<List<string>>(addContractCustomerAccountRecordToDictionary, recordDictionaryContractCustomerAccounts, null, adaptor, contractCustomerAccountExport, "Contract", requestParams, dataSourceSessionID);
                         if (contractCustomerAccountdocument.resultStatus != 1)

@@ -130,7 +130,7 @@ namespace AdaptorGeneric1
                     // Passes the header result straight back when that call failed, returned no
                     // invoices, or the lines mapping has no data source or a type other than 5. In
                     // those cases the caller gets the headers without lines.
-                    if (customerAccountEnquiry.resultStatus != WebResultConstants.RESULT_SUCCESS || customerAccountEnquiry.invoiceRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != 5)
+                    if (customerAccountEnquiry.resultStatus != WebResultConstants.RESULT_SUCCESS || customerAccountEnquiry.invoiceRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON)
                         return customerAccountEnquiry;
                     invoices = new List<ESDRecordCustomerAccountEnquiryInvoice>();
                     invoiceLines = new List<ESDRecordCustomerAccountEnquiryInvoiceLine>();
@@ -186,7 +186,7 @@ namespace AdaptorGeneric1
 
                     // Without a usable lines data source, the header result is returned as it came
                     // back.
-                    if (customerAccountEnquiry.resultStatus != WebResultConstants.RESULT_SUCCESS || customerAccountEnquiry.orderSaleRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != 5)
+                    if (customerAccountEnquiry.resultStatus != WebResultConstants.RESULT_SUCCESS || customerAccountEnquiry.orderSaleRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON)
                         return customerAccountEnquiry;
                     orderSales = new List<ESDRecordCustomerAccountEnquiryOrderSale>();
                     orderSaleLines = new List<ESDRecordCustomerAccountEnquiryOrderSaleLine>();
@@ -231,7 +231,7 @@ namespace AdaptorGeneric1
 
                     // Without a usable lines data source, the header result is returned as it came
                     // back.
-                    if (customerAccountEnquiry.resultStatus != WebResultConstants.RESULT_SUCCESS || customerAccountEnquiry.backOrderRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != 5)
+                    if (customerAccountEnquiry.resultStatus != WebResultConstants.RESULT_SUCCESS || customerAccountEnquiry.backOrderRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON)
                         return customerAccountEnquiry;
                     backOrders = new List<ESDRecordCustomerAccountEnquiryBackOrder>();
                     backOrderLines = new List<ESDRecordCustomerAccountEnquiryBackOrderLine>();
@@ -276,7 +276,7 @@ namespace AdaptorGeneric1
 
                     // Without a usable lines data source, the header result is returned as it came
                     // back.
-                    if (customerAccountEnquiry.resultStatus != WebResultConstants.RESULT_SUCCESS || customerAccountEnquiry.creditRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != 5)
+                    if (customerAccountEnquiry.resultStatus != WebResultConstants.RESULT_SUCCESS || customerAccountEnquiry.creditRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON)
                         return customerAccountEnquiry;
                     credits = new List<ESDRecordCustomerAccountEnquiryCredit>();
                     creditLines = new List<ESDRecordCustomerAccountEnquiryCreditLine>();
@@ -321,7 +321,7 @@ namespace AdaptorGeneric1
 
                     // Without a usable lines data source, the header result is returned as it came
                     // back.
-                    if (customerAccountEnquiry.resultStatus != WebResultConstants.RESULT_SUCCESS || customerAccountEnquiry.paymentRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != 5)
+                    if (customerAccountEnquiry.resultStatus != WebResultConstants.RESULT_SUCCESS || customerAccountEnquiry.paymentRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON)
                         return customerAccountEnquiry;
                     payments = new List<ESDRecordCustomerAccountEnquiryPayment>();
                     paymentLines = new List<ESDRecordCustomerAccountEnquiryPaymentLine>();
@@ -366,7 +366,7 @@ namespace AdaptorGeneric1
 
                     // Without a usable lines data source, the header result is returned as it came
                     // back.
-                    if (customerAccountEnquiry.resultStatus != WebResultConstants.RESULT_SUCCESS || customerAccountEnquiry.quoteRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != 5)
+                    if (customerAccountEnquiry.resultStatus != WebResultConstants.RESULT_SUCCESS || customerAccountEnquiry.quoteRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON)
                         return customerAccountEnquiry;
                     quotes = new List<ESDRecordCustomerAccountEnquiryQuote>();
                     quoteLines = new List<ESDRecordCustomerAccountEnquiryQuoteLine>();

@@ -145,13 +145,13 @@ namespace AdaptorGeneric1
             JObject requestParams = new JObject();
             // Item groups also require the mapping's data source to be the JSON web service type.
             // The other exports check only the built query.
-            if (dataExport != null && dataExport.adaptorDataSource.dataSourceTypeID == 5
+            if (dataExport != null && dataExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON
                 && dataExport.builtDataQuery.Length > 0)
             {
                 try
                 {
                     //read item group product list if required
-                    if (groupProductsExport.adaptorDataSource != null && groupProductsExport.adaptorDataSource.dataSourceTypeID == 5
+                    if (groupProductsExport.adaptorDataSource != null && groupProductsExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON
                         && groupProductsExport.exportFieldMap.ContainsKey("keyItemGroupID") && groupProductsExport.exportFieldMap.ContainsKey("keyProductID"))
                     {
                         // Product lists are fetched first so they can be attached to groups

@@ -50,7 +50,7 @@ namespace AdaptorGeneric1
             // Export runs only when the list query has been built and the details mapping has a
             // data source with type ID 5. Otherwise the document reports an incorrect
             // configuration.
-            if (orderSalesExport != null && orderSalesExport.builtDataQuery.Length > 0 && orderSaleExport != null && orderSaleExport.adaptorDataSource != null && orderSaleExport.adaptorDataSource.dataSourceTypeID == 5)
+            if (orderSalesExport != null && orderSalesExport.builtDataQuery.Length > 0 && orderSaleExport != null && orderSaleExport.adaptorDataSource != null && orderSaleExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON)
             {
                 try
                 {
@@ -239,7 +239,7 @@ namespace AdaptorGeneric1
                             }
 
                             //get sales order lines
-                            if (processingSucceeded == true && noError == true && salesOrderLineExport != null && salesOrderLineExport.adaptorDataSource != null && salesOrderLineExport.adaptorDataSource.dataSourceTypeID == 5)
+                            if (processingSucceeded == true && noError == true && salesOrderLineExport != null && salesOrderLineExport.adaptorDataSource != null && salesOrderLineExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON)
                             {
                                 string sourceURILocationSOL = adaptorExportTartgetURILocations[salesOrderLineExport].Item1;                                
                                 string sourceTableSOL = adaptorExportTartgetURILocations[salesOrderLineExport].Item2;
@@ -274,7 +274,7 @@ namespace AdaptorGeneric1
                             }
 
                             //get sales order line taxes
-                            if (processingSucceeded == true && noError == true && salesOrderLineTaxExport != null && salesOrderLineTaxExport.adaptorDataSource != null && salesOrderLineTaxExport.adaptorDataSource.dataSourceTypeID == 5)
+                            if (processingSucceeded == true && noError == true && salesOrderLineTaxExport != null && salesOrderLineTaxExport.adaptorDataSource != null && salesOrderLineTaxExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON)
                             {
                                 // This step iterates the lines set by the line step, so that step
                                 // must come first. When lines were not fetched,
@@ -322,7 +322,7 @@ namespace AdaptorGeneric1
                             }
 
                             //get sales order line attribute profiles
-                            if (processingSucceeded == true && noError == true && salesOrderLineAttributeProfileExport != null && salesOrderLineAttributeProfileExport.adaptorDataSource != null && salesOrderLineAttributeProfileExport.adaptorDataSource.dataSourceTypeID == 5)
+                            if (processingSucceeded == true && noError == true && salesOrderLineAttributeProfileExport != null && salesOrderLineAttributeProfileExport.adaptorDataSource != null && salesOrderLineAttributeProfileExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON)
                             {
                                 // Attribute profiles must be attached before the attribute value
                                 // step, which fills values into these profile objects.
@@ -363,7 +363,7 @@ namespace AdaptorGeneric1
                             }
 
                             //get sales order line attribute values
-                            if (processingSucceeded == true && noError == true && salesOrderLineAttributeExport != null && salesOrderLineAttributeExport.adaptorDataSource != null && salesOrderLineAttributeExport.adaptorDataSource.dataSourceTypeID == 5)
+                            if (processingSucceeded == true && noError == true && salesOrderLineAttributeExport != null && salesOrderLineAttributeExport.adaptorDataSource != null && salesOrderLineAttributeExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON)
                             {
                                 MessageLogEvent.addMessage(adaptor.CONNECTOR_INTERNAL_NAME, "Attempting to obtain line attribute values of sales order.", "Key Sales Order ID: " + orderSmryRecord.keySalesOrderID + " Line Count: " + orderDetailsRecord.lines.Count, MessageLogEvent.DEBUG);
 
@@ -411,7 +411,7 @@ namespace AdaptorGeneric1
                             }
 
                             //get sales order Surcharge
-                            if (processingSucceeded == true && noError == true && salesOrderSurchargeExport != null && salesOrderSurchargeExport.adaptorDataSource != null && salesOrderSurchargeExport.adaptorDataSource.dataSourceTypeID == 5)
+                            if (processingSucceeded == true && noError == true && salesOrderSurchargeExport != null && salesOrderSurchargeExport.adaptorDataSource != null && salesOrderSurchargeExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON)
                             {
                                 string sourceURILocationSOS = adaptorExportTartgetURILocations[salesOrderSurchargeExport].Item1;
                                 string sourceTableSOS = adaptorExportTartgetURILocations[salesOrderSurchargeExport].Item2;
@@ -441,7 +441,7 @@ namespace AdaptorGeneric1
                             }
 
                             //get sales order surcharge taxes
-                            if (processingSucceeded == true && noError == true && salesOrderSurchargeTaxExport != null && salesOrderSurchargeTaxExport.adaptorDataSource != null && salesOrderSurchargeTaxExport.adaptorDataSource.dataSourceTypeID == 5)
+                            if (processingSucceeded == true && noError == true && salesOrderSurchargeTaxExport != null && salesOrderSurchargeTaxExport.adaptorDataSource != null && salesOrderSurchargeTaxExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON)
                             {
                                 // This step iterates the surcharges set by the surcharge step, so
                                 // that step must run first.
@@ -490,7 +490,7 @@ namespace AdaptorGeneric1
                             }
 
                             //get sales order payment
-                            if (processingSucceeded == true && noError == true && salesOrderPaymentExport != null && salesOrderPaymentExport.adaptorDataSource != null && salesOrderPaymentExport.adaptorDataSource.dataSourceTypeID == 5)
+                            if (processingSucceeded == true && noError == true && salesOrderPaymentExport != null && salesOrderPaymentExport.adaptorDataSource != null && salesOrderPaymentExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON)
                             {
                                 string sourceURILocationSOP = adaptorExportTartgetURILocations[salesOrderPaymentExport].Item1;
                                 string sourceTableSOP = adaptorExportTartgetURILocations[salesOrderPaymentExport].Item2;

@@ -271,7 +271,7 @@ namespace AdaptorGeneric1 {
                     // Groups are loaded only when this export exists, has a data source of type 5,
                     // and maps both keyPriceGroupID and keyAccountID. Otherwise pricing runs with
                     // an empty group set.
-                    if (pricingGroupsDataExport != null &&pricingGroupsDataExport.adaptorDataSource != null && pricingGroupsDataExport.adaptorDataSource.dataSourceTypeID == 5 &&
+                    if (pricingGroupsDataExport != null &&pricingGroupsDataExport.adaptorDataSource != null && pricingGroupsDataExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
                         pricingGroupsDataExport.exportFieldMap.ContainsKey("keyPriceGroupID") && pricingGroupsDataExport.exportFieldMap.ContainsKey("keyAccountID")) {
                         ESDocument priceGroupResultStatus = requestRecordData<List<string>>(
                             addPriceGroupRecordToDictionary, priceGroupDictionary, null, adaptor, pricingGroupsDataExport, "Product Customer Account Pricing",

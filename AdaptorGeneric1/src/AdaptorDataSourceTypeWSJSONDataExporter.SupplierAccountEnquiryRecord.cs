@@ -179,7 +179,7 @@ namespace AdaptorGeneric1
                     // one record, and the lines source has type ID 5. That type is the one the
                     // cast below expects. In every other case the header result is returned
                     // unchanged, without lines.
-                    if (dataRecords.resultStatus == WebResultConstants.RESULT_SUCCESS && dataRecords.orderPurchaseRecords.Length >= 1 && dataLinesExport != null && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == 5)
+                    if (dataRecords.resultStatus == WebResultConstants.RESULT_SUCCESS && dataRecords.orderPurchaseRecords.Length >= 1 && dataLinesExport != null && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON)
                     {
                         orderPurchases = new List<ESDRecordSupplierAccountEnquiryOrderPurchase>();
                         orderPurchaseLines = new List<ESDRecordSupplierAccountEnquiryOrderPurchaseLine>();

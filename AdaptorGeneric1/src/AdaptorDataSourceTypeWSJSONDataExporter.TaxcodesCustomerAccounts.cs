@@ -189,7 +189,7 @@ namespace AdaptorGeneric1
                 try
                 {
                     //Customer Account Payment Types
-                    if (customerAccountPaymentTypesExport != null && customerAccountPaymentTypesExport.adaptorDataSource != null && customerAccountPaymentTypesExport.adaptorDataSource.dataSourceTypeID == 5 &&
+                    if (customerAccountPaymentTypesExport != null && customerAccountPaymentTypesExport.adaptorDataSource != null && customerAccountPaymentTypesExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
                         customerAccountPaymentTypesExport.exportFieldMap.ContainsKey("keyCustomerAccountID") &&
                         customerAccountPaymentTypesExport.exportFieldMap.ContainsKey("keyPaymentTypeID"))
                     {
@@ -213,7 +213,7 @@ namespace AdaptorGeneric1
 
                     //Customer Account Locations
                     if (tryCustomerAccount &&
-                        locationCustomerAccountExport != null && locationCustomerAccountExport.adaptorDataSource != null && locationCustomerAccountExport.adaptorDataSource.dataSourceTypeID == 5 &&
+                        locationCustomerAccountExport != null && locationCustomerAccountExport.adaptorDataSource != null && locationCustomerAccountExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON &&
                         locationCustomerAccountExport.exportFieldMap.ContainsKey("keyAccountID") &&
                         locationCustomerAccountExport.exportFieldMap.ContainsKey("keyLocationID"))
                     {

@@ -44,7 +44,7 @@ namespace AdaptorGeneric1 {
                     // type ID is 5, and both keySellUnitID and keyProductID are mapped. Otherwise
                     // products are still exported, just without sell units.
                     if ((sellUnitsDataExport != null) 
-                        && ((sellUnitsDataExport.adaptorDataSource != null) && (sellUnitsDataExport.adaptorDataSource.dataSourceTypeID == 5))
+                        && ((sellUnitsDataExport.adaptorDataSource != null) && (sellUnitsDataExport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON))
                         && (sellUnitsDataExport.exportFieldMap.ContainsKey("keySellUnitID") && sellUnitsDataExport.exportFieldMap.ContainsKey("keyProductID"))) { //Get the product sell units.
                         // This must run before the product request, because products look up their
                         // sell units in sellUnitsDictionary once all of them are read. The same

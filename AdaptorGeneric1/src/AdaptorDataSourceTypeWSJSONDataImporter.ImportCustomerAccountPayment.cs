@@ -62,7 +62,7 @@ namespace AdaptorGeneric1
         Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 108, "Original JSON Data:\n\n" + esdj.ToString(), DATA_SOURCE_INTERNAL_NAME);
 
         //Customer Account Payment Records
-        if (customerAccountPaymentRecordImport != null && customerAccountPaymentRecordImport.adaptorDataSource != null && customerAccountPaymentRecordImport.adaptorDataSource.dataSourceTypeID == 5 && customerAccountPaymentRecordImport.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
+        if (customerAccountPaymentRecordImport != null && customerAccountPaymentRecordImport.adaptorDataSource != null && customerAccountPaymentRecordImport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && customerAccountPaymentRecordImport.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
         {
           Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 108, "Generating JSON data for payment records.", DATA_SOURCE_INTERNAL_NAME);
 
@@ -106,7 +106,7 @@ namespace AdaptorGeneric1
         }
 
         //Customer Account Payment Surcharges
-        if (customerAccountPaymentSurchargeImport != null && customerAccountPaymentSurchargeImport.adaptorDataSource != null && customerAccountPaymentSurchargeImport.adaptorDataSource.dataSourceTypeID == 5 && customerAccountPaymentSurchargeImport.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
+        if (customerAccountPaymentSurchargeImport != null && customerAccountPaymentSurchargeImport.adaptorDataSource != null && customerAccountPaymentSurchargeImport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && customerAccountPaymentSurchargeImport.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
         {
           Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, "Generating JSON data for supplier invoice surcharges.", DATA_SOURCE_INTERNAL_NAME);
 
@@ -122,7 +122,7 @@ namespace AdaptorGeneric1
             string customerAccountPaymentSurchargeTaxes = "";
 
             //Customer Account Payment Surcharge Taxes
-            if (customerAccountPaymentSurchargeTaxImport != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource.dataSourceTypeID == 5 && customerAccountPaymentSurchargeTaxImport.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
+            if (customerAccountPaymentSurchargeTaxImport != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && customerAccountPaymentSurchargeTaxImport.adaptorDataSource.adaptorDataSourceID == adaptorDataSourceID)
             {
               int currentTaxLine = 0;
               int currentTaxLineIndex = -1;

@@ -67,11 +67,11 @@ namespace AdaptorGeneric1
                         taxLineIndex++;
 
                         if (esRecordSupplierInvoice.lines[taxLineIndex].lineType.ToUpper() != "TEXT" &&
-                            supplierInvoiceImportLine != null && supplierInvoiceImportLine.adaptorDataSource != null && supplierInvoiceImportLine.adaptorDataSource.dataSourceTypeID == 5 && supplierInvoiceImportLine.adaptorDataSource.adaptorDataSourceID == parentAdaptorDataSourceID)
+                            supplierInvoiceImportLine != null && supplierInvoiceImportLine.adaptorDataSource != null && supplierInvoiceImportLine.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && supplierInvoiceImportLine.adaptorDataSource.adaptorDataSourceID == parentAdaptorDataSourceID)
                         {
                             // IMPORT INVOICE LINE TAXES
                             string taxString = "";
-                            if (supplierInvoiceImportLineTax != null && supplierInvoiceImportLineTax.adaptorDataSource != null && supplierInvoiceImportLineTax.adaptorDataSource.dataSourceTypeID == 5 && supplierInvoiceImportLineTax.adaptorDataSource.adaptorDataSourceID == parentAdaptorDataSourceID)
+                            if (supplierInvoiceImportLineTax != null && supplierInvoiceImportLineTax.adaptorDataSource != null && supplierInvoiceImportLineTax.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && supplierInvoiceImportLineTax.adaptorDataSource.adaptorDataSourceID == parentAdaptorDataSourceID)
                             {
                                 int taxCount = 0;
                                 int taxIndex = -1;
@@ -109,7 +109,7 @@ namespace AdaptorGeneric1
 
                             // IMPORT INVOICE LINE ATTRIBUTE PROFILES
                             string attributeProfileString = "";
-                            if (supplierInvoiceImportLineAttributeProfile != null && supplierInvoiceImportLineAttributeProfile.adaptorDataSource != null && supplierInvoiceImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == 5 && supplierInvoiceImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == parentAdaptorDataSourceID)
+                            if (supplierInvoiceImportLineAttributeProfile != null && supplierInvoiceImportLineAttributeProfile.adaptorDataSource != null && supplierInvoiceImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && supplierInvoiceImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == parentAdaptorDataSourceID)
                             {
                                 int attributeProfileLineCount = 0;
                                 int attributeProfileLineIndex = -1;
@@ -121,7 +121,7 @@ namespace AdaptorGeneric1
 
                                     // IMPORT INVOICE LINE ATTRIBUTES
                                     string attributeLineString = "";
-                                    if (supplierInvoiceImportLineAttribute != null && supplierInvoiceImportLineAttribute.adaptorDataSource != null && supplierInvoiceImportLineAttribute.adaptorDataSource.dataSourceTypeID == 5 && supplierInvoiceImportLineAttribute.adaptorDataSource.adaptorDataSourceID == parentAdaptorDataSourceID)
+                                    if (supplierInvoiceImportLineAttribute != null && supplierInvoiceImportLineAttribute.adaptorDataSource != null && supplierInvoiceImportLineAttribute.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && supplierInvoiceImportLineAttribute.adaptorDataSource.adaptorDataSourceID == parentAdaptorDataSourceID)
                                     {
                                         int attributeLineCount = 0;
                                         int attributeLineIndex = -1;
@@ -277,7 +277,7 @@ namespace AdaptorGeneric1
 
                         // IMPORT TEXT LINES
                         if (esRecordSupplierInvoice.lines[taxLineIndex].lineType.ToUpper() == "TEXT" &&
-                            supplierInvoiceImportLineText != null && supplierInvoiceImportLineText.adaptorDataSource != null && supplierInvoiceImportLineText.adaptorDataSource.dataSourceTypeID == 5 && supplierInvoiceImportLineText.adaptorDataSource.adaptorDataSourceID == parentAdaptorDataSourceID)
+                            supplierInvoiceImportLineText != null && supplierInvoiceImportLineText.adaptorDataSource != null && supplierInvoiceImportLineText.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && supplierInvoiceImportLineText.adaptorDataSource.adaptorDataSourceID == parentAdaptorDataSourceID)
                         {                            
                             // IMPORT INVOICE LINE TEXT
                             lineFieldList.Add(new DataMappingImportField("lineNumber", taxLineCount));
@@ -377,7 +377,7 @@ namespace AdaptorGeneric1
                 }
 
                 // IMPORT INVOICE SURCHARGES
-                if (supplierInvoiceImportSurcharge != null && supplierInvoiceImportSurcharge.adaptorDataSource != null && supplierInvoiceImportSurcharge.adaptorDataSource.dataSourceTypeID == 5 && supplierInvoiceImportSurcharge.adaptorDataSource.adaptorDataSourceID == parentAdaptorDataSourceID)
+                if (supplierInvoiceImportSurcharge != null && supplierInvoiceImportSurcharge.adaptorDataSource != null && supplierInvoiceImportSurcharge.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && supplierInvoiceImportSurcharge.adaptorDataSource.adaptorDataSourceID == parentAdaptorDataSourceID)
                 {
                     Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, "Generating JSON data for supplier invoice surcharges.", DATA_SOURCE_INTERNAL_NAME);
                     int surchargeCount = 0;
@@ -392,7 +392,7 @@ namespace AdaptorGeneric1
 
                         // IMPORT SURCHARGE TAXES
                         string taxString = "";
-                        if (supplierInvoiceImportSurchargeTax != null && supplierInvoiceImportSurchargeTax.adaptorDataSource != null && supplierInvoiceImportSurchargeTax.adaptorDataSource.dataSourceTypeID == 5 && supplierInvoiceImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == parentAdaptorDataSourceID)
+                        if (supplierInvoiceImportSurchargeTax != null && supplierInvoiceImportSurchargeTax.adaptorDataSource != null && supplierInvoiceImportSurchargeTax.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && supplierInvoiceImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == parentAdaptorDataSourceID)
                         {
                             int surchargeTaxCount = 0;
                             int surchargeTaxIndex = -1;
@@ -459,7 +459,7 @@ namespace AdaptorGeneric1
                 }
 
                 // IMPORT INVOICE PAYMENTS
-                if (supplierInvoiceImportPayment != null && supplierInvoiceImportPayment.adaptorDataSource != null && supplierInvoiceImportPayment.adaptorDataSource.dataSourceTypeID == 5 && supplierInvoiceImportPayment.adaptorDataSource.adaptorDataSourceID == parentAdaptorDataSourceID)
+                if (supplierInvoiceImportPayment != null && supplierInvoiceImportPayment.adaptorDataSource != null && supplierInvoiceImportPayment.adaptorDataSource.dataSourceTypeID == AdaptorDataSource.DATA_SOURCE_TYPE_WEB_SERVICE_JSON && supplierInvoiceImportPayment.adaptorDataSource.adaptorDataSourceID == parentAdaptorDataSourceID)
                 {
                     Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 108, "Generating JSON data for supplier invoice payments.", DATA_SOURCE_INTERNAL_NAME);
                     int paymentCount = 0;
