@@ -50,7 +50,7 @@ namespace AdaptorGeneric1
                 // datasourceFound false, so it is reported as a configuration error.
                 switch (adaptorDataMappingMain.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         {
                             datasourceFound = true;
                             // The reader's document replaces the default one completely, including
@@ -59,7 +59,7 @@ namespace AdaptorGeneric1
                         }
                         break;
 
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         {
                             datasourceFound = true;
 
@@ -93,21 +93,21 @@ namespace AdaptorGeneric1
                         break;
 
 
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeMSSQLServer.getProductCustomerAccountPricing(this, adaptorDataMappingMain, adaptorDataMappingGroup);
                         }
                         break;
 
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeODBC.getProductCustomerAccountPricing(this, adaptorDataMappingMain, adaptorDataMappingGroup);
                         }
                         break;
 
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         {
                             datasourceFound = true;
                             ESDocument webResult = this.createDataSourceSession(out dataSourceSessionID);
@@ -132,7 +132,7 @@ namespace AdaptorGeneric1
                         }
                         break;
 
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         {
                             datasourceFound = true;
 
@@ -190,14 +190,14 @@ namespace AdaptorGeneric1
             {
                 switch (adaptorDataMappingCategory.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeCSV.getCategories(this, adaptorDataMappingCategory, adaptorDataMappingCategoryProduct, adaptorDataMappingCategoryTree);
                         }
                         break;
 
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         {
                             datasourceFound = true;
 
@@ -220,21 +220,21 @@ namespace AdaptorGeneric1
                         break;
 
 
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeMSSQLServer.getCategories(this, adaptorDataMappingCategory, adaptorDataMappingCategoryProduct, adaptorDataMappingCategoryTree);
                         }
                         break;
 
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeODBC.getCategories(this, adaptorDataMappingCategory, adaptorDataMappingCategoryProduct, adaptorDataMappingCategoryTree);
                         }
                         break;
 
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         {
                             datasourceFound = true;
                             ESDocument webResult = this.createDataSourceSession(out dataSourceSessionID);
@@ -253,7 +253,7 @@ namespace AdaptorGeneric1
                         }
                         break;
 
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         {
                             datasourceFound = true;
 
@@ -300,7 +300,7 @@ namespace AdaptorGeneric1
             {
                 switch (adaptorDataMappingCategoryImages.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         {
                             datasourceFound = true;
                             // The image directory is read from the adaptor properties on each
@@ -309,7 +309,7 @@ namespace AdaptorGeneric1
                         }
                         break;
 
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         {
                             datasourceFound = true;
 
@@ -332,21 +332,21 @@ namespace AdaptorGeneric1
                         break;
 
 
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeMSSQLServer.getCategoryImages(this, adaptorDataMappingCategoryImages, properties.getAdaptorProperty("CategoryImageDirectory"));
                         }
                         break;
 
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeODBC.getCategoryImages(this, adaptorDataMappingCategoryImages, properties.getAdaptorProperty("CategoryImageDirectory"));
                         }
                         break;
 
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         {
                             datasourceFound = true;
                             ESDocument webResult = this.createDataSourceSession(out dataSourceSessionID);
@@ -365,7 +365,7 @@ namespace AdaptorGeneric1
                         }
                         break;
 
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeSQLiteDB.getCategoryImages(this, adaptorDataMappingCategoryImages, properties.getAdaptorProperty("CategoryImageDirectory"));
@@ -410,14 +410,14 @@ namespace AdaptorGeneric1
             {
                 switch (adaptorDataMappingCategoryTreeImages.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeCSV.getCategoryTreeImages(this, adaptorDataMappingCategoryTreeImages, properties.getAdaptorProperty("CategoryTreeImageDirectory"));
                         }
                         break;
 
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         {
                             datasourceFound = true;
 
@@ -440,21 +440,21 @@ namespace AdaptorGeneric1
                         break;
 
 
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeMSSQLServer.getCategoryTreeImages(this, adaptorDataMappingCategoryTreeImages, properties.getAdaptorProperty("CategoryTreeImageDirectory"));
                         }
                         break;
 
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeODBC.getCategoryTreeImages(this, adaptorDataMappingCategoryTreeImages, properties.getAdaptorProperty("CategoryTreeImageDirectory"));
                         }
                         break;
 
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         {
                             datasourceFound = true;
                             ESDocument webResult = this.createDataSourceSession(out dataSourceSessionID);
@@ -473,7 +473,7 @@ namespace AdaptorGeneric1
                         }
                         break;
 
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeSQLiteDB.getCategoryTreeImages(this, adaptorDataMappingCategoryTreeImages, properties.getAdaptorProperty("CategoryTreeImageDirectory"));
@@ -524,14 +524,14 @@ namespace AdaptorGeneric1
             {
                 switch (adaptorDataMappingFlaggedProduct.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeCSV.getFlaggedProducts(this, adaptorDataMappingFlaggedProduct, adaptorDataMappingFlag);
                         }
                         break;
 
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         {
                             datasourceFound = true;
 
@@ -554,21 +554,21 @@ namespace AdaptorGeneric1
                         break;
 
 
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeMSSQLServer.getFlaggedProducts(this, adaptorDataMappingFlaggedProduct, adaptorDataMappingFlag);
                         }
                         break;
 
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeODBC.getFlaggedProducts(this, adaptorDataMappingFlaggedProduct, adaptorDataMappingFlag);
                         }
                         break;
 
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         {
                         datasourceFound = true;
                             ESDocument webResult = this.createDataSourceSession(out dataSourceSessionID);
@@ -587,7 +587,7 @@ namespace AdaptorGeneric1
                     }
                         break;
 
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         {
                             datasourceFound = true;
 
@@ -631,14 +631,14 @@ namespace AdaptorGeneric1
             {
                 switch (adaptorDataMappingKit.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeCSV.getKits(this, adaptorDataMappingKit);
                         }
                         break;
 
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         {
                             datasourceFound = true;
 
@@ -661,21 +661,21 @@ namespace AdaptorGeneric1
                         break;
 
 
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeMSSQLServer.getKits(this, adaptorDataMappingKit);
                         }
                         break;
 
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeODBC.getKits(this, adaptorDataMappingKit);
                         }
                         break;
 
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         {
                             datasourceFound = true;
                             ESDocument webResult = this.createDataSourceSession(out dataSourceSessionID);
@@ -694,7 +694,7 @@ namespace AdaptorGeneric1
                         }
                         break;
 
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         {
                             datasourceFound = true;
 
@@ -757,7 +757,7 @@ namespace AdaptorGeneric1
             {
                 switch (adaptorDataMappingProductStockQuantity.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         {
                             datasourceFound = true;
                             // The key product ID and obtainAll are passed through as they are. How
@@ -766,7 +766,7 @@ namespace AdaptorGeneric1
                         }
                         break;
 
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         {
                             datasourceFound = true;
 
@@ -790,21 +790,21 @@ namespace AdaptorGeneric1
                         break;
 
 
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeMSSQLServer.getProductStockQuantities(this, adaptorDataMappingProductStockQuantity, keyProductID, obtainAll);
                         }
                         break;
 
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeODBC.getProductStockQuantities(this, adaptorDataMappingProductStockQuantity, keyProductID, obtainAll);
                         }
                         break;
 
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         {
                             datasourceFound = true;
                             ESDocument webResult = this.createDataSourceSession(out dataSourceSessionID);
@@ -823,7 +823,7 @@ namespace AdaptorGeneric1
                         }
                         break;
 
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         {
                             datasourceFound = true;
 
@@ -869,14 +869,14 @@ namespace AdaptorGeneric1
             {
                 switch (adaptorDataMappingSalesRep.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeCSV.getSalesReps(this, adaptorDataMappingSalesRep);
                         }
                         break;
 
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         {
                             datasourceFound = true;
 
@@ -899,21 +899,21 @@ namespace AdaptorGeneric1
                         break;
 
 
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeMSSQLServer.getSalesReps(this, adaptorDataMappingSalesRep);
                         }
                         break;
 
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         {
                             datasourceFound = true;
                             document = AdaptorDataSourceTypeODBC.getSalesReps(this, adaptorDataMappingSalesRep);
                         }
                         break;
 
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         {
                             datasourceFound = true;
                             ESDocument webResult = this.createDataSourceSession(out dataSourceSessionID);
@@ -932,7 +932,7 @@ namespace AdaptorGeneric1
                         }
                         break;
 
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         {
                             datasourceFound = true;
 

@@ -31,11 +31,11 @@ namespace AdaptorGeneric1
             {
                 switch (customerDataExport.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         dataSourceMatched = true;
                         esDocumentCustomerAccountAddress = AdaptorDataSourceTypeCSV.getCustomerAccountAddresses(this, customerDataExport);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         dataSourceMatched = true;
                         string message = "";
                         // This starts at 3 and is always overwritten by the out parameter.
@@ -58,15 +58,15 @@ namespace AdaptorGeneric1
                             adaptorESDocument.logConnectorMessage("Customer Account Address", AdaptorDataSourceTypeESDocument<ESDocumentCustomerAccountAddress>.MESSAGE_TYPE_REQUEST_SUCCESS, "", requestStatus, esDocumentCustomerAccountAddress.totalDataRecords, MessageLogEvent.DEBUG);
                         }
                         break;
-                    case 1: // Microsoft SQL Server
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER: // Microsoft SQL Server
                         dataSourceMatched = true;
                         esDocumentCustomerAccountAddress = AdaptorDataSourceTypeMSSQLServer.getCustomerAccountAddresses(this, customerDataExport);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         dataSourceMatched = true;
                         esDocumentCustomerAccountAddress = AdaptorDataSourceTypeODBC.getCustomerAccountAddresses(this, customerDataExport);
                         break;
-                    case 5: // Web Service JSON
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON: // Web Service JSON
                         dataSourceMatched = true;
                         ESDocument esDocumentCustomerAccountAddressResultBase = createDataSourceSession(out dataSourceSessionID);
                         if (esDocumentCustomerAccountAddressResultBase.resultStatus != WebResultConstants.RESULT_SUCCESS)
@@ -82,7 +82,7 @@ namespace AdaptorGeneric1
                         // If that call throws, the session is never closed.
                         destroyDataSourceSession(dataSourceSessionID);
                         break;
-                    case 6: // SQLite DB
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3: // SQLite DB
                         dataSourceMatched = true;
                         esDocumentCustomerAccountAddress = AdaptorDataSourceTypeSQLiteDB.getCustomerAccountAddresses(this, customerDataExport);
                         break;
@@ -119,11 +119,11 @@ namespace AdaptorGeneric1
             {
                 switch (customerDataExport.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         dataSourceMatched = true;
                         esDocumentCustomerAccountContact = AdaptorDataSourceTypeCSV.getCustomerAccountContacts(this, customerDataExport);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         dataSourceMatched = true;
                         string message = "";
                         int requestStatus = 3;
@@ -139,15 +139,15 @@ namespace AdaptorGeneric1
                             adaptorESDocument.logConnectorMessage("Customer Account Contact", AdaptorDataSourceTypeESDocument<ESDocumentCustomerAccountContact>.MESSAGE_TYPE_REQUEST_SUCCESS, "", requestStatus, esDocumentCustomerAccountContact.totalDataRecords, MessageLogEvent.DEBUG);
                         }
                         break;
-                    case 1: // Microsoft SQL Server
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER: // Microsoft SQL Server
                         dataSourceMatched = true;
                         esDocumentCustomerAccountContact = AdaptorDataSourceTypeMSSQLServer.getCustomerAccountContacts(this, customerDataExport);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         dataSourceMatched = true;
                         esDocumentCustomerAccountContact = AdaptorDataSourceTypeODBC.getCustomerAccountContacts(this, customerDataExport);
                         break;
-                    case 5: // Web Service JSON
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON: // Web Service JSON
                         dataSourceMatched = true;
                         ESDocument esDocumentCustomerAccountContactResultBase = createDataSourceSession(out dataSourceSessionID);
                         if (esDocumentCustomerAccountContactResultBase.resultStatus != WebResultConstants.RESULT_SUCCESS)
@@ -160,7 +160,7 @@ namespace AdaptorGeneric1
                         // Closed after the export. A throw in the export skips this line.
                         destroyDataSourceSession(dataSourceSessionID);
                         break;
-                    case 6: // SQLite DB
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3: // SQLite DB
                         dataSourceMatched = true;
                         esDocumentCustomerAccountContact = AdaptorDataSourceTypeSQLiteDB.getCustomerAccountContacts(this, customerDataExport);
                         break;
@@ -194,11 +194,11 @@ namespace AdaptorGeneric1
             {
                 switch (customerDataExport.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         dataSourceMatched = true;
                         esDocumentCustomerAccountStatus = AdaptorDataSourceTypeCSV.getCustomerAccountStatus(this, customerDataExport, keyCustomerAccountID, checkOnHold, checkBalance, checkTerms);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         dataSourceMatched = true;
                         string message = "";
 
@@ -234,15 +234,15 @@ namespace AdaptorGeneric1
                             adaptorESDocument.logConnectorMessage("Customer Account Status", AdaptorDataSourceTypeESDocument<ESDocumentCustomerAccount>.MESSAGE_TYPE_REQUEST_SUCCESS, "", requestStatus, esDocumentCustomerAccountStatus.totalDataRecords, MessageLogEvent.DEBUG);
                         }
                         break;
-                    case 1: // Microsoft SQL Server
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER: // Microsoft SQL Server
                         dataSourceMatched = true;
                         esDocumentCustomerAccountStatus = AdaptorDataSourceTypeMSSQLServer.getCustomerAccountStatus(this, customerDataExport, keyCustomerAccountID, checkOnHold, checkBalance, checkTerms);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         dataSourceMatched = true;
                         esDocumentCustomerAccountStatus = AdaptorDataSourceTypeODBC.getCustomerAccountStatus(this, customerDataExport, keyCustomerAccountID, checkOnHold, checkBalance, checkTerms);
                         break;
-                    case 5: // Web Service JSON
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON: // Web Service JSON
                         dataSourceMatched = true;
                         ESDocument esDocumentCustomerAccountResultBase = createDataSourceSession(out dataSourceSessionID);
                         if (esDocumentCustomerAccountResultBase.resultStatus != WebResultConstants.RESULT_SUCCESS)
@@ -254,7 +254,7 @@ namespace AdaptorGeneric1
                         esDocumentCustomerAccountStatus = AdaptorDataSourceTypeWSJSONDataExporter.getCustomerAccountStatus(this, customerDataExport, keyCustomerAccountID, checkOnHold, checkBalance, checkTerms, dataSourceSessionID);
                         destroyDataSourceSession(dataSourceSessionID);
                         break;
-                    case 6: // SQLite DB
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3: // SQLite DB
                         dataSourceMatched = true;
                         esDocumentCustomerAccountStatus = AdaptorDataSourceTypeSQLiteDB.getCustomerAccountStatus(this, customerDataExport, keyCustomerAccountID, checkOnHold, checkBalance, checkTerms);
                         break;
@@ -311,11 +311,11 @@ namespace AdaptorGeneric1
             {
                 switch (customerDataExport.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         dataSourceMatched = true;
                         esDocumentCustomerAccountContract = AdaptorDataSourceTypeCSV.getContracts(this, customerDataExport, customerAccountContractCustomerAccountDataExport, customerAccountContractProductDataExport);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         dataSourceMatched = true;
                         string message = "";
                         int requestStatus = 3;
@@ -329,15 +329,15 @@ namespace AdaptorGeneric1
                             adaptorESDocument.logConnectorMessage("Contract", AdaptorDataSourceTypeESDocument<ESDocumentCustomerAccountContract>.MESSAGE_TYPE_REQUEST_SUCCESS, "", requestStatus, esDocumentCustomerAccountContract.totalDataRecords, MessageLogEvent.DEBUG);
                         }
                         break;
-                    case 1: // Microsoft SQL Server
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER: // Microsoft SQL Server
                         dataSourceMatched = true;
                         esDocumentCustomerAccountContract = AdaptorDataSourceTypeMSSQLServer.getContracts(this, customerDataExport, customerAccountContractCustomerAccountDataExport, customerAccountContractProductDataExport);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         dataSourceMatched = true;
                         esDocumentCustomerAccountContract = AdaptorDataSourceTypeODBC.getContracts(this, customerDataExport, customerAccountContractCustomerAccountDataExport, customerAccountContractProductDataExport);
                         break;
-                    case 5: // Web Service JSON
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON: // Web Service JSON
                         dataSourceMatched = true;
                         ESDocument esDocumentCustomerAccountContractResultBase = createDataSourceSession(out dataSourceSessionID);
                         if (esDocumentCustomerAccountContractResultBase.resultStatus != WebResultConstants.RESULT_SUCCESS)
@@ -349,7 +349,7 @@ namespace AdaptorGeneric1
                         esDocumentCustomerAccountContract = AdaptorDataSourceTypeWSJSONDataExporter.getContracts(this, customerDataExport, customerAccountContractCustomerAccountDataExport, customerAccountContractProductDataExport, dataSourceSessionID);
                         destroyDataSourceSession(dataSourceSessionID);
                         break;
-                    case 6: // SQLite DB
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3: // SQLite DB
                         dataSourceMatched = true;
                         // Here the SQLite branch also opens a data source session and closes it
                         // after the export. A failed session returns the initial unknown-error
@@ -392,11 +392,11 @@ namespace AdaptorGeneric1
                 {
                     switch (priceLevelAdaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                     {
-                        case 4:
+                        case (int)AdaptorDataSource.DataSourceTypes.CSV:
                             dataSourceMatched = true;
                             esDocumentPriceLevel = AdaptorDataSourceTypeCSV.getPriceLevels(this, priceLevelAdaptorDataMapping);
                             break;
-                        case 3:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                             dataSourceMatched = true;
                             string message = "";
                             int requestStatus = 3;
@@ -410,15 +410,15 @@ namespace AdaptorGeneric1
                                 adaptorESDocument.logConnectorMessage("Price Level", AdaptorDataSourceTypeESDocument<ESDocumentPriceLevel>.MESSAGE_TYPE_REQUEST_SUCCESS, "", requestStatus, esDocumentPriceLevel.totalDataRecords, MessageLogEvent.DEBUG);
                             }
                             break;
-                        case 1: // Microsoft SQL Server
+                        case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER: // Microsoft SQL Server
                             dataSourceMatched = true;
                             esDocumentPriceLevel = AdaptorDataSourceTypeMSSQLServer.getPriceLevels(this, priceLevelAdaptorDataMapping);
                             break;
-                        case 2:
+                        case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                             dataSourceMatched = true;
                             esDocumentPriceLevel = AdaptorDataSourceTypeODBC.getPriceLevels(this, priceLevelAdaptorDataMapping);
                             break;
-                        case 5: // Web Service JSON
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON: // Web Service JSON
                             dataSourceMatched = true;
                             ESDocument esDocumentPriceLevelResultBase = createDataSourceSession(out dataSourceSessionID);
                             if (esDocumentPriceLevelResultBase.resultStatus != WebResultConstants.RESULT_SUCCESS)
@@ -430,7 +430,7 @@ namespace AdaptorGeneric1
                             esDocumentPriceLevel = AdaptorDataSourceTypeWSJSONDataExporter.getPriceLevels(this, priceLevelAdaptorDataMapping, dataSourceSessionID);
                             destroyDataSourceSession(dataSourceSessionID);
                             break;
-                        case 6:
+                        case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                             dataSourceMatched = true;
                             esDocumentPriceLevel = AdaptorDataSourceTypeSQLiteDB.getPriceLevels(this, priceLevelAdaptorDataMapping);
                             break;
@@ -465,11 +465,11 @@ namespace AdaptorGeneric1
             {
                 switch (productPricingDataExport.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         dataSourceMatched = true;
                         esDocumentPrice = AdaptorDataSourceTypeCSV.getProductPriceLevelPricing(this, productPricingDataExport);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         dataSourceMatched = true;
                         string message = "";
                         int requestStatus = 3;
@@ -483,15 +483,15 @@ namespace AdaptorGeneric1
                             adaptorESDocument.logConnectorMessage("Product Price Level Pricing", AdaptorDataSourceTypeESDocument<ESDocumentPrice>.MESSAGE_TYPE_REQUEST_SUCCESS, "", requestStatus, esDocumentPrice.totalDataRecords, MessageLogEvent.DEBUG);
                         }
                         break;
-                    case 1: // Microsoft SQL Server
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER: // Microsoft SQL Server
                         dataSourceMatched = true;
                         esDocumentPrice = AdaptorDataSourceTypeMSSQLServer.getProductPriceLevelPricing(this, productPricingDataExport);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         dataSourceMatched = true;
                         esDocumentPrice = AdaptorDataSourceTypeODBC.getProductPriceLevelPricing(this, productPricingDataExport);
                         break;
-                    case 5: // Web Service JSON
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON: // Web Service JSON
                         dataSourceMatched = true;
                         ESDocument esDocumentProductResultBase = createDataSourceSession(out dataSourceSessionID);
                         if (esDocumentProductResultBase.resultStatus != WebResultConstants.RESULT_SUCCESS)
@@ -503,7 +503,7 @@ namespace AdaptorGeneric1
                         esDocumentPrice = AdaptorDataSourceTypeWSJSONDataExporter.getProductPriceLevelPricing(this, productPricingDataExport, dataSourceSessionID);
                         destroyDataSourceSession(dataSourceSessionID);
                         break;
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         dataSourceMatched = true;
                         esDocumentPrice = AdaptorDataSourceTypeSQLiteDB.getProductPriceLevelPricing(this, productPricingDataExport);
                         break;
@@ -538,11 +538,11 @@ namespace AdaptorGeneric1
             {
                 switch (productPricingDataExport.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         dataSourceMatched = true;
                         esDocumentProductPrice = AdaptorDataSourceTypeCSV.getProductPriceLevelQuantityPricing(this, productPricingDataExport);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         dataSourceMatched = true;
                         string message = "";
                         int requestStatus = 3;
@@ -556,15 +556,15 @@ namespace AdaptorGeneric1
                             adaptorESDocument.logConnectorMessage("Product Price Level Quantity Pricing", AdaptorDataSourceTypeESDocument<ESDocumentPrice>.MESSAGE_TYPE_REQUEST_SUCCESS, "", requestStatus, esDocumentProductPrice.totalDataRecords, MessageLogEvent.DEBUG);
                         }
                         break;
-                    case 1: // Microsoft SQL Server
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER: // Microsoft SQL Server
                         dataSourceMatched = true;
                         esDocumentProductPrice = AdaptorDataSourceTypeMSSQLServer.getProductPriceLevelQuantityPricing(this, productPricingDataExport);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         dataSourceMatched = true;
                         esDocumentProductPrice = AdaptorDataSourceTypeODBC.getProductPriceLevelQuantityPricing(this, productPricingDataExport);
                         break;
-                    case 5: // Web Service JSON
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON: // Web Service JSON
                         dataSourceMatched = true;
                         ESDocument esDocumentProductResultBase = createDataSourceSession(out dataSourceSessionID);
                         if (esDocumentProductResultBase.resultStatus != WebResultConstants.RESULT_SUCCESS)
@@ -577,7 +577,7 @@ namespace AdaptorGeneric1
                         // Closed after the export. A throw in the export skips this line.
                         destroyDataSourceSession(dataSourceSessionID);
                         break;
-                    case 6: // SQLite DB
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3: // SQLite DB
                         dataSourceMatched = true;
                         esDocumentProductPrice = AdaptorDataSourceTypeSQLiteDB.getProductPriceLevelQuantityPricing(this, productPricingDataExport);
                         break;

@@ -103,12 +103,12 @@ namespace AdaptorGeneric1
                 // false.
                 switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         hasDataSources = true;
                         customerAccountRecords = AdaptorDataSourceTypeCSV.getCustomerAccountEnquiryRecord(this, adaptorDataMapping,
                             adaptorDataMappingRecordLine, keyCustomerAccountID, recordType, keyRecordID);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         hasDataSources = true;
                         JObject jDataSourceParameters = new JObject();
                         jDataSourceParameters.Add("keyCustomerAccountID", keyCustomerAccountID);
@@ -143,17 +143,17 @@ namespace AdaptorGeneric1
                                                          dataSourceProcessingStatus, customerAccountRecords.totalDataRecords,
                                                          MessageLogEvent.DEBUG);
                         break;
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         hasDataSources = true;
                         customerAccountRecords = AdaptorDataSourceTypeMSSQLServer.getCustomerAccountEnquiryRecord(this, adaptorDataMapping,
                             adaptorDataMappingRecordLine, keyCustomerAccountID, recordType, keyRecordID);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         hasDataSources = true;
                         customerAccountRecords = AdaptorDataSourceTypeODBC.getCustomerAccountEnquiryRecord(this, adaptorDataMapping,
                             adaptorDataMappingRecordLine, keyCustomerAccountID, recordType, keyRecordID);
                         break;
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         hasDataSources = true;
                         // The web service source needs a session. If it cannot be created, the
                         // unknown-error document built at the top is returned unchanged. The
@@ -167,7 +167,7 @@ namespace AdaptorGeneric1
                         // must have finished using the session ID by the time it returns.
                         destroyDataSourceSession(dataSourceSessionID);
                         break;
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         hasDataSources = true;
                         customerAccountRecords = AdaptorDataSourceTypeSQLiteDB.getCustomerAccountEnquiryRecord(this, adaptorDataMapping,
                             adaptorDataMappingRecordLine, keyCustomerAccountID, recordType, keyRecordID);
@@ -257,14 +257,14 @@ namespace AdaptorGeneric1
             {
                 switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         hasDataSources = true;
                         // The CSV, SQL Server, ODBC and SQLite sources receive the filter and
                         // paging arguments directly. Only the HTTP source gets them packed into a
                         // JSON object.
                         customerAccountRecords = AdaptorDataSourceTypeCSV.getCustomerAccountEnquiryRecords(this, adaptorDataMapping, keyCustomerAccountID, recordType, beginDate, endDate, pageNumber, numberOfRecords, outstandingRecords, searchString, keyRecordIDs, searchType);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         hasDataSources = true;
                         // The parameter names here are the keys the HTTP source receives. Renaming
                         // one changes the request contract.
@@ -302,15 +302,15 @@ namespace AdaptorGeneric1
                                                          dataSourceProcessingStatus, customerAccountRecords.totalDataRecords,
                                                          MessageLogEvent.DEBUG);
                         break;
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         hasDataSources = true;
                         customerAccountRecords = AdaptorDataSourceTypeMSSQLServer.getCustomerAccountEnquiryRecords(this, adaptorDataMapping, keyCustomerAccountID, recordType, beginDate, endDate, pageNumber, numberOfRecords, outstandingRecords, searchString, keyRecordIDs, searchType);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         hasDataSources = true;
                         customerAccountRecords = AdaptorDataSourceTypeODBC.getCustomerAccountEnquiryRecords(this, adaptorDataMapping, keyCustomerAccountID, recordType, beginDate, endDate, pageNumber, numberOfRecords, outstandingRecords, searchString, keyRecordIDs, searchType);
                         break;
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         hasDataSources = true;
                         // A failed session returns the initial unknown-error document as-is,
                         // bypassing the configuration check at the end of the method.
@@ -319,7 +319,7 @@ namespace AdaptorGeneric1
                         customerAccountRecords = AdaptorDataSourceTypeWSJSONDataExporter.getCustomerAccountEnquiryRecords(this, adaptorDataMapping, keyCustomerAccountID, recordType, beginDate, endDate, pageNumber, numberOfRecords, outstandingRecords, searchString, keyRecordIDs, searchType, dataSourceSessionID);
                         destroyDataSourceSession(dataSourceSessionID);
                         break;
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         hasDataSources = true;
                         customerAccountRecords = AdaptorDataSourceTypeSQLiteDB.getCustomerAccountEnquiryRecords(this, adaptorDataMapping, keyCustomerAccountID, recordType, beginDate, endDate, pageNumber, numberOfRecords, outstandingRecords, searchString, keyRecordIDs, searchType);
                         break;
@@ -380,13 +380,13 @@ namespace AdaptorGeneric1
                 {
                     switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                     {
-                        case 4:
+                        case (int)AdaptorDataSource.DataSourceTypes.CSV:
                             hasDataSources = true;
                             // The CSV source is not given orderByDirection, unlike the other
                             // sources.
                             outputDocument = AdaptorDataSourceTypeCSV.getCustomerAccountEnquiryLineReport(this, adaptorDataMapping, keyCustomerAccountID, recordType, reportID, orderByField, pageNumber, numberOfRecords);
                             break;
-                        case 3:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                             hasDataSources = true;
                             JObject jDataSourceParameters = new JObject();
                             jDataSourceParameters.Add("keyCustomerAccountID", keyCustomerAccountID);
@@ -416,15 +416,15 @@ namespace AdaptorGeneric1
                                                              dataSourceProcessingStatus, outputDocument.totalDataRecords,
                                                              MessageLogEvent.DEBUG);
                             break;
-                        case 1:
+                        case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                             hasDataSources = true;
                             outputDocument = AdaptorDataSourceTypeMSSQLServer.getCustomerAccountEnquiryLineReport(this, adaptorDataMapping, keyCustomerAccountID, recordType, reportID, orderByField, orderByDirection, pageNumber, numberOfRecords);
                             break;
-                        case 2:
+                        case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                             hasDataSources = true;
                             outputDocument = AdaptorDataSourceTypeODBC.getCustomerAccountEnquiryLineReport(this, adaptorDataMapping, keyCustomerAccountID, recordType, reportID, orderByField, orderByDirection, pageNumber, numberOfRecords);
                             break;
-                        case 5:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                             hasDataSources = true;
                             // This source closes the session opened at the start of the method
                             // and opens its own.
@@ -433,7 +433,7 @@ namespace AdaptorGeneric1
                                 return outputDocument;
                             outputDocument = AdaptorDataSourceTypeWSJSONDataExporter.getCustomerAccountEnquiryLineReport(this, adaptorDataMapping, keyCustomerAccountID, recordType, reportID, orderByField, orderByDirection, pageNumber, numberOfRecords, dataSourceSessionID);
                             break;
-                        case 6:
+                        case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                             hasDataSources = true;
                             outputDocument = AdaptorDataSourceTypeSQLiteDB.getCustomerAccountEnquiryLineReport(this, adaptorDataMapping, keyCustomerAccountID, recordType, reportID, orderByField, orderByDirection, pageNumber, numberOfRecords);
                             break;
@@ -493,11 +493,11 @@ namespace AdaptorGeneric1
                 switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
                    
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         hasDataSources = true;
                         outputDocument = AdaptorDataSourceTypeCSV.getItemRelations(this, adaptorDataMapping);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         hasDataSources = true;
                         string apiResponseMessage = "";
                         int dataSourceProcessingStatus = 3;
@@ -521,15 +521,15 @@ namespace AdaptorGeneric1
                                                          dataSourceProcessingStatus, outputDocument.totalDataRecords,
                                                          MessageLogEvent.DEBUG);
                         break;
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         hasDataSources = true;
                         outputDocument = AdaptorDataSourceTypeMSSQLServer.getItemRelations(this, adaptorDataMapping);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         hasDataSources = true;
                         outputDocument = AdaptorDataSourceTypeODBC.getItemRelations(this, adaptorDataMapping);
                         break;
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         hasDataSources = true;
                         // The session is created only for the web service source. A failure
                         // returns the initial document, which still carries an empty record array.
@@ -538,7 +538,7 @@ namespace AdaptorGeneric1
                         outputDocument = AdaptorDataSourceTypeWSJSONDataExporter.getItemRelations(this, adaptorDataMapping, dataSourceSessionID);
                         destroyDataSourceSession(dataSourceSessionID);
                         break;
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         hasDataSources = true;
                         outputDocument = AdaptorDataSourceTypeSQLiteDB.getItemRelations(this, adaptorDataMapping);
                         break;
@@ -594,11 +594,11 @@ namespace AdaptorGeneric1
                 switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
 
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         hasDataSources = true;
                         outputDocument = AdaptorDataSourceTypeCSV.getItemGroups(this, adaptorDataMapping, adaptorDataMappingItemGrpProduct);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         hasDataSources = true;
                         string apiResponseMessage = "";
                         int dataSourceProcessingStatus = 3;
@@ -622,21 +622,21 @@ namespace AdaptorGeneric1
                                                          dataSourceProcessingStatus, outputDocument.totalDataRecords,
                                                          MessageLogEvent.DEBUG);
                         break;
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         hasDataSources = true;
                         outputDocument = AdaptorDataSourceTypeMSSQLServer.getItemGroups(this, adaptorDataMapping, adaptorDataMappingItemGrpProduct);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         hasDataSources = true;
                         outputDocument = AdaptorDataSourceTypeODBC.getItemGroups(this, adaptorDataMapping, adaptorDataMappingItemGrpProduct);
                         break;
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         hasDataSources = true;
                         // This source uses the session already opened at the start of the method,
                         // and does not create its own.
                         outputDocument = AdaptorDataSourceTypeWSJSONDataExporter.getItemGroups(this, adaptorDataMapping, adaptorDataMappingItemGrpProduct, dataSourceSessionID);
                         break;
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         hasDataSources = true;
                         outputDocument = AdaptorDataSourceTypeSQLiteDB.getItemGroups(this, adaptorDataMapping, adaptorDataMappingItemGrpProduct);
                         break;

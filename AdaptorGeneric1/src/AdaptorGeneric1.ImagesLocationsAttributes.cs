@@ -60,12 +60,12 @@ namespace AdaptorGeneric1 {
 				// CSV, 5 custom web service, 6 SQLite. Any other ID leaves mappingFound false and
 				// is reported as incorrect configuration.
 				switch (adm.adaptorDataSource.dataSourceTypeID) {
-					case 4:
+					case (int)AdaptorDataSource.DataSourceTypes.CSV:
 						mappingFound = true;
 						//csv
 						result = AdaptorDataSourceTypeCSV.getProductAlternateCodes(this, adm);
 						break;
-					case 3:
+					case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
 						mappingFound = true;
 						//ESD Document Over HTTP
 						string message = "";
@@ -100,17 +100,17 @@ namespace AdaptorGeneric1 {
 						}
 
 						break;
-					case 1:
+					case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
 						mappingFound = true;
 						//MSSQL Server
 						result = AdaptorDataSourceTypeMSSQLServer.getProductAlternateCodes(this, adm);
 						break;
-					case 2:
+					case (int)AdaptorDataSource.DataSourceTypes.ODBC:
 						mappingFound = true;
 						//ODBC
 						result = AdaptorDataSourceTypeODBC.getProductAlternateCodes(this, adm);
 						break;
-					case 5:
+					case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
 						mappingFound = true;
 						//Custom Web Service
 
@@ -130,7 +130,7 @@ namespace AdaptorGeneric1 {
 						// call is skipped.
 						destroyDataSourceSession(rawResponseBody);
 						break;
-					case 6:
+					case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
 						mappingFound = true;
 						//SQLite DB
 						result = AdaptorDataSourceTypeSQLiteDB.getProductAlternateCodes(this, adm);
@@ -189,12 +189,12 @@ namespace AdaptorGeneric1 {
 			//extract the data from the source
 			if (adm != null && adm.adaptorDataSource != null) {
 				switch (adm.adaptorDataSource.dataSourceTypeID) {
-					case 4:
+					case (int)AdaptorDataSource.DataSourceTypes.CSV:
 						mappingFound = true;
 						//csv
 						result = AdaptorDataSourceTypeCSV.getProductImages(this, adm, properties.getAdaptorProperty("ProductImageDirectory"));
 						break;
-					case 3:
+					case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
 						mappingFound = true;
 						//ESD Document Over HTTP
 						string message = "";
@@ -221,17 +221,17 @@ namespace AdaptorGeneric1 {
 						}
 
 						break;
-					case 1:
+					case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
 						mappingFound = true;
 						//MSSQL Server
 						result = AdaptorDataSourceTypeMSSQLServer.getProductImages(this, adm, properties.getAdaptorProperty("ProductImageDirectory"));
 						break;
-					case 2:
+					case (int)AdaptorDataSource.DataSourceTypes.ODBC:
 						mappingFound = true;
 						//ODBC
 						result = AdaptorDataSourceTypeODBC.getProductImages(this, adm, properties.getAdaptorProperty("ProductImageDirectory"));
 						break;
-					case 5:
+					case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
 						mappingFound = true;
 						//Custom Web Service
 
@@ -246,7 +246,7 @@ namespace AdaptorGeneric1 {
 							properties.getAdaptorProperty("ProductImageDirectory"), rawResponseBody);
 						destroyDataSourceSession(rawResponseBody);
 						break;
-					case 6:
+					case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
 						mappingFound = true;
 						//SQLite DB
 						result = AdaptorDataSourceTypeSQLiteDB.getProductImages(this, adm, properties.getAdaptorProperty("ProductImageDirectory"));
@@ -309,12 +309,12 @@ namespace AdaptorGeneric1 {
 				string productAttachmentMasterFileDirectory = this.properties.getAdaptorProperty("ProductAttachmentDirectory");
 
 				switch (adm.adaptorDataSource.dataSourceTypeID) {
-					case 4:
+					case (int)AdaptorDataSource.DataSourceTypes.CSV:
 						mappingFound = true;
 						//csv
 						result = AdaptorDataSourceTypeCSV.getProductAttachments(this, adm, productAttachmentMasterFileDirectory);
 						break;
-					case 3:
+					case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
 						mappingFound = true;
 						//ESD Document Over HTTP
 						string message = "";
@@ -341,19 +341,19 @@ namespace AdaptorGeneric1 {
 						}
 
 						break;
-					case 1:
+					case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
 						mappingFound = true;
 						//MSSQL Server
 						result = AdaptorDataSourceTypeMSSQLServer.getProductAttachments(this, adm,
 							properties.getAdaptorProperty("ProductAttachmentDirectory"));
 						break;
-					case 2:
+					case (int)AdaptorDataSource.DataSourceTypes.ODBC:
 						mappingFound = true;
 						//ODBC
 						result = AdaptorDataSourceTypeODBC.getProductAttachments(this, adm,
 							properties.getAdaptorProperty("ProductAttachmentDirectory"));
 						break;
-					case 5:
+					case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
 						mappingFound = true;
 						//Custom Web Service
 
@@ -368,7 +368,7 @@ namespace AdaptorGeneric1 {
 							properties.getAdaptorProperty("ProductAttachmentDirectory"), rawResponseBody);
 						destroyDataSourceSession(rawResponseBody);
 						break;
-					case 6:
+					case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
 						mappingFound = true;
 						//SQLite DB
 						result = AdaptorDataSourceTypeSQLiteDB.getProductAttachments(this, adm,
@@ -435,13 +435,13 @@ namespace AdaptorGeneric1 {
 			//extract the data from the source
 			if (warehouseAdm != null && warehouseAdm.adaptorDataSource != null) {
 				switch (warehouseAdm.adaptorDataSource.dataSourceTypeID) {
-					case 4:
+					case (int)AdaptorDataSource.DataSourceTypes.CSV:
 						mappingFound = true;
 						//csv
 						result = AdaptorDataSourceTypeCSV.getLocations(this, warehouseAdm, 
 							locationProductAdm, locationAttributeAdm);
 						break;
-					case 3:
+					case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
 						mappingFound = true;
 						//ESD Document Over HTTP
 						string message = "";
@@ -470,18 +470,18 @@ namespace AdaptorGeneric1 {
 						}
 
 						break;
-					case 1:
+					case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
 						mappingFound = true;
 						//MSSQL Server
 						result = AdaptorDataSourceTypeMSSQLServer.getLocations(this, warehouseAdm, locationProductAdm, locationAttributeAdm);
 
 						break;
-					case 2:
+					case (int)AdaptorDataSource.DataSourceTypes.ODBC:
 						mappingFound = true;
 						//ODBC
 						result = AdaptorDataSourceTypeODBC.getLocations(this, warehouseAdm, locationProductAdm, locationAttributeAdm);
 						break;
-					case 5:
+					case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
 						mappingFound = true;
 						//Custom Web Service
 
@@ -497,7 +497,7 @@ namespace AdaptorGeneric1 {
 						destroyDataSourceSession(rawResponseBody);
 
 						break;
-					case 6:
+					case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
 						mappingFound = true;
 						//SQLite DB
 						result = AdaptorDataSourceTypeSQLiteDB.getLocations(this, warehouseAdm, 
@@ -559,12 +559,12 @@ namespace AdaptorGeneric1 {
 			//extract the data from the source
 			if (locationContactAdm != null && locationContactAdm.adaptorDataSource != null) {
 				switch (locationContactAdm.adaptorDataSource.dataSourceTypeID) {
-					case 4:
+					case (int)AdaptorDataSource.DataSourceTypes.CSV:
 						mappingFound = true;
 						//csv
 						result = AdaptorDataSourceTypeCSV.getLocationContacts(this, locationContactAdm);
 						break;
-					case 3:
+					case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
 						mappingFound = true;
 						//ESD Document Over HTTP
 						string message = "";
@@ -595,17 +595,17 @@ namespace AdaptorGeneric1 {
 						}
 
 						break;
-					case 1:
+					case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
 						mappingFound = true;
 						//MSSQL Server
 						result = AdaptorDataSourceTypeMSSQLServer.getLocationContacts(this, locationContactAdm);
 						break;
-					case 2:
+					case (int)AdaptorDataSource.DataSourceTypes.ODBC:
 						mappingFound = true;
 						//ODBC
 						result = AdaptorDataSourceTypeODBC.getLocationContacts(this, locationContactAdm);
 						break;
-					case 5:
+					case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
 						mappingFound = true;
 						//Custom Web Service
 						ESDocument dataExportWSResult = createDataSourceSession(out rawResponseBody);
@@ -618,7 +618,7 @@ namespace AdaptorGeneric1 {
 						result = AdaptorDataSourceTypeWSJSONDataExporter.getLocationContacts(this, locationContactAdm, rawResponseBody);
 						destroyDataSourceSession(rawResponseBody);
 						break;
-					case 6:
+					case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
 						mappingFound = true;
 						//SQLite DB
 						result = AdaptorDataSourceTypeSQLiteDB.getLocationContacts(this, locationContactAdm);
@@ -815,13 +815,13 @@ namespace AdaptorGeneric1 {
 			//extract the data from the source
 			if (attProfileValueAdm != null && attProfileValueAdm.adaptorDataSource != null) {
 				switch (attProfileValueAdm.adaptorDataSource.dataSourceTypeID) {
-					case 4:
+					case (int)AdaptorDataSource.DataSourceTypes.CSV:
 						mappingFound = true;
 						//csv
 						result = AdaptorDataSourceTypeCSV.getProductAttributes(this, attProfileValueAdm, attProfileAdm, attAdm);
 
 						break;
-					case 3:
+					case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
 						mappingFound = true;
 						//ESD Document Over HTTP
 						string message = "";
@@ -850,19 +850,19 @@ namespace AdaptorGeneric1 {
 						}
 
 						break;
-					case 1:
+					case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
 						mappingFound = true;
 						//MSSQL Server
 						result = AdaptorDataSourceTypeMSSQLServer.getProductAttributes(this, attProfileValueAdm, 
 							attProfileAdm, attAdm);
 						break;
-					case 2:
+					case (int)AdaptorDataSource.DataSourceTypes.ODBC:
 						mappingFound = true;
 						//ODBC
 						result = AdaptorDataSourceTypeODBC.getProductAttributes(this, attProfileValueAdm, 
 							attProfileAdm, attAdm);
 						break;
-					case 5:
+					case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
 						mappingFound = true;
 						//Custom Web Service
 
@@ -880,7 +880,7 @@ namespace AdaptorGeneric1 {
 						// destroyDataSourceSession runs twice with the same key.
 						destroyDataSourceSession(sessionKeyResult);
 						break;
-					case 6:
+					case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
 						mappingFound = true;
 						//SQLite DB
 						result = AdaptorDataSourceTypeSQLiteDB.getProductAttributes(this, attProfileValueAdm, attProfileAdm, attAdm);
@@ -972,13 +972,13 @@ namespace AdaptorGeneric1 {
 			//extract the data from the source
 			if (combProfileProductParentADM != null && combProfileProductParentADM.adaptorDataSource != null) {
 				switch (combProfileProductParentADM.adaptorDataSource.dataSourceTypeID) {
-					case 4:
+					case (int)AdaptorDataSource.DataSourceTypes.CSV:
 						mappingFound = true;
 						//csv
 						result = AdaptorDataSourceTypeCSV.getProductCombinations(this, combProfileProductParentADM, 
 							combProfileADM, combProfileFieldADM, combProfileFieldValuesADM, combProfileProductsADM);
 						break;
-					case 3:
+					case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
 						mappingFound = true;
 						//ESD Document Over HTTP
 						string message = "";
@@ -1007,19 +1007,19 @@ namespace AdaptorGeneric1 {
 						}
 
 						break;
-					case 1:
+					case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
 						mappingFound = true;
 						//MSSQL Server
 						result = AdaptorDataSourceTypeMSSQLServer.getProductCombinations(this, combProfileProductParentADM, 
 							combProfileADM, combProfileFieldADM, combProfileFieldValuesADM, combProfileProductsADM);
 						break;
-					case 2:
+					case (int)AdaptorDataSource.DataSourceTypes.ODBC:
 						mappingFound = true;
 						//ODBC
 						result = AdaptorDataSourceTypeODBC.getProductCombinations(this, combProfileProductParentADM, 
 							combProfileADM, combProfileFieldADM, combProfileFieldValuesADM, combProfileProductsADM);
 						break;
-					case 5:
+					case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
 						mappingFound = true;
 						//Custom Web Service
 
@@ -1037,7 +1037,7 @@ namespace AdaptorGeneric1 {
 						// calls destroyDataSourceSession twice with the same key.
 						destroyDataSourceSession(sessionKeyResult);
 						break;
-					case 6:
+					case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
 						mappingFound = true;
 						//SQLite DB
 						result = AdaptorDataSourceTypeSQLiteDB.getProductCombinations(this, combProfileProductParentADM, 

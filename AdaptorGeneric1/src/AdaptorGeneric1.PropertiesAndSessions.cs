@@ -35,7 +35,7 @@ namespace AdaptorGeneric1
 
             if(adaptorDataExport_currencyExchangeRate!=null && adaptorDataExport_currencyExchangeRate.adaptorDataSource!=null)
             {
-                if(adaptorDataExport_currencyExchangeRate.adaptorDataSource.dataSourceTypeID == 3)
+                if(adaptorDataExport_currencyExchangeRate.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD)
                 {
                     adaptorDataSourceSuccess = true;
 
@@ -63,25 +63,25 @@ namespace AdaptorGeneric1
                     // false, which turns into the configuration error below.
                     switch(adaptorDataExport_currencyExchangeRate.adaptorDataSource.dataSourceTypeID)
                     {
-                        case 4:
+                        case (int)AdaptorDataSource.DataSourceTypes.CSV:
 
                             adaptorDataSourceSuccess = true;
                             currencyExchangeRateResult = AdaptorDataSourceTypeCSV.getCurrencyExchangeRates(this,adaptorDataExport_currencyExchangeRate);
 
                             break;
-                        case 1:
+                        case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
 
                             adaptorDataSourceSuccess = true;
                             currencyExchangeRateResult = AdaptorDataSourceTypeMSSQLServer.getCurrencyExchangeRates(this,adaptorDataExport_currencyExchangeRate);
 
                             break;
-                        case 2:
+                        case (int)AdaptorDataSource.DataSourceTypes.ODBC:
 
                             adaptorDataSourceSuccess = true;
                             currencyExchangeRateResult = AdaptorDataSourceTypeODBC.getCurrencyExchangeRates(this,adaptorDataExport_currencyExchangeRate);
 
                             break;
-                        case 5:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
 
                             adaptorDataSourceSuccess = true;
                             // Only the JSON web service takes the session ID. The other sources
@@ -89,7 +89,7 @@ namespace AdaptorGeneric1
                             currencyExchangeRateResult = AdaptorDataSourceTypeWSJSONDataExporter.getCurrencyExchangeRates(this,adaptorDataExport_currencyExchangeRate,dataSourceSessionID);
 
                             break;
-                        case 6:
+                        case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
 
                             adaptorDataSourceSuccess = true;
                             currencyExchangeRateResult = AdaptorDataSourceTypeSQLiteDB.getCurrencyExchangeRates(this,adaptorDataExport_currencyExchangeRate);
@@ -182,7 +182,7 @@ namespace AdaptorGeneric1
 
             if(adaptorDataExport_orderSale!=null && adaptorDataExport_orderSale.adaptorDataSource!=null)
             {
-                if(adaptorDataExport_orderSale.adaptorDataSource.dataSourceTypeID == 3)
+                if(adaptorDataExport_orderSale.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD)
                 {
                     adaptorDataSourceSuccess = true;
 
@@ -205,25 +205,25 @@ namespace AdaptorGeneric1
                 }else{
                     switch(adaptorDataExport_orderSale.adaptorDataSource.dataSourceTypeID)
                     {
-                        case 4:
+                        case (int)AdaptorDataSource.DataSourceTypes.CSV:
 
                             adaptorDataSourceSuccess = true;
                             orderSaleResult = AdaptorDataSourceTypeCSV.getOrderSales(this,adaptorDataExport_orderSale);
 
                             break;
-                        case 1:
+                        case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
 
                             adaptorDataSourceSuccess = true;
                             orderSaleResult = AdaptorDataSourceTypeMSSQLServer.getOrderSales(this,adaptorDataExport_orderSale);
 
                             break;
-                        case 2:
+                        case (int)AdaptorDataSource.DataSourceTypes.ODBC:
 
                             adaptorDataSourceSuccess = true;
                             orderSaleResult = AdaptorDataSourceTypeODBC.getOrderSales(this,adaptorDataExport_orderSale);
 
                             break;
-                        case 5:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
 
                             adaptorDataSourceSuccess = true;
                             // The argument order must match the JSON exporter's parameter list
@@ -232,7 +232,7 @@ namespace AdaptorGeneric1
                             orderSaleResult = AdaptorDataSourceTypeWSJSONDataExporter.getOrderSales(this,ecommerceSystemID,adaptorDataExport_orderSale,adaptorDataImport_orderStatusPaid,adaptorDataImport_orderStatusAcknowledge,adaptorDataImport_orderStatusShipped,adaptorDataImport_orderStatusCancel,adaptorDataImport_orderStatusRefund,adaptorDataImport_orderStatusComplete,adaptorDataImport_orderStatusEdit,adaptorDataImport_invoiceCreation,dataSourceSessionID);
 
                             break;
-                        case 6:
+                        case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
 
                             adaptorDataSourceSuccess = true;
                             orderSaleResult = AdaptorDataSourceTypeSQLiteDB.getOrderSales(this,adaptorDataExport_orderSale);
@@ -361,13 +361,13 @@ namespace AdaptorGeneric1
             {
                 switch(adaptorDataImport_adaptorStatus.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
 
                         adaptorDataSourceSuccess=true;
                         adaptorStatusResult=AdaptorDataSourceTypeCSV.getAdaptorStatus(this,adaptorDataImport_adaptorStatus);
 
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
 
                         adaptorDataSourceSuccess=true;
 
@@ -395,25 +395,25 @@ namespace AdaptorGeneric1
                         }
 
                         break;
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
 
                         adaptorDataSourceSuccess=true;
                         adaptorStatusResult=AdaptorDataSourceTypeMSSQLServer.getAdaptorStatus(this,adaptorDataImport_adaptorStatus);
 
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
 
                         adaptorDataSourceSuccess=true;
                         adaptorStatusResult=AdaptorDataSourceTypeODBC.getAdaptorStatus(this,adaptorDataImport_adaptorStatus);
 
                         break;
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
 
                         adaptorDataSourceSuccess=true;
                         adaptorStatusResult=AdaptorDataSourceTypeWSJSONDataExporter.getAdaptorStatus(this,adaptorDataImport_adaptorStatus,dataSourceSessionID);
 
                         break;
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
 
                         adaptorDataSourceSuccess=true;
                         adaptorStatusResult=AdaptorDataSourceTypeSQLiteDB.getAdaptorStatus(this,adaptorDataImport_adaptorStatus);
@@ -458,7 +458,7 @@ namespace AdaptorGeneric1
             {
                 switch(adaptorDataExport_createDataSourceSession.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
 
                         adaptorDataSourceSuccess=true;
                         sessionCreateResult=AdaptorDataSourceTypeWSJSONDataExporter.createDataSourceSession(this,adaptorDataExport_createDataSourceSession,out dataSourceSessionID);
@@ -500,7 +500,7 @@ namespace AdaptorGeneric1
             {
                 switch(adaptorDataExport_destroyDataSourceSession.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
 
                         adaptorDataSourceSuccess=true;
                         sessionDestroyResult=AdaptorDataSourceTypeWSJSONDataExporter.destroyDataSourceSession(this,adaptorDataExport_destroyDataSourceSession,dataSourceSessionID);

@@ -39,12 +39,12 @@ namespace AdaptorGeneric1
                 {
                     switch (adm.adaptorDataSource.dataSourceTypeID)
                     {
-                        case 4:
+                        case (int)AdaptorDataSource.DataSourceTypes.CSV:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeCSV.getSurcharges(this, adm);
                             break;
 
-                        case 3:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                             bValidDataSource = true;
 
                             string httpErrorMessage = "";
@@ -74,17 +74,17 @@ namespace AdaptorGeneric1
 
                             break;
 
-                        case 1:
+                        case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeMSSQLServer.getSurcharges(this, adm);
                             break;
 
-                        case 2:
+                        case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeODBC.getSurcharges(this, adm);
                             break;
 
-                        case 5:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                             bValidDataSource = true;
 
                             ESDocument dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
@@ -104,7 +104,7 @@ namespace AdaptorGeneric1
                             destroyDataSourceSession(dataSourceSessionID);
                             break;
 
-                        case 6:
+                        case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeSQLiteDB.getSurcharges(this, adm);
                             break;
@@ -151,12 +151,12 @@ namespace AdaptorGeneric1
                 {
                     switch (adm.adaptorDataSource.dataSourceTypeID)
                     {
-                        case 4:
+                        case (int)AdaptorDataSource.DataSourceTypes.CSV:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeCSV.getPaymentTypes(this, adm);
                             break;
 
-                        case 3:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                             bValidDataSource = true;
 
                             string httpErrorMessage = "";
@@ -178,17 +178,17 @@ namespace AdaptorGeneric1
 
                             break;
 
-                        case 1:
+                        case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeMSSQLServer.getPaymentTypes(this, adm);
                             break;
 
-                        case 2:
+                        case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeODBC.getPaymentTypes(this, adm);
                             break;
 
-                        case 5:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                             bValidDataSource = true;
 
                             ESDocument dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
@@ -205,7 +205,7 @@ namespace AdaptorGeneric1
                             destroyDataSourceSession(dataSourceSessionID);
                             break;
 
-                        case 6:
+                        case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeSQLiteDB.getPaymentTypes(this, adm);
                             break;
@@ -251,12 +251,12 @@ namespace AdaptorGeneric1
                 {
                     switch (adm.adaptorDataSource.dataSourceTypeID)
                     {
-                        case 4:
+                        case (int)AdaptorDataSource.DataSourceTypes.CSV:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeCSV.getPurchasers(this, adm);
                             break;
 
-                        case 3:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                             bValidDataSource = true;
 
                             string httpErrorMessage = "";
@@ -278,17 +278,17 @@ namespace AdaptorGeneric1
 
                             break;
 
-                        case 1:
+                        case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeMSSQLServer.getPurchasers(this, adm);
                             break;
 
-                        case 2:
+                        case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeODBC.getPurchasers(this, adm);
                             break;
 
-                        case 5:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                             bValidDataSource = true;
 
                             ESDocument dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
@@ -305,7 +305,7 @@ namespace AdaptorGeneric1
                             destroyDataSourceSession(dataSourceSessionID);
                             break;
 
-                        case 6:
+                        case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeSQLiteDB.getPurchasers(this, adm);
                             break;
@@ -352,12 +352,12 @@ namespace AdaptorGeneric1
                 {
                     switch (adm.adaptorDataSource.dataSourceTypeID)
                     {
-                        case 4:
+                        case (int)AdaptorDataSource.DataSourceTypes.CSV:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeCSV.getSupplierAccounts(this, adm);
                             break;
 
-                        case 3:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                             bValidDataSource = true;
 
                             string httpErrorMessage = "";
@@ -378,17 +378,17 @@ namespace AdaptorGeneric1
 
                             break;
 
-                        case 1:
+                        case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeMSSQLServer.getSupplierAccounts(this, adm);
                             break;
 
-                        case 2:
+                        case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeODBC.getSupplierAccounts(this, adm);
                             break;
 
-                        case 5:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                             bValidDataSource = true;
 
                             ESDocument dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
@@ -405,7 +405,7 @@ namespace AdaptorGeneric1
                             destroyDataSourceSession(dataSourceSessionID);
                             break;
 
-                        case 6:
+                        case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeSQLiteDB.getSupplierAccounts(this, adm);
                             break;
@@ -453,12 +453,12 @@ namespace AdaptorGeneric1
                 {
                     switch (adm.adaptorDataSource.dataSourceTypeID)
                     {
-                        case 4:
+                        case (int)AdaptorDataSource.DataSourceTypes.CSV:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeCSV.getSupplierAccountAddresses(this, adm);
                             break;
 
-                        case 3:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                             bValidDataSource = true;
 
                             string httpErrorMessage = "";
@@ -479,17 +479,17 @@ namespace AdaptorGeneric1
 
                             break;
 
-                        case 1:
+                        case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeMSSQLServer.getSupplierAccountAddresses(this, adm);
                             break;
 
-                        case 2:
+                        case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeODBC.getSupplierAccountAddresses(this, adm);
                             break;
 
-                        case 5:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                             bValidDataSource = true;
 
                             ESDocument dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
@@ -506,7 +506,7 @@ namespace AdaptorGeneric1
                             destroyDataSourceSession(dataSourceSessionID);
                             break;
 
-                        case 6:
+                        case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeSQLiteDB.getSupplierAccountAddresses(this, adm);
                             break;
@@ -551,12 +551,12 @@ namespace AdaptorGeneric1
                 {
                     switch (adm.adaptorDataSource.dataSourceTypeID)
                     {
-                        case 4:
+                        case (int)AdaptorDataSource.DataSourceTypes.CSV:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeCSV.getSupplierAccountContacts(this, adm);
                             break;
 
-                        case 3:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                             bValidDataSource = true;
 
                             string httpErrorMessage = "";
@@ -577,17 +577,17 @@ namespace AdaptorGeneric1
 
                             break;
 
-                        case 1:
+                        case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeMSSQLServer.getSupplierAccountContacts(this, adm);
                             break;
 
-                        case 2:
+                        case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeODBC.getSupplierAccountContacts(this, adm);
                             break;
 
-                        case 5:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                             bValidDataSource = true;
 
                             ESDocument dataSourceSessionStatus = createDataSourceSession(out dataSourceSessionID);
@@ -604,7 +604,7 @@ namespace AdaptorGeneric1
                             destroyDataSourceSession(dataSourceSessionID);
                             break;
 
-                        case 6:
+                        case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeSQLiteDB.getSupplierAccountContacts(this, adm);
                             break;
@@ -667,12 +667,12 @@ namespace AdaptorGeneric1
 
                     switch (adm.adaptorDataSource.dataSourceTypeID)
                     {
-                        case 4:
+                        case (int)AdaptorDataSource.DataSourceTypes.CSV:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeCSV.getSupplierAccountEnquiryRecord(this, adm, childAdm, keySupplierAccountID, recordType, keyRecordID, supplierAccountEnquirySetTextLinesInInstructions);
                             break;
                         
-                        case 3:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                             bValidDataSource = true;
 
                             // The enquiry keys are sent to the HTTP source as request variables,
@@ -707,17 +707,17 @@ namespace AdaptorGeneric1
 
                             break;
 
-                        case 1:
+                        case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeMSSQLServer.getSupplierAccountEnquiryRecord(this, adm, childAdm, keySupplierAccountID, recordType, keyRecordID, supplierAccountEnquirySetTextLinesInInstructions);
                             break;
 
-                        case 2:
+                        case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeODBC.getSupplierAccountEnquiryRecord(this, adm, childAdm, keySupplierAccountID, recordType, keyRecordID, supplierAccountEnquirySetTextLinesInInstructions);
                             break;
 
-                        case 5:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                             bValidDataSource = true;
 
                             // If the session cannot be opened, the method returns the default
@@ -739,7 +739,7 @@ namespace AdaptorGeneric1
                             break;
 
 
-                        case 6:
+                        case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                             bValidDataSource = true;
                             response = AdaptorDataSourceTypeSQLiteDB.getSupplierAccountEnquiryRecord(this, adm, childAdm, keySupplierAccountID, recordType, keyRecordID, supplierAccountEnquirySetTextLinesInInstructions);
                             break;

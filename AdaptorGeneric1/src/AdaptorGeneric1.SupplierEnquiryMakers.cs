@@ -50,14 +50,14 @@ namespace AdaptorGeneric1
             {
                 switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeCSV.getSupplierAccountEnquiryRecords(this, adaptorDataMapping, keySupplierAccountID, recordType, beginDate, endDate, pageNumber, numberOfRecords, outstandingRecords, searchString, keyRecordIDs, searchType, orderByField, orderByDirection);
                         }
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
@@ -102,21 +102,21 @@ namespace AdaptorGeneric1
                             }
                         }
                         break;
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         {
                             //This adaptor does NOT supports running on a .NET standard 2.0 framework. It will only run on a .NET framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeMSSQLServer.getSupplierAccountEnquiryRecords(this, adaptorDataMapping, keySupplierAccountID, recordType, beginDate, endDate, pageNumber, numberOfRecords, outstandingRecords, searchString, keyRecordIDs, searchType, orderByField, orderByDirection);
                         }
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeODBC.getSupplierAccountEnquiryRecords(this, adaptorDataMapping, keySupplierAccountID, recordType, beginDate, endDate, pageNumber, numberOfRecords, outstandingRecords, searchString, keyRecordIDs, searchType, orderByField, orderByDirection);
                         }
                         break;
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
@@ -139,7 +139,7 @@ namespace AdaptorGeneric1
                             destroyDataSourceSession(sessionID);
                         }
                         break;
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
@@ -186,14 +186,14 @@ namespace AdaptorGeneric1
             {
                 switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeCSV.getSellUnits(this, adaptorDataMapping);
                         }
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
@@ -217,21 +217,21 @@ namespace AdaptorGeneric1
                             }
                         }
                         break;
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         {
                             //This adaptor does NOT supports running on a .NET standard 2.0 framework. It will only run on a .NET framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeMSSQLServer.getSellUnits(this, adaptorDataMapping);
                         }
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeODBC.getSellUnits(this, adaptorDataMapping);
                         }
                         break;
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
@@ -249,7 +249,7 @@ namespace AdaptorGeneric1
                             destroyDataSourceSession(sessionID);
                         }
                         break;
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
@@ -295,14 +295,14 @@ namespace AdaptorGeneric1
             {
                 switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeCSV.getMakers(this, adaptorDataMapping);
                         }
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
@@ -325,21 +325,21 @@ namespace AdaptorGeneric1
                             }
                         }
                         break;
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         {
                             //This adaptor does NOT supports running on a .NET standard 2.0 framework. It will only run on a .NET framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeMSSQLServer.getMakers(this, adaptorDataMapping);
                         }
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
                             document = AdaptorDataSourceTypeODBC.getMakers(this, adaptorDataMapping);
                         }
                         break;
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
@@ -356,7 +356,7 @@ namespace AdaptorGeneric1
                             destroyDataSourceSession(sessionID);
                         }
                         break;
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         {
                             //This adaptor supports running on a .NET standard 2.0 framework.
                             adaptorDataSourceFound = true;
@@ -418,7 +418,7 @@ namespace AdaptorGeneric1
             if (adaptorDataMapping != null && adaptorDataMapping.adaptorDataSource != null)
             {
                 //This is a special handler for twin datasource when the url data source has been specified.
-                if (adaptorDataMapping.adaptorDataSource.dataSourceTypeID == 3)
+                if (adaptorDataMapping.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD)
                 {
                     //This adaptor supports running on a .NET standard 2.0 framework.
                     adaptorDataSourceFound = true;
@@ -450,28 +450,28 @@ namespace AdaptorGeneric1
                     //Obtain all the main data.
                     switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                     {
-                        case 4:
+                        case (int)AdaptorDataSource.DataSourceTypes.CSV:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeCSV.getMakerModels(this, adaptorDataMapping);
                             }
                             break;
-                        case 1:
+                        case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                             {
                                 //This adaptor does NOT supports running on a .NET standard 2.0 framework. It will only run on a .NET framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeMSSQLServer.getMakerModels(this, adaptorDataMapping);
                             }
                             break;
-                        case 2:
+                        case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeODBC.getMakerModels(this, adaptorDataMapping);
                             }
                             break;
-                        case 5:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
@@ -480,7 +480,7 @@ namespace AdaptorGeneric1
                                 document = AdaptorDataSourceTypeWSJSONDataExporter.getMakerModels(this, adaptorDataMapping, dataSourceSessionID);
                             }
                             break;
-                        case 6:
+                        case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
@@ -497,28 +497,28 @@ namespace AdaptorGeneric1
                         //Obtain all the Make Model Attribute data
                         switch (adaptorDataMappingAttributes.adaptorDataSource.dataSourceTypeID)
                         {
-                            case 4:
+                            case (int)AdaptorDataSource.DataSourceTypes.CSV:
                                 {
                                     //This adaptor supports running on a .NET standard 2.0 framework.
                                     adaptorDataSourceFound = true;
                                     attributeRecords = AdaptorDataSourceTypeCSV.getMakerModelAttributeRecords(this, adaptorDataMappingAttributes, out prevQuerystatus);
                                 }
                                 break;
-                            case 1:
+                            case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                                 {
                                     //This adaptor does NOT supports running on a .NET standard 2.0 framework. It will only run on a .NET framework.
                                     adaptorDataSourceFound = true;
                                     attributeRecords = AdaptorDataSourceTypeMSSQLServer.getMakerModelAttributeRecords(this, adaptorDataMappingAttributes, out prevQuerystatus);
                                 }
                                 break;
-                            case 2:
+                            case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                                 {
                                     //This adaptor supports running on a .NET standard 2.0 framework.
                                     adaptorDataSourceFound = true;
                                     attributeRecords = AdaptorDataSourceTypeODBC.getMakerModelAttributeRecords(this, adaptorDataMappingAttributes, out prevQuerystatus);
                                 }
                                 break;
-                            case 5:
+                            case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                                 {
                                     //This adaptor supports running on a .NET standard 2.0 framework.
                                     adaptorDataSourceFound = true;
@@ -527,7 +527,7 @@ namespace AdaptorGeneric1
                                     attributeRecords = AdaptorDataSourceTypeWSJSONDataExporter.getMakerModelAttributeRecords(this, adaptorDataMappingAttributes, dataSourceSessionID, out prevQuerystatus);
                                 }
                                 break;
-                            case 6:
+                            case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                                 {
                                     //This adaptor supports running on a .NET standard 2.0 framework.
                                     adaptorDataSourceFound = true;
@@ -610,7 +610,7 @@ namespace AdaptorGeneric1
             if (adaptorDataMapping != null && adaptorDataMapping.adaptorDataSource != null)
             {
                 //This is a special handler for twin datasource when the url data source has been specified.
-                if (adaptorDataMapping.adaptorDataSource.dataSourceTypeID == 3)
+                if (adaptorDataMapping.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD)
                 {
                     //This adaptor supports running on a .NET standard 2.0 framework.
                     adaptorDataSourceFound = true;
@@ -662,28 +662,28 @@ namespace AdaptorGeneric1
                     //Obtain all the main data.
                     switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                     {
-                        case 4:
+                        case (int)AdaptorDataSource.DataSourceTypes.CSV:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeCSV.getMakerModelMappings(this, adaptorDataMapping);
                             }
                             break;
-                        case 1:
+                        case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                             {
                                 //This adaptor does NOT supports running on a .NET standard 2.0 framework. It will only run on a .NET framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeMSSQLServer.getMakerModelMappings(this, adaptorDataMapping);
                             }
                             break;
-                        case 2:
+                        case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeODBC.getMakerModelMappings(this, adaptorDataMapping);
                             }
                             break;
-                        case 5:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
@@ -692,7 +692,7 @@ namespace AdaptorGeneric1
                                 document = AdaptorDataSourceTypeWSJSONDataExporter.getMakerModelMappings(this, adaptorDataMapping, dataSourceSessionID);
                             }
                             break;
-                        case 6:
+                        case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
@@ -709,28 +709,28 @@ namespace AdaptorGeneric1
                         //Obtain all the Make Model Mapping Attribute data
                         switch (adaptorDataMappingAttributes.adaptorDataSource.dataSourceTypeID)
                         {
-                            case 4:
+                            case (int)AdaptorDataSource.DataSourceTypes.CSV:
                                 {
                                     //This adaptor supports running on a .NET standard 2.0 framework.
                                     adaptorDataSourceFound = true;
                                     attributeRecords = AdaptorDataSourceTypeCSV.getMakerModelMappingAttributeRecords(this, adaptorDataMappingAttributes, out prevQuerystatus);
                                 }
                                 break;
-                            case 1:
+                            case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                                 {
                                     //This adaptor does NOT supports running on a .NET standard 2.0 framework. It will only run on a .NET framework.
                                     adaptorDataSourceFound = true;
                                     attributeRecords = AdaptorDataSourceTypeMSSQLServer.getMakerModelMappingAttributeRecords(this, adaptorDataMappingAttributes, out prevQuerystatus);
                                 }
                                 break;
-                            case 2:
+                            case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                                 {
                                     //This adaptor supports running on a .NET standard 2.0 framework.
                                     adaptorDataSourceFound = true;
                                     attributeRecords = AdaptorDataSourceTypeODBC.getMakerModelMappingAttributeRecords(this, adaptorDataMappingAttributes, out prevQuerystatus);
                                 }
                                 break;
-                            case 5:
+                            case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                                 {
                                     //This adaptor supports running on a .NET standard 2.0 framework.
                                     adaptorDataSourceFound = true;
@@ -738,7 +738,7 @@ namespace AdaptorGeneric1
                                     attributeRecords = AdaptorDataSourceTypeWSJSONDataExporter.getMakerModelMappingAttributeRecords(this, adaptorDataMappingAttributes, dataSourceSessionID, out prevQuerystatus);
                                 }
                                 break;
-                            case 6:
+                            case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                                 {
                                     //This adaptor supports running on a .NET standard 2.0 framework.
                                     adaptorDataSourceFound = true;
@@ -825,7 +825,7 @@ namespace AdaptorGeneric1
             if (adaptorDataMapping != null && adaptorDataMapping.adaptorDataSource != null)
             {
                 //This is a special handler for twin datasource when the url data source has been specified.
-                if (adaptorDataMapping.adaptorDataSource.dataSourceTypeID == 3)
+                if (adaptorDataMapping.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD)
                 {
                     //This adaptor supports running on a .NET standard 2.0 framework.
                     adaptorDataSourceFound = true;
@@ -851,28 +851,28 @@ namespace AdaptorGeneric1
                     //Obtain all the data.
                     switch (adaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                     {
-                        case 4:
+                        case (int)AdaptorDataSource.DataSourceTypes.CSV:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeCSV.getGeneralLedgerAccounts(this, adaptorDataMapping);
                             }
                             break;
-                        case 1:
+                        case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                             {
                                 //This adaptor does NOT supports running on a .NET standard 2.0 framework. It will only run on a .NET framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeMSSQLServer.getGeneralLedgerAccounts(this, adaptorDataMapping);
                             }
                             break;
-                        case 2:
+                        case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
                                 document = AdaptorDataSourceTypeODBC.getGeneralLedgerAccounts(this, adaptorDataMapping);
                             }
                             break;
-                        case 5:
+                        case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;
@@ -881,7 +881,7 @@ namespace AdaptorGeneric1
                                 document = AdaptorDataSourceTypeWSJSONDataExporter.getGeneralLedgerAccounts(this, adaptorDataMapping, dataSourceSessionID);
                             }
                             break;
-                        case 6:
+                        case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                             {
                                 //This adaptor supports running on a .NET standard 2.0 framework.
                                 adaptorDataSourceFound = true;

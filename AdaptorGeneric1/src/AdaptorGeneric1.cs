@@ -128,7 +128,7 @@ namespace AdaptorGeneric1
                 // supported flag false, and that becomes an incorrect-configuration result below.
                 switch (importOrderSiteAdaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         isImportIntoConnectorKeySupported= true;
                         esDocument = AdaptorDataSourceTypeCSV.importOrderSale(this, esRecordSalesOrder, importOrderSiteAdaptorDataMapping,
                             importOrderSaleLineAdaptorDataMapping, importOrderSaleTextLineAdaptorDataMapping, importOrderSaleLineTaxAdaptorDataMapping,
@@ -136,7 +136,7 @@ namespace AdaptorGeneric1
                             importOrderSalePaymentAdaptorDataMapping, importOrderSaleProductDeliveryAdaptorDataMapping, importOrderSaleSurchargeAdaptorDataMapping,
                             importOrderSaleSurchargeTaxAdaptorDataMapping);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         isImportIntoConnectorKeySupported = true;
                         // The single record is wrapped in a one-record document. The first
                         // constructor argument is passed as 1, an empty message and an empty
@@ -149,7 +149,7 @@ namespace AdaptorGeneric1
                         AdaptorDataSourceTypeESDocument<ESDocumentOrderSale> adaptorDataSourceTypeESDocumentOrderSale = new AdaptorDataSourceTypeESDocument<ESDocumentOrderSale>(esDocumentOrderSale);
                         esDocument = adaptorDataSourceTypeESDocumentOrderSale.postOrderSale(this, esDocumentOrderSale, importOrderSiteAdaptorDataMapping);
                         break;
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         isImportIntoConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeMSSQLServer.importOrderSale(this, esRecordSalesOrder, importOrderSiteAdaptorDataMapping,
                             importOrderSaleLineAdaptorDataMapping, importOrderSaleTextLineAdaptorDataMapping, importOrderSaleLineTaxAdaptorDataMapping,
@@ -157,7 +157,7 @@ namespace AdaptorGeneric1
                             importOrderSalePaymentAdaptorDataMapping, importOrderSaleProductDeliveryAdaptorDataMapping, importOrderSaleSurchargeAdaptorDataMapping,
                             importOrderSaleSurchargeTaxAdaptorDataMapping);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         isImportIntoConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeODBC.importOrderSale(this, esRecordSalesOrder, importOrderSiteAdaptorDataMapping,
                             importOrderSaleLineAdaptorDataMapping, importOrderSaleTextLineAdaptorDataMapping, importOrderSaleLineTaxAdaptorDataMapping,
@@ -165,7 +165,7 @@ namespace AdaptorGeneric1
                             importOrderSalePaymentAdaptorDataMapping, importOrderSaleProductDeliveryAdaptorDataMapping, importOrderSaleSurchargeAdaptorDataMapping,
                             importOrderSaleSurchargeTaxAdaptorDataMapping);
                         break;
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         isImportIntoConnectorKeySupported = true;
                         // The JSON web service source (type 5) is the only one that needs a data
                         // source session. The session ID comes back through the out parameter and
@@ -188,7 +188,7 @@ namespace AdaptorGeneric1
                         // destroy must be kept.
                         destroyDataSourceSession(sessionID);
                         break;
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         isImportIntoConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeSQLiteDB.importOrderSale(this, esRecordSalesOrder, importOrderSiteAdaptorDataMapping,
                             importOrderSaleLineAdaptorDataMapping, importOrderSaleTextLineAdaptorDataMapping, importOrderSaleLineTaxAdaptorDataMapping,
@@ -283,7 +283,7 @@ namespace AdaptorGeneric1
             {
                 switch (importOrderPurchaseAdaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         isImportIntoConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeCSV.importOrderPurchase(this, esRecordPurchaseOrder, importOrderPurchaseAdaptorDataMapping,
                             importOrderPurchaseLineAdaptorDataMapping, importOrderPurchaseTextLineAdaptorDataMapping, importOrderPurchaseLineTaxAdaptorDataMapping,
@@ -291,7 +291,7 @@ namespace AdaptorGeneric1
                             importOrderPurchasePaymentAdaptorDataMapping, importOrderPurchaseProductDeliveryAdaptorDataMapping, importOrderPurchaseSurchargeAdaptorDataMapping,
                             importOrderPurchaseSurchargeTaxAdaptorDataMapping);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         isImportIntoConnectorKeySupported = true;
                         // One purchase order is wrapped into a one-record document for posting
                         // over HTTP. This mirrors the sales order path.
@@ -299,7 +299,7 @@ namespace AdaptorGeneric1
                         AdaptorDataSourceTypeESDocument<ESDocumentOrderPurchase> adaptorDataSourceTypeESDocumentOrderPurchase = new AdaptorDataSourceTypeESDocument<ESDocumentOrderPurchase>(esDocumentOrderPurchase);
                         esDocument = adaptorDataSourceTypeESDocumentOrderPurchase.postOrderPurchase(this, esDocumentOrderPurchase, importOrderPurchaseAdaptorDataMapping);
                         break;
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         isImportIntoConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeMSSQLServer.importOrderPurchase(this, esRecordPurchaseOrder, importOrderPurchaseAdaptorDataMapping,
                            importOrderPurchaseLineAdaptorDataMapping, importOrderPurchaseTextLineAdaptorDataMapping, importOrderPurchaseLineTaxAdaptorDataMapping,
@@ -307,7 +307,7 @@ namespace AdaptorGeneric1
                            importOrderPurchasePaymentAdaptorDataMapping, importOrderPurchaseProductDeliveryAdaptorDataMapping, importOrderPurchaseSurchargeAdaptorDataMapping,
                            importOrderPurchaseSurchargeTaxAdaptorDataMapping);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         isImportIntoConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeODBC.importOrderPurchase(this, esRecordPurchaseOrder, importOrderPurchaseAdaptorDataMapping,
                           importOrderPurchaseLineAdaptorDataMapping, importOrderPurchaseTextLineAdaptorDataMapping, importOrderPurchaseLineTaxAdaptorDataMapping,
@@ -315,7 +315,7 @@ namespace AdaptorGeneric1
                           importOrderPurchasePaymentAdaptorDataMapping, importOrderPurchaseProductDeliveryAdaptorDataMapping, importOrderPurchaseSurchargeAdaptorDataMapping,
                           importOrderPurchaseSurchargeTaxAdaptorDataMapping);
                         break;
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         isImportIntoConnectorKeySupported = true;
                         // A JSON web service session is opened per import call and closed after
                         // the importer returns, and the importer uses the same ID.
@@ -333,7 +333,7 @@ namespace AdaptorGeneric1
                           importOrderPurchaseSurchargeTaxAdaptorDataMapping, sessionID);
                         destroyDataSourceSession(sessionID);
                         break;
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         isImportIntoConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeSQLiteDB.importOrderPurchase(this, esRecordPurchaseOrder, importOrderPurchaseAdaptorDataMapping,
                           importOrderPurchaseLineAdaptorDataMapping, importOrderPurchaseTextLineAdaptorDataMapping, importOrderPurchaseLineTaxAdaptorDataMapping,
@@ -398,13 +398,13 @@ namespace AdaptorGeneric1
             {
                 switch (importCustomerAccountPaymentAdaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         isImportIntoConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeCSV.importCustomerAccountPayment(this, customerAccountPayment, importCustomerAccountPaymentAdaptorDataMapping,
                             importCustomerAccountPaymentRecordAdaptorDataMapping, importCustomerAccountPaymentSurchargeAdaptorDataMapping, 
                             importCustomerAccountPaymentSurchargeTaxAdaptorDataMapping);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         isImportIntoConnectorKeySupported = true;
                         // The single payment is wrapped in a one-record document so the HTTP
                         // document source can post it.
@@ -412,13 +412,13 @@ namespace AdaptorGeneric1
                         AdaptorDataSourceTypeESDocument<ESDocumentCustomerAccountPayment> adaptorDataSourceTypeESDocumentCustomerAccountPayment = new AdaptorDataSourceTypeESDocument<ESDocumentCustomerAccountPayment>(esDocumentCustomerAccountPayment);
                         esDocument = adaptorDataSourceTypeESDocumentCustomerAccountPayment.postCustomerAccountPayment(this, esDocumentCustomerAccountPayment, importCustomerAccountPaymentAdaptorDataMapping);
                         break;
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         isImportIntoConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeMSSQLServer.importCustomerAccountPayment(this, customerAccountPayment, importCustomerAccountPaymentAdaptorDataMapping,
                             importCustomerAccountPaymentRecordAdaptorDataMapping, importCustomerAccountPaymentSurchargeAdaptorDataMapping,
                             importCustomerAccountPaymentSurchargeTaxAdaptorDataMapping);
                         break;
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         isImportIntoConnectorKeySupported = true;
                         // A session is needed only for the JSON web service source. It is created
                         // before the import and destroyed after it.
@@ -434,13 +434,13 @@ namespace AdaptorGeneric1
                             importCustomerAccountPaymentSurchargeTaxAdaptorDataMapping, sessionID);
                         destroyDataSourceSession(sessionID);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         isImportIntoConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeODBC.importCustomerAccountPayment(this, customerAccountPayment, importCustomerAccountPaymentAdaptorDataMapping,
                             importCustomerAccountPaymentRecordAdaptorDataMapping, importCustomerAccountPaymentSurchargeAdaptorDataMapping,
                             importCustomerAccountPaymentSurchargeTaxAdaptorDataMapping);
                         break;
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         isImportIntoConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeSQLiteDB.importCustomerAccountPayment(this, customerAccountPayment, importCustomerAccountPaymentAdaptorDataMapping,
                             importCustomerAccountPaymentRecordAdaptorDataMapping, importCustomerAccountPaymentSurchargeAdaptorDataMapping,
@@ -529,7 +529,7 @@ namespace AdaptorGeneric1
             {
                 switch (importSupplierInvoiceAdaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         isImportIntoConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeCSV.importSupplierInvoice(this, esRecordSupplierInvoice, importSupplierInvoiceAdaptorDataMapping,
                             importSupplierInvoiceLineAdaptorDataMapping, importSupplierInvoiceTextLineAdaptorDataMapping, importSupplierInvoiceLineTaxAdaptorDataMapping,
@@ -537,14 +537,14 @@ namespace AdaptorGeneric1
                             importSupplierInvoicePaymentAdaptorDataMapping, importSupplierInvoiceSurchargeAdaptorDataMapping, 
                             importSupplierInvoiceSurchargeTaxAdaptorDataMapping);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         isImportIntoConnectorKeySupported = true;
                         // The invoice is wrapped in a one-record document for posting over HTTP.
                         ESDocumentSupplierInvoice esDocumentSupplierInvoice = new ESDocumentSupplierInvoice(1, "", new ESDRecordSupplierInvoice[] { esRecordSupplierInvoice }, new Dictionary<string, string>());
                         AdaptorDataSourceTypeESDocument<ESDocumentSupplierInvoice> adaptorDataSourceTypeESDocumentSupplierInvoice = new AdaptorDataSourceTypeESDocument<ESDocumentSupplierInvoice>(esDocumentSupplierInvoice);
                         esDocument = adaptorDataSourceTypeESDocumentSupplierInvoice.postSupplierInvoice(this, esDocumentSupplierInvoice, importSupplierInvoiceAdaptorDataMapping);
                         break;
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         isImportIntoConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeMSSQLServer.importSupplierInvoice(this, esRecordSupplierInvoice, importSupplierInvoiceAdaptorDataMapping,
                             importSupplierInvoiceLineAdaptorDataMapping, importSupplierInvoiceTextLineAdaptorDataMapping, importSupplierInvoiceLineTaxAdaptorDataMapping,
@@ -552,7 +552,7 @@ namespace AdaptorGeneric1
                             importSupplierInvoicePaymentAdaptorDataMapping, importSupplierInvoiceSurchargeAdaptorDataMapping,
                             importSupplierInvoiceSurchargeTaxAdaptorDataMapping);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         isImportIntoConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeODBC.importSupplierInvoice(this, esRecordSupplierInvoice, importSupplierInvoiceAdaptorDataMapping,
                             importSupplierInvoiceLineAdaptorDataMapping, importSupplierInvoiceTextLineAdaptorDataMapping, importSupplierInvoiceLineTaxAdaptorDataMapping,
@@ -560,7 +560,7 @@ namespace AdaptorGeneric1
                             importSupplierInvoicePaymentAdaptorDataMapping, importSupplierInvoiceSurchargeAdaptorDataMapping,
                             importSupplierInvoiceSurchargeTaxAdaptorDataMapping);
                         break;
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         isImportIntoConnectorKeySupported = true;
                         // The session ID obtained here must be passed to the importer and then
                         // destroyed once the importer returns.
@@ -578,7 +578,7 @@ namespace AdaptorGeneric1
                             importSupplierInvoiceSurchargeTaxAdaptorDataMapping, sessionID);
                         destroyDataSourceSession(sessionID);
                         break;
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         isImportIntoConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeSQLiteDB.importSupplierInvoice(this, esRecordSupplierInvoice, importSupplierInvoiceAdaptorDataMapping,
                             importSupplierInvoiceLineAdaptorDataMapping, importSupplierInvoiceTextLineAdaptorDataMapping, importSupplierInvoiceLineTaxAdaptorDataMapping,
@@ -632,11 +632,11 @@ namespace AdaptorGeneric1
             {
                 switch (productsAdaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         isExportFromConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeCSV.getProducts(this, productsAdaptorDataMapping, productsSellUnitAdaptorDataMapping);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         isExportFromConnectorKeySupported = true;
 
                         // The message and log result are filled by the HTTP request through out
@@ -664,15 +664,15 @@ namespace AdaptorGeneric1
                             adaptorDataSourceTypeESDocumentProduct.logConnectorMessage("Product", AdaptorDataSourceTypeESDocument<ESDocumentPriceLevel>.MESSAGE_TYPE_REQUEST_SUCCESS, "", logRequestResult, esDocument.totalDataRecords, MessageLogEvent.DEBUG);
                         }
                         break;
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         isExportFromConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeMSSQLServer.getProducts(this, productsAdaptorDataMapping, productsSellUnitAdaptorDataMapping);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         isExportFromConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeODBC.getProducts(this, productsAdaptorDataMapping, productsSellUnitAdaptorDataMapping);
                         break;
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         isExportFromConnectorKeySupported = true;
                         // For the JSON web service exporter a session is opened first. Its ID is
                         // passed to the exporter and the session is destroyed afterwards.
@@ -686,7 +686,7 @@ namespace AdaptorGeneric1
                         esDocument = AdaptorDataSourceTypeWSJSONDataExporter.getProducts(this, productsAdaptorDataMapping, productsSellUnitAdaptorDataMapping, sessionID);
                         destroyDataSourceSession(sessionID);
                         break;
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         isExportFromConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeSQLiteDB.getProducts(this, productsAdaptorDataMapping, productsSellUnitAdaptorDataMapping);
                         break;
@@ -732,11 +732,11 @@ namespace AdaptorGeneric1
             {
                 switch (taxcodeAdaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         isExportFromConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeCSV.getTaxcodes(this, taxcodeAdaptorDataMapping);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         isExportFromConnectorKeySupported = true;
 
                         string message = "";
@@ -757,15 +757,15 @@ namespace AdaptorGeneric1
                             adaptorDataSourceTypeESDocumentTaxcode.logConnectorMessage("Taxcode", AdaptorDataSourceTypeESDocument<ESDocumentPriceLevel>.MESSAGE_TYPE_REQUEST_SUCCESS, "", logRequestResult, esDocument.totalDataRecords, MessageLogEvent.DEBUG);
                         }
                         break;
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         isExportFromConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeMSSQLServer.getTaxcodes(this, taxcodeAdaptorDataMapping);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         isExportFromConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeODBC.getTaxcodes(this, taxcodeAdaptorDataMapping);
                         break;
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         isExportFromConnectorKeySupported = true;
                         // A session is opened for the JSON web service export and closed after the
                         // export returns.
@@ -778,7 +778,7 @@ namespace AdaptorGeneric1
                         esDocument = AdaptorDataSourceTypeWSJSONDataExporter.getTaxcodes(this, taxcodeAdaptorDataMapping, sessionID);
                         destroyDataSourceSession(sessionID);
                         break;
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         isExportFromConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeSQLiteDB.getTaxcodes(this, taxcodeAdaptorDataMapping);
                         break;
@@ -834,11 +834,11 @@ namespace AdaptorGeneric1
             {
                 switch (customerAccountAdaptorDataMapping.adaptorDataSource.dataSourceTypeID)
                 {
-                    case 4:
+                    case (int)AdaptorDataSource.DataSourceTypes.CSV:
                         isExportFromConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeCSV.getCustomerAccounts(this, customerAccountAdaptorDataMapping, locationCustomerAccountAdaptorDataMapping, customerAccountPaymentTypeAdaptorDataMapping);
                         break;
-                    case 3:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         isExportFromConnectorKeySupported = true;
 
                         string message = "";
@@ -859,15 +859,15 @@ namespace AdaptorGeneric1
                             adaptorDataSourceTypeESDocumentCustomerAccount.logConnectorMessage("Customer Account", AdaptorDataSourceTypeESDocument<ESDocumentCustomerAccount>.MESSAGE_TYPE_REQUEST_SUCCESS, "", logRequestResult, esDocument.totalDataRecords, MessageLogEvent.DEBUG);
                         }
                         break;
-                    case 1:
+                    case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER:
                         isExportFromConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeMSSQLServer.getCustomerAccounts(this, customerAccountAdaptorDataMapping, locationCustomerAccountAdaptorDataMapping, customerAccountPaymentTypeAdaptorDataMapping);
                         break;
-                    case 2:
+                    case (int)AdaptorDataSource.DataSourceTypes.ODBC:
                         isExportFromConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeODBC.getCustomerAccounts(this, customerAccountAdaptorDataMapping, locationCustomerAccountAdaptorDataMapping, customerAccountPaymentTypeAdaptorDataMapping);
                         break;
-                    case 5:
+                    case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
                         isExportFromConnectorKeySupported = true;
                         // The JSON web service exporter needs a session, which is opened here and
                         // destroyed after the export.
@@ -881,7 +881,7 @@ namespace AdaptorGeneric1
                         esDocument = AdaptorDataSourceTypeWSJSONDataExporter.getCustomerAccounts(this, customerAccountAdaptorDataMapping, locationCustomerAccountAdaptorDataMapping, customerAccountPaymentTypeAdaptorDataMapping, sessionID);                        
                         destroyDataSourceSession(sessionID);
                         break;
-                    case 6:
+                    case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                         isExportFromConnectorKeySupported = true;
                         esDocument = AdaptorDataSourceTypeSQLiteDB.getCustomerAccounts(this, customerAccountAdaptorDataMapping, locationCustomerAccountAdaptorDataMapping, customerAccountPaymentTypeAdaptorDataMapping);
                         break;
