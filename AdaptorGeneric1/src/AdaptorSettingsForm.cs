@@ -22,15 +22,15 @@ namespace AdaptorGeneric1
             {
                 int dataSourceID = 0;
                 if (cmbDataExportDataSource.SelectedIndex > 0)
-                    dataSourceID = Convert.ToInt32(dgvDataSources.Rows[cmbDataExportDataSource.SelectedIndex - 1].Cells[0].Value);
+                    dataSourceID = Convert.ToInt32(dgvDataSources.Rows[cmbDataExportDataSource.SelectedIndex - 1].Cells[DATA_SOURCE_COLUMN_ID].Value);
 
                 for (int i = 0; i < dgvDataSources.Rows.Count; i++)
                 {
-                    if (dgvDataSources.Rows[i].Cells[0].Value.ToString() == dataSourceID.ToString())
+                    if (dgvDataSources.Rows[i].Cells[DATA_SOURCE_COLUMN_ID].Value.ToString() == dataSourceID.ToString())
                     {
-                        switch (Convert.ToInt32(dgvDataSources.Rows[i].Cells[2].Value.ToString()))
+                        switch (Convert.ToInt32(dgvDataSources.Rows[i].Cells[DATA_SOURCE_COLUMN_TYPE_ID].Value.ToString()))
                         {
-                            case 1: // Microsoft SQL Server
+                            case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER: // Microsoft SQL Server
                                 dbResult dbResDataSource = LocalDatabaseConnector.executeQuery("SELECT DataSourceLocation, DataSourceName, DataSourceUserName FROM adaptor_data_source_mssql_server WHERE AdaptorDataSource_id = " + dataSourceID, databaseFile); // get the data source details                                        
                                 if (dbResDataSource.result && dbResDataSource.resultSet.Rows.Count == 1)
                                 {
@@ -46,7 +46,7 @@ namespace AdaptorGeneric1
                                 }
                                 break;
 
-                            case 2: // ODBC
+                            case (int)AdaptorDataSource.DataSourceTypes.ODBC: // ODBC
                                 dbResult dbResDataSourceODBC = LocalDatabaseConnector.executeQuery("SELECT DataSourceName, DataSourceUserName FROM adaptor_data_source_odbc WHERE AdaptorDataSource_id = " + dataSourceID, databaseFile); // get the data source details                                        
                                 if (dbResDataSourceODBC.result && dbResDataSourceODBC.resultSet.Rows.Count == 1)
                                 {
@@ -62,10 +62,10 @@ namespace AdaptorGeneric1
                                 }
                                 break;
 
-                            case 3:
+                            case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                                 break;
 
-                            case 4: // CSV
+                            case (int)AdaptorDataSource.DataSourceTypes.CSV: // CSV
                                 dbResult dbResDataSourceCSV = LocalDatabaseConnector.executeQuery("SELECT FolderLocation, DataFieldDelimiter, DataRowDelimiter, DataFieldEnclosingCharacter, DataFieldEscapingCharacter FROM adaptor_data_source_csv WHERE AdaptorDataSource_id = " + dataSourceID, databaseFile); // get the data source details                                        
                                 if (dbResDataSourceCSV.result && dbResDataSourceCSV.resultSet.Rows.Count == 1)
                                 {
@@ -132,7 +132,7 @@ namespace AdaptorGeneric1
                                 }
                                 break;
 
-                            case 5: // HTTP, file or content (JSON, XML or CSV)
+                            case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON: // HTTP, file or content (JSON, XML or CSV)
                                 dbResult dbResDataSourceJSON = LocalDatabaseConnector.executeQuery("SELECT DataSourceHTTPProtocol, DataSourceAddress, DataSourceRequestHeaders, ConnectionTimeoutSeconds, RecordsPerPageCount, DataSourceDataType, DataFieldDelimiter, DataRowDelimiter, DataFieldEnclosingCharacter, DataFieldEscapingCharacter, DataRowFirstIsHeader FROM adaptor_data_source_http_json WHERE AdaptorDataSource_id = " + dataSourceID, databaseFile); // get the data source details                                        
                                 if (dbResDataSourceJSON.result && dbResDataSourceJSON.resultSet.Rows.Count == 1)
                                 {
@@ -257,7 +257,7 @@ namespace AdaptorGeneric1
                                 }
                                 break;
 
-                            case 6: // SQLite database
+                            case (int)AdaptorDataSource.DataSourceTypes.SQLITE3: // SQLite database
                                 dbResult dbResDataSourceSQLiteDB = LocalDatabaseConnector.executeQuery("SELECT DataSourceFilePath FROM adaptor_data_source_sqlite_db WHERE AdaptorDataSource_id = " + dataSourceID, databaseFile); // get the SQLite DB path                     
                                 if (dbResDataSourceSQLiteDB.result && dbResDataSourceSQLiteDB.resultSet.Rows.Count == 1)
                                 {
@@ -290,15 +290,15 @@ namespace AdaptorGeneric1
             {
                 int dataSourceID = 0;
                 if (cmbDataImportDataSource.SelectedIndex > 0)
-                    dataSourceID = Convert.ToInt32(dgvDataSources.Rows[cmbDataImportDataSource.SelectedIndex - 1].Cells[0].Value);
+                    dataSourceID = Convert.ToInt32(dgvDataSources.Rows[cmbDataImportDataSource.SelectedIndex - 1].Cells[DATA_SOURCE_COLUMN_ID].Value);
 
                 for(int i = 0; i < dgvDataSources.Rows.Count; i++)
                 {
-                    if(dgvDataSources.Rows[i].Cells[0].Value.ToString() == dataSourceID.ToString())
+                    if(dgvDataSources.Rows[i].Cells[DATA_SOURCE_COLUMN_ID].Value.ToString() == dataSourceID.ToString())
                     {
-                        switch(Convert.ToInt32(dgvDataSources.Rows[i].Cells[2].Value.ToString()))
+                        switch(Convert.ToInt32(dgvDataSources.Rows[i].Cells[DATA_SOURCE_COLUMN_TYPE_ID].Value.ToString()))
                         {
-                            case 1: // Microsoft SQL Server
+                            case (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER: // Microsoft SQL Server
                                 dbResult dbResDataSource = LocalDatabaseConnector.executeQuery("SELECT DataSourceLocation, DataSourceName, DataSourceUserName FROM adaptor_data_source_mssql_server WHERE AdaptorDataSource_id = " + dataSourceID, databaseFile); // get the data source details                                        
                                 if (dbResDataSource.result && dbResDataSource.resultSet.Rows.Count == 1)
                                 {
@@ -314,7 +314,7 @@ namespace AdaptorGeneric1
                                 }
                                 break;
 
-                            case 2: // ODBC
+                            case (int)AdaptorDataSource.DataSourceTypes.ODBC: // ODBC
                                 dbResult dbResDataSourceODBC = LocalDatabaseConnector.executeQuery("SELECT DataSourceName, DataSourceUserName FROM adaptor_data_source_odbc WHERE AdaptorDataSource_id = " + dataSourceID, databaseFile); // get the data source details                                        
                                 if (dbResDataSourceODBC.result && dbResDataSourceODBC.resultSet.Rows.Count == 1)
                                 {
@@ -330,10 +330,10 @@ namespace AdaptorGeneric1
                                 }
                                 break;
 
-                            case 3:
+                            case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                                 break;
 
-                            case 4: // CSV
+                            case (int)AdaptorDataSource.DataSourceTypes.CSV: // CSV
                                 dbResult dbResDataSourceCSV = LocalDatabaseConnector.executeQuery("SELECT FolderLocation, DataFieldDelimiter, DataRowDelimiter, DataFieldEnclosingCharacter, DataFieldEscapingCharacter FROM adaptor_data_source_csv WHERE AdaptorDataSource_id = " + dataSourceID, databaseFile); // get the data source details                                        
                                 if (dbResDataSourceCSV.result && dbResDataSourceCSV.resultSet.Rows.Count == 1)
                                 {
@@ -363,7 +363,7 @@ namespace AdaptorGeneric1
                                 }
                                 break;
 
-                            case 5: // HTTP or file (JSON, XML or CSV)
+                            case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON: // HTTP or file (JSON, XML or CSV)
                                 dbResult dbResDataSourceJSON = LocalDatabaseConnector.executeQuery("SELECT DataSourceHTTPProtocol, DataSourceAddress, DataSourceRequestHeaders, ConnectionTimeoutSeconds, RecordsPerPageCount, DataSourceDataType, DataFieldDelimiter, DataRowDelimiter, DataFieldEnclosingCharacter, DataFieldEscapingCharacter, DataRowFirstIsHeader FROM adaptor_data_source_http_json WHERE AdaptorDataSource_id = " + dataSourceID, databaseFile); // get the data source details                                        
                                 if (dbResDataSourceJSON.result && dbResDataSourceJSON.resultSet.Rows.Count == 1)
                                 {
@@ -430,7 +430,7 @@ namespace AdaptorGeneric1
                                 }
                                 break;
 
-                            case 6:
+                            case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
                                 break;
                         }
                         break;
