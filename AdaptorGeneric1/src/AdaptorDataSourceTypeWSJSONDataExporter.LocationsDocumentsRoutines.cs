@@ -457,8 +457,7 @@ namespace AdaptorGeneric1
         /// </summary>
         public static MemoryStream convertDocument(AdaptorGeneric1 adaptor, System.IO.Stream rawDocumentBody, Dictionary<string, string> requestParams)
         {
-            MemoryStream readDocumentBody = new MemoryStream(new byte[0]);
-            return readDocumentBody;
+            return new MemoryStream(new byte[0]);
         }
 
         /// <summary>
@@ -466,8 +465,7 @@ namespace AdaptorGeneric1
         /// </summary>
         public static WebResult exportDocument(AdaptorGeneric1 adaptor)
         {
-            WebResult esDocumentProductPack = new WebResult(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to export any documents");
-            return esDocumentProductPack;
+            return new WebResult(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to export any documents");
         }
 
         /// <summary>
