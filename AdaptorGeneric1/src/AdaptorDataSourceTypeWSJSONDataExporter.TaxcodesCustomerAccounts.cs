@@ -285,13 +285,13 @@ namespace AdaptorGeneric1
                     }
 
                 }
-                catch (Exception exCXmlSyncFileExport)
+                catch (Exception ex)
                 {
                     // Any exception from the three requests or from attaching the lists becomes a
                     // data source processing error. dataExportFiledsExist stays false, so no
                     // partial records are returned.
                     customerAccountDocument.message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME,
-                        "Customer Account", 4, exCXmlSyncFileExport.Message);
+                        "Customer Account", 4, ex.Message);
                     customerAccountDocument.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                 }
 
