@@ -447,8 +447,8 @@ namespace AdaptorGeneric1
 
         public static ESDRecordContact addLocationContactRecordToList(AdaptorDataMapping export, JToken dataRecord, int recordNumber, int recordSetIndex, int recordIndex, int pageNumber, ref string lastKeyRecordID, ref string lastKeyRecordID2, ref string lastKeyRecordID3, List<ESDRecordContact> recordList, HashSet<string> uniqueKeyRecordIDList, JObject requestParams)
         {
-            // Delegates all parsing to the shared contact handler, passing the fixed argument 49.
-            return addContactRecordToList(export, 49, dataRecord, recordNumber, recordSetIndex, recordIndex, pageNumber, ref lastKeyRecordID, ref lastKeyRecordID2, ref lastKeyRecordID3, recordList, uniqueKeyRecordIDList, requestParams);
+            // Delegates all parsing to the shared contact handler, passing CONTACT_DOCUMENT_TYPE_WAREHOUSE.
+            return addContactRecordToList(export, CONTACT_DOCUMENT_TYPE_WAREHOUSE, dataRecord, recordNumber, recordSetIndex, recordIndex, pageNumber, ref lastKeyRecordID, ref lastKeyRecordID2, ref lastKeyRecordID3, recordList, uniqueKeyRecordIDList, requestParams);
         }
 
         /// <summary>
