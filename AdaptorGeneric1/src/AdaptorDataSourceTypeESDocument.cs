@@ -49,10 +49,10 @@ namespace AdaptorGeneric1
         public T requestESDocumentOverHTTP(AdaptorGeneric1 adaptor, AdaptorDataMapping dataExport, string dataMappingLabel, string requestURL, out string message, out int resultStatus)
         {
             // These defaults stay in place on the success path. Nothing in the inner try changes
-            // resultStatus or message after a good download, so a caller gets status 3 with this
+            // resultStatus or message after a good download, so a caller gets RESULT_ERROR_UNKNOWN with this
             // message-code-5 text together with the document.
             message = Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 5, "", DATA_SOURCE_INTERNAL_NAME);
-            resultStatus = 3;
+            resultStatus = WebResultConstants.RESULT_ERROR_UNKNOWN;
 
             try
             {
@@ -241,7 +241,7 @@ namespace AdaptorGeneric1
         {
             // Status 3 with the message-code-105 text is what gets returned when the response is
             // not JSON, since that branch sets only the message.
-            ESDocument esDocument = new ESDocument(3, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 105, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocument esDocument = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 105, "", DATA_SOURCE_INTERNAL_NAME));
 
             HttpWebRequest httpWebRequest = null;
             HttpWebResponse httpWebResponse = null;
@@ -386,12 +386,12 @@ namespace AdaptorGeneric1
                         // the error branch.
                         if (resultStatusObj.ToString() == 1.ToString())
                         {
-                            esDocument.resultStatus = 1;
+                            esDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
                             esDocument.message = "The data has been successfully uploaded.";
                         }
                         else
                         {
-                            esDocument.resultStatus = 2;
+                            esDocument.resultStatus = WebResultConstants.RESULT_ERROR;
                             // messageObj is a JToken, so the concatenation uses its ToString. A
                             // string token appears as its raw text, and an object or array appears
                             // as indented JSON.
@@ -405,12 +405,12 @@ namespace AdaptorGeneric1
                         // is used.
                         if (messageObj != null)
                         {
-                            esDocument.resultStatus = 11;
+                            esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                             esDocument.message = messageObj.ToString();
                         }
                         else
                         {
-                            esDocument.resultStatus = 11;
+                            esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                             esDocument.message = "Unable to understand the server response after uploading the data to the ESD data source.";
                         }
                     }
@@ -442,7 +442,7 @@ namespace AdaptorGeneric1
             {
                 // Any other failure, such as a serialization error or a null header configuration,
                 // gives status 10 with the exception text.
-                esDocument.resultStatus = 10;
+                esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                 esDocument.message = e.Message;
             }
             finally
@@ -482,7 +482,7 @@ namespace AdaptorGeneric1
         /// </summary>
         public ESDocument postOrderPurchase(AdaptorGeneric1 adaptor, ESDocumentOrderPurchase esDocumentPurchaseOrder, AdaptorDataMapping orderPurchaseImport)
         {
-            ESDocument esDocument = new ESDocument(3, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 105, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocument esDocument = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 105, "", DATA_SOURCE_INTERNAL_NAME));
 
             HttpWebRequest httpWebRequest = null;
             HttpWebResponse httpWebResponse = null;
@@ -602,12 +602,12 @@ namespace AdaptorGeneric1
                         // upload.
                         if (resultStatusObj.ToString() == 1.ToString())
                         {
-                            esDocument.resultStatus = 1;
+                            esDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
                             esDocument.message = "The data has been successfully uploaded.";
                         }
                         else
                         {
-                            esDocument.resultStatus = 2;
+                            esDocument.resultStatus = WebResultConstants.RESULT_ERROR;
                             esDocument.message = "An error occurred whilst trying to upload the data. Error message: " + ((messageObj != null) ? messageObj : "no message given");
                         }
                     }
@@ -615,12 +615,12 @@ namespace AdaptorGeneric1
                     {
                         if (messageObj != null)
                         {
-                            esDocument.resultStatus = 11;
+                            esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                             esDocument.message = messageObj.ToString();
                         }
                         else
                         {
-                            esDocument.resultStatus = 11;
+                            esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                             esDocument.message = "Unable to understand the server response after uploading the data to the ESD data source.";
                         }
                     }
@@ -645,7 +645,7 @@ namespace AdaptorGeneric1
             }
             catch (Exception e)
             {
-                esDocument.resultStatus = 10;
+                esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                 esDocument.message = e.Message;
             }
             finally
@@ -680,7 +680,7 @@ namespace AdaptorGeneric1
         /// </summary>
         public ESDocument postCustomerAccountPayment(AdaptorGeneric1 adaptor, ESDocumentCustomerAccountPayment esDocumentCustomerAccountPayment, AdaptorDataMapping customerAccountPaymentImport)
         {
-            ESDocument esDocument = new ESDocument(3, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 105, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocument esDocument = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 105, "", DATA_SOURCE_INTERNAL_NAME));
 
             HttpWebRequest httpWebRequest = null;
             HttpWebResponse httpWebResponse = null;
@@ -797,12 +797,12 @@ namespace AdaptorGeneric1
                         // upload. Any other value gives status 2.
                         if (resultStatusObj.ToString() == 1.ToString())
                         {
-                            esDocument.resultStatus = 1;
+                            esDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
                             esDocument.message = "The data has been successfully uploaded.";
                         }
                         else
                         {
-                            esDocument.resultStatus = 2;
+                            esDocument.resultStatus = WebResultConstants.RESULT_ERROR;
                             esDocument.message = "An error occurred whilst trying to upload the data. Error message: " + ((messageObj != null) ? messageObj : "no message given");
                         }
                     }
@@ -810,12 +810,12 @@ namespace AdaptorGeneric1
                     {
                         if (messageObj != null)
                         {
-                            esDocument.resultStatus = 11;
+                            esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                             esDocument.message = messageObj.ToString();
                         }
                         else
                         {
-                            esDocument.resultStatus = 11;
+                            esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                             esDocument.message = "Unable to understand the server response after uploading the data to the ESD data source.";
                         }
                     }
@@ -840,7 +840,7 @@ namespace AdaptorGeneric1
             }
             catch (Exception e)
             {
-                esDocument.resultStatus = 10;
+                esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                 esDocument.message = e.Message;
             }
             finally
@@ -874,7 +874,7 @@ namespace AdaptorGeneric1
         /// </summary>
         public ESDocument postSupplierInvoice(AdaptorGeneric1 adaptor, ESDocumentSupplierInvoice esDocumentSupplierInvoice, AdaptorDataMapping SupplierInvoiceImport)
         {
-            ESDocument esDocument = new ESDocument(3, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 105, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocument esDocument = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Supplier Invoice", 105, "", DATA_SOURCE_INTERNAL_NAME));
 
             HttpWebRequest httpWebRequest = null;
             HttpWebResponse httpWebResponse = null;
@@ -991,12 +991,12 @@ namespace AdaptorGeneric1
                         // upload. Any other value gives status 2.
                         if (resultStatusObj.ToString() == 1.ToString())
                         {
-                            esDocument.resultStatus = 1;
+                            esDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
                             esDocument.message = "The data has been successfully uploaded.";
                         }
                         else
                         {
-                            esDocument.resultStatus = 2;
+                            esDocument.resultStatus = WebResultConstants.RESULT_ERROR;
                             esDocument.message = "An error occurred whilst trying to upload the data. Error message: " + ((messageObj != null) ? messageObj : "no message given");
                         }
                     }
@@ -1004,12 +1004,12 @@ namespace AdaptorGeneric1
                     {
                         if (messageObj != null)
                         {
-                            esDocument.resultStatus = 11;
+                            esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                             esDocument.message = messageObj.ToString();
                         }
                         else
                         {
-                            esDocument.resultStatus = 11;
+                            esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_INVALID_DATA;
                             esDocument.message = "Unable to understand the server response after uploading the data to the ESD data source.";
                         }
                     }
@@ -1034,7 +1034,7 @@ namespace AdaptorGeneric1
             }
             catch (Exception e)
             {
-                esDocument.resultStatus = 10;
+                esDocument.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                 esDocument.message = e.Message;
             }
             finally

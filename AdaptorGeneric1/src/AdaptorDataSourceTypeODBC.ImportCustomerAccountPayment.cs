@@ -20,7 +20,7 @@ namespace AdaptorGeneric1
         {
             // The document starts with status 3 and message 105. A failure without an exception,
             // such as an insert that affects 0 or 2 rows, returns these initial values unchanged.
-            ESDocument returnDoc = new ESDocument(3, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 105, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocument returnDoc = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 105, "", DATA_SOURCE_INTERNAL_NAME));
             // success becomes true only at the end of the inner try. It decides both commit versus
             // rollback and whether the success status is set.
             bool success = false;

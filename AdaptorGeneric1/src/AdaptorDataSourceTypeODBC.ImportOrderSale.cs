@@ -26,7 +26,7 @@ namespace AdaptorGeneric1
             // The document starts with the message built for code 105 and no success status. Only
             // the catch blocks replace the message. Every message in this method uses the same
             // connector names, the "Order Sale" label and DATA_SOURCE_INTERNAL_NAME.
-            ESDocument esd = new ESDocument(3, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 105, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocument esd = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Sale", 105, "", DATA_SOURCE_INTERNAL_NAME));
             // This flag becomes true only at the very end of the write steps, when no exception
             // was thrown and every insert affected exactly one row. It alone decides commit or
             // rollback and the final success status.

@@ -27,7 +27,7 @@ namespace AdaptorGeneric1
                                                        )
         {
             // Create the result document
-            ESDocument esDResult = new ESDocument(3, 
+            ESDocument esDResult = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, 
                                                   Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME,
                                                                                adaptor.CONNECTOR_EXTERNAL_NAME,
                                                                                "Supplier Invoice", 

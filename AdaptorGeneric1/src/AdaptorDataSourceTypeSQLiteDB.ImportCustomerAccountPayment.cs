@@ -16,7 +16,7 @@ namespace AdaptorGeneric1
         /// </summary>
         public static ESDocument importCustomerAccountPayment(AdaptorGeneric1 adaptor, ESDRecordCustomerAccountPayment esRecordCustomerAccountPayment, AdaptorDataMapping customerAccountPaymentImport, AdaptorDataMapping customerAccountPaymentRecordImport, AdaptorDataMapping customerAccountPaymentSurchargeImport, AdaptorDataMapping customerAccountPaymentSurchargeTaxImport)
         {
-            ESDocument importESDocument = new ESDocument(3, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 105, "", AdaptorDataSourceTypeSQLiteDB.DATA_SOURCE_INTERNAL_NAME));
+            ESDocument importESDocument = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Customer Account Payment", 105, "", AdaptorDataSourceTypeSQLiteDB.DATA_SOURCE_INTERNAL_NAME));
             // commit becomes true only after every section has finished with no failed insert and
             // no exception. It decides both the commit-or-rollback and the success status.
             bool commit = false;

@@ -31,7 +31,7 @@ namespace AdaptorGeneric1
         {
             // The document starts with status 3 and a message built from code 105. These stay in
             // place unless a catch replaces them or the import succeeds.
-            ESDocument esDocument = new ESDocument(3, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 105, "", DATA_SOURCE_INTERNAL_NAME));
+            ESDocument esDocument = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, "Order Purchase", 105, "", DATA_SOURCE_INTERNAL_NAME));
             // This becomes true only when the inner try finishes with addNext still true. It
             // decides whether the transaction is committed or rolled back, and whether the
             // returned document is marked as a success.

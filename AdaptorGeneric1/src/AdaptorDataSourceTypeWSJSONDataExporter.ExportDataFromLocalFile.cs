@@ -391,7 +391,7 @@ namespace AdaptorGeneric1
         /// </summary>
         private static ESDocument saveResponseDataToDirectory(string responseData, string filePath, int pageNumber, AdaptorGeneric1 adaptor, string dataMappingLabel)
         {
-            ESDocument esDocument = new ESDocument(1, "");
+            ESDocument esDocument = new ESDocument(WebResultConstants.RESULT_SUCCESS, "");
             string directoryPath = System.IO.Path.GetDirectoryName(filePath) + "\\";
             string fileName = Path.GetFileName(filePath);
             string pagedIndicator = "{pageNumber}";
@@ -413,7 +413,7 @@ namespace AdaptorGeneric1
                 }
                 catch (Exception e)
                 {
-                    esDocument.resultStatus = 2;
+                    esDocument.resultStatus = WebResultConstants.RESULT_ERROR;
                     esDocument.message = "Unable to place Data Incomplete Locking file to the response data directory. Error: " + e.Message + " File Path: " + directoryPath + AdaptorDataSourceTypeWSJSONDataExporter.DATA_FILES_INCOMPLETE_FILE_NAME;
                     Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 10, esDocument.message);
 
@@ -442,7 +442,7 @@ namespace AdaptorGeneric1
                     }
                     catch (Exception e)
                     {
-                        esDocument.resultStatus = 2;
+                        esDocument.resultStatus = WebResultConstants.RESULT_ERROR;
                         esDocument.message = "Unable to delete old data files from the response data directory. Error: " + e.Message + " File Path: " + directoryPath + DATA_FILES_INCOMPLETE_FILE_NAME;
                         Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 10, esDocument.message);
                     }
@@ -461,7 +461,7 @@ namespace AdaptorGeneric1
                     }
                     catch (Exception e)
                     {
-                        esDocument.resultStatus = 2;
+                        esDocument.resultStatus = WebResultConstants.RESULT_ERROR;
                         esDocument.message = "Unable to save response data files from the response directory. Error: " + e.Message + " File Path: " + filePathToSave;
                         Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 10, "Failed to save response data to file. Error: " + e.Message + " file path: " + filePathToSave);
 
@@ -469,7 +469,7 @@ namespace AdaptorGeneric1
                 }
                 else
                 {
-                    esDocument.resultStatus = 2;
+                    esDocument.resultStatus = WebResultConstants.RESULT_ERROR;
                     esDocument.message = "Empty response data file name is not allowed.";
                     Adaptor.setDataExportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 10, "Failed to save response data to file due to no file name set.");
                 }
@@ -500,7 +500,7 @@ namespace AdaptorGeneric1
         /// </summary>
         private static ESDocument removeResponseDataDirectoryIncompleteFile(string filePath)
         {
-            ESDocument esDocument = new ESDocument(1, "");
+            ESDocument esDocument = new ESDocument(WebResultConstants.RESULT_SUCCESS, "");
             if (!string.IsNullOrEmpty(filePath))
             {
                 string directoryPath = System.IO.Path.GetDirectoryName(filePath) + "\\";
@@ -513,7 +513,7 @@ namespace AdaptorGeneric1
                 }
                 catch (Exception e)
                 {
-                    esDocument.resultStatus = 2;
+                    esDocument.resultStatus = WebResultConstants.RESULT_ERROR;
                     // When deletion fails, the lock stays and reads with the lock check on keep
                     // failing.
                     esDocument.message = "Unable to remove the Data Incomplete Locking file to the response data directory. Any data files in this directory may not be able to be read by the Connector until this file is removed. Error: " + e.Message + " File Path: " + directoryPath + AdaptorDataSourceTypeWSJSONDataExporter.DATA_FILES_INCOMPLETE_FILE_NAME;

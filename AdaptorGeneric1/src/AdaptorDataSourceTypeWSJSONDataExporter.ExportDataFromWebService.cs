@@ -463,7 +463,7 @@ namespace AdaptorGeneric1
 
                                         // A mismatch sets status 10 and skips parsing, so
                                         // jsonDataDocuments stays empty.
-                                        webRequestResult.resultStatus = 10;
+                                        webRequestResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
 
                                         webRequestResult.message = Adaptor.setDataImportMessage(
                                             adaptor.CONNECTOR_INTERNAL_NAME,

@@ -45,7 +45,7 @@ namespace AdaptorGeneric1
             string sourceURILocation, string sourceTable, string sourceContent, string sourceHeaders, string responseExpectedResult, 
             List<JToken> jsonRecordData, Boolean returnJsonDocuments, ref List<JToken> returnedJsonDocuments)
         {
-            ESDocument esDataRecords = new ESDocument(3,"");
+            ESDocument esDataRecords = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN,"");
             AdaptorDataSourceWSJSON wsSource = (AdaptorDataSourceWSJSON)dataExport.adaptorDataSource;
 
             String apiIntervalContent = "";
@@ -227,7 +227,7 @@ namespace AdaptorGeneric1
 
                 if (successful)
                 {
-                    esDataRecords.resultStatus = 1;
+                    esDataRecords.resultStatus = WebResultConstants.RESULT_SUCCESS;
                     esDataRecords.message = "";
 
                     removeDataExportsResponseDataDirectoryIncompleteFiles(successful, new List<AdaptorDataMapping>() { dataExport });
@@ -277,7 +277,7 @@ namespace AdaptorGeneric1
             string sourceURILocation, string sourceTable, string sourceContent, string sourceHeaders, string responseExpectedResult, 
             List<JToken> jsonRecordData, Boolean returnJsonDocuments, ref List<JToken> returnedJsonDocuments)
         {
-            ESDocument esDataRecords = new ESDocument(3,"");
+            ESDocument esDataRecords = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN,"");
             AdaptorDataSourceWSJSON wsSource = (AdaptorDataSourceWSJSON)dataExport.adaptorDataSource;
 
             String apiIntervalContent = "";
@@ -447,7 +447,7 @@ namespace AdaptorGeneric1
 
                 if (successful)
                 {
-                    esDataRecords.resultStatus = 1;
+                    esDataRecords.resultStatus = WebResultConstants.RESULT_SUCCESS;
                     esDataRecords.message = "";
 
                     removeDataExportsResponseDataDirectoryIncompleteFiles(successful, new List<AdaptorDataMapping>() { dataExport });

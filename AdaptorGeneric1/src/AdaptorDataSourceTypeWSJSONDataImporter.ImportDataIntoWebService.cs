@@ -300,7 +300,7 @@ namespace AdaptorGeneric1
                         }
                         else // The response data did not match the regular expression
                         {
-                            wr.resultStatus = 10;
+                            wr.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
 
                             wr.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 104, "The response returned from the data source does not match the expected response. Response data: " + wr.responseBodyRaw + " Matching Regular Expression: " + expectedResponseRegex, AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME);
                         }
@@ -465,7 +465,7 @@ namespace AdaptorGeneric1
             {
                 // Covers failures such as a malformed header line or an invalid response pattern,
                 // as well as anything thrown before the request is sent.
-                wr.resultStatus = 10;
+                wr.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                 wr.message = Adaptor.setDataImportMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, dataMappingLabel, 104, "An error occurred while trying to import data to the data source web service. Error: " + err.Message, AdaptorDataSourceTypeWSJSONDataImporter.DATA_SOURCE_INTERNAL_NAME);
             }
             finally

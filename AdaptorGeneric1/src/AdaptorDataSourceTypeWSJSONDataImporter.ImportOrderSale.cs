@@ -31,7 +31,7 @@ namespace AdaptorGeneric1
         {
             // The document starts with the import-start message. The loop, the catch or the final
             // success block replace its status and message.
-            ESDocument esDocument = new ESDocument(3, Adaptor.setDataImportMessage(
+            ESDocument esDocument = new ESDocument(WebResultConstants.RESULT_ERROR_UNKNOWN, Adaptor.setDataImportMessage(
                 adaptor.CONNECTOR_INTERNAL_NAME,
                 adaptor.CONNECTOR_EXTERNAL_NAME,
                 "Order Sale",

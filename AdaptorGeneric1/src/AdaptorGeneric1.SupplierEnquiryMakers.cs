@@ -754,7 +754,7 @@ namespace AdaptorGeneric1
                         // empty array keeps dataRecords non-null for the caller.
                         if (!prevQuerystatus)
                         {
-                            document.resultStatus = 7;
+                            document.resultStatus = WebResultConstants.RESULT_ERROR_DATA_SOURCE_PROCESSING;
                             document.message = "A Failure occurred when trying to obtain maker model mapping attribute data.";
                             document.dataRecords = new EcommerceStandardsDocuments.ESDRecordMakerModelMapping[0];
                             document.totalDataRecords = 0;

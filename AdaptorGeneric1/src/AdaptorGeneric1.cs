@@ -142,7 +142,7 @@ namespace AdaptorGeneric1
                         // constructor argument is passed as 1, an empty message and an empty
                         // property dictionary go with it, and the HTTP source then posts that
                         // whole document.
-                        ESDocumentOrderSale esDocumentOrderSale = new ESDocumentOrderSale(1, "", new ESDRecordOrderSale[] { esRecordSalesOrder }, new Dictionary<string, string>());
+                        ESDocumentOrderSale esDocumentOrderSale = new ESDocumentOrderSale(WebResultConstants.RESULT_SUCCESS, "", new ESDRecordOrderSale[] { esRecordSalesOrder }, new Dictionary<string, string>());
                         // The document source is generic over the document type. It is built
                         // around the same document it is then asked to post, so the wrapper and
                         // the posted object are the same instance.
@@ -295,7 +295,7 @@ namespace AdaptorGeneric1
                         isImportIntoConnectorKeySupported = true;
                         // One purchase order is wrapped into a one-record document for posting
                         // over HTTP. This mirrors the sales order path.
-                        ESDocumentOrderPurchase esDocumentOrderPurchase = new ESDocumentOrderPurchase(1, "", new ESDRecordOrderPurchase[] { esRecordPurchaseOrder }, new Dictionary<string, string>());
+                        ESDocumentOrderPurchase esDocumentOrderPurchase = new ESDocumentOrderPurchase(WebResultConstants.RESULT_SUCCESS, "", new ESDRecordOrderPurchase[] { esRecordPurchaseOrder }, new Dictionary<string, string>());
                         AdaptorDataSourceTypeESDocument<ESDocumentOrderPurchase> adaptorDataSourceTypeESDocumentOrderPurchase = new AdaptorDataSourceTypeESDocument<ESDocumentOrderPurchase>(esDocumentOrderPurchase);
                         esDocument = adaptorDataSourceTypeESDocumentOrderPurchase.postOrderPurchase(this, esDocumentOrderPurchase, importOrderPurchaseAdaptorDataMapping);
                         break;
@@ -408,7 +408,7 @@ namespace AdaptorGeneric1
                         isImportIntoConnectorKeySupported = true;
                         // The single payment is wrapped in a one-record document so the HTTP
                         // document source can post it.
-                        ESDocumentCustomerAccountPayment esDocumentCustomerAccountPayment = new ESDocumentCustomerAccountPayment(1, "", new ESDRecordCustomerAccountPayment[] { customerAccountPayment }, new Dictionary<string, string>());
+                        ESDocumentCustomerAccountPayment esDocumentCustomerAccountPayment = new ESDocumentCustomerAccountPayment(WebResultConstants.RESULT_SUCCESS, "", new ESDRecordCustomerAccountPayment[] { customerAccountPayment }, new Dictionary<string, string>());
                         AdaptorDataSourceTypeESDocument<ESDocumentCustomerAccountPayment> adaptorDataSourceTypeESDocumentCustomerAccountPayment = new AdaptorDataSourceTypeESDocument<ESDocumentCustomerAccountPayment>(esDocumentCustomerAccountPayment);
                         esDocument = adaptorDataSourceTypeESDocumentCustomerAccountPayment.postCustomerAccountPayment(this, esDocumentCustomerAccountPayment, importCustomerAccountPaymentAdaptorDataMapping);
                         break;
@@ -540,7 +540,7 @@ namespace AdaptorGeneric1
                     case (int)AdaptorDataSource.DataSourceTypes.HTTP_ESD:
                         isImportIntoConnectorKeySupported = true;
                         // The invoice is wrapped in a one-record document for posting over HTTP.
-                        ESDocumentSupplierInvoice esDocumentSupplierInvoice = new ESDocumentSupplierInvoice(1, "", new ESDRecordSupplierInvoice[] { esRecordSupplierInvoice }, new Dictionary<string, string>());
+                        ESDocumentSupplierInvoice esDocumentSupplierInvoice = new ESDocumentSupplierInvoice(WebResultConstants.RESULT_SUCCESS, "", new ESDRecordSupplierInvoice[] { esRecordSupplierInvoice }, new Dictionary<string, string>());
                         AdaptorDataSourceTypeESDocument<ESDocumentSupplierInvoice> adaptorDataSourceTypeESDocumentSupplierInvoice = new AdaptorDataSourceTypeESDocument<ESDocumentSupplierInvoice>(esDocumentSupplierInvoice);
                         esDocument = adaptorDataSourceTypeESDocumentSupplierInvoice.postSupplierInvoice(this, esDocumentSupplierInvoice, importSupplierInvoiceAdaptorDataMapping);
                         break;

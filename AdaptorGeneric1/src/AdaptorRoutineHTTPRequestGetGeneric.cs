@@ -174,7 +174,7 @@ namespace AdaptorGeneric1
                                 }
                                 else
                                 {
-                                    returnResult.resultStatus = 10;
+                                    returnResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                                     returnResult.message = Adaptor.setRoutineMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, routine.routineLabel, 1004, "The response returned from the server does not match the expected response. Response data: " + requestResponse + " Matching Regular Expression: " + requestExpectedResponseRegex);
                                 }
                             }
@@ -186,7 +186,7 @@ namespace AdaptorGeneric1
                         }
                         else
                         {
-                            returnResult.resultStatus = 10;
+                            returnResult.resultStatus = WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING;
                             returnResult.message = Adaptor.setRoutineMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, routine.routineLabel, 1004, "HTTP Response Code: " + (int)httpRequestResult + " doesn't match expected code: " + requestExpectedResponseCode);
                         }
                     }

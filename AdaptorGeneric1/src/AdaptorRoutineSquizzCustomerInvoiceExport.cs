@@ -473,7 +473,7 @@ namespace AdaptorGeneric1
                                                     // Each document carries a single invoice, so index 0
                                                     // in any unmapped-line report refers to this
                                                     // invoice.
-                                                    ESDocumentCustomerInvoice esdDocInvoice = new ESDocumentCustomerInvoice(1, "", new ESDRecordCustomerInvoice[] { esdInvoice }, new Dictionary<string, string>());
+                                                    ESDocumentCustomerInvoice esdDocInvoice = new ESDocumentCustomerInvoice(WebResultConstants.RESULT_SUCCESS, "", new ESDRecordCustomerInvoice[] { esdInvoice }, new Dictionary<string, string>());
                                                     APIv1EndpointResponseESD<ESDocumentSupplierInvoice> response = APIv1EndpointOrgSendCustomerInvoiceToCustomer.call(api, squizzInvoiceSendingTimeout, squizzCustomerOrgID, supplierAccountCode, esdDocInvoice);
                                                     ESDocumentSupplierInvoice esdDocResponse = response.esDocument;
 

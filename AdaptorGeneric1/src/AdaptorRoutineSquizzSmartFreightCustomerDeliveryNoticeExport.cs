@@ -181,7 +181,7 @@ namespace AdaptorGeneric1
                                 }
 
                                 // --- Send the delivery notice record to the platform --- //
-                                ESDocumentCustomerDeliveryNotice esdDocDeliveryNotice = new ESDocumentCustomerDeliveryNotice(1, "", new ESDRecordCustomerDeliveryNotice[] { deliveryNotice }, new Dictionary<string, string>());
+                                ESDocumentCustomerDeliveryNotice esdDocDeliveryNotice = new ESDocumentCustomerDeliveryNotice(WebResultConstants.RESULT_SUCCESS, "", new ESDRecordCustomerDeliveryNotice[] { deliveryNotice }, new Dictionary<string, string>());
                                 APIv1EndpointResponse response = APIv1EndpointOrgSendCustomerDeliveryNoticeToCustomer.call(api, deliveryNoticeSendingTimeout, squizzCustomerOrgID, supplierAccountCode, esdDocDeliveryNotice);
                                 if (response.result.ToUpper() != APIv1OrgSession.RESULT_SUCCESS)
                                 {
