@@ -242,7 +242,7 @@ namespace AdaptorGeneric1
             {
                 // Get contract product file data
                 if (contractProductExport != null && contractProductExport.adaptorDataSource != null &&
-                    contractProductExport.adaptorDataSource.dataSourceTypeID == 4)
+                    contractProductExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                 {
                     // Link files are only read when their source type is 4. Otherwise the pass is
                     // skipped without error and every contract comes out with no product IDs.
@@ -341,7 +341,7 @@ namespace AdaptorGeneric1
 
                 // Get contract customer account file data
                 if (contractCustomerAccountExport != null && contractCustomerAccountExport.adaptorDataSource != null &&
-                    contractCustomerAccountExport.adaptorDataSource.dataSourceTypeID == 4)
+                    contractCustomerAccountExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                 {
                     // As with products, a source type other than 4 skips this pass silently and
                     // contracts get no account IDs.

@@ -53,7 +53,7 @@ namespace AdaptorGeneric1
             // Category Tree Export
             try
             {
-                if (categoryTreeExport != null && categoryTreeExport.adaptorDataSource != null && categoryTreeExport.adaptorDataSource.dataSourceTypeID == 4)
+                if (categoryTreeExport != null && categoryTreeExport.adaptorDataSource != null && categoryTreeExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                 {
                     adaptorDataSourceCSV = (AdaptorDataSourceCSV)categoryTreeExport.adaptorDataSource;
 
@@ -181,7 +181,7 @@ namespace AdaptorGeneric1
                 }
 
                 // Continue Execution - Category Export
-                if (continueExecution && categoryProductExport != null && categoryProductExport.adaptorDataSource != null && categoryProductExport.adaptorDataSource.dataSourceTypeID == 4)
+                if (continueExecution && categoryProductExport != null && categoryProductExport.adaptorDataSource != null && categoryProductExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                 {
                     // The dataSourceTypeID check above is what makes this cast hold. Without a
                     // link mapping of that type, categories get no linked products.

@@ -130,7 +130,7 @@ namespace AdaptorGeneric1
                         //-----------------------------------------  
                         // AccountPayment Records
                         //-----------------------------------------  
-                        if (customerAccountPaymentRecordImport != null && customerAccountPaymentRecordImport.adaptorDataSource != null && customerAccountPaymentRecordImport.adaptorDataSource.dataSourceTypeID == 4)
+                        if (customerAccountPaymentRecordImport != null && customerAccountPaymentRecordImport.adaptorDataSource != null && customerAccountPaymentRecordImport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
                             customerAccountPaymentRecordCSVDataSource = (AdaptorDataSourceCSV)customerAccountPaymentRecordImport.adaptorDataSource;
                             // The separate file is placed in the main data source's folder, not in
@@ -223,7 +223,7 @@ namespace AdaptorGeneric1
                         //-----------------------------------------  
                         // AccountPayment Surcharges
                         //-----------------------------------------  
-                        if (customerAccountPaymentSurchargeImport != null && customerAccountPaymentSurchargeImport.adaptorDataSource != null && customerAccountPaymentSurchargeImport.adaptorDataSource.dataSourceTypeID == 4)
+                        if (customerAccountPaymentSurchargeImport != null && customerAccountPaymentSurchargeImport.adaptorDataSource != null && customerAccountPaymentSurchargeImport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
                             customerAccountPaymentSurchargeCSVDataSource = (AdaptorDataSourceCSV)customerAccountPaymentSurchargeImport.adaptorDataSource;
                             // The surcharge file location follows the same "{#}" substitution and
@@ -298,7 +298,7 @@ namespace AdaptorGeneric1
                         //-----------------------------------------  
                         // AccountPayment Surcharge Taxes
                         //-----------------------------------------  
-                        if (customerAccountPaymentSurchargeTaxImport != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource.dataSourceTypeID == 4)
+                        if (customerAccountPaymentSurchargeTaxImport != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
                             customerAccountPaymentSurchargeTaxCSVDataSource = (AdaptorDataSourceCSV)customerAccountPaymentSurchargeTaxImport.adaptorDataSource;
                             // The tax file location follows the same "{#}" substitution and folder

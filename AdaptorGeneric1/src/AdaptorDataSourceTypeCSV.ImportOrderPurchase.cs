@@ -371,7 +371,7 @@ namespace AdaptorGeneric1
 						orderPurchaseData.Rows.Add(purchaseOrderData);
 
 						//ORDER LINES
-						if (orderPurchaseImportLine != null && orderPurchaseImportLine.adaptorDataSource != null && orderPurchaseImportLine.adaptorDataSource.dataSourceTypeID == 4)
+						if (orderPurchaseImportLine != null && orderPurchaseImportLine.adaptorDataSource != null && orderPurchaseImportLine.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
 						{
 							// Line and text rows reserve column 1 for the line number, so their
 							// mapped fields start at position 2. Every other section starts at 1.
@@ -455,7 +455,7 @@ namespace AdaptorGeneric1
 							orderPurchaseLineData.Rows.Add(purchaseOrderLineHeaderFieldNames);
 
 							//ORDER LINE TEXT
-							if (orderPurchaseImportLineText != null && orderPurchaseImportLineText.adaptorDataSource != null && orderPurchaseImportLineText.adaptorDataSource.dataSourceTypeID == 4)
+							if (orderPurchaseImportLineText != null && orderPurchaseImportLineText.adaptorDataSource != null && orderPurchaseImportLineText.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
 							{
 								adaptorDataSourceCSVOrderPurchaseLineText = (AdaptorDataSourceCSV)orderPurchaseImportLineText.adaptorDataSource;
 
@@ -798,7 +798,7 @@ namespace AdaptorGeneric1
 						}
 
 						//ORDER LINE TAX
-						if (orderPurchaseImportLineTax != null && orderPurchaseImportLineTax.adaptorDataSource != null && orderPurchaseImportLineTax.adaptorDataSource.dataSourceTypeID == 4)
+						if (orderPurchaseImportLineTax != null && orderPurchaseImportLineTax.adaptorDataSource != null && orderPurchaseImportLineTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
 						{
 							// Line tax runs independently of the line section. It is written
 							// whenever its own mapping is of type 4, even when lines themselves
@@ -898,7 +898,7 @@ namespace AdaptorGeneric1
 						}
 
 						//PAYMENTS
-						if (orderPurchaseImportPayment != null && orderPurchaseImportPayment.adaptorDataSource != null && orderPurchaseImportPayment.adaptorDataSource.dataSourceTypeID == 4)
+						if (orderPurchaseImportPayment != null && orderPurchaseImportPayment.adaptorDataSource != null && orderPurchaseImportPayment.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
 						{
 							// Payments attach to the order, not to lines, so no line counter is
 							// kept in this section.
@@ -977,7 +977,7 @@ namespace AdaptorGeneric1
 						}
 
 						//SURCHARGES
-						if (orderPurchaseImportSurcharge != null && orderPurchaseImportSurcharge.adaptorDataSource != null && orderPurchaseImportSurcharge.adaptorDataSource.dataSourceTypeID == 4)
+						if (orderPurchaseImportSurcharge != null && orderPurchaseImportSurcharge.adaptorDataSource != null && orderPurchaseImportSurcharge.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
 						{
 							// Surcharges attach to the order. Their own 1-based count is the only
 							// link that surcharge tax rows can use.
@@ -1076,7 +1076,7 @@ namespace AdaptorGeneric1
 						}
 
 						//SURCHARGE TAX
-						if (orderPurchaseImportSurchargeTax != null && orderPurchaseImportSurchargeTax.adaptorDataSource != null && orderPurchaseImportSurchargeTax.adaptorDataSource.dataSourceTypeID == 4)
+						if (orderPurchaseImportSurchargeTax != null && orderPurchaseImportSurchargeTax.adaptorDataSource != null && orderPurchaseImportSurchargeTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
 						{
 							// Surcharge tax runs independently of the surcharge section and walks
 							// the same surcharges collection, so it is written even when
@@ -1173,7 +1173,7 @@ namespace AdaptorGeneric1
 						}
 
 						//PRODUCT DELIVERIES
-						if (orderPurchaseImportProductDelivery != null && orderPurchaseImportProductDelivery.adaptorDataSource != null && orderPurchaseImportProductDelivery.adaptorDataSource.dataSourceTypeID == 4)
+						if (orderPurchaseImportProductDelivery != null && orderPurchaseImportProductDelivery.adaptorDataSource != null && orderPurchaseImportProductDelivery.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
 						{
 
 							// Deliveries hang off lines, so this section numbers lines the same
@@ -1266,7 +1266,7 @@ namespace AdaptorGeneric1
 						}
 
 						//LINE ATTRIBUTE PROFILE
-						if (orderPurchaseImportLineAttributeProfile != null && orderPurchaseImportLineAttributeProfile.adaptorDataSource != null && orderPurchaseImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == 4)
+						if (orderPurchaseImportLineAttributeProfile != null && orderPurchaseImportLineAttributeProfile.adaptorDataSource != null && orderPurchaseImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
 						{
 
 							// Profiles hang off lines, and they are numbered both per line
@@ -1357,7 +1357,7 @@ namespace AdaptorGeneric1
 						}
 
 						//LINE ATTRIBUTE 
-						if (orderPurchaseImportLineAttribute != null && orderPurchaseImportLineAttribute.adaptorDataSource != null && orderPurchaseImportLineAttribute.adaptorDataSource.dataSourceTypeID == 4)
+						if (orderPurchaseImportLineAttribute != null && orderPurchaseImportLineAttribute.adaptorDataSource != null && orderPurchaseImportLineAttribute.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
 						{
 
 							// Attribute values are nested two levels deep, under lines and then

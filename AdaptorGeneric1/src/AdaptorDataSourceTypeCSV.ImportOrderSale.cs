@@ -656,7 +656,7 @@ namespace AdaptorGeneric1
                         // ********** Order Lines *********** //
 
 
-                        if (orderSaleImportLine != null && orderSaleImportLine.adaptorDataSource != null && orderSaleImportLine.adaptorDataSource.dataSourceTypeID == 4)
+                        if (orderSaleImportLine != null && orderSaleImportLine.adaptorDataSource != null && orderSaleImportLine.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
                             // This cast is reached only for mappings that passed the data source
                             // type check above.
@@ -765,7 +765,7 @@ namespace AdaptorGeneric1
                             // Text lines are handled only inside the line section. Without a line
                             // mapping that passes the check above, no text rows are exported at
                             // all, whatever the text mapping says.
-                            if (orderSaleImportLineText != null && orderSaleImportLineText.adaptorDataSource != null && orderSaleImportLineText.adaptorDataSource.dataSourceTypeID == 4)
+                            if (orderSaleImportLineText != null && orderSaleImportLineText.adaptorDataSource != null && orderSaleImportLineText.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                             {
                                 // When this stays false, TEXT lines are skipped in the loop below
                                 // and appear in no file.
@@ -1474,7 +1474,7 @@ namespace AdaptorGeneric1
                         // ********** Order Line Taxes *********** //
 
 
-                        if (orderSaleImportLineTax != null && orderSaleImportLineTax.adaptorDataSource != null && orderSaleImportLineTax.adaptorDataSource.dataSourceTypeID == 4)
+                        if (orderSaleImportLineTax != null && orderSaleImportLineTax.adaptorDataSource != null && orderSaleImportLineTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
                             // This cast is reached only after the data source type check above.
                             orderSaleLineTaxCSVDataSource = ((AdaptorDataSourceCSV)orderSaleImportLineTax.adaptorDataSource);
@@ -1624,7 +1624,7 @@ namespace AdaptorGeneric1
                         // ********** Order Payments *********** //
 
 
-                        if (orderSaleImportPayment != null && orderSaleImportPayment.adaptorDataSource != null && orderSaleImportPayment.adaptorDataSource.dataSourceTypeID == 4)
+                        if (orderSaleImportPayment != null && orderSaleImportPayment.adaptorDataSource != null && orderSaleImportPayment.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
                             // This cast is reached only after the data source type check above.
                             orderSalePaymentCSVDataSource = ((AdaptorDataSourceCSV)orderSaleImportPayment.adaptorDataSource);
@@ -1731,7 +1731,7 @@ namespace AdaptorGeneric1
                         // ********** Order Surcharges *********** //
 
 
-                        if (orderSaleImportSurcharge != null && orderSaleImportSurcharge.adaptorDataSource != null && orderSaleImportSurcharge.adaptorDataSource.dataSourceTypeID == 4)
+                        if (orderSaleImportSurcharge != null && orderSaleImportSurcharge.adaptorDataSource != null && orderSaleImportSurcharge.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
                             // This cast is reached only after the data source type check above.
                             orderSaleSurchargeCSVDataSource = ((AdaptorDataSourceCSV)orderSaleImportSurcharge.adaptorDataSource);
@@ -1878,7 +1878,7 @@ namespace AdaptorGeneric1
                         // ********** Order Surcharge Taxes *********** //
 
 
-                        if (orderSaleImportSurchargeTax != null && orderSaleImportSurchargeTax.adaptorDataSource != null && orderSaleImportSurchargeTax.adaptorDataSource.dataSourceTypeID == 4)
+                        if (orderSaleImportSurchargeTax != null && orderSaleImportSurchargeTax.adaptorDataSource != null && orderSaleImportSurchargeTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
                             // This cast is reached only after the data source type check above.
                             orderSaleSurchargeTaxCSVDataSource = ((AdaptorDataSourceCSV)orderSaleImportSurchargeTax.adaptorDataSource);
@@ -2019,7 +2019,7 @@ namespace AdaptorGeneric1
 
 
 
-                        if (orderSaleImportProductDelivery != null && orderSaleImportProductDelivery.adaptorDataSource != null && orderSaleImportProductDelivery.adaptorDataSource.dataSourceTypeID == 4)
+                        if (orderSaleImportProductDelivery != null && orderSaleImportProductDelivery.adaptorDataSource != null && orderSaleImportProductDelivery.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
                             // This cast is reached only after the data source type check above.
                             orderSaleProductDeliveryCSVDataSource = ((AdaptorDataSourceCSV)orderSaleImportProductDelivery.adaptorDataSource);
@@ -2148,7 +2148,7 @@ namespace AdaptorGeneric1
 
                         // ********** Order Line Attribute Profiles *********** //
 
-                        if (orderSaleImportLineAttributeProfile != null && orderSaleImportLineAttributeProfile.adaptorDataSource != null && orderSaleImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == 4)
+                        if (orderSaleImportLineAttributeProfile != null && orderSaleImportLineAttributeProfile.adaptorDataSource != null && orderSaleImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
 
                             // This cast is reached only after the data source type check above.
@@ -2275,7 +2275,7 @@ namespace AdaptorGeneric1
 
                         // ********** Order Line Attributes *********** //
 
-                        if (orderSaleImportLineAttribute != null && orderSaleImportLineAttribute.adaptorDataSource != null && orderSaleImportLineAttribute.adaptorDataSource.dataSourceTypeID == 4)
+                        if (orderSaleImportLineAttribute != null && orderSaleImportLineAttribute.adaptorDataSource != null && orderSaleImportLineAttribute.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
 
                             // This cast is reached only after the data source type check above.

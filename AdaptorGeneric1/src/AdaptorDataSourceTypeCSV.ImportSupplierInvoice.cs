@@ -304,7 +304,7 @@ namespace AdaptorGeneric1
 
                         // Get the header row, and get the rows to fill for the supplier invoice line import.
                         //
-                        if (supplierInvoiceImportLine != null && supplierInvoiceImportLine.adaptorDataSource != null && supplierInvoiceImportLine.adaptorDataSource.dataSourceTypeID == 4)
+                        if (supplierInvoiceImportLine != null && supplierInvoiceImportLine.adaptorDataSource != null && supplierInvoiceImportLine.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
                             // The cast comes after the dataSourceTypeID check. A source object
                             // with that id but a different class would throw InvalidCastException
@@ -387,7 +387,7 @@ namespace AdaptorGeneric1
 
                             // Get the header row for the supplier invoice text line import.
                             //
-                            if (supplierInvoiceImportLineText != null && supplierInvoiceImportLineText.adaptorDataSource != null && supplierInvoiceImportLineText.adaptorDataSource.dataSourceTypeID == 4)
+                            if (supplierInvoiceImportLineText != null && supplierInvoiceImportLineText.adaptorDataSource != null && supplierInvoiceImportLineText.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                             {
                                 // This block sits inside the line section, so text lines are
                                 // exported only when the line mapping is configured too. Without
@@ -653,7 +653,7 @@ namespace AdaptorGeneric1
 
                         // Get the header row, and get the rows to fill for the supplier invoice line tax import.
                         //
-                        if (supplierInvoiceImportLineTax != null && supplierInvoiceImportLineTax.adaptorDataSource != null && supplierInvoiceImportLineTax.adaptorDataSource.dataSourceTypeID == 4)
+                        if (supplierInvoiceImportLineTax != null && supplierInvoiceImportLineTax.adaptorDataSource != null && supplierInvoiceImportLineTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
                             // The tax section stands alone: it runs whether or not the line
                             // section is configured. It has no generated line-number column, so
@@ -755,7 +755,7 @@ namespace AdaptorGeneric1
 
                         // Get the header row, and get the rows to fill for the supplier invoice payment import.
                         //
-                        if (supplierInvoiceImportPayment != null && supplierInvoiceImportPayment.adaptorDataSource != null && supplierInvoiceImportPayment.adaptorDataSource.dataSourceTypeID == 4)
+                        if (supplierInvoiceImportPayment != null && supplierInvoiceImportPayment.adaptorDataSource != null && supplierInvoiceImportPayment.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
                             exportSettingsPayments = (AdaptorDataSourceCSV)supplierInvoiceImportPayment.adaptorDataSource;
                             sourceFileLocationPayment = CSVDataSource.folderLocation + supplierInvoiceImportPayment.sourceFileLocation.Replace("{#}", esRecordSupplierInvoice.internalID);
@@ -825,7 +825,7 @@ namespace AdaptorGeneric1
 
                         // Get the header row, and get the rows to fill for the supplierInvoice surcharge import.
                         //
-                        if (supplierInvoiceImportSurcharge != null && supplierInvoiceImportSurcharge.adaptorDataSource != null && supplierInvoiceImportSurcharge.adaptorDataSource.dataSourceTypeID == 4)
+                        if (supplierInvoiceImportSurcharge != null && supplierInvoiceImportSurcharge.adaptorDataSource != null && supplierInvoiceImportSurcharge.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
                             exportSettingsSurcharges = (AdaptorDataSourceCSV)supplierInvoiceImportSurcharge.adaptorDataSource;
                             sourceFileLocationSurcharge = CSVDataSource.folderLocation + supplierInvoiceImportSurcharge.sourceFileLocation.Replace("{#}", esRecordSupplierInvoice.internalID);
@@ -910,7 +910,7 @@ namespace AdaptorGeneric1
 
                         // Get the header row, and get the rows to fill for the supplier invoice surcharge tax import.
                         //
-                        if (supplierInvoiceImportSurchargeTax != null && supplierInvoiceImportSurchargeTax.adaptorDataSource != null && supplierInvoiceImportSurchargeTax.adaptorDataSource.dataSourceTypeID == 4)
+                        if (supplierInvoiceImportSurchargeTax != null && supplierInvoiceImportSurchargeTax.adaptorDataSource != null && supplierInvoiceImportSurchargeTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
                             exportSettingsSurchargeTaxes = (AdaptorDataSourceCSV)supplierInvoiceImportSurchargeTax.adaptorDataSource;
                             sourceFileLocationSurchargeTax = CSVDataSource.folderLocation + supplierInvoiceImportSurchargeTax.sourceFileLocation.Replace("{#}", esRecordSupplierInvoice.internalID);
@@ -998,7 +998,7 @@ namespace AdaptorGeneric1
 
                         // Get the header row, and get the rows to fill for the supplier invoice line attribute profile import.
                         //
-                        if (supplierInvoiceImportLineAttributeProfile != null && supplierInvoiceImportLineAttributeProfile.adaptorDataSource != null && supplierInvoiceImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == 4)
+                        if (supplierInvoiceImportLineAttributeProfile != null && supplierInvoiceImportLineAttributeProfile.adaptorDataSource != null && supplierInvoiceImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
                             exportSettingsLineAttributeProfiles = (AdaptorDataSourceCSV)supplierInvoiceImportLineAttributeProfile.adaptorDataSource;
                             sourceFileLocationAttributeProfile = CSVDataSource.folderLocation + supplierInvoiceImportLineAttributeProfile.sourceFileLocation.Replace("{#}", esRecordSupplierInvoice.internalID);
@@ -1081,7 +1081,7 @@ namespace AdaptorGeneric1
 
                         // Get the header row, and get the rows to fill for the supplier invoice line attribute import.
                         //
-                        if (supplierInvoiceImportLineAttribute != null && supplierInvoiceImportLineAttribute.adaptorDataSource != null && supplierInvoiceImportLineAttribute.adaptorDataSource.dataSourceTypeID == 4)
+                        if (supplierInvoiceImportLineAttribute != null && supplierInvoiceImportLineAttribute.adaptorDataSource != null && supplierInvoiceImportLineAttribute.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                         {
                             exportSettingsLineAttributes = (AdaptorDataSourceCSV)supplierInvoiceImportLineAttribute.adaptorDataSource;
                             sourceFileLocationAttribute = CSVDataSource.folderLocation + supplierInvoiceImportLineAttribute.sourceFileLocation.Replace("{#}", esRecordSupplierInvoice.internalID);

@@ -34,7 +34,7 @@ namespace AdaptorGeneric1
                 // The group-products mapping is optional and is read only when its data source has
                 // type ID 4, which the cast below relies on. Otherwise the map stays empty and no
                 // group gets keyProductIDs.
-                if (groupProductsExport != null && groupProductsExport.adaptorDataSource != null && groupProductsExport.adaptorDataSource.dataSourceTypeID == 4)
+                if (groupProductsExport != null && groupProductsExport.adaptorDataSource != null && groupProductsExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                 {
                     AdaptorDataSourceCSV adaptorDataSourceCSVGroupProducts = (AdaptorDataSourceCSV)groupProductsExport.adaptorDataSource;
                     if (Directory.Exists(adaptorDataSourceCSVGroupProducts.folderLocation))

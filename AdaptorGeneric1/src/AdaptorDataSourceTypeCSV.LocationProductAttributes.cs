@@ -202,7 +202,7 @@ namespace AdaptorGeneric1
                 // The profile and attribute exports are optional. They are skipped when absent or
                 // when the source type ID is not 4, and only type 4 sources are cast to
                 // AdaptorDataSourceCSV.
-                if (attributeProfileExport != null && attributeProfileExport.adaptorDataSource != null && attributeProfileExport.adaptorDataSource.dataSourceTypeID == 4)
+                if (attributeProfileExport != null && attributeProfileExport.adaptorDataSource != null && attributeProfileExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                 {
                     csvSource = (AdaptorDataSourceCSV) attributeProfileExport.adaptorDataSource;
 
@@ -290,7 +290,7 @@ namespace AdaptorGeneric1
                     }
                 }
 
-                if (attributeProfileAttributetExport != null && attributeProfileAttributetExport.adaptorDataSource != null && attributeProfileAttributetExport.adaptorDataSource.dataSourceTypeID == 4)
+                if (attributeProfileAttributetExport != null && attributeProfileAttributetExport.adaptorDataSource != null && attributeProfileAttributetExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                 {
                     csvSource = (AdaptorDataSourceCSV) attributeProfileAttributetExport.adaptorDataSource;
 

@@ -48,7 +48,7 @@ namespace AdaptorGeneric1
             try
             {
                 // Do the combination profiles
-                if (combinationProfileExport != null && combinationProfileExport.adaptorDataSource != null && combinationProfileExport.adaptorDataSource.dataSourceTypeID == 4)
+                if (combinationProfileExport != null && combinationProfileExport.adaptorDataSource != null && combinationProfileExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                 {
                     CsvDataSource = ((AdaptorDataSourceCSV)combinationProfileExport.adaptorDataSource);
                     if (System.IO.Directory.Exists(CsvDataSource.folderLocation))
@@ -151,7 +151,7 @@ namespace AdaptorGeneric1
                 }
 
                 // Load the fields that relate back to the profiles
-                if (combinationProfileFieldExport != null && combinationProfileFieldExport.adaptorDataSource != null && combinationProfileFieldExport.adaptorDataSource.dataSourceTypeID == 4)
+                if (combinationProfileFieldExport != null && combinationProfileFieldExport.adaptorDataSource != null && combinationProfileFieldExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                 {
                     // Each stage reads its own data source, so the stages can use different
                     // folders and delimiters.
@@ -275,7 +275,7 @@ namespace AdaptorGeneric1
                 }
 
                 // Load the combination field values
-                if (combinationProfileFieldValueExport != null && combinationProfileFieldValueExport.adaptorDataSource != null && combinationProfileFieldValueExport.adaptorDataSource.dataSourceTypeID == 4)
+                if (combinationProfileFieldValueExport != null && combinationProfileFieldValueExport.adaptorDataSource != null && combinationProfileFieldValueExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                 {
                     CsvDataSource = ((AdaptorDataSourceCSV)combinationProfileFieldValueExport.adaptorDataSource);
                     if (System.IO.Directory.Exists(CsvDataSource.folderLocation))
@@ -494,7 +494,7 @@ namespace AdaptorGeneric1
             }
 
             // Load the combination profile values
-            if (combinationProfileProductsExport != null && combinationProfileProductsExport.adaptorDataSource != null && combinationProfileProductsExport.adaptorDataSource.dataSourceTypeID == 4)
+            if (combinationProfileProductsExport != null && combinationProfileProductsExport.adaptorDataSource != null && combinationProfileProductsExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
             {
                 CsvDataSource = ((AdaptorDataSourceCSV)combinationProfileProductsExport.adaptorDataSource);
                 if (System.IO.Directory.Exists(CsvDataSource.folderLocation))

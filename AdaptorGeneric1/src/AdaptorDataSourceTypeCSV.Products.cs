@@ -58,7 +58,7 @@ namespace AdaptorGeneric1
                 // source type is ignored, and products are read without sell units.
                 if (sellUnitsDataExport != null &&
                     sellUnitsDataExport.adaptorDataSource != null &&
-                    sellUnitsDataExport.adaptorDataSource.dataSourceTypeID == 4)
+                    sellUnitsDataExport.adaptorDataSource.dataSourceTypeID == (int)ConnectorLibrary.AdaptorDataSource.DataSourceTypes.CSV)
                 {
                     ConnectorLibrary.AdaptorDataSourceCSV ads = (ConnectorLibrary.AdaptorDataSourceCSV)sellUnitsDataExport.adaptorDataSource;
 

@@ -185,7 +185,7 @@ namespace AdaptorGeneric1
                 // Stock is read only when the stock mapping exists and its data source has type ID
                 // 4. Otherwise no stock is loaded, no error is raised, and productStock is never
                 // assigned on the locations.
-                if (locationProductExport != null && locationProductExport.adaptorDataSource != null && locationProductExport.adaptorDataSource.dataSourceTypeID == 4)
+                if (locationProductExport != null && locationProductExport.adaptorDataSource != null && locationProductExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                 {
                     ConnectorLibrary.AdaptorDataSourceCSV dataSource = (AdaptorDataSourceCSV)locationProductExport.adaptorDataSource;
 

@@ -283,7 +283,7 @@ namespace AdaptorGeneric1
                 {
                     // Only a data source type ID of 4 is read here. Any other ID skips this lookup
                     // without marking a failure.
-                    if (locationCustomerAccountExport.adaptorDataSource.dataSourceTypeID == 4)
+                    if (locationCustomerAccountExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                     {
                         tAdaptorDataSourceCSV = (AdaptorDataSourceCSV)locationCustomerAccountExport.adaptorDataSource;
                         if (System.IO.Directory.Exists(tAdaptorDataSourceCSV.folderLocation))
@@ -384,7 +384,7 @@ namespace AdaptorGeneric1
                 {
                     // The same type ID 4 rule applies as for locations. A failed location lookup
                     // never gets this far.
-                    if (customerAccountPaymentTypesExport.adaptorDataSource.dataSourceTypeID == 4)
+                    if (customerAccountPaymentTypesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.CSV)
                     {
                         tAdaptorDataSourceCSV = (AdaptorDataSourceCSV)customerAccountPaymentTypesExport.adaptorDataSource;
                         if (System.IO.Directory.Exists(tAdaptorDataSourceCSV.folderLocation))

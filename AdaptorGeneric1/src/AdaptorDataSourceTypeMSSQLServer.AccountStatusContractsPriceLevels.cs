@@ -220,7 +220,7 @@ namespace AdaptorGeneric1 {
 			bool fetchData = true;
 			try {
 				// product mappings
-				if (contractProductExport != null && contractProductExport.adaptorDataSource != null && contractProductExport.adaptorDataSource.dataSourceTypeID == 1 && contractProductExport.exportFieldMap.ContainsKey("keyContractID") && contractProductExport.exportFieldMap.ContainsKey("keyProductID")) {
+				if (contractProductExport != null && contractProductExport.adaptorDataSource != null && contractProductExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && contractProductExport.exportFieldMap.ContainsKey("keyContractID") && contractProductExport.exportFieldMap.ContainsKey("keyProductID")) {
 					AdaptorDataSourceMSSQLServer adaptorDataSourceMSSQLServer = (AdaptorDataSourceMSSQLServer)contractProductExport.adaptorDataSource;
 					SqlConnectionStringBuilder stringBuilder = new SqlConnectionStringBuilder();
 					stringBuilder.DataSource = adaptorDataSourceMSSQLServer.dataSourceLocation;
@@ -269,7 +269,7 @@ namespace AdaptorGeneric1 {
 				}
 				if (fetchData) {
 					// customer account mappings
-					if (contractCustomerAccountExport != null && contractCustomerAccountExport.adaptorDataSource != null && contractCustomerAccountExport.adaptorDataSource.dataSourceTypeID == 1 && contractCustomerAccountExport.exportFieldMap.ContainsKey("keyContractID") && contractCustomerAccountExport.exportFieldMap.ContainsKey("keyAccountID")) {
+					if (contractCustomerAccountExport != null && contractCustomerAccountExport.adaptorDataSource != null && contractCustomerAccountExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && contractCustomerAccountExport.exportFieldMap.ContainsKey("keyContractID") && contractCustomerAccountExport.exportFieldMap.ContainsKey("keyAccountID")) {
 						AdaptorDataSourceMSSQLServer adaptorDataSourceMSSQLServer = (AdaptorDataSourceMSSQLServer)contractCustomerAccountExport.adaptorDataSource;
 						SqlConnectionStringBuilder stringBuilder = new SqlConnectionStringBuilder();
 						stringBuilder.DataSource = adaptorDataSourceMSSQLServer.dataSourceLocation;

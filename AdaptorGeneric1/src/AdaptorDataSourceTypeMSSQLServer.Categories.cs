@@ -37,7 +37,7 @@ namespace AdaptorGeneric1
                 // its source type ID is 1 and its key fields are mapped. Otherwise it is passed
                 // over without a message, and the export carries on with an empty tree list or no
                 // product links.
-                if (categoryTreeExport != null && categoryTreeExport.adaptorDataSource != null && categoryTreeExport.adaptorDataSource.dataSourceTypeID == 1 && categoryTreeExport.exportFieldMap.ContainsKey("keyCategoryTreeID"))
+                if (categoryTreeExport != null && categoryTreeExport.adaptorDataSource != null && categoryTreeExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && categoryTreeExport.exportFieldMap.ContainsKey("keyCategoryTreeID"))
                 {
                     AdaptorDataSourceMSSQLServer dataSource = (AdaptorDataSourceMSSQLServer)categoryTreeExport.adaptorDataSource;
                     // The connection logs in with the user name and password held by the data
@@ -121,7 +121,7 @@ namespace AdaptorGeneric1
                 // data-source error in the document.
                 if (allowContinue)
                 {
-                    if (categoryProductExport != null && categoryProductExport.adaptorDataSource != null && categoryProductExport.adaptorDataSource.dataSourceTypeID == 1 && categoryProductExport.exportFieldMap.ContainsKey("keyCategoryID") && categoryProductExport.exportFieldMap.ContainsKey("keyProductID"))
+                    if (categoryProductExport != null && categoryProductExport.adaptorDataSource != null && categoryProductExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && categoryProductExport.exportFieldMap.ContainsKey("keyCategoryID") && categoryProductExport.exportFieldMap.ContainsKey("keyProductID"))
                     {
                         AdaptorDataSourceMSSQLServer dataSource = (AdaptorDataSourceMSSQLServer)categoryProductExport.adaptorDataSource;
                         SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();

@@ -85,7 +85,7 @@ namespace AdaptorGeneric1
 
                     // Preapre the invoice record...
                     EcommerceStandardsDocuments.ESDocumentCustomerAccountEnquiry tmpReponse = getCustomerAccountEnquiryRecords(adaptor, dataExport, keyCustomerAccountID, recordType, 0L, 0L, 0, 0, "false", "", HttpUtility.UrlEncode(keyRecordID), ""); 
-                    if (tmpReponse.resultStatus != ConnectorLibrary.WebResultConstants.RESULT_SUCCESS || tmpReponse.invoiceRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != 1)
+                    if (tmpReponse.resultStatus != ConnectorLibrary.WebResultConstants.RESULT_SUCCESS || tmpReponse.invoiceRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != (int)ConnectorLibrary.AdaptorDataSource.DataSourceTypes.MSSQLSERVER)
                     {
                         return tmpReponse;
                     }
@@ -286,7 +286,7 @@ namespace AdaptorGeneric1
 
                     // Preapre the order sale record...
                     EcommerceStandardsDocuments.ESDocumentCustomerAccountEnquiry tmpReponse = getCustomerAccountEnquiryRecords(adaptor, dataExport, keyCustomerAccountID, recordType, 0L, 0L, 0, 0, "false", "", HttpUtility.UrlEncode(keyRecordID), "");
-                    if (tmpReponse.resultStatus != ConnectorLibrary.WebResultConstants.RESULT_SUCCESS || tmpReponse.orderSaleRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != 1)
+                    if (tmpReponse.resultStatus != ConnectorLibrary.WebResultConstants.RESULT_SUCCESS || tmpReponse.orderSaleRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != (int)ConnectorLibrary.AdaptorDataSource.DataSourceTypes.MSSQLSERVER)
                     {
                         return tmpReponse;
                     }
@@ -487,7 +487,7 @@ namespace AdaptorGeneric1
 
                     // Preapre the back order record...
                     EcommerceStandardsDocuments.ESDocumentCustomerAccountEnquiry tmpReponse = getCustomerAccountEnquiryRecords(adaptor, dataExport, keyCustomerAccountID, recordType, 0L, 0L, 0, 0, "false", "", HttpUtility.UrlEncode(keyRecordID), "");
-                    if (tmpReponse.resultStatus != ConnectorLibrary.WebResultConstants.RESULT_SUCCESS || tmpReponse.backOrderRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != 1)
+                    if (tmpReponse.resultStatus != ConnectorLibrary.WebResultConstants.RESULT_SUCCESS || tmpReponse.backOrderRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != (int)ConnectorLibrary.AdaptorDataSource.DataSourceTypes.MSSQLSERVER)
                     {
                         return tmpReponse;
                     }
@@ -693,7 +693,7 @@ namespace AdaptorGeneric1
 
                     // Preapre the credit record...
                     EcommerceStandardsDocuments.ESDocumentCustomerAccountEnquiry tmpReponse = getCustomerAccountEnquiryRecords(adaptor, dataExport, keyCustomerAccountID, recordType, 0L, 0L, 0, 0, "false", "", HttpUtility.UrlEncode(keyRecordID), "");
-                    if (tmpReponse.resultStatus != ConnectorLibrary.WebResultConstants.RESULT_SUCCESS || tmpReponse.creditRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != 1)
+                    if (tmpReponse.resultStatus != ConnectorLibrary.WebResultConstants.RESULT_SUCCESS || tmpReponse.creditRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != (int)ConnectorLibrary.AdaptorDataSource.DataSourceTypes.MSSQLSERVER)
                     {
                         return tmpReponse;
                     }
@@ -875,7 +875,7 @@ namespace AdaptorGeneric1
 
                     // Preapre the payment record...
                     EcommerceStandardsDocuments.ESDocumentCustomerAccountEnquiry tmpReponse = getCustomerAccountEnquiryRecords(adaptor, dataExport, keyCustomerAccountID, recordType, 0L, 0L, 0, 0, "false", "", HttpUtility.UrlEncode(keyRecordID), "");
-                    if (tmpReponse.resultStatus != ConnectorLibrary.WebResultConstants.RESULT_SUCCESS || tmpReponse.paymentRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != 1)
+                    if (tmpReponse.resultStatus != ConnectorLibrary.WebResultConstants.RESULT_SUCCESS || tmpReponse.paymentRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != (int)ConnectorLibrary.AdaptorDataSource.DataSourceTypes.MSSQLSERVER)
                     {
                         return tmpReponse;
                     }
@@ -1019,7 +1019,7 @@ namespace AdaptorGeneric1
 
                     // Preapre the quote record...
                     EcommerceStandardsDocuments.ESDocumentCustomerAccountEnquiry tmpReponse = getCustomerAccountEnquiryRecords(adaptor, dataExport, keyCustomerAccountID, recordType, 0L, 0L, 0, 0, "false", "", HttpUtility.UrlEncode(keyRecordID), "");
-                    if (tmpReponse.resultStatus != ConnectorLibrary.WebResultConstants.RESULT_SUCCESS || tmpReponse.quoteRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != 1)
+                    if (tmpReponse.resultStatus != ConnectorLibrary.WebResultConstants.RESULT_SUCCESS || tmpReponse.quoteRecords.Length < 1 || dataLinesExport.adaptorDataSource == null || dataLinesExport.adaptorDataSource.dataSourceTypeID != (int)ConnectorLibrary.AdaptorDataSource.DataSourceTypes.MSSQLSERVER)
                     {
                         return tmpReponse;
                     }

@@ -407,7 +407,7 @@ namespace AdaptorGeneric1
                 // The group-to-products pass runs only when a second mapping is given, its data
                 // source has type ID 1, and it maps both keyItemGroupID and keyProductID.
                 // Otherwise the pass is skipped, and groups are returned without product IDs.
-                if (groupProductsExport != null && groupProductsExport.adaptorDataSource != null && groupProductsExport.adaptorDataSource.dataSourceTypeID == 1 && groupProductsExport.exportFieldMap.ContainsKey("keyItemGroupID") && groupProductsExport.exportFieldMap.ContainsKey("keyProductID"))
+                if (groupProductsExport != null && groupProductsExport.adaptorDataSource != null && groupProductsExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && groupProductsExport.exportFieldMap.ContainsKey("keyItemGroupID") && groupProductsExport.exportFieldMap.ContainsKey("keyProductID"))
                 {
                     AdaptorDataSourceMSSQLServer mssqlServer = (AdaptorDataSourceMSSQLServer)groupProductsExport.adaptorDataSource;
 

@@ -152,7 +152,7 @@ namespace AdaptorGeneric1
                     }
 
                     //#####################################################################################
-                    if (tableSuccess && customerAccountPaymentRecordImport != null && customerAccountPaymentRecordImport.adaptorDataSource != null && customerAccountPaymentRecordImport.adaptorDataSource.dataSourceTypeID == 1 && customerAccountPaymentRecordImport.adaptorDataSource.adaptorDataSourceID == adaptorCustomerAccountPaymentImportDataSourceID)
+                    if (tableSuccess && customerAccountPaymentRecordImport != null && customerAccountPaymentRecordImport.adaptorDataSource != null && customerAccountPaymentRecordImport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && customerAccountPaymentRecordImport.adaptorDataSource.adaptorDataSourceID == adaptorCustomerAccountPaymentImportDataSourceID)
                     {
                         // A new command starts with an empty parameter collection. The header
                         // command still holds the header's parameters, which would clash with this
@@ -232,7 +232,7 @@ namespace AdaptorGeneric1
                     }
 
                     //#####################################################################################
-                    if (tableSuccess && customerAccountPaymentSurchargeImport != null && customerAccountPaymentSurchargeImport.adaptorDataSource != null && customerAccountPaymentSurchargeImport.adaptorDataSource.dataSourceTypeID == 1 && customerAccountPaymentSurchargeImport.adaptorDataSource.adaptorDataSourceID == adaptorCustomerAccountPaymentImportDataSourceID)
+                    if (tableSuccess && customerAccountPaymentSurchargeImport != null && customerAccountPaymentSurchargeImport.adaptorDataSource != null && customerAccountPaymentSurchargeImport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && customerAccountPaymentSurchargeImport.adaptorDataSource.adaptorDataSourceID == adaptorCustomerAccountPaymentImportDataSourceID)
                     {
                         importCommand = new SqlCommand();
                         importCommand.Connection = importSqlConnection;
@@ -309,7 +309,7 @@ namespace AdaptorGeneric1
                     }
 
                     //#####################################################################################
-                    if (tableSuccess && customerAccountPaymentSurchargeTaxImport != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource.dataSourceTypeID == 1 && customerAccountPaymentSurchargeTaxImport.adaptorDataSource.adaptorDataSourceID == adaptorCustomerAccountPaymentImportDataSourceID)
+                    if (tableSuccess && customerAccountPaymentSurchargeTaxImport != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource != null && customerAccountPaymentSurchargeTaxImport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && customerAccountPaymentSurchargeTaxImport.adaptorDataSource.adaptorDataSourceID == adaptorCustomerAccountPaymentImportDataSourceID)
                     {
                         importCommand = new SqlCommand();
                         importCommand.Connection = importSqlConnection;

@@ -207,7 +207,7 @@ namespace AdaptorGeneric1
                     }
 
                     // write lines
-                    if (writeDataComplete && orderPurchaseImportLine != null && orderPurchaseImportLine.adaptorDataSource != null && orderPurchaseImportLine.adaptorDataSource.dataSourceTypeID == 1 && orderPurchaseImportLine.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
+                    if (writeDataComplete && orderPurchaseImportLine != null && orderPurchaseImportLine.adaptorDataSource != null && orderPurchaseImportLine.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && orderPurchaseImportLine.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
                     {
                         // initialise variables
                         mssqlServerCommand = new SqlCommand();
@@ -328,7 +328,7 @@ namespace AdaptorGeneric1
                     }
 
                     // write lines text
-                    if (writeDataComplete && orderPurchaseImportLineText != null && orderPurchaseImportLineText.adaptorDataSource != null && orderPurchaseImportLineText.adaptorDataSource.dataSourceTypeID == 1 && orderPurchaseImportLineText.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
+                    if (writeDataComplete && orderPurchaseImportLineText != null && orderPurchaseImportLineText.adaptorDataSource != null && orderPurchaseImportLineText.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && orderPurchaseImportLineText.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
                     {
                         // initialise variables
                         mssqlServerCommand = new SqlCommand();
@@ -450,7 +450,7 @@ namespace AdaptorGeneric1
                     }
 
                     // write line taxes
-                    if (writeDataComplete && orderPurchaseImportLineTax != null && orderPurchaseImportLineTax.adaptorDataSource != null && orderPurchaseImportLineTax.adaptorDataSource.dataSourceTypeID == 1 && orderPurchaseImportLineTax.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
+                    if (writeDataComplete && orderPurchaseImportLineTax != null && orderPurchaseImportLineTax.adaptorDataSource != null && orderPurchaseImportLineTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && orderPurchaseImportLineTax.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
                     {
                         // initialise variables
                         mssqlServerCommand = new SqlCommand();
@@ -522,7 +522,7 @@ namespace AdaptorGeneric1
                     }
 
                     // write product deliveries
-                    if (writeDataComplete && orderPurchaseImportProductDelivery != null && orderPurchaseImportProductDelivery.adaptorDataSource != null && orderPurchaseImportProductDelivery.adaptorDataSource.dataSourceTypeID == 1 && orderPurchaseImportProductDelivery.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
+                    if (writeDataComplete && orderPurchaseImportProductDelivery != null && orderPurchaseImportProductDelivery.adaptorDataSource != null && orderPurchaseImportProductDelivery.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && orderPurchaseImportProductDelivery.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
                     {
                         // initialise variables
                         mssqlServerCommand = new SqlCommand();
@@ -593,7 +593,7 @@ namespace AdaptorGeneric1
                     }
 
                     // write line attribute profiles
-                    if (writeDataComplete && orderPurchaseImportLineAttributeProfile != null && orderPurchaseImportLineAttributeProfile.adaptorDataSource != null && orderPurchaseImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == 1 && orderPurchaseImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
+                    if (writeDataComplete && orderPurchaseImportLineAttributeProfile != null && orderPurchaseImportLineAttributeProfile.adaptorDataSource != null && orderPurchaseImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && orderPurchaseImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
                     {
                         // initialise variables
                         mssqlServerCommand = new SqlCommand();
@@ -665,7 +665,7 @@ namespace AdaptorGeneric1
                     }
 
                     // write line attributes
-                    if (writeDataComplete && orderPurchaseImportLineAttribute != null && orderPurchaseImportLineAttribute.adaptorDataSource != null && orderPurchaseImportLineAttribute.adaptorDataSource.dataSourceTypeID == 1 && orderPurchaseImportLineAttribute.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
+                    if (writeDataComplete && orderPurchaseImportLineAttribute != null && orderPurchaseImportLineAttribute.adaptorDataSource != null && orderPurchaseImportLineAttribute.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && orderPurchaseImportLineAttribute.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
                     {
                         // initialise variables
                         mssqlServerCommand = new SqlCommand();
@@ -743,7 +743,7 @@ namespace AdaptorGeneric1
                     }
 
                     // write surcharges
-                    if (writeDataComplete && orderPurchaseImportSurcharge != null && orderPurchaseImportSurcharge.adaptorDataSource != null && orderPurchaseImportSurcharge.adaptorDataSource.dataSourceTypeID == 1 && orderPurchaseImportSurcharge.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
+                    if (writeDataComplete && orderPurchaseImportSurcharge != null && orderPurchaseImportSurcharge.adaptorDataSource != null && orderPurchaseImportSurcharge.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && orderPurchaseImportSurcharge.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
                     {
                         // initialise variables
                         mssqlServerCommand = new SqlCommand();
@@ -815,7 +815,7 @@ namespace AdaptorGeneric1
                     }
 
                     // write surcharge taxes
-                    if (writeDataComplete && orderPurchaseImportSurchargeTax != null && orderPurchaseImportSurchargeTax.adaptorDataSource != null && orderPurchaseImportSurchargeTax.adaptorDataSource.dataSourceTypeID == 1 && orderPurchaseImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
+                    if (writeDataComplete && orderPurchaseImportSurchargeTax != null && orderPurchaseImportSurchargeTax.adaptorDataSource != null && orderPurchaseImportSurchargeTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && orderPurchaseImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
                     {
                         // initialise variables
                         mssqlServerCommand = new SqlCommand();
@@ -888,7 +888,7 @@ namespace AdaptorGeneric1
                     }
 
                     // write order payment information
-                    if (writeDataComplete && orderPurchaseImportPayment != null && orderPurchaseImportPayment.adaptorDataSource != null && orderPurchaseImportPayment.adaptorDataSource.dataSourceTypeID == 1 && orderPurchaseImportPayment.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
+                    if (writeDataComplete && orderPurchaseImportPayment != null && orderPurchaseImportPayment.adaptorDataSource != null && orderPurchaseImportPayment.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && orderPurchaseImportPayment.adaptorDataSource.adaptorDataSourceID == dataSourceMapDataSourceID)
                     {
                         // initialise variables
                         mssqlServerCommand = new SqlCommand();

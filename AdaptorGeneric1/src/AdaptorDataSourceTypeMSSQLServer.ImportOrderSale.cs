@@ -238,7 +238,7 @@ namespace AdaptorGeneric1
                         keepTrying &&
                         orderSaleImportLine != null &&
                         orderSaleImportLine.adaptorDataSource != null &&
-                        orderSaleImportLine.adaptorDataSource.dataSourceTypeID == 1 &&
+                        orderSaleImportLine.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER &&
                         orderSaleImportLine.adaptorDataSource.adaptorDataSourceID == sqlDataRowID
                     )
                     {
@@ -380,7 +380,7 @@ namespace AdaptorGeneric1
                         keepTrying &&
                         orderSaleImportLineText != null &&
                         orderSaleImportLineText.adaptorDataSource != null &&
-                        orderSaleImportLineText.adaptorDataSource.dataSourceTypeID == 1 &&
+                        orderSaleImportLineText.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER &&
                         orderSaleImportLineText.adaptorDataSource.adaptorDataSourceID == sqlDataRowID
                     )
                     {
@@ -523,7 +523,7 @@ namespace AdaptorGeneric1
                         keepTrying &&
                         orderSaleImportLineTax != null &&
                         orderSaleImportLineTax.adaptorDataSource != null &&
-                        orderSaleImportLineTax.adaptorDataSource.dataSourceTypeID == 1 &&
+                        orderSaleImportLineTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER &&
                         orderSaleImportLineTax.adaptorDataSource.adaptorDataSourceID == sqlDataRowID
                     )
                     {
@@ -603,7 +603,7 @@ namespace AdaptorGeneric1
                         keepTrying &&
                         orderSaleImportProductDelivery != null &&
                         orderSaleImportProductDelivery.adaptorDataSource != null &&
-                        orderSaleImportProductDelivery.adaptorDataSource.dataSourceTypeID == 1 &&
+                        orderSaleImportProductDelivery.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER &&
                         orderSaleImportProductDelivery.adaptorDataSource.adaptorDataSourceID == sqlDataRowID
                     )
                     {
@@ -680,7 +680,7 @@ namespace AdaptorGeneric1
                         keepTrying &&
                         orderSaleImportLineAttributeProfile != null &&
                         orderSaleImportLineAttributeProfile.adaptorDataSource != null &&
-                        orderSaleImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == 1 &&
+                        orderSaleImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER &&
                         orderSaleImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == sqlDataRowID
                     )
                     {
@@ -759,7 +759,7 @@ namespace AdaptorGeneric1
                         keepTrying &&
                         orderSaleImportLineAttribute != null &&
                         orderSaleImportLineAttribute.adaptorDataSource != null &&
-                        orderSaleImportLineAttribute.adaptorDataSource.dataSourceTypeID == 1 &&
+                        orderSaleImportLineAttribute.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER &&
                         orderSaleImportLineAttribute.adaptorDataSource.adaptorDataSourceID == sqlDataRowID
                     )
                     {
@@ -844,7 +844,7 @@ namespace AdaptorGeneric1
                         keepTrying &&
                         orderSaleImportSurcharge != null &&
                         orderSaleImportSurcharge.adaptorDataSource != null &&
-                        orderSaleImportSurcharge.adaptorDataSource.dataSourceTypeID == 1 &&
+                        orderSaleImportSurcharge.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER &&
                         orderSaleImportSurcharge.adaptorDataSource.adaptorDataSourceID == sqlDataRowID
                     )
                     {
@@ -915,7 +915,7 @@ namespace AdaptorGeneric1
                         keepTrying &&
                         orderSaleImportSurchargeTax != null &&
                         orderSaleImportSurchargeTax.adaptorDataSource != null &&
-                        orderSaleImportSurchargeTax.adaptorDataSource.dataSourceTypeID == 1 &&
+                        orderSaleImportSurchargeTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER &&
                         orderSaleImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == sqlDataRowID
                     )
                     {
@@ -993,7 +993,7 @@ namespace AdaptorGeneric1
                         keepTrying &&
                         orderSaleImportPayment != null &&
                         orderSaleImportPayment.adaptorDataSource != null &&
-                        orderSaleImportPayment.adaptorDataSource.dataSourceTypeID == 1 &&
+                        orderSaleImportPayment.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER &&
                         orderSaleImportPayment.adaptorDataSource.adaptorDataSourceID == sqlDataRowID
                     )
                     {

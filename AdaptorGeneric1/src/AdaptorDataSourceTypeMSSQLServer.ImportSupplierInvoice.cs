@@ -208,7 +208,7 @@ namespace AdaptorGeneric1
                     if (continueWithProcess
                         && supplierInvoiceImportLine != null
                         && supplierInvoiceImportLine.adaptorDataSource != null
-                        && supplierInvoiceImportLine.adaptorDataSource.dataSourceTypeID == 1
+                        && supplierInvoiceImportLine.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER
                         && supplierInvoiceImportLine.adaptorDataSource.adaptorDataSourceID == adsID)
                     {
                         cmd = new SqlCommand();
@@ -347,7 +347,7 @@ namespace AdaptorGeneric1
                     if (continueWithProcess
                         && supplierInvoiceImportLineText != null
                         && supplierInvoiceImportLineText.adaptorDataSource != null
-                        && supplierInvoiceImportLineText.adaptorDataSource.dataSourceTypeID == 1
+                        && supplierInvoiceImportLineText.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER
                         && supplierInvoiceImportLineText.adaptorDataSource.adaptorDataSourceID == adsID)
                     {
                         cmd = new SqlCommand();
@@ -486,7 +486,7 @@ namespace AdaptorGeneric1
                     if (continueWithProcess
                         && supplierInvoiceImportLineTax != null
                         && supplierInvoiceImportLineTax.adaptorDataSource != null
-                        && supplierInvoiceImportLineTax.adaptorDataSource.dataSourceTypeID == 1
+                        && supplierInvoiceImportLineTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER
                         && supplierInvoiceImportLineTax.adaptorDataSource.adaptorDataSourceID == adsID)
                     {
                         cmd = new SqlCommand();
@@ -554,7 +554,7 @@ namespace AdaptorGeneric1
                     if (continueWithProcess
                         && supplierInvoiceImportLineAttributeProfile != null
                         && supplierInvoiceImportLineAttributeProfile.adaptorDataSource != null
-                        && supplierInvoiceImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == 1
+                        && supplierInvoiceImportLineAttributeProfile.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER
                         && supplierInvoiceImportLineAttributeProfile.adaptorDataSource.adaptorDataSourceID == adsID)
                     {
                         cmd = new SqlCommand();
@@ -623,7 +623,7 @@ namespace AdaptorGeneric1
                     if (continueWithProcess
                         && supplierInvoiceImportLineAttribute != null
                         && supplierInvoiceImportLineAttribute.adaptorDataSource != null
-                        && supplierInvoiceImportLineAttribute.adaptorDataSource.dataSourceTypeID == 1
+                        && supplierInvoiceImportLineAttribute.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER
                         && supplierInvoiceImportLineAttribute.adaptorDataSource.adaptorDataSourceID == adsID)
                     {
                         cmd = new SqlCommand();
@@ -697,7 +697,7 @@ namespace AdaptorGeneric1
                     if (continueWithProcess
                         && supplierInvoiceImportSurcharge != null
                         && supplierInvoiceImportSurcharge.adaptorDataSource != null
-                        && supplierInvoiceImportSurcharge.adaptorDataSource.dataSourceTypeID == 1
+                        && supplierInvoiceImportSurcharge.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER
                         && supplierInvoiceImportSurcharge.adaptorDataSource.adaptorDataSourceID == adsID)
                     {
                         cmd = new SqlCommand();
@@ -765,7 +765,7 @@ namespace AdaptorGeneric1
                     if (continueWithProcess
                         && supplierInvoiceImportSurchargeTax != null
                         && supplierInvoiceImportSurchargeTax.adaptorDataSource != null
-                        && supplierInvoiceImportSurchargeTax.adaptorDataSource.dataSourceTypeID == 1
+                        && supplierInvoiceImportSurchargeTax.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER
                         && supplierInvoiceImportSurchargeTax.adaptorDataSource.adaptorDataSourceID == adsID)
                     {
                         cmd = new SqlCommand();
@@ -833,7 +833,7 @@ namespace AdaptorGeneric1
                     if (continueWithProcess
                         && supplierInvoiceImportPayment != null
                         && supplierInvoiceImportPayment.adaptorDataSource != null
-                        && supplierInvoiceImportPayment.adaptorDataSource.dataSourceTypeID == 1
+                        && supplierInvoiceImportPayment.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER
                         && supplierInvoiceImportPayment.adaptorDataSource.adaptorDataSourceID == adsID)
                     {
                         cmd = new SqlCommand();

@@ -26,7 +26,7 @@ namespace AdaptorGeneric1 {
       try {
         // Setup the connection
         // Get the product/location stock records
-        if (locationProductExport != null && locationProductExport.adaptorDataSource != null && locationProductExport.adaptorDataSource.dataSourceTypeID == 1 && locationProductExport.exportFieldMap.ContainsKey("keyLocationID") && locationProductExport.exportFieldMap.ContainsKey("keyProductID")) {
+        if (locationProductExport != null && locationProductExport.adaptorDataSource != null && locationProductExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && locationProductExport.exportFieldMap.ContainsKey("keyLocationID") && locationProductExport.exportFieldMap.ContainsKey("keyProductID")) {
           AdaptorDataSourceMSSQLServer thisDataSource = (AdaptorDataSourceMSSQLServer)locationProductExport.adaptorDataSource;
           SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
           builder.DataSource = thisDataSource.dataSourceLocation;
@@ -97,7 +97,7 @@ namespace AdaptorGeneric1 {
 
         // Only runs if the stock step did not fail. Attributes are optional under the same mapping
         // rules as stock.
-        if (okToRun && locationAttributeExport != null && locationAttributeExport.adaptorDataSource != null && locationAttributeExport.adaptorDataSource.dataSourceTypeID == 1 && locationAttributeExport.exportFieldMap.ContainsKey("keyLocationID") && locationAttributeExport.exportFieldMap.ContainsKey("keyAttributeProfileID") && locationAttributeExport.exportFieldMap.ContainsKey("keyAttributeID")) {
+        if (okToRun && locationAttributeExport != null && locationAttributeExport.adaptorDataSource != null && locationAttributeExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && locationAttributeExport.exportFieldMap.ContainsKey("keyLocationID") && locationAttributeExport.exportFieldMap.ContainsKey("keyAttributeProfileID") && locationAttributeExport.exportFieldMap.ContainsKey("keyAttributeID")) {
           // Get location attributes
           attributeRecords = getLocationAttributeRecords(adaptor, locationAttributeExport, out dataReturned);
           // A false flag here means the attribute query failed, not that it found no rows. Any

@@ -38,7 +38,7 @@ namespace AdaptorGeneric1
                 // The cast below is reached only behind this check. Otherwise the phase is skipped
                 // without an error, and the attribute phase, finding no profiles, attaches
                 // nothing.
-                if (attributeProfileExport != null && attributeProfileExport.adaptorDataSource != null && attributeProfileExport.adaptorDataSource.dataSourceTypeID == 1)
+                if (attributeProfileExport != null && attributeProfileExport.adaptorDataSource != null && attributeProfileExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER)
                 {
                     const string KEY_ATTRIBUTE_PROFILE_ID = "keyAttributeProfileID";
 
@@ -131,7 +131,7 @@ namespace AdaptorGeneric1
                 #region Load Attribute Profile Attributes
                 if (continueProcess)
                 {
-                    if (attributeProfileAttributetExport != null && attributeProfileAttributetExport.adaptorDataSource != null && attributeProfileAttributetExport.adaptorDataSource.dataSourceTypeID == 1)
+                    if (attributeProfileAttributetExport != null && attributeProfileAttributetExport.adaptorDataSource != null && attributeProfileAttributetExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER)
                     {
                         const string KEY_ATTRIBUTE_PROFILE_ID = "keyAttributeProfileID";
                         const string KEY_ATTRIBUTE_ID = "keyAttributeID";

@@ -47,7 +47,7 @@ namespace AdaptorGeneric1
             try
             {
                 // Load the Combinaton Profile
-                if (combinationProfileExport.adaptorDataSource != null && combinationProfileExport.adaptorDataSource.dataSourceTypeID == 1 && combinationProfileExport.exportFieldMap.ContainsKey("keyComboProfileID"))
+                if (combinationProfileExport.adaptorDataSource != null && combinationProfileExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && combinationProfileExport.exportFieldMap.ContainsKey("keyComboProfileID"))
                 {
                     // dataSourceTypeID 1 is taken to mean an AdaptorDataSourceMSSQLServer. A
                     // failed cast goes to the outer catch.
@@ -101,7 +101,7 @@ namespace AdaptorGeneric1
                 }
 
                 // Load the Combinaton Profile Fields
-                if (allOK && combinationProfileFieldExport.adaptorDataSource != null && combinationProfileFieldExport.adaptorDataSource.dataSourceTypeID == 1 && combinationProfileFieldExport.exportFieldMap.ContainsKey("keyComboProfileID") && combinationProfileFieldExport.exportFieldMap.ContainsKey("keyComboProfileFieldID"))
+                if (allOK && combinationProfileFieldExport.adaptorDataSource != null && combinationProfileFieldExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && combinationProfileFieldExport.exportFieldMap.ContainsKey("keyComboProfileID") && combinationProfileFieldExport.exportFieldMap.ContainsKey("keyComboProfileFieldID"))
                 {
                     AdaptorDataSourceMSSQLServer ds = (AdaptorDataSourceMSSQLServer)combinationProfileFieldExport.adaptorDataSource;
                     SqlConnectionStringBuilder connBuilder = new SqlConnectionStringBuilder();
@@ -172,7 +172,7 @@ namespace AdaptorGeneric1
                 }
 
                 // Load the Combinaton Values for each profile field
-                if (allOK && combinationProfileFieldValueExport.adaptorDataSource != null && combinationProfileFieldValueExport.adaptorDataSource.dataSourceTypeID == 1 && combinationProfileFieldValueExport.exportFieldMap.ContainsKey("keyFieldValueID") && combinationProfileFieldValueExport.exportFieldMap.ContainsKey("keyComboProfileFieldID"))
+                if (allOK && combinationProfileFieldValueExport.adaptorDataSource != null && combinationProfileFieldValueExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && combinationProfileFieldValueExport.exportFieldMap.ContainsKey("keyFieldValueID") && combinationProfileFieldValueExport.exportFieldMap.ContainsKey("keyComboProfileFieldID"))
                 {
                     AdaptorDataSourceMSSQLServer ds = (AdaptorDataSourceMSSQLServer)combinationProfileFieldValueExport.adaptorDataSource;
                     SqlConnectionStringBuilder connBuilder = new SqlConnectionStringBuilder();
@@ -234,7 +234,7 @@ namespace AdaptorGeneric1
                 }
 
                 // Load the parent products of the combination profiles
-                if (allOK && combinationProfileProductParentsExport.adaptorDataSource != null && combinationProfileProductParentsExport.adaptorDataSource.dataSourceTypeID == 1 && combinationProfileProductParentsExport.exportFieldMap.ContainsKey("keyComboProfileID") && combinationProfileProductParentsExport.exportFieldMap.ContainsKey("keyProductID"))
+                if (allOK && combinationProfileProductParentsExport.adaptorDataSource != null && combinationProfileProductParentsExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && combinationProfileProductParentsExport.exportFieldMap.ContainsKey("keyComboProfileID") && combinationProfileProductParentsExport.exportFieldMap.ContainsKey("keyProductID"))
                 {
                     AdaptorDataSourceMSSQLServer ds = (AdaptorDataSourceMSSQLServer)combinationProfileProductParentsExport.adaptorDataSource;
                     SqlConnectionStringBuilder connBuilder = new SqlConnectionStringBuilder();
@@ -289,7 +289,7 @@ namespace AdaptorGeneric1
                 }
 
                 // Load the product combinations of the parent products
-                if (allOK && combinationProfileProductsExport.adaptorDataSource != null && combinationProfileProductsExport.adaptorDataSource.dataSourceTypeID == 1 && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyComboProfileFieldID") && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyFieldValueID") && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyParentProductID") && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyProductID"))
+                if (allOK && combinationProfileProductsExport.adaptorDataSource != null && combinationProfileProductsExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyComboProfileFieldID") && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyFieldValueID") && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyParentProductID") && combinationProfileProductsExport.exportFieldMap.ContainsKey("keyProductID"))
                 {
                     AdaptorDataSourceMSSQLServer ds = (AdaptorDataSourceMSSQLServer)combinationProfileProductsExport.adaptorDataSource;
                     SqlConnectionStringBuilder connBuilder = new SqlConnectionStringBuilder();

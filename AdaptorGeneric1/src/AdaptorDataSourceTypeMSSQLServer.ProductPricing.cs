@@ -298,7 +298,7 @@ namespace AdaptorGeneric1
             try
             {
                 // retrieve the account price group relationship
-                if (pricingGroupsDataExport != null && pricingGroupsDataExport.adaptorDataSource != null && pricingGroupsDataExport.adaptorDataSource.dataSourceTypeID == 1 && pricingGroupsDataExport.exportFieldMap.ContainsKey("keyAccountID") && pricingGroupsDataExport.exportFieldMap.ContainsKey("keyPriceGroupID"))
+                if (pricingGroupsDataExport != null && pricingGroupsDataExport.adaptorDataSource != null && pricingGroupsDataExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && pricingGroupsDataExport.exportFieldMap.ContainsKey("keyAccountID") && pricingGroupsDataExport.exportFieldMap.ContainsKey("keyPriceGroupID"))
                 {
                     // getting price groups with accounts
 

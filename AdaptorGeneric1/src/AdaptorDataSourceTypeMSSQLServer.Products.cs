@@ -37,7 +37,7 @@ namespace AdaptorGeneric1 {
 
             try {
                 //generate sell unit dictionaries
-                if (sellUnitsDataExport != null && sellUnitsDataExport.adaptorDataSource != null && sellUnitsDataExport.adaptorDataSource.dataSourceTypeID == 1 && sellUnitsDataExport.exportFieldMap.ContainsKey("keySellUnitID") && sellUnitsDataExport.exportFieldMap.ContainsKey("keyProductID")) {
+                if (sellUnitsDataExport != null && sellUnitsDataExport.adaptorDataSource != null && sellUnitsDataExport.adaptorDataSource.dataSourceTypeID == (int)ConnectorLibrary.AdaptorDataSource.DataSourceTypes.MSSQLSERVER && sellUnitsDataExport.exportFieldMap.ContainsKey("keySellUnitID") && sellUnitsDataExport.exportFieldMap.ContainsKey("keyProductID")) {
                     // This is reached only when a sell unit mapping exists, its data source type
                     // ID is 1 and both keySellUnitID and keyProductID are mapped. Otherwise the
                     // products are exported without sell units.

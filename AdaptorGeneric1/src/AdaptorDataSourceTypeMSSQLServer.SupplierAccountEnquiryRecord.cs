@@ -42,7 +42,7 @@ namespace AdaptorGeneric1
 					// If the header lookup failed, found nothing, or the lines source is not SQL
 					// Server, the header result is returned unchanged. No line query runs in that
 					// case.
-					if (orders.resultStatus == ConnectorLibrary.WebResultConstants.RESULT_SUCCESS && orders.orderPurchaseRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == 1)
+					if (orders.resultStatus == ConnectorLibrary.WebResultConstants.RESULT_SUCCESS && orders.orderPurchaseRecords.Length >= 1 && dataLinesExport.adaptorDataSource != null && dataLinesExport.adaptorDataSource.dataSourceTypeID == (int)ConnectorLibrary.AdaptorDataSource.DataSourceTypes.MSSQLSERVER)
 					{
 						orderPurchases = new List<EcommerceStandardsDocuments.ESDRecordSupplierAccountEnquiryOrderPurchase>();
 						orderLines = new List<EcommerceStandardsDocuments.ESDRecordSupplierAccountEnquiryOrderPurchaseLine>();

@@ -156,7 +156,7 @@ namespace AdaptorGeneric1 {
 			try {
 				// FIND POSSIBLE PAYMENT TYPES FIRST
 
-				if ( customerAccountPaymentTypesExport != null && customerAccountPaymentTypesExport.adaptorDataSource != null && customerAccountPaymentTypesExport.adaptorDataSource.dataSourceTypeID == 1 ) {
+				if ( customerAccountPaymentTypesExport != null && customerAccountPaymentTypesExport.adaptorDataSource != null && customerAccountPaymentTypesExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER ) {
 					// The lookups below run before the main query because each account row is
 					// matched against them as it is read. A missing lookup mapping, or a data
 					// source type other than 1, skips that lookup, and accounts then get no
@@ -211,7 +211,7 @@ namespace AdaptorGeneric1 {
 				if ( proceedWithExport == true ) {
 					// Same rule as the payment types: if this lookup is missing or not type 1,
 					// accounts get no location IDs.
-					if ( locationCustomerAccountExport != null && locationCustomerAccountExport.adaptorDataSource != null && locationCustomerAccountExport.adaptorDataSource.dataSourceTypeID == 1 ) {
+					if ( locationCustomerAccountExport != null && locationCustomerAccountExport.adaptorDataSource != null && locationCustomerAccountExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER ) {
 						AdaptorDataSourceMSSQLServer dataSource = (AdaptorDataSourceMSSQLServer)locationCustomerAccountExport.adaptorDataSource;
 						SqlConnectionStringBuilder conStr = new SqlConnectionStringBuilder();
 						conStr.DataSource = dataSource.dataSourceLocation;

@@ -226,7 +226,7 @@ namespace AdaptorGeneric1
             try
             {
                 //  Flag Export is optional
-                if (flagExport != null && flagExport.adaptorDataSource != null && flagExport.adaptorDataSource.dataSourceTypeID == 1 && flagExport.exportFieldMap.ContainsKey("keyFlagID"))
+                if (flagExport != null && flagExport.adaptorDataSource != null && flagExport.adaptorDataSource.dataSourceTypeID == (int)AdaptorDataSource.DataSourceTypes.MSSQLSERVER && flagExport.exportFieldMap.ContainsKey("keyFlagID"))
                 {
                     //  Connect to the remote MSSQL server.
                     AdaptorDataSourceMSSQLServer adaptorDataSourceMSSQLServer = (AdaptorDataSourceMSSQLServer)flagExport.adaptorDataSource;
