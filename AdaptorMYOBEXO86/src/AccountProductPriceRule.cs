@@ -247,7 +247,7 @@ namespace AdaptorMYOBEXO86
                             // A minimum quantity of zero is exported as quantity 1. The dictionary
                             // key uses the same quantity, so the removal by quantity above finds
                             // it.
-                            newAccountProductPrice.quantity = priceRule.minQty == 0m ? 1m : priceRule.minQty;
+                            newAccountProductPrice.quantity = keyQuantity;
                             newAccountProductPrice.price = newProductPrice;
                             newAccountProductPrice.keyProductID = keyProductID;
                             newAccountProductPrice.keyAccountID = userAccount.keyCustomerAccountID;
