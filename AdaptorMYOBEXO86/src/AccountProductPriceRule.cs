@@ -273,7 +273,6 @@ namespace AdaptorMYOBEXO86
                                 // The dictionary entry and the per-product list are both updated
                                 // so that later lower-quantity checks see the new price.
                                 accountProductPrices[Tuple.Create(keyProductID, keyQuantity)] = newAccountProductPrice;
-                                accountProductPricesList.Remove(accountProductPrice);
                                 accountProductPricesList.Add(newAccountProductPrice);
                                 accountProductPrice = newAccountProductPrice;
                             }
