@@ -26,13 +26,6 @@ namespace AdaptorGeneric1
 			Dictionary<string, string> configs = new Dictionary<string, string> ();
 			bool dataExportFilesCreated = false;
 
-			bool filterRecordsByDate = false;
-			bool filterRecordsByKeyRecordID = false;
-			bool filterRecordsByInvoiceID = false;
-			bool filterRecordsByReferenceNumber = false;
-			bool filterRecordsByOrderNumber = false;
-			bool filterRecordsByBalance = false;
-
 			if ( dataMap != null && dataMap.builtDataQuery.Length > 0 )
 			{
 				try
