@@ -1653,10 +1653,6 @@ namespace ConnectorLibrary
                                         break;
                                 }
                             }
-                            else
-                            {
-                                attachmentFileRecognised = true;
-                            }
 
                             if(attachmentFileRecognised)
                             {
