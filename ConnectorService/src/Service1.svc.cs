@@ -697,9 +697,6 @@ namespace ConnectorService
             ESDocument cdocFailure = new ESDocument(WebResultConstants.RESULT_ERROR_CONNECTOR_PROCESSING, "Unable to process the imported customer account payment.");
             Adaptor adaptor = null;
             ESDRecordCustomerAccountPayment esdCustomerAccountPaymentImportedRecord = null;
-            // A new payment record object is created for each incoming record, so fields such as
-            // imported and isLocked start fresh for every record.
-            AdaptorRecordCustomerAccountPayment adaptorCustomerAccountPaymentRecord = new AdaptorRecordCustomerAccountPayment();
             ESDocumentCustomerAccountPayment esdImportedCustomerAccountPayment = null;
             bool itemSuccessfullyProcessed = false;
             bool allItemsSuccessfullyProcessed = false;
@@ -724,7 +721,7 @@ namespace ConnectorService
                     for (int i = 0; i < esdImportedCustomerAccountPayment.dataRecords.Length; i++)
                     {
                         esdCustomerAccountPaymentImportedRecord = esdImportedCustomerAccountPayment.dataRecords[i];
-                        adaptorCustomerAccountPaymentRecord = new AdaptorRecordCustomerAccountPayment();
+                        AdaptorRecordCustomerAccountPayment adaptorCustomerAccountPaymentRecord = new AdaptorRecordCustomerAccountPayment();
                         // Defaults are filled before the record is attached, so the adaptor record
                         // always gets the completed member values.
                         esdCustomerAccountPaymentImportedRecord.setDefaultValuesForNullMembers();
