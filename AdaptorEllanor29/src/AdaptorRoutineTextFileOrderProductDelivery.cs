@@ -864,9 +864,6 @@ namespace AdaptorEllanor29
                             invoice.recordLines = invoiceLineList.ToArray();
                         }
                     }
-                    // If an exception is thrown before this point the reader and connection are
-                    // not closed here.
-                    invReader.Close();
 
                     result.resultStatus = invoiceList.Count;
                     result.message = "Invoices obtained.";
