@@ -121,7 +121,7 @@ namespace ConnectorLibrary
         //Private Member Functions
         private void processConfigs(SQLiteConnection databaseConnection, SQLiteTransaction databaseTransaction)
         {
-            // The database statements are prepared only when the configs list data fields.
+            // The database statements are prepared with the data fields the configs list, or with none.
             if (this.esdAttachment.configs != null)
             {
                 if (this.esdAttachment.configs.ContainsKey(ESD_CONFIG_DATA_FIELDS))
