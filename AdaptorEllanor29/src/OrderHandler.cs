@@ -600,7 +600,7 @@ namespace AdaptorEllanor29
                 System.Xml.XmlNode invoiceItemTotalQtyNode = invoiceBaseItemDetailNode.AppendChild(xCBL30XMLDocument.CreateElement("TotalQuantity"))
                                                                                       .AppendChild(xCBL30XMLDocument.CreateElement("Quantity"));
                 invoiceItemTotalQtyNode.AppendChild(xCBL30XMLDocument.CreateElement("QuantityValue"))
-                                       .AppendChild(xCBL30XMLDocument.CreateTextNode(lineItem.quantityOrdered.ToString()));
+                                       .AppendChild(xCBL30XMLDocument.CreateTextNode(lineItem.quantityDelivered.ToString()));
                 System.Xml.XmlNode invoiceItemUOMNode = invoiceItemTotalQtyNode.AppendChild(xCBL30XMLDocument.CreateElement("UnitOfMeasurement"));
                 invoiceItemUOMNode.AppendChild(xCBL30XMLDocument.CreateElement("UOMCoded"))
                                   .AppendChild(xCBL30XMLDocument.CreateTextNode("Other"));

@@ -293,6 +293,14 @@ namespace ConnectorTests
 
             Assert.Contains(InvoiceReceiver.posted, p => p.userName == "poster" && p.body.Contains("<RefNum>5003</RefNum>") && p.body.Contains("<RefNum>PO777</RefNum>") && p.body.Contains("<ItemDescription>Widget</ItemDescription>"));
             Assert.True(File.Exists(Path.Combine(XcblFolder, "po", "orders_sent", "PO-C100-GEN.xml")));
+
+            // an order of 2 delivered over invoices 5004 and 5005: 5004 bills the 1 it delivered, not the 2 ordered
+            File.WriteAllText(Path.Combine(XcblFolder, "po", "PO-C200-GEN.xml"), File.ReadAllText(Path.Combine(Repository, "tests/ConnectorTests/data/ellanor29/PO-C100-GEN.xml")).Replace("PO777", "PO888").Replace("<QuantityValue>1<", "<QuantityValue>2<"));
+
+            runRoutine("xCBL Invoices");
+
+            Assert.Contains(InvoiceReceiver.posted, p => p.body.Contains("<RefNum>5004</RefNum>") && p.body.Contains("<QuantityValue>1</QuantityValue>"));
+            Assert.True(File.Exists(Path.Combine(XcblFolder, "po", "orders_sent", "PO-C200-GEN.xml")));
         }
 
         [Fact]
