@@ -416,6 +416,13 @@ namespace AdaptorEllanor29
                                         {
                                             invCount++;
 
+                                            // An invoice saved as sent by an earlier run of this order
+                                            // file was posted then, so it is not posted again.
+                                            if (File.Exists(documentFolderLocationXCBL3Invoice + "\\" + Path.GetFileNameWithoutExtension(inputFilePath) + "-" + invCount.ToString() + Path.GetExtension(inputFilePath)))
+                                            {
+                                                continue;
+                                            }
+
                                             // Create the Invoice document to be written out to file
                                             if (invoiceGoodToSend)
                                             {
@@ -587,8 +594,8 @@ namespace AdaptorEllanor29
                                     }
 
                                     // The order file is moved only when every invoice for it was
-                                    // posted. Otherwise it stays in place and all of its invoices
-                                    // are built and sent again next run.
+                                    // posted. Otherwise it stays in place and next run builds and
+                                    // sends its invoices that were not saved as sent.
                                     if (invoiceGoodToSend)
                                     {
                                         try

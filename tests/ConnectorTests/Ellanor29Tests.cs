@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Ellanor29InvoicePost;
 using ConnectorLibrary;
@@ -294,11 +295,23 @@ namespace ConnectorTests
             Assert.Contains(InvoiceReceiver.posted, p => p.userName == "poster" && p.body.Contains("<RefNum>5003</RefNum>") && p.body.Contains("<RefNum>PO777</RefNum>") && p.body.Contains("<ItemDescription>Widget</ItemDescription>"));
             Assert.True(File.Exists(Path.Combine(XcblFolder, "po", "orders_sent", "PO-C100-GEN.xml")));
 
-            // an order of 2 delivered over invoices 5004 and 5005: 5004 bills the 1 it delivered, not the 2 ordered
+            // an order of 2 delivered over invoices 5005 and 5004 (5004 bills the 1 it delivered, not the 2 ordered): a receiver
+            // that takes 5005 and refuses 5004 keeps the order file, and the next run posts 5004 alone
             File.WriteAllText(Path.Combine(XcblFolder, "po", "PO-C200-GEN.xml"), File.ReadAllText(Path.Combine(Repository, "tests/ConnectorTests/data/ellanor29/PO-C100-GEN.xml")).Replace("PO777", "PO888").Replace("<QuantityValue>1<", "<QuantityValue>2<"));
+            using (HttpListener receiver = new HttpListener())
+            {
+                receiver.Prefixes.Add("http://127.0.0.1:" + TestHost.FreePort() + "/");
+                receiver.Start();
+                Task.Run(() => { for (int status = 200; ; status = 500) { HttpListenerContext context = receiver.GetContext(); new StreamReader(context.Request.InputStream).ReadToEnd(); context.Response.StatusCode = status; context.Response.Close(); } });
+                TestHost.Execute("UPDATE adaptor_routine_property SET PropertyValue = @url WHERE PropertyName = 'documentXCBL3InvoicePostURL'", ("@url", receiver.Prefixes.Single() + "invoices"));
+                runRoutine("xCBL Invoices");
+                TestHost.Execute("UPDATE adaptor_routine_property SET PropertyValue = @url WHERE PropertyName = 'documentXCBL3InvoicePostURL'", ("@url", InvoiceReceiver.url + "invoices"));
+            }
+            Assert.True(File.Exists(Path.Combine(XcblFolder, "po", "PO-C200-GEN.xml")));
 
             runRoutine("xCBL Invoices");
 
+            Assert.DoesNotContain(InvoiceReceiver.posted, p => p.body.Contains("<RefNum>5005</RefNum>"));
             Assert.Contains(InvoiceReceiver.posted, p => p.body.Contains("<RefNum>5004</RefNum>") && p.body.Contains("<QuantityValue>1</QuantityValue>"));
             Assert.True(File.Exists(Path.Combine(XcblFolder, "po", "orders_sent", "PO-C200-GEN.xml")));
         }
