@@ -318,9 +318,8 @@ namespace AdaptorGeneric1
                                 {
                                     foreach (DataRow dbRow in dataRecords.Rows)
                                     {
-                                        // A record is created for every row and added below even
-                                        // when the row has no keyLocationID data. In that case it
-                                        // is sent with none of its fields set.
+                                        // A record is created for every row but added only when
+                                        // the row has keyLocationID data, as sales reps are.
                                         loc = new ESDRecordLocation();
                                         if (doesDataRowContainsFieldData("keyLocationID", locationExport, dataColumnProperties, dbRow))
                                         {
@@ -435,9 +434,9 @@ namespace AdaptorGeneric1
                                             {
                                                 loc.attributes = attributes;
                                             }
-                                        }
 
-                                        locRecords.Add(loc);
+                                            locRecords.Add(loc);
+                                        }
                                     }
 
                                     // Both keys receive the same column list, built from the

@@ -120,6 +120,27 @@ namespace ConnectorTests
         }
 
         [Fact]
+        public void CSV_Locations_SkipRowsWithoutLocationKey()
+        {
+            // the second file has no Code column, so its row has no location key
+            File.WriteAllText(Path.Combine(CsvFolder, "locations.csv"), "Code,Name\r\nMAIN,Main store\r\n");
+            File.WriteAllText(Path.Combine(CsvFolder, "locations-closed.csv"), "Name\r\nOld store\r\n");
+            int adaptorID = Convert.ToInt32(TestHost.Query("SELECT ConnectorAdaptor_id FROM connector_adaptor WHERE ConnectorKey = 'g1ds-csv'").Rows[0][0]);
+            TestHost.Execute("INSERT INTO adaptor_data_mapping (ConnectorAdaptor_id, AdaptorDataSource_id, DataMappingName, DataMappingLabel, DataMappingType, SourceFileLocation) " +
+                "SELECT ConnectorAdaptor_id, AdaptorDataSource_id, column1, column1, 'EXPORT', 'locations*.csv' FROM adaptor_data_source, (VALUES ('warehouse'), ('exportlocationattribute')) WHERE ConnectorAdaptor_id = @adaptor", ("@adaptor", adaptorID));
+            TestHost.Execute("INSERT INTO adaptor_data_mapping_field (AdaptorDataMapping_id, DestinationField, DestinationFieldLabel, SourceField, SourceFieldLabel, IsUserDefined, IsActive) " +
+                "SELECT AdaptorDataMapping_id, column1, column1, column2, column2, 'Y', 'Y' FROM adaptor_data_mapping, (VALUES ('keyLocationID', 'Code'), ('locationName', 'Name')) WHERE ConnectorAdaptor_id = @adaptor AND DataMappingName = 'warehouse'", ("@adaptor", adaptorID));
+            foreach (DataRow mapping in TestHost.Query("SELECT AdaptorDataMapping_id FROM adaptor_data_mapping WHERE ConnectorAdaptor_id = @adaptor AND DataMappingName IN ('warehouse', 'exportlocationattribute')", ("@adaptor", adaptorID)).Rows)
+            {
+                Assert.True(ConnectorHostConfig.reloadAdaptorDataMapping(adaptorID, Convert.ToInt32(mapping[0])));
+            }
+
+            var locations = ConnectorHostConfig.getAccountingAdaptor("g1ds-csv").getLocations();
+            Assert.True(locations.resultStatus == WebResultConstants.RESULT_SUCCESS, locations.message);
+            Assert.Equal(new[] { "MAIN:Main store" }, locations.dataRecords.Select(l => l.keyLocationID + ":" + l.locationName));
+        }
+
+        [Fact]
         public void CSV_ImportPurchaseOrder_WritesOrderAndLineFilesWithoutTextLineMapping()
         {
             post("g1ds-csv", "importPurchaseOrders?adaptorKey=&adaptorPassword=", "order_purchase.json");
