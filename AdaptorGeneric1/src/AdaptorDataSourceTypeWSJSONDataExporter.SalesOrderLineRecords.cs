@@ -748,7 +748,8 @@ namespace AdaptorGeneric1
 
 
             // Either keyAttributeProfileID or profileCode being non-blank is enough to read
-            // profileName and internalID. When both are blank, those two fields are not read.
+            // profileName and internalID and add the profile. When both are blank, those two fields
+            // are not read and the profile is not added, as for tax lines.
             if ((!String.IsNullOrWhiteSpace(record.keyAttributeProfileID)) ||
                 (!String.IsNullOrWhiteSpace(record.profileCode)))
             {
@@ -770,9 +771,9 @@ namespace AdaptorGeneric1
                             export.getDataMappingSourceField("internalID"),
                             dataRecord, recordIndex, recordSetIndex, pageNumber);
                 }
-            }
 
-            recordList.Add(record); //add new record to the list
+                recordList.Add(record); //add new record to the list
+            }
 
             // The returned record may hold only the identifying fields, when the check above
             // failed. Callers adding more fields should check keyAttributeProfileID or profileCode

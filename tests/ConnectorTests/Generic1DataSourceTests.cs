@@ -161,6 +161,22 @@ namespace ConnectorTests
         }
 
         [Fact]
+        public void JSON_OrderLineAttributeProfileWithoutIdentifier_IsNotAdded()
+        {
+            AdaptorDataMapping export = new AdaptorDataMapping();
+            export.exportFieldMap["keyAttributeProfileID"] = new[] { "id" };
+            export.exportFieldMap["profileCode"] = new[] { "code" };
+            var profiles = new List<EcommerceStandardsDocuments.ESDRecordOrderLineAttributeProfile>();
+            string last = "", last2 = "", last3 = "";
+            foreach (string record in new[] { "{\"id\": \"SIZE\", \"code\": \"S\"}", "{\"id\": \"\", \"name\": \"Colour\"}" })
+            {
+                AdaptorDataSourceTypeWSJSONDataExporter.addSalesOrderLineAttributeProfileRecordToList(export, JObject.Parse(record), 0, 0, 0, 1, ref last, ref last2, ref last3, profiles, new HashSet<string>(), new JObject());
+            }
+
+            Assert.Equal(new[] { "SIZE" }, profiles.Select(p => p.keyAttributeProfileID));
+        }
+
+        [Fact]
         public void JSON_ImportSupplierInvoice_PostsBodyOfTemplates()
         {
             post("g1ds-json", "importSupplierAccountInvoices", "supplier_invoice.json");
