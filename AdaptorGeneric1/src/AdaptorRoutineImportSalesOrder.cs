@@ -30,11 +30,14 @@ namespace AdaptorGeneric1
 
             ESDocument importResult = AdaptorDataImport.importAdaptorSaleOrders( mismatchCount, true, adaptor, sendSummaryEmail.ToLower() == "true", routine.routineLabel, emailFromAddress, emailNotificationAddress, emailSubject, maxDataImportAttempts );
 
-            // On success the initial result is returned unchanged, so its status and message stay
-            // those of RESULT_ERROR_UNKNOWN.
             if (importResult.resultStatus != 1)
             {
                 returnResult.resultStatus = WebResult.WEB_RESULT_STATUS_FAIL;
+            }
+            else
+            {
+                returnResult.resultStatus = WebResultConstants.RESULT_SUCCESS;
+                returnResult.message = Adaptor.setRoutineMessage(adaptor.CONNECTOR_INTERNAL_NAME, adaptor.CONNECTOR_EXTERNAL_NAME, routine.routineLabel, 1001);
             }
 
             return returnResult;

@@ -135,8 +135,8 @@ namespace ConnectorTests
 
             JObject result = runRoutine("gen1import", routineID);
 
-            // the routine reports its initial status when every order was imported
-            Assert.NotEqual(WebResult.WEB_RESULT_STATUS_FAIL, (int)result["resultStatus"]);
+            Assert.Equal(WebResult.WEB_RESULT_STATUS_SUCCESS, (int)result["resultStatus"]);
+            Assert.Contains("The routine has run successfully.", (string)result["message"]);
             Assert.Equal("SO-7|CUST1|PO-7", sqliteScalar(accounting, "SELECT order_code || '|' || customer_id || '|' || po_number FROM sales_order"));
             Assert.Equal("1:WID:5|2:GAD:2", sqliteScalar(accounting, "SELECT group_concat(line_number || ':' || product_code || ':' || quantity, '|') FROM (SELECT * FROM sales_order_line ORDER BY line_number)"));
             Assert.Equal("Y", TestHost.Query("SELECT Imported FROM adaptor_order_sale WHERE ConnectorAdaptor_id = @id", ("@id", adaptorID)).Rows[0][0]);
