@@ -62,6 +62,8 @@ namespace ConnectorTests
             // the JSON web service's products again, asked for a page of one record at a time
             addAdaptor("g1ds-paged", 5, "INSERT INTO adaptor_data_source_http_json (AdaptorDataSource_id, DataSourceHTTPProtocol, DataSourceAddress, DataSourceDataType, RecordsPerPageCount) VALUES (@source, 'http://', @value, 'JSON', 1)", address + "/ws", "ws-mappings.sql");
             TestHost.Execute("UPDATE adaptor_data_mapping SET SourceURILocation = '/products.json?page={pageNumber}&size={recordsPerPage}' WHERE DataMappingName = 'products' AND ConnectorAdaptor_id = (SELECT ConnectorAdaptor_id FROM connector_adaptor WHERE ConnectorKey = 'g1ds-paged')");
+            // the JSON web service in a data source session, for product attributes and combinations
+            addAdaptor("g1ds-session", 5, "INSERT INTO adaptor_data_source_http_json (AdaptorDataSource_id, DataSourceHTTPProtocol, DataSourceAddress, DataSourceDataType) VALUES (@source, 'http://', @value, 'JSON')", address + "/ws", "ws-session-mappings.sql");
             TestHost.Start();
         }
 
@@ -221,6 +223,15 @@ namespace ConnectorTests
             Assert.Equal(new[] { "P1", "P2" }, dataRecords("g1ds-paged", "getProducts?key=x").Select(r => (string)r["keyProductID"]));
             Assert.Equal(new[] { "GET /ws/products.json?page=1&size=1", "GET /ws/products.json?page=2&size=1", "GET /ws/products.json?page=3&size=1" },
                 WebService.Requests.Where(r => r.StartsWith("GET /ws/products.json?page=")).Skip(before));
+        }
+
+        [Fact]
+        public void JsonSession_AttributesOpenOneSessionAndEndItOnce()
+        {
+            int before = WebService.Requests.Count;
+
+            Assert.Equal("P1:SIZES:SIZE:Large", string.Join(",", dataRecords("g1ds-session", "getProductAttributes?key=x").Select(r => r["keyProductID"] + ":" + r["keyAttributeProfileID"] + ":" + r["keyAttributeID"] + ":" + r["stringValue"])));
+            Assert.Equal(new[] { "GET /ws/session.json", "GET /ws/variants.json", "GET /ws/session.json?end=S1" }, WebService.Requests.Skip(before));
         }
 
         [Fact]
