@@ -1012,20 +1012,10 @@ namespace AdaptorGeneric1 {
 					case (int)AdaptorDataSource.DataSourceTypes.HTTP_WS_JSON:
 						mappingFound = true;
 						//Custom Web Service
-
-						ESDocument dataExportWSResult = createDataSourceSession(out sessionKeyResult);
-						if (dataExportWSResult.resultStatus != WebResultConstants.RESULT_SUCCESS) {
-							//not connected to the target system, so the data cannot be downloaded. 
-							//return the result directly to the calling application.
-							return result;
-						}
-
+						// Uses the session opened at the top of the method, which is destroyed after
+						// the switch.
 						result = AdaptorDataSourceTypeWSJSONDataExporter.getProductCombinations(this, combProfileProductParentADM, 
 							combProfileADM, combProfileFieldADM, combProfileFieldValuesADM, combProfileProductsADM, sessionKeyResult);
-
-						// This key is destroyed again after the switch, so the web service path
-						// calls destroyDataSourceSession twice with the same key.
-						destroyDataSourceSession(sessionKeyResult);
 						break;
 					case (int)AdaptorDataSource.DataSourceTypes.SQLITE3:
 						mappingFound = true;

@@ -226,12 +226,14 @@ namespace ConnectorTests
         }
 
         [Fact]
-        public void JsonSession_AttributesOpenOneSessionAndEndItOnce()
+        public void JsonSession_AttributesAndCombinations_OpenOneSessionAndEndItOnce()
         {
             int before = WebService.Requests.Count;
 
             Assert.Equal("P1:SIZES:SIZE:Large", string.Join(",", dataRecords("g1ds-session", "getProductAttributes?key=x").Select(r => r["keyProductID"] + ":" + r["keyAttributeProfileID"] + ":" + r["keyAttributeID"] + ":" + r["stringValue"])));
-            Assert.Equal(new[] { "GET /ws/session.json", "GET /ws/variants.json", "GET /ws/session.json?end=S1" }, WebService.Requests.Skip(before));
+            Assert.Equal("P1:SIZES", string.Join(",", dataRecords("g1ds-session", "getProductCombinations?key=x").Select(r => r["keyProductID"] + ":" + r["keyComboProfileID"])));
+            string[] session = { "GET /ws/session.json", "GET /ws/variants.json", "GET /ws/session.json?end=S1" };
+            Assert.Equal(session.Concat(session), WebService.Requests.Skip(before));
         }
 
         [Fact]
