@@ -358,11 +358,12 @@ namespace AdaptorMYOBRM12
             }//end if this.properties.adaptorDataMappings.ContainsKey(catergoryProduct)
 
 
-            // Records and configs are attached only on success. On failure the document keeps its
-            // empty record array and the error set above.
+            // Records, tree records and configs are attached only on success. On failure the document
+            // keeps its empty record array and the error set above.
             if (categoryExportSuccess == true)
             {
                 categoryDocument.dataRecords = categoryEntities.ToArray();
+                categoryDocument.categoryTreeRecords = processedCategoryTrees.Values.ToArray();
                 categoryDocument.configs = categoryConfigs;
                 categoryDocument.resultStatus = WebResultConstants.RESULT_SUCCESS;
                 categoryDocument.message = "Data successfully obtained.";

@@ -134,8 +134,11 @@ namespace ConnectorTests
         [Fact]
         public void Categories_CategoryUnderDepartmentOrDepartmentUnderRoot()
         {
+            JObject document = get("getProductCategories?key=" + Key);
             Assert.Equal(new[] { "Digging<Tools:101", "Seeds<Garden:102", "Garden<1:103", "Tools<1:900" },
-                dataRecords("getProductCategories?key=" + Key).Select(r => r["keyCategoryID"] + "<" + r["keyCategoryParentID"] + ":" + string.Join(",", r["keyProductIDs"])));
+                document["dataRecords"].Select(r => r["keyCategoryID"] + "<" + r["keyCategoryParentID"] + ":" + string.Join(",", r["keyProductIDs"])));
+            // the mapped tree key gives one tree record
+            Assert.Equal("RM", (string)Assert.Single(document["categoryTreeRecords"])["keyCategoryTreeID"]);
 
             // a department name with a space gives its categories the same safe parent key as its own
             retailManagerExecute("INSERT INTO Departments (dept_id, dept_name) VALUES (3, 'Lawn Care'); INSERT INTO Stock (stock_id, Barcode, dept_id, cat1) VALUES (105, 'MOWER', 3, 'Mowers')");
