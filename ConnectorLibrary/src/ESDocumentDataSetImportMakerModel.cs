@@ -344,6 +344,10 @@ namespace ConnectorLibrary
                 //
                 prepareDatabaseStatements(databaseConnection, databaseTransaction, makerModelDataFieldNames.Split(','), stockDataFieldNames.Split(','));
             }
+            else
+            {
+                prepareDatabaseStatements(databaseConnection, databaseTransaction, new string[0], new string[0]);
+            }
         }
 
         /// <summary>
