@@ -185,10 +185,14 @@ namespace ConnectorLibrary
             }
             if (dataFieldNamesString != null)
             {
-                // The statements are prepared only when the document supplies a data fields
-                // config. The split is on commas only, so surrounding spaces stay part of each
-                // name and will not match a field.
+                // The statements are prepared with the data fields the config lists, or with none
+                // below. The split is on commas only, so surrounding spaces stay part of each name
+                // and will not match a field.
                 prepareDatabaseStatements(databaseConnection, databaseTransaction, dataFieldNamesString.Split(','));
+            }
+            else
+            {
+                prepareDatabaseStatements(databaseConnection, databaseTransaction, new string[0]);
             }
         }
         /// <summary>

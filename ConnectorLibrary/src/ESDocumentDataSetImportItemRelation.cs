@@ -137,11 +137,13 @@ namespace ConnectorLibrary
 
                 if(configDataFields != null)
                 {
-                    // The configured data field names arrive as one comma-separated string. The
-                    // statements are prepared only on this path.
+                    // The configured data field names arrive as one comma-separated string.
+                    // Without them the statements are prepared with no fields below.
                     prepareDatabaseStatements(databaseConnection, databaseTransaction, configDataFields.Split(','));
+                    return;
                 }
             }
+            prepareDatabaseStatements(databaseConnection, databaseTransaction, new string[0]);
         }
 
         void prepareDatabaseStatements(SQLiteConnection databaseConnection, SQLiteTransaction databaseTransaction, string[] dataFieldNames)

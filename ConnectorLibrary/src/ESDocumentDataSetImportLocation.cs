@@ -248,6 +248,10 @@ namespace ConnectorLibrary
                 // field, so the update statement then sets only the timestamp and flags.
                 this.prepareDatabaseStatements(databaseConnection, databaseTransaction, locationDataFields.Split(','), locationStockDataFields.Split(','));
             }
+            else
+            {
+                this.prepareDatabaseStatements(databaseConnection, databaseTransaction, new String[0], new String[0]);
+            }
         }
 
         /// <summary>

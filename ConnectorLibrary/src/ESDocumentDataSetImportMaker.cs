@@ -156,6 +156,10 @@ namespace ConnectorLibrary
                 // UPDATE then only refreshes the timestamp and flags.
                 prepareDatabaseStatements(databaseConnection, databaseTransaction,  makerDataFieldsString.Split(','), makerStockDataFieldsString.Split(','));
             }
+            else
+            {
+                prepareDatabaseStatements(databaseConnection, databaseTransaction, new string[0], new string[0]);
+            }
         }
 
         private void prepareDatabaseStatements(SQLiteConnection databaseConnection, SQLiteTransaction databaseTransaction, string[] makerDataFieldNames, string[] makerStockDataFieldNames)

@@ -231,8 +231,8 @@ namespace ConnectorLibrary
          */
         private void processConfigs(SQLiteConnection databaseConnection, SQLiteTransaction databaseTransaction)
         {
-            // The commands are created only when configs is present. All later steps use those
-            // commands.
+            // The commands are created with the fields the configs name, or with none when there
+            // are no configs. All later steps use those commands.
             if (esdMakerModelMapping.configs != null)
             {
                 string makerModelMappingDataFieldNames = ""; //Indicates which maker model mapping fields to process
@@ -250,6 +250,10 @@ namespace ConnectorLibrary
                 // The stock field names are always empty here, so that argument never selects any
                 // field.
                 prepareDatabaseStatements(databaseConnection, databaseTransaction, makerModelMappingDataFieldNames.Split(','), makerModelMappingStockDataFieldNames.Split(','));
+            }
+            else
+            {
+                prepareDatabaseStatements(databaseConnection, databaseTransaction, new string[0], new string[0]);
             }
         }
 

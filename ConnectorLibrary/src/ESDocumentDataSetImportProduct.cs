@@ -194,8 +194,8 @@ namespace ConnectorLibrary
             //Get any data set field data included in the document.
             if(this.esdProduct.configs != null && this.esdProduct.configs.ContainsKey(ESD_CONFIG_DATA_FIELDS))
             {
-                // Only when this config value is present and not null are the commands created.
-                // Every later step uses them, so the document has to carry the data fields config.
+                // When this config value is absent or null the commands are created with no
+                // fields below. Every later step uses them.
                 string dataSetFields = this.esdProduct.configs[ESD_CONFIG_DATA_FIELDS];
 
                 if (dataSetFields != null)
@@ -203,8 +203,10 @@ namespace ConnectorLibrary
                     // The fields are compared exactly as split, so any spaces around the commas
                     // become part of the names.
                     prepareDatabaseStatements(databaseConnection, databaseTransaction, dataSetFields.Split(','));//Split the fields by comma and loop them.
+                    return;
                 }
             }
+            prepareDatabaseStatements(databaseConnection, databaseTransaction, new string[0]);
         }
 
         /// <summary>

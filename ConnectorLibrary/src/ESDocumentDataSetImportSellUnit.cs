@@ -134,8 +134,8 @@ namespace ConnectorLibrary
 
         private void processConfigs(SQLiteConnection databaseConnection, SQLiteTransaction databaseTransaction)
         {
-            // Statements are prepared only when the data-fields config is present. Its
-            // comma-separated names decide which columns the update writes.
+            // The data-fields config's comma-separated names decide which columns the update
+            // writes; without it the statements are prepared with none.
             if(esdSellUnit.configs != null && esdSellUnit.configs.ContainsKey(ESD_CONFIG_DATA_FIELDS))
             {
                 string tempConfig = esdSellUnit.configs[ESD_CONFIG_DATA_FIELDS];
@@ -145,8 +145,10 @@ namespace ConnectorLibrary
                     // Names are split on commas without trimming, so " sellUnitLabel" with a
                     // leading space does not match.
                     prepareDatabaseStatements(databaseConnection, databaseTransaction, tempConfig.Split(','));
+                    return;
                 }
             }
+            prepareDatabaseStatements(databaseConnection, databaseTransaction, new string[0]);
         }
 
         private void prepareDatabaseStatements(SQLiteConnection databaseConnection, SQLiteTransaction databaseTransaction, string[] dataFieldNames)

@@ -93,8 +93,10 @@ namespace ConnectorLibrary
                 if (stockFieldsStr != null)
                 {
                     prepareDatabaseStatements(databaseConnection, databaseTransaction, stockFieldsStr.Split(','));
+                    return;
                 }
             }
+            prepareDatabaseStatements(databaseConnection, databaseTransaction, new string[0]);
         }
 
         private void prepareDatabaseStatements(SQLiteConnection databaseConnection, SQLiteTransaction databaseTransaction, string[] dataFieldNames)

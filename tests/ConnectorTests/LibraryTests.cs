@@ -132,6 +132,29 @@ namespace ConnectorTests
         }
 
         [Fact]
+        public void DocumentsWithoutConfigsAreStored()
+        {
+            int dataSetID = NewDataSet("no-configs", out string file);
+            ESDocument[] documents = {
+                new ESDocumentProduct(WebResultConstants.RESULT_SUCCESS, "", new[] { new ESDRecordProduct { keyProductID = "P1" }, new ESDRecordProduct { keyProductID = "P2" } }),
+                new ESDocumentStockQuantity(WebResultConstants.RESULT_SUCCESS, "", new[] { new ESDRecordStockQuantity { keyProductID = "P2" } }, null),
+                new ESDocumentAlternateCode(WebResultConstants.RESULT_SUCCESS, "", new[] { new ESDRecordAlternateCode { keyProductID = "P1", alternateCode = "A1" } }, null),
+                new ESDocumentItemRelation(WebResultConstants.RESULT_SUCCESS, "", new[] { new ESDRecordItemRelation { keyProductID = "P1", keyRelatedProductID = "P2" } }),
+                new ESDocumentSellUnit(WebResultConstants.RESULT_SUCCESS, "", new[] { new ESDRecordSellUnit { keySellUnitID = "EA" } }),
+                new ESDocumentMakerModel(WebResultConstants.RESULT_SUCCESS, "", new[] { new ESDRecordMakerModel { keyMakerModelID = "M1" } }) };
+            string[] types = { ESDL.inventory, ESDL.productstock, ESDL.productalternatecode, ESDL.exportitemrelation, ESDL.exportsellunit, ESDL.exportmakermodel };
+
+            for (int i = 0; i < types.Length; i++)
+            {
+                WebResultHTTPResponse result = new EcommerceSystemESDDataSet().uploadESDocument(null, documents[i], 60, 1, types[i], false, dataSetID, "PARTIAL", "");
+                Assert.True(result.resultStatus == WebResultConstants.RESULT_SUCCESS, types[i] + ": " + result.message);
+            }
+
+            DataTable rows = query("SELECT keyProductID FROM product UNION ALL SELECT alternateCode FROM product_alternate_code UNION ALL SELECT keyRelatedProductID FROM item_relation UNION ALL SELECT keySellUnitID FROM sell_unit UNION ALL SELECT keyMakerModelID FROM maker_model", file);
+            Assert.Equal(new[] { "P1", "P2", "A1", "P2", "EA", "M1" }, rows.Rows.Cast<DataRow>().Select(row => (string)row[0]));
+        }
+
+        [Fact]
         public void FailedImportRollsTheDataSetBack()
         {
             int dataSetID = NewDataSet("products-rollback", out string file);
