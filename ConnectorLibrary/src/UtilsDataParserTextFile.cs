@@ -22,7 +22,8 @@ namespace ConnectorLibrary
             bool readHeader, string[] requiredHeaderColumns, out string[] headerColumnNames,
             out DataTable records, out string errorMessage)
         {
-            // Chunk size only. Rows and cells longer than this are rebuilt across chunks.
+            // Chunk size only. Rows longer than this are rebuilt across chunks; an enclosed cell
+            // that holds row delimiters only while it is shorter than this (cleanCellData).
             int maxCharactersToRead = 4096;     //Maximum size of data to read at a time
             bool success = false;
             headerColumnNames = null;
@@ -75,19 +76,23 @@ namespace ConnectorLibrary
                             splitTextFileRows(records, splitRows[i], splitRows, i, cellSeperator, cellDelimiter, cellEncloser, cellEncloserEscaper, rowDelimiter, ref headerSet, readHeader, headerNames, out forwardRowCount);
                             // forwardRowCount is how many following pieces cleanCellData pulled
                             // into a multi-line cell. They are skipped here so they are not parsed
-                            // twice.
+                            // twice. It is -1 when the cell runs on into the tail: the row is carried.
+                            if (forwardRowCount < 0)
+                            {
+                                break;
+                            }
                             i = i + forwardRowCount;    //Skip rows merged into a multi-line cell
                         }
                         // The last split piece has no row delimiter after it yet, so it may be
                         // incomplete. It is carried into the next chunk instead of being parsed
-                        // now.
-                        partialRowData = splitRows[i];
+                        // now, together with the pieces of a row whose open cell runs into it.
+                        partialRowData = string.Join(rowDelimiter, splitRows, i, splitRows.Length - i);
                     }
                     // After the stream ends, the carried-over tail is the final row. A tail that
                     // is empty or only whitespace is dropped.
                     if (!string.IsNullOrWhiteSpace(partialRowData))
                     {
-                        splitRows = partialRowData.Split(rowSeparator, StringSplitOptions.None);
+                        splitRows = new string[] { partialRowData };
                         for (int i = 0; i < splitRows.Length; i++)
                         {
                             forwardRowCount = 0;
@@ -170,13 +175,17 @@ namespace ConnectorLibrary
                                 nextPartialRowData = null;
                             }
                             splitTextFileRows(records, splitRows[i], splitRows, i, cellSeperator, cellDelimiter, cellEncloser, cellEncloserEscaper, rowDelimiter, ref headerSet, readHeader, headerNames, out forwardRowCount);
+                            if (forwardRowCount < 0)
+                            {
+                                break;      //Row carried into the next chunk
+                            }
                             i = i + forwardRowCount;    //Skip rows merged into a multi-line cell
                         }
-                        partialRowData = splitRows[i];
+                        partialRowData = string.Join(rowDelimiter, splitRows, i, splitRows.Length - i);
                     }
                     if (!string.IsNullOrWhiteSpace(partialRowData))
                     {
-                        splitRows = partialRowData.Split(rowSeparator, StringSplitOptions.None);
+                        splitRows = new string[] { partialRowData };
                         for (int i = 0; i < splitRows.Length; i++)
                         {
                             forwardRowCount = 0;
@@ -223,6 +232,10 @@ namespace ConnectorLibrary
                 // column2 and so on.
                 cellData = cleanCellData(cellEncloser, cellEncloserEscaper, cellData, cellDelimiter, rowDelimiter, allRowsUnprocessedData, rowIndex + forwardRowCount, out forwardRowCount);
                 cellDataCleaned = true;
+                if (cellData == null)
+                {
+                    return null;    //Carried into the next chunk
+                }
                 //Set column count on first loop
                 for (int i = 0; i < cellData.Length; i++)
                 {
@@ -261,7 +274,8 @@ namespace ConnectorLibrary
             }
             // Rows where every cell is blank are skipped. A row with more cells than the header
             // makes Rows.Add throw, and the caller reports this as a parse failure.
-            return records.Rows.Add(cellDataCleaned ? cellData : cleanCellData(cellEncloser, cellEncloserEscaper, cellData, cellDelimiter, rowDelimiter, allRowsUnprocessedData, rowIndex + forwardRowCount, out forwardRowCount));
+            cellData = cellDataCleaned ? cellData : cleanCellData(cellEncloser, cellEncloserEscaper, cellData, cellDelimiter, rowDelimiter, allRowsUnprocessedData, rowIndex + forwardRowCount, out forwardRowCount);
+            return cellData == null ? null : records.Rows.Add(cellData);
         }
 
         /// <summary>
@@ -321,13 +335,24 @@ namespace ConnectorLibrary
                     // An unclosed last cell pulls in the next row piece, prefixed with the row
                     // delimiter, and restarts the scan of that piece. The "Length - 1" bound never
                     // pulls the final piece, because that piece is the incomplete tail the caller
-                    // carries over.
+                    // carries over: a cell shorter than a chunk that runs into it returns null and
+                    // forwardRowCount -1, and the caller carries the whole row with it. A longer
+                    // one, or one that the input ends in, keeps its text after the encloser.
                     if (i == cellData.Length - 1 && rowIndex + forwardRowCount + 1 < allRowsUnprocessedData.Length - 1)
                     {
                         //Go to next record!
                         forwardRowCount = forwardRowCount + 1;
                         cellData = (rowDelimiter + allRowsUnprocessedData[rowIndex + forwardRowCount].Replace("\0", "")).Split(new string[] { cellDelimiter }, StringSplitOptions.None);
                         i = -1;
+                    }
+                    else if (i == cellData.Length - 1 && rowIndex + forwardRowCount + 1 < allRowsUnprocessedData.Length && partialCellData.Length < 4096)
+                    {
+                        forwardRowCount = -1;
+                        return null;
+                    }
+                    else if (i == cellData.Length - 1)
+                    {
+                        cleanData.Add(replaceFirst(partialCellData, cellEncloser, ""));
                     }
                     else
                     {

@@ -216,6 +216,28 @@ namespace ConnectorTests
         }
 
         [Fact]
+        public void MultiLineCellAcrossTheChunkBoundaryOrAtTheEndOfTheInputStaysInItsRow()
+        {
+            // the cell's line break falls before character 4096 and its closing encloser after it
+            string text = "code,description\r\nF1," + new string('x', 4050) + "\r\nM1,\"first line\r\nsecond line\"\r\nL1,last\r\n";
+            string file = Path.Combine(TestHost.Folder, "chunks.csv");
+            File.WriteAllText(file, text);
+
+            Assert.True(UtilsDataParserTextFile.tryParseTextFile(file, "\r\n", ",", "\"", "\"", true, new string[0], out _, out DataTable fromFile, out string error), error);
+            Assert.True(UtilsDataParserTextFile.tryParseText(text, "\r\n", ",", "\"", "\"", true, new string[0], out _, out DataTable fromText, out error), error);
+            Assert.True(UtilsDataParserTextFile.tryParseText("code,description\r\nM1,\"first line\r\nsecond line\"", "\r\n", ",", "\"", "\"", true, new string[0], out _, out DataTable lastRow, out error), error);
+            Assert.True(UtilsDataParserTextFile.tryParseText("code,description\r\nM1,\"first line\r\nsecond line", "\r\n", ",", "\"", "\"", true, new string[0], out _, out DataTable unclosed, out error), error);
+            foreach (DataTable records in new[] { fromFile, fromText })
+            {
+                Assert.Equal(3, records.Rows.Count);
+                Assert.Equal(new object[] { "M1", "first line\r\nsecond line" }, records.Rows[1].ItemArray);
+                Assert.Equal(new object[] { "L1", "last" }, records.Rows[2].ItemArray);
+            }
+            Assert.Equal(new object[] { "M1", "first line\r\nsecond line" }, lastRow.Rows.Cast<DataRow>().Single().ItemArray);
+            Assert.Equal(new object[] { "M1", "first line\r\nsecond line" }, unclosed.Rows.Cast<DataRow>().Single().ItemArray);
+        }
+
+        [Fact]
         public void ParserKeepsUnenclosedCellsAsTheyStandAndNamesColumnsWithoutAHeader()
         {
             bool parsed = UtilsDataParserTextFile.tryParseText("a,\"b\\\"c\",'d'\n\n1,2,3\n", "\n", ",", "\"", "\\", false, new string[0], out string[] header, out DataTable records, out string error);
