@@ -23,7 +23,7 @@ namespace ConnectorLibrary
             out DataTable records, out string errorMessage)
         {
             // Chunk size only. Rows longer than this are rebuilt across chunks; an enclosed cell
-            // that holds row delimiters only while it is shorter than this (cleanCellData).
+            // that holds row delimiters is rebuilt only while it is shorter than this (cleanCellData).
             int maxCharactersToRead = 4096;     //Maximum size of data to read at a time
             bool success = false;
             headerColumnNames = null;
